@@ -1,0 +1,4 @@
+namespace Solrilor.Devices.Layout
+{
+    public class TextBox : Control { }
+}

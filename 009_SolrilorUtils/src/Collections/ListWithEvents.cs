@@ -1,0 +1,5 @@
+using Solrilor.Utils.Events;
+
+namespace Solrilor.Utils.Collections
+{
+}

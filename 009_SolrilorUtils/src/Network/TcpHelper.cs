@@ -1,0 +1,45 @@
+using Solrilor.Utils;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+
+namespace Solrilor.Utils.Network
+{
+    public class TcpHelper
+    {
+        public static void WriteMessage(NetworkStream stream, string message)
+        {
+            // A null stream makes this a no-op.
+            if (stream == null)
+                return;
+
+            // ASCII encoding turns non-ASCII characters into '?'. No length or delimiter is added.
+            var msg = Encoding.ASCII.GetBytes(message);
+            stream.Write(msg, 0, msg.Length);
+        }
+
+        public static void ReadMessage(NetworkStream stream, out string message)
+        {
+            message = null;
+            if (stream == null)
+                return;
+
+            // Polls every 100 ms with no upper limit until data arrives.
+            while (!stream.DataAvailable)
+                System.Threading.Thread.Sleep(100);
+
+            List<byte> data = new List<byte>();
+            // Reads until nothing more is buffered, so one message split across packets may be
+            // cut, or two messages may be joined.
+            do
+            {
+                byte[] message_buffer = new byte[4096];
+                int bytesRead = 0;
+                bytesRead = stream.Read(message_buffer, 0, message_buffer.Length);
+                data.AddRange(ArrayHelper.Slice(message_buffer, 0, bytesRead));
+            } while (stream.DataAvailable);
+            message = Encoding.ASCII.GetString(data.ToArray());
+        }
+    }
+}

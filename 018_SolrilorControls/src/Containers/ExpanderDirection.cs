@@ -1,0 +1,18 @@
+namespace Solrilor.Controls.Containers
+{
+    /// <summary>
+    /// Defines possible sliding directions.
+    /// </summary>
+    public enum ExpanderDirection
+    { 
+        /// <summary>
+        /// Slide directions. Top and Bottom stack an accordion vertically; Left and Right put it in
+        /// a row.
+        /// </summary>
+        Top, 
+        Bottom,
+        Left,
+        Right
+    };
+
+}

@@ -1,0 +1,7 @@
+namespace Solrilor.Controls
+{
+    /// <summary>
+    /// Callback that selects every item.
+    /// </summary>
+    public delegate void SelectAll();
+}

@@ -1,0 +1,6 @@
+using Solrilor.Utils.Serialization;
+using System.Windows.Forms;
+
+namespace Solrilor.ScalarTables.Common
+{
+}

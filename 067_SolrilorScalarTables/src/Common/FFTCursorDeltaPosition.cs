@@ -1,0 +1,39 @@
+using Solrilor.Mathematic;
+using Solrilor.Plots;
+using Solrilor.Graph.Drawing;
+
+namespace Solrilor.ScalarTables.Common
+{
+	/// <summary>
+	/// Class that implements a scalar function that outputs the frequency difference of two cursors.
+	/// </summary>
+	public class FFTCursorDeltaPosition : ScalarFunction
+	{
+		public FFTCursorDeltaPosition()
+			: base(SFuncID.Cursor_Difference_Position_FFT, "Cursor Delta Position", "Frq{1}-Frq{2}({0})", "Hz",
+				new ScalarFunctionParameter_Cursor("Cursor 1", 'B'),
+				new ScalarFunctionParameter_Cursor("Cursor 2", 'A'))
+		{
+		}
+
+		public override AbstractScalarFunction<ExtScalarTraceData> Clone()
+		{
+			return new FFTCursorDeltaPosition();
+		}
+
+		/// <summary>
+		/// Frequency difference as cursor 1 minus cursor 2; the cursor's TValue holds the frequency
+		/// on this axis.
+		/// </summary>
+		public override ScalarFunctionResult Calculate()
+		{
+			int cInd1 = (int)Parameters[0].Value;
+			int cInd2 = (int)Parameters[1].Value;
+			
+      // Cursor entries are not checked for null or validity here.
+      Result = PrimaryTrace.CrsInfo[cInd1].TValue - PrimaryTrace.CrsInfo[cInd2].TValue;
+
+			return Result;
+		}
+	}
+}
