@@ -75,7 +75,7 @@ namespace Solrilor.Krenz
                 string filename = Path.GetFileNameWithoutExtension(filepath);
                 // The binary header is always read from the .pro file beside filepath, whatever
                 // extension filepath has.
-                string headerFilename = Path.Combine(directory, filename + ".pro");
+                string headerFilename = SiblingFile(directory, filename, ".pro");
 
                 _reader = new BinaryReader(File.Open(headerFilename, FileMode.Open));
                 data = _reader.ReadBytes(protRecLength);
@@ -184,6 +184,16 @@ namespace Solrilor.Krenz
         }
 
         /// <summary>
+        /// The file beside the index with the given extension; the writer names it in upper case
+        /// (.PRO, .DAT), which matters on case-sensitive file systems.
+        /// </summary>
+        private static string SiblingFile(string directory, string filename, string extension)
+        {
+            string upper = Path.Combine(directory, filename + extension.ToUpperInvariant());
+            return File.Exists(upper) ? upper : Path.Combine(directory, filename + extension);
+        }
+
+        /// <summary>
         /// Reads a specified length of data from a specified channel and block.
         /// </summary>
         /// <param name="channelNr">The channel to read the data from.</param>
@@ -200,7 +210,7 @@ namespace Solrilor.Krenz
 
             string directory = Path.GetDirectoryName(this.Filepath);
             string filename = Path.GetFileNameWithoutExtension(this.Filepath);
-            string dataFilename = Path.Combine(directory, filename + ".dat");
+            string dataFilename = SiblingFile(directory, filename, ".dat");
 
             // channelNr and blockNr must be valid for every channel before channelNr, or an
             // exception is thrown.

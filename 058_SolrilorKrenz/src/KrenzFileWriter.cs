@@ -89,10 +89,10 @@ namespace Solrilor.Krenz
                         KrenzBlock block = channel.Blocks[blockIndex];
 
                         double outputCHGain = channel.VoltToPhysicalFactor * channel.BinToVoltFactor;
-                        // The offset is the physical value at bin 32767, because samples are
+                        // The offset is the physical value at bin 32768 (2^15), because samples are
                         // shifted by 2^15 on write. Gain stays the combined bin-to-physical
                         // factor.
-                        double outputCHOffset = ((Math.Pow(2, 15) - 1) * channel.BinToVoltFactor + channel.BinToVoltConstant) * channel.VoltToPhysicalFactor + channel.VoltToPhysicalConstant;
+                        double outputCHOffset = (Math.Pow(2, 15) * channel.BinToVoltFactor + channel.BinToVoltConstant) * channel.VoltToPhysicalFactor + channel.VoltToPhysicalConstant;
 
                         string name = channel.Name;
                         // Name and unit are cut to the 16- and 3-character column widths of the

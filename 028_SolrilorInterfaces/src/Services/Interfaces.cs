@@ -96,6 +96,13 @@ namespace Solrilor.Interfaces.WinForms.Ribbon
 
         void RemoveButton(IRibbonButton button);
     }
+
+    /// <summary>
+    /// A button that a plug-in added to a ribbon panel; handed back to remove it again.
+    /// </summary>
+    public interface IRibbonButton
+    {
+    }
 }
 
 namespace Solrilor.Interfaces.WinForms.ToolBar

@@ -1,0 +1,54 @@
+#!/usr/bin/env bash
+# bash build.sh test           install what is missing, build Solrilor.sln, run the tests
+# bash build.sh run NAME [args] start bin/NAME.exe (or bin/Solrilor.NAME.exe) under Mono
+set -e
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+
+install_missing() {
+    local need=()
+    for pkg in mono-complete xvfb xauth libgdiplus fonts-dejavu-core; do
+        dpkg -s "$pkg" >/dev/null 2>&1 || need+=("$pkg")
+    done
+    if [ ${#need[@]} -gt 0 ]; then
+        local sudo=""; [ "$(id -u)" = 0 ] || sudo=sudo
+        $sudo apt-get update
+        DEBIAN_FRONTEND=noninteractive $sudo apt-get install -y "${need[@]}"
+    fi
+}
+
+build() {
+    dotnet build Solrilor.sln -nologo -v q -clp:ErrorsOnly
+}
+
+on_display() {
+    if [ -n "$DISPLAY" ]; then "$@"; else xvfb-run -a "$@"; fi
+}
+
+case "$1" in
+test)
+    install_missing
+    build
+    runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
+    set +e
+    on_display mono "$runner" bin/Solrilor.Tests.dll -noshadow -parallel none | tee /tmp/solrilor-xunit.log
+    status=${PIPESTATUS[0]}
+    set -e
+    summary=$(grep -E 'Total: [0-9]+' /tmp/solrilor-xunit.log | tail -1)
+    total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$summary")
+    failed=$(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$summary")
+    errors=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$summary")
+    skipped=$(sed -E 's/.*Skipped: ([0-9]+).*/\1/' <<<"$summary")
+    echo "$((${total:-0} - ${failed:-0} - ${skipped:-0})) passed, $((${failed:-0} + ${errors:-0})) failed"
+    [ -n "$summary" ] && [ "$status" = 0 ]
+    ;;
+run)
+    name="$2"; shift 2
+    exe="bin/$name.exe"; [ -f "$exe" ] || exe="bin/Solrilor.$name.exe"
+    if [ ! -f "$exe" ]; then install_missing; build; fi
+    on_display mono "$exe" "$@"
+    ;;
+*)
+    sed -n 2,3p "$0"; exit 2
+    ;;
+esac

@@ -1,0 +1,40 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Solrilor.Tests
+{
+    /// <summary>
+    /// Where the installed programs are (bin/, beside the test assembly), a fresh temp folder, and
+    /// a program started the way a user starts it.
+    /// </summary>
+    internal static class TestPaths
+    {
+        public static string BinDirectory => Path.GetDirectoryName(typeof(TestPaths).Assembly.Location);
+
+        public static string NewTempDirectory()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "solrilor-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        /// <summary>Runs bin/exeName under mono and returns its standard output.</summary>
+        public static string RunProgram(string exeName, string arguments, Action<ProcessStartInfo> setup = null)
+        {
+            var info = new ProcessStartInfo("mono", "\"" + Path.Combine(BinDirectory, exeName) + "\" " + arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            setup?.Invoke(info);
+            using (Process process = Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit(60000);
+                return output;
+            }
+        }
+    }
+}
