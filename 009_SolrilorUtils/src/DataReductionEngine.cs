@@ -25,7 +25,7 @@ namespace Solrilor.Utils
 
         private long sum = 0;
 
-        private int dmin = 0;
+        private int dmin = -1;
 
         private int dmax = 0;
 
@@ -173,7 +173,7 @@ namespace Solrilor.Utils
                                 this.amin = int.MaxValue;
                                 this.amax = int.MinValue;
 
-                                this.dmin = 0;
+                                this.dmin = -1;
                                 this.dmax = 0;
                             }
                         }

@@ -14,7 +14,7 @@ using Microsoft.Win32;
 
 namespace Solrilor.Utils
 {
-    public class ImageHelper
+    public static class ImageHelper
     {
         [DllImport("gdiplus.dll", SetLastError = true)]
         private static extern int GdipEmfToWmfBits(int hEmf, int uBufferSize, byte[] bBuffer, int iMappingMode, EmfToWmfBitsFlags flags);
@@ -251,7 +251,7 @@ namespace Solrilor.Utils
             return buffer;
         }
 
-        public static byte[] ImageToByteArray(Image image)
+        public static byte[] ImageToByteArray(this Image image)
         {
             ImageFormat rawFormat;
             return ImageToByteArray(image, out rawFormat);
@@ -292,7 +292,7 @@ namespace Solrilor.Utils
         /// <summary>
         /// The stream is not disposed because GDI+ needs it open for as long as the image lives.
         /// </summary>
-        public static Image ByteArrayToImage(byte[] data)
+        public static Image ByteArrayToImage(this byte[] data)
         {
             return Image.FromStream(new MemoryStream(data));
         }

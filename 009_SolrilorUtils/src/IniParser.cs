@@ -6,7 +6,7 @@ using Solrilor.Utils;
 
 namespace Solrilor.Utils
 {
-    public class IniParser
+    public partial class IniParser
     {
         public enum IniType
         {

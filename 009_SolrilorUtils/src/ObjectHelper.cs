@@ -18,7 +18,7 @@ namespace Solrilor.Utils
 	/// Static helpers for copying objects, XML serialization to strings and files, linking extra
 	/// data to objects, and property mapping.
 	/// </summary>
-	public class ObjectHelper
+	public static class ObjectHelper
 	{
 
 		/// <summary>
@@ -78,14 +78,14 @@ namespace Solrilor.Utils
 			File.WriteAllText(filepath, xmlAsSting);
 		}
 
-		public static String SerializeObject<T>(T toSerialize)
+		public static String SerializeObject<T>(this T toSerialize)
 		{
 			// A null encoding takes the StringWriter branch below instead of the MemoryStream
 			// branch.
 			return SerializeObject(toSerialize, null);
 		}
 
-		public static String SerializeObject<T>(T toSerialize, Encoding encoding)
+		public static String SerializeObject<T>(this T toSerialize, Encoding encoding)
 		{
 			return SerializeObject<T>(toSerialize, encoding, new Type[0]);
 		}
@@ -199,7 +199,7 @@ namespace Solrilor.Utils
 			}
 		}
 
-		public static T DeserializeObject<T>(String xmlLayout)
+		public static T DeserializeObject<T>(this String xmlLayout)
 		{
 			return DeserializeObject<T>(xmlLayout, new Type[0]);
 		}

@@ -64,5 +64,101 @@ namespace Solrilor.Utils {
                 return ResourceManager.GetString("ImageNotFound", resourceCulture);
             }
         }
+        
+        internal static string QuantityNameDimensionless {
+            get {
+                return ResourceManager.GetString("QuantityNameDimensionless", resourceCulture);
+            }
+        }
+        
+        internal static string QuantityNameCustom {
+            get {
+                return ResourceManager.GetString("QuantityNameCustom", resourceCulture);
+            }
+        }
+        
+        internal static string QuantityNameElectricPotential {
+            get {
+                return ResourceManager.GetString("QuantityNameElectricPotential", resourceCulture);
+            }
+        }
+        
+        internal static string QuantityNameElectricCurrent {
+            get {
+                return ResourceManager.GetString("QuantityNameElectricCurrent", resourceCulture);
+            }
+        }
+        
+        internal static string QuantityNameLength {
+            get {
+                return ResourceManager.GetString("QuantityNameLength", resourceCulture);
+            }
+        }
+        
+        internal static string QuantityNameArea {
+            get {
+                return ResourceManager.GetString("QuantityNameArea", resourceCulture);
+            }
+        }
+        
+        internal static string QuantityNameTime {
+            get {
+                return ResourceManager.GetString("QuantityNameTime", resourceCulture);
+            }
+        }
+        
+        internal static string QuantityNamePressure {
+            get {
+                return ResourceManager.GetString("QuantityNamePressure", resourceCulture);
+            }
+        }
+        
+        internal static string QuantityNameElectricCharge {
+            get {
+                return ResourceManager.GetString("QuantityNameElectricCharge", resourceCulture);
+            }
+        }
+        
+        internal static string QuantityNameForce {
+            get {
+                return ResourceManager.GetString("QuantityNameForce", resourceCulture);
+            }
+        }
+        
+        internal static string QuantityNameAcceleration {
+            get {
+                return ResourceManager.GetString("QuantityNameAcceleration", resourceCulture);
+            }
+        }
+        
+        internal static string QuantityNameSpeed {
+            get {
+                return ResourceManager.GetString("QuantityNameSpeed", resourceCulture);
+            }
+        }
+        
+        internal static string QuantityNameTemperature {
+            get {
+                return ResourceManager.GetString("QuantityNameTemperature", resourceCulture);
+            }
+        }
+        
+        internal static string QuantityNameMass {
+            get {
+                return ResourceManager.GetString("QuantityNameMass", resourceCulture);
+            }
+        }
+        
+        internal static string QuantityNameEnergy {
+            get {
+                return ResourceManager.GetString("QuantityNameEnergy", resourceCulture);
+            }
+        }
+        
+        internal static string QuantityNameRatio {
+            get {
+                return ResourceManager.GetString("QuantityNameRatio", resourceCulture);
+            }
+        }
     }
 }

@@ -12,7 +12,8 @@ namespace Solrilor.Utils
     {
         /// <summary>
         /// Posts the product, version, bitness, update type and development type as form fields and
-        /// expects a JSON UpdateInfo back. On any failure it returns false, sets error, puts the
+        /// expects a JSON UpdateInfo back. Returns true when the server's version is newer than
+        /// currentVersion. On any failure it returns false, sets error, puts the
         /// exception message in response and sets lastVersion to 0.0. A server version that
         /// Version.Parse rejects also takes that path.
         /// </summary>
@@ -31,7 +32,7 @@ namespace Solrilor.Utils
                 Byte[] response1 = client.UploadValues(url, "POST", parameters);
                 string jsonresponse = System.Text.Encoding.UTF8.GetString(response1);
 
-                UpdateInfo updateInfo = ObjectHelper.DeserializeObject<UpdateInfo>(jsonresponse);
+                UpdateInfo updateInfo = new JavaScriptSerializer().Deserialize<UpdateInfo>(jsonresponse);
 
                 downloadUrl = updateInfo.DownloadUrl;
 
@@ -42,7 +43,7 @@ namespace Solrilor.Utils
                 response = updateInfo.Response;
                 lastVersion = Version.Parse(updateInfo.Version);
 
-                return true;
+                return lastVersion > currentVersion;
             }
             catch (Exception ex)
             {

@@ -657,7 +657,7 @@ namespace Solrilor.Utils.Collections
 		{
 			var tmpList = new List<T>();
 			// CopyFrom is expected to throw on a bad range before any event fires.
-			tmpList.CopyFrom(this, index, count);
+			tmpList.CopyFrom((IList<T>)this, index, count);
 
 			var array = tmpList.ToArray();
 
@@ -708,7 +708,7 @@ namespace Solrilor.Utils.Collections
 			var tmpList = new List<T>();
 			// The items are captured so that listeners, and disposal, still get them after the
 			// list is emptied.
-			tmpList.CopyFrom(this, 0, this.Count);
+			tmpList.CopyFrom((IList<T>)this, 0, this.Count);
 
 			var array = tmpList.ToArray();
 

@@ -19,6 +19,16 @@ namespace Solrilor.Utils.Network
             stream.Write(msg, 0, msg.Length);
         }
 
+        /// <summary>
+        /// Writes the bytes as they are; a null stream makes this a no-op.
+        /// </summary>
+        public static void WriteMessage(NetworkStream stream, byte[] message)
+        {
+            if (stream == null)
+                return;
+            stream.Write(message, 0, message.Length);
+        }
+
         public static void ReadMessage(NetworkStream stream, out string message)
         {
             message = null;

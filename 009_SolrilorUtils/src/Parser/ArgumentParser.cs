@@ -36,11 +36,10 @@ namespace Solrilor.Utils.Parser
             {
                 if (arg.Contains(AssignmentSign))
                 {
-                    var split = arg.Split(new[] { AssignmentSign }, StringSplitOptions.None);
-                    // Arguments with more than one sign, such as "a=b=c", are dropped. "a=" yields
-                    // an empty value, and an argument without a sign also gets "".
-                    if (split.Length == 2)
-                        yield return new Argument(split[0], split[1]);
+                    // Only the first sign splits, so "url=http://h/get?id=5" keeps its value
+                    // whole. "a=" yields an empty value, and an argument without a sign also gets "".
+                    var split = arg.Split(new[] { AssignmentSign }, 2, StringSplitOptions.None);
+                    yield return new Argument(split[0], split[1]);
                 }
                 else
                 {

@@ -218,7 +218,7 @@ namespace Solrilor.Utils.Units
         /// <param name="prefixes"></param>
         /// <param name="quantityName"></param>
         /// <param name="baseDimensions"></param>
-        public PhysicalUnit(PhysicalUnitPrefix[] prefixes, QuantityName quantityName, Dimension[] baseDimensions)
+        public PhysicalUnit(PhysicalUnitPrefix[] prefixes, QuantityName quantityName, params Dimension[] baseDimensions)
         {
             _prefixes = prefixes;
             QuantityName = quantityName;
@@ -232,7 +232,7 @@ namespace Solrilor.Utils.Units
         /// <param name="prefixes"></param>
         /// <param name="customQuantityName"></param>
         /// <param name="baseDimensions"></param>
-        public PhysicalUnit(PhysicalUnitPrefix[] prefixes, string customQuantityName, Dimension[] baseDimensions)
+        public PhysicalUnit(PhysicalUnitPrefix[] prefixes, string customQuantityName, params Dimension[] baseDimensions)
         {
             _prefixes = prefixes;
             QuantityName = QuantityName.Custom;

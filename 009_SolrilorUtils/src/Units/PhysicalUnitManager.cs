@@ -134,12 +134,12 @@ namespace Solrilor.Utils.Units
         /// Registers the unit in the default system. The default unit is passed on here, not to the
         /// other Add, so it is set only once.
         /// </summary>
-        public void Add(PhysicalUnit unit, string? defaultUnit = null)
+        public void Add(PhysicalUnit unit, string? baseUnit = null)
         {
             Add(DefaultUnitSystem, unit, null);
-            if(!string.IsNullOrEmpty(defaultUnit))
+            if(!string.IsNullOrEmpty(baseUnit))
             {
-                var info = new QuantityInfo(unit.QuantityName, unit.CustomQuantityName, defaultUnit);
+                var info = new QuantityInfo(unit.QuantityName, unit.CustomQuantityName, baseUnit);
                 SetDefaultUnit(info);
             }
         }

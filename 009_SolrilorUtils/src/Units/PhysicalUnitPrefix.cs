@@ -60,7 +60,7 @@ namespace Solrilor.Utils.Units
             Dimensions = dimensions;
         }
 
-        public static PhysicalUnitPrefix From(string symbol, double scale, Dimension[] dimensions)
+        public static PhysicalUnitPrefix From(string symbol, double scale, params Dimension[] dimensions)
         {
             return new PhysicalUnitPrefix(symbol, scale, 0, double.NaN, dimensions);
         }

@@ -1,0 +1,56 @@
+using System;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+
+namespace Solrilor.Utils
+{
+    /// <summary>
+    /// Base class that raises INotifyPropertyChanged.PropertyChanged for its derived properties.
+    /// </summary>
+    [Serializable]
+    public abstract class NotifyPropertyChangedBase : INotifyPropertyChanged
+    {
+        [field: NonSerialized]
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// Raises PropertyChanged; overrides may replace the event data.
+        /// </summary>
+        protected virtual void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            PropertyChanged?.Invoke(sender, e);
+        }
+
+        protected void RaisePropertyChangedEvent(string propertyName)
+        {
+            OnPropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// Stores value in field and raises PropertyChanged when it differs from the old value;
+        /// onChanged runs after the field is set and before the event. Returns whether it changed.
+        /// </summary>
+        protected bool SetProperty<T>(ref T field, T value, Action onChanged = null, [CallerMemberName] string propertyName = null)
+        {
+            if (Equals(field, value))
+                return false;
+            field = value;
+            onChanged?.Invoke();
+            RaisePropertyChangedEvent(propertyName);
+            return true;
+        }
+
+        /// <summary>
+        /// Sets the property propertyName of source, e.g. the model a view model wraps, when its
+        /// value differs. The caller raises its own PropertyChanged.
+        /// </summary>
+        protected bool SetPropertyWithSource(object source, object value, string propertyName)
+        {
+            var property = source.GetType().GetProperty(propertyName);
+            if (Equals(property.GetValue(source), value))
+                return false;
+            property.SetValue(source, value);
+            return true;
+        }
+    }
+}
