@@ -166,6 +166,7 @@ namespace Solrilor.Utils
         {
             ApplicationSettingsSection appConfig = (ApplicationSettingsSection)ConfigurationManager.OpenExeConfiguration(_config.FilePath.Replace(".config", "")).GetSection("applicationSettings");
             appConfig.SectionInformation.SetRawXml(xml);
+            appConfig.ReadXml(xml);
             foreach (PropertyInfo info in appConfig.GetType().GetProperties())
             {
                 OverrideAttribute customAttribute = info.GetCustomAttribute<OverrideAttribute>();

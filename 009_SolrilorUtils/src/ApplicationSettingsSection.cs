@@ -10,6 +10,16 @@ namespace Solrilor.Utils
     /// </summary>
     public class ApplicationSettingsSection : ConfigurationSection
     {
+        /// <summary>
+        /// Reads the settings from the section's raw XML; SetRawXml alone leaves the properties
+        /// unchanged under Mono.
+        /// </summary>
+        internal void ReadXml(string xml)
+        {
+            using (var reader = System.Xml.XmlReader.Create(new System.IO.StringReader(xml)))
+                DeserializeSection(reader);
+        }
+
        /// <summary>
        /// Override(false): ApplicationConfiguration.Update keeps the current value; only
        /// Override(true) settings are taken from the new XML.

@@ -3,6 +3,7 @@
 // API differs.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace ClipperLib
 {
@@ -163,10 +164,17 @@ namespace ClipperLib
                 }
             }
 
-            // An inward offset deeper than the polygon turns the outline inside out.
-            if (Area(result) <= 0)
+            // An inward offset deeper than the polygon turns the outline inside out: its area
+            // changes sign, or, as for a rectangle, every edge points backwards.
+            if (Area(result) <= 0 || (result.Count == n && Enumerable.Range(0, n).All(i => EdgeDot(points, result, i) < 0)))
                 return null;
             return result;
+        }
+
+        private static double EdgeDot(List<IntPoint> a, List<IntPoint> b, int i)
+        {
+            int j = (i + 1) % a.Count;
+            return ((double)a[j].X - a[i].X) * ((double)b[j].X - b[i].X) + ((double)a[j].Y - a[i].Y) * ((double)b[j].Y - b[i].Y);
         }
 
         private static IntPoint Round(double x, double y)

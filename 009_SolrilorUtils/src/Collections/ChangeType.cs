@@ -27,6 +27,9 @@ namespace Solrilor.Utils.Collections
         Reset,
 
         Added = AddItem,
+        ItemAdded = AddItem,
+        ItemDeleted = RemoveItem,
+        ItemUpdated = ChangedItem,
         AddedMany = AddItemRange,
         Removed = RemoveItem,
         Cleared = ClearItems,

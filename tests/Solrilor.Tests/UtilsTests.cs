@@ -1,0 +1,375 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Solrilor.Stubs.UpdateServer;
+using Solrilor.Utils;
+using Solrilor.Utils.Collections;
+using Solrilor.Utils.Command;
+using Solrilor.Utils.Compression;
+using Solrilor.Utils.GDI;
+using Solrilor.Utils.Parser;
+using Solrilor.Utils.Plugin;
+using Solrilor.Utils.VFS;
+using Solrilor.Utils.VirtualArray;
+using Xunit;
+
+namespace Solrilor.Tests
+{
+    public class UtilsTests
+    {
+        const string ConfigTemplate = @"<?xml version=""1.0"" encoding=""utf-8""?>
+<configuration>
+  <configSections>
+    <section name=""applicationSettings"" type=""Solrilor.Utils.ApplicationSettingsSection, Solrilor.Utils"" />
+  </configSections>
+  <applicationSettings>
+    <website url=""http://www.example.test"" />
+    <updateServer url=""http://127.0.0.1:8085/"" />
+    <onlineUpdate value=""true"" />
+    <developmentType value=""Beta"" />
+  </applicationSettings>
+</configuration>";
+
+        [Fact]
+        public void AppConfig_LoadReadAndUpdateOverridableValues()
+        {
+            string exe = Path.Combine(TestPaths.NewTempDirectory(), "App.exe");
+            File.WriteAllBytes(exe, new byte[0]);
+            File.WriteAllText(exe + ".config", ConfigTemplate);
+
+            ApplicationConfiguration.LoadConfig(exe);
+            Assert.Equal("http://127.0.0.1:8085/", ApplicationConfiguration.Config.UpdateServerUrl);
+            Assert.True(ApplicationConfiguration.Config.OnlineUpdate);
+            Assert.False(ApplicationConfiguration.Config.IsBeta);
+            Assert.Equal("Beta", ApplicationConfiguration.Config.DevelopmentType);
+            string xml = ApplicationConfiguration.ReadXmlFromConfig(exe);
+            Assert.Contains("updateServer", xml);
+
+            // Only Override(true) settings are taken over: the server URL, not the website.
+            ApplicationConfiguration.Update(xml.Replace("8085", "9090").Replace("www.example.test", "other.test"));
+            Assert.Equal("http://127.0.0.1:9090/", ApplicationConfiguration.Config.UpdateServerUrl);
+            Assert.Equal("http://www.example.test", ApplicationConfiguration.Config.Website);
+            Assert.Contains("http://127.0.0.1:9090/", File.ReadAllText(exe + ".config"));
+        }
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        static bool Check(string url, Version current, out string downloadUrl, out string notes, out bool error)
+        {
+            string response;
+            Version last;
+            return UpdateHelper.CheckForUpdate(url, "Solrilor", false, UpdateType.none, "Released", current,
+                out downloadUrl, out notes, out error, out response, out last);
+        }
+
+        [Fact]
+        public void UpdateCheck_AgainstUpdateServerStandIn()
+        {
+            string folder = TestPaths.NewTempDirectory();
+            File.WriteAllText(Path.Combine(folder, "Solrilor.json"), "{\"Version\":\"2.1.0.0\",\"Notes\":\"Fixes\",\"File\":\"Setup 2.1.exe\"}");
+            File.WriteAllBytes(Path.Combine(folder, "Setup 2.1.exe"), new byte[] { 1, 2, 3 });
+            string url;
+            string downloadUrl, notes;
+            bool error;
+            using (var server = new UpdateServerHost(FreePort(), folder))
+            {
+                server.Start();
+                url = server.BaseUrl;
+                Assert.True(Check(url, new Version(2, 0, 0, 0), out downloadUrl, out notes, out error));
+                Assert.Equal("Fixes", notes);
+                Assert.False(error);
+                using (var client = new WebClient())
+                    Assert.Equal(new byte[] { 1, 2, 3 }, client.DownloadData(downloadUrl));
+
+                Assert.False(Check(url, new Version(2, 1, 0, 0), out downloadUrl, out notes, out error));
+                Assert.False(error);
+            }
+            Assert.False(Check(url, new Version(2, 0, 0, 0), out downloadUrl, out notes, out error));
+            Assert.True(error);
+        }
+
+        [Fact]
+        public void Units_SiPrefixFormattingAndParsing()
+        {
+            var hertz = Solrilor.Utils.PhysicalUnit.SIUnit("Hz", 1, 1e9);
+            Assert.Equal("4.7 kHz", hertz.NumberToString(4700, "0.0"));
+            double value;
+            Assert.True(hertz.TryParse("4.7 kHz", out value));
+            Assert.Equal(4700, value, 6);
+            Assert.True(hertz.TryParse("2 MHz", out value));
+            Assert.Equal(2e6, value, 6);
+
+            Assert.Equal("4.7 kV", StringUtils.NumberToString(4700, NumberFormattingMode.SI, 1, "V"));
+            Assert.Equal("12.30 mA", StringUtils.NumberToString(0.0123, NumberFormattingMode.SiPrefix, 2, "A"));
+            Assert.Equal("1.00 k", StringUtils.NumberToString(999.999, NumberFormattingMode.SI, 2));
+            Assert.Equal("1.23E-03", StringUtils.NumberToString(0.00123, NumberFormattingMode.Engineering, 2));
+            Assert.Equal("1234.5", 1234.5.NumberToString(NumberFormattingMode.Standard, 1, "NoUnit"));
+            Assert.Equal("1.5", StringUtils.NumberToString(1.5, NumberFormattingMode.FixedPoint, 3, "", double.MinValue, double.MaxValue, true));
+        }
+
+        [Fact]
+        public void Units_QuantityConvertsBetweenUnits()
+        {
+            new Solrilor.Utils.Units.DefaultQuantityCreator();
+            var length = new Solrilor.Utils.Units.Quantity(2500, Solrilor.Utils.Units.QuantityName.Length, "mm");
+            Assert.Equal(2.5, length.Convert("m").Value, 6);
+            Assert.Equal(2.5 / 0.3048, length.Convert("ft").Value, 6);
+        }
+
+        class Move : AbstractCommand
+        {
+            public readonly int[] Target;
+            public readonly int Delta;
+            public Move(int[] target, int delta) { Target = target; Delta = delta; }
+            public override bool CanExecute { get; set; }
+            public override void CanExecuteChanged() { }
+            public override void Execute() { Target[0] += Delta; }
+            public override void Undo() { Target[0] -= Delta; }
+            public override void Dispose() { }
+            // Only the last step is executed again when merged, so the merged move undoes both.
+            public override ICommand MergeWith(ICommand previous)
+            {
+                var move = previous as Move;
+                return move != null && move.Target == Target ? new Move(Target, move.Delta + Delta) : null;
+            }
+        }
+
+        [Fact]
+        public void CommandStack_UndoRedoMergeAndNotify()
+        {
+            var position = new int[1];
+            var stack = new CommandStack();
+            int changes = 0;
+            stack.CanUndoRedoChanged += (s, e) => changes++;
+
+            stack.ExecuteCommand(new Move(position, 2));
+            stack.ExecuteCommand(new Move(position, 3));
+            Assert.Single(stack.History);
+            stack.BreakMerging();
+            stack.ExecuteCommand(new Move(position, 10));
+            Assert.Equal(2, stack.History.Count);
+            Assert.Equal(15, position[0]);
+
+            stack.Undo();
+            stack.Undo();
+            Assert.Equal(0, position[0]);
+            Assert.False(stack.CanUndo);
+            stack.Redo();
+            Assert.Equal(5, position[0]);
+            Assert.True(stack.CanRedo);
+            stack.ExecuteCommand(new Move(position, 1));
+            Assert.False(stack.CanRedo);
+            Assert.Equal(7, changes);
+
+            stack.SuspendStack = true;
+            stack.ExecuteCommand(new Move(position, 100));
+            Assert.Equal(106, position[0]);
+            Assert.Equal(2, stack.History.Count);
+        }
+
+        [Fact]
+        public void ZipPackage_WriteReadRenameAndFileSystem()
+        {
+            string zip = Path.Combine(TestPaths.NewTempDirectory(), "package.zip");
+            using (ZipContainer container = ZipContainerManager.OpenZipForWrite(zip, true))
+            {
+                container.CreateFolder("docs/");
+                container.CreateTextFile("docs/readme.txt", "hello", false);
+                container.CreateBinaryFile("data/raw.bin", new byte[] { 7, 8 }, false);
+                RenameResult result;
+                Assert.True(container.RenameFile("docs/readme.txt", "docs/notes.txt", out result));
+                Assert.Equal(RenameResult.Success, result);
+                container.Save();
+            }
+            using (ZipContainer container = ZipContainerManager.OpenZipForRead(zip))
+            {
+                Assert.Equal("hello", container.ReadTextFile("docs/notes.txt"));
+                Assert.False(container.EntryExists("docs/readme.txt"));
+                IFileSystem fileSystem = container.FileSystem;
+                ISystemEntity docs = fileSystem.Root.Children.Single(entity => entity.Path == "docs/");
+                Assert.True(docs.IsDirectory);
+                Assert.Equal("docs/notes.txt", fileSystem.Root.FindEntity("docs/notes.txt").Path);
+            }
+        }
+
+        [Fact]
+        public void VirtualArray_DiskBackedStorageWithDataReduction()
+        {
+            var manager = new TemporaryStorageManager();
+            using (var storage = new TemporaryStorage<int>(manager))
+            {
+                var writer = storage.GetBlockWriter();
+                int[] samples = Enumerable.Range(0, 100000).ToArray();
+                writer.Write(samples, 0, samples.Length);
+                VirtualArray<int> array = storage.GetVirtualArray();
+                Assert.Equal(100000, array.Length);
+                Assert.Equal(54321, array[54321]);
+
+                var engine = new DataReductionEngine(DataReductionType.MinMax, 1000, 0, 0, 0xFFFF, 0);
+                var block = new int[(int)array.Length];
+                array.CopyTo(0, block, 0, block.Length);
+                List<int> reduced = engine.Reduce(block);
+                Assert.Equal(200, reduced.Count);
+                Assert.Equal(new[] { 1000, 1999 }, reduced.Skip(2).Take(2));
+            }
+        }
+
+        [Fact]
+        public void VirtualArray_StreamBackingStoreWritesModifiedBlocksBack()
+        {
+            string file = Path.Combine(TestPaths.NewTempDirectory(), "data.bin");
+            using (var store = new StreamBackingStore<short>(file, 50000))
+            {
+                var array = new VirtualArrayWithBackingStore<short>(store);
+                for (int i = 0; i < 50000; i += 7)
+                    array[i] = (short)(i % 1000);
+            }
+            using (var store = new StreamBackingStore<short>(file))
+            {
+                var array = new VirtualArrayWithBackingStore<short>(store);
+                Assert.Equal(50000, array.Length);
+                Assert.Equal((short)(49994 % 1000), array[49994]);
+                Assert.Equal((short)0, array[49995]);
+            }
+        }
+
+        [Fact]
+        public void DataReduction_MinMaxKeepsDigitalBitsAndTrigger()
+        {
+            // 4 samples per pair; bit 15 is a marker set in one sample only.
+            const int m = 0x8000;
+            var engine = new DataReductionEngine(DataReductionType.Min_Max, 4, 4, 0, 0x7FFF, m);
+            List<int> reduced = engine.Reduce(new[] { 5, 9 | m, 1, 7, 3 | m, 3 | m, 4 | m, 3 | m });
+            Assert.Equal(new[] { 1, 9 | m, 3 | m, 4 | m }, reduced);
+            Assert.Equal(1, engine.NewTrigSample);
+            Assert.Equal(2.0, engine.EffectiveFactor);
+
+            var average = new DataReductionEngine(DataReductionType.Average, 2, 0, 0, -1, 0);
+            Assert.Equal(new[] { 2.0, 5.0 }, average.Reduce(new[] { 1.0, 3.0, 4.0, 6.0 }));
+            Assert.Equal(DataReductionType.None, (DataReductionType)0);
+            Assert.Equal(DataReductionType.MinMax, (DataReductionType)3);
+        }
+
+        public interface IProbe { }
+
+        [Fact]
+        public void Plugin_LoadsImplementationsFromBinFolder()
+        {
+            var palette = Plugin<IColorPalette>.TryLoad(Path.Combine(TestPaths.BinDirectory, "Solrilor.Utils.dll"));
+            Assert.NotNull(palette);
+            Assert.IsType<NormalColorPalette>(palette.Instance);
+            Assert.Null(Plugin<IColorPalette>.TryLoad(Path.Combine(TestPaths.BinDirectory, "Solrilor.TpcFiles.dll")));
+            Assert.Null(Plugin<IProbe>.TryLoad(Path.Combine(TestPaths.BinDirectory, "missing.dll")));
+            Assert.Contains(Path.Combine(TestPaths.BinDirectory, "missing.dll"), PluginSettings.Instance.FailedFiles);
+        }
+
+        [Fact]
+        public void TaskWorker_ReportsProgressAndCancels()
+        {
+            // Without a UI synchronization context the events come on the worker thread.
+            SynchronizationContext.SetSynchronizationContext(null);
+            IWorker worker = new TaskWorker();
+            var progressed = new ManualResetEventSlim();
+            var completed = new ManualResetEventSlim();
+            RunWorkerCompletedEventArgsHolder result = new RunWorkerCompletedEventArgsHolder();
+            bool loop = true;
+            worker.DoWork += (s, e) =>
+            {
+                if (!loop)
+                    throw new InvalidOperationException("failed");
+                while (true)
+                {
+                    worker.ReportProgress(50);
+                    worker.ThrowIfCancellationRequested();
+                    Thread.Sleep(10);
+                }
+            };
+            worker.ProgressChanged += (s, e) => { if (e.ProgressPercentage == 50) progressed.Set(); };
+            worker.RunWorkerCompleted += (s, e) => { result.Args = e; completed.Set(); };
+            worker.StartAsync("data");
+            Assert.True(worker.IsBusy);
+            Assert.True(progressed.Wait(5000));
+            worker.CancelAsync();
+            Assert.True(completed.Wait(5000));
+            Assert.True(result.Args.Cancelled);
+            Assert.Null(result.Args.Error);
+
+            completed.Reset();
+            loop = false;
+            worker.StartAsync();
+            Assert.True(completed.Wait(5000));
+            Assert.False(result.Args.Cancelled);
+            Assert.Equal("failed", result.Args.Error.Message);
+            Assert.False(worker.IsBusy);
+        }
+
+        class RunWorkerCompletedEventArgsHolder { public System.ComponentModel.RunWorkerCompletedEventArgs Args; }
+
+        [Fact]
+        public void ArgumentParser_KeepsValuesContainingTheSign()
+        {
+            var arguments = new ArgumentParser().ParseArguments(new[] { "downloadUrl=http://h/get?id=5", "version=2.1", "flag" }).ToList();
+            Assert.Equal("http://h/get?id=5", arguments[0].Value);
+            Assert.Equal("downloadUrl", arguments[0].Property);
+            Assert.Equal("", arguments[2].Value);
+        }
+
+        [Fact]
+        public void IniParser_ReadsSectionsAndValues()
+        {
+            var parser = new IniParser("[Settings.Files]\nlayout = \"my file.lay\" ; comment\ncount=-5\n[Other]\nname=C:\\data\\x.hws\n", IniParser.IniType.Text);
+            Assert.True(parser.Parse());
+            Assert.Equal("my file.lay", parser["Settings.Files"].GetElement("layout"));
+            Assert.Equal("-5", parser["Settings.Files"]["count"]);
+            Assert.Equal("C:\\data\\x.hws", parser["Other"]["name"]);
+            Assert.Null(parser["Missing"]);
+        }
+
+        [Fact]
+        public void ClipperHelper_InflatesPolygonOutwards()
+        {
+            PointF[] square = { new PointF(0, 0), new PointF(10, 0), new PointF(10, 10), new PointF(0, 10) };
+            PointF[] inflated = ClipperHelper.InflatePolygon(square, 2);
+            Assert.Equal(4, inflated.Length);
+            Assert.Equal(-2, inflated.Min(p => p.X));
+            Assert.Equal(12, inflated.Max(p => p.Y));
+            Assert.Empty(ClipperHelper.InflatePolygon(square, -6));
+        }
+
+        [Fact]
+        public void EnumAliases_ShareTheValuesOfTheirMembers()
+        {
+            Assert.Equal(Endianness.LittleEndian, Endianness.Little);
+            Assert.Equal(BitConverter.IsLittleEndian ? 0x01020304 : 0x04030201, DataTypeHelper.ConvertToOrdering(0x01020304, Endianness.Little));
+            Assert.Equal(0x04030201, DataTypeHelper.ConvertToOrdering(0x01020304, Endianness.Big, Endianness.LittleEndian));
+            Assert.Equal(Unit.DeviceUnit, Unit.Pixel);
+            Assert.Equal(ChangeType.AddItem, ChangeType.Added);
+
+            var list = new List<int> { 10, 20, 30 };
+            BinarySearchResult result;
+            Assert.Equal(1, list.BinarySearch(25, Comparer<int>.Default, out result));
+            Assert.Equal(BinarySearchResult.InBetween, result);
+            list.BinarySearch(5, Comparer<int>.Default, out result);
+            Assert.Equal(BinarySearchResult.OutOfRangeLower, result);
+        }
+
+        [Fact]
+        public void StringUtils_ParsesNestedParameters()
+        {
+            Assert.Equal(new[] { "a,b", "c" }, StringUtils.ParseParameters("(a,b),c"));
+            Assert.Equal("x/C", StringUtils.ExpandVariables("%A%/%B%", n => n == "A" ? "x" : n == "B" ? "C" : null));
+        }
+    }
+}
