@@ -7,7 +7,7 @@ export MONO_IOMAP=all
 
 install_missing() {
     local need=()
-    for pkg in mono-complete xvfb xauth libgdiplus fonts-dejavu-core; do
+    for pkg in mono-complete xvfb xauth libgdiplus fonts-dejavu-core libhdf5-103-1; do
         dpkg -s "$pkg" >/dev/null 2>&1 || need+=("$pkg")
     done
     if [ ${#need[@]} -gt 0 ]; then

@@ -14,9 +14,9 @@ namespace HDF5
         static File()
         {
             // Never call H5close at process exit
-            Module1.H5dont_atexit();
+            NativeMethods.H5dont_atexit();
             // Turn off native error reporting
-            Module1.H5Eset_auto2(0, 0, 0);
+            NativeMethods.H5Eset_auto2(0, IntPtr.Zero, IntPtr.Zero);
         }
         #endregion
 
@@ -25,8 +25,8 @@ namespace HDF5
         bool streamOwner;
         String fileToDeleteOnWriteErrors;
 
-        unsafe ClrstreamWrapper* clrstreamWrapper;
-        int file;
+        ClrstreamWrapper clrstreamWrapper;
+        long file;
 
 
         public File(String path, System.IO.FileMode mode, 
@@ -69,14 +69,14 @@ namespace HDF5
         /// For a read-only stream it does nothing. The HDF5 buffers are flushed first, then the
         /// wrapper, then the stream, so the data reaches the stream in that order.
         /// </summary>
-        public unsafe void Flush()
+        public void Flush()
         {
             if (this.file > 0 && this.clrstreamWrapper != null && this.ctx != null)
             {
                 if (this.stream.CanWrite)
                 {
-                    ctx.Check(Module1.H5Fflush(this.file, H5F_scope_t.GLOBAL));
-                    Module1.le(this.clrstreamWrapper);
+                    ctx.Check(NativeMethods.H5Fflush(this.file, H5F_scope_t.GLOBAL));
+                    this.clrstreamWrapper.Flush(this.file);
                     this.stream.Flush();
                 }
                 GC.KeepAlive(this);
@@ -133,7 +133,7 @@ namespace HDF5
         {
             if (this.stream != null)
                 NotifyMissingDispose(this);
-            int id = this.file;
+            long id = this.file;
             if (id > 0)
             {
                 var ctx1 = this.ctx;
@@ -146,7 +146,7 @@ namespace HDF5
                     }
                     catch (Exception)
                     { }
-                    Module1.H5Fclose(id);
+                    NativeMethods.H5Fclose(id);
                     this.file = 0; // Remove all doubt
                 }
             }

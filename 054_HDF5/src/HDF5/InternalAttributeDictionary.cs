@@ -5,7 +5,7 @@ using System.Reflection;
 namespace HDF5
 {
     [DefaultMember("Item")]
-    class InternalAttributeDictionary : AttributeDictionary
+    partial class InternalAttributeDictionary : AttributeDictionary
     {
         FileContext ctx;
         InternalObject owner;

@@ -5,7 +5,7 @@ using System.Reflection;
 namespace HDF5
 {
     [DefaultMember("Item")]
-    class InternalDatasetDictionary : DatasetDictionary
+    partial class InternalDatasetDictionary : DatasetDictionary
     {
         FileContext ctx;
         InternalObject owner;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using HDF5.Library.Native;
 
 namespace HDF5
 {
@@ -107,10 +108,10 @@ namespace HDF5
                 this.datasets = null;
             }
             // An id of 0 or less means the group was already closed or was never opened.
-            int id = this.Id;
+            long id = this.Id;
             if (id <= 0)
                 throw new System.InvalidOperationException("Id must be valid");
-            ctx.CheckClose(Module1.H5Gclose(id));
+            ctx.CheckClose(NativeMethods.H5Gclose(id));
             var context = this.ctx;
             // The open-object count is decremented and Id is cleared before any deferred close
             // error is raised, so the bookkeeping stays correct even when ThrowCloseException
@@ -123,7 +124,7 @@ namespace HDF5
         }
 
 
-        protected InternalGroup(Stack<UniqueObjectId> groupStack, InternalGroup parent, int id, UniqueObjectId uid, int nlink)
+        protected InternalGroup(Stack<UniqueObjectId> groupStack, InternalGroup parent, long id, UniqueObjectId uid, int nlink)
             : base(parent.ctx, nlink, uid)
         {
             this.Id = id;

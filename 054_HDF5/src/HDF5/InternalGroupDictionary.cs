@@ -5,7 +5,7 @@ using System.Reflection;
 namespace HDF5
 {
     [DefaultMember("Item")]
-    class InternalGroupDictionary : GroupDictionary
+    partial class InternalGroupDictionary : GroupDictionary
     {
         FileContext ctx;
         InternalGroup owner;

@@ -60,7 +60,7 @@ namespace HDF5 {
 
 	} // UniqueObjectId
 
-	class FileContext {
+	partial class FileContext {
 		System.Exception pendingException;
 
 		public Dictionary<UniqueObjectId, Object> SharedObjects;
@@ -111,7 +111,7 @@ namespace HDF5 {
 		/// <summary>
 		/// Gets or sets the hid_t of the object. If the HDF5 object has been closed, the Id is specified as zero.
 		/// </summary>
-		internal Int32 Id;
+		internal Int64 Id;
 		/// <summary>
 		/// The FileContext instance which owns this object. If this member is null, the underlying object has been closed.
 		/// </summary>
@@ -213,19 +213,19 @@ namespace HDF5 {
 
 	} // InternalObject
 
-	abstract class TypeManager {
+	abstract partial class TypeManager {
 
 		public static TypeManager GetTypeManager(FileContext ctx, Type type) {
 			return TypeManagerCreator.GetTypeManager(ctx, type);
 		} // GetTypeManager
 
-		public abstract Int32 GetCreationTypeId(FileContext ctx, Dataspace dataspace, StorageProperties storageProp);
+		public abstract Int64 GetCreationTypeId(FileContext ctx, Dataspace dataspace, StorageProperties storageProp);
 
-		public abstract void Read(InternalDataObject ido, Int32 fileTypeId, Int32 file_space_id, Array data, Int32[] offset, Int32[] count);
-		public abstract Object Read(InternalDataObject ido, Int32 fileTypeId, Int32 file_space_id);
+		public abstract void Read(InternalDataObject ido, Int64 fileTypeId, Int64 file_space_id, Array data, Int32[] offset, Int32[] count);
+		public abstract Object Read(InternalDataObject ido, Int64 fileTypeId, Int64 file_space_id);
 
-		public abstract void Write(InternalDataObject ido, Int32 fileTypeId, Int32 file_space_id, Array data, Int32[] offset, Int32[] count);
-		public abstract void Write(InternalDataObject ido, Int32 fileTypeId, Int32 file_space_id, Object scalar);
+		public abstract void Write(InternalDataObject ido, Int64 fileTypeId, Int64 file_space_id, Array data, Int32[] offset, Int32[] count);
+		public abstract void Write(InternalDataObject ido, Int64 fileTypeId, Int64 file_space_id, Object scalar);
 
 	} // TypeManager
 

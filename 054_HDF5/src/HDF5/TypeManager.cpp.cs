@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Runtime.InteropServices;
+using HDF5.Library.Native;
+using HDF5.Utils;
 
 namespace HDF5
 {
@@ -81,24 +83,24 @@ namespace HDF5
     partial class BlittableTypeManager : TypeManager
     {
         private Type type;
-        private Int32 memTypeId;
+        private Int64 memTypeId;
 
-        public override Int32 GetCreationTypeId(FileContext ctx, Dataspace dataspace, StorageProperties storageProp)
+        public override Int64 GetCreationTypeId(FileContext ctx, Dataspace dataspace, StorageProperties storageProp)
         {
             // Returns a copy so the caller may close its id without invalidating the shared memory
             // type id.
-            Int32 temp = TypeManager.H5Tcopy(this.memTypeId);
+            Int64 temp = TypeManager.H5Tcopy(this.memTypeId);
             // Keeps this manager alive until the native call has finished with memTypeId.
             GC.KeepAlive(this);
             return temp;
         }
     }
-    class BooleanTypeManager : TypeManager
+    partial class BooleanTypeManager : TypeManager
     {
         /// <summary>
         /// Shared by all instances; set once after the library is opened in the static constructor.
         /// </summary>
-        private static Int32 memTypeId;
+        private static Int64 memTypeId;
 
         static BooleanTypeManager()
         {
@@ -119,21 +121,21 @@ namespace HDF5
             return (Boolean)b ? 1U : 0U;
         }
 
-        public override Int32 GetCreationTypeId(FileContext ctx, Dataspace dataspace, StorageProperties storageProp)
+        public override Int64 GetCreationTypeId(FileContext ctx, Dataspace dataspace, StorageProperties storageProp)
         {
-            Int32 temp = TypeManager.H5Tcopy(memTypeId);
+            Int64 temp = TypeManager.H5Tcopy(memTypeId);
             GC.KeepAlive(this);
             return temp;
         }
     }
     partial class StringTypeManager : TypeManager
     {
-        protected Int32 memTypeId;
+        protected Int64 memTypeId;
         protected unsafe static void FreeMemoryFromStringToNullTerminatedUTF8(SByte* str)
         {
             FreeNativeMemory((void*)str);
         }
-        protected void CheckType(InternalDataObject ido, Int32 fileTypeId)
+        protected void CheckType(InternalDataObject ido, Int64 fileTypeId)
         {
             // Only variable-length strings are accepted; fixed-length strings are rejected by the
             // second check.
@@ -143,9 +145,9 @@ namespace HDF5
                 throw new HDF5Error("Item is not a variable length string");
         }
 
-        public override Int32 GetCreationTypeId(FileContext ctx, Dataspace dataspace, StorageProperties storageProp)
+        public override Int64 GetCreationTypeId(FileContext ctx, Dataspace dataspace, StorageProperties storageProp)
         {
-            Int32 temp = TypeManager.H5Tcopy(this.memTypeId);
+            Int64 temp = TypeManager.H5Tcopy(this.memTypeId);
             GC.KeepAlive(this);
             return temp;
         }
@@ -199,14 +201,14 @@ namespace HDF5
 
         }
 
-        public unsafe override Object Read(InternalDataObject ido, Int32 fileTypeId, Int32 file_space_id)
+        public unsafe override Object Read(InternalDataObject ido, Int64 fileTypeId, Int64 file_space_id)
         {
             // Throws FormatException if the stored text matches none of parseFormats.
             Object temp = DateTime.ParseExact((String)base.Read(ido, fileTypeId, file_space_id), parseFormats, DateTimeFormatInfo.InvariantInfo, DateTimeStyles.RoundtripKind | DateTimeStyles.AllowLeadingWhite | DateTimeStyles.AllowTrailingWhite);
             GC.KeepAlive(this);
             return temp;
         }
-        public unsafe override void Write(InternalDataObject ido, Int32 fileTypeId, Int32 file_space_id, Object scalar)
+        public unsafe override void Write(InternalDataObject ido, Int64 fileTypeId, Int64 file_space_id, Object scalar)
         {
             // Stored as text, so the underlying string type manager does the actual I/O.
             base.Write(ido, fileTypeId, file_space_id, DateTimeToString((DateTime)scalar));
@@ -222,14 +224,14 @@ namespace HDF5
             converter.type = type;
         }
 
-        public override Object Read(InternalDataObject ido, Int32 fileTypeId, Int32 file_space_id)
+        public override Object Read(InternalDataObject ido, Int64 fileTypeId, Int64 file_space_id)
         {
             // Parsing is case-sensitive; a name that is not a member of the enum throws.
             Object temp = Enum.Parse(converter.type, (String)base.Read(ido, fileTypeId, file_space_id));
             GC.KeepAlive(this);
             return temp;
         }
-        public override void Write(InternalDataObject ido, Int32 fileTypeId, Int32 file_space_id, Object scalar)
+        public override void Write(InternalDataObject ido, Int64 fileTypeId, Int64 file_space_id, Object scalar)
         {
             // Writes the member name; a value with no name, or a combination of flags, is written
             // as its number or a comma-separated list.
@@ -255,9 +257,9 @@ namespace HDF5
             }
         }
     }
-    class OpaqueDataTypeManager : TypeManager
+    partial class OpaqueDataTypeManager : TypeManager
     {
-        private static Int32 memTypeId;
+        private static Int64 memTypeId;
 
         static OpaqueDataTypeManager()
         {
@@ -276,14 +278,14 @@ namespace HDF5
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        private static Boolean IsZeroLengthOpaqueWorkaround(Int32 fileTypeId)
+        private static Boolean IsZeroLengthOpaqueWorkaround(Int64 fileTypeId)
         {
             // Recognises the one-bit bitfield at offset 3 that GetCreationTypeId writes in place
             // of a zero-size opaque type.
             return H5Tget_class(fileTypeId) == H5T_class_t.H5T_BITFIELD && H5Tget_precision(fileTypeId) == 1 && H5Tget_offset(fileTypeId) == 3;
         }
 
-        public override Int32 GetCreationTypeId(FileContext ctx, Dataspace dataspace, StorageProperties storageProp)
+        public override Int64 GetCreationTypeId(FileContext ctx, Dataspace dataspace, StorageProperties storageProp)
         {
             if (storageProp != null)
             {
@@ -294,7 +296,7 @@ namespace HDF5
                 {
                     if (size != 0U)
                     {
-                        Int32 temp = ctx.Check(TypeManager.H5Tcreate(H5T_class_t.H5T_OPAQUE, size));
+                        Int64 temp = ctx.Check(TypeManager.H5Tcreate(H5T_class_t.H5T_OPAQUE, size));
                         GC.KeepAlive(this);
                         return temp;
                     }
@@ -302,7 +304,7 @@ namespace HDF5
                     {
                         // The library must be open before the native bitfield global is read.
                         H5open();
-                        Int32 temp = ctx.Check(H5Tcopy(H5T_NATIVE_B8_g));
+                        Int64 temp = ctx.Check(H5Tcopy(H5T_NATIVE_B8_g));
                         // Precision 1 at offset 3 with zero padding marks this type so it can be
                         // recognised as empty opaque data when read.
                         ctx.Check(H5Tset_precision(temp, 1));
@@ -315,12 +317,12 @@ namespace HDF5
             throw new HDF5Error("storageProp.OpaqueDataSize must be set to the size of the opaque data to be written");
         }
 
-        public override void Read(InternalDataObject ido, Int32 fileTypeId, Int32 file_space_id, Array data, Int32[] offset, Int32[] count)
+        public override void Read(InternalDataObject ido, Int64 fileTypeId, Int64 file_space_id, Array data, Int32[] offset, Int32[] count)
         {
             throw new HDF5NotYetImplementetError("Arrays of OpaqueData are not yet implemented");
 
         }
-        public override void Write(InternalDataObject ido, Int32 fileTypeId, Int32 file_space_id, Array data, Int32[] offset, Int32[] count)
+        public override void Write(InternalDataObject ido, Int64 fileTypeId, Int64 file_space_id, Array data, Int32[] offset, Int32[] count)
         {
             throw new HDF5NotYetImplementetError("Arrays of OpaqueData are not yet implemented");
         }
