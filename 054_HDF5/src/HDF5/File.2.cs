@@ -15,6 +15,8 @@ namespace HDF5
             this.streamOwner = ownsStream;
             this.ctx = new FileContext(!stream.CanWrite);
             bool creating = stream.CanWrite && stream.Length == 0;
+            // The thread-safe library keeps the error reporting per thread: turn it off on this one too.
+            NativeMethods.H5Eset_auto2(0, IntPtr.Zero, IntPtr.Zero);
             try
             {
                 this.clrstreamWrapper = new ClrstreamWrapper(stream, ctx);
