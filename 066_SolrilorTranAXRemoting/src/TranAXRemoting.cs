@@ -177,7 +177,7 @@ namespace Solrilor.TranAX.Remoting
         }
         public void SetTriggerDelayPercent(int deviceNr, double delayInPercent)
         {
-            GetRemoteService().SetRecordingSetting(deviceNr, 0, 0, RecordingSetting.TriggerDelayPercent, delayInPercent);
+            GetRemoteService().SetRecordingSetting(deviceNr, 0, 0, RecordingSetting.TriggerDelay, delayInPercent);
         }
         public int GetBlockLength(int deviceNr)
         {
@@ -208,7 +208,7 @@ namespace Solrilor.TranAX.Remoting
         }
         public double GetTriggerDelayPercent(int deviceNr)
         {
-            return (double)GetRemoteService().GetRecordingSetting(deviceNr, 0, 0, RecordingSetting.TriggerDelayPercent);
+            return (double)GetRemoteService().GetRecordingSetting(deviceNr, 0, 0, RecordingSetting.TriggerDelay);
         }
         public int GetNrOfDevices()
         {
