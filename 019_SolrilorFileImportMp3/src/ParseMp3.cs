@@ -26,7 +26,7 @@ namespace Solrilor.FileImport.Mp3
         public void Parse(string FilePath, IWorker worker)
         {
             // read mp3 as wave stream
-            WaveStream mp3WFR = new Mp3FileReader(FilePath);
+            WaveStream mp3WFR = new Mp3FileReader(FilePath, wf => new NLayer.NAudioSupport.Mp3FrameDecompressor(wf));
 
             // parse wave stream
             ParseWave parser = new ParseWave(_import);

@@ -37,7 +37,7 @@ namespace Solrilor.FormulaEditor
             }
             else if (Path.GetExtension(filePath).ToLower().Equals(".mp3"))
             {
-                reader = new Mp3FileReader(filePath);
+                reader = new Mp3FileReader(filePath, wf => new NLayer.NAudioSupport.Mp3FrameDecompressor(wf));
             }
             else if (Path.GetExtension(filePath).ToLower().Equals(".tpc5"))
             {
