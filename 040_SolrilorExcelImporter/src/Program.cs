@@ -18,11 +18,9 @@ namespace Solrilor.ExcelImporter
 			{
 				string fileName = args[0];
 
-				// Creates Excel through COM by its class ID. The workbook is made visible before
-				// the import starts, so the user sees it fill.
-				Application excelApp =
-					(Application)Activator.CreateInstance(
-						Marshal.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+				// Starts Excel (its COM class). The workbook is made visible before the import
+				// starts, so the user sees it fill.
+				Application excelApp = new Application();
 				excelApp.Workbooks.Add(Type.Missing);
 				excelApp.Visible = true;
 
