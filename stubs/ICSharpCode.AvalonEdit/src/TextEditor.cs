@@ -82,6 +82,47 @@ namespace ICSharpCode.AvalonEdit
             TextArea.Caret.Offset = start + length;
         }
 
+        public void BeginChange()
+        {
+            Document.BeginUpdate();
+        }
+
+        public void EndChange()
+        {
+            Document.EndUpdate();
+        }
+
+        public void SelectAll()
+        {
+            Select(0, Document.TextLength);
+        }
+
+        /// <summary>Copies the selection to the clipboard.</summary>
+        public void Copy()
+        {
+            if (SelectionLength > 0)
+                Clipboard.SetText(SelectedText);
+        }
+
+        /// <summary>Moves the selection to the clipboard.</summary>
+        public void Cut()
+        {
+            if (IsReadOnly || SelectionLength == 0)
+                return;
+            Copy();
+            SelectedText = string.Empty;
+        }
+
+        /// <summary>Replaces the selection by the clipboard's text.</summary>
+        public void Paste()
+        {
+            if (!IsReadOnly && Clipboard.ContainsText())
+            {
+                SelectedText = Clipboard.GetText();
+                Select(SelectionStart + SelectionLength, 0);
+            }
+        }
+
         public void ScrollTo(int line, int column)
         {
         }

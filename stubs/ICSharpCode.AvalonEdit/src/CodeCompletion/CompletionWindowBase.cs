@@ -90,6 +90,9 @@ namespace ICSharpCode.AvalonEdit.CodeCompletion
 
         public ICompletionData SelectedItem { get; set; }
 
+        /// <summary>Whether typing filters the list (else it only selects).</summary>
+        public bool IsFiltering { get; set; } = true;
+
         public CompletionListBox ListBox { get; } = new CompletionListBox();
 
         public ScrollViewer ScrollViewer => null;

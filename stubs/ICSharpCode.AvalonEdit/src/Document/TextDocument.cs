@@ -170,6 +170,41 @@ namespace ICSharpCode.AvalonEdit.Document
             Replace(segment.Offset, segment.Length, text);
         }
 
+        /// <summary>BeginUpdate now, EndUpdate when the result is disposed.</summary>
+        public IDisposable RunUpdate()
+        {
+            BeginUpdate();
+            return new UpdateScope(this);
+        }
+
+        /// <summary>First index of c in offset..offset+count, or -1.</summary>
+        public int IndexOf(char c, int startIndex, int count)
+        {
+            CheckRange(startIndex, count);
+            for (int i = startIndex; i < startIndex + count; i++)
+            {
+                if (_text[i] == c)
+                    return i;
+            }
+            return -1;
+        }
+
+        private sealed class UpdateScope : IDisposable
+        {
+            private TextDocument _document;
+
+            public UpdateScope(TextDocument document)
+            {
+                _document = document;
+            }
+
+            public void Dispose()
+            {
+                _document?.EndUpdate();
+                _document = null;
+            }
+        }
+
         /// <summary>Groups changes: one undo step, and TextChanged/LineCountChanged once at the end.</summary>
         public void BeginUpdate()
         {

@@ -13,7 +13,7 @@ using ICSharpCode.AvalonEdit.Rendering;
 namespace ICSharpCode.AvalonEdit.Editing
 {
     /// <summary>The editing area: caret, selection, margins and the text view.</summary>
-    public class TextArea : Control
+    public class TextArea : Control, IServiceProvider
     {
         private TextDocument _document = new TextDocument();
 
@@ -43,6 +43,11 @@ namespace ICSharpCode.AvalonEdit.Editing
         public ObservableCollection<UIElement> LeftMargins { get; } = new ObservableCollection<UIElement>();
 
         public IIndentationStrategy IndentationStrategy { get; set; }
+
+        public object GetService(Type serviceType)
+        {
+            return TextView.Services.GetService(serviceType);
+        }
 
         public event TextCompositionEventHandler TextEntering;
 

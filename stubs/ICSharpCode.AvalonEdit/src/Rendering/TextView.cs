@@ -88,6 +88,11 @@ namespace ICSharpCode.AvalonEdit.Rendering
 
         public int StartOffset => FirstDocumentLine?.Offset ?? 0;
 
+        /// <summary>Distance of the line's top from the document's top.</summary>
+        public double VisualTop { get; internal set; }
+
+        public int VisualLength { get; internal set; }
+
         public ReadOnlyCollection<VisualLineElement> Elements { get; } = new ReadOnlyCollection<VisualLineElement>(new List<VisualLineElement>());
 
         public int GetRelativeOffset(int visualColumn)
@@ -112,6 +117,18 @@ namespace ICSharpCode.AvalonEdit.Rendering
         public int RelativeTextOffset { get; internal set; }
 
         public int DocumentLength { get; }
+    }
+
+    /// <summary>A visual line element that shows a WPF element in place of text.</summary>
+    public class InlineObjectElement : VisualLineElement
+    {
+        public InlineObjectElement(int documentLength, UIElement element)
+            : base(1, documentLength)
+        {
+            Element = element;
+        }
+
+        public UIElement Element { get; }
     }
 
     /// <summary>Makes visual line elements for parts of the text.</summary>
