@@ -65,6 +65,12 @@ namespace Solrilor.Utils {
             }
         }
         
+        internal static string FileNotFound {
+            get {
+                return ResourceManager.GetString("FileNotFound", resourceCulture);
+            }
+        }
+        
         internal static string QuantityNameDimensionless {
             get {
                 return ResourceManager.GetString("QuantityNameDimensionless", resourceCulture);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace Solrilor.Utils
 {
@@ -220,6 +221,59 @@ namespace Solrilor.Utils
                 pos = end + 1;
             }
             return result.ToString();
+        }
+
+        /// <summary>
+        /// Splits a waveform's legend text into its parts. The texts look like "Ch1 (A1)" (name and
+        /// input), "Ch1 (run.tpc5[0,1])" or "run.tpc5[0,1] (Ch1)" (name and file channel),
+        /// "run.tpc5[0,1]" (file channel only), each of them possibly wrapped in a formula as
+        /// "Formula(text)". Any other text is taken as the name.
+        /// </summary>
+        public static WaveformNameParts ParseWaveformName(string text)
+        {
+            text = (text ?? "").Trim();
+            string formulaName = null;
+            Match match = Regex.Match(text, @"^([^\s()\[\]]+)\((.*)\)$");
+            if (match.Success && IsBalanced(match.Groups[2].Value))
+            {
+                formulaName = match.Groups[1].Value;
+                text = match.Groups[2].Value.Trim();
+            }
+
+            string name = text, bnc = null, file = null;
+            if ((match = Regex.Match(text, @"^(.*?)\s*\(([^()]*\[\d+,\d+\])\)$")).Success)
+            {
+                name = match.Groups[1].Value;
+                file = "(" + match.Groups[2].Value + ")";
+            }
+            else if ((match = Regex.Match(text, @"^(.*\[\d+,\d+\])\s*\((.*)\)$")).Success)
+            {
+                file = "(" + match.Groups[1].Value + ")";
+                name = match.Groups[2].Value;
+            }
+            else if (Regex.IsMatch(text, @"\[\d+,\d+\]$"))
+            {
+                file = "(" + text + ")";
+                name = "";
+            }
+            else if ((match = Regex.Match(text, @"^(.*?)\s*(\([^()]*\))$")).Success)
+            {
+                name = match.Groups[1].Value;
+                bnc = match.Groups[2].Value;
+            }
+            return new WaveformNameParts(name, bnc, file) { FormulaName = formulaName };
+        }
+
+        private static bool IsBalanced(string text)
+        {
+            int depth = 0;
+            foreach (char c in text)
+            {
+                depth += c == '(' ? 1 : c == ')' ? -1 : 0;
+                if (depth < 0)
+                    return false;
+            }
+            return depth == 0;
         }
 
         /// <summary>

@@ -166,7 +166,7 @@ namespace Solrilor.FormulaEditor
             // edition and disabled in every other edition. The list is static, so this change
             // affects all instances.
             for (int i = 0; i < LightEditionFunctions.Count; i++)
-                LightEditionFunctions[i].IsEnabled = e.VersionType == Solrilor.Utils.ApplicationVersionType.LightEdition;
+                LightEditionFunctions[i].IsEnabled = e.VersionType == Solrilor.Utils.ApplicationVersionType.Light;
         }
 
         private void MathFunctions_ListChanged(object sender, System.ComponentModel.ListChangedEventArgs e)

@@ -14,6 +14,7 @@ using Solrilor.Utils.Compression;
 using Solrilor.Utils.GDI;
 using Solrilor.Utils.Parser;
 using Solrilor.Utils.Plugin;
+using Solrilor.Utils.Services;
 using Solrilor.Utils.VFS;
 using Solrilor.Utils.VirtualArray;
 using Xunit;
@@ -370,6 +371,96 @@ namespace Solrilor.Tests
         {
             Assert.Equal(new[] { "a,b", "c" }, StringUtils.ParseParameters("(a,b),c"));
             Assert.Equal("x/C", StringUtils.ExpandVariables("%A%/%B%", n => n == "A" ? "x" : n == "B" ? "C" : null));
+        }
+
+        [Fact]
+        public void ServiceLocator_LaterRegistrationsWinAndCopiesStaySeparate()
+        {
+            var locator = new ServiceLocator();
+            locator.RegisterService(typeof(IFormatProvider), "built-in");
+            locator.RegisterServices(new ServiceDictionary { { typeof(IFormatProvider), "from settings" } });
+            locator.RegisterServices(null);
+            Assert.Equal("from settings", locator.GetService(typeof(IFormatProvider)));
+            Assert.Null(locator.GetService(typeof(IDisposable)));
+
+            ServiceDictionary copy = locator.CopyServiceDictionary();
+            copy[typeof(IDisposable)] = "child";
+            Assert.Null(locator.GetService(typeof(IDisposable)));
+        }
+
+        [Fact]
+        public void EnvironmentPathManager_TranslatesAndReplacesVariables()
+        {
+            string folder = TestPaths.NewTempDirectory();
+            Environment.SetEnvironmentVariable("SOLRILOR_TEST_FOLDER", folder);
+            string file = Path.Combine(folder, "run.tpc5");
+            Assert.Equal(file, EnvironmentPathManager.Instance.Translate("%SOLRILOR_TEST_FOLDER%" + file.Substring(folder.Length)));
+            Assert.Equal("%NO_SUCH_VARIABLE%/run.tpc5", EnvironmentPathManager.Instance.Translate("%NO_SUCH_VARIABLE%/run.tpc5"));
+            Assert.Equal("%SOLRILOR_TEST_FOLDER%" + file.Substring(folder.Length), EnvironmentPathManager.Instance.ReplaceWithEnvironmentVariables(file, true));
+            Assert.Equal(file, EnvironmentPathManager.Instance.ReplaceWithEnvironmentVariables(file, false));
+        }
+
+        [Fact]
+        public void FileHelper_IncrementFileNameNumbersTheHashAfterFilesOnDisk()
+        {
+            string folder = TestPaths.NewTempDirectory();
+            File.WriteAllText(Path.Combine(folder, "data_002.csv"), "");
+            File.WriteAllText(Path.Combine(folder, "data_x.csv"), "");
+            var incremented = new Dictionary<string, int>();
+            string pattern = Path.Combine(folder, "data_#.csv");
+            Assert.Equal(Path.Combine(folder, "data_003.csv"), FileHelper.IncrementFileName(pattern, incremented));
+            Assert.Equal(Path.Combine(folder, "data_0004.csv"), FileHelper.IncrementFileName(pattern, incremented, 4));
+            FileHelper.GetInitialFileNameIncrement(pattern, incremented);
+            Assert.Equal(4, incremented[pattern]);
+
+            string plain = Path.Combine(folder, "data.csv");
+            Assert.Equal(plain, FileHelper.IncrementFileName(plain, incremented));
+            Assert.False(incremented.ContainsKey(plain));
+        }
+
+        [Fact]
+        public void FileHelper_CopyFileKeepsVersionCopyFailsIfExistsAndCancels()
+        {
+            string folder = TestPaths.NewTempDirectory();
+            string source = Path.Combine(folder, "run.tpc5");
+            File.WriteAllBytes(source, new byte[3 << 20]);
+            FileHelper.CopyFile(source, "_vers_", 3);
+            Assert.Equal(3 << 20, new FileInfo(Path.Combine(folder, "run_vers_3.tpc5")).Length);
+
+            string target = Path.Combine(folder, "copy.tpc5");
+            File.WriteAllText(target, "keep");
+            Assert.Throws<IOException>(() => FileHelper.CopyFile(source, target, FileHelper.CopyFileOptions.FailIfExists, null, null));
+            Assert.Equal("keep", File.ReadAllText(target));
+
+            var seen = new List<long>();
+            Assert.Throws<OperationCanceledException>(() => FileHelper.CopyFile(source, target, FileHelper.CopyFileOptions.None,
+                (s, d, state, total, copied) => { seen.Add(copied); return copied >= (2 << 20) ? FileHelper.CopyFileCallbackAction.Cancel : FileHelper.CopyFileCallbackAction.Continue; }, null));
+            Assert.Equal(new long[] { 1 << 20, 2 << 20 }, seen);
+            Assert.False(File.Exists(target));
+        }
+
+        [Fact]
+        public void StringUtils_ParseWaveformNameSplitsLegendTexts()
+        {
+            WaveformNameParts parts = StringUtils.ParseWaveformName("Sum(Ch1 (run.tpc5[0,1]))");
+            Assert.Equal(new[] { "Sum", "Ch1", null, "(run.tpc5[0,1])" }, new[] { parts.FormulaName, parts.Name, parts.BNC, parts.File });
+            parts = StringUtils.ParseWaveformName("run.tpc5[2,3] (Ch2)");
+            Assert.Equal(new[] { null, "Ch2", null, "(run.tpc5[2,3])" }, new[] { parts.FormulaName, parts.Name, parts.BNC, parts.File });
+            parts = StringUtils.ParseWaveformName("run.tpc5[0,1]");
+            Assert.Equal(new[] { "", "(run.tpc5[0,1])" }, new[] { parts.Name, parts.File });
+            parts = StringUtils.ParseWaveformName("Voltage (A1)");
+            Assert.Equal(new[] { "Voltage", "(A1)", null }, new[] { parts.Name, parts.BNC, parts.File });
+        }
+
+        [Fact]
+        public void ApplicationHelper_CallBatchReturnsOutputOrReportsError()
+        {
+            System.Diagnostics.Process process;
+            bool error;
+            Assert.Equal("hello\n", ApplicationHelper.CallBatch("/bin/echo", "hello", false, -1, false, false, out process, out error));
+            Assert.False(error);
+            ApplicationHelper.CallBatch("/no/such/program", "", false, -1, false, false, out process, out error);
+            Assert.True(error);
         }
     }
 }

@@ -131,7 +131,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
                     var scFunc = GetSelectedFunction();
                     // In the viewer build, a disabled function closes the dialog as Cancel, so
                     // nothing is added or changed.
-                    if (ApplicationVersion.Instance.VersionType == ApplicationVersionType.VIEWER && !ScalarFunctionDescription.IsFunctionEnabled(scFunc.SFuncID))
+                    if (ApplicationVersion.Instance.VersionType == ApplicationVersionType.Viewer && !ScalarFunctionDescription.IsFunctionEnabled(scFunc.SFuncID))
                     {
 
                         DialogResult = DialogResult.Cancel;

@@ -109,7 +109,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 		/// </summary>
 		void Instance_ApplicationVersionTypeChanged(object sender, ApplicationEventArgs e)
 		{
-			if (e.VersionType == ApplicationVersionType.Basic)
+			if (e.VersionType == ApplicationVersionType.Basis)
 			{
 				List<int> columnsToBeDeleted = new List<int>();
 				for (int i = 0; i < TableData.Description.Columns.Count; i++)
@@ -731,7 +731,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 		/// </summary>
 		public void SetPageDescription(ScalarFunctionViewDescription info)
 		{
-			if (Solrilor.Utils.ApplicationVersion.Instance.VersionType == ApplicationVersionType.Basic)
+			if (Solrilor.Utils.ApplicationVersion.Instance.VersionType == ApplicationVersionType.Basis)
 			{
 				List<ColDescr> colsToBeRemoved = new List<ColDescr>();
 				foreach (var item in info.Columns)
