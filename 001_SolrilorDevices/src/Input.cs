@@ -72,19 +72,19 @@ namespace Solrilor.Devices
             {
                 // Each new entry becomes a block numbered by its position at the end of the list.
                 case Utils.Collections.ChangeType.ItemAdded:
-                case Utils.Collections.ChangeType.RangeAdded:
+                case Utils.Collections.ChangeType.AddItemRange:
                 case Utils.Collections.ChangeType.ItemRemoved:
-                case Utils.Collections.ChangeType.RangeRemoved:
+                case Utils.Collections.ChangeType.RemoveItemRange:
                     foreach (TimeMetaData metaData in e.Items)
                     {
                         _blocks.Add(new RecordedBlock(this, this.Blocks.Count, metaData));
                     }
                     break;
-                case Utils.Collections.ChangeType.ItemChanged:
+                case Utils.Collections.ChangeType.ChangedItem:
                      _blocks[e.Index] = new RecordedBlock(this, e.Index, e.Item);
                     break;
                 // Both empty the block list. Blocks come back only through later add events.
-                case Utils.Collections.ChangeType.WholeList:
+                case Utils.Collections.ChangeType.Reset:
                 case Utils.Collections.ChangeType.Clear:
                     _blocks.Clear();
                     break;

@@ -142,8 +142,8 @@ namespace Solrilor.Devices
             {
                 case ChangeType.Added:
                 case ChangeType.NewInstance:
-                case ChangeType.Replace:
-                case ChangeType.ReplaceAll:
+                case ChangeType.ChangedItem:
+                case ChangeType.AddItemRange:
                     foreach (var item in e.Items)
                     {
                         var device = new Device(CommunicatorSelector.Instance.CreateCommunicator(item));

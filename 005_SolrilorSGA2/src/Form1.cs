@@ -180,7 +180,7 @@ namespace Solrilor.SGA2
 		{
 			switch (e.ChangeType)
 			{
-				case ChangeType.ReplaceAll:
+				case ChangeType.AddItemRange:
 				case ChangeType.Append:
 					// suspend the layout when adding new controls
 					this.tabControl1.SuspendLayout();
@@ -261,10 +261,10 @@ namespace Solrilor.SGA2
 						this.tabControl1.ResumeLayout();
 					}
 					break;
-				case ChangeType.SetAll:
 				case ChangeType.Insert:
 				case ChangeType.Set:
-				case ChangeType.Move:
+				case ChangeType.MoveLeft:
+				case ChangeType.MoveRight:
 					break;
 			}
 		}

@@ -1352,9 +1352,9 @@ namespace Solrilor.TransPC.ControlPanel
             switch (e.ChangeType)
             {
                 case ChangeType.ItemAdded:
-                case ChangeType.AddMultiple:
+                case ChangeType.AddItemRange:
                 case ChangeType.ItemInserted:
-                case ChangeType.InsertMultiple:
+                case ChangeType.InsertItemRange:
                     if (e.Item != null)
                     {
                         ConnectDeviceInfoNode(e.Item as DeviceInfoNode);

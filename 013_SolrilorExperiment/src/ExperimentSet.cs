@@ -511,7 +511,7 @@ namespace Solrilor.Experiment
                     if (content == null) break;
                     content.Content = e.Value;
                     break;
-                case ChangeType.Overwrite:
+                case ChangeType.ChangedItem:
                     content = CreateOrOpenFormulaContent(e.Key);
                     if (content == null) break;
                     content.Content = e.Value;
@@ -542,8 +542,6 @@ namespace Solrilor.Experiment
                     }
 
                     break;
-                case ChangeType.BeforeAdding:
-                case ChangeType.BeforeOverwriting:
                 default:
                     break;
             }
@@ -559,7 +557,7 @@ namespace Solrilor.Experiment
             switch (e.ChangeType)
             {
                 case ChangeType.Add:
-                case ChangeType.Overwrite:
+                case ChangeType.ChangedItem:
                 case ChangeType.Remove:
                 case ChangeType.Clear:
                     if (this.IsSettingsValid)

@@ -70,7 +70,6 @@ namespace Solrilor.VirtualSystem.Interfaces
             switch (e.ChangeType)
             {
                 case ChangeType.Remove:
-                case ChangeType.RemoveAt:
                 case ChangeType.RemoveRange:
                 case ChangeType.Cleared:
                     foreach (var device in e.Items)

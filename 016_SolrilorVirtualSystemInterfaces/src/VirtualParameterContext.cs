@@ -257,8 +257,7 @@ namespace Solrilor.VirtualSystem.Interfaces
             switch (e.ChangeType)
             {
                 case ChangeType.Added:
-                case ChangeType.AddedFirst:
-                case ChangeType.AddedLast:
+                case ChangeType.InsertItem:
                     {
                         foreach (IVirtualDevice vDevice in e.Items)
                         {
@@ -271,8 +270,6 @@ namespace Solrilor.VirtualSystem.Interfaces
                         break;
                     }
                 case ChangeType.Removed:
-                case ChangeType.RemovedFirst:
-                case ChangeType.RemovedLast:
                 // Cleared is handled like removal, so only devices listed in e.Items lose their
                 // counters.
                 case ChangeType.Cleared:

@@ -307,7 +307,7 @@ namespace Solrilor.Controls
         {
             switch (e.ChangeType)
             {
-                case ChangeType.ItemReplacement:
+                case ChangeType.ChangedItem:
                     if (e.Index < _colorBoxBounds.Count)
                         _colorBoxBounds[e.Index].Color = e.Item;
                     break;
@@ -318,7 +318,7 @@ namespace Solrilor.Controls
                             _colorBoxBounds[e.Index + i].Color = e.Items[i];
                     }
                     break;
-                case ChangeType.ListReset:
+                case ChangeType.Reset:
                     foreach (var c in _colorBoxBounds)
                         c.Color = Color.Empty;
                     break;

@@ -153,7 +153,7 @@ namespace Solrilor.Plots
                     SortWaveforms();
                     NeedsRedraw();
                     break;
-                case ChangeType.SetItem:
+                case ChangeType.ChangedItem:
                     NeedsRedraw();
                     break;
             }

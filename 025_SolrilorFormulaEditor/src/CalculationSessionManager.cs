@@ -691,18 +691,16 @@ namespace Solrilor.FormulaEditor
         {
             switch (e.ChangeType)
             {
-                case Utils.Collections.ChangeType.Adding:
-                case Utils.Collections.ChangeType.Inserting:
-                case Utils.Collections.ChangeType.Replacing:
-                case Utils.Collections.ChangeType.Setting:
+                case Utils.Collections.ChangeType.AddItem:
+                case Utils.Collections.ChangeType.InsertItem:
+                case Utils.Collections.ChangeType.ChangedItem:
                     // New units are registered against the manager's current Session, not the
                     // sender.
                     RegisterFormulaCalculations(this.Session, e.Items);
                     break;
-                case Utils.Collections.ChangeType.Clearing:
-                case Utils.Collections.ChangeType.Removing:
-                case Utils.Collections.ChangeType.RemovingAt:
-                case Utils.Collections.ChangeType.RemovingRange:
+                case Utils.Collections.ChangeType.ClearItems:
+                case Utils.Collections.ChangeType.RemoveItem:
+                case Utils.Collections.ChangeType.RemoveItemRange:
                     // Removals only unhook and dispose wrappers. Debug hooks are removed in
                     // DeregisterDebug when a calculation finishes.
                     DeregisterFormulaCalculations(e.Items);

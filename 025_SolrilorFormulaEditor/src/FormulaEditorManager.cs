@@ -1137,8 +1137,6 @@ namespace Solrilor.FormulaEditor
                         break;
                     }
                 case ChangeType.RemoveAt:
-                case ChangeType.RemoveFirst:
-                case ChangeType.RemoveLast:
                 case ChangeType.RemoveRange:
                     {
                         foreach (var item in e.Items)

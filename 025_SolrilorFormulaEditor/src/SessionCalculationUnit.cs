@@ -111,8 +111,7 @@ namespace Solrilor.FormulaEditor
             {
                 case ChangeType.Added:
                 case ChangeType.Inserted:
-                case ChangeType.Modified:
-                case ChangeType.Replaced:
+                case ChangeType.ChangedItem:
                     foreach (ICalculationUnit c in e.Items)
                         c.SessionName = SessionName;
                     break;

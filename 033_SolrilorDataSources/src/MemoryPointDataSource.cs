@@ -109,7 +109,6 @@ namespace Solrilor.DataSources
             {
                 case ChangeType.Append:
                 case ChangeType.Insert:
-                case ChangeType.Replace:
                 case ChangeType.Set:
                     {
                         var itemArgs = (ItemEventArgs<Point>)e;
@@ -146,7 +145,6 @@ namespace Solrilor.DataSources
             {
                 case ChangeType.Append:
                 case ChangeType.Insert:
-                case ChangeType.Replace:
                 case ChangeType.Set:
                     {
                         var itemArgs = (ItemEventArgs<Point>)e;
@@ -177,7 +175,6 @@ namespace Solrilor.DataSources
                     }
                 case ChangeType.Reset:
                 case ChangeType.Remove:
-                case ChangeType.RemoveAt:
                 case ChangeType.RemoveRange:
                     {
                         lock (_lockObject)
@@ -257,13 +254,13 @@ namespace Solrilor.DataSources
                 start = MemorySource.BinarySearch(tStart, _search, out res);
 
                 end = MemorySource.BinarySearch(tEnd, _search, out res);
-                if (res == BinarySearchResult.NearestLower)
+                if (res == BinarySearchResult.BiggerThanAllElements)
                 {
                     end--;
                 }
                 else
                 {
-                    if (res == BinarySearchResult.NearestHigher)
+                    if (res == BinarySearchResult.Between)
                     {
                         end++;
                     }
@@ -331,7 +328,7 @@ namespace Solrilor.DataSources
                     case BinarySearchResult.Exact:
                         return t0;
 
-                    case BinarySearchResult.NearestHigher:
+                    case BinarySearchResult.Between:
                         Point pp = MemorySource[t0];
                         Point px = MemorySource[t0 + 1];
                         double deltaT = px.X - pp.X;

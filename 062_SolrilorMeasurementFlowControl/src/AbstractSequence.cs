@@ -259,7 +259,7 @@ namespace Solrilor.MeasurementFlowControl
             switch (e.ChangeType)
             {
                 case ChangeType.ItemAdded:
-                case ChangeType.ItemsAdded:
+                case ChangeType.AddItemRange:
                 case ChangeType.ItemsAddedWhileLocked:
                     foreach (AbstractSequence tmpSequence in e.Items)
                     {
@@ -267,7 +267,7 @@ namespace Solrilor.MeasurementFlowControl
                     }
                     break;
                 case ChangeType.ItemRemoved:
-                case ChangeType.ItemsRemoved:
+                case ChangeType.RemoveItemRange:
                 case ChangeType.ItemsRemovedWhileLocked:
                     foreach (AbstractSequence tmpSequence in e.Items)
                     {

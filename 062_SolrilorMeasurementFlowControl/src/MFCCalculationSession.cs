@@ -133,18 +133,17 @@ namespace Solrilor.MeasurementFlowControl
                 // Inserted, set, moved and replaced items get a handler each time, so a unit
                 // reported twice receives duplicate error events.
                 case ChangeType.ItemInserted:
-                case ChangeType.ItemSet:
-                case ChangeType.ItemMoved:
-                case ChangeType.ItemReplaced:
+                case ChangeType.ChangedItem:
+                case ChangeType.MoveLeft:
+                case ChangeType.MoveRight:
                     foreach (var item in e.Items)
                     {
                         item.ErrorHappened += new EventHandler<InterpreterError>(this.Calc_ErrorHappened);
                     }
                     break;
                 case ChangeType.ItemRemoved:
-                case ChangeType.ItemRemovedAt:
-                case ChangeType.ItemRemovedByPredicate:
-                case ChangeType.RangeRemoved:
+                case ChangeType.RemoveAll:
+                case ChangeType.RemoveItemRange:
                     foreach (var item in e.Items)
                     {
                         // Removing a freshly created delegate works because delegate equality

@@ -254,7 +254,7 @@ namespace Solrilor.MeasurementFlowControl
             switch (e.ChangeType)
             {
                 case ChangeType.ItemAdded:
-                case ChangeType.ItemsAdded:
+                case ChangeType.AddItemRange:
                     for (int i = 0; i < e.Items.Length; i++)
                     {
                         e.Items[i].SequenceContext = this;
@@ -268,7 +268,7 @@ namespace Solrilor.MeasurementFlowControl
                     }
                     break;
                 case ChangeType.ItemRemoved:
-                case ChangeType.ItemsRemoved:
+                case ChangeType.RemoveItemRange:
                 case ChangeType.ItemsRemovedWhileLocked:
                     for (int i = 0; i < e.Items.Length; i++)
                     {

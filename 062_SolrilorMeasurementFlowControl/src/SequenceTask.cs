@@ -595,7 +595,7 @@ namespace Solrilor.MeasurementFlowControl
             {
                 case ChangeType.Add:
                 case ChangeType.Insert:
-                case ChangeType.Item_Collection_Replace:
+                case ChangeType.ChangedItem:
                 {
                     foreach (var item in e.Items)
                     {
@@ -617,10 +617,10 @@ namespace Solrilor.MeasurementFlowControl
                 }
                 case ChangeType.Clear:
                 case ChangeType.Remove:
-                case ChangeType.RemoveAt:
                 // A move is handled like a removal: the moved items lose their event wiring and
                 // their SequenceManager.
-                case ChangeType.Item_Collection_Move:
+                case ChangeType.MoveLeft:
+                case ChangeType.MoveRight:
                 {
                     foreach (var item in e.Items)
                     {

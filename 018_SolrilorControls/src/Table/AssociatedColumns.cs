@@ -61,7 +61,7 @@ namespace Solrilor.Controls.Table
 					Refresh();
 					break;
 
-				case ChangeType.AddedList:
+				case ChangeType.AddItemRange:
 					foreach (Column col in e.Items)
 					{
 						col.VisibilityChanged += Item_VisibilityChanged;

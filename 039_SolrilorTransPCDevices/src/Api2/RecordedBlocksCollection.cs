@@ -178,7 +178,7 @@ namespace Solrilor.TransPC.Devices.Api2
                     _recordedBlocks.Add(new RecordedDataBlock(_input, ((ItemEventArgs<TMetaData>)e).Index, _MetaDataList));
                     break;
 
-                case ChangeType.RangeInserted:
+                case ChangeType.InsertItemRange:
                     ItemEventArgs<TMetaData> itemArgs = (ItemEventArgs<TMetaData>)e;
                     for (int i = 0; i < itemArgs.Items.Length; i++)
                     {

@@ -175,10 +175,8 @@ namespace Solrilor.TransPC.Devices.UserInterface
             {
                 // Removal and clear events are skipped, so the website handler attached to a
                 // removed node is never detached here.
-                case ChangeType.BeforeClear:
                 case ChangeType.Clear:
                 case ChangeType.Remove:
-                case ChangeType.Removed:
                     break;
                 default:
                     {
@@ -224,7 +222,7 @@ namespace Solrilor.TransPC.Devices.UserInterface
             {
                 case ChangeType.Changed:
                 case ChangeType.Add:
-                case ChangeType.AddRange:
+                case ChangeType.AddItemRange:
                     {
                         // This reads e.Items for every change kind listed, so a single-item event
                         // must also fill Items.
@@ -255,10 +253,8 @@ namespace Solrilor.TransPC.Devices.UserInterface
 
                         break;
                     }
-                case ChangeType.BeforeClear:
                 case ChangeType.Clear:
                 case ChangeType.Remove:
-                case ChangeType.Removed:
                     {
                         for (int i = 0; i < e.Items.Length; i++)
                         {

@@ -197,7 +197,7 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
             switch (e.ChangeType)
             {
                 case ChangeType.Add:
-                case ChangeType.AddRange:
+                case ChangeType.AddItemRange:
                     {
                         // Each new task is wrapped in its own container; the container's Tag
                         // points back to the task so title edits can be copied into TaskName.
@@ -256,7 +256,6 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
                     }
                 case ChangeType.Clear:
                 case ChangeType.Remove:
-                case ChangeType.RemoveAt:
                 case ChangeType.RemoveRange:
                     {
                         foreach (var p in e.Items)

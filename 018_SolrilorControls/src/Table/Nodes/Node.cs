@@ -99,23 +99,23 @@ namespace Solrilor.Controls.Table.Nodes
                 case ChangeType.ItemAdded:
                     NodeAddedOrInserted(((ItemEventArgs<Node>)e).Item);
                     break;
-                case ChangeType.ItemsAdded:
+                case ChangeType.AddItemRange:
                     foreach (var node in ((ItemEventArgs<Node>)e).Items)
                         NodeAddedOrInserted(node);
                     break;
                 case ChangeType.ItemInserted:
                     NodeAddedOrInserted(((ItemEventArgs<Node>)e).Item);
                     break;
-                case ChangeType.ItemReplaced:
+                case ChangeType.ChangedItem:
                     NodeAddedOrInserted(((ItemEventArgs<Node>)e).Item);
                     break;
                 // A move keeps the same parent, so there is nothing to adopt.
-                case ChangeType.ItemMoved:
+                case ChangeType.MoveLeft:
+                case ChangeType.MoveRight:
                     break;
                 case ChangeType.ItemRemoved:
-                case ChangeType.ItemsRemoved:
-                case ChangeType.ItemSetNull:
-                case ChangeType.ListCleared:
+                case ChangeType.RemoveItemRange:
+                case ChangeType.ClearItems:
                     {
                         if (Control != null)
                         {
