@@ -126,19 +126,18 @@ namespace Solrilor.Utils
         }
 
         /// <summary>
-        /// A random file name with the extension (given without dot) that does not exist in
-        /// directory; a null directory means the temporary folder. The name is returned without
-        /// the folder.
+        /// The path of a file with a random name and the extension (given without dot) that does
+        /// not exist yet in directory; a null directory means the temporary folder.
         /// </summary>
         public static string GetRandomFileName(string directory, string extensionWithoutDot)
         {
             directory = directory ?? Path.GetTempPath();
-            string name;
+            string path;
             do
             {
-                name = GetRandomFileName() + "." + extensionWithoutDot;
-            } while (File.Exists(Path.Combine(directory, name)));
-            return name;
+                path = Path.Combine(directory, GetRandomFileName() + "." + extensionWithoutDot);
+            } while (File.Exists(path));
+            return path;
         }
 
         public static bool IsRelativePath(string path)

@@ -418,6 +418,32 @@ namespace Solrilor.Tests
             Assert.False(incremented.ContainsKey(plain));
         }
 
+        /// <summary>A folder dialog that picks Choice without showing a window.</summary>
+        class PickFolderDialog : System.Windows.Forms.CommonDialog
+        {
+            public string SelectedPath { get; set; }
+            public string StartedIn;
+            public string Choice;
+            public override void Reset() { }
+            protected override bool RunDialog(IntPtr hwndOwner) { StartedIn = SelectedPath; SelectedPath = Choice; return Choice != null; }
+        }
+
+        [Fact]
+        public void FileHelper_ShowDialogStartsWhereTheKeyWasLeft()
+        {
+            string first = TestPaths.NewTempDirectory(), chosen = TestPaths.NewTempDirectory();
+            FileHelper.ClearDialogDictionary();
+            var dialog = new PickFolderDialog { Choice = chosen };
+            Assert.Equal(System.Windows.Forms.DialogResult.OK, FileHelper.ShowDialog(dialog, null, "ImportDialog", first));
+            Assert.Equal(first, dialog.StartedIn);
+            Assert.Equal(chosen, FileHelper.GetInitialPath("ImportDialog"));
+
+            dialog.Choice = null;
+            Assert.Equal(System.Windows.Forms.DialogResult.Cancel, FileHelper.ShowDialog(dialog, "ImportDialog", first));
+            Assert.Equal(chosen, dialog.StartedIn);
+            Assert.Equal(chosen, FileHelper.GetInitialPath("ImportDialog"));
+        }
+
         [Fact]
         public void FileHelper_CopyFileKeepsVersionCopyFailsIfExistsAndCancels()
         {
