@@ -1,0 +1,12 @@
+namespace Solrilor.Utils.Lexer
+{
+	/// <summary>
+	/// One token found by ProgrammableLexer.
+	/// </summary>
+	public interface ILexerElement<T>
+	{
+		T TokenType { get; }
+
+		string Text { get; }
+	}
+}
