@@ -365,6 +365,176 @@ namespace Solrilor.Tests
             Assert.Equal(BinarySearchResult.OutOfRangeLower, result);
         }
 
+        class CountingCache : Solrilor.Utils.Cache.CacheManager<int, string>
+        {
+            public List<int> SwappedIn = new List<int>(), SwappedOut = new List<int>();
+            public CountingCache() : base(10) { }
+            public string Get(int key) { return GetItem(key); }
+            protected override string SwapIn(int key) { SwappedIn.Add(key); return new string('x', key); }
+            protected override void SwapOut(int key, string item) { SwappedOut.Add(key); }
+            protected override int GetItemSize(int key, string item) { return item.Length; }
+        }
+
+        [Fact]
+        public void CacheManager_ReturnsCachedItemsAndEvictsTheLeastRecentlyUsed()
+        {
+            var cache = new CountingCache();
+            cache.Get(4);
+            cache.Get(3);
+            Assert.Equal("xxxx", cache.Get(4));
+            Assert.Equal(new[] { 4, 3 }, cache.SwappedIn);
+            cache.Get(5);                                   // 12 > 10: 3 was used longest ago
+            Assert.Equal(new[] { 3 }, cache.SwappedOut);
+            Assert.Equal(9, cache.Size);
+            cache.Get(20);                                  // larger than the cache: kept alone
+            Assert.Equal(20, cache.Size);
+            cache.Clear();
+            Assert.Equal(0, cache.Size);
+            Assert.Equal(4, cache.SwappedOut.Count);
+        }
+
+        [Fact]
+        public void MetaDataContainer_KeepsNamedValuesAndCopiesThem()
+        {
+            dynamic meta = new MetaDataContainer();
+            meta.UseDouble = true;
+            meta.ChannelInfo = null;
+            Assert.True(meta.UseDouble);
+            Assert.True(meta.Contains("ChannelInfo"));
+            Assert.False(meta.Contains("ChannelInfo", true));
+            Assert.False(meta.Contains("Missing"));
+            Assert.Throws<Microsoft.CSharp.RuntimeBinder.RuntimeBinderException>(() => (object)meta.Missing);
+
+            dynamic copy = new MetaDataContainer();
+            copy.UseDouble = false;
+            copy.Copy((MetaDataContainer)meta);
+            Assert.True(copy.UseDouble);
+            Assert.True(copy.Contains("ChannelInfo"));
+        }
+
+        [Fact]
+        public void NumberHelpers_ParseAndRound()
+        {
+            Assert.Equal(1e-6, NumberInterpreterHelper.ParseNumber("1E-06", 4).Value);
+            Assert.Equal(0.0001235, NumberInterpreterHelper.ParseNumber("0.000123456", 4).Value);
+            var fraction = NumberInterpreterHelper.ParseNumber("12.25");
+            Assert.Equal(0.25, fraction.Fractional);
+            Assert.Equal("25", fraction.FractionalString);
+            Assert.Equal(0, NumberInterpreterHelper.ParseNumber("3").Fractional);
+            Assert.Null(NumberInterpreterHelper.ParseNumber("abc", 2));
+
+            Assert.Equal(3, NumberHelper.Round12(2.9999999999996));
+            Assert.Equal(1, NumberHelper.Round(0.5));
+            Assert.Equal(12.4, NumberHelper.CeilingAfterDecimal(12.31, 1));
+            Assert.Equal("00-50-C2-12-34-56", ValueConverter.HexTo48BitMacAddress(ValueConverter.DoubleToHex(0x0050C2123456, 48)));
+        }
+
+        [Fact]
+        public void CubicSpline_IsNaturalAndPassesThroughThePoints()
+        {
+            double[] points = { 0, 0, 1, 1, 3, 0 };
+            var spline = MathHelper.CubicSpline(points);
+            Assert.Equal(2, spline.Count);
+            Func<List<double>, double, double> eval = (c, x) => c[0] + c[1] * (x - c[4]) + c[2] * Math.Pow(x - c[4], 2) + c[3] * Math.Pow(x - c[4], 3);
+            Assert.Equal(1, eval(spline[0], 1), 9);
+            Assert.Equal(1, eval(spline[1], 1), 9);
+            Assert.Equal(0, eval(spline[1], 3), 9);
+            Assert.Equal(0, spline[0][2], 9);                                   // no curvature at the ends
+            Assert.Equal(0, spline[1][2] + 3 * spline[1][3] * 2, 9);
+            double slopeEnd0 = spline[0][1] + 2 * spline[0][2] + 3 * spline[0][3];
+            Assert.Equal(slopeEnd0, spline[1][1], 9);                            // smooth at the inner point
+        }
+
+        public class DictionaryHolder { public SerializableDictionary<string, string> Parameters = new SerializableDictionary<string, string>(); public int After; }
+
+        [Fact]
+        public void SerializableDictionary_RoundTripsThroughXml()
+        {
+            var holder = new DictionaryHolder { After = 7 };
+            holder.Parameters["Range"] = "10 V";
+            holder.Parameters["Name"] = "<c1A1>";
+            var copy = ObjectHelper.DeepCopyXml(holder);
+            Assert.Equal("10 V", copy.Parameters["Range"]);
+            Assert.Equal("<c1A1>", copy.Parameters["Name"]);
+            Assert.Equal(7, copy.After);
+            Assert.Empty(ObjectHelper.DeepCopyXml(new DictionaryHolder()).Parameters);
+        }
+
+        enum Token { None, Text, Newline, Tab }
+
+        [Fact]
+        public void ProgrammableLexer_SplitsTokensAsTheRuleSays()
+        {
+            // The rule the text editor saves its documents with.
+            var lexer = new Solrilor.Utils.Lexer.ProgrammableLexer<Token>();
+            lexer.BeginRecording = (ref Token state, char c, ref int index) =>
+            {
+                if (state == Token.None)
+                {
+                    state = c == '\r' ? Token.Newline : c == '\t' ? Token.Tab : Token.Text;
+                    return c == '\r' ? Solrilor.Utils.Lexer.RecordingState.Recording : c == '\t' ? Solrilor.Utils.Lexer.RecordingState.AddCurrentCharacterAndStopRecording : Solrilor.Utils.Lexer.RecordingState.DoNotRecordCurrentCharacter;
+                }
+                if (state == Token.Newline)
+                {
+                    if (c == '\n') return Solrilor.Utils.Lexer.RecordingState.AddCurrentCharacterAndStopRecording;
+                    state = Token.Text;
+                    return Solrilor.Utils.Lexer.RecordingState.Recording;
+                }
+                if (c != '\r' && c != '\t') return Solrilor.Utils.Lexer.RecordingState.DoNotRecordCurrentCharacter;
+                index--;
+                return Solrilor.Utils.Lexer.RecordingState.AddCurrentCharacterAndStopRecording;
+            };
+            var tokens = lexer.Parse("ab\tc\r\nd\re");
+            Assert.Equal(new[] { "ab", "\t", "c", "\r\n", "d", "\r", "e" }, tokens.Select(t => t.Text));
+            Assert.Equal("Text Tab Text Newline Text Newline Text", string.Join(" ", tokens.Select(t => t.TokenType)));
+        }
+
+        [Fact]
+        public void LanguageEngine_LaysOutTextAndImages()
+        {
+            string dir = TestPaths.NewTempDirectory();
+            using (var bmp = new Bitmap(4, 4)) bmp.Save(Path.Combine(dir, "pic.png"));
+            var lines = Solrilor.Utils.Language.LanguageEngine.ParseSimpleText("A<img src=\"" + Path.Combine(dir, "pic.png") + "\" width=\"40\" height=\"30\">B\nlong second line");
+            Assert.Equal(2, lines.Count);
+            Assert.Equal(3, lines[0].Elements.Count);
+            var image = Assert.Single(Solrilor.Utils.Language.LanguageEngine.GetAllElements<Solrilor.Utils.Language.ImageElement>(lines));
+
+            var cache = new Solrilor.Utils.Language.CacheList();
+            using (var target = new Bitmap(300, 200))
+            using (var g = Graphics.FromImage(target))
+            using (var font = new Font(FontFamily.GenericSansSerif, 10))
+            {
+                g.PageUnit = GraphicsUnit.Pixel;
+                float scale = g.DpiX / 96f;
+                List<Solrilor.Utils.Language.GdiElement> placed;
+                RectangleF box = Solrilor.Utils.Language.LanguageEngine.CalculateBoxBounds(g, 10, 20, font, lines, cache, out placed);
+                Assert.Equal(4, placed.Count);
+                Assert.Equal(new SizeF(40 * scale, 30 * scale), placed[1].Bounds.Size);
+                Assert.Equal(placed[0].Bounds.Right, placed[1].Bounds.Left);
+                Assert.Equal(20 + 30 * scale, placed[3].Bounds.Top, 3);          // second line starts below the image
+                Assert.Equal(placed[3].Bounds.Width, box.Width, 3);
+                Assert.Equal(placed[3].Bounds.Bottom - 20, box.Height, 3);
+                Assert.NotNull(cache.Get(image).Image);
+
+                Solrilor.Utils.Language.LanguageEngine.OffsetCorrection(5, 10, placed);
+                Assert.Equal(10 + 30 * scale, placed[3].Bounds.Top, 3);
+                Solrilor.Utils.Language.LanguageEngine.DrawElements(g, font, Brushes.Black, cache, placed);
+            }
+        }
+
+        [Fact]
+        public void TaskTimerJob_RepeatsUntilTheJobIsDone()
+        {
+            int runs = 0;
+            var done = new ManualResetEventSlim();
+            using (new TaskTimerJob(10, () => { if (++runs < 3) return false; done.Set(); return true; }))
+            {
+                Assert.True(done.Wait(5000));
+                Thread.Sleep(100);
+                Assert.Equal(3, runs);
+            }
+        }
+
         [Fact]
         public void StringUtils_ParsesNestedParameters()
         {
