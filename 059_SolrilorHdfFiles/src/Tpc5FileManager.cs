@@ -228,6 +228,14 @@ namespace Solrilor.HdfFiles
         }
 
         /// <summary>
+        /// Opens a file on disk for reading, see <see cref="OpenFileForRead(string, bool)"/>.
+        /// </summary>
+        public static Tpc5FileReadHandle OpenFileForRead(string filepath)
+        {
+            return OpenFileForRead(filepath, false);
+        }
+
+        /// <summary>
         /// Picks the format from the file extension and fills record.FileHandle. When
         /// openAsynchronous stays true, the open is queued and the record goes into _isOpeningFile.
         /// On any failure openAsynchronous is set to false, so the caller stores the record
@@ -901,7 +909,7 @@ namespace Solrilor.HdfFiles
                                 FileAccess.Read);
                         }
                     }
-                    else if (tpc5File.OutOfMemoryException != null)
+                    else if (tpc5File.OutOfMemoryException == null)
                     {
                         MemoryStream destStream = new MemoryStream();
                         tpc5File.Tpc5File.Flush();

@@ -1,3 +1,4 @@
+using BdFileAPI;
 using Solrilor.HdfFiles.FileStructure;
 using System;
 using System.ComponentModel;
