@@ -145,6 +145,25 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void SaverWritesItsSourcesIntoANewFile()
+        {
+            string path = Path.Combine(TestPaths.NewTempDirectory(), "saved.tpc5");
+            var logData = new Tpc5FileAccompanyingData();
+            logData.RecordingLog.Measurements.Add(new RecordingLog());
+            logData.RecordingLog.Measurements[0].RecordingLogEntries.Add(new RecordingLogEntry(Start, "saved"));
+            var job = new DataSourceJob(logData);
+            job.AddBlockSaveJob(new BlockSaveJob(0, 0, 99));
+            var sources = new HdfFileSaver.DataSourceCollection();
+            sources.AddDataSourceJob(job);
+            Assert.Equal(100, sources.TotalAmountOfSamples);
+            Assert.Equal(1, sources.NrOfBlocks);
+
+            new HdfFileSaver(path, sources, HdfFormatVersion.AutoDetect).Save(null);
+            using (Tpc5FileReadHandle handle = Tpc5FileManager.OpenFileForRead(path, false))
+                Assert.Equal("saved", Tpc5FileAccompanyingData.LoadFromTpc5File(handle.Tpc5File).RecordingLog.Measurements[0].RecordingLogEntries.Single().Text);
+        }
+
+        [Fact]
         public void SpectrumAndPageFilesOpenByTheirExtension()
         {
             string dir = TestPaths.NewTempDirectory();
@@ -266,6 +285,19 @@ namespace Solrilor.Tests
                 Assert.Equal(new[] { "A1", "B1", "C1" }, reader.Tpc5File.Measurements[0].Channels.Select(c => c.Name));
                 using (var info = new Tpc5FileInfo(path))
                     Assert.Equal(3, info.NrOfChannels);
+            }
+        }
+
+        [Fact]
+        public void AsynchronousOpenTellsTheHandleWhenTheFileIsLoaded()
+        {
+            string path = WriteTwoChannelFile(TestPaths.NewTempDirectory());
+            var loaded = new System.Threading.ManualResetEventSlim();
+            using (Tpc5FileReadHandle handle = Tpc5FileManager.OpenFileForRead(path, true, (s, e) => loaded.Set(), false))
+            {
+                Assert.True(loaded.Wait(20000));
+                Assert.Equal("", handle.ErrorString);
+                Assert.Equal(2, handle.Tpc5File.Measurements[0].Channels.Count);
             }
         }
 
