@@ -4,6 +4,8 @@
 set -e
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
+# Stand-ins for the Windows programs that 049/052 call (cmd, regasm).
+export PATH="$PWD/stubs/cmd:$PWD/stubs/regasm:$PATH"
 
 install_missing() {
     local need=()
