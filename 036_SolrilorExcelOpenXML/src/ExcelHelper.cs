@@ -173,12 +173,12 @@ namespace Solrilor.ExcelOpenXML
                 // and the sheet keeps its content.
                 if (template != null)
                 {
-                    // Sheet indexes are treated as one-based here, so index + 1 is the zero-based
-                    // position of the sheet after ws. The next sheet is remembered before the
-                    // delete so the copy can be put back in the same place.
-                    int index = ws.Index - 1; //move new worksheet to old position
+                    // EPPlus numbers sheets from one, so index + 1 is the position of the sheet
+                    // after ws. The next sheet is remembered before the delete so the copy can be
+                    // put back in the same place.
+                    int index = ws.Index; //move new worksheet to old position
                     ExcelWorksheet nextSheet = null;
-                    if(index + 1 < _package.Workbook.Worksheets.Count)
+                    if(index + 1 <= _package.Workbook.Worksheets.Count)
                     {
                         nextSheet = _package.Workbook.Worksheets[index + 1];
                     }

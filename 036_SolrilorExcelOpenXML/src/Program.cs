@@ -6,7 +6,8 @@ namespace Solrilor.ExcelOpenXML
     {
         static void Main(string[] args)
         {
-            var strInputFilePath = @"C:\Users\jdoe\Desktop\EmptyExcelSheet.xlsx";
+            // The workbook to fill is given as the first argument.
+            var strInputFilePath = args.Length > 0 ? args[0] : @"C:\Users\jdoe\Desktop\EmptyExcelSheet.xlsx";
             var ex = new ExcelHelper();
             var ms = new MemoryStream();
             ex.OpenExcelWorkbook(strInputFilePath);
