@@ -40,6 +40,8 @@ namespace Oli.Controls
     {
         private Point _mouseDownPoint;
         private bool _mouseDown;
+        private Point _dragOverPoint;
+        private List<int> _dragIndices = new List<int>();
 
         public event EventHandler<DroppedEventArgs> Dropped;
 
@@ -48,6 +50,12 @@ namespace Oli.Controls
             base.OnMouseDown(e);
             _mouseDown = e.Button == MouseButtons.Left && IndexFromPoint(e.Location) >= 0;
             _mouseDownPoint = e.Location;
+            // The items selected when the button went down are the ones dragged, even if moving
+            // the mouse extends the selection before the drag starts.
+            _dragIndices = new List<int>();
+            foreach (int i in SelectedIndices)
+                _dragIndices.Add(i);
+            _dragIndices.Sort();
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
@@ -59,28 +67,33 @@ namespace Oli.Controls
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
-            if (!_mouseDown || !AllowDrop || SelectedIndices.Count == 0)
+            if (!_mouseDown || !AllowDrop || _dragIndices.Count == 0)
                 return;
             Size drag = SystemInformation.DragSize;
             var dragRect = new Rectangle(_mouseDownPoint.X - drag.Width / 2, _mouseDownPoint.Y - drag.Height / 2, drag.Width, drag.Height);
             if (dragRect.Contains(e.Location))
                 return;
             _mouseDown = false;
+            ClearSelected();
+            foreach (int i in _dragIndices)
+                SetSelected(i, true);
             DoDragDrop(this, DragDropEffects.Move);
         }
 
         protected override void OnDragOver(DragEventArgs e)
         {
             base.OnDragOver(e);
-            e.Effect = e.Data.GetData(typeof(DragDropListBox)) == this ? DragDropEffects.Move : DragDropEffects.None;
+            e.Effect = e.Data.GetData(GetType()) == this ? DragDropEffects.Move : DragDropEffects.None;
+            _dragOverPoint = new Point(e.X, e.Y);
         }
 
         protected override void OnDragDrop(DragEventArgs e)
         {
             base.OnDragDrop(e);
-            if (e.Data.GetData(typeof(DragDropListBox)) != this)
+            if (e.Data.GetData(GetType()) != this)
                 return;
-            MoveSelectedItems(DropIndexAt(PointToClient(new Point(e.X, e.Y))));
+            // The place of the last drag-over: it is where the user saw the drop going.
+            MoveDraggedItems(DropIndexAt(PointToClient(_dragOverPoint)));
         }
 
         /// <summary>
@@ -96,13 +109,10 @@ namespace Oli.Controls
             return clientPoint.Y > bounds.Top + bounds.Height / 2 ? index + 1 : index;
         }
 
-        /// <summary>Moves the selected items to the gap dropIndex and raises Dropped.</summary>
-        private void MoveSelectedItems(int dropIndex)
+        /// <summary>Moves the dragged items to the gap dropIndex and raises Dropped.</summary>
+        private void MoveDraggedItems(int dropIndex)
         {
-            var indices = new List<int>();
-            foreach (int i in SelectedIndices)
-                indices.Add(i);
-            indices.Sort();
+            List<int> indices = _dragIndices;
 
             var items = new object[indices.Count];
             int insertIndex = dropIndex;

@@ -102,8 +102,13 @@ namespace Owf.Controls
                 }
             };
             panel.Controls.Add(more);
-            popup.Items.Add(new ToolStripControlHost(panel) { Margin = Padding.Empty, Padding = Padding.Empty, AutoSize = false, Size = panel.Size });
-            popup.Closed += (s, a) => BeginInvoke((MethodInvoker)popup.Dispose);
+            var host = new ToolStripControlHost(panel) { Margin = Padding.Empty, Padding = Padding.Empty, AutoSize = false, Size = panel.Size };
+            popup.Items.Add(host);
+            popup.Closed += (s, a) => BeginInvoke((MethodInvoker)delegate
+            {
+                host.Dispose();
+                popup.Dispose();
+            });
             popup.Show(this, new Point(0, Height));
         }
     }

@@ -120,7 +120,7 @@ namespace System.Windows.Forms
         {
             if (_updatingSuspended > 0)
                 _updatingSuspended--;
-            if (_updatingSuspended == 0 && _relayoutPending)
+            if (_updatingSuspended == 0 && _relayoutPending && IsHandleCreated)
                 Relayout();
         }
 
@@ -134,6 +134,13 @@ namespace System.Windows.Forms
                     height += ItemMargin.Vertical + RibbonPanelControl.RowHeight * 3 + ItemMargin.Vertical + 16 + 4;
                 return height;
             }
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            if (_relayoutPending)
+                Relayout();
         }
 
         protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
@@ -150,7 +157,9 @@ namespace System.Windows.Forms
         /// <summary>Builds the tab headers and the active tab's content anew.</summary>
         internal void Relayout()
         {
-            if (_updatingSuspended > 0 || Tabs == null)
+            // Before the handle exists (e.g. while the designer code fills the ribbon) the layout
+            // is built once, when the handle is created.
+            if (_updatingSuspended > 0 || Tabs == null || !IsHandleCreated)
             {
                 _relayoutPending = true;
                 return;

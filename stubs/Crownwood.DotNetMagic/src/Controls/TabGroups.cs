@@ -129,6 +129,15 @@ namespace Crownwood.DotNetMagic.Controls
             TabbedGroups.OnTreeChanged();
         }
 
+        /// <summary>Appends child with the given space, leaving the others as they are.</summary>
+        internal void Append(TabGroupBase child, decimal space)
+        {
+            child.Parent = this;
+            child.SetSpace(space);
+            Children.Add(child);
+            TabbedGroups.OnTreeChanged();
+        }
+
         /// <summary>Removes child; its space goes to the others in proportion.</summary>
         internal void Remove(TabGroupBase child)
         {

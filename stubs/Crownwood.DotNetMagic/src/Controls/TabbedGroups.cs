@@ -315,14 +315,13 @@ namespace Crownwood.DotNetMagic.Controls
                 if (child.Name == "Sequence")
                 {
                     var inner = new TabGroupSequence(this, ParseDirection(child));
-                    sequence.Insert(sequence.Children.Count, inner, null);
+                    sequence.Append(inner, space);
                     ReadChildren(child, inner, ref active);
-                    inner.SetSpace(space);
                 }
                 else if (child.Name == "Leaf")
                 {
                     TabGroupLeaf leaf = CreateLeaf();
-                    sequence.Insert(sequence.Children.Count, leaf, null);
+                    sequence.Append(leaf, space);
                     TabPage selected = null;
                     foreach (XmlElement pageElement in child.GetElementsByTagName("Page"))
                     {
@@ -335,7 +334,6 @@ namespace Crownwood.DotNetMagic.Controls
                     }
                     if (selected != null)
                         leaf.TabControl.SelectedTab = selected;
-                    leaf.SetSpace(space);
                     if (child.GetAttribute("Active") == bool.TrueString)
                         active = leaf;
                 }
@@ -387,8 +385,14 @@ namespace Crownwood.DotNetMagic.Controls
                 _detaching = false;
             }
             leaf.TabControl = null;
+            // The tab control may be handling the click that emptied it: it lets the mouse go
+            // and is disposed once that click is done.
+            tabControl.Capture = false;
             tabControl.Parent?.Controls.Remove(tabControl);
-            tabControl.Dispose();
+            if (IsHandleCreated)
+                BeginInvoke((MethodInvoker)tabControl.Dispose);
+            else
+                tabControl.Dispose();
             if (_activeLeaf == leaf)
                 _activeLeaf = null;
             if (_prominentLeaf == leaf)

@@ -300,25 +300,24 @@ namespace Crownwood.DotNetMagic.Docking
             public DockedPanel(DockingManager manager, Content content)
             {
                 Splitter = new Splitter { BackColor = SystemColors.Control };
+                var bar = new Panel { Dock = DockStyle.Top, Height = 20, BackColor = SystemColors.ActiveCaption };
                 Caption = new Label
                 {
                     Text = content.Title,
-                    Dock = DockStyle.Top,
-                    Height = 20,
+                    Dock = DockStyle.Fill,
                     TextAlign = ContentAlignment.MiddleLeft,
-                    BackColor = SystemColors.ActiveCaption,
                     ForeColor = SystemColors.ActiveCaptionText,
                 };
-                var hide = new Button { Text = "×", Dock = DockStyle.Right, Width = 20, FlatStyle = FlatStyle.Flat };
-                hide.FlatAppearance.BorderSize = 0;
+                var hide = new Label { Text = "x", Dock = DockStyle.Right, Width = 18, TextAlign = ContentAlignment.MiddleCenter, ForeColor = SystemColors.ActiveCaptionText, Cursor = Cursors.Hand };
                 hide.Click += (s, e) => manager.HideContent(content);
-                Caption.Controls.Add(hide);
+                bar.Controls.Add(Caption);
+                bar.Controls.Add(hide);
                 if (content.Control != null)
                 {
                     content.Control.Dock = DockStyle.Fill;
                     Controls.Add(content.Control);
                 }
-                Controls.Add(Caption);
+                Controls.Add(bar);
             }
 
             public Splitter Splitter { get; private set; }
