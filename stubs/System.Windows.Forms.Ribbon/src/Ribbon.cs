@@ -206,7 +206,7 @@ namespace System.Windows.Forms
                     BackColor = tab == _activeTab ? Color.White : ThemeBackColor,
                 };
                 button.FlatAppearance.BorderSize = tab == _activeTab ? 1 : 0;
-                button.Click += (s, e) => { _activeTab = header; Relayout(); };
+                button.Click += (s, e) => { _activeTab = header; BeginInvoke((MethodInvoker)Relayout); };
                 _tabStrip.Controls.Add(button);
             }
 

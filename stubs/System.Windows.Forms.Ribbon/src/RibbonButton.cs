@@ -52,7 +52,7 @@ namespace System.Windows.Forms
         /// <summary>The DPI the small image was drawn for.</summary>
         public float SmallImageDpi { get; set; } = 96f;
 
-        public override void PerformClick()
+        internal override void PerformClick()
         {
             if (!Enabled)
                 return;

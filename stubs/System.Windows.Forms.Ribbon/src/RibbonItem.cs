@@ -24,8 +24,6 @@ namespace System.Windows.Forms
 
         public event EventHandler Click;
 
-        public event EventHandler BindingContextChanged;
-
         [Localizable(true)]
         public virtual string Text
         {
@@ -79,15 +77,11 @@ namespace System.Windows.Forms
         public BindingContext BindingContext
         {
             get { return _bindingContext ?? (_bindingContext = new BindingContext()); }
-            set
-            {
-                _bindingContext = value;
-                BindingContextChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set { _bindingContext = value; }
         }
 
         /// <summary>Raises Click as a user's click on the item does.</summary>
-        public virtual void PerformClick()
+        internal virtual void PerformClick()
         {
             if (Enabled)
                 OnClick(EventArgs.Empty);

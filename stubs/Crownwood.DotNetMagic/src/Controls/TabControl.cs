@@ -35,9 +35,6 @@ namespace Crownwood.DotNetMagic.Controls
         /// <summary>Raised when a tab is double clicked.</summary>
         public event DoubleClickTabHandler DoubleClickTab;
 
-        /// <summary>Raised after another page was selected.</summary>
-        public event EventHandler SelectionChanged;
-
         public TabPageCollection TabPages { get; private set; }
 
         /// <summary>The leaf of tabbed groups this control shows, if any.</summary>
@@ -64,7 +61,6 @@ namespace Crownwood.DotNetMagic.Controls
                     EnsureVisible(value);
                 }
                 Invalidate();
-                SelectionChanged?.Invoke(this, EventArgs.Empty);
                 Leaf?.TabbedGroups?.OnSelectionChanged(Leaf);
             }
         }

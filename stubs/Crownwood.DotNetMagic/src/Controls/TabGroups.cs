@@ -18,7 +18,7 @@ namespace Crownwood.DotNetMagic.Controls
         }
 
         /// <summary>The groups control this node belongs to.</summary>
-        public TabbedGroups TabbedGroups { get; internal set; }
+        internal TabbedGroups TabbedGroups { get; set; }
 
         /// <summary>The sequence holding this node (null for the root).</summary>
         public TabGroupSequence Parent { get; internal set; }

@@ -352,7 +352,7 @@ namespace Crownwood.DotNetMagic.Controls
 
         internal TabGroupLeaf CreateLeaf()
         {
-            var tabControl = new TabControl { Font = Font, Visible = false };
+            var tabControl = new TabControl { Visible = false };
             var leaf = new TabGroupLeaf(this, tabControl);
             tabControl.DoubleClickTab += (sender, page) => PageDoubleClick?.Invoke(sender, page);
             TabControlCreated?.Invoke(this, tabControl);

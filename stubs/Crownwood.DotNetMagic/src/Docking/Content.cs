@@ -53,7 +53,7 @@ namespace Crownwood.DotNetMagic.Docking
 
         public event PropChangeHandler PropertyChanged;
 
-        public DockingManager DockingManager { get; private set; }
+        internal DockingManager DockingManager { get; private set; }
 
         public Control Control
         {
@@ -153,16 +153,6 @@ namespace Crownwood.DotNetMagic.Docking
         internal ContentCollection(DockingManager manager)
         {
             _manager = manager;
-        }
-
-        public int Count
-        {
-            get { return _items.Count; }
-        }
-
-        public Content this[int index]
-        {
-            get { return _items[index]; }
         }
 
         /// <summary>Creates a content for control with title (not shown until added with a state).</summary>

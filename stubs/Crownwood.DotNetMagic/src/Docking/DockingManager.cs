@@ -21,16 +21,14 @@ namespace Crownwood.DotNetMagic.Docking
         private readonly ContainerControl _container;
         private readonly Dictionary<Content, Control> _hosts = new Dictionary<Content, Control>();
 
+        /// <summary>Docks contents in container; the panels here are drawn plainly in any style.</summary>
         public DockingManager(ContainerControl container, VisualStyle style)
         {
             _container = container;
-            Style = style;
             Contents = new ContentCollection(this);
         }
 
         public ContentCollection Contents { get; private set; }
-
-        public VisualStyle Style { get; set; }
 
         /// <summary>Adds content at state and shows it.</summary>
         public void AddContentWithState(Content content, State state)
