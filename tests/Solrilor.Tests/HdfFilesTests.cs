@@ -1,15 +1,17 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using BdFileAPI;
 using Solrilor.HdfFiles;
 using Solrilor.HdfFiles.FileStructure;
 using Solrilor.HdfFiles.FileTypes;
+using Solrilor.HdfFiles.Viewer;
 using Xunit;
 
 namespace Solrilor.Tests
 {
-    public partial class HdfFilesTests
+    public class HdfFilesTests
     {
         static readonly DateTime Start = new DateTime(2024, 3, 1, 12, 30, 15, DateTimeKind.Local);
 
@@ -328,6 +330,24 @@ namespace Solrilor.Tests
                 Assert.Equal(new[] { 3.5 }, reader.Tpc5File.Measurements[0].Channels[0].Blocks[0].GetData(0, 1, DataType_File.Volt));
             Tpc5FileManager.RemoveMemoryFiles(null);
             Assert.False(Tpc5FileManager.IsMemoryFile(path));
+        }
+
+        [Fact]
+        public void ViewerShowsTheTreeOfATpc5File()
+        {
+            string path = WriteTwoChannelFile(TestPaths.NewTempDirectory());
+            using (var viewer = new HdfViewer())
+            {
+                viewer.SetFile(path);
+                viewer.Show();
+                Application.DoEvents();
+                Assert.Equal("HDF Viewer - " + path, viewer.Text);
+                var split = (SplitContainer)viewer.Controls[0];
+                var tree = (ListView)split.Panel1.Controls[0];
+                // file, its measurement and the measurement's channels are expanded
+                Assert.Equal(new[] { "two.tpc5", "M1", "A1", "B1" }, Enumerable.Range(0, tree.VirtualListSize).Select(i => tree.Items[i].Text));
+                Assert.IsType<Tpc5File>(((PropertyGrid)split.Panel2.Controls[0]).SelectedObject);
+            }
         }
 
         class Tolerance : System.Collections.Generic.IEqualityComparer<double>
