@@ -299,7 +299,7 @@ namespace Solrilor.ExcelImporter
 					}
 
 					{
-						double[] samples = block.GetData(st, (int)l, DataType_File.Float64);
+						double[] samples = block.GetData(st, (int)l, DataType_File.PhysicalUnit);
 						this.WriteExcelArray(sheet, exrYData.FromCell.ToString(), true, samples);
 						st += l;
 					}
@@ -340,7 +340,7 @@ namespace Solrilor.ExcelImporter
 			while (cnt_ > 0)
 			{
 				long l = Math.Min(32768, cnt_);
-				double[] samples = block.GetData(st_, (int)l, DataType_File.Float64);
+				double[] samples = block.GetData(st_, (int)l, DataType_File.PhysicalUnit);
 				this.WriteExcelArray(sheet, exrYData_.FromCell.ToString(), true, samples);
 				cnt_ -= l;
 				st_ += l;
@@ -417,7 +417,7 @@ namespace Solrilor.ExcelImporter
 					this.WriteExcelArray(sheet, exrTimes.FromCell.ToString(), true, times);
 				}
 
-				double[] samples = block.GetData(st, l, DataType_File.Float64);
+				double[] samples = block.GetData(st, l, DataType_File.PhysicalUnit);
 				this.WriteExcelArray(sheet, exrSamples.FromCell.ToString(), true, samples);
 				st += l;
 				cnt -= l;

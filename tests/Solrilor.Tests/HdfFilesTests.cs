@@ -19,7 +19,7 @@ namespace Solrilor.Tests
         /// Writes a raw channel (12-bit analog, 2 marker bits) and a float channel in volts, three
         /// blocks each, through the manager, the way the importers and savers write.
         /// </summary>
-        static string WriteTwoChannelFile(string dir)
+        internal static string WriteTwoChannelFile(string dir)
         {
             string path = Path.Combine(dir, "two.tpc5");
             using (Tpc5FileWriteHandle handle = Tpc5FileManager.OpenFileForWrite(path, false))
