@@ -38,6 +38,13 @@ namespace Solrilor.Utils
             this.Init(type, redFactor, triggerSample, startSample, analogMask, markerMask);
         }
 
+        /// <summary>
+        /// For double samples from sample 0 on: no bits are masked.
+        /// </summary>
+        public DataReductionEngine(DataReductionType type, int redFactor, long triggerSample) : this(type, redFactor, triggerSample, 0, -1, 0)
+        {
+        }
+
         private void Init(DataReductionType type, int redFactor, long triggerSample, long startSample, int analogMask, int digitalMask)
         {
             // Creating DataReductionInfo
@@ -60,7 +67,13 @@ namespace Solrilor.Utils
             this.newTrigSample = (triggerSample - trigTmp) / factor;
 
             this.ignore = (int)(trigTmp - startSample);
+            this.IgnoreSamples = this.ignore;
         }
+
+        /// <summary>
+        /// Samples skipped at the start so that the trigger sample starts a group.
+        /// </summary>
+        public int IgnoreSamples { get; private set; }
 
         public double EffectiveFactor
         {
