@@ -132,9 +132,9 @@ namespace Solrilor.SignalProcessing.SignalMath
 
                 // The hysteresis is split evenly above and below the level.
                 ScanPeriods(_signalA.Slice(index, count), -1L, _levelA, _hysteresisA / 2.0, _hysteresisA / 2.0, out i1Cycle1, out tPeriod1,
-                            out dutyCycle1, out averageLevel1, out averageLevel2, out _crossings1, null, LevelChangeDirection.HighToLow);
+                            out dutyCycle1, out averageLevel1, out averageLevel2, out _crossings1, null, Solrilor.SignalKernelFunctions.LevelChangeDirection.HighToLow);
                 ScanPeriods(_signalB.Slice(index, count), -1L, _levelB, _hysteresisB / 2.0, _hysteresisB / 2.0, out i1Cycle2, out tPeriod2,
-                            out dutyCycle2, out averageLevel1, out averageLevel2, out _crossings2, null, LevelChangeDirection.HighToLow);
+                            out dutyCycle2, out averageLevel1, out averageLevel2, out _crossings2, null, Solrilor.SignalKernelFunctions.LevelChangeDirection.HighToLow);
                 double tPeriod = Double.NaN;
                 int bufferPos = 0;
 

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Solrilor.SignalProcessing.VirtualArray;
-using Solrilor.SignalProcessing.Utils;
 using Solrilor.SignalProcessing.SignalMath;
-using Solrilor.SignalProcessing.Wav;
 
 namespace Solrilor.SignalProcessing.Solrilor
 {

@@ -10,7 +10,7 @@ using Solrilor.SignalProcessing.VirtualArray;
 
 namespace Solrilor.SignalProcessing.Waveform
 {
-    using SignalMath = Solrilor.SignalProcessing.SignalMath.Signal;
+    using SignalMath = global::Solrilor.SignalProcessing.SignalMath.Signal;
 
     /// <summary>
     /// Holds one run of samples together with the time axis that maps sample indices to times; most

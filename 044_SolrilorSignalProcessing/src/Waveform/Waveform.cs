@@ -12,7 +12,6 @@ using Solrilor.Utils.Collections;
 using Solrilor.SignalProcessing.SignalMath;
 using Solrilor.SignalProcessing.VirtualArray;
 using Solrilor.Utils;
-using Solrilor.SignalProcessing.SignalMath.Resample;
 
 namespace Solrilor.SignalProcessing.Waveform
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Solrilor.Utils.Collections;
 using Solrilor.SignalProcessing.SignalMath;
-using Solrilor.SignalProcessing.SignalMath.Resample;
 using Solrilor.Utils;
 using Solrilor.SignalProcessing.VirtualArray;
 
