@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Solrilor.FFT;
-using EvroTo.NumericalLibrary.Analysis;
 
 namespace EvroTo.NumericalLibrary.Signal
 {
