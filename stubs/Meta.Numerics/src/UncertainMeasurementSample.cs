@@ -12,9 +12,9 @@ namespace Meta.Numerics.Statistics
     /// <summary>Measurements y(x) with an uncertainty on each y.</summary>
     public class UncertainMeasurementSample<T>
     {
-        private readonly List<T> _x = new List<T>();
-        private readonly List<double> _y = new List<double>();
-        private readonly List<double> _dy = new List<double>();
+        internal readonly List<T> _x = new List<T>();
+        internal readonly List<double> _y = new List<double>();
+        internal readonly List<double> _dy = new List<double>();
 
         /// <summary>Adds the measurement y ± dy at x.</summary>
         public void Add(T x, double y, double dy)
