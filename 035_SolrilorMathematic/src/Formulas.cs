@@ -543,10 +543,10 @@ namespace Solrilor.Mathematic
             array0 = Formulas.ZeroPadding(array0, n);
             array1 = Formulas.ZeroPadding(array1, n);
 
-            // Passing NoWindow with applyWindow=true applies the window routine, so windowInfo is
+            // Passing Rectangle with applyWindow=true applies the window routine, so windowInfo is
             // set and FFT applies its amplitude scaling.
-            double[] result0 = FFT(array0.ToArray(), Solrilor.FFT.TFFTWeightingWindow.NoWindow, true);
-            double[] result1 = FFT(array1.ToArray(), Solrilor.FFT.TFFTWeightingWindow.NoWindow, true);
+            double[] result0 = FFT(array0.ToArray(), Solrilor.FFT.TFFTWeightingWindow.Rectangle, true);
+            double[] result1 = FFT(array1.ToArray(), Solrilor.FFT.TFFTWeightingWindow.Rectangle, true);
 
 
             // Multiplying by the conjugate of the second spectrum gives cross-correlation rather
@@ -1079,7 +1079,7 @@ namespace Solrilor.Mathematic
             {
                 try
                 {
-                    edge = SignalProcessing.SignalMath.Scalar.FindLevelCrossing(differentiatedArray, start, end, 0, SignalProcessing.SignalMath.ScanDirection.Forward, true, ComparatorType.FallingEdge);
+                    edge = SignalProcessing.SignalMath.Scalar.FindLevelCrossing(differentiatedArray, start, end, 0, SignalProcessing.SignalMath.ScanDirection.Forward, true, ComparatorType.Negative);
                     // The loop ends once the search returns NaN or throws, for example when too
                     // few samples remain.
                     if (!edge.Equals(double.NaN))
@@ -1127,7 +1127,7 @@ namespace Solrilor.Mathematic
             {
                 try
                 {
-                    edge = SignalProcessing.SignalMath.Scalar.FindLevelCrossing(differentiatedArray, start, end, 0, SignalProcessing.SignalMath.ScanDirection.Forward, true, ComparatorType.RisingEdge);
+                    edge = SignalProcessing.SignalMath.Scalar.FindLevelCrossing(differentiatedArray, start, end, 0, SignalProcessing.SignalMath.ScanDirection.Forward, true, ComparatorType.Positive);
                     if (!edge.Equals(double.NaN))
                     {
                         edges.Add(edge);

@@ -50,7 +50,7 @@ namespace Solrilor.Mathematic
             // serializes concurrent callers.
             lock (global::EvroTo.NumericalLibrary.Signal.Fft.Default)
             {
-                spectrum = global::Solrilor.FFT.FFT.CalcSpectrum(samples, TFFTWeightingWindow.RECTANGULAR, FFTAmplitudeScaling.PEAK);
+                spectrum = global::Solrilor.FFT.FFT.CalcSpectrum(samples, TFFTWeightingWindow.Rectangle, FFTAmplitudeScaling.Peak);
                 // The one-sided spectrum has N/2+1 bins, so the bin width is fs/((len-1)*2).
                 // Example: 513 bins at 1024 Hz give 1 Hz per bin.
                 deltaFreq = sampleRate / (double)((spectrum.Amplitude.Length - 1) * 2);

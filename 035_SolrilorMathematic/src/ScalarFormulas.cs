@@ -5,7 +5,6 @@ using Solrilor.SignalProcessing;
 using Solrilor.SignalProcessing.Solrilor;
 using Solrilor.SignalProcessing.SignalMath;
 using Solrilor.SignalProcessing.VirtualArray;
-using Solrilor.Mathematic.FFT;
 using Solrilor.Utils;
 
 namespace Solrilor.Mathematic

@@ -271,7 +271,7 @@ namespace Solrilor.Mathematic
                     double baseline = EvaluatedBaseline;
                     double hysteresis = EvaluatedHysteresis;
                     // Converts radians to degrees: a phase of pi gives 180.0.
-                    double? phaseRad = SignalKernelFunctionsSolrilor.GetPhaseSolrilor(Samples, PeriodInfo);
+                    double? phaseRad = SignalKernelFunctionsSolrilor.GetPhaseSolrilor(Samples, PeriodInfo).Result;
                     if (!double.IsNaN(phaseRad.Value))
                     {
                         _phaseValue = phaseRad.Value / (2 * Math.PI) * 360.0;

@@ -589,7 +589,7 @@ namespace Solrilor.SignalProcessing.SignalMath
             return new MinMaxAndSumInfo(min, max, ixMin, ixMax, sum, sumSquared, sumAbs);
         }
 
-        public static MinMaxAndSumInfo GetMinMaxAndSumInfo(VirtualArray<double> signal)
+        public static MinMaxAndSumInfo GetMinMaxAndSumInfo(this VirtualArray<double> signal)
         {
             if (signal.Length == 0)
             {
@@ -792,7 +792,7 @@ namespace Solrilor.SignalProcessing.SignalMath
         /// Counts full periods between crossings. The window is level - hysteresisNegative up to
         /// level + hysteresisPositive.
         /// </summary>
-        public static PeriodInfo ScanPeriods(VirtualArray<double> data, double level,
+        public static PeriodInfo ScanPeriods(this VirtualArray<double> data, double level,
             double hysteresisPositive, double hysteresisNegative)
         {
             hysteresisNegative = Math.Abs(hysteresisNegative);
@@ -852,7 +852,7 @@ namespace Solrilor.SignalProcessing.SignalMath
                 durationNegative);
         }
 
-        public static PeriodInfo ScanPeriods(VirtualArray<double> data, double level,
+        public static PeriodInfo ScanPeriods(this VirtualArray<double> data, double level,
             double hysteresis)
         {
             return ScanPeriods(data, level, hysteresis / 2, hysteresis / 2);

@@ -113,6 +113,17 @@ namespace Solrilor.SignalProcessing.Waveform
 		/// <param name="xAxis">X-axis declaration</param>
 		/// <param name="length">Number of samples</param>
 		/// <param name="amplitude">amplitude value</param>
+		public static Waveform Noise(XAxis xAxis, long length, Double amplitude)
+		{
+			return new Waveform(Signal.Noise(length, amplitude), xAxis);
+		}
+
+		/// <summary>
+		/// Generates a noise series
+		/// </summary>
+		/// <param name="xAxis">X-axis declaration</param>
+		/// <param name="length">Number of samples</param>
+		/// <param name="amplitude">amplitude value</param>
 		/// <param name="seed">noise initialization value</param>
 		public static Waveform Noise(XAxis xAxis, long length, Double amplitude, Int32 seed)
 		{
