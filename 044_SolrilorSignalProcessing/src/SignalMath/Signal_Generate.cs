@@ -135,9 +135,7 @@ namespace Solrilor.SignalProcessing.SignalMath
                 // calculate parameter
 
                 long period = (long)(1.0 / freq * samplerate); // number of sample values per period with selected sample rate
-                // This rescales the captured dutycycle every time a block is computed.
-                dutycycle = dutycycle / 100.0;
-                long highPart = (long)(dutycycle * period); // number of sample values with hight level (row 1)
+                long highPart = (long)(dutycycle / 100.0 * period); // number of sample values with hight level (row 1)
                 long lowPart = period - highPart; // number of sample values with low level (row 2)
                 int phasePart = (int)((period / 360.0) * phase); // number of sample values shifted
                 long period_index = index % period; // position in period
@@ -155,10 +153,10 @@ namespace Solrilor.SignalProcessing.SignalMath
                     idx_one = phasePart + period_index;
                     idx_two = 0;
                 }
-                else if (period_index > highPart)
+                else if (period_index >= highPart)
                 {
                     idx_one = highPart;
-                    idx_two = Math.Abs(period_index - lowPart);
+                    idx_two = period_index - highPart;
                 }
 
                 for (int i = 0; i < count; ++i)
