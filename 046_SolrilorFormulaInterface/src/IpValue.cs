@@ -3600,8 +3600,9 @@ namespace Solrilor.FormulaInterface
             {
                 get
                 {
-                    // Each element (channel at this position, block 0) is opened once per position and cached until MoveNext. This
-                    // needs the IpValue to have a context and a name.
+                    // Each element (the channel at this position, block 0) is opened once per
+                    // position and cached until MoveNext. This needs the IpValue to have a
+                    // context and a name.
                     if (_current == null)
                     {
                         _current = _ipValue._context.OpenReference(_ipValue.Name, _position, 0, -1);

@@ -1,0 +1,124 @@
+using System;
+using System.Linq;
+using Solrilor.SignalProcessing.SignalMath;
+using Solrilor.SignalProcessing.Solrilor;
+using Solrilor.SignalProcessing.Waveform;
+using Solrilor.Utils;
+using Xunit;
+using Samples = Solrilor.SignalProcessing.VirtualArray.VirtualArray<double>;
+
+namespace Solrilor.Tests
+{
+    public class SignalProcessingTests
+    {
+        const double Fs = 10000;
+        static readonly XAxis Axis = new XAxis(0, 1 / Fs);
+
+        static double SettledRms(Waveform w)
+        {
+            var tail = w.Samples.ToArray().Skip(2000).ToArray();
+            return Math.Sqrt(tail.Average(x => x * x));
+        }
+
+        [Theory]
+        [InlineData(FilterCharacteristic.Butter)]
+        [InlineData(FilterCharacteristic.Bessel)]
+        [InlineData(FilterCharacteristic.Cheby)]
+        public void IirFilters_PassTheirBandAndStopTheOther(FilterCharacteristic characteristic)
+        {
+            var slow = Waveform.Sine(Axis, 10000, 2, 50, 0);
+            var fast = Waveform.Sine(Axis, 10000, 2, 2000, 0);
+            double rms = Math.Sqrt(2);
+
+            Assert.InRange(SettledRms(slow.LowPass(characteristic, 0.1, 4, 500)), rms * 0.97, rms * 1.03);
+            Assert.InRange(SettledRms(fast.LowPass(characteristic, 0.1, 4, 500)), 0, rms * 0.05);
+            Assert.InRange(SettledRms(fast.HighPass(characteristic, 0.1, 4, 500)), rms * 0.97, rms * 1.03);
+            Assert.InRange(SettledRms(slow.HighPass(characteristic, 0.1, 4, 500)), 0, rms * 0.05);
+        }
+
+        [Fact]
+        public void Fir_WeightsTheSamplesAroundTheCenterPoint()
+        {
+            var step = new Samples(new double[] { 0, 0, 0, 4, 4, 4 });
+
+            var filtered = Signal.Fir(step, new[] { 0.25, 0.5, 0.25 }, 1);
+
+            // The output starts one sample in (the centre point) and is two samples shorter.
+            Assert.Equal(1, filtered.LowerBound);
+            Assert.Equal(new double[] { 0, 1, 3, 4 }, filtered.ToArray());
+        }
+
+        [Fact]
+        public void ResampleLinearInterpolate_GivesTheValuesBetweenTheOldSamples()
+        {
+            var ramp = Waveform.Generate(new XAxis(0, 0.001), 1000, t => 3 * t + 1);
+
+            var resampled = ramp.ResampleLinearInterpolate(0.0105, 0.0025, 100);
+
+            Assert.Equal(100, resampled.Length);
+            Assert.Equal(0.0025, resampled.XAxis.Dt, 12);
+            for (long i = 0; i < 100; i++)
+                Assert.Equal(3 * (0.0105 + i * 0.0025) + 1, resampled[i], 9);
+        }
+
+        [Fact]
+        public void Differentiate5Point_GivesTheSlopePerSecond()
+        {
+            var sine = Waveform.Sine(Axis, 2000, 2, 50, 0);
+
+            var derivative = sine.Differentiate5Point(true);
+
+            Assert.Equal(sine.Length, derivative.Length);
+            for (long i = 2; i < 1998; i += 97)
+                Assert.Equal(2 * 2 * Math.PI * 50 * Math.Cos(2 * Math.PI * 50 * i / Fs), derivative[i], 3);
+        }
+
+        [Fact]
+        public void FindLevelCrossing_InterpolatesTheCrossingOfTheChosenEdge()
+        {
+            var sine = Waveform.Sine(Axis, 1000, 2, 50, 0);
+            double rising = Math.Asin(0.5) / (2 * Math.PI * 50) * Fs;
+
+            Assert.Equal(rising, Scalar.FindLevelCrossing(sine.Samples, 10, 500, 1.0, ScanDirection.Forward, false, ComparatorType.Positive), 2);
+            Assert.Equal(100 - rising, Scalar.FindLevelCrossing(sine.Samples, 10, 500, 1.0, ScanDirection.Forward, false, ComparatorType.Negative), 2);
+            Assert.True(double.IsNaN(Scalar.FindLevelCrossing(sine.Samples, 10, 500, 3.0, ScanDirection.Forward, false, ComparatorType.Both)));
+        }
+
+        [Fact]
+        public void ScanPeriods_CountsWholePeriodsAndTheirLength()
+        {
+            // 50 Hz with a duty cycle of 25 %: 50 samples high, 150 low, across all computed blocks.
+            var rectangle = Waveform.Rectangle(Axis, 10000, 1, 50, 0, 25);
+            Assert.Equal(Enumerable.Range(0, 10000).Select(i => i % 200 < 50 ? 1.0 : -1.0), rectangle.Samples.ToArray());
+
+            var info = rectangle.Samples.ScanPeriods(0, 0.2);
+
+            Assert.Equal(200, info.Period, 6);
+            Assert.InRange(info.NumberOfPeriods, 48, 49);
+            Assert.Equal(0.25, info.DurationPositive / (info.DurationPositive + info.DurationNegative), 6);
+        }
+
+        [Fact]
+        public void BlockReduce_KeepsTheTriggerSampleOnAReducedSample()
+        {
+            var block = new Block(new Samples(Enumerable.Range(0, 10).Select(i => (double)i).ToArray()), new XAxis(0, 0.1, 5, "s"));
+
+            var reduced = block.Reduce(DataReductionType.Skip, 2);
+
+            // The group starts one sample in, so sample 5 (the trigger) is kept as reduced sample 2.
+            Assert.Equal(new double[] { 1, 3, 5, 7, 9 }, reduced.Samples.ToArray());
+            Assert.Equal(0.1, reduced.XAxis.T0, 12);
+            Assert.Equal(0.2, reduced.XAxis.Dt, 12);
+            Assert.Equal(2, reduced.XAxis.TrigSample);
+        }
+
+        [Fact]
+        public void FindLevelCrossing_RejectsADirectionOtherThanOneWithTheResourceText()
+        {
+            var data = new Samples(new double[] { 0, 1, 0, 1 });
+
+            var error = Assert.Throws<ArgumentOutOfRangeException>(() => SignalKernelFunctions.FindLevelCrossing(data, 0, 4, 0.5, 2));
+            Assert.StartsWith("The direction must be 1 or -1.", error.Message);
+        }
+    }
+}
