@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Solrilor.Utils.Collections;
 using Solrilor.SignalProcessing.SignalMath;
-using Solrilor.SignalProcessing.SignalMath.Resample;
 using Solrilor.Utils;
 using Solrilor.SignalProcessing.VirtualArray;
 
@@ -106,6 +105,17 @@ namespace Solrilor.SignalProcessing.Waveform
 			// The phase is advanced by 2*pi*freq*T0 so the sine is aligned to absolute time rather
 			// than to the first sample; e.g. T0 = 0.25, freq = 1 adds pi/2.
 			return new Waveform(Signal.Sine(length, amplitude, (freq * xAxis.Dt), phase + (xAxis.T0 * freq * 2 * Math.PI)), xAxis);
+		}
+
+		/// <summary>
+		/// Generates a noise series
+		/// </summary>
+		/// <param name="xAxis">X-axis declaration</param>
+		/// <param name="length">Number of samples</param>
+		/// <param name="amplitude">amplitude value</param>
+		public static Waveform Noise(XAxis xAxis, long length, Double amplitude)
+		{
+			return new Waveform(Signal.Noise(length, amplitude), xAxis);
 		}
 
 		/// <summary>
