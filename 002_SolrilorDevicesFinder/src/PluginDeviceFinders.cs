@@ -14,13 +14,8 @@ namespace Solrilor.Devices.Finder
 
         public static void InitList(string searchPattern = null)
         {
-            // CodeBase is a URI, so its scheme prefix is stripped to get a file path; the
-            // triple-slash form is tried first so a lone "file:" never leaves slashes behind.
-            var codebase = System.Reflection.Assembly.GetEntryAssembly().CodeBase;
-            if (codebase.StartsWith("file:///"))
-                codebase = codebase.Remove(0, 8);
-            if (codebase.StartsWith("file:"))
-                codebase = codebase.Remove(0, 5);
+            // CodeBase is a URI; its local path is the file path on every platform.
+            var codebase = new System.Uri(System.Reflection.Assembly.GetEntryAssembly().CodeBase).LocalPath;
 
             // Null or empty patterns mean every file; the exe/dll filter still applies.
             if (string.IsNullOrEmpty(searchPattern))

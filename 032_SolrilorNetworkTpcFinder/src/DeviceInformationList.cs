@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Solrilor.Setting;
+using static Solrilor.NetworkTpcFinder.Setting;
 
 namespace Solrilor.NetworkTpcFinder
 {

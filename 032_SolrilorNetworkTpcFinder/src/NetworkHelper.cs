@@ -125,7 +125,14 @@ namespace Solrilor.NetworkTpcFinder {
 			client.EnableBroadcast = true;
 			client.DontFragment = true;
 			// Not such a good work around, but seems to at least eliminate 10054 exceptions
-			client.Client.IOControl((IOControlCode)SIO_UDP_CONNRESET, new byte[4] {0, 0, 0, 0}, null);
+			try
+			{
+				client.Client.IOControl((IOControlCode)SIO_UDP_CONNRESET, new byte[4] {0, 0, 0, 0}, null);
+			}
+			catch (Exception)
+			{
+				// ignored: a Windows-only socket control, other systems have no 10054 to eliminate
+			}
 			return client;
 		}
 
@@ -341,6 +348,11 @@ namespace Solrilor.NetworkTpcFinder {
 				// Only create the browser if not already running
 				if (_zeroconfBrowser == null)
 				{
+					// The Avahi provider connects to the system bus on a pool thread, where a missing
+					// bus ends the process instead of reaching this catch; without the bus there is
+					// no Avahi to browse.
+					if (Environment.OSVersion.Platform == PlatformID.Unix && !System.IO.File.Exists(SystemBusSocket))
+						return;
 					_zeroconfBrowser = new ServiceBrowser();
 					_zeroconfBrowser.ServiceAdded += new ServiceBrowseEventHandler(browser_ServiceAdded);
 					_zeroconfBrowser.ServiceRemoved += new ServiceBrowseEventHandler(browser_ServiceRemoved);
@@ -416,12 +428,16 @@ namespace Solrilor.NetworkTpcFinder {
 		}
 
 		public const int SIO_UDP_CONNRESET = -1744830452;
+		const string SystemBusSocket = "/var/run/dbus/system_bus_socket";
 		/// <summary>
-		/// Always includes loopback and the limited broadcast address, plus the directed broadcast
-		/// of each IPv4 address on adapters that are up, have a physical address and are not
+		/// Unless TpcFinder.xml sets SearchAddress: loopback and the limited broadcast address, plus
+		/// the directed broadcast of each IPv4 address on adapters that are up, have a physical address and are not
 		/// described as virtual.
 		/// </summary>
 		static List<string> GetBroadcastAddressesIPv4() {
+			// Addresses set in TpcFinder.xml replace the list below, e.g. 127.0.0.1 only.
+			if (Setting.Settings.SearchAddress.Count > 0)
+				return new List<string>(Setting.Settings.SearchAddress);
 			NetworkInterface[] allNetworks = NetworkInterface.GetAllNetworkInterfaces();
 			List<string> broadcastAdresses = new List<string>();
 			broadcastAdresses.Add("127.0.0.1");

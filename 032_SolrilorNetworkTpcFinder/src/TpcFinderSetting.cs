@@ -12,6 +12,11 @@ namespace Solrilor.NetworkTpcFinder {
 			public List<IPNamePair> IpName = new List<IPNamePair>();			
 			public bool multiSelect = true;
 			public String ManualAddress = "127.0.0.1:10010";
+			/// <summary>
+			/// Addresses the device search asks; empty means loopback, the limited broadcast and
+			/// the broadcast address of each network adapter.
+			/// </summary>
+			public List<String> SearchAddress = new List<String>();
 		}
 		[Serializable]
 		public class IPNamePair {

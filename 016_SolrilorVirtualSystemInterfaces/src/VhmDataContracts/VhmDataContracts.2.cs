@@ -150,4 +150,20 @@ namespace Solrilor.VirtualSystem.Interfaces.VhmDataContracts
         tpc_etrgCompNegative,
         tpc_etrgCompBoth
     }            
+
+    /// <summary>
+    /// Easy-trigger mode, mirroring TPC_EasyTriggerMode for the mapping in VHMConnector.
+    /// </summary>
+    public enum VhmEasyTriggerMode
+    {
+        TEM_Off = 0
+    }
+
+    /// <summary>
+    /// Error code a deferred data request hands back; 0 means the data are valid.
+    /// </summary>
+    public enum VhmDataProcessingError
+    {
+        VHM_DATAP_ERR_OK = 0
+    }
 }

@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using System.Linq;
+using Solrilor.NetworkTpcFinder;
+using Solrilor.Utils.Network;
+using Solrilor.VirtualSystem.Interfaces;
+using Xunit;
+
+namespace Solrilor.Tests
+{
+    /// <summary>
+    /// 002 device finders, 016 virtual system helpers, 032 network recorder search.
+    /// </summary>
+    public class DevicesTests
+    {
+        static readonly int[] ServerPorts = { 10020, 10025 };
+
+        /// <summary>
+        /// Runs the search against a recorder answering on 127.0.0.1:10020 the way 009's
+        /// UdpBroadcastServer does, with the search pointed at loopback by TpcFinder.xml.
+        /// </summary>
+        static T WithRecorder<T>(string reply, Func<T> search)
+        {
+            string configHome = TestPaths.NewTempDirectory();
+            string oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            var server = new UdpBroadcastServer(10020) { GetMessageInjector = () => reply };
+            server.Open();
+            try
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
+                File.WriteAllText(Path.Combine(Solrilor.Utils.ApplicationInfo.ApplicationDataPath, FinderEnvironment.SettingFile),
+                    "<TpcFinderSetting><SearchAddress><string>127.0.0.1</string></SearchAddress></TpcFinderSetting>");
+                Setting.LoadSetting();
+                return search();
+            }
+            finally
+            {
+                server.Close();
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
+                Setting.Settings = new Setting.TpcFinderSetting();
+            }
+        }
+
+        [Fact]
+        public void NetworkFinder_FindsRecorderOnLoopback_ResolvesItAndRemembersTheChoice()
+        {
+            string savedXml = null;
+            var found = WithRecorder("TPC_MESSAGE;NAME=Rec1;DESC=Sim;PORT=10010;ID=1234567;TRANET=1;ISVHM=0", () =>
+            {
+                var devices = NetworkHelper.SearchAllDevices(NetworkHelper.ClientPort, ServerPorts);
+                var resolved = NetworkHelper.ResolveIPConnectivity(NetworkHelper.ClientPort, ServerPorts, "127.0.0.1:10010");
+                Assert.Equal("127.0.0.1:10010", resolved.DeviceAddress);
+
+                // The chosen devices go to TpcFinder.xml and are found again after a reload.
+                Setting.Settings.IpName = new DeviceInformationList(devices.ToList()).GetDeviceNames();
+                Setting.SaveSetting();
+                savedXml = File.ReadAllText(Path.Combine(Solrilor.Utils.ApplicationInfo.ApplicationDataPath, FinderEnvironment.SettingFile));
+                Setting.Settings = new Setting.TpcFinderSetting();
+                Setting.LoadSetting();
+                Assert.Equal(1, new DeviceInformationList(devices.ToList()).Find(Setting.Settings.IpName).Count);
+                return devices;
+            });
+
+            var device = Assert.Single(found);
+            Assert.Equal("127.0.0.1:10010", device.DeviceAddress);
+            Assert.Equal("Rec1", device.DeviceName);
+            Assert.Equal("00-00-00-12-D6-87", device.DeviceMac);
+            Assert.True(device.IsTraNET);
+            Assert.False(device.IsVhm);
+            Assert.Contains("<DeviceAddress>127.0.0.1:10010</DeviceAddress>", savedXml);
+        }
+
+        [Fact]
+        public void NetworkFinder_VhmReplyGivesServiceAddress_SecondPortGivesSecondDevice()
+        {
+            var found = WithRecorder("TPC_MESSAGE;NAME=Vhm;DESC=V;PORT=10030;PORT2=10031;ID=1;TRANET=0;ISVHM=1;SERVICEPORT=9000",
+                () => NetworkHelper.SearchAllDevices(NetworkHelper.ClientPort, ServerPorts));
+
+            Assert.Equal(new[] { "net.tcp://127.0.0.1:10030/VhmTpcAccess", "net.tcp://127.0.0.1:10031/VhmTpcAccess" },
+                found.Select(d => d.DeviceAddress));
+            Assert.All(found, d => Assert.True(d.IsVhm && d.IsDevice2In1 && d.VhmServicePort == 9000));
+        }
+
+        [Fact]
+        public void NetworkFinder_NoRecorderAnswering_GivesEmptyListAndNoResolve()
+        {
+            var result = WithRecorder(null, () =>
+            {
+                Assert.Null(NetworkHelper.ResolveIPConnectivity(NetworkHelper.ClientPort, ServerPorts, "127.0.0.1:10010"));
+                Assert.Null(NetworkHelper.ResolveIPConnectivity(NetworkHelper.ClientPort, ServerPorts, "no address"));
+                return NetworkHelper.SearchAllDevices(NetworkHelper.ClientPort, new[] { 10025 });
+            });
+            Assert.Empty(result);
+        }
+
+        [Fact]
+        public void VirtualSystem_BoardConfigMapsVirtualInputsToBoardLinks()
+        {
+            var config = new BoardConfig();
+            var second = new BoardLink { StartInput = 4, NrOfInputs = 4 };
+            var first = new BoardLink { StartInput = 0, NrOfInputs = 4 };
+            config.BoardLinks.Add(second);
+            config.BoardLinks.Add(first);
+
+            Assert.Same(first, config.BoardLinks[0]);
+            Assert.Same(first, config.GetBoardLink(3));
+            Assert.Same(second, config.GetBoardLink(4));
+            Assert.Same(second, config.GetBoardLink(7));
+            Assert.Null(config.GetBoardLink(8));
+            Assert.Same(second, config.GetNextBoardLink(1));
+            Assert.Null(config.GetNextBoardLink(4));
+            Assert.Equal(6, second.GetVirtualInputIndex(2));
+        }
+
+        [Fact]
+        public void VirtualSystem_Log4NetHelperWritesItsFile()
+        {
+            string path = Path.Combine(TestPaths.NewTempDirectory(), "vhm.log");
+            new Log4NetHelper(path, "%level %message%newline", false).Write("board linked");
+            Assert.Contains("INFO board linked", File.ReadAllText(path));
+        }
+    }
+}
