@@ -12,6 +12,7 @@ namespace Solrilor.Utils.Plugin
     public class Plugin<TPluginIfc> : MarshalByRefObject where TPluginIfc : class
     {
         private readonly List<TPluginIfc> _instanceList = new List<TPluginIfc>();
+        private readonly List<Type> _types = new List<Type>();
         /// <summary>
         /// Static fields exist once per AppDomain, so the callbacks below fill the copy that lives
         /// inside the target domain. Entries are keyed by that domain.
@@ -38,7 +39,7 @@ namespace Solrilor.Utils.Plugin
         /// If the assembly fails to load or has no compatible types, the object is left with no
         /// instances and HasInstances is false. Load errors propagate to the caller.
         /// </summary>
-        private Plugin(string filename, string zipFullname, AppDomain appDomain)
+        private Plugin(string filename, string zipFullname, AppDomain appDomain, bool createInstances = true)
         {
             _filename = filename;
             _loadedAssembly = LoadedAssemblyHandle.LoadAssembly(appDomain, filename, zipFullname);
@@ -48,7 +49,8 @@ namespace Solrilor.Utils.Plugin
 
             IList<Type> pluginIfcTypes = InspectorTools.SearchCompatibleTypes(_loadedAssembly.Assembly, typeof(TPluginIfc));
 
-            if (pluginIfcTypes.Count == 0)
+            _types.AddRange(pluginIfcTypes);
+            if (pluginIfcTypes.Count == 0 || !createInstances)
                 return;
 
             // Instance is set only when exactly one compatible type exists. With several types,
@@ -77,6 +79,14 @@ namespace Solrilor.Utils.Plugin
         {
             get { return _instanceList; }
         }
+        /// <summary>
+        /// The compatible types found, also when no instances were made.
+        /// </summary>
+        public List<Type> Types
+        {
+            get { return _types; }
+        }
+
         public TPluginIfc Instance
         {
             get { return _instance; }
@@ -114,6 +124,27 @@ namespace Solrilor.Utils.Plugin
             catch (Exception)
             {
                 PluginSettings.Instance.FailedFiles.Add(filename);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Like TryLoad(filename); without EnableCreateInstance only the compatible types are
+        /// listed, and a file with none of them gives null.
+        /// </summary>
+        public static Plugin<TPluginIfc> TryLoad(PluginConfiguration configuration)
+        {
+            if (PluginSettings.Instance.ContainsPath(configuration.Filepath) || PluginSettings.Instance.ContainsFailedFilepath(configuration.Filepath))
+                return null;
+
+            try
+            {
+                var plugin = new Plugin<TPluginIfc>(configuration.Filepath, null, AppDomain.CurrentDomain, configuration.EnableCreateInstance);
+                return plugin.Types.Count > 0 ? plugin : null;
+            }
+            catch (Exception)
+            {
+                PluginSettings.Instance.FailedFiles.Add(configuration.Filepath);
                 return null;
             }
         }
