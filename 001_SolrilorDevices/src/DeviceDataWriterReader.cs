@@ -67,8 +67,8 @@ namespace Solrilor.Devices
         {
             if (handle == null)
                 return null;
-            IChannel[] channels = handle.Tpc5File.Measurements[0].Channels;
-            for (int i = 0; i < channels.Length; i++)
+            var channels = handle.Tpc5File.Measurements[0].Channels;
+            for (int i = 0; i < channels.Count; i++)
             {
                 if (channels[i].Name.Equals(channelName))
                     return channels[i];

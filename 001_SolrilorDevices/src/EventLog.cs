@@ -1,4 +1,3 @@
-using Solrilor.Utils.Xml;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;

@@ -38,11 +38,7 @@ namespace Solrilor.Devices
         /// </summary>
         public static void InitList(string searchPattern = null)
         {
-            var path = Assembly.GetEntryAssembly().CodeBase;
-            if (path.StartsWith("file:///"))
-                path = path.Remove(0, 8);
-            if (path.StartsWith("file:"))
-                path = path.Remove(0, 5);
+            var path = new Uri(Assembly.GetEntryAssembly().CodeBase).LocalPath;
 
             // A null or empty pattern matches every file, but the exe/dll filter below still
             // applies.
