@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using Solrilor.Devices.Finder;
 using Solrilor.NetworkTpcFinder;
 using Solrilor.Utils.Network;
 using Solrilor.VirtualSystem.Interfaces;
@@ -14,6 +18,27 @@ namespace Solrilor.Tests
     public class DevicesTests
     {
         static readonly int[] ServerPorts = { 10020, 10025 };
+
+        [Fact]
+        public void Finder_HostLoadsFinderPluginsFromItsFolder_AndPrintsTheDeviceTree()
+        {
+            string output = TestPaths.RunProgram("DeviceHost.exe", "");
+
+            Assert.Contains(typeof(TwoRecorderFinder).FullName, output);
+            Assert.Contains("  Sim 7 at sim://7\n    board 0: inputs 0 1\n    board 1: inputs 0\n", output.Replace("\r", ""));
+            Assert.Contains("  Sim 8 at sim://8\n    board 0: inputs 0 1\n    board 1: inputs 0\n", output.Replace("\r", ""));
+        }
+
+        [Fact]
+        public void Finder_InfosCompareByTheirEntries()
+        {
+            Assert.Equal(new ConnectionInfo("Sim", "7"), new ConnectionInfo("Sim", "7"));
+            Assert.NotEqual(new ConnectionInfo("Sim", "7"), new ConnectionInfo("Sim", "8"));
+            Assert.NotEqual(new ConnectionInfo("Sim", "7"), new ConnectionInfo("Other", "7"));
+            // Boards and inputs lie outside the entries, so they do not count.
+            Assert.Equal(new DeviceInfo("sim://7", "7", TwoRecorderFinder.Boards()), new DeviceInfo("sim://7", "7", new List<BoardInfo>()));
+            Assert.Equal("7", new ConnectionInfo("Sim", "7").DeviceId);
+        }
 
         /// <summary>
         /// Runs the search against a recorder answering on 127.0.0.1:10020 the way 009's
@@ -119,5 +144,34 @@ namespace Solrilor.Tests
             new Log4NetHelper(path, "%level %message%newline", false).Write("board linked");
             Assert.Contains("INFO board linked", File.ReadAllText(path));
         }
+    }
+
+    /// <summary>
+    /// A device plug-in's finder, as a host ships it beside itself: two devices with two boards.
+    /// </summary>
+    public class TwoRecorderFinder : IDeviceFinder
+    {
+        private readonly List<ConnectionInfo> _connections = new List<ConnectionInfo>();
+
+        public ReadOnlyCollection<ConnectionInfo> Connections => new ReadOnlyCollection<ConnectionInfo>(_connections);
+
+        public static List<BoardInfo> Boards() => new List<BoardInfo>
+        {
+            new BoardInfo(0, new List<InputInfo> { new InputInfo(0), new InputInfo(1) }),
+            new BoardInfo(1, new List<InputInfo> { new InputInfo(0) }),
+        };
+
+        public Task<SearchResults> Search()
+        {
+            return Task.Run(() =>
+            {
+                _connections.Clear();
+                _connections.Add(new ConnectionInfo("Sim", "7"));
+                _connections.Add(new ConnectionInfo("Sim", "8"));
+                return new SearchResults(_connections);
+            });
+        }
+
+        public DeviceInfo GetDeviceInfo(ConnectionInfo info) => new DeviceInfo("sim://" + info.DeviceId, info.DeviceId, Boards());
     }
 }
