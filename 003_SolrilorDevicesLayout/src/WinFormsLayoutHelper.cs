@@ -286,9 +286,8 @@ namespace Solrilor.Devices.Layout
             var autoSizeModeMember = control.GetType().GetProperty("AutoSizeMode");
             if (autoSizeModeMember != null)
             {
-                // Passes the layout enum to a WinForms property; this works only because both
-                // types share numeric values.
-                autoSizeModeMember.SetValue(control, layControl.AutoSizeMode);
+                // Converted through int into the WinForms enum, as both types share numeric values.
+                autoSizeModeMember.SetValue(control, Enum.ToObject(autoSizeModeMember.PropertyType, (int)layControl.AutoSizeMode));
             }
 
             if (settings.ReadParameterId != null)
@@ -333,11 +332,13 @@ namespace Solrilor.Devices.Layout
                 var tableLayoutPanel = (TableLayoutPanel) layControl;
                 var exTableLayoutPanel = (ExTableLayoutPanel)control;
                 exTableLayoutPanel.ColumnCount = tableLayoutPanel.ColumnCount;
-                // Writing to the indexes assumes the target table already has at least as many
-                // styles as the description.
+                // A target table with fewer styles than the description, e.g. a new one from the
+                // factory, gets the missing styles added.
                 for (int columnIndex = 0; columnIndex < tableLayoutPanel.ColumnStyles.Count; columnIndex++)
                 {
                     var columnStyle = tableLayoutPanel.ColumnStyles[columnIndex];
+                    if (columnIndex == exTableLayoutPanel.ColumnStyles.Count)
+                        exTableLayoutPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
                     exTableLayoutPanel.ColumnStyles[columnIndex].SizeType = (System.Windows.Forms.SizeType)columnStyle.SizeType;
                     exTableLayoutPanel.ColumnStyles[columnIndex].Width = columnStyle.Width;
                 }
@@ -345,6 +346,8 @@ namespace Solrilor.Devices.Layout
                 for (int rowIndex = 0; rowIndex < tableLayoutPanel.RowStyles.Count; rowIndex++)
                 {
                     var rowStyle = tableLayoutPanel.RowStyles[rowIndex];
+                    if (rowIndex == exTableLayoutPanel.RowStyles.Count)
+                        exTableLayoutPanel.RowStyles.Add(new System.Windows.Forms.RowStyle());
                     exTableLayoutPanel.RowStyles[rowIndex].SizeType = (System.Windows.Forms.SizeType)rowStyle.SizeType;
                     exTableLayoutPanel.RowStyles[rowIndex].Height = rowStyle.Height;
                 }
