@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data.SQLite;
 using System.ComponentModel;
-using Solrilor.Utils.ComponentModel;
 using Solrilor.Utils.Collections;
 using System.IO;
 using System.Data;
@@ -796,6 +795,12 @@ namespace Solrilor.Sqlite
                 cmd.CommandText = "CREATE VIRTUAL TABLE " + searchTableName + " USING FTS5(" + sb.ToString() + ")";
                 int count = cmd.ExecuteNonQuery();
 
+                // Prepare the insert of the search table, Write looks it up by name
+                SQLiteCommand insertCMD = new SQLiteCommand("INSERT INTO " + searchTableName + " (" + sb.ToString() + ") values(@" + string.Join(", @", columns) + ")", _db);
+                foreach (var col in columns)
+                    insertCMD.Parameters.AddWithValue("@" + col, "-");
+                _insertDict.Add(searchTableName, insertCMD);
+
                 // Insert data from source table.               
                 var source = Read(tableName);
 
@@ -807,9 +812,7 @@ namespace Solrilor.Sqlite
             }
 
             // Each copied row must only have columns of the search table, since Write sets
-            // parameters by name. The search table also needs a prepared insert, which only
-            // ReadTableStructure or CreateTable make, so this fails on a table created here until
-            // the storage is reopened.
+            // parameters by name.
             foreach(var row in writeData)
                 Write(searchTableName, row.Data);
         }
@@ -817,7 +820,7 @@ namespace Solrilor.Sqlite
         public IStorageRowSpan Search(string searchTableName, string text)
         {
             // FTS5 accepts the table name on the left of MATCH to search all of its columns.
-            string sql = "SELECT * FROM '" + searchTableName + "' WHERE '" + searchTableName + "' MATCH @text";
+            string sql = "SELECT * FROM '" + searchTableName + "' WHERE \"" + searchTableName + "\" MATCH @text";
             return ReadWithParameters(searchTableName, sql, new SQLiteParameter("@text", text));
         }
 
