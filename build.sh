@@ -7,7 +7,7 @@ export MONO_IOMAP=all
 
 install_missing() {
     local need=()
-    for pkg in mono-complete xvfb xauth libgdiplus fonts-dejavu-core; do
+    for pkg in mono-complete xvfb xauth libgdiplus fonts-dejavu-core gcc libc6-dev; do
         dpkg -s "$pkg" >/dev/null 2>&1 || need+=("$pkg")
     done
     if [ ${#need[@]} -gt 0 ]; then
@@ -18,6 +18,9 @@ install_missing() {
 }
 
 build() {
+    mkdir -p bin
+    gcc -shared -fPIC -O2 -o bin/libTpcAccess.so stubs/TpcAccess/tpcaccess.c -lm -lpthread
+    gcc -O2 -o bin/tpcaccess-responder stubs/TpcAccess/responder.c
     dotnet build Solrilor.sln -nologo -v q -clp:ErrorsOnly
 }
 
