@@ -36,10 +36,10 @@ test)
     build
     runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
     set +e
-    on_display mono "$runner" bin/Solrilor.Tests.dll -noshadow -parallel none | tee /tmp/solrilor-xunit.log
+    on_display mono "$runner" bin/Solrilor.Tests.dll -noshadow -parallel none | tee bin/xunit.log
     status=${PIPESTATUS[0]}
     set -e
-    summary=$(grep -E 'Total: [0-9]+' /tmp/solrilor-xunit.log | tail -1)
+    summary=$(grep -E 'Total: [0-9]+' bin/xunit.log | tail -1)
     total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$summary")
     failed=$(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$summary")
     errors=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$summary")
