@@ -22,9 +22,6 @@ namespace Solrilor.FormulaEditor
     using Solrilor.SignalProcessing.Waveform;
     using Solrilor.Utils;
     using Solrilor.Utils.Interpreter;
-    using Solrilor.Utils.Interpreter.Exceptions;
-    using Solrilor.Utils.Interpreter.Expressions;
-    using Solrilor.Utils.Interpreter.Statements;
     using RuntimeBinder = Microsoft.CSharp.RuntimeBinder;
 
     /// <summary>

@@ -281,7 +281,7 @@ namespace Solrilor.FormulaEditor
 
             if (display == null)
             {
-                return new IpValue(Double.NaN);
+                return new IpValue(double.NaN);
             }
 
             var wfms = display.GetWaveforms();

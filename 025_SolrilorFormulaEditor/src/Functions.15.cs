@@ -726,33 +726,5 @@ namespace Solrilor.FormulaEditor
                     yield return crossTime;
             }
 		}
-
-        /// <summary>
-        /// Attached as the tag of FFT results. A NaN Fs means the source had no time axis.
-        /// </summary>
-        private class FFTCalcInfo
-        {
-            public FFTCalcInfo(double fs, TFFTWeightingWindow window)
-            {
-                m_fs = fs;
-                m_window = window;
-            }
-
-            private double m_fs = double.NaN;
-
-            public double Fs
-            {
-                get { return m_fs; }
-            }
-
-            private TFFTWeightingWindow m_window = TFFTWeightingWindow.Rectangle;
-
-            public TFFTWeightingWindow Window
-            {
-                get { return m_window; }
-            }
-
-
-        }
     }
 }

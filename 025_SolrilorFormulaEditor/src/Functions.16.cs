@@ -17,7 +17,6 @@ using Solrilor.TransPC.Devices;
 using Solrilor.Formula.AST;
 using Solrilor.SignalProcessing.Statistics;
 using Solrilor.TransPC.Devices.Api2.ExtendedFunctions;
-using Solrilor.Utils.Logger;
 using Formulas = Solrilor.Mathematic.Formulas;
 
 namespace Solrilor.FormulaEditor

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Numerics;
 using Solrilor.SignalProcessing.Waveform;
-using FFT;
 using Solrilor.Utils;
 using Solrilor.Utils.Compression;
 using Newtonsoft.Json; 
@@ -216,8 +215,8 @@ namespace Solrilor.FormulaEditor
         {
             Waveform wf = args[0].WaveformValue;
             int n = args[1].IntValue;
-            double fmin = Double.NaN;
-            double fmax = Double.NaN;
+            double fmin = double.NaN;
+            double fmax = double.NaN;
             if (args.Length > 2)
             {
                 fmin = args[1].DoubleValue;

@@ -130,7 +130,7 @@ namespace Solrilor.FormulaEditor
 				Input chInput = system.GetInputByName(ambObject);
 				// An unknown input name yields NaN, not an error, so the formula keeps running.
 				if (chInput == null)
-					return new IpValue(Double.NaN);
+					return new IpValue(double.NaN);
 				int dev = chInput.Device.DeviceIndex;
 				// Subtracting 65 turns the letter address into a zero-based board index, e.g. 'C'
 				// (67) gives board 2.

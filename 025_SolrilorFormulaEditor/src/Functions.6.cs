@@ -31,7 +31,7 @@ namespace Solrilor.FormulaEditor
             String Arg1 = args[0].StringValue;
             int DeviceIdx = args[1].IntValue;
             TransPCSystem sys = TpcSystemHolder.TheTpcSystem;
-            if (sys == null) return new IpValue(Double.NaN);
+            if (sys == null) return new IpValue(double.NaN);
             try
             {
                 if (args.Length == 2)
@@ -60,7 +60,7 @@ namespace Solrilor.FormulaEditor
                     if (Arg1.Equals("totalDiskSpace", StringComparison.OrdinalIgnoreCase)) return (double)dInfo.TotalDiskSpace;
                     // Reached when the key matches none of the device keys; the same key can mean
                     // something else at board or input level (for example "isSimulated").
-                    return new IpValue(Double.NaN);
+                    return new IpValue(double.NaN);
                 }
                 else if (args.Length == 3)
                 {
@@ -75,7 +75,7 @@ namespace Solrilor.FormulaEditor
                     if (Arg1.Equals("hasSlewRateTrigger", StringComparison.OrdinalIgnoreCase)) return bInfo.SupportsSlewRateTrigger;
                     if (Arg1.Equals("serialNr", StringComparison.OrdinalIgnoreCase)) return bInfo.SerialNr;
                     if (Arg1.Equals("boardClass", StringComparison.OrdinalIgnoreCase)) return bInfo.BoardClass;
-                    return new IpValue(Double.NaN);
+                    return new IpValue(double.NaN);
                 }
                 else if (args.Length == 4)
                 {
@@ -95,13 +95,13 @@ namespace Solrilor.FormulaEditor
                     if (Arg1.Equals("has50Ohm", StringComparison.OrdinalIgnoreCase)) return iInfo.Supports50Ohm;
                     if (Arg1.Equals("inputClass", StringComparison.OrdinalIgnoreCase)) return iInfo.InputClass;
                     if (Arg1.Equals("isSimulated", StringComparison.OrdinalIgnoreCase)) return iInfo.IsSimulatedInput;
-                    return new IpValue(Double.NaN);
+                    return new IpValue(double.NaN);
                 }
                 else throw new NotImplementedException("GetInfo does not have more parameters");
             }
             catch (Exception)
             {
-                return new IpValue(Double.NaN);
+                return new IpValue(double.NaN);
             }
         }
 
@@ -263,7 +263,7 @@ namespace Solrilor.FormulaEditor
             {
                 return new IpValue(CheckForData(sys) ? 1.0 : 0.0);
             }
-            ctx.SetStatus(String.Format(FormulaEditor.WaitForData, (args.Length == 0 || args[0].DoubleValue <0)? FormulaEditor.Infinite : arg1.ToString()));
+            ctx.SetStatus(string.Format(FormulaEditor.WaitForData, (args.Length == 0 || args[0].DoubleValue <0)? FormulaEditor.Infinite : arg1.ToString()));
             // For example, a timeout of 2.5 polls every 10 ms until 2500 ms have elapsed.
             while (sw.ElapsedMilliseconds < arg1 * 1000)
             {
@@ -479,7 +479,7 @@ namespace Solrilor.FormulaEditor
             bool success;
             String res = Formulas.CallBatch(fileName, args2, displayWindow , timeOut, date, out success);
             if (success == false) return new IpValue(res);
-            return new IpValue(Double.NaN);
+            return new IpValue(double.NaN);
         }
 
         /// <summary>
@@ -538,7 +538,7 @@ namespace Solrilor.FormulaEditor
             if (nrNOTOK > 0 && nrNOTOK > nrOK && nrNOTOK > nrWaiting) return new IpValue(2.0);
             if (nrOK > 0 && nrOK > nrNOTOK && nrOK > nrWaiting) return new IpValue(1.0);
             if (nrWaiting > 0) return new IpValue(0.0);
-            return new IpValue(Double.NaN);
+            return new IpValue(double.NaN);
         }
 
         /// <summary>
@@ -553,10 +553,10 @@ namespace Solrilor.FormulaEditor
             {
                 Board b = boards[0];
                 Enums.TriggerState tState = b.RecordingStatus.TriggerState;
-                if (b.RecordingStatus.RecordingState != Enums.RecordingState.WaitingOnTrigger) return new IpValue(Double.NaN);
+                if (b.RecordingStatus.RecordingState != Enums.RecordingState.WaitingOnTrigger) return new IpValue(double.NaN);
                 return new IpValue((double)tState);
             }
-            return new IpValue(Double.NaN);
+            return new IpValue(double.NaN);
         }
 
         /// <summary>

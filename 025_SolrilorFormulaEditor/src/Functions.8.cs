@@ -521,7 +521,7 @@ namespace Solrilor.FormulaEditor
 			}
 			else if(args[0].IsComplexArray) {
 				VirtualArray<Complex> ComplexArray = (VirtualArray<Complex>)args[0].Value;
-				VirtualArray<Complex> vArray = Signal.Pad<Complex>(ComplexArray, 0, NrOfZeros, Complex.Zero, Complex.Zero);
+				VirtualArray<Complex> vArray = Signal.Pad<Complex>(ComplexArray, 0, NrOfZeros, System.Numerics.Complex.Zero, System.Numerics.Complex.Zero);
 				vArray.Tag = ComplexArray.Tag;
 				return new IpValue(vArray);
 			}
@@ -608,7 +608,7 @@ namespace Solrilor.FormulaEditor
 				// The format text is wrapped as "{0:fmt}", so "F2" becomes "{0:F2}" and goes
 				// through the custom provider. A fmt that holds braces changes the composite
 				// format.
-				string ret = String.Format(provider, formater.ToString(), val.Value);
+				string ret = string.Format(provider, formater.ToString(), val.Value);
 
 				return new IpValue(ret);
 			}

@@ -304,7 +304,7 @@ namespace Solrilor.FormulaEditor
             td.Tag = fftInfo;
             Y.Add(td);
 
-            SpectrumData tData = new SpectrumData(X, Double.NaN, Double.NaN, Y, Double.NaN, Double.NaN);
+            SpectrumData tData = new SpectrumData(X, double.NaN, double.NaN, Y, double.NaN, double.NaN);
             var metaAmplitude = new MeasurementMetaData.AmplitudeMetaData(UniqueName);
             metaAmplitude.PhysicalUnit = waveform.YUnit;
             var minMax = SignalProcessing.SignalMath.Scalar.GetMinMaxAndSumInfo(waveform.Amplitude);

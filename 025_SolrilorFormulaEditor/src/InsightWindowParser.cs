@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using WRM.PropertyTree;
 using System.Diagnostics;
 
 namespace Solrilor.FormulaEditor

@@ -1,4 +1,3 @@
-using Antlr.Runtime;
 using Solrilor.Plots;
 using Solrilor.ScalarTables;
 using System;
@@ -8,7 +7,6 @@ using Solrilor.Utils.Collections;
 using Solrilor.Annotations;
 using Solrilor.Utils.Services;
 using Solrilor.FormulaInterface;
-using SignalProcessing.Dsp;
 using System.Threading;
 using System.Runtime.CompilerServices;
 using Solrilor.DataSources;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Solrilor.FormulaInterface;
-using Parser;
+using static Solrilor.FormulaEditor.Parser;
 
 namespace Solrilor.FormulaEditor
 {

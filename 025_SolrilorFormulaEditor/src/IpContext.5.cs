@@ -22,13 +22,11 @@ using Solrilor.SignalProcessing.VirtualArray;
 using Solrilor.SignalProcessing.Waveform;
 using Solrilor.TpcAccess;
 using Solrilor.TransPC.Devices.Api2;
-using HDF.PInvoke;
 using Solrilor.Utils;
 using Solrilor.FFT;
 using Solrilor.Mathematic.Numbers;
 using Solrilor.HdfFiles;
 using System.Linq;
-using WRM.PropertyEditor;
 using Solrilor.Interfaces.Data;
 
 namespace Solrilor.FormulaEditor

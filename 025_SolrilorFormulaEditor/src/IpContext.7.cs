@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 
 using Solrilor.Utils;
-using Solrilor.Utils.IO;
 using Solrilor.Graph;
 
 using Solrilor.DataSources;

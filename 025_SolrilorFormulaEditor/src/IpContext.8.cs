@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Forms;
 
 using Solrilor.Utils;
-using Solrilor.Utils.Cursor;
 using Solrilor.Interfaces;
 using Solrilor.Mathematic;
 using Solrilor.HdfFiles;

@@ -7,7 +7,7 @@ using Solrilor.SignalProcessing.Waveform;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.Utils;
 using Microsoft.CSharp.RuntimeBinder;
-using Parser;
+using static Solrilor.FormulaEditor.Parser;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -30,9 +30,8 @@ using Solrilor.Utils;
 using Solrilor.Utils.Collections;
 using Solrilor.Utils.Compression;
 using Solrilor.Utils.Services;
-using Solrilor.Utils.Streams;
 using NAudio.Wave;
-using Parser;
+using static Solrilor.FormulaEditor.Parser;
 using Solrilor.Windows.Helper;
 
 namespace Solrilor.FormulaEditor {

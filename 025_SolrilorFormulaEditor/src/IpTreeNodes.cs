@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Antlr.Runtime;
 using Solrilor.Utils.Collections;
 
 namespace Solrilor.FormulaEditor

@@ -5,7 +5,6 @@ using Solrilor.FormulaEditor.AvalonEdit.AddIn;
 using Solrilor.FormulaEditor.Parsers;
 using Solrilor.FormulaInterface;
 using Solrilor.Utils;
-using HDF5n;
 using ICSharpCode.AvalonEdit;
 using ICSharpCode.AvalonEdit.Document;
 using ICSharpCode.AvalonEdit.Editing;
@@ -20,7 +19,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows.Forms;
 using System.Collections;
-using Solrilor.FormulaEditor.Functions;
 using Solrilor.Mathematic;
 using System.IO;
 

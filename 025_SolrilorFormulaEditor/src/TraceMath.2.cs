@@ -16,9 +16,6 @@ namespace Solrilor.FormulaEditor
 {
     public partial class TraceMath : MarshalByRefObject, IDisposable
     {
-        private IExternDisplayElements _ExternDisplayElements;
-        private IExternScalarTableElements _ExternScalarElements;
-
         private ListWithEvents<TFuncRec> _formulaFunctionList;
         private ListWithEvents<TEventRec> _formulaEventList;
 

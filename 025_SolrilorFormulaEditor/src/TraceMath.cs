@@ -3,7 +3,6 @@ namespace Solrilor.FormulaEditor
     using System;
     using System.Windows.Forms;
     using Antlr4.StringTemplate;
-    using Solrilor.Utils.Exceptions;
     using Solrilor.Plots;
     using Solrilor.ScalarTables;
     using Solrilor.DataSources;

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 
 using System.Resources;
 using Solrilor.Utils;
-using Solrilor.Utils.AppSettings;
 using Solrilor.Mathematic;
 using Solrilor.DataSources;
 using Solrilor.Experiment;
