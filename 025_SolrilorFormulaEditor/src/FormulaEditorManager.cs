@@ -1464,7 +1464,7 @@ namespace Solrilor.FormulaEditor
                         {
                             ret[i] = val.Name ?? "";
                         }
-                        else if (val.DataType == TDataType.dtNumeric)
+                        else if (val.DataType == TDataType.dtNumber)
                         {
                             // Numbers are formatted with the current format and digit settings.
                             // The unit is appended separately, and only when ShowUnit is on.

@@ -68,9 +68,9 @@ namespace Solrilor.FormulaEditor
         /// </summary>
         public static IpValue Shift(IIpContext ctx, string AssingmentVar, IpValue[] args) {
             Waveform w = args[0].WaveformValue;
-            if (args[1].Type == TDataType.Double) {
+            if (args[1].Type == TDataType.dtNumber) {
                 return new IpValue(Solrilor.Mathematic.Formulas.Shift(w, args[1].DoubleValue));
-            } else if (args[1].Type == TDataType.Waveform) {
+            } else if (args[1].Type == TDataType.dtTrace) {
                 return new IpValue(Solrilor.Mathematic.Formulas.Shift(w, args[1].WaveformValue));
             } else if (args[1].IsString) {
                 string winName = args[1].StringValue;
@@ -466,26 +466,26 @@ namespace Solrilor.FormulaEditor
         /// </summary>
         public static IpValue Log(IIpContext ctx, string AssingmentVar, IpValue[] args) {
             if (args.Length == 1) {
-                if (args[0].Type == TDataType.Double) {
+                if (args[0].Type == TDataType.dtNumber) {
                     return new IpValue(Formulas.Log(args[0].DoubleValue));
-                } else if (args[0].Type == TDataType.Complex) {
+                } else if (args[0].Type == TDataType.dtComplexPair) {
                     return GetComplexValue(Formulas.Log(args[0].ComplexNumber));
-                } else if (args[0].Type == TDataType.Waveform) {
+                } else if (args[0].Type == TDataType.dtTrace) {
                     return new IpValue(Formulas.Log(args[0].WaveformValue));
-                } else if (args[0].Type == TDataType.Array && args[0].IsDoubleArray) {
+                } else if (args[0].Type == TDataType.dtArray && args[0].IsDoubleArray) {
                     return new IpValue(Formulas.Log(args[0].DoubleArray));
-                } else if (args[0].Type == TDataType.Array && args[0].IsMultidimensionalArray) {
+                } else if (args[0].Type == TDataType.dtArray && args[0].IsMultidimensionalArray) {
                     return new IpValue(Utils.ArrayHelper.Log10(args[0].Array));
                 }
             } else if (args.Length == 2) {
                 double basis = args[1].DoubleValue;
                 if (basis <= 0)
                     throw new EvalError(FormulaEditor.InvalidValue, 1);
-                if (args[0].Type == TDataType.Double) {
+                if (args[0].Type == TDataType.dtNumber) {
                     return new IpValue(Formulas.Log(args[0].DoubleValue, basis));
-                } else if (args[0].Type == TDataType.Complex) {
+                } else if (args[0].Type == TDataType.dtComplexPair) {
                     return GetComplexValue(Formulas.Log(args[0].ComplexNumber, basis));
-                } else if (args[0].Type == TDataType.Waveform) {
+                } else if (args[0].Type == TDataType.dtTrace) {
                     return new IpValue(Formulas.Log(args[0].WaveformValue, basis));
                 }
             }
@@ -494,61 +494,61 @@ namespace Solrilor.FormulaEditor
         }
 
         public static IpValue Ln(IIpContext ctx, string AssingmentVar, IpValue[] args) {
-            if (args[0].Type == TDataType.Double) {
+            if (args[0].Type == TDataType.dtNumber) {
                 return new IpValue(Formulas.Ln(args[0].DoubleValue));
-            } else if (args[0].Type == TDataType.Complex) {
+            } else if (args[0].Type == TDataType.dtComplexPair) {
                 return GetComplexValue(Formulas.Ln(args[0].ComplexNumber));
-            } else if (args[0].Type == TDataType.Waveform) {
+            } else if (args[0].Type == TDataType.dtTrace) {
                 return new IpValue(Formulas.Ln(args[0].WaveformValue));
-            } else if (args[0].Type == TDataType.Array && args[0].IsDoubleArray) {
+            } else if (args[0].Type == TDataType.dtArray && args[0].IsDoubleArray) {
                 // Plain double arrays are mapped element by element with the scalar function.
                 return new IpValue(Signal.ApplyFunction(args[0].DoubleArray, Formulas.Ln));
-            } else if (args[0].Type == TDataType.Array && args[0].IsMultidimensionalArray) {
+            } else if (args[0].Type == TDataType.dtArray && args[0].IsMultidimensionalArray) {
                 return new IpValue(Utils.ArrayHelper.Ln(args[0].Array));
             }
             throw new InvalidOperationException();
         }
 
         public static IpValue Exp(IIpContext ctx, string AssingmentVar, IpValue[] args) {
-            if (args[0].Type == TDataType.Double) {
+            if (args[0].Type == TDataType.dtNumber) {
                 return new IpValue(Formulas.Exp(args[0].DoubleValue));
-            } else if (args[0].Type == TDataType.Complex) {
+            } else if (args[0].Type == TDataType.dtComplexPair) {
                 return GetComplexValue(Formulas.Exp(args[0].ComplexNumber));
-            } else if (args[0].Type == TDataType.Waveform) {
+            } else if (args[0].Type == TDataType.dtTrace) {
                 return new IpValue(Formulas.Exp(args[0].WaveformValue));
-            } else if (args[0].Type == TDataType.Array && args[0].IsDoubleArray) {
+            } else if (args[0].Type == TDataType.dtArray && args[0].IsDoubleArray) {
                 return new IpValue(Signal.ApplyFunction(args[0].DoubleArray, Formulas.Exp));
-            } else if (args[0].Type == TDataType.Array && args[0].IsMultidimensionalArray) {
+            } else if (args[0].Type == TDataType.dtArray && args[0].IsMultidimensionalArray) {
                 return new IpValue(Utils.ArrayHelper.Exponential(args[0].Array));
             }
             throw new InvalidOperationException();
         }
 
         public static IpValue Sin(IIpContext ctx, string AssingmentVar, IpValue[] args) {
-            if (args[0].Type == TDataType.Double) {
+            if (args[0].Type == TDataType.dtNumber) {
                 return new IpValue(Formulas.Sin(args[0].DoubleValue));
-            } else if (args[0].Type == TDataType.Complex) {
+            } else if (args[0].Type == TDataType.dtComplexPair) {
                 return GetComplexValue(Formulas.Sin(args[0].ComplexNumber));
-            } else if (args[0].Type == TDataType.Waveform) {
+            } else if (args[0].Type == TDataType.dtTrace) {
                 return new IpValue(Formulas.Sin(args[0].WaveformValue));
-            } else if (args[0].Type == TDataType.Array && args[0].IsDoubleArray) {
+            } else if (args[0].Type == TDataType.dtArray && args[0].IsDoubleArray) {
                 return new IpValue(Signal.ApplyFunction(args[0].DoubleArray, Formulas.Sin));
-            } else if (args[0].Type == TDataType.Array && args[0].IsMultidimensionalArray) {
+            } else if (args[0].Type == TDataType.dtArray && args[0].IsMultidimensionalArray) {
                 return new IpValue(Utils.ArrayHelper.Sin(args[0].Array));
             }
             throw new InvalidOperationException();
         }
 
         public static IpValue Cos(IIpContext ctx, string AssingmentVar, IpValue[] args) {
-            if (args[0].Type == TDataType.Double) {
+            if (args[0].Type == TDataType.dtNumber) {
                 return new IpValue(Formulas.Cos(args[0].DoubleValue));
-            } else if (args[0].Type == TDataType.Complex) {
+            } else if (args[0].Type == TDataType.dtComplexPair) {
                 return GetComplexValue(Formulas.Cos(args[0].ComplexNumber));
-            } else if (args[0].Type == TDataType.Waveform) {
+            } else if (args[0].Type == TDataType.dtTrace) {
                 return new IpValue(Formulas.Cos(args[0].WaveformValue));
-            } else if (args[0].Type == TDataType.Array && args[0].IsDoubleArray) {
+            } else if (args[0].Type == TDataType.dtArray && args[0].IsDoubleArray) {
                 return new IpValue(Signal.ApplyFunction(args[0].DoubleArray, Formulas.Cos));
-            } else if (args[0].Type == TDataType.Array && args[0].IsMultidimensionalArray) {
+            } else if (args[0].Type == TDataType.dtArray && args[0].IsMultidimensionalArray) {
                 return new IpValue(Utils.ArrayHelper.Cos(args[0].Array));
             }
             throw new InvalidOperationException();

@@ -30,45 +30,45 @@ namespace Solrilor.FormulaEditor
         public static IpValue Tan(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
             // Each input kind is handled by its own overload. Any other kind throws.
-            if (args[0].Type == TDataType.Number)
+            if (args[0].Type == TDataType.dtNumber)
                 return new IpValue(Solrilor.Mathematic.Formulas.Tan(args[0].DoubleValue));
-            if (args[0].Type == TDataType.ComplexNumber)
+            if (args[0].Type == TDataType.dtComplexPair)
                 return GetComplexValue(Solrilor.Mathematic.Formulas.Tan(args[0].ComplexNumber));
-            if (args[0].Type == TDataType.Waveform)
+            if (args[0].Type == TDataType.dtTrace)
                 return new IpValue(Solrilor.Mathematic.Formulas.Tan(args[0].WaveformValue));
-            if (args[0].Type == TDataType.Array && args[0].IsDoubleArray)
+            if (args[0].Type == TDataType.dtArray && args[0].IsDoubleArray)
                 return new IpValue(Solrilor.SignalProcessing.SignalMath.Signal.ApplyFunction(args[0].DoubleArray, Solrilor.Mathematic.Formulas.Tan));
-            if (args[0].Type == TDataType.Array && args[0].IsMultidimensionalArray)
+            if (args[0].Type == TDataType.dtArray && args[0].IsMultidimensionalArray)
                 return new IpValue(Solrilor.Utils.ArrayHelper.Tan(args[0].Array));
             throw new InvalidOperationException();
         }
 
         public static IpValue Asin(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
-            if (args[0].Type == TDataType.Number)
+            if (args[0].Type == TDataType.dtNumber)
                 return new IpValue(Solrilor.Mathematic.Formulas.ASin(args[0].DoubleValue));
-            if (args[0].Type == TDataType.ComplexNumber)
+            if (args[0].Type == TDataType.dtComplexPair)
                 return GetComplexValue(Solrilor.Mathematic.Formulas.ASin(args[0].ComplexNumber));
-            if (args[0].Type == TDataType.Waveform)
+            if (args[0].Type == TDataType.dtTrace)
                 return new IpValue(Solrilor.Mathematic.Formulas.ASin(args[0].WaveformValue));
-            if (args[0].Type == TDataType.Array && args[0].IsDoubleArray)
+            if (args[0].Type == TDataType.dtArray && args[0].IsDoubleArray)
                 return new IpValue(Solrilor.SignalProcessing.SignalMath.Signal.ApplyFunction(args[0].DoubleArray, Solrilor.Mathematic.Formulas.ASin));
-            if (args[0].Type == TDataType.Array && args[0].IsMultidimensionalArray)
+            if (args[0].Type == TDataType.dtArray && args[0].IsMultidimensionalArray)
                 return new IpValue(Solrilor.Utils.ArrayHelper.ASin(args[0].Array));
             throw new InvalidOperationException();
         }
 
         public static IpValue Acos(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
-            if (args[0].Type == TDataType.Number)
+            if (args[0].Type == TDataType.dtNumber)
                 return new IpValue(Solrilor.Mathematic.Formulas.ACos(args[0].DoubleValue));
-            if (args[0].Type == TDataType.ComplexNumber)
+            if (args[0].Type == TDataType.dtComplexPair)
                 return GetComplexValue(Solrilor.Mathematic.Formulas.ACos(args[0].ComplexNumber));
-            if (args[0].Type == TDataType.Waveform)
+            if (args[0].Type == TDataType.dtTrace)
                 return new IpValue(Solrilor.Mathematic.Formulas.ACos(args[0].WaveformValue));
-            if (args[0].Type == TDataType.Array && args[0].IsDoubleArray)
+            if (args[0].Type == TDataType.dtArray && args[0].IsDoubleArray)
                 return new IpValue(Solrilor.SignalProcessing.SignalMath.Signal.ApplyFunction(args[0].DoubleArray, Solrilor.Mathematic.Formulas.ACos));
-            if (args[0].Type == TDataType.Array && args[0].IsMultidimensionalArray)
+            if (args[0].Type == TDataType.dtArray && args[0].IsMultidimensionalArray)
                 return new IpValue(Solrilor.Utils.ArrayHelper.ACos(args[0].Array));
             throw new InvalidOperationException();
         }
@@ -79,15 +79,15 @@ namespace Solrilor.FormulaEditor
             // the second must be the same kind.
             if (args.Length == 1)
             {
-                if (args[0].Type == TDataType.Number)
+                if (args[0].Type == TDataType.dtNumber)
                     return new IpValue(Solrilor.Mathematic.Formulas.ATan(args[0].DoubleValue));
-                if (args[0].Type == TDataType.ComplexNumber)
+                if (args[0].Type == TDataType.dtComplexPair)
                     return GetComplexValue(Solrilor.Mathematic.Formulas.ATan(args[0].ComplexNumber));
-                if (args[0].Type == TDataType.Waveform)
+                if (args[0].Type == TDataType.dtTrace)
                     return new IpValue(Solrilor.Mathematic.Formulas.ATan(args[0].WaveformValue));
-                if (args[0].Type == TDataType.Array && args[0].IsDoubleArray)
+                if (args[0].Type == TDataType.dtArray && args[0].IsDoubleArray)
                     return new IpValue(Solrilor.SignalProcessing.SignalMath.Signal.ApplyFunction(args[0].DoubleArray, Solrilor.Mathematic.Formulas.ATan));
-                if (args[0].Type == TDataType.Array && args[0].IsMultidimensionalArray)
+                if (args[0].Type == TDataType.dtArray && args[0].IsMultidimensionalArray)
                     return new IpValue(Solrilor.Utils.ArrayHelper.Exponential(args[0].Array));
 
 
@@ -95,10 +95,10 @@ namespace Solrilor.FormulaEditor
 
             else if (args.Length == 2)
             {
-                if (args[0].Type == TDataType.Number)
+                if (args[0].Type == TDataType.dtNumber)
                     return new IpValue(Solrilor.Mathematic.Formulas.ATan(args[0].DoubleValue, args[1].DoubleValue));
 
-                if (args[0].Type == TDataType.Waveform)
+                if (args[0].Type == TDataType.dtTrace)
                     return new IpValue(Solrilor.Mathematic.Formulas.ATan(args[0].WaveformValue, args[1].WaveformValue));
             }
             throw new InvalidOperationException();
@@ -308,7 +308,7 @@ namespace Solrilor.FormulaEditor
             {
                 // Only arrays whose content is numeric are averaged. Other arrays are rejected
                 // with a type error.
-                if (TDataType.Number == args[0].ArrayContentType())
+                if (TDataType.dtNumber == args[0].ArrayContentType())
                 {
 
                     if (args[0].IsDoubleArray)
@@ -452,7 +452,7 @@ namespace Solrilor.FormulaEditor
             }
             else if (args[0].IsArray)
             {
-                if (TDataType.Number == args[0].ArrayContentType())
+                if (TDataType.dtNumber == args[0].ArrayContentType())
                 {
 
                     if (args[0].IsDoubleArray)
@@ -524,7 +524,7 @@ namespace Solrilor.FormulaEditor
             }
             else if (args[0].IsArray)
             {
-                if (TDataType.Number == args[0].ArrayContentType())
+                if (TDataType.dtNumber == args[0].ArrayContentType())
                 {
 
                     if (args[0].IsDoubleArray)

@@ -91,7 +91,7 @@ namespace Solrilor.FormulaEditor
                 // seen yet, and again on any later pass where the previous count was still zero.
                 if (nrOfBlocksAvailable == 0)
                 {
-                    yield return new IpValue(TDataType.MetaData, new MetaData());
+                    yield return new IpValue(TDataType.dtVariant, new MetaData());
                 }
 
                 nrOfBlocksAvailable = newNrOfBlocks;
@@ -114,7 +114,7 @@ namespace Solrilor.FormulaEditor
                     if (i < nrOfBlocksAvailable)
                     {
                         var input = TpcSystemHolder.TheTpcSystem.GetInput(deviceNr, boardAddress, inputNr);
-                        var value = new IpValue(TDataType.Source, input.ToSource(DataType.Measurement, i));
+                        var value = new IpValue(TDataType.dtVariant, input.ToSource(DataType.Measurement, i));
                         yield return value;
                         i++;
                         continue;
@@ -657,7 +657,7 @@ namespace Solrilor.FormulaEditor
 
         public static IpValue Angle(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
-            if (args[0].Type == TDataType.ComplexNumber)
+            if (args[0].Type == TDataType.dtComplexPair)
             {
                 return new IpValue(Formulas.Angle(args[0].ComplexNumber));
             }

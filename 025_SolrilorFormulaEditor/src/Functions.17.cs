@@ -29,7 +29,7 @@ namespace Solrilor.FormulaEditor
 			else if (args.Length == 2)
 			{
 				var value = args[1];
-				if (value.Type == TDataType.Double)
+				if (value.Type == TDataType.dtNumber)
 				{					
 					// A number is read as yyyymmdd.hhmmss, the same layout GetDate produces. The
 					// integer part gives the calendar day and each pair of fraction digits gives

@@ -367,7 +367,7 @@ namespace Solrilor.FormulaEditor
 
             switch (val.Type)
             {
-                case TDataType.Waveform:
+                case TDataType.dtTrace:
                     props.Add("tBegin", val.WaveformValue.TMin);
                     props.Add("tEnd", val.WaveformValue.TMax);
                     props.Add("tDiff", Math.Abs(val.WaveformValue.TMax - val.WaveformValue.TMin));
@@ -395,7 +395,7 @@ namespace Solrilor.FormulaEditor
                     props.Add("filepath", File.Exists(file) ? file : "");
                     break;
 
-                case TDataType.FFT:
+                case TDataType.dtTraceSpec:
                     props.Add("df", val.WaveformFFTValue.FrequencyStep);
                     props.Add("amplitudes", val.WaveformFFTValue.Amplitude);
                     props.Add("phases", val.WaveformFFTValue.Phase);
@@ -407,8 +407,7 @@ namespace Solrilor.FormulaEditor
                     string filepath = ctx.GetFilePathForVariable(varName, true);
                     props.Add("filepath", File.Exists(filepath) ? filepath : "");
                     break;
-                case TDataType.Num2DArray:
-                case TDataType.NumArray:
+                case TDataType.dtArray:
                     // Array values report the dictionary built by GetTimeValues, merged into the
                     // same property set.
                     IpValue vals = GetTimeValues(ctx, "", new IpValue[] { val });

@@ -58,7 +58,7 @@ namespace Solrilor.FormulaEditor
 
             return Result.ToArray();
           }
-        case TDataType.dtMixedArray:
+        case TDataType.dtList:
           {
             var Result = new List<double>();
             for (int i = 0; i < value.ListValue.Count; i++)

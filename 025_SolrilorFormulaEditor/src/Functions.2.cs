@@ -26,32 +26,32 @@ namespace Solrilor.FormulaEditor
             // Dispatch is purely on the pair of argument types, tried in this order; the first
             // match wins and any pair not listed falls through to InvalidOperationException at the
             // end. Exactly two arguments are read, so args must hold at least two entries.
-            if(args[0].Type == TDataType.TYPE_STRING && args[1].Type == TDataType.TYPE_STRING)
+            if(args[0].Type == TDataType.dtString && args[1].Type == TDataType.dtString)
             {
-                return new IpValue(TDataType.TYPE_STRING, args[0].Value.ToString() + args[1].Value.ToString());
+                return new IpValue(TDataType.dtString, args[0].Value.ToString() + args[1].Value.ToString());
             }
-            else if(args[0].Type == TDataType.TYPE_STRING && args[1].Type == TDataType.TYPE_DOUBLE)
+            else if(args[0].Type == TDataType.dtString && args[1].Type == TDataType.dtNumber)
             {
                 // The double is appended through default string conversion, so its formatting
                 // follows the current culture and default number format.
-                return new IpValue(TDataType.TYPE_STRING, args[0].Value.ToString() + args[1].DoubleValue);
+                return new IpValue(TDataType.dtString, args[0].Value.ToString() + args[1].DoubleValue);
             }
-            else if(args[0].Type == TDataType.TYPE_DOUBLE && args[1].Type == TDataType.TYPE_STRING)
+            else if(args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtString)
             {
-                return new IpValue(TDataType.TYPE_STRING, args[0].DoubleValue + args[1].Value.ToString());
+                return new IpValue(TDataType.dtString, args[0].DoubleValue + args[1].Value.ToString());
             }
-            else if (args[0].Type == TDataType.TYPE_CHAR && args[1].Type == TDataType.TYPE_DOUBLE)
+            else if (args[0].Type == TDataType.dtChar && args[1].Type == TDataType.dtNumber)
             {
                 // A char combined with a number is character arithmetic, not text joining: the
                 // number is added to the character code and the result is a single char. For
                 // example 'A' with 2 gives 'C'.
                 return new IpValue((char)(args[0].CharValue + args[1].IntValue));
             }
-            else if (args[0].Type == TDataType.TYPE_DOUBLE && args[1].Type == TDataType.TYPE_CHAR)
+            else if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtChar)
             {
                 return new IpValue((char)(args[0].IntValue + args[1].CharValue));
             }
-            else if (args[0].Type == TDataType.TYPE_MULTIDIMENSIONAL_VALUE && args[1].Type == TDataType.TYPE_STRING)
+            else if (args[0].Type == TDataType.dtArray && args[1].Type == TDataType.dtString)
             {
                 if (args[0].IsDoubleArray)
                 {
@@ -76,7 +76,7 @@ namespace Solrilor.FormulaEditor
                     throw new InvalidOperationException();
                 }
             }
-            else if (args[0].Type == TDataType.TYPE_STRING && args[1].Type == TDataType.TYPE_MULTIDIMENSIONAL_VALUE)
+            else if (args[0].Type == TDataType.dtString && args[1].Type == TDataType.dtArray)
             {
                 if (args[1].IsDoubleArray)
                 {
@@ -97,27 +97,27 @@ namespace Solrilor.FormulaEditor
                     throw new InvalidOperationException();
                 }
             }
-            else if (args[0].Type == TDataType.TYPE_STRING && args[1].Type == TDataType.TYPE_LIST)
+            else if (args[0].Type == TDataType.dtString && args[1].Type == TDataType.dtList)
             {
                 // Every list element is turned into text with ToString, so the result is always a
                 // list of strings whatever the list held before.
                 return new IpValue(ConcatenateArrayAndValue(args[1].ListValue, args[0].StringValue, false));
             }
-            else if (args[0].Type == TDataType.TYPE_LIST && args[1].Type == TDataType.TYPE_STRING)
+            else if (args[0].Type == TDataType.dtList && args[1].Type == TDataType.dtString)
             {
                 return new IpValue(ConcatenateArrayAndValue(args[0].ListValue, args[1].StringValue, true));
             }
-            else if(args[0].Type == TDataType.TYPE_CHAR && args[1].Type == TDataType.TYPE_CHAR)
+            else if(args[0].Type == TDataType.dtChar && args[1].Type == TDataType.dtChar)
             {
                 // Two chars are joined into a string; this differs from char plus number, which
                 // yields a char.
                 return new IpValue(args[0].CharValue.ToString() + args[1].CharValue.ToString());
             }
-            else if (args[0].Type == TDataType.TYPE_CHAR && args[1].Type == TDataType.TYPE_STRING)
+            else if (args[0].Type == TDataType.dtChar && args[1].Type == TDataType.dtString)
             {
                 return new IpValue(args[0].CharValue.ToString() + args[1].StringValue);
             }
-            else if (args[0].Type == TDataType.TYPE_STRING && args[1].Type == TDataType.TYPE_CHAR)
+            else if (args[0].Type == TDataType.dtString && args[1].Type == TDataType.dtChar)
             {
                 return new IpValue(args[0].StringValue + args[1].CharValue.ToString());
             }
@@ -174,22 +174,22 @@ namespace Solrilor.FormulaEditor
         public static IpValue Sub(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
             // Double
-            if (args[0].Type == TDataType.TYPE_DOUBLE && args[1].Type == TDataType.TYPE_DOUBLE)
+            if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtNumber)
             {
                 // The empty second constructor argument is passed for every scalar and waveform
                 // result in these arithmetic operations.
                 return new IpValue(args[0].DoubleValue - args[1].DoubleValue, "");
             }
             // Waveform
-            else if (args[0].Type == TDataType.TYPE_WAVEFORM && args[1].Type == TDataType.TYPE_DOUBLE)
+            else if (args[0].Type == TDataType.dtTrace && args[1].Type == TDataType.dtNumber)
             {
                 return new IpValue(args[0].WaveformValue - args[1].DoubleValue, "");
             }
-            else if (args[0].Type == TDataType.TYPE_DOUBLE && args[1].Type == TDataType.TYPE_WAVEFORM)
+            else if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtTrace)
             {
                 return new IpValue(args[0].DoubleValue - args[1].WaveformValue, "");
             }
-            else if (args[0].Type == TDataType.TYPE_WAVEFORM && args[1].Type == TDataType.TYPE_WAVEFORM)
+            else if (args[0].Type == TDataType.dtTrace && args[1].Type == TDataType.dtTrace)
             {
                 var value1 = args[0].WaveformValue;
                 var value2 = args[1].WaveformValue;
@@ -217,15 +217,15 @@ namespace Solrilor.FormulaEditor
         {
             // Spectra are read through WaveformFFTValue, and their results are wrapped without the
             // extra string argument used for plain waveforms.
-            if (args[0].Type == TDataType.TYPE_SPECTRUM && args[1].Type == TDataType.TYPE_DOUBLE)
+            if (args[0].Type == TDataType.dtTraceSpec && args[1].Type == TDataType.dtNumber)
             {
                 return new IpValue(args[0].WaveformFFTValue - args[1].DoubleValue);
             }
-            else if (args[0].Type == TDataType.TYPE_DOUBLE && args[1].Type == TDataType.TYPE_SPECTRUM)
+            else if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtTraceSpec)
             {
                 return new IpValue(args[0].DoubleValue - args[1].WaveformFFTValue);
             }
-            else if (args[0].Type == TDataType.TYPE_SPECTRUM && args[1].Type == TDataType.TYPE_SPECTRUM)
+            else if (args[0].Type == TDataType.dtTraceSpec && args[1].Type == TDataType.dtTraceSpec)
             {
                 var wfInfo1 = args[0].WaveformFFTValue;
                 var wfInfo2 = args[1].WaveformFFTValue;
@@ -280,15 +280,15 @@ namespace Solrilor.FormulaEditor
         {
             IpValue v = args[0];
 
-            if(v.Type == TDataType.TYPE_DOUBLE) // Double
+            if(v.Type == TDataType.dtNumber) // Double
             {
                 return new IpValue(-v.DoubleValue);
             }
-            else if (v.Type == TDataType.TYPE_WAVEFORM) // Waveform
+            else if (v.Type == TDataType.dtTrace) // Waveform
             {
                 return new IpValue(-v.WaveformValue);
             }
-            else if (v.Type == TDataType.TYPE_MULTIDIMENSIONAL_VALUE && v.IsDoubleArray) //array
+            else if (v.Type == TDataType.dtArray && v.IsDoubleArray) //array
             {
                 return new IpValue(Signal.Negate(v.DoubleArray));
             }
@@ -306,20 +306,20 @@ namespace Solrilor.FormulaEditor
         public static IpValue Mul(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
             // Double
-            if (args[0].Type == TDataType.TYPE_DOUBLE && args[1].Type == TDataType.TYPE_DOUBLE)
+            if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtNumber)
             {
                 return new IpValue(args[0].DoubleValue * args[1].DoubleValue, "");
             }
             // Waveform
-            else if (args[0].Type == TDataType.TYPE_WAVEFORM && args[1].Type == TDataType.TYPE_DOUBLE)
+            else if (args[0].Type == TDataType.dtTrace && args[1].Type == TDataType.dtNumber)
             {
                 return new IpValue(args[0].WaveformValue * args[1].DoubleValue, "");
             }
-            else if (args[0].Type == TDataType.TYPE_DOUBLE && args[1].Type == TDataType.TYPE_WAVEFORM)
+            else if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtTrace)
             {
                 return new IpValue(args[0].DoubleValue * args[1].WaveformValue, "");
             }
-            else if (args[0].Type == TDataType.TYPE_WAVEFORM && args[1].Type == TDataType.TYPE_WAVEFORM)
+            else if (args[0].Type == TDataType.dtTrace && args[1].Type == TDataType.dtTrace)
             {
                 var value1 = args[0].WaveformValue;
                 var value2 = args[1].WaveformValue;
@@ -338,15 +338,15 @@ namespace Solrilor.FormulaEditor
         /// <returns>multiplication result</returns>
         public static IpValue MultiplySpectrumCurves(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
-            if (args[0].Type == TDataType.TYPE_SPECTRUM && args[1].Type == TDataType.TYPE_DOUBLE)
+            if (args[0].Type == TDataType.dtTraceSpec && args[1].Type == TDataType.dtNumber)
             {
                 return new IpValue(args[0].WaveformFFTValue * args[1].DoubleValue);
             }
-            else if (args[0].Type == TDataType.TYPE_DOUBLE && args[1].Type == TDataType.TYPE_SPECTRUM)
+            else if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtTraceSpec)
             {
                 return new IpValue(args[0].DoubleValue * args[1].WaveformFFTValue);
             }
-            else if (args[0].Type == TDataType.TYPE_SPECTRUM && args[1].Type == TDataType.TYPE_SPECTRUM)
+            else if (args[0].Type == TDataType.dtTraceSpec && args[1].Type == TDataType.dtTraceSpec)
             {
                 var wfInfo1 = args[0].WaveformFFTValue;
                 var wfInfo2 = args[1].WaveformFFTValue;
@@ -366,22 +366,22 @@ namespace Solrilor.FormulaEditor
         public static IpValue Div(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
             // Double
-            if (args[0].Type == TDataType.TYPE_DOUBLE && args[1].Type == TDataType.TYPE_DOUBLE)
+            if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtNumber)
             {
                 // For doubles, division by zero follows IEEE rules and gives infinity or NaN, not
                 // an exception.
                 return new IpValue(args[0].DoubleValue / args[1].DoubleValue, "");
             }
             // Waveform
-            else if (args[0].Type == TDataType.TYPE_WAVEFORM && args[1].Type == TDataType.TYPE_DOUBLE)
+            else if (args[0].Type == TDataType.dtTrace && args[1].Type == TDataType.dtNumber)
             {
                 return new IpValue(args[0].WaveformValue / args[1].DoubleValue, "");
             }
-            else if (args[0].Type == TDataType.TYPE_DOUBLE && args[1].Type == TDataType.TYPE_WAVEFORM)
+            else if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtTrace)
             {
                 return new IpValue(args[0].DoubleValue / args[1].WaveformValue, "");
             }
-            else if (args[0].Type == TDataType.TYPE_WAVEFORM && args[1].Type == TDataType.TYPE_WAVEFORM)
+            else if (args[0].Type == TDataType.dtTrace && args[1].Type == TDataType.dtTrace)
             {
                 var value1 = args[0].WaveformValue;
                 var value2 = args[1].WaveformValue;
@@ -400,15 +400,15 @@ namespace Solrilor.FormulaEditor
         /// <returns>division result</returns>
         public static IpValue DivideSpectrumCurves(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
-            if (args[0].Type == TDataType.TYPE_SPECTRUM && args[1].Type == TDataType.TYPE_DOUBLE)
+            if (args[0].Type == TDataType.dtTraceSpec && args[1].Type == TDataType.dtNumber)
             {
                 return new IpValue(args[0].WaveformFFTValue / args[1].DoubleValue);
             }
-            else if (args[0].Type == TDataType.TYPE_DOUBLE && args[1].Type == TDataType.TYPE_SPECTRUM)
+            else if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtTraceSpec)
             {
                 return new IpValue(args[0].DoubleValue / args[1].WaveformFFTValue);
             }
-            else if (args[0].Type == TDataType.TYPE_SPECTRUM && args[1].Type == TDataType.TYPE_SPECTRUM)
+            else if (args[0].Type == TDataType.dtTraceSpec && args[1].Type == TDataType.dtTraceSpec)
             {
                 var wfInfo1 = args[0].WaveformFFTValue;
                 var wfInfo2 = args[1].WaveformFFTValue;
@@ -430,22 +430,22 @@ namespace Solrilor.FormulaEditor
         public static IpValue Modulo(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
             // Double
-            if (args[0].Type == TDataType.TYPE_DOUBLE && args[1].Type == TDataType.TYPE_DOUBLE)
+            if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtNumber)
             {
                 // The remainder takes the sign of the dividend: -7 % 3 gives -1, not 2. A zero
                 // divisor gives NaN.
                 return new IpValue(args[0].DoubleValue % args[1].DoubleValue, "");
             }
             // Waveform
-            else if (args[0].Type == TDataType.TYPE_WAVEFORM && args[1].Type == TDataType.TYPE_DOUBLE)
+            else if (args[0].Type == TDataType.dtTrace && args[1].Type == TDataType.dtNumber)
             {
                 return new IpValue(args[0].WaveformValue % args[1].DoubleValue, "");
             }
-            else if (args[0].Type == TDataType.TYPE_DOUBLE && args[1].Type == TDataType.TYPE_WAVEFORM)
+            else if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtTrace)
             {
                 return new IpValue(args[0].DoubleValue % args[1].WaveformValue, "");
             }
-            else if (args[0].Type == TDataType.TYPE_WAVEFORM && args[1].Type == TDataType.TYPE_WAVEFORM)
+            else if (args[0].Type == TDataType.dtTrace && args[1].Type == TDataType.dtTrace)
             {
                 var value1 = args[0].WaveformValue;
                 var value2 = args[1].WaveformValue;
@@ -487,7 +487,7 @@ namespace Solrilor.FormulaEditor
         public static IpValue Power(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
             //both args are doubles
-            if (args[0].Type == TDataType.TYPE_DOUBLE && args[1].Type == TDataType.TYPE_DOUBLE)
+            if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtNumber)
             {
                 //the arg[0] can be negative and the exponent a fraction that can't be calculated as double
                 if (args[0].DoubleValue < 0 && MathHelper.HasFraction(args[1].DoubleValue))
@@ -505,39 +505,39 @@ namespace Solrilor.FormulaEditor
             }
 
             //number as a complex and as a double
-            if (args[0].Type == TDataType.TYPE_COMPLEX && args[1].Type == TDataType.TYPE_DOUBLE)
+            if (args[0].Type == TDataType.dtComplexPair && args[1].Type == TDataType.dtNumber)
             {
                 return GetComplexValue(Mathematic.Formulas.Power(args[0].ComplexNumber, args[1].DoubleValue));
             }
 
             //number as a double and as a complex
-            if (args[0].Type == TDataType.TYPE_DOUBLE && args[1].Type == TDataType.TYPE_COMPLEX)
+            if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtComplexPair)
             {
                 return GetComplexValue(Mathematic.Formulas.Power(args[0].DoubleValue, args[1].ComplexNumber));
             }
 
             //composed is complex and exponent complex
-            if (args[0].Type == TDataType.TYPE_COMPLEX && args[1].Type == TDataType.TYPE_COMPLEX)
+            if (args[0].Type == TDataType.dtComplexPair && args[1].Type == TDataType.dtComplexPair)
             {
                 return GetComplexValue(Mathematic.Formulas.Power(args[0].ComplexNumber, args[1].ComplexNumber));
             }
 
             //rise waveform by a double
-            if (args[0].Type == TDataType.TYPE_WAVEFORM && args[1].Type == TDataType.TYPE_DOUBLE)
+            if (args[0].Type == TDataType.dtTrace && args[1].Type == TDataType.dtNumber)
             {
                 var exponent = args[1].DoubleValue;
                 return new IpValue(Mathematic.Formulas.Power(args[0].WaveformValue, exponent), "");
             }
 
             //raise a number by a waveform
-            if (args[0].Type == TDataType.TYPE_DOUBLE && args[1].Type == TDataType.TYPE_WAVEFORM)
+            if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtTrace)
             {
                 var number = args[0].DoubleValue;
                 return new IpValue(Mathematic.Formulas.Power(number, args[1].WaveformValue), "");
             }
 
             //raise waveform by waveform
-            if (args[0].Type == TDataType.TYPE_WAVEFORM && args[1].Type == TDataType.TYPE_WAVEFORM)
+            if (args[0].Type == TDataType.dtTrace && args[1].Type == TDataType.dtTrace)
             {
                 var baseWf = args[0].WaveformValue;
                 var exponent = args[1].WaveformValue;
@@ -557,11 +557,11 @@ namespace Solrilor.FormulaEditor
         /// </param>
         public static IpValue Abs(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
-            if (args[0].Type == TDataType.TYPE_DOUBLE)
+            if (args[0].Type == TDataType.dtNumber)
             {
                 return new IpValue(Solrilor.Mathematic.Formulas.Abs(args[0].DoubleValue));
             }
-            else if (args[0].Type == TDataType.TYPE_WAVEFORM)
+            else if (args[0].Type == TDataType.dtTrace)
             {
                 return new IpValue(Mathematic.Formulas.Abs(args[0].WaveformValue));
             }
@@ -571,15 +571,15 @@ namespace Solrilor.FormulaEditor
                 // and returned as a real value.
                 return new IpValue(Solrilor.Mathematic.Formulas.Abs(args[0].Real, args[0].Imaginary));
             }
-            else if (args[0].Type == TDataType.TYPE_MULTIDIMENSIONAL_VALUE && args[0].IsDoubleArray)
+            else if (args[0].Type == TDataType.dtArray && args[0].IsDoubleArray)
             {
                 return new IpValue(Mathematic.Formulas.Abs(args[0].DoubleArray));
             }
-            else if (args[0].Type == TDataType.TYPE_MULTIDIMENSIONAL_VALUE && args[0].IsComplexArray)
+            else if (args[0].Type == TDataType.dtArray && args[0].IsComplexArray)
             {
                 return new IpValue(Mathematic.Formulas.Abs(args[0].ComplexArray));
             }
-            else if (args[0].Type == TDataType.TYPE_MULTIDIMENSIONAL_VALUE && args[0].IsMultidimensionalArray)
+            else if (args[0].Type == TDataType.dtArray && args[0].IsMultidimensionalArray)
             {
                 return new IpValue(Mathematic.Formulas.Abs(args[0].Array));
             }
@@ -603,11 +603,11 @@ namespace Solrilor.FormulaEditor
             var refl = args[1].DoubleValue;
             var refr = args[2].DoubleValue;
 
-            if (args[0].Type == TDataType.TYPE_DOUBLE)
+            if (args[0].Type == TDataType.dtNumber)
             {
                 return new IpValue(Mathematic.Formulas.Limit(args[0].DoubleValue, refl, refr));
             }
-            else if (args[0].Type == TDataType.TYPE_WAVEFORM)
+            else if (args[0].Type == TDataType.dtTrace)
             {
                 return new IpValue(Mathematic.Formulas.Limit(args[0].WaveformValue, refl, refr));
             }
@@ -624,7 +624,7 @@ namespace Solrilor.FormulaEditor
         public static IpValue Sqrt(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
             //if parameter is double
-            if (args[0].Type == TDataType.TYPE_DOUBLE)
+            if (args[0].Type == TDataType.dtNumber)
             {
                 // Doubles are taken through the complex square root so that a negative input gives
                 // an imaginary result rather than NaN: -4 gives 2i, while 4 gives 2 as a double.
@@ -633,13 +633,13 @@ namespace Solrilor.FormulaEditor
             }
 
             //if parameter is imaginary
-            if (args[0].Type == TDataType.TYPE_COMPLEX)
+            if (args[0].Type == TDataType.dtComplexPair)
             {
                 return GetComplexValue(Mathematic.Formulas.Sqrt(args[0].ComplexNumber));
             }
 
             //if parameter is waveform
-            if (args[0].Type == TDataType.TYPE_WAVEFORM)
+            if (args[0].Type == TDataType.dtTrace)
             {
                 return new IpValue(Mathematic.Formulas.Sqrt(args[0].WaveformValue));
             }
@@ -673,7 +673,7 @@ namespace Solrilor.FormulaEditor
         /// <returns>integrated values</returns>
         public static IpValue Integrate(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
-            if (args[0].Type == TDataType.TYPE_WAVEFORM)
+            if (args[0].Type == TDataType.dtTrace)
             {
                 return new IpValue(Mathematic.Formulas.Integrate(args[0].WaveformValue));
             }
@@ -687,7 +687,7 @@ namespace Solrilor.FormulaEditor
         /// <returns>differentiated values</returns>
         public static IpValue Differentiate(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
-            if (args[0].Type == TDataType.TYPE_WAVEFORM)
+            if (args[0].Type == TDataType.dtTrace)
             {
                 return new IpValue(Mathematic.Formulas.Differentiate(args[0].WaveformValue));
             }

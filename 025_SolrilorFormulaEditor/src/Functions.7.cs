@@ -139,7 +139,7 @@ namespace Solrilor.FormulaEditor
         public static IpValue Copy(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
             IpValue var = args[0];
-            if (var.Type == TDataType.Array)
+            if (var.Type == TDataType.dtArray)
             {
                 if (var.IsDoubleArray)
                 {
@@ -155,13 +155,13 @@ namespace Solrilor.FormulaEditor
                 }
                 else throw new NotImplementedException("This type can not be copied");
             }
-            else if (var.Type == TDataType.List)
+            else if (var.Type == TDataType.dtList)
             {
                 // The list is copied through CollectionHelper.Clone, so adding to or removing from
                 // the result leaves the source list unchanged.
                 return (List<object>)CollectionHelper.Clone(var.ListValue);
             }
-            else if (var.Type == TDataType.Dictionary)
+            else if (var.Type == TDataType.dtDictionary)
             {
                 Dictionary<object, IpValue> src = var.Dictionary;
                 Dictionary<object, IpValue> newDictionary = new Dictionary<object, IpValue>();
@@ -197,7 +197,7 @@ namespace Solrilor.FormulaEditor
                 stopIndex = args[2].IntValue;
             }
 
-            if (varType == TDataType.List)
+            if (varType == TDataType.dtList)
             {
                 if (stopIndex > 1)
                 {
@@ -211,7 +211,7 @@ namespace Solrilor.FormulaEditor
                 }
                 return new IpValue(valList.ListValue);
             }
-            else if (varType == TDataType.String)
+            else if (varType == TDataType.dtString)
             {
                 if (stopIndex > 1)
                 {
@@ -278,17 +278,17 @@ namespace Solrilor.FormulaEditor
             object newValue = newVal.Value;
             // Traces and complex values are stored as the IpValue wrapper itself. All other types
             // are stored as their raw Value.
-            if (newVal.Type == TDataType.Trace)
+            if (newVal.Type == TDataType.dtTrace)
             {
                 newValue = newVal;
             }
 
-            if (newVal.Type == TDataType.Complex)
+            if (newVal.Type == TDataType.dtComplexPair)
             {
                 newValue = newVal;
             }
 
-            if (valList.Type == TDataType.List)
+            if (valList.Type == TDataType.dtList)
             {
                 List<object> list = valList.ListValue;
                 // List.Insert changes the caller's list in place. The index may equal Count, which
@@ -583,7 +583,7 @@ namespace Solrilor.FormulaEditor
 
             if (args[0].IsDoubleArray || args[0].IsStringArray)
             {
-                TDataType varType = TDataType.None;
+                TDataType varType = TDataType.dtNone;
                 double[] emptyVarArray = new double[0];
                 VirtualArray<double> va_Double = new VirtualArray<double>(emptyVarArray);
 
@@ -594,22 +594,22 @@ namespace Solrilor.FormulaEditor
                 // must have that content type, or MixedDataTypes is raised.
                 foreach (IpValue v in args)
                 {
-                    if (v.IsDoubleArray && varType == TDataType.None)
+                    if (v.IsDoubleArray && varType == TDataType.dtNone)
                     {
-                        varType = TDataType.Double;
+                        varType = TDataType.dtNumber;
                     }
 
-                    if (v.IsStringArray && varType == TDataType.None)
+                    if (v.IsStringArray && varType == TDataType.dtNone)
                     {
-                        varType = TDataType.String;
+                        varType = TDataType.dtString;
                     }
                     if (v.ArrayContentType() == varType)
                     {
-                        if (varType == TDataType.Double)
+                        if (varType == TDataType.dtNumber)
                         {
                             va_Double = Signal.Join(va_Double, (VirtualArray<double>)v.Value);
                         }
-                        else if (varType == TDataType.String)
+                        else if (varType == TDataType.dtString)
                         {
                             va_String = Signal.Join(va_String, (VirtualArray<string>)v.Value);
                         }
@@ -620,7 +620,7 @@ namespace Solrilor.FormulaEditor
                         throw new EvalError(FormulaEditor.MixedDataTypes);
                     }
                 }
-                if (varType == TDataType.Double)
+                if (varType == TDataType.dtNumber)
                 {
                     // The merged double array takes its Tag only from the first argument.
                     va_Double.Tag = args[0].DoubleArray.Tag;

@@ -175,12 +175,12 @@ namespace Solrilor.FormulaEditor
             List<object> lst = (List<object>)value.Value;
             if (lst.Count > 0)
             {
-                if (type == TDataType.Double)
+                if (type == TDataType.dtNumber)
                 {
                     if (!(lst[0] is double))
                         throw new EvalError(FormulaEditor.MismatchOfDataTypes);
                 }
-                else if (type == TDataType.String)
+                else if (type == TDataType.dtString)
                 {
                     if (!(lst[0] is string))
                         throw new EvalError(FormulaEditor.MismatchOfDataTypes);
@@ -197,15 +197,15 @@ namespace Solrilor.FormulaEditor
             {
                 if (lst[0] is double)
                 {
-                    return TDataType.Double;
+                    return TDataType.dtNumber;
                 }
                 else if (lst[0] is string)
                 {
-                    return TDataType.String;
+                    return TDataType.dtString;
                 }
-                return TDataType.Unknown;
+                return TDataType.dtNone;
             }
-            return TDataType.Unknown;
+            return TDataType.dtNone;
         }
 
         public static IpValue ConvertToTrace(IIpContext ctx, string AssingmentVar, IpValue[] args)

@@ -623,17 +623,17 @@ namespace Solrilor.FormulaEditor
         /// <returns>result of the addition</returns>
         public static IpValue AddComplexNumber(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
-            if (args[0].Type == TDataType.Number && args[1].Type == TDataType.ComplexNumber)
+            if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtComplexPair)
             {
                 // A real operand adds to the real part only, so the complex operand's imaginary
                 // part is kept as is.
                 return new IpValue(args[0].DoubleValue + args[1].Real, args[1].Imaginary);
             }
-            if (args[0].Type == TDataType.ComplexNumber && args[1].Type == TDataType.Number)
+            if (args[0].Type == TDataType.dtComplexPair && args[1].Type == TDataType.dtNumber)
             {
                 return new IpValue(args[0].Real + args[1].DoubleValue, args[0].Imaginary);
             }
-            if (args[0].Type == TDataType.ComplexNumber && args[1].Type == TDataType.ComplexNumber)
+            if (args[0].Type == TDataType.dtComplexPair && args[1].Type == TDataType.dtComplexPair)
             {
                 return new IpValue(args[0].Real + args[1].Real, args[0].Imaginary + args[1].Imaginary);
             }
@@ -648,19 +648,19 @@ namespace Solrilor.FormulaEditor
         /// <returns>result of the difference</returns>
         public static IpValue SubtractComplexNumber(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
-            if (args[0].Type == TDataType.Number && args[1].Type == TDataType.ComplexNumber)
+            if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtComplexPair)
             {
                 // The imaginary part is negated because the number has no imaginary part of its
                 // own. For example, 5-(2+3i) = 3-3i.
                 return new IpValue(args[0].DoubleValue - args[1].Real, -args[1].Imaginary);
             }
-            if (args[0].Type == TDataType.ComplexNumber && args[1].Type == TDataType.Number)
+            if (args[0].Type == TDataType.dtComplexPair && args[1].Type == TDataType.dtNumber)
             {
                 // Subtracting a real number changes only the real part, and the imaginary part is
                 // passed through unchanged.
                 return new IpValue(args[0].Real - args[1].DoubleValue, args[0].Imaginary);
             }
-            if (args[0].Type == TDataType.ComplexNumber && args[1].Type == TDataType.ComplexNumber)
+            if (args[0].Type == TDataType.dtComplexPair && args[1].Type == TDataType.dtComplexPair)
             {
                 return new IpValue(args[0].Real - args[1].Real, args[0].Imaginary - args[1].Imaginary);
             }
@@ -712,15 +712,15 @@ namespace Solrilor.FormulaEditor
         /// <returns>the result of the multiplication</returns>
         public static IpValue MultiplyComplexNumber(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
-            if (args[0].Type == TDataType.Number && args[1].Type == TDataType.ComplexNumber)
+            if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtComplexPair)
             {
                 return new IpValue(args[0].DoubleValue * args[1].Real, args[0].DoubleValue * args[1].Imaginary);
             }
-            if (args[0].Type == TDataType.ComplexNumber && args[1].Type == TDataType.Number)
+            if (args[0].Type == TDataType.dtComplexPair && args[1].Type == TDataType.dtNumber)
             {
                 return new IpValue(args[0].Real * args[1].DoubleValue, args[0].Imaginary * args[1].DoubleValue);
             }
-            if (args[0].Type == TDataType.ComplexNumber && args[1].Type == TDataType.ComplexNumber)
+            if (args[0].Type == TDataType.dtComplexPair && args[1].Type == TDataType.dtComplexPair)
             {
                 // The -1.0 factor applies i² = -1 to the imaginary-times-imaginary term. For
                 // example, (1+2i)(3+4i) gives 3-8 = -5 here and 4+6 = 10 in the next line.
@@ -739,7 +739,7 @@ namespace Solrilor.FormulaEditor
         /// <returns>the result of the division</returns>
         public static IpValue DivisionComplexNumber(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
-            if (args[0].Type == TDataType.Number && args[1].Type == TDataType.ComplexNumber)
+            if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtComplexPair)
             {
                 // Dividing a real number a by c+di multiplies by the conjugate and divides by
                 // |c+di|². For example, 2/(1+i) gives (2, -2)/2 = 1-i. If both parts are zero,
@@ -749,13 +749,13 @@ namespace Solrilor.FormulaEditor
                 double absSquare = ((args[1].Real) * (args[1].Real) + (args[1].Imaginary) * (args[1].Imaginary));
                 return new IpValue((tmpConjugate.Real) / absSquare, (tmpConjugate.Imaginary) / absSquare);
             }
-            if (args[0].Type == TDataType.ComplexNumber && args[1].Type == TDataType.Number)
+            if (args[0].Type == TDataType.dtComplexPair && args[1].Type == TDataType.dtNumber)
             {
                 // Real and imaginary parts are each divided by the same real divisor. A zero
                 // divisor gives Infinity or NaN per part rather than an exception.
                 return new IpValue((args[0].Real) / (args[1].DoubleValue), (args[0].Imaginary) / (args[1].DoubleValue));
             }
-            if (args[0].Type == TDataType.ComplexNumber && args[1].Type == TDataType.ComplexNumber)
+            if (args[0].Type == TDataType.dtComplexPair && args[1].Type == TDataType.dtComplexPair)
             {
                 // This is the numerator of (a+bi)(c-di): the real part is ac+bd and the imaginary
                 // part is bc-ad. For example, (1+2i)/(3+4i) gives (11, 2)/25 = 0.44+0.08i.
@@ -778,24 +778,24 @@ namespace Solrilor.FormulaEditor
         /// <returns>Returns the sum of the two numbers or the sum of two signals</returns>
         public static IpValue Add(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
-            if (args[0].Type == TDataType.Number && args[1].Type == TDataType.Number)
+            if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtNumber)
             {
 
                 // Two plain numbers produce a plain number result.
                 return new IpValue((args[0].DoubleValue + args[1].DoubleValue), "");
             }
-            if (args[0].Type == TDataType.Signal && args[1].Type == TDataType.Number)
+            if (args[0].Type == TDataType.dtTrace && args[1].Type == TDataType.dtNumber)
             {
                 Waveform tmpWaveform = args[0].WaveformValue + args[1].DoubleValue;
                 return new IpValue(tmpWaveform, "");
             }
-            if (args[0].Type == TDataType.Number && args[1].Type == TDataType.Signal)
+            if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtTrace)
             {
                 // The number is on the left here, and the Waveform operator with that operand
                 // order is used.
                 return new IpValue((args[0].DoubleValue + args[1].WaveformValue), "");
             }
-            if (args[0].Type == TDataType.Signal && args[1].Type == TDataType.Signal)
+            if (args[0].Type == TDataType.dtTrace && args[1].Type == TDataType.dtTrace)
             {
                 Waveform a = (args[0].WaveformValue);
                 Waveform b = (args[1].WaveformValue);
@@ -816,16 +816,16 @@ namespace Solrilor.FormulaEditor
         /// <returns>Returns the sum of one spectrum curve and a number or two spectrum curves</returns>
         public static IpValue AddSpectrumCurves(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
-            if (args[0].Type == TDataType.Spectrumcurves && args[1].Type == TDataType.Number)
+            if (args[0].Type == TDataType.dtTraceSpec && args[1].Type == TDataType.dtNumber)
             {
                 // A number added to a spectrum goes through the WaveformFFT operator.
                 return new IpValue((args[0].WaveformFFTValue + args[1].DoubleValue));
             }
-            if (args[0].Type == TDataType.Number && args[1].Type == TDataType.Spectrumcurves)
+            if (args[0].Type == TDataType.dtNumber && args[1].Type == TDataType.dtTraceSpec)
             {
                 return new IpValue((args[0].DoubleValue + args[1].WaveformFFTValue));
             }
-            if (args[0].Type == TDataType.Spectrumcurves && args[1].Type == TDataType.Spectrumcurves)
+            if (args[0].Type == TDataType.dtTraceSpec && args[1].Type == TDataType.dtTraceSpec)
             {
                 WaveformFFT a = (args[0].WaveformFFTValue);
                 WaveformFFT b = (args[1].WaveformFFTValue);

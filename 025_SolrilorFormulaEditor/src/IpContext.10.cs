@@ -297,7 +297,7 @@ namespace Solrilor.FormulaEditor
                                 vparas.Add(new IpValue(waveform));
                                 SaveAsTpc5(vparas, GetFilePathForVariable(node.Args[i].Name, false), false, false, this.UseMemory);
                                 valGlobal.Value = GetFilePathForVariable(node.Args[i].Name, false);
-                                valGlobal.Type = TDataType.TFileTrace;
+                                valGlobal.Type = TDataType.dtTraceFile;
                             }
                         }
 
@@ -356,23 +356,23 @@ namespace Solrilor.FormulaEditor
                 IpValue evalArg = EvaluateNode(node.AssignmentVariable, arg);
                 // Each argument adds one type letter to a signature string, and that string
                 // selects the overload. For example, a waveform and a string give "AS".
-                if (evalArg.Type == TDataType.TCurve)
+                if (evalArg.Type == TDataType.dtNumber)
                     argTypes.Append('N');
-                else if (evalArg.Type == TDataType.TSubArray)
+                else if (evalArg.Type == TDataType.dtTrace)
                     argTypes.Append('T');
-                else if (evalArg.Type == TDataType.TFFT)
+                else if (evalArg.Type == TDataType.dtTraceSpec)
                     argTypes.Append('U');
-                else if (evalArg.Type == TDataType.TString)
+                else if (evalArg.Type == TDataType.dtString)
                     argTypes.Append('S');
-                else if (evalArg.Type == TDataType.TDateTime)
+                else if (evalArg.Type == TDataType.dtComplexPair)
                     argTypes.Append('C');
-                else if (evalArg.Type == TDataType.TWaveform)
+                else if (evalArg.Type == TDataType.dtArray)
                     argTypes.Append('A');
-                else if (evalArg.Type == TDataType.TXY)
+                else if (evalArg.Type == TDataType.dtList)
                     argTypes.Append('L');
-                else if (evalArg.Type == TDataType.TFileFFT)
+                else if (evalArg.Type == TDataType.dtDictionary)
                     argTypes.Append('D');
-                else if (evalArg.Type == TDataType.TFileTrace)
+                else if (evalArg.Type == TDataType.dtTraceFile)
                 {
                     string name = evalArg.Name;
                     // File traces are loaded here, so functions always receive data in memory.
@@ -381,7 +381,7 @@ namespace Solrilor.FormulaEditor
                     evalArg.Name = name;
                     argTypes.Append('T');
                 }
-                else if (evalArg.Type == TDataType.TFileFFTNew)
+                else if (evalArg.Type == TDataType.dtTraceSpecFile)
                 {
                     string name = evalArg.Name;
                     WaveformFFTInfo info = GetFFTInfo(evalArg);
@@ -390,17 +390,17 @@ namespace Solrilor.FormulaEditor
 
                     argTypes.Append('U');
                 }
-                else if (evalArg.Type == TDataType.TDateTimeY)
+                else if (evalArg.Type == TDataType.dtDate)
                     argTypes.Append('Z');
-                else if (evalArg.Type == TDataType.TString1D)
+                else if (evalArg.Type == TDataType.dtChar)
                     argTypes.Append('Y');
-                else if (evalArg.Type == TDataType.TXYSeries)
+                else if (evalArg.Type == TDataType.dtTimeSpan)
                     argTypes.Append('X');
-                else if (evalArg.Type == TDataType.TValueList)
+                else if (evalArg.Type == TDataType.dtVariant)
                     argTypes.Append('M');
                 else if (evalArg.IsEnumerable)
                     argTypes.Append('M');
-                else if (evalArg.Type == TDataType.TUndef)
+                else if (evalArg.Type == TDataType.dtNone)
                     throw new InvalidOperationException(FormulaEditor.ArgumentNodeDidNotEvaluateToAnything);
 
                 evaluatedArgs.Add(evalArg);
@@ -526,23 +526,23 @@ namespace Solrilor.FormulaEditor
                 if (!pair.Value.IsAuxilaryVariable
                     && (pair.Value.ShowVariable | ignoreShowVariable))
                 {
-                    if (pair.Value.Type == TDataType.TCurve)
+                    if (pair.Value.Type == TDataType.dtNumber)
                         yield return new ScalarValueWrapper(pair.Key, pair.Value);
-                    else if (pair.Value.Type == TDataType.TString)
+                    else if (pair.Value.Type == TDataType.dtString)
                         yield return new ScalarValueWrapper(pair.Key, pair.Value);
-                    else if (pair.Value.Type == TDataType.TDateTime)
+                    else if (pair.Value.Type == TDataType.dtComplexPair)
                         yield return new ScalarValueWrapper(pair.Key, pair.Value);
-                    else if (pair.Value.Type == TDataType.TWaveform)
+                    else if (pair.Value.Type == TDataType.dtArray)
                         yield return new ScalarValueWrapper(pair.Key, pair.Value);
-                    else if (pair.Value.Type == TDataType.TXY)
+                    else if (pair.Value.Type == TDataType.dtList)
                         yield return new ScalarValueWrapper(pair.Key, pair.Value);
-                    else if (pair.Value.Type == TDataType.TDateTimeY)
+                    else if (pair.Value.Type == TDataType.dtDate)
                         yield return new ScalarValueWrapper(pair.Key, pair.Value);
-                    else if (pair.Value.Type == TDataType.TFileFFT)
+                    else if (pair.Value.Type == TDataType.dtDictionary)
                         yield return new ScalarValueWrapper(pair.Key, pair.Value);
-                    else if (pair.Value.Type == TDataType.TString1D)
+                    else if (pair.Value.Type == TDataType.dtChar)
                         yield return new ScalarValueWrapper(pair.Key, pair.Value);
-                    else if (pair.Value.Type == TDataType.TXYSeries)
+                    else if (pair.Value.Type == TDataType.dtTimeSpan)
                         yield return new ScalarValueWrapper(pair.Key, pair.Value);
                 }
             }
@@ -593,9 +593,9 @@ namespace Solrilor.FormulaEditor
                 if (!pair.Value.IsAuxilaryVariable
                     && (pair.Value.ShowVariable | ignoreShowVariable))
                 {
-                    if (pair.Value.Type == TDataType.TFileTrace)
+                    if (pair.Value.Type == TDataType.dtTraceFile)
                         yield return new KeyValuePair<string, string>(pair.Key, (string)pair.Value.Value);
-                    else if (pair.Value.Type == TDataType.TFileFFTNew)
+                    else if (pair.Value.Type == TDataType.dtTraceSpecFile)
                         yield return new KeyValuePair<string, string>(pair.Key, (string)pair.Value.Value);
                 }
 
@@ -628,7 +628,7 @@ namespace Solrilor.FormulaEditor
             foreach (KeyValuePair<string, IpValue> pair in symbolTable)
             {
                 if (!pair.Value.IsAuxilaryVariable
-                    && ((pair.Value.ShowVariable || ignoreShowVariable) && pair.Value.Type == TDataType.TFFT))
+                    && ((pair.Value.ShowVariable || ignoreShowVariable) && pair.Value.Type == TDataType.dtTraceSpec))
                 {
                     var fftData = pair.Value.WaveformFFTValue;
                     // Each in-memory FFT is wrapped in a new memory data source on every

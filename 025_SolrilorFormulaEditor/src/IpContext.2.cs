@@ -357,13 +357,13 @@ namespace Solrilor.FormulaEditor
 			}
 			switch (dt)
 			{
-				case Solrilor.FormulaInterface.TDataType.ntNumber:
-				case Solrilor.FormulaInterface.TDataType.ntString:
+				case Solrilor.FormulaInterface.TDataType.dtNumber:
+				case Solrilor.FormulaInterface.TDataType.dtString:
 					break;
 				// A signal is written to a per-variable file unless DontSaveHDF is set, and the
 				// value then becomes a virtual signal holding the file path. If the save fails,
 				// the value is kept in memory and no metadata is copied.
-				case Solrilor.FormulaInterface.TDataType.ntSignal:
+				case Solrilor.FormulaInterface.TDataType.dtTrace:
 					Solrilor.SignalProcessing.Waveform.Waveform sig = result.WaveformValue;
 					if (!string.IsNullOrEmpty(unit))
 					{
@@ -384,13 +384,13 @@ namespace Solrilor.FormulaEditor
 						if (!FormulaEnvironment.DontSaveHDF)
 						{
 							result.Value = fileSig;
-							result.Type = Solrilor.FormulaInterface.TDataType.ntSignalVirtual;
+							result.Type = Solrilor.FormulaInterface.TDataType.dtTraceFile;
 						}
                         result.MetaData.ChannelInfo = sig.MetaData.Contains("ChannelInfo") ? sig.MetaData.ChannelInfo : null;
                         result.MetaData.ChannelInfoFile = sig.MetaData.Contains("ChannelInfoFile") ? sig.MetaData.ChannelInfoFile : null;
 					}
 					break;
-				case Solrilor.FormulaInterface.TDataType.ntSignalVirtual:
+				case Solrilor.FormulaInterface.TDataType.dtTraceFile:
 					result.Name = var;
 					string fileTpc = result.StringValue;
 					string directorySig = Path.GetFileNameWithoutExtension(fileTpc);
@@ -410,7 +410,7 @@ namespace Solrilor.FormulaEditor
 					break;
 				// Mirrors the signal case, but the spectrum is stored through SaveAsTps5 from its
 				// amplitude, phase and frequency.
-				case Solrilor.FormulaInterface.TDataType.ntSpectrum:
+				case Solrilor.FormulaInterface.TDataType.dtTraceSpec:
 					Solrilor.SignalProcessing.Waveform.WaveformFFT spec = result.WaveformFFTValue;
 					spec = spec.Copy();
 					if (!string.IsNullOrEmpty(unit))
@@ -431,14 +431,14 @@ namespace Solrilor.FormulaEditor
 						if (!FormulaEnvironment.DontSaveHDF)
 						{
 							result.Value = fileSpec;
-							result.Type = Solrilor.FormulaInterface.TDataType.ntSpectrumVirtual;
+							result.Type = Solrilor.FormulaInterface.TDataType.dtTraceSpecFile;
 
 						}
 						result.MetaData.ChannelInfo = spec.MetaData as ChannelInfo;
 						result.MetaData.ChannelInfoFile = spec.MetaData as ChannelInfoFile;
 					}
 					break;
-				case Solrilor.FormulaInterface.TDataType.ntSpectrumVirtual:
+				case Solrilor.FormulaInterface.TDataType.dtTraceSpecFile:
 					result.Name = var;
 					string fileSpektra = result.StringValue;
 					string directorySpe = Path.GetFileNameWithoutExtension(fileSpektra);
@@ -451,7 +451,7 @@ namespace Solrilor.FormulaEditor
 						result.StringValue = filepathSpe;
 					}
 					break;
-				case Solrilor.FormulaInterface.TDataType.ntRealArrayMemory:
+				case Solrilor.FormulaInterface.TDataType.dtArray:
 					// Under runtime 1.0, a named array is deep-copied so the new variable does not
 					// alias the source array. Later versions share the array.
 					if (RuntimeVersionIs(1, 0))
@@ -510,16 +510,16 @@ namespace Solrilor.FormulaEditor
 					}
 					// The value is rewrapped so the stored variable keeps the memory-array type no
 					// matter which branch produced it.
-					result = new IpValue(Solrilor.FormulaInterface.TDataType.ntRealArrayMemory, result.Value);
+					result = new IpValue(Solrilor.FormulaInterface.TDataType.dtArray, result.Value);
 					result.Name = var;
 					result.IsConstant = isConstant;
-					result.Type = Solrilor.FormulaInterface.TDataType.ntRealArrayMemory;
+					result.Type = Solrilor.FormulaInterface.TDataType.dtArray;
 					if (!string.IsNullOrEmpty(unit))
 					{
 						result.Unit = unit;
 					}
 					break;
-				case Solrilor.FormulaInterface.TDataType.ntList:
+				case Solrilor.FormulaInterface.TDataType.dtList:
 					if (RuntimeVersionIs(1, 0))
 					{
 						if (!String.IsNullOrEmpty(result.Name))
@@ -538,10 +538,10 @@ namespace Solrilor.FormulaEditor
 					{
 						bool versionIsEqualOrGreater = RuntimeVersionIsEqualOrGreater(2, 0);
 					}
-					result = new IpValue(Solrilor.FormulaInterface.TDataType.ntList, result.Value);
+					result = new IpValue(Solrilor.FormulaInterface.TDataType.dtList, result.Value);
 					result.Name = var;
 					result.IsConstant = isConstant;
-					result.Type = Solrilor.FormulaInterface.TDataType.ntList;
+					result.Type = Solrilor.FormulaInterface.TDataType.dtList;
 					if (!string.IsNullOrEmpty(unit))
 					{
 						result.Unit = unit;
@@ -573,7 +573,7 @@ namespace Solrilor.FormulaEditor
 			}
 			// A virtual signal is stored as a file path, so it is loaded from that file before an
 			// operator is applied to it.
-			if (value.Type == Solrilor.FormulaInterface.TDataType.ntSignalVirtual)
+			if (value.Type == Solrilor.FormulaInterface.TDataType.dtTraceFile)
 			{
 				return (IpValue)OpenFile(value.StringValue, 0, 0, 0, -1);
 			}

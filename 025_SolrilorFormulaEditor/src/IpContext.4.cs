@@ -798,11 +798,11 @@ namespace Solrilor.FormulaEditor
 			TDataType refType = 0;
 			if (array.IsDoubleArray)
 			{
-				refType = TDataType.Double;
+				refType = TDataType.dtNumber;
 			}
 			else if (array.IsStringArray)
 			{
-				refType = TDataType.String;
+				refType = TDataType.dtString;
 			}
 			else { throw new Parser.EEvalError(FormulaEditor.NotSupportedType, node.LineNr, node.NodeStart, node.NodeLength, node.SourcePath); }
 

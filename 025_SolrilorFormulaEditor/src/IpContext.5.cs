@@ -97,45 +97,38 @@ namespace Solrilor.FormulaEditor
          {
             switch (type0)
             {
-               case TDataType.tdBool:
-                  return false;
-
-               case TDataType.tdDouble:
+               case TDataType.dtNumber:
                   return EvaluateDoubleValue(node, value0.DoubleValue, value1.DoubleValue);
-               case TDataType.tdString:
+               case TDataType.dtString:
                   return EvaluateStringValue(node, value0.StringValue, value1.StringValue);
 
-               case TDataType.tdTrace:
+               case TDataType.dtTrace:
                   return EvaluateTraceValue(node, value0.WaveformValue, value1.WaveformValue);
 
-               case TDataType.tdTemperatureTable:
-                  return EvaluateStringValue(node, value0.StringValue, value1.StringValue);
-
-               case TDataType.tdDummy:
+               case TDataType.dtNone:
                   return false;
 
-               case TDataType.tdComplex:
+               case TDataType.dtComplexPair:
                   // Complex values are ordered and tested for equality by magnitude alone, so 3+4i
                   // and 5+0i compare equal.
                   double dMag0 = Math.Sqrt(value0.Real * value0.Real + value0.Imaginary * value0.Imaginary);
                   double dMag1 = Math.Sqrt(value1.Real * value1.Real + value1.Imaginary * value1.Imaginary);
                   return EvaluateDoubleValue(node, dMag0, dMag1);
-               case TDataType.tdMixedList:
+               case TDataType.dtList:
                   return EvaluateListValue(node, (List<object>)value0.ListValue, (List<object>)value1.ListValue);
-               case TDataType.tdList:
+               case TDataType.dtArray:
                   // The left operand decides whether both lists are read as double or string
                   // arrays, since the types already matched.
                   if (!value0.IsDoubleArray)
                      return EvaluateArrayValue<string>(node, value0.StringArray, value1.StringArray);
                   else
                      return EvaluateArrayValue<double>(node, value0.DoubleArray, value1.DoubleArray);
-               case TDataType.tdChar:
+               case TDataType.dtChar:
                   return EvaluateCharValue(node, value0.CharValue, value1.CharValue);
-               case TDataType.tdDateTime:
+               case TDataType.dtDate:
                   return EvaluateDateTimeValue(node, value0.DateValue, value1.DateValue);
-               case TDataType.tdTimeSpan:
+               case TDataType.dtTimeSpan:
                   return EvaluateTimeSpanValue(node, value0.TimeSpanValue, value1.TimeSpanValue);
-               case TDataType.tdScalarTable:
                default:
                   return false;
             }

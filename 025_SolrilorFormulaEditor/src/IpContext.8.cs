@@ -28,7 +28,7 @@ namespace Solrilor.FormulaEditor
 		{
 			Interfaces.Application.IReferenceObject lReferenceObject = value.Reference;
 
-			if (!this.IsEvaluatingParameters && value.Type == TDataType.dtDataFile)
+			if (!this.IsEvaluatingParameters && value.Type == TDataType.dtTraceFile)
 			{
 				// A null result means the file could not be opened and is reported at this node's
 				// source position.
@@ -51,7 +51,7 @@ namespace Solrilor.FormulaEditor
 
 				value = result;
 			}
-			else if (!this.IsEvaluatingParameters && value.Type == TDataType.dtFftDataFile)
+			else if (!this.IsEvaluatingParameters && value.Type == TDataType.dtTraceSpecFile)
 			{
 				// Amplitude scaling and dB setting come from the variable, so the spectrum is
 				// opened with the same scaling.

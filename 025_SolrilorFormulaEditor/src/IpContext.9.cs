@@ -252,7 +252,7 @@ namespace Solrilor.FormulaEditor
                 else
                 {
                     // An identifier that is not a char is kept as a string value, unchanged.
-                    return new IpValue(TDataType.IpString, ident.Identifier);
+                    return new IpValue(TDataType.dtString, ident.Identifier);
                 }
             }
 

@@ -216,7 +216,7 @@ namespace Solrilor.FormulaEditor
                         {
                             switch (val.DataType)
                             {
-                                case TDataType.Double:
+                                case TDataType.dtNumber:
                                     {
                                         string str = "";
                                         // The unit is appended only when enabled and present. For
@@ -229,7 +229,7 @@ namespace Solrilor.FormulaEditor
                                         e.Value = StringUtils.NumberToString((double)val.Value, FormulaEditorManager.NumberFormat, FormulaEditorManager.NumberOfDigits) + str;
                                         break;
                                     }
-                                case TDataType.Complex:
+                                case TDataType.dtComplexPair:
                                     {
                                         // For a negative imaginary part only a space is added,
                                         // because the formatted number already carries its minus
@@ -239,13 +239,10 @@ namespace Solrilor.FormulaEditor
                                         e.Value = StringUtils.NumberToString(val.Real, FormulaEditorManager.NumberFormat, FormulaEditorManager.NumberOfDigits) + str2 + StringUtils.NumberToString(val.Complex, FormulaEditorManager.NumberFormat, FormulaEditorManager.NumberOfDigits) + "j";
                                         break;
                                     }
-                                case TDataType.String:
+                                case TDataType.dtString:
                                     e.Value = val.Value.ToString();
                                     break;
-                                case TDataType.Boolean:
-                                    e.Value = val.Value.ToString();
-                                    break;
-                                case TDataType.Array:
+                                case TDataType.dtArray:
                                     {
                                         StringBuilder arrayString = new StringBuilder();
                                         if (val.IsDoubleArray)
@@ -317,7 +314,7 @@ namespace Solrilor.FormulaEditor
                                         e.Value = arrayString.ToString();
                                         break;
                                     }
-                                case TDataType.List:
+                                case TDataType.dtList:
                                     {
                                         StringBuilder arrayString2 = new StringBuilder();
                                         List<object> list3 = (List<object>)val.Value;
@@ -336,7 +333,7 @@ namespace Solrilor.FormulaEditor
                                         e.Value = arrayString2.ToString();
                                         break;
                                     }
-                                case TDataType.Dictionary:
+                                case TDataType.dtDictionary:
                                     {
                                         StringBuilder arrayString3 = new StringBuilder();
                                         Dictionary<object, IpValue> dictionary = (Dictionary<object, IpValue>)val.Value;
@@ -358,7 +355,7 @@ namespace Solrilor.FormulaEditor
                                         e.Value = arrayString3.ToString();
                                         break;
                                     }
-                                case TDataType.DateTime:
+                                case TDataType.dtDate:
                                     {
                                         DateTime dateTime = (DateTime)val.Value;
                                         // Time comes first, with seven fractional digits, and the
@@ -367,7 +364,7 @@ namespace Solrilor.FormulaEditor
                                         e.Value = dateTime.ToString("HH:mm:ss.fffffff | dd.MM.yyyy");
                                         break;
                                     }
-                                case TDataType.TimeSpan:
+                                case TDataType.dtTimeSpan:
                                     {
                                         TimeSpan timeSpan = (TimeSpan)val.Value;
                                         e.Value = timeSpan.ToString();

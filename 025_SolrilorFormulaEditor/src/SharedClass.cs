@@ -451,7 +451,7 @@ namespace Solrilor.FormulaEditor
                 signature.Append(")");
                 signatureReadable.Append(")");
 
-                rec = new TFuncRec(method.Name.ToUpper(), parameterDataTypes.ToString(), TDataType.DataBase, null, signature.ToString(),
+                rec = new TFuncRec(method.Name.ToUpper(), parameterDataTypes.ToString(), TDataType.dtVariant, null, signature.ToString(),
                     signatureReadable.ToString(), FormulaEditor.MiscellaneousFunctions, FormulaEditor.TimeOfFirstSample, "*", signature.ToString());
             }
             return rec;

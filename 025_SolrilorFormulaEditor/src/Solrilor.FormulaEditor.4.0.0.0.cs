@@ -118,29 +118,29 @@ namespace Solrilor.FormulaEditor
         /// </summary>
         public TDataType CombineDataType(TDataType type0, TDataType type1)
         {
-            if (DataTypeResult(type0, type1, TDataType.NUMBER, TDataType.STRING))
+            if (DataTypeResult(type0, type1, TDataType.dtNumber, TDataType.dtString))
             {
-                return TDataType.STRING;
+                return TDataType.dtString;
             }
 
-            if (DataTypeResult(type0, type1, TDataType.NUMBER, TDataType.SIGNAL))
+            if (DataTypeResult(type0, type1, TDataType.dtNumber, TDataType.dtTrace))
             {
-                return TDataType.SIGNAL;
+                return TDataType.dtTrace;
             }
 
-            if (DataTypeResult(type0, type1, TDataType.NUMBER, TDataType.MATRIX))
+            if (DataTypeResult(type0, type1, TDataType.dtNumber, TDataType.dtArray))
             {
-                return TDataType.MATRIX;
+                return TDataType.dtArray;
             }
 
-            if (DataTypeResult(type0, type1, TDataType.NUMBER, TDataType.ARRAYLIST))
+            if (DataTypeResult(type0, type1, TDataType.dtNumber, TDataType.dtList))
             {
-                return TDataType.ARRAYLIST;
+                return TDataType.dtList;
             }
 
-            if (DataTypeResult(type0, type1, TDataType.NUMBER, TDataType.PIXMAP))
+            if (DataTypeResult(type0, type1, TDataType.dtNumber, TDataType.dtDate))
             {
-                return TDataType.PIXMAP;
+                return TDataType.dtDate;
             }
 
             if (type0 == type1)
@@ -148,17 +148,17 @@ namespace Solrilor.FormulaEditor
                 return type0;
             }
 
-            if (type0 == TDataType.UNKNOWN)
+            if (type0 == TDataType.dtNone)
             {
                 return type1;
             }
 
-            if (type1 == TDataType.UNKNOWN)
+            if (type1 == TDataType.dtNone)
             {
                 return type0;
             }
 
-            return TDataType.MIXED;
+            return TDataType.dtVariant;
         }
 
         /// <summary>
@@ -215,7 +215,7 @@ namespace Solrilor.FormulaEditor
 
         string RenderConstNode(TIpConstTreeNode node, bool isStatement, ref TDataType dataType)
         {
-            dataType = CombineDataType(dataType, TDataType.NUMBER);
+            dataType = CombineDataType(dataType, TDataType.dtNumber);
             return "new IpValue(" + node.Value.ToString() + ")";
         }
 
@@ -289,7 +289,7 @@ namespace Solrilor.FormulaEditor
             {
                 string varRight;
                 CurrentCodeScope.OutermostBlockScope.Append("IpValue ");
-                TDataType dataType = TDataType.UNKNOWN;
+                TDataType dataType = TDataType.dtNone;
                 CurrentCodeScope.OutermostBlockScope.Append(RenderAssignment(node.Assignment, out varRight, ref dataType));
                 CurrentCodeScope.OutermostBlockScope.Append(";");
                 Template defineVarInScopeTemplate = GetTemplate("defineVarInScope");
@@ -338,7 +338,7 @@ namespace Solrilor.FormulaEditor
 
             string elementVar = Render(node.Element, assignmentVar, true);
             LightIpValue varLocalScope = this.CurrentScope.ResolveSymbol(elementVar);
-            this.CurrentScope.DefineSymbol(elementVar, new LightIpValue(elementVar, TDataType.MIXED));
+            this.CurrentScope.DefineSymbol(elementVar, new LightIpValue(elementVar, TDataType.dtVariant));
 
             stTemplate.Add("type", "dynamic");
             stTemplate.Add("item", node.Element.Name);
@@ -538,7 +538,7 @@ namespace Solrilor.FormulaEditor
         string RenderFunctionBlock(TIpCallMethodNode method, out TDataType dataType, out string returnVal)
         {
             returnVal = null;
-            dataType = TDataType.UNKNOWN;
+            dataType = TDataType.dtNone;
             StringBuilder sb = new StringBuilder();
             foreach (TIpTreeNode childNode in method.Block)
             {
@@ -563,7 +563,7 @@ namespace Solrilor.FormulaEditor
                 {
                     code = Render(childNode, string.Empty, isStmt);
                     //método ainda é desconhecido, assume-se MIXED 
-                    method.MetaData.DataType = TDataType.MIXED;
+                    method.MetaData.DataType = TDataType.dtVariant;
                 }
                 if (code != null)
                 {
@@ -594,7 +594,7 @@ namespace Solrilor.FormulaEditor
         string RenderAssignment(TIpAssignmentTreeNode node)
         {
             string varName;
-            TDataType dataType = TDataType.UNKNOWN;
+            TDataType dataType = TDataType.dtNone;
             return RenderAssignment(node, out varName, ref dataType);
         }
 
@@ -632,7 +632,7 @@ namespace Solrilor.FormulaEditor
 
         string RenderStatement(TIpStmtTreeNode node)
         {
-            TDataType dataType = TDataType.UNKNOWN;
+            TDataType dataType = TDataType.dtNone;
             string assignmentVar;
             return RenderStatement(node, ref dataType, out assignmentVar);
         }
@@ -736,7 +736,7 @@ namespace Solrilor.FormulaEditor
         }
         string RenderIdentifierNode(TIpIdentifierTreeNode node, string assignmentVar, bool isStatement, ref TDataType dataType)
         {
-            dataType = CombineDataType(dataType, TDataType.STRING);
+            dataType = CombineDataType(dataType, TDataType.dtString);
             return "@\"" + node.Identifier + "\"";
         }
         /// <summary>
@@ -762,7 +762,7 @@ namespace Solrilor.FormulaEditor
             {
                 stTemplate.Add("index", Render(node.ArrayAccess[0].Indexes[j], assignmentVar, isStatement));
             }
-            dataType = CombineDataType(dataType, TDataType.MIXED);
+            dataType = CombineDataType(dataType, TDataType.dtVariant);
             return stTemplate.Render();
         }
         string RenderSetArrayNode(TIpSetArrayListNode node, string assignmentVar, bool isStatement)
@@ -808,7 +808,7 @@ namespace Solrilor.FormulaEditor
         /// </summary>
         string RenderFileNode(TIpTPCFTreeNode node, string assignmentVar, bool isStatement, ref TDataType dataType)
         {
-            dataType = CombineDataType(dataType, TDataType.SIGNAL);
+            dataType = CombineDataType(dataType, TDataType.dtTrace);
             StringBuilder sb = new StringBuilder();
             sb.Append("ctx.OpenFile");
             sb.Append("(");
@@ -839,7 +839,7 @@ namespace Solrilor.FormulaEditor
         /// </summary>
         string RenderReferenceNode(TIpReferenceTreeNode node, string assignmentVar, bool isStatement, ref TDataType dataType)
         {
-            dataType = CombineDataType(dataType, TDataType.MIXED);
+            dataType = CombineDataType(dataType, TDataType.dtVariant);
             StringBuilder sb = new StringBuilder();
             sb.Append("ctx.OpenReference");
             sb.Append("(");
@@ -992,7 +992,7 @@ namespace Solrilor.FormulaEditor
                 for (int i = 0; i < node.Args.Count; i++)
                 {
                     TIpTreeNode currArg = node.Args[i];
-                    TDataType dataTypeOfArg = TDataType.UNKNOWN;
+                    TDataType dataTypeOfArg = TDataType.dtNone;
                     Render(currArg, assignmentVar, true, ref dataTypeOfArg);
                     LightIpValue newLocalVariable = new LightIpValue(node.Parameters[i], dataTypeOfArg);
                     localScope.DefineSymbol(node.Parameters[i], newLocalVariable);
@@ -1014,7 +1014,7 @@ namespace Solrilor.FormulaEditor
             {
                 // When the body gave no type, the call is treated as MIXED and nothing is
                 // combined.
-                dataType = TDataType.MIXED;
+                dataType = TDataType.dtVariant;
             }
 
             if (!isStatement)
@@ -1055,29 +1055,29 @@ namespace Solrilor.FormulaEditor
         {
             switch (dataType)
             {
-                case TDataType.UNKNOWN:
+                case TDataType.dtNone:
                     return "";
-                case TDataType.NUMBER:
+                case TDataType.dtNumber:
                     return "N";
-                case TDataType.STRING:
+                case TDataType.dtString:
                     return "S";
-                case TDataType.MATRIX:
+                case TDataType.dtArray:
                     return "A";
-                case TDataType.PIXMAP:
+                case TDataType.dtDate:
                     return "Z";
-                case TDataType.ARRAYLIST:
+                case TDataType.dtList:
                     return "L";
-                case TDataType.TID:
+                case TDataType.dtDictionary:
                     return "D";
-                case TDataType.SIGNAL:
+                case TDataType.dtTrace:
                     return "T";
-                case TDataType.TABLE:
+                case TDataType.dtTraceFile:
                     return "T";
-                case TDataType.AXIS:
+                case TDataType.dtTraceSpec:
                     return "U";
-                case TDataType.IDENTIFIER:
+                case TDataType.dtTraceSpecFile:
                     return "U";
-                case TDataType.MIXED:
+                case TDataType.dtVariant:
                     return "M";
                 default:
                     throw new ArgumentException("TDataType not supported yet");
@@ -1325,7 +1325,7 @@ namespace Solrilor.FormulaEditor
         {
             if (node == null)
                 return string.Empty;
-            TDataType dataType = TDataType.UNKNOWN;
+            TDataType dataType = TDataType.dtNone;
             return Render(node, assignmentVar, isStatement, ref dataType);
         }
 

@@ -250,7 +250,7 @@ namespace Solrilor.FormulaEditor
                     IpValue ipVals = EvaluateIpValue(xmlResults[i]);
                     // Nested lists and dictionaries stay as IpValue; scalars and arrays are
                     // unwrapped to raw values, matching how EvaluateResult reads list items.
-                    if (ipVals.Type == TDataType.List || ipVals.Type == TDataType.Dictionary)
+                    if (ipVals.Type == TDataType.dtList || ipVals.Type == TDataType.dtDictionary)
                     {
                         objects.Add(ipVals);
                     }

@@ -44,43 +44,43 @@ namespace Solrilor.MeasurementFlowControl
             const string getStatusName = "MFCGETSTATUS";
 
             // formelbeschreibung stopTask
-            TFuncRec stopTask = new TFuncRec(stopTaskName, "S", TDataType.BOOL,
+            TFuncRec stopTask = new TFuncRec(stopTaskName, "S", TDataType.dtNumber,
                 new FuncDelegate(StopTask), "mfcStopTask(name)", "mfcStopTask(|)",
                 "Measurement Flow Control", "mfcStopTask(name)", "*", "mfcStopTask(name)");
             Functions.Add(stopTask);
 
             // formelbeschreibung restartTask
-            TFuncRec restartTask = new TFuncRec(restartTaskName, "S", TDataType.BOOL,
+            TFuncRec restartTask = new TFuncRec(restartTaskName, "S", TDataType.dtNumber,
                 new FuncDelegate(RestartTask), "mfcRestartTask(name)", "mfcRestartTask(|)",
                 "Measurement Flow Control", "mfcRestartTask(name)", "*", "mfcRestartTask(name)");
             Functions.Add(restartTask);
 
             // formelbeschreibung start
-            TFuncRec start = new TFuncRec(startName, "", TDataType.NIL,
+            TFuncRec start = new TFuncRec(startName, "", TDataType.dtNone,
                 new FuncDelegate(StartMeasurementFlowControl), "mfcStart()", "mfcStart()|",
                 "Measurement Flow Control", "mfcStart()", "*", "mfcStart()");
             Functions.Add(start);
 
             // formelbeschreibung stop
-            TFuncRec stop = new TFuncRec(stopName, "NN", TDataType.NIL,
+            TFuncRec stop = new TFuncRec(stopName, "NN", TDataType.dtNone,
                 new FuncDelegate(StopMeasurementFlowControl), "mfcStop(stopImmediately, waitUntilStopped)", "mfcStop(|,)",
                 "Measurement Flow Control", "mfcStop(stopImmediately, waitUntilStopped)", "*", "mfcStop(stopImmediately, waitUntilStopped)");
             Functions.Add(stop);
 
             // formelbeschreibung isCalculating
-            TFuncRec isCalculating = new TFuncRec(isCalculatingName, "", TDataType.BOOL,
+            TFuncRec isCalculating = new TFuncRec(isCalculatingName, "", TDataType.dtNumber,
                 new FuncDelegate(IsCalculating), "mfcIsCalculating()", "mfcIsCalculating()|",
                 "Measurement Flow Control", "mfcIsCalculating()", "*", "mfcIsCalculating()");
             Functions.Add(isCalculating);
 
             // formelbeschreibung getSettings
-            TFuncRec getSettings = new TFuncRec(getSettingsName, "S", TDataType.MAP,
+            TFuncRec getSettings = new TFuncRec(getSettingsName, "S", TDataType.dtDictionary,
                 new FuncDelegate(GetSettings), "mfcGetSettings(name)", "mfcGetSettings(|)",
                 "Measurement Flow Control", "mfcGetSettings(name)", "*", "mfcGetSettings(name)");
             Functions.Add(getSettings);
 
             // formelbeschreibung getStatus
-            TFuncRec getStatus = new TFuncRec(getStatusName, "S", TDataType.MAP,
+            TFuncRec getStatus = new TFuncRec(getStatusName, "S", TDataType.dtDictionary,
                 new FuncDelegate(GetStatus), "mfcGetStatus(name)", "mfcGetStatus(|)",
                 "Measurement Flow Control", "mfcGetStatus(name)", "*", "mfcGetStatus(name)");
             Functions.Add(getStatus);

@@ -38,11 +38,11 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
       Functions.Add(func1);
       // Overloads share one delegate; the signature strings choose by argument types, and "SM*"
       // takes a text followed by any number of variables.
-      TFuncRec func3 = new TFuncRec("PAUSE", "S", TDataType.dtValue,
+      TFuncRec func3 = new TFuncRec("PAUSE", "S", TDataType.dtNumber,
                                     new FuncDelegate(Pause),
                                     "Pause(text)");
       Functions.Add(func3);
-      TFuncRec func2 = new TFuncRec("PAUSE", "SM*", TDataType.dtValue,
+      TFuncRec func2 = new TFuncRec("PAUSE", "SM*", TDataType.dtNumber,
                                     new FuncDelegate(Pause),
                                     "Pause(text, variables*)");
       Functions.Add(func2);

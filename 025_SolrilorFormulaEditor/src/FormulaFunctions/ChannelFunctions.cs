@@ -10,7 +10,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
   {
     public ChannelFunctions() : base()
     {
-      Functions.Add(new TFuncRec("GETCHANNEL", "NNSN", TDataType.dtWaveform,
+      Functions.Add(new TFuncRec("GETCHANNEL", "NNSN", TDataType.dtTrace,
         GetAveragedChannel,
         "GetChannel(deviceIdx, boardIdx, inputTxt, blockNr)"));
     }

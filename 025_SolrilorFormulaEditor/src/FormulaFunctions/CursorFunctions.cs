@@ -11,13 +11,13 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
   {
     public CursorFunctions() : base()
     {
-      Functions.Add(new TFuncRec("GETCRS", "SS", TDataType.dtValue,
+      Functions.Add(new TFuncRec("GETCRS", "SS", TDataType.dtNumber,
                                  GetCursorPosition,
                                  "GetCrs(name, cursor)",
                                  "GetCrs(\"|\",\"A\")",
                                  FormulaEditor.BaseFunctions, FormulaEditor.GetCursorPositionInPlotWindow,
                                  "*", "GetCrs(name, cursor)"));
-      Functions.Add(new TFuncRec("GETCRS", "SNS", TDataType.dtWaveform,
+      Functions.Add(new TFuncRec("GETCRS", "SNS", TDataType.dtTrace,
                                  GetCursorPosition,
                                  "GetCrs(name, areaIdx, cursor)"));
       Functions.Add(new TFuncRec("SETCRS", "SSN", TDataType.dtNone,
@@ -26,7 +26,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
                                  "SetCrs(\"|\",\"A\",)",
                                  FormulaEditor.BaseFunctions, FormulaEditor.SetCursorPositionInPlotWindow,
                                  "*", "SetCrs(name, cursor, position)"));
-      Functions.Add(new TFuncRec("SETCRS", "SNSN", TDataType.dtWaveform,
+      Functions.Add(new TFuncRec("SETCRS", "SNSN", TDataType.dtTrace,
                                  SetCursorPosition,
                                  "SetCrs(name, areaIdx, cursor, position)"));
       Functions.Add(new TFuncRec("SETFFTTIMEWINDOW", "SNN", TDataType.dtNone,
@@ -35,7 +35,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
                                  "SetFFTTimeWindow(\"|\", 0, 0)",
                                  FormulaEditor.BaseFunctions,
                                  "", "*", "SetFFTTimeWindow(name, start, end)"));
-      Functions.Add(new TFuncRec("GETFFTTIMEWINDOW", "S", TDataType.dtStringArray,
+      Functions.Add(new TFuncRec("GETFFTTIMEWINDOW", "S", TDataType.dtArray,
                                  GetFFTTimeWindow,
                                  "GetFFTTimeWindow(name)",
                                  "GetFFTTimeWindow(\"|\")",

@@ -38,47 +38,47 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
                 // letter per argument), the result type and the handler. Rows with the same name
                 // and a different signature are overloads of one script function. Only the first
                 // row of a name carries the editor insert text, group and help entries.
-                Functions.Add(new TFuncRec("XLINITIALIZECOM", "", TDataType.String, InitializeCOM, "XlInitializeCOM()", "XlInitializeCOM()|", FormulaEditor.ReportGenerator, "XlInitializeCOM()", "*", "XlInitializeCOM()"));
-                Functions.Add(new TFuncRec("XLINITIALIZEXML", "", TDataType.String, InitializeXML, "XlInitializeXML()", "XlInitializeXML()|", FormulaEditor.ReportGenerator, "XlInitializeXML()", "*", "XlInitializeXML()"));
-                Functions.Add(new TFuncRec("XLCREATEEMPTYFILE", "", TDataType.String, CreateEmptyFile, "XlCreateEmptyFile()", "XlCreateEmptyFile()|", FormulaEditor.ReportGenerator, "XlCreateEmptyFile()", "*", "XlCreateEmptyFile()"));
+                Functions.Add(new TFuncRec("XLINITIALIZECOM", "", TDataType.dtString, InitializeCOM, "XlInitializeCOM()", "XlInitializeCOM()|", FormulaEditor.ReportGenerator, "XlInitializeCOM()", "*", "XlInitializeCOM()"));
+                Functions.Add(new TFuncRec("XLINITIALIZEXML", "", TDataType.dtString, InitializeXML, "XlInitializeXML()", "XlInitializeXML()|", FormulaEditor.ReportGenerator, "XlInitializeXML()", "*", "XlInitializeXML()"));
+                Functions.Add(new TFuncRec("XLCREATEEMPTYFILE", "", TDataType.dtString, CreateEmptyFile, "XlCreateEmptyFile()", "XlCreateEmptyFile()|", FormulaEditor.ReportGenerator, "XlCreateEmptyFile()", "*", "XlCreateEmptyFile()"));
                 // The single-argument form returns the key string. The form with leaveOpen is
                 // registered as Numeric because both forms can return NaN when the file is in use.
-                Functions.Add(new TFuncRec("XLOPENFILE", "S", TDataType.String, OpenExcelFile, "XlOpenFile(filepath [, leaveOpen])", "XlOpenFile(\"|\")", FormulaEditor.ReportGenerator, "XlOpenFile(filepath)", "*", "XlOpenFile(filepath)"));
-                Functions.Add(new TFuncRec("XLOPENFILE", "SN", TDataType.Numeric, OpenExcelFile, "XlOpenFile(filepath, leaveOpen)"));
-                Functions.Add(new TFuncRec("XLSELECTSHEET", "SS", TDataType.Void, SelectExcelSheet, "XlSelectSheet(filepath, sheetname)", "XlSelectSheet(|, \"\")", FormulaEditor.ReportGenerator, "XlSelectSheet(filepath, sheetname)", "*", "XlSelectSheet(filepath, sheetname)"));
-                Functions.Add(new TFuncRec("XLCREATESHEET", "S", TDataType.Void, CreateExcelSheet, "XlCreateSheet(filepath [, name [, templateName]])", "XlCreateSheet(|)", FormulaEditor.ReportGenerator, "XlCreateSheet(filepath)", "*", "XlCreateSheet(filepath)"));
-                Functions.Add(new TFuncRec("XLCREATESHEET", "SS", TDataType.Void, CreateExcelSheet, "XlInsertImage(filepath, name)"));
-                Functions.Add(new TFuncRec("XLCREATESHEET", "SSS", TDataType.Void, CreateExcelSheet, "XlInsertImage(filepath, name, templateName)"));
-                Functions.Add(new TFuncRec("XLGETCELLVALUE", "SS", TDataType.Iterable, GetExcelCellValue, "XlGetCellValue(filepath, cell)", "XlGetCellValue(|, \"\")", FormulaEditor.ReportGenerator, "XlGetCellValue(filepath, cell)", "*", "XlGetCellValue(filepath, cell)"));
-                Functions.Add(new TFuncRec("XLGETCELLREFERENCES", "SS", TDataType.Iterable, GetExcelCellReferences, "XlGetCellReferences(filepath, searchkey [, all])", "XlGetCellReferences(|, \"\")", FormulaEditor.ReportGenerator, "XlGetCellReferences(filepath, searchkey)", "*", "XlGetCellReferences(filepath, searchkey)"));
-                Functions.Add(new TFuncRec("XLGETCELLREFERENCES", "SSN", TDataType.Iterable, GetExcelCellReferences, "XlGetCellReferences(filepath, searchkey, all)"));
+                Functions.Add(new TFuncRec("XLOPENFILE", "S", TDataType.dtString, OpenExcelFile, "XlOpenFile(filepath [, leaveOpen])", "XlOpenFile(\"|\")", FormulaEditor.ReportGenerator, "XlOpenFile(filepath)", "*", "XlOpenFile(filepath)"));
+                Functions.Add(new TFuncRec("XLOPENFILE", "SN", TDataType.dtNumber, OpenExcelFile, "XlOpenFile(filepath, leaveOpen)"));
+                Functions.Add(new TFuncRec("XLSELECTSHEET", "SS", TDataType.dtNone, SelectExcelSheet, "XlSelectSheet(filepath, sheetname)", "XlSelectSheet(|, \"\")", FormulaEditor.ReportGenerator, "XlSelectSheet(filepath, sheetname)", "*", "XlSelectSheet(filepath, sheetname)"));
+                Functions.Add(new TFuncRec("XLCREATESHEET", "S", TDataType.dtNone, CreateExcelSheet, "XlCreateSheet(filepath [, name [, templateName]])", "XlCreateSheet(|)", FormulaEditor.ReportGenerator, "XlCreateSheet(filepath)", "*", "XlCreateSheet(filepath)"));
+                Functions.Add(new TFuncRec("XLCREATESHEET", "SS", TDataType.dtNone, CreateExcelSheet, "XlInsertImage(filepath, name)"));
+                Functions.Add(new TFuncRec("XLCREATESHEET", "SSS", TDataType.dtNone, CreateExcelSheet, "XlInsertImage(filepath, name, templateName)"));
+                Functions.Add(new TFuncRec("XLGETCELLVALUE", "SS", TDataType.dtEnumerable, GetExcelCellValue, "XlGetCellValue(filepath, cell)", "XlGetCellValue(|, \"\")", FormulaEditor.ReportGenerator, "XlGetCellValue(filepath, cell)", "*", "XlGetCellValue(filepath, cell)"));
+                Functions.Add(new TFuncRec("XLGETCELLREFERENCES", "SS", TDataType.dtEnumerable, GetExcelCellReferences, "XlGetCellReferences(filepath, searchkey [, all])", "XlGetCellReferences(|, \"\")", FormulaEditor.ReportGenerator, "XlGetCellReferences(filepath, searchkey)", "*", "XlGetCellReferences(filepath, searchkey)"));
+                Functions.Add(new TFuncRec("XLGETCELLREFERENCES", "SSN", TDataType.dtEnumerable, GetExcelCellReferences, "XlGetCellReferences(filepath, searchkey, all)"));
                 // XlChangeColumn and XlChangeRow only rewrite a reference string, so they need no
                 // open workbook and no backend.
-                Functions.Add(new TFuncRec("XLCHANGECOLUMN", "SN", TDataType.Iterable, ChangeColumn, "XlChangeColumn(cell, number)", "XlChangeColumn(\"|\",)", FormulaEditor.ReportGenerator, "XlChangeColumn(cell, number)", "*", "XlChangeColumn(cell, number)", ""));
-                Functions.Add(new TFuncRec("XLCHANGEROW", "SN", TDataType.Iterable, ChangeRow, "XlChangeRow(cell, number)", "XlChangeRow(\"|\",)", FormulaEditor.ReportGenerator, "XlChangeRow(cell, number)", "*", "XlChangeRow(cell, number)", ""));
-                Functions.Add(new TFuncRec("XLINSERTIMAGE", "SSS", TDataType.Iterable, InsertImage, "XlInsertImage(filepath, name, cell)", "XlInsertImage(|, \"\", \"\")", FormulaEditor.ReportGenerator, "XlInsertImage(filepath, name, cell)", "*", "XlInsertImage(filepath, name, cell)"));
-                Functions.Add(new TFuncRec("XLINSERTIMAGE", "SSSN", TDataType.Numeric, InsertImage, "XlInsertImage(filepath, name, cell, width)"));
-                Functions.Add(new TFuncRec("XLINSERTIMAGE", "SSSNN", TDataType.Numeric, InsertImage, "XlInsertImage(filepath, name, cell, width, height)"));
-                Functions.Add(new TFuncRec("XLSETCELLVALUE", "SSN", TDataType.Void, SetExcelCellValue, "XlSetCellValue(filepath, cellOrKey, value)", "XlSetCellValue(|, \"\",)", FormulaEditor.ReportGenerator, "XlSetCellValue(filepath, cellOrKey, value)", "*", "XlSetCellValue(filepath, cellOrKey, value)"));
-                Functions.Add(new TFuncRec("XLSETCELLVALUE", "SSS", TDataType.Numeric, SetExcelCellValue, "XlSetCellValue(filepath, cellOrKey, value)"));
-                Functions.Add(new TFuncRec("XLSETCELLVALUE", "SSA", TDataType.Numeric, SetExcelCellValue, "XlSetCellValue(filepath, cellOrKey, value)"));
-                Functions.Add(new TFuncRec("XLSETCELLVALUE", "SSL", TDataType.Numeric, SetExcelCellValue, "XlSetCellValue(filepath, cellOrKey, value)"));
-                Functions.Add(new TFuncRec("XLSETCELLVALUE", "SST", TDataType.Numeric, SetExcelCellValue, "XlSetCellValue(filepath, cellOrKey, value)"));
-                Functions.Add(new TFuncRec("XLSETHEADER", "SSS", TDataType.Void, SetHeader, "XlSetHeader(filepath, alignmentOrKey, value)", "XlSetHeader(|, \"\",)", FormulaEditor.ReportGenerator, "XlSetHeader(filepath, alignmentOrKey, value)", "*", "XlSetHeader(filepath, alignmentOrKey, value)"));
-                Functions.Add(new TFuncRec("XLSETHEADER", "SSN", TDataType.Void, SetHeader, "XlSetHeader(filepath, alignmentOrKey, value)"));
-                Functions.Add(new TFuncRec("XLSETHEADER", "SNS", TDataType.Void, SetHeader, "XlSetHeader(filepath, alignmentOrKey, value)"));
-                Functions.Add(new TFuncRec("XLSETHEADER", "SNN", TDataType.Void, SetHeader, "XlSetHeader(filepath, alignmentOrKey, value)"));
-                Functions.Add(new TFuncRec("XLSETFOOTER", "SSS", TDataType.Void, SetFooter, "XlSetFooter(filepath, alignmentOrKey, value)", "XlSetFooter(|, \"\",)", FormulaEditor.ReportGenerator, "XlSetFooter(filepath, alignmentOrKey, value)", "*", "XlSetFooter(filepath, alignmentOrKey, value)"));
-                Functions.Add(new TFuncRec("XLSETFOOTER", "SSN", TDataType.Void, SetFooter, "XlSetFooter(filepath, alignmentOrKey, value)"));
-                Functions.Add(new TFuncRec("XLSETFOOTER", "SNS", TDataType.Void, SetFooter, "XlSetFooter(filepath, alignmentOrKey, value)"));
-                Functions.Add(new TFuncRec("XLSETFOOTER", "SNN", TDataType.Void, SetFooter, "XlSetFooter(filepath, alignmentOrKey, value)"));
+                Functions.Add(new TFuncRec("XLCHANGECOLUMN", "SN", TDataType.dtEnumerable, ChangeColumn, "XlChangeColumn(cell, number)", "XlChangeColumn(\"|\",)", FormulaEditor.ReportGenerator, "XlChangeColumn(cell, number)", "*", "XlChangeColumn(cell, number)", ""));
+                Functions.Add(new TFuncRec("XLCHANGEROW", "SN", TDataType.dtEnumerable, ChangeRow, "XlChangeRow(cell, number)", "XlChangeRow(\"|\",)", FormulaEditor.ReportGenerator, "XlChangeRow(cell, number)", "*", "XlChangeRow(cell, number)", ""));
+                Functions.Add(new TFuncRec("XLINSERTIMAGE", "SSS", TDataType.dtEnumerable, InsertImage, "XlInsertImage(filepath, name, cell)", "XlInsertImage(|, \"\", \"\")", FormulaEditor.ReportGenerator, "XlInsertImage(filepath, name, cell)", "*", "XlInsertImage(filepath, name, cell)"));
+                Functions.Add(new TFuncRec("XLINSERTIMAGE", "SSSN", TDataType.dtNumber, InsertImage, "XlInsertImage(filepath, name, cell, width)"));
+                Functions.Add(new TFuncRec("XLINSERTIMAGE", "SSSNN", TDataType.dtNumber, InsertImage, "XlInsertImage(filepath, name, cell, width, height)"));
+                Functions.Add(new TFuncRec("XLSETCELLVALUE", "SSN", TDataType.dtNone, SetExcelCellValue, "XlSetCellValue(filepath, cellOrKey, value)", "XlSetCellValue(|, \"\",)", FormulaEditor.ReportGenerator, "XlSetCellValue(filepath, cellOrKey, value)", "*", "XlSetCellValue(filepath, cellOrKey, value)"));
+                Functions.Add(new TFuncRec("XLSETCELLVALUE", "SSS", TDataType.dtNumber, SetExcelCellValue, "XlSetCellValue(filepath, cellOrKey, value)"));
+                Functions.Add(new TFuncRec("XLSETCELLVALUE", "SSA", TDataType.dtNumber, SetExcelCellValue, "XlSetCellValue(filepath, cellOrKey, value)"));
+                Functions.Add(new TFuncRec("XLSETCELLVALUE", "SSL", TDataType.dtNumber, SetExcelCellValue, "XlSetCellValue(filepath, cellOrKey, value)"));
+                Functions.Add(new TFuncRec("XLSETCELLVALUE", "SST", TDataType.dtNumber, SetExcelCellValue, "XlSetCellValue(filepath, cellOrKey, value)"));
+                Functions.Add(new TFuncRec("XLSETHEADER", "SSS", TDataType.dtNone, SetHeader, "XlSetHeader(filepath, alignmentOrKey, value)", "XlSetHeader(|, \"\",)", FormulaEditor.ReportGenerator, "XlSetHeader(filepath, alignmentOrKey, value)", "*", "XlSetHeader(filepath, alignmentOrKey, value)"));
+                Functions.Add(new TFuncRec("XLSETHEADER", "SSN", TDataType.dtNone, SetHeader, "XlSetHeader(filepath, alignmentOrKey, value)"));
+                Functions.Add(new TFuncRec("XLSETHEADER", "SNS", TDataType.dtNone, SetHeader, "XlSetHeader(filepath, alignmentOrKey, value)"));
+                Functions.Add(new TFuncRec("XLSETHEADER", "SNN", TDataType.dtNone, SetHeader, "XlSetHeader(filepath, alignmentOrKey, value)"));
+                Functions.Add(new TFuncRec("XLSETFOOTER", "SSS", TDataType.dtNone, SetFooter, "XlSetFooter(filepath, alignmentOrKey, value)", "XlSetFooter(|, \"\",)", FormulaEditor.ReportGenerator, "XlSetFooter(filepath, alignmentOrKey, value)", "*", "XlSetFooter(filepath, alignmentOrKey, value)"));
+                Functions.Add(new TFuncRec("XLSETFOOTER", "SSN", TDataType.dtNone, SetFooter, "XlSetFooter(filepath, alignmentOrKey, value)"));
+                Functions.Add(new TFuncRec("XLSETFOOTER", "SNS", TDataType.dtNone, SetFooter, "XlSetFooter(filepath, alignmentOrKey, value)"));
+                Functions.Add(new TFuncRec("XLSETFOOTER", "SNN", TDataType.dtNone, SetFooter, "XlSetFooter(filepath, alignmentOrKey, value)"));
                 // XlLeft, XlCenter and XlRight are constants for the alignmentOrKey argument of
                 // XlSetHeader and XlSetFooter. Their values must stay 0, 1 and 2.
-                Functions.Add(new TFuncRec("XLLEFT", "", TDataType.Integer, AlignmentLeft, "XlLeft", "XlLeft|", FormulaEditor.ReportGenerator, "XlLeft", "*", "XlSetHeader(filepath, alignmentOrKey, value)"));
-                Functions.Add(new TFuncRec("XLCENTER", "", TDataType.Integer, AlignmentCenter, "XlCenter", "XlCenter|", FormulaEditor.ReportGenerator, "XlCenter", "*", "XlSetHeader(filepath, alignmentOrKey, value)"));
-                Functions.Add(new TFuncRec("XLRIGHT", "", TDataType.Integer, AlignmentRight, "XlRight", "XlRight|", FormulaEditor.ReportGenerator, "XlRight", "*", "XlSetHeader(filepath, alignmentOrKey, value)"));
-                Functions.Add(new TFuncRec("XLSAVE", "S", TDataType.Void, SaveExcelWorkbook, "XlSave(filepath [, newFilepath])", "XlSave(|)", FormulaEditor.ReportGenerator, "XlSave(filepath)", "*", "XlSave(filepath)"));
-                Functions.Add(new TFuncRec("XLSAVE", "SS", TDataType.Void, SaveExcelWorkbook, "XlSave(filepath, newFilepath)"));
+                Functions.Add(new TFuncRec("XLLEFT", "", TDataType.dtNumber, AlignmentLeft, "XlLeft", "XlLeft|", FormulaEditor.ReportGenerator, "XlLeft", "*", "XlSetHeader(filepath, alignmentOrKey, value)"));
+                Functions.Add(new TFuncRec("XLCENTER", "", TDataType.dtNumber, AlignmentCenter, "XlCenter", "XlCenter|", FormulaEditor.ReportGenerator, "XlCenter", "*", "XlSetHeader(filepath, alignmentOrKey, value)"));
+                Functions.Add(new TFuncRec("XLRIGHT", "", TDataType.dtNumber, AlignmentRight, "XlRight", "XlRight|", FormulaEditor.ReportGenerator, "XlRight", "*", "XlSetHeader(filepath, alignmentOrKey, value)"));
+                Functions.Add(new TFuncRec("XLSAVE", "S", TDataType.dtNone, SaveExcelWorkbook, "XlSave(filepath [, newFilepath])", "XlSave(|)", FormulaEditor.ReportGenerator, "XlSave(filepath)", "*", "XlSave(filepath)"));
+                Functions.Add(new TFuncRec("XLSAVE", "SS", TDataType.dtNone, SaveExcelWorkbook, "XlSave(filepath, newFilepath)"));
                 #endregion InitializedExcelAddIn
                 // The functions are enabled only while the licence has the "ExcelReport" feature.
                 // Any exception during registration is swallowed, so a failure here leaves the

@@ -80,10 +80,10 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
             Functions.Add(new TFuncRec("PLCREAD", "SNN", TDataType.dtString, ProtocolRead,
                 "plcRead(connectionAddr, delayMS, collectResults)"));
 
-            Functions.Add(new TFuncRec("PLCOPEN", "S", TDataType.dtBoolean, Open,
+            Functions.Add(new TFuncRec("PLCOPEN", "S", TDataType.dtNumber, Open,
                 "plcOpen(connectionAddr [, parameters])", "plcOpen(|)", PlcLibrary, "plcOpen(connectionAddr)",
                         "*", "plcOpen(connectionAddr)"));
-            Functions.Add(new TFuncRec("PLCOPEN", "SD", TDataType.dtBoolean, Open,
+            Functions.Add(new TFuncRec("PLCOPEN", "SD", TDataType.dtNumber, Open,
                 "plcTemperatureRead(connectionAddr, parameters)"));
 
             Functions.Add(new TFuncRec("PLCCLOSE", "M", TDataType.dtString, Close,

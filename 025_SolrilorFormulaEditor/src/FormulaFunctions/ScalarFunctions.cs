@@ -15,170 +15,170 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
             // edition changes.
             ApplicationVersion.Instance.ApplicationVersionTypeChanged += Instance_ApplicationVersionTypeChanged;
             //ApparentPower
-            TFuncRec FApparentPower = new TFuncRec("APPARENTPOWER", "TT", TDataType.dtFloat, ApparentPower, "ApparentPower(a, b [, start, end [, baseline, hysteresis]])", "ApparentPower(|,)", FormulaEditor.PowerFunctions, "", "*", @"ApparentPower(a, b)");
+            TFuncRec FApparentPower = new TFuncRec("APPARENTPOWER", "TT", TDataType.dtNumber, ApparentPower, "ApparentPower(a, b [, start, end [, baseline, hysteresis]])", "ApparentPower(|,)", FormulaEditor.PowerFunctions, "", "*", @"ApparentPower(a, b)");
             base.Functions.Add(FApparentPower);
             // The four-argument form adds a start/end time window. The handler reads that window
             // from args[2] and args[3].
-            TFuncRec FApparentPower2 = new TFuncRec("APPARENTPOWER", "TTNN", TDataType.dtFloat, ApparentPower, "ApparentPower(a, b, start, end)");
+            TFuncRec FApparentPower2 = new TFuncRec("APPARENTPOWER", "TTNN", TDataType.dtNumber, ApparentPower, "ApparentPower(a, b, start, end)");
             base.Functions.Add(FApparentPower2);
             // The six-argument form adds level and hysteresis, read from args[4] and args[5]. A
             // five-argument call matches no signature here.
-            TFuncRec FApparentPower3 = new TFuncRec("APPARENTPOWER", "TTNNNN", TDataType.dtFloat, ApparentPower, "ApparentPower(a, b, start, end, level, hysteresis)");
+            TFuncRec FApparentPower3 = new TFuncRec("APPARENTPOWER", "TTNNNN", TDataType.dtNumber, ApparentPower, "ApparentPower(a, b, start, end, level, hysteresis)");
             base.Functions.Add(FApparentPower3);
             //Area
-            TFuncRec FArea = new TFuncRec("AREA", "T", TDataType.dtFloat, Area, "Area(a [, start, end])", "Area(|)", FormulaEditor.SignalAnalysis, "", "*", @"Area(a)");
+            TFuncRec FArea = new TFuncRec("AREA", "T", TDataType.dtNumber, Area, "Area(a [, start, end])", "Area(|)", FormulaEditor.SignalAnalysis, "", "*", @"Area(a)");
             base.Functions.Add(FArea);
-            TFuncRec FArea1 = new TFuncRec("AREA", "TNN", TDataType.dtFloat, Area, "Area(a, start, end)");
+            TFuncRec FArea1 = new TFuncRec("AREA", "TNN", TDataType.dtNumber, Area, "Area(a, start, end)");
             base.Functions.Add(FArea1);
             //CosPhi
-            TFuncRec FCosPhi = new TFuncRec("COSPHI", "TT", TDataType.dtFloat, CosPhi, "CosPhi(a, b [, start, end [, level, hysteresis]])", "CosPhi(|,)", FormulaEditor.PowerFunctions, "", "*", @"CosPhi(a, b)");
+            TFuncRec FCosPhi = new TFuncRec("COSPHI", "TT", TDataType.dtNumber, CosPhi, "CosPhi(a, b [, start, end [, level, hysteresis]])", "CosPhi(|,)", FormulaEditor.PowerFunctions, "", "*", @"CosPhi(a, b)");
             base.Functions.Add(FCosPhi);
-            TFuncRec FCosPhi2 = new TFuncRec("COSPHI", "TTNN", TDataType.dtFloat, CosPhi, "CosPhi(a, b, start, end)");
+            TFuncRec FCosPhi2 = new TFuncRec("COSPHI", "TTNN", TDataType.dtNumber, CosPhi, "CosPhi(a, b, start, end)");
             base.Functions.Add(FCosPhi2);
-            TFuncRec FCosPhi3 = new TFuncRec("COSPHI", "TTNNNN", TDataType.dtFloat, CosPhi, "CosPhi(a, b, start, end, level, hysteresis)");
+            TFuncRec FCosPhi3 = new TFuncRec("COSPHI", "TTNNNN", TDataType.dtNumber, CosPhi, "CosPhi(a, b, start, end, level, hysteresis)");
             base.Functions.Add(FCosPhi3);
             //CrestFactor
-            TFuncRec FCrestFactor = new TFuncRec("CRESTFACTOR", "T", TDataType.dtFloat, CrestFactor, "CrestFactor(a [, start, end])", "CrestFactor(|)", FormulaEditor.PowerFunctions, "", "*", @"CrestFactor(a)");
+            TFuncRec FCrestFactor = new TFuncRec("CRESTFACTOR", "T", TDataType.dtNumber, CrestFactor, "CrestFactor(a [, start, end])", "CrestFactor(|)", FormulaEditor.PowerFunctions, "", "*", @"CrestFactor(a)");
             base.Functions.Add(FCrestFactor);
-            TFuncRec FCrestFactor1 = new TFuncRec("CRESTFACTOR", "TNN", TDataType.dtFloat, CrestFactor, "CrestFactor(a, start, end)");
+            TFuncRec FCrestFactor1 = new TFuncRec("CRESTFACTOR", "TNN", TDataType.dtNumber, CrestFactor, "CrestFactor(a, start, end)");
             base.Functions.Add(FCrestFactor1);
             //CrestFactorPeriodic
-            TFuncRec FCrestFactorPeriodic = new TFuncRec("CRESTFACTORPERIODIC", "T", TDataType.dtFloat, CrestFactorPeriodic, "CrestFactorPeriodic(a [, start, end])", "CrestFactorPeriodic(|)", FormulaEditor.PowerFunctions, "", "*", @"CrestFactorPeriodic(a)");
+            TFuncRec FCrestFactorPeriodic = new TFuncRec("CRESTFACTORPERIODIC", "T", TDataType.dtNumber, CrestFactorPeriodic, "CrestFactorPeriodic(a [, start, end])", "CrestFactorPeriodic(|)", FormulaEditor.PowerFunctions, "", "*", @"CrestFactorPeriodic(a)");
             base.Functions.Add(FCrestFactorPeriodic);
-            TFuncRec FCrestFactorPeriodic1 = new TFuncRec("CRESTFACTORPERIODIC", "TNN", TDataType.dtFloat, CrestFactorPeriodic, "CrestFactorPeriodic(a, start, end)");
+            TFuncRec FCrestFactorPeriodic1 = new TFuncRec("CRESTFACTORPERIODIC", "TNN", TDataType.dtNumber, CrestFactorPeriodic, "CrestFactorPeriodic(a, start, end)");
             base.Functions.Add(FCrestFactorPeriodic1);
             //FundamentalPower
-            TFuncRec FFundamentalPower = new TFuncRec("FUNDAMENTALPOWER", "TT", TDataType.dtFloat, FundamentalPower, "FundamentalPower(a, b [, start, end [, level, hysteresis]])", "FundamentalPower(|,)", FormulaEditor.PowerFunctions, "", "*", @"FundamentalPower(a, b)");
+            TFuncRec FFundamentalPower = new TFuncRec("FUNDAMENTALPOWER", "TT", TDataType.dtNumber, FundamentalPower, "FundamentalPower(a, b [, start, end [, level, hysteresis]])", "FundamentalPower(|,)", FormulaEditor.PowerFunctions, "", "*", @"FundamentalPower(a, b)");
             base.Functions.Add(FFundamentalPower);
-            TFuncRec FFundamentalPower2 = new TFuncRec("FUNDAMENTALPOWER", "TTNN", TDataType.dtFloat, FundamentalPower, "FundamentalPower(a, b, start, end)");
+            TFuncRec FFundamentalPower2 = new TFuncRec("FUNDAMENTALPOWER", "TTNN", TDataType.dtNumber, FundamentalPower, "FundamentalPower(a, b, start, end)");
             base.Functions.Add(FFundamentalPower2);
-            TFuncRec FFundamentalPower3 = new TFuncRec("FUNDAMENTALPOWER", "TTNNNN", TDataType.dtFloat, FundamentalPower, "FundamentalPower(a, b, start, end, level, hysteresis)");
+            TFuncRec FFundamentalPower3 = new TFuncRec("FUNDAMENTALPOWER", "TTNNNN", TDataType.dtNumber, FundamentalPower, "FundamentalPower(a, b, start, end, level, hysteresis)");
             base.Functions.Add(FFundamentalPower3);
             //PowerFactor
-            TFuncRec FPowerFactor = new TFuncRec("POWERFACTOR", "TT", TDataType.dtFloat, PowerFactor, "PowerFactor(a, b [, start, end [, level, hysteresis]])", "PowerFactor(|,)", FormulaEditor.PowerFunctions, "", "*", @"PowerFactor(a, b)");
+            TFuncRec FPowerFactor = new TFuncRec("POWERFACTOR", "TT", TDataType.dtNumber, PowerFactor, "PowerFactor(a, b [, start, end [, level, hysteresis]])", "PowerFactor(|,)", FormulaEditor.PowerFunctions, "", "*", @"PowerFactor(a, b)");
             base.Functions.Add(FPowerFactor);
-            TFuncRec FPowerFactor2 = new TFuncRec("POWERFACTOR", "TTNN", TDataType.dtFloat, PowerFactor, "PowerFactor(a, b, start, end)");
+            TFuncRec FPowerFactor2 = new TFuncRec("POWERFACTOR", "TTNN", TDataType.dtNumber, PowerFactor, "PowerFactor(a, b, start, end)");
             base.Functions.Add(FPowerFactor2);
-            TFuncRec FPowerFactor3 = new TFuncRec("POWERFACTOR", "TTNNNN", TDataType.dtFloat, PowerFactor, "PowerFactor(a, b, start, end, level, hysteresis)");
+            TFuncRec FPowerFactor3 = new TFuncRec("POWERFACTOR", "TTNNNN", TDataType.dtNumber, PowerFactor, "PowerFactor(a, b, start, end, level, hysteresis)");
             base.Functions.Add(FPowerFactor3);
             //ReactivePower
-            TFuncRec FReactivePower = new TFuncRec("REACTIVEPOWER", "TT", TDataType.dtFloat, ReactivePower, "ReactivePower(a, b [, start, end [, level, hysteresis]])", "ReactivePower(|,)", FormulaEditor.PowerFunctions, "", "*", @"ReactivePower(a, b)");
+            TFuncRec FReactivePower = new TFuncRec("REACTIVEPOWER", "TT", TDataType.dtNumber, ReactivePower, "ReactivePower(a, b [, start, end [, level, hysteresis]])", "ReactivePower(|,)", FormulaEditor.PowerFunctions, "", "*", @"ReactivePower(a, b)");
             base.Functions.Add(FReactivePower);
-            TFuncRec FReactivePower2 = new TFuncRec("REACTIVEPOWER", "TTNN", TDataType.dtFloat, ReactivePower, "ReactivePower(a, b, start, end)");
+            TFuncRec FReactivePower2 = new TFuncRec("REACTIVEPOWER", "TTNN", TDataType.dtNumber, ReactivePower, "ReactivePower(a, b, start, end)");
             base.Functions.Add(FReactivePower2);
-            TFuncRec FReactivePower3 = new TFuncRec("REACTIVEPOWER", "TTNNNN", TDataType.dtFloat, ReactivePower, "ReactivePower(a, b, start, end, level, hysteresis)");
+            TFuncRec FReactivePower3 = new TFuncRec("REACTIVEPOWER", "TTNNNN", TDataType.dtNumber, ReactivePower, "ReactivePower(a, b, start, end, level, hysteresis)");
             base.Functions.Add(FReactivePower3);
             //RealPower
-            TFuncRec FRealPower = new TFuncRec("REALPOWER", "TT", TDataType.dtFloat, RealPower, "RealPower(a, b [, start, end [, level, hysteresis]])", "RealPower(|,)", FormulaEditor.PowerFunctions, "", "*", @"RealPower(a, b)");
+            TFuncRec FRealPower = new TFuncRec("REALPOWER", "TT", TDataType.dtNumber, RealPower, "RealPower(a, b [, start, end [, level, hysteresis]])", "RealPower(|,)", FormulaEditor.PowerFunctions, "", "*", @"RealPower(a, b)");
             base.Functions.Add(FRealPower);
-            TFuncRec FRealPower2 = new TFuncRec("REALPOWER", "TTNN", TDataType.dtFloat, RealPower, "RealPower(a, b, start, end)");
+            TFuncRec FRealPower2 = new TFuncRec("REALPOWER", "TTNN", TDataType.dtNumber, RealPower, "RealPower(a, b, start, end)");
             base.Functions.Add(FRealPower2);
-            TFuncRec FRealPower3 = new TFuncRec("REALPOWER", "TTNNNN", TDataType.dtFloat, RealPower, "RealPower(a, b, start, end, level, hysteresis)");
+            TFuncRec FRealPower3 = new TFuncRec("REALPOWER", "TTNNNN", TDataType.dtNumber, RealPower, "RealPower(a, b, start, end, level, hysteresis)");
             base.Functions.Add(FRealPower3);
             //TotalHarmonicDistortion
-            TFuncRec FTotalHarmonicDistortion = new TFuncRec("TOTALHARMONICDISTORTION", "T", TDataType.dtFloat, TotalHarmonicDistortion, "TotalHarmonicDistortion(a [, start, end [, level, hysteresis]])", "TotalHarmonicDistortion(|)", FormulaEditor.PowerFunctions, "", "*", @"TotalHarmonicDistortion(a)");
+            TFuncRec FTotalHarmonicDistortion = new TFuncRec("TOTALHARMONICDISTORTION", "T", TDataType.dtNumber, TotalHarmonicDistortion, "TotalHarmonicDistortion(a [, start, end [, level, hysteresis]])", "TotalHarmonicDistortion(|)", FormulaEditor.PowerFunctions, "", "*", @"TotalHarmonicDistortion(a)");
             base.Functions.Add(FTotalHarmonicDistortion);
-            TFuncRec FTotalHarmonicDistortion1 = new TFuncRec("TOTALHARMONICDISTORTION", "TNN", TDataType.dtFloat, TotalHarmonicDistortion, "TotalHarmonicDistortion(a, start, end)");
+            TFuncRec FTotalHarmonicDistortion1 = new TFuncRec("TOTALHARMONICDISTORTION", "TNN", TDataType.dtNumber, TotalHarmonicDistortion, "TotalHarmonicDistortion(a, start, end)");
             base.Functions.Add(FTotalHarmonicDistortion1);
-            TFuncRec FTotalHarmonicDistortion2 = new TFuncRec("TOTALHARMONICDISTORTION", "TNNNN", TDataType.dtFloat, TotalHarmonicDistortion, "TotalHarmonicDistortion(a, start, end, level, hysteresis)");
+            TFuncRec FTotalHarmonicDistortion2 = new TFuncRec("TOTALHARMONICDISTORTION", "TNNNN", TDataType.dtNumber, TotalHarmonicDistortion, "TotalHarmonicDistortion(a, start, end, level, hysteresis)");
             base.Functions.Add(FTotalHarmonicDistortion2);
             //DutyCycle
-            TFuncRec FDutyCycle = new TFuncRec("DUTYCYCLE", "T", TDataType.dtFloat, DutyCycle, "DutyCycle(a [, start, end [, level, hysteresis]])", "DutyCycle(|)", FormulaEditor.SignalAnalysis, "", "*", @"DutyCycle(a)");
+            TFuncRec FDutyCycle = new TFuncRec("DUTYCYCLE", "T", TDataType.dtNumber, DutyCycle, "DutyCycle(a [, start, end [, level, hysteresis]])", "DutyCycle(|)", FormulaEditor.SignalAnalysis, "", "*", @"DutyCycle(a)");
             base.Functions.Add(FDutyCycle);
-            TFuncRec FDutyCycle1 = new TFuncRec("DUTYCYCLE", "TNN", TDataType.dtFloat, DutyCycle, "DutyCycle(a, start, end)");
+            TFuncRec FDutyCycle1 = new TFuncRec("DUTYCYCLE", "TNN", TDataType.dtNumber, DutyCycle, "DutyCycle(a, start, end)");
             base.Functions.Add(FDutyCycle1);
-            TFuncRec FDutyCycle2 = new TFuncRec("DUTYCYCLE", "TNNNN", TDataType.dtFloat, DutyCycle, "DutyCycle(a, start, end, level, hysteresis)");
+            TFuncRec FDutyCycle2 = new TFuncRec("DUTYCYCLE", "TNNNN", TDataType.dtNumber, DutyCycle, "DutyCycle(a, start, end, level, hysteresis)");
             base.Functions.Add(FDutyCycle2);
             //Energy
-            TFuncRec FEnergy = new TFuncRec("ENERGY", "T", TDataType.dtFloat, Energy, "Energy(a [, start, end])", "Energy(|)", new[] { FormulaEditor.SignalAnalysis, FormulaEditor.PowerFunctions }, "", "*", @"Energy(a)");
+            TFuncRec FEnergy = new TFuncRec("ENERGY", "T", TDataType.dtNumber, Energy, "Energy(a [, start, end])", "Energy(|)", new[] { FormulaEditor.SignalAnalysis, FormulaEditor.PowerFunctions }, "", "*", @"Energy(a)");
             base.Functions.Add(FEnergy);
-            TFuncRec FEnergy2 = new TFuncRec("ENERGY", "TNN", TDataType.dtFloat, Energy, "Energy(a, start, end)");
+            TFuncRec FEnergy2 = new TFuncRec("ENERGY", "TNN", TDataType.dtNumber, Energy, "Energy(a, start, end)");
             base.Functions.Add(FEnergy2);
             //Frequency
-            TFuncRec FFrequency = new TFuncRec("FREQUENCY", "T", TDataType.dtFloat, Frequency, "Frequency(a [, start, end [, level, hysteresis]])", "Frequency(|)", FormulaEditor.SignalAnalysis, "", "*", @"Frequency(a)");
+            TFuncRec FFrequency = new TFuncRec("FREQUENCY", "T", TDataType.dtNumber, Frequency, "Frequency(a [, start, end [, level, hysteresis]])", "Frequency(|)", FormulaEditor.SignalAnalysis, "", "*", @"Frequency(a)");
             base.Functions.Add(FFrequency);
-            TFuncRec FFrequency1 = new TFuncRec("FREQUENCY", "TNN", TDataType.dtFloat, Frequency, "Frequency(a, start, end)");
+            TFuncRec FFrequency1 = new TFuncRec("FREQUENCY", "TNN", TDataType.dtNumber, Frequency, "Frequency(a, start, end)");
             base.Functions.Add(FFrequency1);
-            TFuncRec FFrequency2 = new TFuncRec("FREQUENCY", "TNNNN", TDataType.dtFloat, Frequency, "Frequency(a, start, end, level, hysteresis)");
+            TFuncRec FFrequency2 = new TFuncRec("FREQUENCY", "TNNNN", TDataType.dtNumber, Frequency, "Frequency(a, start, end, level, hysteresis)");
             base.Functions.Add(FFrequency2);
             //Overflow
-            TFuncRec FOverFlow = new TFuncRec("OVERFLOW", "T", TDataType.dtFloat, OverFlow, "OverFlow(a [, start, end])", "OverFlow(|)", FormulaEditor.SignalAnalysis, "", "*", @"OverFlow(a)");
+            TFuncRec FOverFlow = new TFuncRec("OVERFLOW", "T", TDataType.dtNumber, OverFlow, "OverFlow(a [, start, end])", "OverFlow(|)", FormulaEditor.SignalAnalysis, "", "*", @"OverFlow(a)");
             base.Functions.Add(FOverFlow);
-            TFuncRec FOverFlow1 = new TFuncRec("OVERFLOW", "TNN", TDataType.dtFloat, OverFlow, "OverFlow(a, start, end)");
+            TFuncRec FOverFlow1 = new TFuncRec("OVERFLOW", "TNN", TDataType.dtNumber, OverFlow, "OverFlow(a, start, end)");
             base.Functions.Add(FOverFlow1);
             //OvershotNeg
-            TFuncRec FOvershootNeg = new TFuncRec("OVERSHOTNEG", "T", TDataType.dtFloat, OvershootNeg, "OvershotNeg(a [, start, end])", "OvershotNeg(|)", FormulaEditor.SignalAnalysis, "", "*", @"OvershotNeg(a)");
+            TFuncRec FOvershootNeg = new TFuncRec("OVERSHOTNEG", "T", TDataType.dtNumber, OvershootNeg, "OvershotNeg(a [, start, end])", "OvershotNeg(|)", FormulaEditor.SignalAnalysis, "", "*", @"OvershotNeg(a)");
             base.Functions.Add(FOvershootNeg);
-            TFuncRec FOvershootNeg1 = new TFuncRec("OVERSHOTNEG", "TNN", TDataType.dtFloat, OvershootNeg, "OvershotNeg(a, start, end)");
+            TFuncRec FOvershootNeg1 = new TFuncRec("OVERSHOTNEG", "TNN", TDataType.dtNumber, OvershootNeg, "OvershotNeg(a, start, end)");
             base.Functions.Add(FOvershootNeg1);
             //OvershotPos
-            TFuncRec FOvershootPos = new TFuncRec("OVERSHOTPOS", "T", TDataType.dtFloat, OvershootPos, "OvershotPos(a [, start, end])", "OvershotPos(|)", FormulaEditor.SignalAnalysis, "", "*", @"OvershotPos(a)");
+            TFuncRec FOvershootPos = new TFuncRec("OVERSHOTPOS", "T", TDataType.dtNumber, OvershootPos, "OvershotPos(a [, start, end])", "OvershotPos(|)", FormulaEditor.SignalAnalysis, "", "*", @"OvershotPos(a)");
             base.Functions.Add(FOvershootPos);
-            TFuncRec FOvershootPos1 = new TFuncRec("OVERSHOTPOS", "TNN", TDataType.dtFloat, OvershootPos, "OvershotPos(a, start, end)");
+            TFuncRec FOvershootPos1 = new TFuncRec("OVERSHOTPOS", "TNN", TDataType.dtNumber, OvershootPos, "OvershotPos(a, start, end)");
             base.Functions.Add(FOvershootPos1);
             //PeakPeak
-            TFuncRec FPeakPeak = new TFuncRec("PEAKPEAK", "T", TDataType.dtFloat, PeakPeak, "PeakPeak(a [, start, end])", "PeakPeak(|)", FormulaEditor.SignalAnalysis, "", "*", @"PeakPeak(a)");
+            TFuncRec FPeakPeak = new TFuncRec("PEAKPEAK", "T", TDataType.dtNumber, PeakPeak, "PeakPeak(a [, start, end])", "PeakPeak(|)", FormulaEditor.SignalAnalysis, "", "*", @"PeakPeak(a)");
             base.Functions.Add(FPeakPeak);
-            TFuncRec FPeakPeak1 = new TFuncRec("PEAKPEAK", "TNN", TDataType.dtFloat, PeakPeak, "PeakPeak(a, start, end)");
+            TFuncRec FPeakPeak1 = new TFuncRec("PEAKPEAK", "TNN", TDataType.dtNumber, PeakPeak, "PeakPeak(a, start, end)");
             base.Functions.Add(FPeakPeak1);
             //Period
-            TFuncRec FPeriod = new TFuncRec("PERIOD", "T", TDataType.dtFloat, Period, "Period(a [, start, end [, level, hysteresis]])", "Period(|)", FormulaEditor.SignalAnalysis, "", "*", @"Period(a)");
+            TFuncRec FPeriod = new TFuncRec("PERIOD", "T", TDataType.dtNumber, Period, "Period(a [, start, end [, level, hysteresis]])", "Period(|)", FormulaEditor.SignalAnalysis, "", "*", @"Period(a)");
             base.Functions.Add(FPeriod);
-            TFuncRec FPeriod1 = new TFuncRec("PERIOD", "TNN", TDataType.dtFloat, Period, "Period(a, start, end)");
+            TFuncRec FPeriod1 = new TFuncRec("PERIOD", "TNN", TDataType.dtNumber, Period, "Period(a, start, end)");
             base.Functions.Add(FPeriod1);
-            TFuncRec FPeriod2 = new TFuncRec("PERIOD", "TNNNN", TDataType.dtFloat, Period, "Period(a, start, end, level, hysteresis)");
+            TFuncRec FPeriod2 = new TFuncRec("PERIOD", "TNNNN", TDataType.dtNumber, Period, "Period(a, start, end, level, hysteresis)");
             base.Functions.Add(FPeriod2);
             //PulseWidthNeg
-            TFuncRec FPulseWidthNeg = new TFuncRec("PULSEWIDTHNEG", "T", TDataType.dtFloat, PulseWidthNeg, "PulseWidthNeg(a [, start, end])", "PulseWidthNeg(|)", FormulaEditor.SignalAnalysis, "", "*", @"PulseWidthNeg(a)");
+            TFuncRec FPulseWidthNeg = new TFuncRec("PULSEWIDTHNEG", "T", TDataType.dtNumber, PulseWidthNeg, "PulseWidthNeg(a [, start, end])", "PulseWidthNeg(|)", FormulaEditor.SignalAnalysis, "", "*", @"PulseWidthNeg(a)");
             base.Functions.Add(FPulseWidthNeg);
-            TFuncRec FPulseWidthNeg1 = new TFuncRec("PULSEWIDTHNEG", "TNN", TDataType.dtFloat, PulseWidthNeg, "PulseWidthNeg(a, start, end)");
+            TFuncRec FPulseWidthNeg1 = new TFuncRec("PULSEWIDTHNEG", "TNN", TDataType.dtNumber, PulseWidthNeg, "PulseWidthNeg(a, start, end)");
             base.Functions.Add(FPulseWidthNeg1);
             //PulseWidthPos
-            TFuncRec FPulseWidthPos = new TFuncRec("PULSEWIDTHPOS", "T", TDataType.dtFloat, PulseWidthPos, "PulseWidthPos(a [, start, end])", "PulseWidthPos(|)", FormulaEditor.SignalAnalysis, "", "*", @"PulseWidthPos(a)");
+            TFuncRec FPulseWidthPos = new TFuncRec("PULSEWIDTHPOS", "T", TDataType.dtNumber, PulseWidthPos, "PulseWidthPos(a [, start, end])", "PulseWidthPos(|)", FormulaEditor.SignalAnalysis, "", "*", @"PulseWidthPos(a)");
             base.Functions.Add(FPulseWidthPos);
-            TFuncRec FPulseWidthPos1 = new TFuncRec("PULSEWIDTHPOS", "TNN", TDataType.dtFloat, PulseWidthPos, "PulseWidthPos(a, start, end)");
+            TFuncRec FPulseWidthPos1 = new TFuncRec("PULSEWIDTHPOS", "TNN", TDataType.dtNumber, PulseWidthPos, "PulseWidthPos(a, start, end)");
             base.Functions.Add(FPulseWidthPos1);
             //RectifiedMean
-            TFuncRec FRectifiedMean = new TFuncRec("RECTIFIEDMEAN", "T", TDataType.dtFloat, RectifiedMean, "RectifiedMean(a [, start, end])", "RectifiedMean(|)", FormulaEditor.SignalAnalysis, "", "*", @"RectifiedMean(a)");
+            TFuncRec FRectifiedMean = new TFuncRec("RECTIFIEDMEAN", "T", TDataType.dtNumber, RectifiedMean, "RectifiedMean(a [, start, end])", "RectifiedMean(|)", FormulaEditor.SignalAnalysis, "", "*", @"RectifiedMean(a)");
             base.Functions.Add(FRectifiedMean);
-            TFuncRec FRectifiedMean1 = new TFuncRec("RECTIFIEDMEAN", "TNN", TDataType.dtFloat, RectifiedMean, "RectifiedMean(a, start, end)");
+            TFuncRec FRectifiedMean1 = new TFuncRec("RECTIFIEDMEAN", "TNN", TDataType.dtNumber, RectifiedMean, "RectifiedMean(a, start, end)");
             base.Functions.Add(FRectifiedMean1);
             //RectifiedMeanPeriodic
-            TFuncRec FRectifiedMeanPeriodic = new TFuncRec("RECTIFIEDMEANPERIODIC", "T", TDataType.dtFloat, RectifiedMeanPeriodic, "RectifiedMeanPeriodic(a [, start, end])", "RectifiedMeanPeriodic(|)", FormulaEditor.SignalAnalysis, "", "*", @"RectifiedMeanPeriodic(a)");
+            TFuncRec FRectifiedMeanPeriodic = new TFuncRec("RECTIFIEDMEANPERIODIC", "T", TDataType.dtNumber, RectifiedMeanPeriodic, "RectifiedMeanPeriodic(a [, start, end])", "RectifiedMeanPeriodic(|)", FormulaEditor.SignalAnalysis, "", "*", @"RectifiedMeanPeriodic(a)");
             base.Functions.Add(FRectifiedMeanPeriodic);
             // This overload's usage text differs from the registered name; only the name and
             // signature take part in matching.
-            TFuncRec FRectifiedMeanPeriodic1 = new TFuncRec("RECTIFIEDMEANPERIODIC", "TNN", TDataType.dtFloat, RectifiedMeanPeriodic, "RectifiedMean(a, start, end)");
+            TFuncRec FRectifiedMeanPeriodic1 = new TFuncRec("RECTIFIEDMEANPERIODIC", "TNN", TDataType.dtNumber, RectifiedMeanPeriodic, "RectifiedMean(a, start, end)");
             base.Functions.Add(FRectifiedMeanPeriodic1);
             //RiseFallTime
-            TFuncRec FRiseFallTime = new TFuncRec("RISEFALLTIME", "TNN", TDataType.dtFloat, RiseFallTime, "RiseFallTime(a, level1, level2 [, start, end])", "RiseFallTime(|,,)", FormulaEditor.SignalAnalysis, "", "*", @"RiseFallTime(a, level1, level2)");
+            TFuncRec FRiseFallTime = new TFuncRec("RISEFALLTIME", "TNN", TDataType.dtNumber, RiseFallTime, "RiseFallTime(a, level1, level2 [, start, end])", "RiseFallTime(|,,)", FormulaEditor.SignalAnalysis, "", "*", @"RiseFallTime(a, level1, level2)");
             base.Functions.Add(FRiseFallTime);
-            TFuncRec FRiseFallTime1 = new TFuncRec("RISEFALLTIME", "TNNNN", TDataType.dtFloat, RiseFallTime, "RiseFallTime(a, level1, level2, start, end)");
+            TFuncRec FRiseFallTime1 = new TFuncRec("RISEFALLTIME", "TNNNN", TDataType.dtNumber, RiseFallTime, "RiseFallTime(a, level1, level2, start, end)");
             base.Functions.Add(FRiseFallTime1);
             //SettlingTime
-            TFuncRec FSettlingTime = new TFuncRec("SETTLINGTIME", "TNN", TDataType.dtFloat, SettlingTime, "SettlingTime(a, startLevel, errorLevel [, start, end])", "SettlingTime(|,,)", FormulaEditor.SignalAnalysis, "", "*", @"SettlingTime(a, startLevel, errorLevel)");
+            TFuncRec FSettlingTime = new TFuncRec("SETTLINGTIME", "TNN", TDataType.dtNumber, SettlingTime, "SettlingTime(a, startLevel, errorLevel [, start, end])", "SettlingTime(|,,)", FormulaEditor.SignalAnalysis, "", "*", @"SettlingTime(a, startLevel, errorLevel)");
             base.Functions.Add(FSettlingTime);
-            TFuncRec FSettlingTime1 = new TFuncRec("SETTLINGTIME", "TNNNN", TDataType.dtFloat, SettlingTime, "SettlingTime(a, startLevel, errorLevel, start, end)");
+            TFuncRec FSettlingTime1 = new TFuncRec("SETTLINGTIME", "TNNNN", TDataType.dtNumber, SettlingTime, "SettlingTime(a, startLevel, errorLevel, start, end)");
             base.Functions.Add(FSettlingTime1);
             //Slope
-            TFuncRec FSlope = new TFuncRec("SLOPE", "T", TDataType.dtFloat, Slope, "Slope(a [, start, end])", "Slope(|)", FormulaEditor.SignalAnalysis, "", "*", @"Slope(a)");
+            TFuncRec FSlope = new TFuncRec("SLOPE", "T", TDataType.dtNumber, Slope, "Slope(a [, start, end])", "Slope(|)", FormulaEditor.SignalAnalysis, "", "*", @"Slope(a)");
             base.Functions.Add(FSlope);
-            TFuncRec FSlope1 = new TFuncRec("SLOPE", "TNN", TDataType.dtFloat, Slope, "Slope(a, start, end)");
+            TFuncRec FSlope1 = new TFuncRec("SLOPE", "TNN", TDataType.dtNumber, Slope, "Slope(a, start, end)");
             base.Functions.Add(FSlope1);
             //SlopeLinearRegression
-            TFuncRec FSlopeLinearRegression = new TFuncRec("SLOPELINEARREGRESSION", "T", TDataType.dtFloat, SlopeLinearRegression, "SlopeLinearRegression(a [, start, end])", "SlopeLinearRegression(|)", FormulaEditor.SignalAnalysis, "", "*", @"SlopeLinearRegression(a)");
+            TFuncRec FSlopeLinearRegression = new TFuncRec("SLOPELINEARREGRESSION", "T", TDataType.dtNumber, SlopeLinearRegression, "SlopeLinearRegression(a [, start, end])", "SlopeLinearRegression(|)", FormulaEditor.SignalAnalysis, "", "*", @"SlopeLinearRegression(a)");
             base.Functions.Add(FSlopeLinearRegression);
-            TFuncRec FSlopeLinearRegression1 = new TFuncRec("SLOPELINEARREGRESSION", "TNN", TDataType.dtFloat, SlopeLinearRegression, "SlopeLinearRegression(a, start, end)");
+            TFuncRec FSlopeLinearRegression1 = new TFuncRec("SLOPELINEARREGRESSION", "TNN", TDataType.dtNumber, SlopeLinearRegression, "SlopeLinearRegression(a, start, end)");
             base.Functions.Add(FSlopeLinearRegression1);
             //StdDevPeriodic
-            TFuncRec FStdDevPeriodic = new TFuncRec("STDDEVPERIODIC", "T", TDataType.dtFloat, StdDevPeriodic, "StdDevPeriodic(a [, start, end])", "StdDevPeriodic(|)", FormulaEditor.SignalAnalysis, "", "*", @"StdDevPeriodic(a)");
+            TFuncRec FStdDevPeriodic = new TFuncRec("STDDEVPERIODIC", "T", TDataType.dtNumber, StdDevPeriodic, "StdDevPeriodic(a [, start, end])", "StdDevPeriodic(|)", FormulaEditor.SignalAnalysis, "", "*", @"StdDevPeriodic(a)");
             base.Functions.Add(FStdDevPeriodic);
-            TFuncRec FStdDevPeriodic1 = new TFuncRec("STDDEVPERIODIC", "TNN", TDataType.dtFloat, StdDevPeriodic, "StdDevPeriodic(a, start, end)");
+            TFuncRec FStdDevPeriodic1 = new TFuncRec("STDDEVPERIODIC", "TNN", TDataType.dtNumber, StdDevPeriodic, "StdDevPeriodic(a, start, end)");
             base.Functions.Add(FStdDevPeriodic1);
             //Underflow
-            TFuncRec FUnderFlow = new TFuncRec("UNDERFLOW", "T", TDataType.dtFloat, UnderFlow, "UnderFlow(a [, start, end])", "UnderFlow(|)", FormulaEditor.SignalAnalysis, "", "*", @"UnderFlow(a)");
+            TFuncRec FUnderFlow = new TFuncRec("UNDERFLOW", "T", TDataType.dtNumber, UnderFlow, "UnderFlow(a [, start, end])", "UnderFlow(|)", FormulaEditor.SignalAnalysis, "", "*", @"UnderFlow(a)");
             base.Functions.Add(FUnderFlow);
-            TFuncRec FUnderFlow1 = new TFuncRec("UNDERFLOW", "TNN", TDataType.dtFloat, UnderFlow, "UnderFlow(a, start, end)");
+            TFuncRec FUnderFlow1 = new TFuncRec("UNDERFLOW", "TNN", TDataType.dtNumber, UnderFlow, "UnderFlow(a, start, end)");
             base.Functions.Add(FUnderFlow1);
         }
 

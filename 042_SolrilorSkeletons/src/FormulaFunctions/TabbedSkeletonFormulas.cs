@@ -31,7 +31,7 @@ namespace Solrilor.Skeletons.FormulaFunctions
             TFuncRec frSetActiveTabPage = new TFuncRec(
                "SETACTIVETABPAGE",
                "S",
-               TDataType.FD_string,
+               TDataType.dtString,
                new FuncDelegate(SetActiveTabPage),
                "SetActiveTabPage(name)",
                "SetActiveTabPage(|)",
@@ -43,7 +43,7 @@ namespace Solrilor.Skeletons.FormulaFunctions
             TFuncRec frGetActiveTabPage = new TFuncRec(
                "GETACTIVETABPAGE",
                "",
-               TDataType.FD_bool,
+               TDataType.dtNumber,
                new FuncDelegate(GetActiveTabPage),
                "GetActiveTabPage()",
                "GetActiveTabPage(|)",

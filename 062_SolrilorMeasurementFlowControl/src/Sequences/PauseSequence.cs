@@ -48,7 +48,7 @@ namespace Solrilor.MeasurementFlowControl.Sequences
                 {
                     // Missing variables are created: strings start empty and numbers start at 0.0.
                     // They are added to memory so later steps can see them.
-                    IpValue v = new IpValue(varData.ArgumentType == UserInterface.Constraints.ArgumentType.String ? TDataType.dtString : TDataType.dtReal, "");
+                    IpValue v = new IpValue(varData.ArgumentType == UserInterface.Constraints.ArgumentType.String ? TDataType.dtString : TDataType.dtNumber, "");
                     if (varData.ArgumentType == UserInterface.Constraints.ArgumentType.Number)
                     {
                         v.Value = 0.0;
