@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using Solrilor.FormulaEditor.FormulaFunctions;
-using Solrilor.FormulaEditor.PauseDialog;
+using PauseAction = Solrilor.FormulaEditor.PauseDialog.PauseAction;
 using Solrilor.FormulaInterface;
 
 namespace Solrilor.MeasurementFlowControl.Sequences
@@ -59,7 +59,7 @@ namespace Solrilor.MeasurementFlowControl.Sequences
                 }
             }
 
-            action = AutosequenceFunctions.PauseDialog(context.SynchronizationContext, data.Message, dialogVariables, context.Worker);
+            action = (PauseAction)AutosequenceFunctions.PauseDialog(context.SynchronizationContext, data.Message, dialogVariables, context.Worker);
 
             switch (action)
             {
@@ -68,14 +68,9 @@ namespace Solrilor.MeasurementFlowControl.Sequences
                         context.StopCalculation();
                     }
                     break;
-                case PauseAction.GoOn:
+                case PauseAction.Continue:
                     {
 
-                    }
-                    break;
-                case PauseAction.GoOnWithNewValues:
-                    {
-                        
                     }
                     break;
                 default:
