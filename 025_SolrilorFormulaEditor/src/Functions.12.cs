@@ -360,7 +360,7 @@ namespace Solrilor.FormulaEditor
             // without change.
             if(display.Mode != WaveformDisplay.WfmSlaveMode.XYMode_YxX)
             {
-                IpValue trace = args[1];
+                IpValue trace = args[4];
                 if (!trace.IsTrace)
                     throw new InvalidOperationException("Excpected a time curve");
                 string path = ctx.ExtendFilePath(Path.Combine(ctx.ExpressionDirectory, trace.Name), true);

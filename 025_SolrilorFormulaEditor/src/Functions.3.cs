@@ -217,15 +217,15 @@ namespace Solrilor.FormulaEditor
             int n = args[1].IntValue;
             double fmin = double.NaN;
             double fmax = double.NaN;
-            if (args.Length > 2)
+            if (args.Length > 3)
             {
-                fmin = args[1].DoubleValue;
-                fmax = args[2].DoubleValue;
+                fmin = args[2].DoubleValue;
+                fmax = args[3].DoubleValue;
             }
             List<Mathematic.HarmonicLine> lines = new List<Tpc.HarmonicLine>();
             // The lists are filled only when the calculation succeeds. Otherwise the function
             // returns NaN instead of a dictionary.
-            if (Mathematic.HarmonicsFormulas.CalculateHarmonics(wf, fmin, fmax, n, ref lines))
+            if (Mathematic.HarmonicsFormulas.CalculateHarmonics(wf, fmin, fmax, n, out lines))
             {
                 // These are parallel lists, so the entry at index i in every list describes the
                 // same harmonic line.

@@ -33,14 +33,10 @@ namespace Solrilor.FormulaEditor
 
 		public static void Add(string startPath, string searchPattern)
 		{
-			if (startPath.StartsWith("file:///"))
-			{
-				startPath = startPath.Remove(0, 8);
-			}
-
+			// A code base URI ("file:///C:/x" or "file:///home/x") becomes the local path.
 			if (startPath.StartsWith("file:"))
 			{
-				startPath = startPath.Remove(0, 5);
+				startPath = new System.Uri(startPath).LocalPath;
 			}
 
 			if (string.IsNullOrEmpty(searchPattern))

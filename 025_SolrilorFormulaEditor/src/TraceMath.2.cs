@@ -27,6 +27,31 @@ namespace Solrilor.FormulaEditor
         public event EventHandler ExternalFormulasLoaded;
 
         /// <summary>
+        /// Creates the function tables; function names are looked up without regard to case. With
+        /// loadExternalFormulas the function packages beside the program (the built-in functions
+        /// among them) are loaded at once; otherwise the host calls LoadAllExternalFormulas once it
+        /// has added its plug-in paths.
+        /// </summary>
+        public TraceMath(bool loadExternalFormulas)
+        {
+            _formulaFunctionList = new ListWithEvents<TFuncRec>();
+            _formulaEventList = new ListWithEvents<TEventRec>();
+            _mathFunctions = new BindingList<IMathFunction>();
+            _formulaFunctionsDictionary = new Dictionary<string, List<TFuncRec>>(StringComparer.OrdinalIgnoreCase);
+            _eventFunctionsDictionary = new Dictionary<string, List<TEventRec>>();
+
+            _formulaFunctionList.ListChanged += FormulaFunctions_ListChanged;
+            _formulaEventList.ListChanged += EventFunctions_ListChanged;
+            _mathFunctions.ListChanged += MathFunctions_ListChanged;
+            ApplicationVersion.Instance.ApplicationVersionTypeChanged += new EventHandler<ApplicationEventArgs>(Instance_ApplicationVersionTypeChanged);
+
+            if (loadExternalFormulas)
+            {
+                LoadAllExternalFormulas();
+            }
+        }
+
+        /// <summary>
         /// Loads packages from the folder of the assembly that holds FormulaEditor, registers each
         /// instance and its events, then binds every named call once all packages are in, so calls
         /// can reach functions from packages loaded later. Load errors are swallowed and the
@@ -209,8 +234,6 @@ namespace Solrilor.FormulaEditor
         public void GetFuncArgRange(string funcName, out int minArgs, out int maxArgs, out bool HasParams)
         {
             bool hasParams = false;
-            // Names are upper-cased before lookup, so only functions registered under an
-            // upper-case SyntaxName are found here.
             funcName = funcName.ToUpperInvariant();
             // FILE is handled apart from its records and always takes exactly two arguments.
             if (funcName == "FILE")
@@ -380,7 +403,7 @@ namespace Solrilor.FormulaEditor
         }
 
         /// <summary>
-        /// The prefix test ignores case, but exact lookup by name compares keys with case.
+        /// The prefix test ignores case, as does the exact lookup by name.
         /// </summary>
         public IEnumerable<TFuncRec> GetAllFunctionsStartsWith(string funcName)
         {
@@ -396,7 +419,7 @@ namespace Solrilor.FormulaEditor
         }
 
         /// <summary>
-        /// The lookup compares names with case; an unknown name yields an empty sequence.
+        /// The lookup ignores case; an unknown name yields an empty sequence.
         /// </summary>
         public IEnumerable<TFuncRec> GetAllFunctionsWithName(string funcName)
         {
