@@ -287,7 +287,7 @@ namespace Solrilor.FormulaEditor
                     throw new EvalError(FormulaEditor.InvalidValue, 3);// "Order must be between 1 and 10"
                 }
                 weight = args[4].DoubleValue;
-                return new IpValue(Formulas.LowPass(w, FilterCharacteristic.UserDefined, cutOff, (int)order, weight));
+                return new IpValue(Formulas.LowPass(w, FilterCharacteristic.Cheby, cutOff, (int)order, weight));
             } else {
                 if (args.Length != 4) {
                     throw new EvalError(FormulaEditor.Need4Arguments, 1);
@@ -301,7 +301,7 @@ namespace Solrilor.FormulaEditor
                 if (char1 == 1)
                     return new IpValue(Formulas.LowPass(w, FilterCharacteristic.Bessel, 0, (int)order, weight));
                 else
-                    return new IpValue(Formulas.LowPass(w, FilterCharacteristic.Butterworth, 0, (int)order, weight));
+                    return new IpValue(Formulas.LowPass(w, FilterCharacteristic.Butter, 0, (int)order, weight));
             }
         }
 
@@ -336,7 +336,7 @@ namespace Solrilor.FormulaEditor
                     throw new EvalError(FormulaEditor.InvalidValue, 3);// "Order must be between 1 and 10"
                 }
                 weight = args[4].DoubleValue;
-                return new IpValue(Formulas.HighPass(w, FilterCharacteristic.UserDefined, cutOff, (int)order, weight));
+                return new IpValue(Formulas.HighPass(w, FilterCharacteristic.Cheby, cutOff, (int)order, weight));
             } else {
                 if (args.Length != 4) {
                     throw new EvalError(FormulaEditor.Need4Arguments, 1);
@@ -349,7 +349,7 @@ namespace Solrilor.FormulaEditor
                 if (char1 == 1)
                     return new IpValue(Formulas.HighPass(w, FilterCharacteristic.Bessel, 0, (int)order, weight));
                 else
-                    return new IpValue(Formulas.HighPass(w, FilterCharacteristic.Butterworth, 0, (int)order, weight));
+                    return new IpValue(Formulas.HighPass(w, FilterCharacteristic.Butter, 0, (int)order, weight));
             }
         }
 
@@ -376,7 +376,7 @@ namespace Solrilor.FormulaEditor
                 if (fHigh >= 2 * fLow) {
                     throw new EvalError(FormulaEditor.InvalidValue, 5);
                 }
-                return new IpValue(Formulas.BandPass(w, FilterCharacteristic.UserDefined, cutOff, (int)order, fLow, fHigh));
+                return new IpValue(Formulas.BandPass(w, FilterCharacteristic.Cheby, cutOff, (int)order, fLow, fHigh));
             } else {
                 if (args.Length != 5) {
                     throw new EvalError(FormulaEditor.Need5Arguments, 1);
@@ -393,7 +393,7 @@ namespace Solrilor.FormulaEditor
                 if (char1 == 1)
                     return new IpValue(Formulas.BandPass(w, FilterCharacteristic.Bessel, 0, (int)order, fLow, fHigh));
                 else
-                    return new IpValue(Formulas.BandPass(w, FilterCharacteristic.Butterworth, 0, (int)order, fLow, fHigh));
+                    return new IpValue(Formulas.BandPass(w, FilterCharacteristic.Butter, 0, (int)order, fLow, fHigh));
             }
         }
 
@@ -418,7 +418,7 @@ namespace Solrilor.FormulaEditor
                 if (fHigh >= 2 * fLow) {
                     throw new EvalError(FormulaEditor.InvalidValue, 5);
                 }
-                return new IpValue(Formulas.BandStop(w, FilterCharacteristic.UserDefined, cutoffFrequency, (int)order, fLow, fHigh));
+                return new IpValue(Formulas.BandStop(w, FilterCharacteristic.Cheby, cutoffFrequency, (int)order, fLow, fHigh));
             } else {
                 if (args.Length != 5) {
                     throw new EvalError(FormulaEditor.Need5Arguments, 1);
@@ -435,7 +435,7 @@ namespace Solrilor.FormulaEditor
                 if (char1 == 1)
                     return new IpValue(Formulas.BandStop(w, FilterCharacteristic.Bessel, 0, (int)order, fLow, fHigh));
                 else
-                    return new IpValue(Formulas.BandStop(w, FilterCharacteristic.Butterworth, 0, (int)order, fLow, fHigh));
+                    return new IpValue(Formulas.BandStop(w, FilterCharacteristic.Butter, 0, (int)order, fLow, fHigh));
             }
         }
 

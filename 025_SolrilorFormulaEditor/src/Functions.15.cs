@@ -348,7 +348,7 @@ namespace Solrilor.FormulaEditor
 	        {
 		        // Amplitude scalings use 20·log10, so 20 dB gives 10. Power scalings use 10·log10,
 		        // so 20 dB gives 100.
-		        if (scaling == AmplitudeScaling.PeakAmplitude || scaling == AmplitudeScaling.RmsAmplitude)
+		        if (scaling == AmplitudeScaling.Peak || scaling == AmplitudeScaling.RMS)
 		        {
 			        for (int i = 0; i < amplitudes.Length; i++)
 			        {
@@ -368,12 +368,12 @@ namespace Solrilor.FormulaEditor
 	        {
 		        default:
 			        break;
-		        case AmplitudeScaling.PeakAmplitude:
+		        case AmplitudeScaling.Peak:
 					// Only the DC bin is changed here: it is doubled, and all other bins stay as
 					// they are.
 					amplitudes[0] = amplitudes[0] * 2.0;
 		            break;
-				case AmplitudeScaling.RmsAmplitude:
+				case AmplitudeScaling.RMS:
 					amplitudes[0] = amplitudes[0] / 2.0;
 					// Dividing by 1/√2 multiplies by √2, so an RMS value of 0.707 becomes a peak
 					// value of 1.0. The DC bin is halved instead.
@@ -392,7 +392,7 @@ namespace Solrilor.FormulaEditor
 						amplitudes[i] = Math.Sqrt(amplitudes[i]);
 					}
 					break;
-		        case AmplitudeScaling.PowerSpectralDensity:
+		        case AmplitudeScaling.SqrRms:
 					amplitudes[0] = Math.Sqrt(amplitudes[0] * 4.0);
 					for (int i = 1; i <= amplitudes.Length - 1; i++)
 					{
@@ -607,7 +607,7 @@ namespace Solrilor.FormulaEditor
 
 			WaveformFFT item = new WaveformFFT(
 		        amplPhase.Amplitude, amplPhase.IndexOfMaxAmplitude, amplPhase.Phase,
-		        frequency, scaling, inDB);
+		        frequency, (AmplitudeScaling)Enum.Parse(typeof(AmplitudeScaling), scaling.ToString()), inDB);
 	        return item;
 		}
 

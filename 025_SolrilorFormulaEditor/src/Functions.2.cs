@@ -165,6 +165,15 @@ namespace Solrilor.FormulaEditor
         }
 
         /// <summary>
+        /// Each element as text joined with the value, in a new string array; listFirst puts the
+        /// element first.
+        /// </summary>
+        private static VirtualArray<string> ConcatenateArrayAndValue<T>(VirtualArray<T> array, string value, bool listFirst)
+        {
+            return new VirtualArray<string>(array.Select(element => listFirst ? element + value : value + element).ToArray());
+        }
+
+        /// <summary>
         /// Subtraction: args[0] - args[1]
         /// </summary>
         /// <param name="args"> args[0] - element before															

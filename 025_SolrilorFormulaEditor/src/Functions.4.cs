@@ -377,6 +377,15 @@ namespace Solrilor.FormulaEditor
             }
         }
 
+        /// <summary>
+        /// The recorded trace of an input (board index from 0, input number from 1).
+        /// </summary>
+        private static IpValue GetChannel(IIpContext ctx, int deviceIndex, int boardIndex, int inputNumber, int block, int marker)
+        {
+            ctx.CheckChannelStatus(deviceIndex, boardIndex, inputNumber, true);
+            return ctx.GetHardwareChannel(deviceIndex, (char)('A' + boardIndex), inputNumber, block, marker, (int)Solrilor.DataSources.CalculationType.Raw);
+        }
+
         public static IpValue GetChannelDescription(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
             IpValue var = args[0];

@@ -43,7 +43,7 @@ namespace Solrilor.FormulaEditor
                 String FileName = args[0].StringValue;
                 // The name is extended by the context before the existence check, so relative
                 // names are tested against the extended path.
-                FileName = ctx.ExtendFilePath(FileName);
+                FileName = ctx.ExtendFilePath(FileName, true);
 
                 int channelIndex = args[1].IntValue;
 
@@ -639,7 +639,7 @@ namespace Solrilor.FormulaEditor
         {
             //Get parameters
             String FileName = args[0].StringValue;
-            FileName = ctx.ExtendFilePath(FileName);
+            FileName = ctx.ExtendFilePath(FileName, false);
 
             bool readOnly = args[1].BoolValue;
             bool display = args[2].BoolValue;

@@ -57,7 +57,7 @@ namespace Solrilor.FormulaEditor
             }
             else if(args[0].IsStringArray)
             {
-                foreach (var Obj in (string[])args[0].StringArray)
+                foreach (var Obj in args[0].StringArray.ToArray())
                 {
                     IsCalc |= ctx.IsCalculationActive(Obj);
                 }

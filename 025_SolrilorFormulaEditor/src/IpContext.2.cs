@@ -370,7 +370,7 @@ namespace Solrilor.FormulaEditor
 						sig.YUnit = unit;
 					}
 					sig = sig.Copy();
-					string fileSig = GetFilePathForVariable(var);
+					string fileSig = GetFilePathForVariable(var, false);
 					List<Solrilor.FormulaInterface.IpValue> signalList = new List<IpValue>();
 					signalList.Add(result);
 					bool okSaveTpc = true;
@@ -403,7 +403,7 @@ namespace Solrilor.FormulaEditor
 						Solrilor.SignalProcessing.Waveform.Waveform sigImp = OpenFile(fileTpc, 0, 0, 0, -1);
 						List<Solrilor.FormulaInterface.IpValue> signalListImp = new List<IpValue>();
 						signalListImp.Add(new IpValue(sigImp));
-						string filepath = GetFilePathForVariable(var);
+						string filepath = GetFilePathForVariable(var, false);
 						SaveAsTpc5(signalListImp, filepath, false, false, UseMemory);
 						result.StringValue = filepath;
 					}

@@ -601,7 +601,7 @@ namespace Solrilor.FormulaEditor
 
       public WaveformFFT OpenFFTFile(string filepath)
       {
-         return OpenFFTFile(filepath, AmplitudeScaling.AutoSelect, false);
+         return OpenFFTFile(filepath, AmplitudeScaling.None, false);
       }
 
       public WaveformFFT OpenFFTFile(string filepath, AmplitudeScaling scaling, bool isDbScaled)
@@ -659,7 +659,7 @@ namespace Solrilor.FormulaEditor
               amplitude.Name,
 			  amplitude.PhysicalUnit,
 			  DateTime.Now,
-			  TFFTWeightingWindow.wwRectangular,
+			  TFFTWeightingWindow.Rectangle,
 			  scaling,
 			  (!isDbScaled) ? DataSources.TransAsFFTAxisMode.MagnitudeLinear : DataSources.TransAsFFTAxisMode.DecibelV);
           request1.UserData = requestFFT;
@@ -673,7 +673,7 @@ namespace Solrilor.FormulaEditor
               amplitude.Name,
               amplitude.PhysicalUnit,
               DateTime.Now,
-              TFFTWeightingWindow.wwRectangular,
+              TFFTWeightingWindow.Rectangle,
               scaling,
               TransAsFFTAxisMode.Phase);
           request2.UserData = requestFFTImag;

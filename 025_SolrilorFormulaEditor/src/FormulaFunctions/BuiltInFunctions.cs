@@ -163,12 +163,12 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
             F("EXPONENTIALFIT", V, Fn.ExponentialFit, "ExponentialFit(a [, useRange, t0, t1])", processing, "Fit of an exponential function", "T", "TN", "TNNN");
             F("SPLINEINTERPOLATION", V, Fn.SplineInterpolation, "SplineInterpolation(a, n, x [, d0 [, d1]])", processing, "Cubic spline interpolation", "MNM", "MNMN", "MNMNN");
 
-            // Filters
-            F("LOWPASS", T, Fn.LowPass, "LowPass(a, type, cutOff, order [, ripple])", filter, FormulaEditor.LowpassFilter, "TNNN", "TNNNN");
+            // Filters; the Cheby type takes the ripple before the order
+            F("LOWPASS", T, Fn.LowPass, "LowPass(a, type, order, frequency)", filter, FormulaEditor.LowpassFilter, "TNNN", "TNNNN");
             F("LOWPASSFIR", T, Fn.LowPassFIR, "LowPassFIR(a, order, frequency)", filter, FormulaEditor.LowpassFilter, "TNN");
-            F("HIGHPASS", T, Fn.HighPass, "HighPass(a, type, cutOff, order [, ripple])", filter, FormulaEditor.HighPassFilter, "TNNN", "TNNNN");
-            F("BANDPASS", T, Fn.BandPass, "BandPass(a, type, cutOff, order, fLow, fHigh)", filter, FormulaEditor.BandPassFilter, "TNNNN", "TNNNNN");
-            F("BANDSTOP", T, Fn.BandStop, "BandStop(a, type, cutOff, order, fLow, fHigh)", filter, FormulaEditor.BandStopFilter, "TNNNN", "TNNNNN");
+            F("HIGHPASS", T, Fn.HighPass, "HighPass(a, type, order, frequency)", filter, FormulaEditor.HighPassFilter, "TNNN", "TNNNN");
+            F("BANDPASS", T, Fn.BandPass, "BandPass(a, type, order, fLow, fHigh)", filter, FormulaEditor.BandPassFilter, "TNNNN", "TNNNNN");
+            F("BANDSTOP", T, Fn.BandStop, "BandStop(a, type, order, fLow, fHigh)", filter, FormulaEditor.BandStopFilter, "TNNNN", "TNNNNN");
             F("BESSEL", N, Fn.Bessel, "Bessel", filter, FormulaEditor.FilterTypeBessel, "");
             F("BUTTER", N, Fn.Butter, "Butter", filter, FormulaEditor.FilterTypeButterworth, "");
             F("CHEBY", N, Fn.Cheby, "Cheby", filter, FormulaEditor.FilterTypeChebyshev, "");
