@@ -231,7 +231,7 @@ namespace Solrilor.FormulaEditor
 
 
         // add all groups
-        foreach (string groupEntry in _manager.TraceMath.GetAllGroupsSorted())
+        foreach (string groupEntry in _manager.TraceMath.GetAllGroupsSorted(TraceMath.GroupOrder))
         {
           // add group
           listBoxGroup = new ListBoxGroup(groupEntry);

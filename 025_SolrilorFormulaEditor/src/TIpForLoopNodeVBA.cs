@@ -20,7 +20,7 @@ namespace Solrilor.FormulaEditor
         /// <summary>
         /// This form has no step, so Step stays null and callers must pick the default.
         /// </summary>
-        public TIpForLoopNodeVBA(string SourcePath, TToken token, TIpAssignmentTreeNode assignment,TIpTreeNode NumberOrVariable,  List<TIpTreeNode> block, int StartBlock, int EndBlock, int startInnerBlock, int  endInnerBlock, bool IsParallel)
+        public TIpForLoopNodeVBA(string SourcePath, TToken token, TIpAssignmentTreeNode assignment,TIpTreeNode NumberOrVariable,  List<TIpTreeNode> block, int StartBlock, int EndBlock, int startInnerBlock, int  endInnerBlock, bool IsParallel = false)
             : base(SourcePath, token, StartBlock, EndBlock, startInnerBlock, endInnerBlock, block)
         {
             _assignment = assignment;
@@ -29,7 +29,7 @@ namespace Solrilor.FormulaEditor
             this.IsParallel = IsParallel;
         }
 
-        public TIpForLoopNodeVBA(string SourcePath, TToken token, TIpAssignmentTreeNode assignment, TIpTreeNode NumberOrVariable, TIpTreeNode step, List<TIpTreeNode> block, int StartBlock, int EndBlock, int startInnerBlock, int endInnerBlock, bool IsParallel)
+        public TIpForLoopNodeVBA(string SourcePath, TToken token, TIpAssignmentTreeNode assignment, TIpTreeNode NumberOrVariable, TIpTreeNode step, List<TIpTreeNode> block, int StartBlock, int EndBlock, int startInnerBlock, int endInnerBlock, bool IsParallel = false)
             : base(SourcePath, token, StartBlock, EndBlock, startInnerBlock, endInnerBlock, block)
         {
             _assignment = assignment;

@@ -155,8 +155,8 @@ namespace Solrilor.FormulaEditor.Parsers
         private static bool IsOperator(TTokenType type)
         {
             return type == TTokenType.syPlus || type == TTokenType.syMinus || type == TTokenType.syDiv
-                || type == TTokenType.syMul || type == TTokenType.syPow
-                || type == TTokenType.syLessThanEqual || type == TTokenType.syGreaterThanEqual;
+                || type == TTokenType.syMul || type == TTokenType.syPower
+                || type == TTokenType.syLesserOrEqual || type == TTokenType.syGreaterOrEqual;
         }
     }
 }
