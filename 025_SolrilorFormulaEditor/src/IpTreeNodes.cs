@@ -84,7 +84,7 @@ namespace Solrilor.FormulaEditor
 		/// <summary>
 		/// Meta Data conatainer
 		/// </summary>
-		public object MetaData
+		public dynamic MetaData
         {
             get { return this._metaData; }
         }
