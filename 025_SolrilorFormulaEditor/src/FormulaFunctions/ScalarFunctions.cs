@@ -1,6 +1,7 @@
 using Solrilor.FormulaInterface;
 using Solrilor.Mathematic;
 using Solrilor.SignalProcessing;
+using Waveform = Solrilor.SignalProcessing.Waveform;
 using Solrilor.Utils;
 
 namespace Solrilor.FormulaEditor.FormulaFunctions
