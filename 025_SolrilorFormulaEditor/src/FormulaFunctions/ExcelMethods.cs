@@ -208,7 +208,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
                 // Later calls must pass the returned value, not the raw argument, to hit the same
                 // entry.
                 string filepath = args[0].StringValue;
-                filepath = ctx.ExtendFilePath(filepath);
+                filepath = ctx.ExtendFilePath(filepath, false);
                 if (!File.Exists(filepath)) { throw new ArgumentException("File does not exist"); }
 
                 #region Check file status
@@ -270,7 +270,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
             else
             {
                 string filepath = args[0].StringValue;
-                filepath = ctx.ExtendFilePath(filepath);
+                filepath = ctx.ExtendFilePath(filepath, false);
                 // A file already open under this key is returned at once, before the existence and
                 // lock checks. An unsaved workbook registered under this key therefore still
                 // reopens.
@@ -1158,7 +1158,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
                 if (args.Length >= 2)
                 {
                     saveFilepath = args[1].StringValue;
-                    saveFilepath = ctx.ExtendFilePath(saveFilepath);
+                    saveFilepath = ctx.ExtendFilePath(saveFilepath, false);
                 }
                 Application excelApplication = ExcelCOM.FindApplication(excelAppRefKey);
                 if (excelApplication != null)
@@ -1172,7 +1172,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
                         Workbook workbook = ExcelCOM.FindWorkbook(excelAppRefKey);
                         if (workbook != null)
                         {
-                            string tempfilepath = ctx.ExtendFilePath(excelAppRefKey);
+                            string tempfilepath = ctx.ExtendFilePath(excelAppRefKey, false);
                             workbook.SaveAs(tempfilepath, XlFileFormat.xlOpenXMLWorkbook,
                                             Type.Missing, Type.Missing, Type.Missing,
                                             Type.Missing, XlSaveAsAccessMode.xlNoChange,
@@ -1257,7 +1257,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
                         {
                             realpath = Path.GetFileNameWithoutExtension(filepath) + ".xlsx";
                         }
-                        realpath = ctx.ExtendFilePath(realpath);
+                        realpath = ctx.ExtendFilePath(realpath, false);
                         
                         e.SaveExcel();
                     }
@@ -1270,7 +1270,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
                         {
                             throw new ArgumentException("Can not save into the same excel workbook");
                         }
-                        saveFilepath = ctx.ExtendFilePath(saveFilepath);
+                        saveFilepath = ctx.ExtendFilePath(saveFilepath, false);
                         saveFilepath = ExcelCOM.IncrementFilePath(saveFilepath, ctx.IncrementedFiles, true);
                         string oldpath = e.FilePath;
                         // The helper is saved under the new name and closed, then reopened with
@@ -1338,7 +1338,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
                 // The COM and XML entries are released in separate try blocks, so a failure
                 // closing Excel does not stop the XML workbook from being disposed. The COM close
                 // uses the raw argument, while the lookups use the extended path.
-                string filepath = context.ExtendFilePath(args[0].StringValue);
+                string filepath = context.ExtendFilePath(args[0].StringValue, false);
                 try
                 {
                     ExcelCOM.RemoveFileInstance(filepath);
