@@ -66,7 +66,7 @@ namespace Solrilor.FormulaEditor
 					}
 					catch (Exception)
 					{
-						throw new EvalError(_Resources.FormulaEditor.InvalidValue, 1);
+						throw new EvalError(FormulaEditor.InvalidValue, 1);
 					}
 				}
 				else
@@ -392,7 +392,7 @@ namespace Solrilor.FormulaEditor
 			if (system == null)
 			{
 				if (ThrowError)
-					throw new InvalidOperationException(_Resources.FormulaEditor.NoChannelsFound);
+					throw new InvalidOperationException(FormulaEditor.NoChannelsFound);
 				return false;
 			}
 			if (DeviceIndex < 0)
@@ -400,7 +400,7 @@ namespace Solrilor.FormulaEditor
 			if ((DeviceIndex < 0) || (DeviceIndex >= system.Devices.Count))
 			{
 				if (ThrowError)
-					throw new InvalidOperationException(_Resources.FormulaEditor.DeviceNotFound);
+					throw new InvalidOperationException(FormulaEditor.DeviceNotFound);
 				return false;
 			}
 			if (BoardIndex < 0)
@@ -412,7 +412,7 @@ namespace Solrilor.FormulaEditor
 			if (board == null)
 			{
 				if (ThrowError)
-					throw new InvalidOperationException(_Resources.FormulaEditor.BoardNotFound);
+					throw new InvalidOperationException(FormulaEditor.BoardNotFound);
 				return false;
 			}
 			if (InputIndex < 0)
@@ -421,7 +421,7 @@ namespace Solrilor.FormulaEditor
 			if ((InputIndex - 1 < 0) || (InputIndex - 1 >= board.Inputs.Count))
 			{
 				if (ThrowError)
-					throw new InvalidOperationException(_Resources.FormulaEditor.InputNotFound);
+					throw new InvalidOperationException(FormulaEditor.InputNotFound);
 				return false;
 			}
 

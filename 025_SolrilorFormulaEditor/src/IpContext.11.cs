@@ -137,14 +137,14 @@ namespace Solrilor.FormulaEditor
 			var eventFunction = TraceMath.GetEventFunctions(eventName);
 			if (eventFunction.Count == 0)
 			{
-				throw new NotImplementedException(Resources.FormulaEditor.EventFunctionNotFound);
+				throw new NotImplementedException(FormulaEditor.EventFunctionNotFound);
 			}
 			// The callback is resolved before storing so that an unknown function fails here and
 			// not when the event fires.
 			var meth = GetCallMethod(functionCallback, parameters);
 			if (meth == null)
 			{
-				throw new NotImplementedException(Resources.FormulaEditor.CallbackFunctionNotFound);
+				throw new NotImplementedException(FormulaEditor.CallbackFunctionNotFound);
 			}
 			// The key joins event and parameters, e.g. "Tick" with "5" gives "Tick-5"; the same
 			// event with other parameters keeps a separate list.
@@ -290,7 +290,7 @@ namespace Solrilor.FormulaEditor
         private class CalculationAbortException : Exception
         {
             public CalculationAbortException()
-                : base(Resources.FormulaEditor.Cancelled)
+                : base(FormulaEditor.Cancelled)
             {
             }
         }
