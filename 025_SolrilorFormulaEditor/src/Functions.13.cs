@@ -68,9 +68,9 @@ namespace Solrilor.FormulaEditor
         /// </summary>
         public static IpValue Shift(IIpContext ctx, string AssingmentVar, IpValue[] args) {
             Waveform w = args[0].WaveformValue;
-            if (args[1].Type == TDataType.Double) {
+            if (args[1].Type == TDataType.dtNumber) {
                 return new IpValue(Solrilor.Mathematic.Formulas.Shift(w, args[1].DoubleValue));
-            } else if (args[1].Type == TDataType.Waveform) {
+            } else if (args[1].Type == TDataType.dtTrace) {
                 return new IpValue(Solrilor.Mathematic.Formulas.Shift(w, args[1].WaveformValue));
             } else if (args[1].IsString) {
                 string winName = args[1].StringValue;
@@ -287,7 +287,7 @@ namespace Solrilor.FormulaEditor
                     throw new EvalError(FormulaEditor.InvalidValue, 3);// "Order must be between 1 and 10"
                 }
                 weight = args[4].DoubleValue;
-                return new IpValue(Formulas.LowPass(w, FilterCharacteristic.UserDefined, cutOff, (int)order, weight));
+                return new IpValue(Formulas.LowPass(w, FilterCharacteristic.Cheby, cutOff, (int)order, weight));
             } else {
                 if (args.Length != 4) {
                     throw new EvalError(FormulaEditor.Need4Arguments, 1);
@@ -301,7 +301,7 @@ namespace Solrilor.FormulaEditor
                 if (char1 == 1)
                     return new IpValue(Formulas.LowPass(w, FilterCharacteristic.Bessel, 0, (int)order, weight));
                 else
-                    return new IpValue(Formulas.LowPass(w, FilterCharacteristic.Butterworth, 0, (int)order, weight));
+                    return new IpValue(Formulas.LowPass(w, FilterCharacteristic.Butter, 0, (int)order, weight));
             }
         }
 
@@ -336,7 +336,7 @@ namespace Solrilor.FormulaEditor
                     throw new EvalError(FormulaEditor.InvalidValue, 3);// "Order must be between 1 and 10"
                 }
                 weight = args[4].DoubleValue;
-                return new IpValue(Formulas.HighPass(w, FilterCharacteristic.UserDefined, cutOff, (int)order, weight));
+                return new IpValue(Formulas.HighPass(w, FilterCharacteristic.Cheby, cutOff, (int)order, weight));
             } else {
                 if (args.Length != 4) {
                     throw new EvalError(FormulaEditor.Need4Arguments, 1);
@@ -349,7 +349,7 @@ namespace Solrilor.FormulaEditor
                 if (char1 == 1)
                     return new IpValue(Formulas.HighPass(w, FilterCharacteristic.Bessel, 0, (int)order, weight));
                 else
-                    return new IpValue(Formulas.HighPass(w, FilterCharacteristic.Butterworth, 0, (int)order, weight));
+                    return new IpValue(Formulas.HighPass(w, FilterCharacteristic.Butter, 0, (int)order, weight));
             }
         }
 
@@ -376,7 +376,7 @@ namespace Solrilor.FormulaEditor
                 if (fHigh >= 2 * fLow) {
                     throw new EvalError(FormulaEditor.InvalidValue, 5);
                 }
-                return new IpValue(Formulas.BandPass(w, FilterCharacteristic.UserDefined, cutOff, (int)order, fLow, fHigh));
+                return new IpValue(Formulas.BandPass(w, FilterCharacteristic.Cheby, cutOff, (int)order, fLow, fHigh));
             } else {
                 if (args.Length != 5) {
                     throw new EvalError(FormulaEditor.Need5Arguments, 1);
@@ -393,7 +393,7 @@ namespace Solrilor.FormulaEditor
                 if (char1 == 1)
                     return new IpValue(Formulas.BandPass(w, FilterCharacteristic.Bessel, 0, (int)order, fLow, fHigh));
                 else
-                    return new IpValue(Formulas.BandPass(w, FilterCharacteristic.Butterworth, 0, (int)order, fLow, fHigh));
+                    return new IpValue(Formulas.BandPass(w, FilterCharacteristic.Butter, 0, (int)order, fLow, fHigh));
             }
         }
 
@@ -418,7 +418,7 @@ namespace Solrilor.FormulaEditor
                 if (fHigh >= 2 * fLow) {
                     throw new EvalError(FormulaEditor.InvalidValue, 5);
                 }
-                return new IpValue(Formulas.BandStop(w, FilterCharacteristic.UserDefined, cutoffFrequency, (int)order, fLow, fHigh));
+                return new IpValue(Formulas.BandStop(w, FilterCharacteristic.Cheby, cutoffFrequency, (int)order, fLow, fHigh));
             } else {
                 if (args.Length != 5) {
                     throw new EvalError(FormulaEditor.Need5Arguments, 1);
@@ -435,7 +435,7 @@ namespace Solrilor.FormulaEditor
                 if (char1 == 1)
                     return new IpValue(Formulas.BandStop(w, FilterCharacteristic.Bessel, 0, (int)order, fLow, fHigh));
                 else
-                    return new IpValue(Formulas.BandStop(w, FilterCharacteristic.Butterworth, 0, (int)order, fLow, fHigh));
+                    return new IpValue(Formulas.BandStop(w, FilterCharacteristic.Butter, 0, (int)order, fLow, fHigh));
             }
         }
 
@@ -466,26 +466,26 @@ namespace Solrilor.FormulaEditor
         /// </summary>
         public static IpValue Log(IIpContext ctx, string AssingmentVar, IpValue[] args) {
             if (args.Length == 1) {
-                if (args[0].Type == TDataType.Double) {
+                if (args[0].Type == TDataType.dtNumber) {
                     return new IpValue(Formulas.Log(args[0].DoubleValue));
-                } else if (args[0].Type == TDataType.Complex) {
+                } else if (args[0].Type == TDataType.dtComplexPair) {
                     return GetComplexValue(Formulas.Log(args[0].ComplexNumber));
-                } else if (args[0].Type == TDataType.Waveform) {
+                } else if (args[0].Type == TDataType.dtTrace) {
                     return new IpValue(Formulas.Log(args[0].WaveformValue));
-                } else if (args[0].Type == TDataType.Array && args[0].IsDoubleArray) {
+                } else if (args[0].Type == TDataType.dtArray && args[0].IsDoubleArray) {
                     return new IpValue(Formulas.Log(args[0].DoubleArray));
-                } else if (args[0].Type == TDataType.Array && args[0].IsMultidimensionalArray) {
+                } else if (args[0].Type == TDataType.dtArray && args[0].IsMultidimensionalArray) {
                     return new IpValue(Utils.ArrayHelper.Log10(args[0].Array));
                 }
             } else if (args.Length == 2) {
                 double basis = args[1].DoubleValue;
                 if (basis <= 0)
                     throw new EvalError(FormulaEditor.InvalidValue, 1);
-                if (args[0].Type == TDataType.Double) {
+                if (args[0].Type == TDataType.dtNumber) {
                     return new IpValue(Formulas.Log(args[0].DoubleValue, basis));
-                } else if (args[0].Type == TDataType.Complex) {
+                } else if (args[0].Type == TDataType.dtComplexPair) {
                     return GetComplexValue(Formulas.Log(args[0].ComplexNumber, basis));
-                } else if (args[0].Type == TDataType.Waveform) {
+                } else if (args[0].Type == TDataType.dtTrace) {
                     return new IpValue(Formulas.Log(args[0].WaveformValue, basis));
                 }
             }
@@ -494,61 +494,61 @@ namespace Solrilor.FormulaEditor
         }
 
         public static IpValue Ln(IIpContext ctx, string AssingmentVar, IpValue[] args) {
-            if (args[0].Type == TDataType.Double) {
+            if (args[0].Type == TDataType.dtNumber) {
                 return new IpValue(Formulas.Ln(args[0].DoubleValue));
-            } else if (args[0].Type == TDataType.Complex) {
+            } else if (args[0].Type == TDataType.dtComplexPair) {
                 return GetComplexValue(Formulas.Ln(args[0].ComplexNumber));
-            } else if (args[0].Type == TDataType.Waveform) {
+            } else if (args[0].Type == TDataType.dtTrace) {
                 return new IpValue(Formulas.Ln(args[0].WaveformValue));
-            } else if (args[0].Type == TDataType.Array && args[0].IsDoubleArray) {
+            } else if (args[0].Type == TDataType.dtArray && args[0].IsDoubleArray) {
                 // Plain double arrays are mapped element by element with the scalar function.
                 return new IpValue(Signal.ApplyFunction(args[0].DoubleArray, Formulas.Ln));
-            } else if (args[0].Type == TDataType.Array && args[0].IsMultidimensionalArray) {
+            } else if (args[0].Type == TDataType.dtArray && args[0].IsMultidimensionalArray) {
                 return new IpValue(Utils.ArrayHelper.Ln(args[0].Array));
             }
             throw new InvalidOperationException();
         }
 
         public static IpValue Exp(IIpContext ctx, string AssingmentVar, IpValue[] args) {
-            if (args[0].Type == TDataType.Double) {
+            if (args[0].Type == TDataType.dtNumber) {
                 return new IpValue(Formulas.Exp(args[0].DoubleValue));
-            } else if (args[0].Type == TDataType.Complex) {
+            } else if (args[0].Type == TDataType.dtComplexPair) {
                 return GetComplexValue(Formulas.Exp(args[0].ComplexNumber));
-            } else if (args[0].Type == TDataType.Waveform) {
+            } else if (args[0].Type == TDataType.dtTrace) {
                 return new IpValue(Formulas.Exp(args[0].WaveformValue));
-            } else if (args[0].Type == TDataType.Array && args[0].IsDoubleArray) {
+            } else if (args[0].Type == TDataType.dtArray && args[0].IsDoubleArray) {
                 return new IpValue(Signal.ApplyFunction(args[0].DoubleArray, Formulas.Exp));
-            } else if (args[0].Type == TDataType.Array && args[0].IsMultidimensionalArray) {
+            } else if (args[0].Type == TDataType.dtArray && args[0].IsMultidimensionalArray) {
                 return new IpValue(Utils.ArrayHelper.Exponential(args[0].Array));
             }
             throw new InvalidOperationException();
         }
 
         public static IpValue Sin(IIpContext ctx, string AssingmentVar, IpValue[] args) {
-            if (args[0].Type == TDataType.Double) {
+            if (args[0].Type == TDataType.dtNumber) {
                 return new IpValue(Formulas.Sin(args[0].DoubleValue));
-            } else if (args[0].Type == TDataType.Complex) {
+            } else if (args[0].Type == TDataType.dtComplexPair) {
                 return GetComplexValue(Formulas.Sin(args[0].ComplexNumber));
-            } else if (args[0].Type == TDataType.Waveform) {
+            } else if (args[0].Type == TDataType.dtTrace) {
                 return new IpValue(Formulas.Sin(args[0].WaveformValue));
-            } else if (args[0].Type == TDataType.Array && args[0].IsDoubleArray) {
+            } else if (args[0].Type == TDataType.dtArray && args[0].IsDoubleArray) {
                 return new IpValue(Signal.ApplyFunction(args[0].DoubleArray, Formulas.Sin));
-            } else if (args[0].Type == TDataType.Array && args[0].IsMultidimensionalArray) {
+            } else if (args[0].Type == TDataType.dtArray && args[0].IsMultidimensionalArray) {
                 return new IpValue(Utils.ArrayHelper.Sin(args[0].Array));
             }
             throw new InvalidOperationException();
         }
 
         public static IpValue Cos(IIpContext ctx, string AssingmentVar, IpValue[] args) {
-            if (args[0].Type == TDataType.Double) {
+            if (args[0].Type == TDataType.dtNumber) {
                 return new IpValue(Formulas.Cos(args[0].DoubleValue));
-            } else if (args[0].Type == TDataType.Complex) {
+            } else if (args[0].Type == TDataType.dtComplexPair) {
                 return GetComplexValue(Formulas.Cos(args[0].ComplexNumber));
-            } else if (args[0].Type == TDataType.Waveform) {
+            } else if (args[0].Type == TDataType.dtTrace) {
                 return new IpValue(Formulas.Cos(args[0].WaveformValue));
-            } else if (args[0].Type == TDataType.Array && args[0].IsDoubleArray) {
+            } else if (args[0].Type == TDataType.dtArray && args[0].IsDoubleArray) {
                 return new IpValue(Signal.ApplyFunction(args[0].DoubleArray, Formulas.Cos));
-            } else if (args[0].Type == TDataType.Array && args[0].IsMultidimensionalArray) {
+            } else if (args[0].Type == TDataType.dtArray && args[0].IsMultidimensionalArray) {
                 return new IpValue(Utils.ArrayHelper.Cos(args[0].Array));
             }
             throw new InvalidOperationException();

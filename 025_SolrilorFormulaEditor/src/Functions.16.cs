@@ -17,7 +17,6 @@ using Solrilor.TransPC.Devices;
 using Solrilor.Formula.AST;
 using Solrilor.SignalProcessing.Statistics;
 using Solrilor.TransPC.Devices.Api2.ExtendedFunctions;
-using Solrilor.Utils.Logger;
 using Formulas = Solrilor.Mathematic.Formulas;
 
 namespace Solrilor.FormulaEditor
@@ -92,7 +91,7 @@ namespace Solrilor.FormulaEditor
                 // seen yet, and again on any later pass where the previous count was still zero.
                 if (nrOfBlocksAvailable == 0)
                 {
-                    yield return new IpValue(TDataType.MetaData, new MetaData());
+                    yield return new IpValue(TDataType.dtVariant, new MetaData());
                 }
 
                 nrOfBlocksAvailable = newNrOfBlocks;
@@ -115,7 +114,7 @@ namespace Solrilor.FormulaEditor
                     if (i < nrOfBlocksAvailable)
                     {
                         var input = TpcSystemHolder.TheTpcSystem.GetInput(deviceNr, boardAddress, inputNr);
-                        var value = new IpValue(TDataType.Source, input.ToSource(DataType.Measurement, i));
+                        var value = new IpValue(TDataType.dtVariant, input.ToSource(DataType.Measurement, i));
                         yield return value;
                         i++;
                         continue;
@@ -658,7 +657,7 @@ namespace Solrilor.FormulaEditor
 
         public static IpValue Angle(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
-            if (args[0].Type == TDataType.ComplexNumber)
+            if (args[0].Type == TDataType.dtComplexPair)
             {
                 return new IpValue(Formulas.Angle(args[0].ComplexNumber));
             }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Numerics;
 using Solrilor.SignalProcessing.Waveform;
-using FFT;
 using Solrilor.Utils;
 using Solrilor.Utils.Compression;
 using Newtonsoft.Json; 
@@ -216,17 +215,17 @@ namespace Solrilor.FormulaEditor
         {
             Waveform wf = args[0].WaveformValue;
             int n = args[1].IntValue;
-            double fmin = Double.NaN;
-            double fmax = Double.NaN;
-            if (args.Length > 2)
+            double fmin = double.NaN;
+            double fmax = double.NaN;
+            if (args.Length > 3)
             {
-                fmin = args[1].DoubleValue;
-                fmax = args[2].DoubleValue;
+                fmin = args[2].DoubleValue;
+                fmax = args[3].DoubleValue;
             }
             List<Mathematic.HarmonicLine> lines = new List<Tpc.HarmonicLine>();
             // The lists are filled only when the calculation succeeds. Otherwise the function
             // returns NaN instead of a dictionary.
-            if (Mathematic.HarmonicsFormulas.CalculateHarmonics(wf, fmin, fmax, n, ref lines))
+            if (Mathematic.HarmonicsFormulas.CalculateHarmonics(wf, fmin, fmax, n, out lines))
             {
                 // These are parallel lists, so the entry at index i in every list describes the
                 // same harmonic line.

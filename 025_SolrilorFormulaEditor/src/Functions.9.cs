@@ -57,7 +57,7 @@ namespace Solrilor.FormulaEditor
             }
             else if(args[0].IsStringArray)
             {
-                foreach (var Obj in (string[])args[0].StringArray)
+                foreach (var Obj in args[0].StringArray.ToArray())
                 {
                     IsCalc |= ctx.IsCalculationActive(Obj);
                 }
@@ -304,7 +304,7 @@ namespace Solrilor.FormulaEditor
             td.Tag = fftInfo;
             Y.Add(td);
 
-            SpectrumData tData = new SpectrumData(X, Double.NaN, Double.NaN, Y, Double.NaN, Double.NaN);
+            SpectrumData tData = new SpectrumData(X, double.NaN, double.NaN, Y, double.NaN, double.NaN);
             var metaAmplitude = new MeasurementMetaData.AmplitudeMetaData(UniqueName);
             metaAmplitude.PhysicalUnit = waveform.YUnit;
             var minMax = SignalProcessing.SignalMath.Scalar.GetMinMaxAndSumInfo(waveform.Amplitude);

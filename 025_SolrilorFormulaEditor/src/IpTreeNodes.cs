@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Antlr.Runtime;
 using Solrilor.Utils.Collections;
 
 namespace Solrilor.FormulaEditor
@@ -85,7 +84,7 @@ namespace Solrilor.FormulaEditor
 		/// <summary>
 		/// Meta Data conatainer
 		/// </summary>
-		public object MetaData
+		public dynamic MetaData
         {
             get { return this._metaData; }
         }
