@@ -75,7 +75,7 @@ namespace Solrilor.Utils
         /// </summary>
         /// <param name="CornerRadius">The radius the edges should be rounded</param>
         /// <param name="DrawPen">The Pen with which </param>
-        public static void DrawRoundedRectangle(Graphics gfx, RectangleF Bounds, int CornerRadius, Pen DrawPen)
+        public static void DrawRoundedRectangle(this Graphics gfx, RectangleF Bounds, int CornerRadius, Pen DrawPen)
         {
             DrawRoundedRectangle(gfx, Bounds, CornerRadius, DrawPen, null);
         }
@@ -85,7 +85,7 @@ namespace Solrilor.Utils
         /// CornerRadius is the arc's width and height. The fill is drawn before the outline, so the
         /// outline stays on top. Either pen or brush may be null.
         /// </summary>
-        public static void DrawRoundedRectangle(Graphics gfx, RectangleF Bounds, int CornerRadius, Pen DrawPen, Brush FillBrush)
+        public static void DrawRoundedRectangle(this Graphics gfx, RectangleF Bounds, int CornerRadius, Pen DrawPen, Brush FillBrush)
         {
             // The caller's pen is changed here and keeps the round caps after the call.
             if (DrawPen != null)
@@ -127,7 +127,7 @@ namespace Solrilor.Utils
             return col;
         }
 
-        public static PointF GetCenterPoint(RectangleF rect)
+        public static PointF GetCenterPoint(this RectangleF rect)
         {
             return GetCenterPoint(rect, false);
         }
