@@ -406,6 +406,8 @@ namespace Solrilor.Graph.Drawing
 		/// The empty default keeps unnamed curves out of the legend.
 		/// </summary>
 		protected string name = "";
+
+		public override string Name { get { return name; } set { name = value; NeedsRedraw(); } }
 		#endregion
 	}
 }

@@ -1420,7 +1420,7 @@ namespace Solrilor.Graph.Drawing
                 yield return new PointTestResult(this, 0, PointTestResult.AreaType.External);
             }
 
-            double distance = Misc.AuxMath.DistancePointToLine(p1.X, p1.Y, p2.X, p2.Y, ctx.X, ctx.Y);
+            double distance = AuxMath.DistancePointToLine(p1.X, p1.Y, p2.X, p2.Y, ctx.X, ctx.Y);
             yield return new PointTestResult(this, distance, PointTestResult.AreaType.External_Near);
         }
 

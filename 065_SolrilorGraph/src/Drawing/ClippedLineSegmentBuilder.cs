@@ -56,7 +56,7 @@ namespace Solrilor.Graph.Drawing
 				                  ref this.xPrev, ref this.yPrev,
 				                  ref x1, ref y1 );
 			
-			if ( clip != ClipResult.EntirelyClipped )
+			if ( clip != ClipResult.ClipOutside )
 			{
 				// die Strecke zwischen P(i-1) und P(i) liegt ganz oder teilweise innerhalb.
 

@@ -165,7 +165,7 @@ namespace Solrilor.Graph.Drawing
 
         public override void SetDrawingBounds(RectangleF bounds, DrawingContext ctx)
         {
-            ContainerSpaceData d = this.ContainerData;
+            object d = this.ContainerData;
 
             base.SetDrawingBounds(bounds, ctx);
         }

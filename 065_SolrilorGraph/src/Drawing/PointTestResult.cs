@@ -54,6 +54,23 @@ namespace Solrilor.Graph.Drawing
       /// <param name="info">
       ///    Additional informations about the test result.
       /// </param>
+      /// <summary>
+      ///    Where a hit lies relative to the element: inside its area or near it.
+      /// </summary>
+      public enum AreaType
+      {
+         External = 1,
+         External_Near = 2
+      }
+
+      /// <summary>
+      ///    Creates a new instance of this class with the area type as dimensionality.
+      /// </summary>
+      public PointTestResult(DrawingElement drawingElement, double distance, AreaType areaType)
+         : this(drawingElement, distance, (int)areaType, null)
+      {
+      }
+
       public PointTestResult(DrawingElement drawingElement, double distance, int dimenstionality, object info)
       {
          // All four fields are assigned here because a struct constructor must initialise every

@@ -79,7 +79,7 @@ namespace Solrilor.Graph.Drawing
         {
             get
             {
-                List<DrawingElement> list = _gridLay.GetElements((uint)1, (uint)0);
+                List<DrawingElement> list = _gridLay.GetElements(1, 0);
                 if (list.Count == 0)
                     return null;
                 return list[0];

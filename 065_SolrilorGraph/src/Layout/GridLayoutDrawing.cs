@@ -4,11 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Solrilor.Graph.Drawing;
-using Solrilor.Graph.Properties;
 using System.Drawing;
 using System.Windows.Forms;
-using Solrilor.Utils.Diagnostics;
-using Solrilor.Graph.Visitors;
 
 namespace Solrilor.Graph.Layout
 {

@@ -8,6 +8,7 @@ using Solrilor.Graph.Layout;
 using Solrilor.Graph.Misc;
 using Solrilor.Graph.Mappings;
 using Solrilor.Graph.Scales;
+using ContentAlignment = System.Drawing.ContentAlignment;
 
 
 namespace Solrilor.Graph.MainDrawings

@@ -31,7 +31,7 @@ namespace Solrilor.Graph.Printing
 
         public APaperDrawingElement()
         {
-            DockStyle = Layout.DockStyle.None;
+            DockStyle = Solrilor.Graph.Layout.DockStyle.None;
             EnableBorder = true;
             BorderColor = Color.White;
             BorderThickness = 0.25f;

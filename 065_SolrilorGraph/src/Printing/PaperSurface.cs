@@ -19,7 +19,7 @@ namespace Solrilor.Graph.Printing
         public PaperSurface(APaperDrawingElement element)
         {
             _element = element;
-            DockStyle = Layout.DockStyle.Fill;
+            DockStyle = Solrilor.Graph.Layout.DockStyle.Fill;
         }
 
         public override void SetDrawingBounds(RectangleF bounds, DrawingContext c)

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Printing;
+using System.Drawing.Drawing2D;
 
 using Solrilor.Graph.Layout;
 using Solrilor.Graph.Drawing;

@@ -4,7 +4,6 @@ namespace Solrilor.Graph.Scales.NumberInterpretations
 	using System.Globalization;
 	using Solrilor.Utils;
 	using Solrilor.Interfaces;
-	using Solrilor.Graph.Interfaces;
 	using Solrilor.Graph.Mappings;
 	using Solrilor.Graph.Drawing;
 
