@@ -159,7 +159,7 @@ namespace Solrilor.Utils
         {
             SizeF s = GraphicsHelper.MeasureDisplayString(g, text, font);
             if (enabled)
-                g.DrawString(text, font, brush, center.X - s.Width / 2, center.Y - s.Height / 2);
+                g.DrawText(text, font, brush, center.X - s.Width / 2, center.Y - s.Height / 2);
             else
             {
                 Color col = _palette.DisabledText;
@@ -167,7 +167,7 @@ namespace Solrilor.Utils
                     col = (brush as SolidBrush).Color;
                 using (SolidBrush disabledBrush = new SolidBrush(ColorHelper.ToGray(col)))
                 {
-                    g.DrawString(text, font, disabledBrush, center.X - s.Width / 2, center.Y - s.Height / 2);
+                    g.DrawText(text, font, disabledBrush, center.X - s.Width / 2, center.Y - s.Height / 2);
                 }
             }
         }
@@ -175,7 +175,7 @@ namespace Solrilor.Utils
         public static void DrawTextCentered(Graphics g, string text, Font font, Brush brush, PointF center, StringFormat format)
         {
             SizeF s = GraphicsHelper.MeasureDisplayString(g, text, font);
-            g.DrawString(text, font, brush, center.X - s.Width / 2, center.Y - s.Height / 2, format);
+            g.DrawText(text, font, brush, center.X - s.Width / 2, center.Y - s.Height / 2, format);
         }
 
         public static void RenderText(Graphics g, string text, Font font, Brush brush, RectangleF bounds, ContentAlignment alignment)

@@ -156,6 +156,56 @@ namespace Solrilor.Utils
                 MMtoPixel(g, rect.Height));
         }
 
+        /// <summary>
+        /// Graphics.TransformPoints worked out from the world transform, PageUnit, PageScale and
+        /// the resolution (libgdiplus leaves conversions between page and device space undone).
+        /// World is turned into page space by the world transform, page into device pixels by
+        /// the page unit and scale.
+        /// </summary>
+        public static void TransformPoints(Graphics g, CoordinateSpace destSpace, CoordinateSpace srcSpace, PointF[] points)
+        {
+            if (destSpace == srcSpace)
+                return;
+            float unit = PixelsPerPageUnit(g.PageUnit);
+            float sx = g.PageScale * unit * (g.PageUnit == GraphicsUnit.Pixel || g.PageUnit == GraphicsUnit.World ? 1 : g.DpiX);
+            float sy = g.PageScale * unit * (g.PageUnit == GraphicsUnit.Pixel || g.PageUnit == GraphicsUnit.World ? 1 : g.DpiY);
+            // To device pixels ...
+            if (srcSpace == CoordinateSpace.World)
+                using (Matrix world = g.Transform)
+                    world.TransformPoints(points);
+            if (srcSpace != CoordinateSpace.Device)
+                for (int i = 0; i < points.Length; i++)
+                    points[i] = new PointF(points[i].X * sx, points[i].Y * sy);
+            // ... and on to the destination space.
+            if (destSpace == CoordinateSpace.Device)
+                return;
+            for (int i = 0; i < points.Length; i++)
+                points[i] = new PointF(points[i].X / sx, points[i].Y / sy);
+            if (destSpace == CoordinateSpace.World)
+                using (Matrix world = g.Transform)
+                {
+                    world.Invert();
+                    world.TransformPoints(points);
+                }
+        }
+
+        /// <summary>
+        /// Device pixels per page unit, per inch of resolution for the physical units (Pixel and
+        /// World count one pixel, Display one pixel on screen as GDI+ does).
+        /// </summary>
+        private static float PixelsPerPageUnit(GraphicsUnit unit)
+        {
+            switch (unit)
+            {
+                case GraphicsUnit.Point: return 1f / 72f;
+                case GraphicsUnit.Inch: return 1f;
+                case GraphicsUnit.Document: return 1f / 300f;
+                case GraphicsUnit.Millimeter: return 1f / 25.4f;
+                case GraphicsUnit.Display: return 1f / 96f;
+                default: return 1f;
+            }
+        }
+
         public static StringFormat GetStringFormat()
         {
             MeasureFormat.Trimming = StringTrimming.None;
@@ -186,7 +236,7 @@ namespace Solrilor.Utils
 
             // Typographic format with NoWrap and trailing spaces, so the width covers the whole
             // string on one line.
-            SizeF size = graphics.MeasureString(text, font, new PointF(0, 0), GetStringFormat());
+            SizeF size = graphics.MeasureText(text, font, new PointF(0, 0), GetStringFormat());
             int cellDescent = font.FontFamily.GetCellDescent(font.Style);
             // Adds the font's descent scaled from design units to the font size, so the height
             // covers descenders; one unit is added to the width as a margin.
