@@ -201,7 +201,7 @@ namespace Solrilor.Graph.Drawing
                                 c.graphics.FillRectangle(translucentBrush, new RectangleF(new PointF(this.BorderBounds.X + 5, this.BorderBounds.Y + 0), txtSize.Value));
 
                             using (SolidBrush brush = new SolidBrush(this.BorderColor))
-                                c.graphics.DrawString(this.Text, this.Font, brush, this.BorderBounds.X + 5, this.BorderBounds.Y + 0);
+                                c.graphics.DrawText(this.Text, this.Font, brush, this.BorderBounds.X + 5, this.BorderBounds.Y + 0);
                         }
 
                     }

@@ -1,5 +1,6 @@
 using System.Drawing;
 using Solrilor.Graph.Drawing;
+using Solrilor.Utils;
 
 namespace Solrilor.Graph.Drawing
 {
@@ -144,7 +145,7 @@ namespace Solrilor.Graph.Drawing
                     DrawBackground(context, box);
                     // Text is drawn within InnerBounds, not the aligned box, so it can lie outside
                     // the background when the two differ.
-                    context.graphics.DrawString(label, labelFont, labelBrush, InnerBounds);
+                    context.graphics.DrawText(label, labelFont, labelBrush, InnerBounds);
                     context.graphics.SetClip(clipRect);
                     DrawBorder(context, box);
                 }
@@ -159,7 +160,7 @@ namespace Solrilor.Graph.Drawing
         {
             using (Font font = CreateLabelFont())
             {
-                SizeF stringMeasures = c.graphics.MeasureString(this.label, font);
+                SizeF stringMeasures = c.graphics.MeasureText(this.label, font);
                 return stringMeasures;
             }
 

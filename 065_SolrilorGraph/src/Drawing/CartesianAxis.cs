@@ -7,6 +7,7 @@ using Solrilor.Graph.Mappings;
 using Solrilor.Graph.Misc;
 using Solrilor.Graph.Scales;
 using Solrilor.Graph.Scales.NumberInterpretations;
+using Solrilor.Utils;
 
 namespace Solrilor.Graph.Drawing
 {
@@ -707,7 +708,7 @@ namespace Solrilor.Graph.Drawing
                 {
                     // Vertical axes space major divisions by twice the height of a sample label,
                     // so rows of text never touch.
-                    SizeF strSize = c.graphics.MeasureString("0123", font);
+                    SizeF strSize = c.graphics.MeasureText("0123", font);
                     double height = strSize.Height * 2.0;
                     division = numberInterpreter.GetMajorDivision(axisScaling.Mapping, height);
                 }
@@ -717,8 +718,8 @@ namespace Solrilor.Graph.Drawing
                     GetScaleEndPoints(out p1, out p2);
                     MarkPlacement p = new MarkPlacement(axisScaling.Mapping, p1, p2);
 
-                    double margin = c.graphics.MeasureString("m", font).Width;
-                    double stringSize = c.graphics.MeasureString("1000", font).Width + margin;
+                    double margin = c.graphics.MeasureText("m", font).Width;
+                    double stringSize = c.graphics.MeasureText("1000", font).Width + margin;
                     division = numberInterpreter.GetMajorDivision(axisScaling.Mapping, stringSize);
 
                     // For horizontal axes, the division is widened until the gap between
@@ -732,14 +733,14 @@ namespace Solrilor.Graph.Drawing
                             break;
                         }
 
-                        float prevW = c.graphics.MeasureString(candidateGraduation[0].Text, font).Width;
+                        float prevW = c.graphics.MeasureText(candidateGraduation[0].Text, font).Width;
                         PointF prevP = p.GetMarkPosition(candidateGraduation[0].Value);
 
                         float minSep = float.PositiveInfinity;
 
                         for (int k = 1; k < candidateGraduation.Count; k++)
                         {
-                            float currW = c.graphics.MeasureString(candidateGraduation[k].Text, font).Width;
+                            float currW = c.graphics.MeasureText(candidateGraduation[k].Text, font).Width;
                             PointF currP = p.GetMarkPosition(candidateGraduation[k].Value);
                             // The gap is the left edge of this label minus the right edge of the
                             // previous one, both centred on their mark positions. A negative value
@@ -783,13 +784,13 @@ namespace Solrilor.Graph.Drawing
             SizeF labelSize;
             using (Font font = CreateLabelFont())
             {
-                labelSize = c.graphics.MeasureString(Label, font);
+                labelSize = c.graphics.MeasureText(Label, font);
             }
 
             SizeF markSize;
             using (Font font = CreateMarkFont())
             {
-                markSize = c.graphics.MeasureString("10000", font);
+                markSize = c.graphics.MeasureText("10000", font);
             }
 
             if (IsVertical)
@@ -971,7 +972,7 @@ namespace Solrilor.Graph.Drawing
             {
                 using (Brush brush = CreateLabelTextBrush())
                 {
-                    SizeF textSize = c.graphics.MeasureString(Label, font);
+                    SizeF textSize = c.graphics.MeasureText(Label, font);
 
 
                     switch (side)
@@ -987,7 +988,7 @@ namespace Solrilor.Graph.Drawing
                                 // VA is negated because Align treats -1 as the start, while VA
                                 // gives 1 for top.
                                 float y = Align(yStart, yEnd, textSize.Height, -VA(LabelAlignment));
-                                c.graphics.DrawString(Label, font, brush, x, y);
+                                c.graphics.DrawText(Label, font, brush, x, y);
                                 break;
                             }
                         case ScaleSide.Top:
@@ -996,7 +997,7 @@ namespace Solrilor.Graph.Drawing
                                 float yStart = bounds.Top;
                                 float yEnd = yStart + textSize.Height + Math.Max(0, bounds.Height - size.Height);
                                 float y = Align(yStart, yEnd, textSize.Height, -VA(LabelAlignment));
-                                c.graphics.DrawString(Label, font, brush, x, y);
+                                c.graphics.DrawText(Label, font, brush, x, y);
                                 break;
                             }
                         case ScaleSide.Left:
@@ -1025,7 +1026,7 @@ namespace Solrilor.Graph.Drawing
                                 }
                                 else
                                 {
-                                    SizeF textsize = c.graphics.MeasureString(CustomLabel, font);
+                                    SizeF textsize = c.graphics.MeasureText(CustomLabel, font);
                                     float transformW = float.NaN;
                                     switch (LabelPosition)
                                     {
@@ -1042,7 +1043,7 @@ namespace Solrilor.Graph.Drawing
 
                                     using (Brush txtBrush = new SolidBrush(c.IsPrinter ? Color.Black : this.ChannelNamesColor))
                                     {
-                                        c.graphics.DrawString(CustomLabel, font, txtBrush, new PointF(transformW, 0));
+                                        c.graphics.DrawText(CustomLabel, font, txtBrush, new PointF(transformW, 0));
                                     }
                                 }
 
@@ -1078,7 +1079,7 @@ namespace Solrilor.Graph.Drawing
                                 }
                                 else
                                 {
-                                    SizeF textsize = c.graphics.MeasureString(CustomLabel, font);
+                                    SizeF textsize = c.graphics.MeasureText(CustomLabel, font);
                                     float transformW = float.NaN;
                                     switch (LabelPosition)
                                     {
@@ -1100,7 +1101,7 @@ namespace Solrilor.Graph.Drawing
                                         // frame.
                                         yyy = yyy < markerBound.X ? markerBound.X : yyy;
                                         yyy = yyy + textsize.Height > markerBound.Right ? markerBound.Right - textsize.Height : yyy;
-                                        c.graphics.DrawString(CustomLabel, font, txtBrush, new PointF(transformW, yyy));
+                                        c.graphics.DrawText(CustomLabel, font, txtBrush, new PointF(transformW, yyy));
                                     }
                                 }
                                 c.graphics.ResetClip();
@@ -1166,7 +1167,7 @@ namespace Solrilor.Graph.Drawing
                     }
                     foreach (string s1 in line)
                     {                        
-                        SizeF str = c.graphics.MeasureString(s1, font);
+                        SizeF str = c.graphics.MeasureText(s1, font);
                         // Rows are spaced by text height times _lineOffset, e.g. 14 * 1.25 = 17.5
                         // per row.
                         y = str.Height * i * _lineOffset;
@@ -1193,7 +1194,7 @@ namespace Solrilor.Graph.Drawing
                                 c.graphics.DrawRectangle(pen, x, y, str.Width, str.Height);
                                 using (Brush txtbrush = new SolidBrush(c.IsPrinter ? Color.Black : this.ChannelNamesColor))
                                 {
-                                    c.graphics.DrawString(s1, font, txtbrush, x, y);
+                                    c.graphics.DrawText(s1, font, txtbrush, x, y);
                                 }
                             }
                         }
@@ -1214,7 +1215,7 @@ namespace Solrilor.Graph.Drawing
             float x = 0;
             foreach (string chName in channels)
             {
-                float wid = c.graphics.MeasureString(chName, font).Width;
+                float wid = c.graphics.MeasureText(chName, font).Width;
                 // A name fits on the current line only while the running width plus its width
                 // stays below maxWidth. Otherwise the line is closed with its width appended as
                 // the last entry, and a new line starts with this name.
@@ -1250,7 +1251,7 @@ namespace Solrilor.Graph.Drawing
 
 
             string strSample = "AAAA";
-            SizeF strSize = c.graphics.MeasureString(strSample, font);
+            SizeF strSize = c.graphics.MeasureText(strSample, font);
             // The height counts every line at the sample text height plus _lineOffset per gap.
             // Example: 3 lines 14 high make 3*14 + 2*1.25 = 44.5.
             float stringHeight = output.Count *  strSize.Height + (output.Count - 1) * _lineOffset;
@@ -1370,7 +1371,7 @@ namespace Solrilor.Graph.Drawing
 
         protected virtual void DrawGraduationText(Graphics graphics, string s, Font font, Brush fontBrush, PointF position, PointF markDirection, float distance)
         {
-            SizeF size = graphics.MeasureString(s, font);
+            SizeF size = graphics.MeasureText(s, font);
             float h = size.Height, w = size.Width;
             // Text starts a third of its height beyond the tick end.
             float d = distance + h / 3;
@@ -1387,7 +1388,7 @@ namespace Solrilor.Graph.Drawing
             else if (markDirection.Y < 0)
                 y -= h;
 
-            graphics.DrawString(s, font, fontBrush, x, y);
+            graphics.DrawText(s, font, fontBrush, x, y);
         }
 
         public override IEnumerable<PointTestResult> PointTest(PointTestContext ctx)

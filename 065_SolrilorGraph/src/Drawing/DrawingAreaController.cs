@@ -929,7 +929,7 @@ namespace Solrilor.Graph.Drawing
 				PointF[] points = { pt };
 				tempGraphics.PageScale = ZoomFactor;
 				tempGraphics.PageUnit = GraphicsUnit.Millimeter;
-				tempGraphics.TransformPoints(System.Drawing.Drawing2D.CoordinateSpace.Page, System.Drawing.Drawing2D.CoordinateSpace.Device, points);
+				Solrilor.Utils.GraphicsHelper.TransformPoints(tempGraphics, System.Drawing.Drawing2D.CoordinateSpace.Page, System.Drawing.Drawing2D.CoordinateSpace.Device, points);
 				return points[0];
 			}
 		}
@@ -943,7 +943,7 @@ namespace Solrilor.Graph.Drawing
 			{
 				PointF[] points = { p1, p2 };
 				tempGraphics.PageUnit = GraphicsUnit.Millimeter;
-				tempGraphics.TransformPoints(System.Drawing.Drawing2D.CoordinateSpace.Page, System.Drawing.Drawing2D.CoordinateSpace.Device, points);
+				Solrilor.Utils.GraphicsHelper.TransformPoints(tempGraphics, System.Drawing.Drawing2D.CoordinateSpace.Page, System.Drawing.Drawing2D.CoordinateSpace.Device, points);
 
 				return new RectangleF(points[0], new SizeF(points[1].X - points[0].X, points[1].Y - points[0].Y));
 			}
@@ -958,7 +958,7 @@ namespace Solrilor.Graph.Drawing
 			{
 				PointF[] points = { p1, p2 };
 				tempGraphics.PageUnit = GraphicsUnit.Millimeter;
-				tempGraphics.TransformPoints(System.Drawing.Drawing2D.CoordinateSpace.Device, System.Drawing.Drawing2D.CoordinateSpace.Page, points);
+				Solrilor.Utils.GraphicsHelper.TransformPoints(tempGraphics, System.Drawing.Drawing2D.CoordinateSpace.Device, System.Drawing.Drawing2D.CoordinateSpace.Page, points);
 
 				return new RectangleF(points[0], new SizeF(points[1].X - points[0].X, points[1].Y - points[0].Y));
 			}

@@ -611,12 +611,17 @@ namespace Solrilor.Graph.Drawing
                     c.graphics.TranslateTransform(-_visibleArea.Value.X, -_visibleArea.Value.Y);
                 }
                 OnDraw(c);
+                isDrawn = true;
+            }
+            catch (Exception)
+            {
+                // As in LayoutDrawing.DrawOn, a failing element is left out rather than breaking
+                // the paint; here the other elements are still drawn.
             }
             finally
             {
                 c.graphics.Restore(state);
             }
-            isDrawn = true;
         }
 
         /// <summary>

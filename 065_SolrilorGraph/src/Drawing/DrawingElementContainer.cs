@@ -5,6 +5,7 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Windows.Forms;
 using Solrilor.Interfaces.Gdi;
+using Solrilor.Utils;
 
 namespace Solrilor.Graph.Drawing
 {
@@ -202,7 +203,7 @@ namespace Solrilor.Graph.Drawing
                 // The page transform of the paint (millimetres and zoom) turns the area into
                 // pixels of the drawing control.
                 PointF[] pts = { area.Location, new PointF(area.Right, area.Bottom) };
-                c.graphics.TransformPoints(CoordinateSpace.Device, CoordinateSpace.Page, pts);
+                GraphicsHelper.TransformPoints(c.graphics, CoordinateSpace.Device, CoordinateSpace.Page, pts);
                 Rectangle pixels = Rectangle.Round(RectangleF.FromLTRB(pts[0].X, pts[0].Y, pts[1].X, pts[1].Y));
                 if (control.Bounds != pixels)
                     control.Bounds = pixels;

@@ -180,7 +180,7 @@ namespace Solrilor.Graph.Drawing
                     StringContent content = (StringContent)this.Content;
                     // Only StringContent is drawn; other content types draw nothing beyond the
                     // base.
-                    c.graphics.DrawString(content.Text, content.Font, b, new PointF(this.ContentBounds.X, this.ContentBounds.Y), GraphicsHelper.GetStringFormat());
+                    c.graphics.DrawText(content.Text, content.Font, b, new PointF(this.ContentBounds.X, this.ContentBounds.Y), GraphicsHelper.GetStringFormat());
                 }
             }
         }

@@ -144,7 +144,7 @@ namespace Solrilor.Graph.Drawing
             for (int i = 0; i < entries.Count; ++i)
             {
                 string text = entries[i].LegendText;
-                SizeF size = c.graphics.MeasureString(text, font);
+                SizeF size = c.graphics.MeasureText(text, font);
                 float textLength = size.Width;
 
                 // Entries fill row by row; e.g. with 3 columns, entry 4 goes to column 1.
@@ -212,7 +212,7 @@ namespace Solrilor.Graph.Drawing
             {
                 maxTextLengths = this.GetMaxTextLengths(c, font);
                 // "Abc" is measured only to get a line height shared by all rows.
-                sizeF = c.graphics.MeasureString("Abc", font);
+                sizeF = c.graphics.MeasureText("Abc", font);
                 textHeight = sizeF.Height;
 
                 sizeF = this.ComputeSize(maxTextLengths, textHeight);
@@ -236,7 +236,7 @@ namespace Solrilor.Graph.Drawing
                 using (Brush textBrush = this.CreateLabelTextBrush(c.IsPrinter && !c.IsSnapshot))
                 {
                     float[] maxTextLengths = this.GetMaxTextLengths(c, labelFont);
-                    float textHeight = c.graphics.MeasureString("Abc", labelFont).Height;
+                    float textHeight = c.graphics.MeasureText("Abc", labelFont).Height;
 
                     // fill
                     this.DrawBackground(c, borderBounds);
@@ -262,7 +262,7 @@ namespace Solrilor.Graph.Drawing
                         entries[i].DrawLegendSample(c, sampleRect);
 
 
-                        c.graphics.DrawString(entries[i].LegendText, labelFont, textBrush, entryPos);
+                        c.graphics.DrawText(entries[i].LegendText, labelFont, textBrush, entryPos);
                         // Restores the legend clip in case the sample or text drawing changed it.
                         c.graphics.SetClip(clipBounds);
                     }

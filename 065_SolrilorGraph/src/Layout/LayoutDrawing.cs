@@ -180,7 +180,7 @@ namespace Solrilor.Graph.Layout
                 // The result is in page millimetres without zoom, because this Graphics has no
                 // ScaleTransform.
                 graphics.PageUnit = GraphicsUnit.Millimeter;
-                graphics.TransformPoints(CoordinateSpace.Page, CoordinateSpace.Device, ps);
+                GraphicsHelper.TransformPoints(graphics, CoordinateSpace.Page, CoordinateSpace.Device, ps);
             }
             return ps[0];
         }
@@ -238,7 +238,7 @@ namespace Solrilor.Graph.Layout
                 PointF[] pts = new PointF[] { rect.Location, rect.Location + rect.Size };
                 // Both corners are converted, not the location plus size, so the width and height
                 // come out in page units as well.
-                c.graphics.TransformPoints(System.Drawing.Drawing2D.CoordinateSpace.Page, coordinateSpace, pts);
+                GraphicsHelper.TransformPoints(c.graphics, System.Drawing.Drawing2D.CoordinateSpace.Page, coordinateSpace, pts);
                 RectangleF tRect = new System.Drawing.RectangleF(pts[0], new System.Drawing.SizeF(pts[1].X - pts[0].X, pts[1].Y - pts[0].Y));
 
                 //This means the clear must be handled by BackgroundColor

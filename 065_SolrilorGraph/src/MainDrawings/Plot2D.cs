@@ -9,6 +9,7 @@ using Solrilor.Graph.Misc;
 using Solrilor.Graph.Mappings;
 using Solrilor.Graph.Scales;
 using ContentAlignment = System.Drawing.ContentAlignment;
+using Solrilor.Utils;
 
 
 namespace Solrilor.Graph.MainDrawings
@@ -380,7 +381,7 @@ namespace Solrilor.Graph.MainDrawings
 					{
 						using (Font fnt = new Font(xAxis.LabelFontFamilyName, xAxis.LabelFontEmSize, xAxis.LabelFontStyle))
 						{
-							float axisHeight = e.ctx.graphics.MeasureString(xAxis.Label, fnt).Height;
+							float axisHeight = e.ctx.graphics.MeasureText(xAxis.Label, fnt).Height;
 							if (sizeLegend.Height > axisHeight)
 							{
 								// When the legend shares the x-axis row, only the part of the

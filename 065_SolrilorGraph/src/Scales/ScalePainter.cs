@@ -262,7 +262,7 @@ namespace Solrilor.Graph.Scales
 		protected virtual void DrawGraduationText(Graphics graphics, string s, Font font, Brush fontBrush,
 			PointF position, PointF tangent, float distance)
 		{
-			SizeF ssize = graphics.MeasureString(s, font);
+			SizeF ssize = Solrilor.Utils.PageText.MeasureText(graphics, s, font);
 			float h = ssize.Height;
 			float w = ssize.Width;
 
@@ -283,7 +283,7 @@ namespace Solrilor.Graph.Scales
 			else if(tangent.X < 0)
 				y -= h;
 
-			graphics.DrawString(s, font, fontBrush, x, y);
+			Solrilor.Utils.PageText.DrawText(graphics, s, font, fontBrush, x, y);
 		}
 
 		protected virtual void DrawGraduationLine(Graphics graphics, Pen pen, PointF position, PointF tangent, float length)
