@@ -67,6 +67,14 @@ namespace Solrilor.Graph.Drawing
             max = double.NaN;
         }
 
+        /// <summary>
+        /// Time of the element's last trigger; NaN when it has none.
+        /// </summary>
+        public virtual void GetLastTrigger(out double trigger)
+        {
+            trigger = double.NaN;
+        }
+
         public virtual void GetYRange(out double min, out double max)
         {
             min = double.NaN;

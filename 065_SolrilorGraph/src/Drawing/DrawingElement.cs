@@ -446,6 +446,11 @@ namespace Solrilor.Graph.Drawing
         {
         }
 
+        public bool IsBackgroundTransparent
+        {
+            get { return BackgroundColor.A == 0; }
+        }
+
         public virtual bool Visible
         {
             get { return _visible; }
@@ -669,6 +674,25 @@ namespace Solrilor.Graph.Drawing
         {
         }
 
+        /// <summary>
+        /// Repaints the drawing's control now instead of at the next paint.
+        /// </summary>
+        public void RedrawImmediately()
+        {
+            NeedsRedraw();
+            Solrilor.Graph.MainDrawings.Drawing surface = DrawingSurface;
+            if (surface != null && surface.Controller != null)
+                surface.Controller.RefreshControlImmediately();
+        }
+
+        /// <summary>
+        /// Text of the tooltip shown for the element; null for none.
+        /// </summary>
+        public virtual string GetToolTipText()
+        {
+            return null;
+        }
+
         #endregion
 
         #region Mouse
@@ -682,6 +706,11 @@ namespace Solrilor.Graph.Drawing
         /// When set, mouse events of the elements below are passed on to this element as well.
         /// </summary>
         public bool BubbleEvent { get; set; }
+
+        /// <summary>
+        /// Whether the element takes drops; its OnDragOver/OnDragDrop decide what is accepted.
+        /// </summary>
+        public bool AllowDrop { get; set; }
 
         public bool IsMouseOver
         {

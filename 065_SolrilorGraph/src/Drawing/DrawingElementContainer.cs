@@ -81,6 +81,14 @@ namespace Solrilor.Graph.Drawing
             return ThisElementAndBelow.OfType<T>().ToArray();
         }
 
+        /// <summary>
+        /// The elements of the given type held directly by this container.
+        /// </summary>
+        public T[] GetObjectsOfTypeFromContainer<T>() where T : class
+        {
+            return _elements.OfType<T>().ToArray();
+        }
+
         #endregion
 
         #region Notifications up the tree

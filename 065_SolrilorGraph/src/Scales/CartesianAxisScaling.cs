@@ -28,9 +28,18 @@ namespace Solrilor.Graph.Scales
         /// </summary>
         public event EventHandler DomainChanged;
 
+        /// <summary>
+        /// A new mapping (e.g. logarithmic instead of linear) takes the domain when the holder
+        /// next reports a change; the screen range is set on the next layout.
+        /// </summary>
         public IntervalBijection Mapping
         {
             get { return _mapping; }
+            set
+            {
+                _mapping = value;
+                RaiseDomainChanged();
+            }
         }
 
         public Interval<double> Domain
@@ -55,7 +64,8 @@ namespace Solrilor.Graph.Scales
 
         private void DomainValueHolder_ChangedEvent(object sender, HolderEventArgs<Interval<double>> e)
         {
-            ApplyDomain(e.ChangeValue);
+            // The holder's value, not the event's: a change may also be announced without a value.
+            ApplyDomain(_domainValueHolder.Value);
         }
 
         private void ApplyDomain(Interval<double> domain)
@@ -140,10 +150,13 @@ namespace Solrilor.Graph.Scales
         public XScaling(IntervalBijection mapping, ValueHolder<Interval<double>> domainValueHolder, string unit)
             : base(mapping, domainValueHolder)
         {
-            Unit = unit;
+            XAxisSIUnit = unit;
         }
 
-        public string Unit { get; set; }
+        /// <summary>
+        /// SI unit of the x values (e.g. "s").
+        /// </summary>
+        public string XAxisSIUnit { get; set; }
 
         protected override Interval<double> GetScreenRange(RectangleF inner)
         {
