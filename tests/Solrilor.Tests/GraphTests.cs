@@ -328,15 +328,17 @@ namespace Solrilor.Tests
         }
 
         [Fact]
-        public void ImageDrawingSurface_WritesBitmapWithExtensionAndDrawsThePlot()
+        public void ImageDrawingSurface_WritesBitmapWithExtensionCopiesItAndDrawsThePlot()
         {
             var surface = new ImageDrawingSurface(400, 300, false, new Panel());
             var plot = new Plot2D("img", 0, 1, "x", 0, 1, "y");
             plot.AddCurve(new XyCurve(Color.Red, "line", new double[] { 0, 1 }, new double[] { 0, 1 }));
             surface.AddDrawing(plot);
             string path = Path.Combine(Path.GetTempPath(), "graphtest_" + Guid.NewGuid().ToString("N"));
-            using (Image image = surface.RenderToImage(ref path, 0, Color.White, false))
+            Clipboard.Clear();
+            using (Image image = surface.RenderToImage(ref path, 0, Color.White, true))
             {
+                Assert.True(Clipboard.ContainsImage());
                 Assert.EndsWith(".bmp", path);
                 Assert.True(File.Exists(path));
                 var bmp = (Bitmap)image;

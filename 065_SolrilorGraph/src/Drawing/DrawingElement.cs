@@ -518,10 +518,14 @@ namespace Solrilor.Graph.Drawing
         #region Drawing
 
         /// <summary>
-        /// Reports a change; the root drawing repaints the element.
+        /// Reports a change; the root drawing repaints the element. Changes made while the
+        /// drawing is being painted (layout work) are not reported, they are painted already.
         /// </summary>
         public void NeedsRedraw()
         {
+            Solrilor.Graph.MainDrawings.Drawing surface = DrawingSurface;
+            if (surface != null && surface.IsDrawing)
+                return;
             DrawingElementContainer container = Container ?? this as DrawingElementContainer;
             if (container != null)
                 container.BubbleElementChanged(this);
