@@ -392,6 +392,26 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void Drawing_ReportsChangesButNotTheLayoutWorkOfItsOwnPaint()
+        {
+            var root = new GraphDrawing();
+            var grid = new GridLayoutDrawing(1, 3);
+            root.Add(grid);
+            var changed = new List<DrawingElement>();
+            root.DrawingElementChanged += (s, e) => changed.Add(e.DrawingElement);
+
+            root.IsDrawing = true;
+            // Three 50 % columns are corrected to a third each while laid out.
+            grid.SetDrawingBounds(new RectangleF(0, 0, 90, 30), new DrawingContext((Graphics)null));
+            Assert.Empty(changed);
+            Near(30, grid.Columns[1].ActualWidth, 1e-3);
+
+            root.IsDrawing = false;
+            grid.ShowGrid = true;
+            Assert.Equal(new DrawingElement[] { grid }, changed);
+        }
+
+        [Fact]
         public void Scaling_SharedDomainFollowsBothAxesAndMapsScreenMillimetres()
         {
             var holder = new ValueHolder<Interval<double>>(new Interval<double>(0, 10));
