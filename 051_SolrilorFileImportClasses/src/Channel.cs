@@ -65,7 +65,7 @@ namespace Solrilor.FileImport.Classes
 
 		public double VoltToPhysicalFactor
 		{
-			get { return _yMetaData .VoltToPhysicalConstant ; }
+			get { return _yMetaData .VoltToPhysicalFactor ; }
 		}
 
 		public double VoltToPhysicalConstant
