@@ -26,9 +26,8 @@ namespace Solrilor.FileImport.Tpc
 
 		public override void ImportData(string importFile, List<ImportChannelDescription> channels, IWorker worker)
 		{
-			// The channel list passed in is not used; channel descriptions are built from the file
-			// headers.
-			_import.ReadTpcFile(importFile, worker);
+			// Channel descriptions are built from the file headers into the list passed in.
+			_import.ReadTpcFile(importFile, channels, worker);
 		}
 	}
 }

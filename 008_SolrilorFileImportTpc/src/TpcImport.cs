@@ -12,7 +12,7 @@ namespace Solrilor.FileImport.Tpc
 	{
 		private static DateTime _FirstBlockDateTime;
 		private static double _FirstTriggerDelta;
-		private readonly List<ImportChannelDescription> _ChannelDescriptionList = new List<ImportChannelDescription>();
+		private List<ImportChannelDescription> _ChannelDescriptionList;
 		private readonly IFileImport _import;
 		public static bool FirstRun = true;
 		public delegate void SetProgress(int progressInPercent, string filePath);
@@ -23,9 +23,12 @@ namespace Solrilor.FileImport.Tpc
 			_import = import;
 		}
 		
-		public void ReadTpcFile(string filePath, IWorker worker)
+		/// <summary>
+		/// Fills channels, the list the importer hands on with FinishedDataImporting.
+		/// </summary>
+		public void ReadTpcFile(string filePath, List<ImportChannelDescription> channels, IWorker worker)
 		{
-			_ChannelDescriptionList.Clear();
+			_ChannelDescriptionList = channels;
 			using (var tpc = new TpcFileReader(filePath))
 			{
 				tpc.FireProgress += GetProgress;
@@ -143,9 +146,6 @@ namespace Solrilor.FileImport.Tpc
 				// Detaches the handler before the reader is disposed, so no progress arrives after
 				// import finishes.
 				tpc.FireProgress -= GetProgress;
-				
-				((IDataStreamImport)_import).RaiseFinishDataImportingEvent(new ChannelDescriptionPayload(new FileDescription(((IDataStreamImport)_import).GetConvertingFilePath()),
-					_ChannelDescriptionList));
 			}
 		}
 

@@ -72,7 +72,7 @@ namespace Solrilor.FileImport.Ifc
             // e.g. directory "C:\Out", prefix "run1", extension "xyz" gives "C:\Out\run1.xyz".
             if (Directory != null && Info.Key != null)
             {
-               return Directory + "\\" + FilenamePrefix + "." + _fileConvertExtension;
+               return Path.Combine(Directory, FilenamePrefix + "." + _fileConvertExtension);
             }
             else
             {
@@ -253,6 +253,7 @@ namespace Solrilor.FileImport.Ifc
       {
          _filePaths = importFilePaths;
          _allFilesImported = false;
+         StartImportingFiles(importFilePaths, worker);
          string errorMessage = "";
          for (int i = 0; i < importFilePaths.Length; i++)
          {
@@ -395,7 +396,7 @@ namespace Solrilor.FileImport.Ifc
          {
             // Uses the same "ImportDialog" key that SetSettings reads with GetInitialPath.
             // DataPath is the start folder.
-            var dataPath = EnvironmentPathManager.Instance.GetEnvironmentVariable("DataPath") + "\\";
+            var dataPath = EnvironmentPathManager.Instance.GetEnvironmentVariable("DataPath") + Path.DirectorySeparatorChar;
             var res = FileHelper.ShowDialog(folderDialog, this, "ImportDialog", dataPath);
             if (res == DialogResult.OK)
             {

@@ -51,6 +51,12 @@ namespace Solrilor.FileImport.Ifc
          }
       }
 
+      /// <summary>
+      /// True (the default) when the channel has one block, whose time data is then taken from
+      /// TMetaData once the file is imported; false when each block brings its own time data.
+      /// </summary>
+      public bool HasOneBlock { get; set; } = true;
+
       public string PhysicalUnit
       {
          get

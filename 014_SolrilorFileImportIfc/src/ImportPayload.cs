@@ -1,3 +1,4 @@
+using Solrilor.MeasurementMetaData;
 using Solrilor.Utils;
 using System;
 using System.Collections.Generic;
@@ -12,6 +13,10 @@ namespace Solrilor.FileImport.Ifc
    {
       private string _filePath;
       private double[] _scaledData;
+      private int[] _rawData;
+      private TimeMetaData _tMetaData;
+      private ImportChannelDescriptionPayload _channelDescriptionPayload;
+      private bool _lastBlock;
       private int _channelIndex;
       private int _blockIndex;
       public IWorker _worker;
@@ -25,6 +30,64 @@ namespace Solrilor.FileImport.Ifc
          _blockIndex = blockIndex;
          _scaledData = scaledData;
          _worker = worker;
+         _channelDescriptionPayload = new ImportChannelDescriptionPayload(filePath, channelDesc);
+         _tMetaData = channelDesc[channelIndex].TMetaData;
+         _lastBlock = true;
+      }
+
+      /// <summary>
+      /// A chunk of raw data of block blockIndex out of nrOfBlocks blocks of the channel, with the
+      /// block's own time data.
+      /// </summary>
+      public ImportPayload(ImportChannelDescriptionPayload channelDescriptionPayload, int channelIndex, int blockIndex, TimeMetaData tMetaData, int[] rawData, int nrOfBlocks, IWorker worker)
+      {
+         _channelDescriptionPayload = channelDescriptionPayload;
+         _filePath = channelDescriptionPayload.Filepath;
+         _channelDescriptionList = channelDescriptionPayload.ChannelDescriptions;
+         _channelIndex = channelIndex;
+         _blockIndex = blockIndex;
+         _tMetaData = tMetaData;
+         _rawData = rawData;
+         _lastBlock = blockIndex == nrOfBlocks - 1;
+         _worker = worker;
+      }
+
+      public ImportChannelDescriptionPayload ChannelDescriptionPayload
+      {
+         get
+         {
+            return _channelDescriptionPayload;
+         }
+      }
+
+      /// <summary>
+      /// Time data of the block; the first constructor takes it from the channel description.
+      /// </summary>
+      public TimeMetaData TMetaData
+      {
+         get
+         {
+            return _tMetaData;
+         }
+      }
+
+      public bool LastBlock
+      {
+         get
+         {
+            return _lastBlock;
+         }
+      }
+
+      /// <summary>
+      /// Raw values, or null when the payload carries scaled data.
+      /// </summary>
+      public int[] RawData
+      {
+         get
+         {
+            return _rawData;
+         }
       }
 
       public string FilePath
