@@ -141,13 +141,13 @@ namespace Solrilor.FileImport.Segy
             double maxRange = 0.0;
             try
             {
-                segy.Read(importFile, this.Endianness, ref binaryHeader, ref textualHeader);
+                segy.Read(importFile, this.Endianness, out binaryHeader, out textualHeader);
                 BinaryHeaderEndianness binaryHeaderEndianness = new BinaryHeaderEndianness(binaryHeader, Endianness, true);
                 var traceHeaderEndiannessList = new List<TraceHeaderEndianness>();
 
                 // Total for progress is samples per trace times traces, e.g. 1000 × 24 = 24000;
                 // both are widened first so the product cannot overflow.
-                ulong nrOfSamplesToRead = (ulong)binaryHeaderEndianness.NrOfSamplesPerTrace * (ulong)binaryHeader.NrOfTracesPerEnsemble;
+                ulong nrOfSamplesToRead = (ulong)binaryHeaderEndianness.NrOfSamplesPerTrace * (ulong)binaryHeaderEndianness.NrOfTracesPerEnsembleLocal;
                 // A stopwatch is needed for the ProcessDataChangedEvent
                 this.StartWatch();
 
@@ -251,7 +251,7 @@ namespace Solrilor.FileImport.Segy
                         while (samplesRead < (long)traceHeaderEndianness.NrOfSamplesInTrace)
                         {
                             long bufferSize = Math.Min(remains, BufferSize);
-                            double[] data = segy.ReadNextTraceData(binaryHeaderEndianness, traceHeaderEndianness, ref minRange, ref maxRange);
+                            double[] data = segy.ReadNextTraceData(binaryHeaderEndianness, traceHeaderEndianness, out minRange, out maxRange);
 
                             samplesRead += bufferSize;
                             remains -= bufferSize;

@@ -29,9 +29,8 @@ namespace Solrilor.FileImport.Mp3
         /// </summary>
         public override void ImportData(string importFile, List<ImportChannelDescription> channels, IWorker worker)
         {
-            // The channel list is not used here; the parser decides the channels from the decoded
-            // stream.
-            _parser.Parse(importFile, worker);
+            // The parser fills the channel list from the decoded stream.
+            _parser.Parse(importFile, channels, worker);
         }
     }
 }

@@ -3,6 +3,7 @@
 using Solrilor.FileImport.Ifc;
 using Solrilor.FileImport.Wave;
 using Solrilor.Utils;
+using System.Collections.Generic;
 using NAudio.Wave;
 #endregion
 
@@ -23,7 +24,7 @@ namespace Solrilor.FileImport.Mp3
         /// <summary>
         /// Parsen der Datei mittelsw Naudio
         /// </summary>
-        public void Parse(string FilePath, IWorker worker)
+        public void Parse(string FilePath, List<ImportChannelDescription> channels, IWorker worker)
         {
             // read mp3 as wave stream
             WaveStream mp3WFR = new Mp3FileReader(FilePath, wf => new NLayer.NAudioSupport.Mp3FrameDecompressor(wf));
@@ -32,7 +33,7 @@ namespace Solrilor.FileImport.Mp3
             ParseWave parser = new ParseWave(_import);
             // The original path is passed along with the decoded stream, so the wave parser reads
             // audio from the stream rather than the file.
-            parser.Parse(FilePath, mp3WFR, worker);
+            parser.Parse(FilePath, mp3WFR, channels, worker);
         }
     }
 }

@@ -33,8 +33,7 @@ namespace Solrilor.FileImport.Krenz
             }
 
             ulong currentCount = 0;
-            // min and max are passed by ref into every ReadData call and are not reset per channel
-            // or block.
+            // min and max are set by every ReadData call for the chunk it reads.
             double min = 0;
             double max = 0;
             for (int channelNr = 0; channelNr < krenzFile.Channels.Count; channelNr++)
@@ -44,6 +43,7 @@ namespace Solrilor.FileImport.Krenz
                 importChannel.ChannelName = channel.Name;
                 importChannel.YMetaData = new AmplitudeMetaData(importChannel.ChannelName);
                 importChannel.YMetaData.PhysicalUnit = channel.PhysicalUnit;
+                channels.Add(importChannel);
 
                 for (int blockNr = 0; blockNr < channel.Blocks.Count; blockNr++)
                 {
@@ -51,10 +51,8 @@ namespace Solrilor.FileImport.Krenz
                     DateTime date = block.StartTime;
                     double sampleRateHz = block.SampleRateHertz;
                     // One ImportChannelDescription is shared by all blocks of a channel, so each
-                    // block overwrites TMetaData and the same object is added to channels once per
-                    // block.
+                    // block overwrites TMetaData.
                     importChannel.TMetaData = new TimeMetaData(block.BlockLength, sampleRateHz, block.ReducedTriggerSample, 0, date);
-                    channels.Add(importChannel);
 
                     long nextSampleToRead = 0;
                     long remainingSamples = block.BlockLength;
@@ -65,7 +63,7 @@ namespace Solrilor.FileImport.Krenz
                         // is read as 1,048,576 + 1,048,576 + 402,848.
                         long readLength = Math.Min(remainingSamples, maxReadLength);
 
-                        double[] data = krenzFile.ReadData(channelNr, blockNr, nextSampleToRead, (int)readLength, ref min, ref max);
+                        double[] data = krenzFile.ReadData(channelNr, blockNr, nextSampleToRead, (int)readLength, out min, out max);
                         nextSampleToRead += readLength;
                         remainingSamples -= readLength;
 

@@ -25,12 +25,11 @@ namespace Solrilor.FileImport.Wave
         }
 
         /// <summary>
-        /// The channels argument is not used; channel descriptions are rebuilt from the file's own
-        /// format.
+        /// Channel descriptions are built from the file's own format into the channels list.
         /// </summary>
         public override void ImportData(string importFile, List<ImportChannelDescription> channels, IWorker worker)
         {
-            _parser.Parse(importFile, worker);
+            _parser.Parse(importFile, channels, worker);
         }
     }
 }

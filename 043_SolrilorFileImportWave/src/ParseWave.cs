@@ -23,7 +23,7 @@ namespace Solrilor.FileImport.Wave
     public class ParseWave
     {
         private IFileImport _import;
-        private List<ImportChannelDescription> _ChannelDescriptionList = new List<ImportChannelDescription>();
+        private List<ImportChannelDescription> _ChannelDescriptionList;
 
         public ParseWave(IFileImport import)
         {
@@ -33,25 +33,23 @@ namespace Solrilor.FileImport.Wave
         /// <summary>
         /// Opens the file with NAudio; the stream is closed by the overload it calls.
         /// </summary>
-        public void Parse(string FilePath, IWorker worker)
+        public void Parse(string FilePath, List<ImportChannelDescription> channels, IWorker worker)
         {
             WaveStream reader = new WaveFileReader(FilePath);
-            Parse(FilePath, reader, worker);
+            Parse(FilePath, reader, channels, worker);
         }
 
         /// <summary>
-        /// Order matters: the channel list is cleared so repeated parses start fresh, data is read,
-        /// the stream closed, and only then the finish event is raised with the collected
-        /// descriptions.
+        /// Fills channels, the list the importer hands on with FinishedDataImporting, reads the data
+        /// and closes the stream.
         /// </summary>
-        public void Parse(string FilePath, WaveStream wavestream, IWorker worker)
+        public void Parse(string FilePath, WaveStream wavestream, List<ImportChannelDescription> channels, IWorker worker)
         {
-            _ChannelDescriptionList.Clear();
+            _ChannelDescriptionList = channels;
             WavefileDescription description = new WavefileDescription(wavestream);
             WavefileReader reader = new WavefileReader(description, wavestream);           
             ReadData(wavestream, description, worker);            
             wavestream.Close();
-            _import.RaiseFinishDataImportingEvent(new ChannelDescriptionPayload(new FileDescription(_import.GetConvertingFilePath()), _ChannelDescriptionList));
         }
 
         //check for cancellation

@@ -82,7 +82,7 @@ namespace Solrilor.FileImport.Ascii
             file.Close();
 
             //Launch parse operation
-            _parser.Parse(importFile, _separator.SeparatorSign, _DecimalPoint.DecimalPointSign, worker);
+            _parser.Parse(importFile, channels, _separator.SeparatorSign, _DecimalPoint.DecimalPointSign, worker);
         }
 
         /// <summary>

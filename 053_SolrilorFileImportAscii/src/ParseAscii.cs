@@ -73,7 +73,10 @@ namespace Solrilor.FileImport.Ascii
             return worker.IsCancellationRequested;
         }
 
-        public void Parse(string FilePath, char separator, char DecimalPoint,IWorker worker)
+        /// <summary>
+        /// Fills channels, the list the importer hands on with FinishedDataImporting.
+        /// </summary>
+        public void Parse(string FilePath, List<ImportChannelDescription> channels, char separator, char DecimalPoint,IWorker worker)
         {
             _FilePath = FilePath;
 
@@ -84,7 +87,7 @@ namespace Solrilor.FileImport.Ascii
             // Stays true until ParseHeader reports the channel line. ParseChannelHeader then also
             // consumes the two lines after it from the same reader.
             bool parseHeader = true;
-            _ChannelDescriptionList = new List<ImportChannelDescription>();
+            _ChannelDescriptionList = channels;
 
             List<Utils.IniParser> ParseMetaDataList = new List<Utils.IniParser>();
 
@@ -206,8 +209,6 @@ namespace Solrilor.FileImport.Ascii
                 _watch.Stop();
             }
             _reader.Close();
-
-            ((IDataStreamImport)_import).RaiseFinishDataImportingEvent(new ChannelDescriptionPayload(new FileDescription(((IDataStreamImport)_import).GetConvertingFilePath()), _ChannelDescriptionList));
         }
 
         /// <summary>
