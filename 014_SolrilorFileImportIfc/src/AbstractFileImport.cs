@@ -246,13 +246,14 @@ namespace Solrilor.FileImport.Ifc
       public abstract void ImportData(string importFile, List<ImportChannelDescription> channels, IWorker worker);
       /// <summary>
       /// Each file is imported in turn. A failing file sets HasError and ErrorMessage (last message
-      /// only) and the loop carries on. HasError is never reset here. With an empty array no events
+      /// only) and the loop carries on. HasError is cleared at the start. With an empty array no events
       /// are raised and AllFilesImported stays false. Worker must not be null.
       /// </summary>
       public virtual void ImportData(string[] importFilePaths, IWorker worker)
       {
          _filePaths = importFilePaths;
          _allFilesImported = false;
+         HasError = false;
          StartImportingFiles(importFilePaths, worker);
          string errorMessage = "";
          for (int i = 0; i < importFilePaths.Length; i++)

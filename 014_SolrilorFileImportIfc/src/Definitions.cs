@@ -25,7 +25,7 @@ namespace Solrilor.FileImport.Ifc
       /// </summary>
       bool AllFilesImported { get; }
       /// <summary>
-      /// Set when a file fails. ImportData does not clear it.
+      /// Set when a file fails; cleared when ImportData starts.
       /// </summary>
       bool HasError { get; }
       string ErrorMessage { get; }
