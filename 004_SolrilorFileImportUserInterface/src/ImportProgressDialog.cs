@@ -20,13 +20,13 @@ namespace Solrilor.FileImport.UserInterface
         private IFileImport _import;
         private string[] _files;
         private Exception _error;
+        private volatile bool _running;
 
         public ImportProgressDialog()
         {
             InitializeComponent();
             _worker.DoWork += Worker_DoWork;
             _worker.ProgressChanged += Worker_ProgressChanged;
-            _worker.RunWorkerCompleted += Worker_RunWorkerCompleted;
         }
 
         /// <summary>
@@ -66,23 +66,34 @@ namespace Solrilor.FileImport.UserInterface
 
         private void ImportProgressDialog_Shown(object sender, EventArgs e)
         {
+            _running = true;
             _worker.StartAsync();
         }
 
+        /// <summary>
+        /// The dialog is closed from here through BeginInvoke, which reaches the dialog's thread
+        /// whatever synchronization context the worker reports to.
+        /// </summary>
         private void Worker_DoWork(object sender, DoWorkEventArgs e)
         {
-            _import.ImportData(_files, _worker);
+            try
+            {
+                _import.ImportData(_files, _worker);
+            }
+            catch (Exception ex)
+            {
+                _error = ex;
+            }
+            _running = false;
+            BeginInvoke(new Action(Close));
         }
 
         private void Worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            progressBar.Value = Math.Max(progressBar.Minimum, Math.Min(progressBar.Maximum, e.ProgressPercentage));
-        }
-
-        private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
-        {
-            _error = e.Error;
-            Close();
+            if (IsHandleCreated && !IsDisposed)
+            {
+                BeginInvoke(new Action(() => progressBar.Value = Math.Max(progressBar.Minimum, Math.Min(progressBar.Maximum, e.ProgressPercentage))));
+            }
         }
 
         private void Import_NextFile(object sender, FileDescription e)
@@ -100,7 +111,7 @@ namespace Solrilor.FileImport.UserInterface
         private void ImportProgressDialog_FormClosing(object sender, FormClosingEventArgs e)
         {
             // The dialog stays until the import has stopped.
-            if (_worker.IsBusy)
+            if (_running)
             {
                 e.Cancel = true;
                 buttonCancel_Click(sender, e);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using BdFileAPI;
 using NAudio.Wave;
@@ -312,8 +313,28 @@ namespace Solrilor.Tests
             Assert.False(File.Exists(Path.ChangeExtension(path, "tpc5")));
         }
 
+        /// <summary>
+        /// Runs the action on a thread of its own that has the WinForms synchronization context of
+        /// a program's UI thread, so that worker events come back to it.
+        /// </summary>
+        static void OnUiThread(Action action)
+        {
+            Exception error = null;
+            var thread = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                try { action(); }
+                catch (Exception e) { error = e; }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Assert.True(thread.Join(60000), "The dialogs did not close.");
+            if (error != null)
+                throw new Exception(error.Message, error);
+        }
+
         [Fact]
-        public void ImportDialogListsThePluginsAndTheProgressDialogRunsTheImport()
+        public void ImportDialogListsThePluginsAndTheProgressDialogRunsTheImport() => OnUiThread(() =>
         {
             string dir = TestPaths.NewTempDirectory();
             string wave = WriteWave(Path.Combine(dir, "in.wav"), 1000, 1, (i, c) => (short)(i * 512), 50);
@@ -322,7 +343,7 @@ namespace Solrilor.Tests
             IFileImport import;
             using (var dlg = new ImportDialog())
             {
-                var timer = new Timer { Interval = 50 };
+                var timer = new System.Windows.Forms.Timer { Interval = 50 };
                 timer.Tick += (s, e) =>
                 {
                     timer.Stop();
@@ -359,6 +380,6 @@ namespace Solrilor.Tests
             Assert.Equal(new[] { import.FilePath }, finished);
             using (Tpc5FileReadHandle handle = Tpc5FileManager.OpenFileForRead(import.FilePath, false))
                 Assert.Equal(Enumerable.Range(0, 50).Select(i => i / 64.0), Values(handle.Tpc5File.Measurements[0].Channels.Single()));
-        }
+        });
     }
 }
