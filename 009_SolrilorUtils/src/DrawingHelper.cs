@@ -178,12 +178,12 @@ namespace Solrilor.Utils
             g.DrawString(text, font, brush, center.X - s.Width / 2, center.Y - s.Height / 2, format);
         }
 
-        public static void RenderText(Graphics g, string text, Font font, Brush brush, RectangleF bounds, ContentAlignment alignment)
+        public static void RenderText(this Graphics g, string text, Font font, Brush brush, RectangleF bounds, ContentAlignment alignment)
         {
             RenderText(g, text, font, brush, bounds, alignment, true);
         }
 
-        public static void RenderText(Graphics g, string text, Font font, Brush brush, RectangleF bounds, ContentAlignment alignment, Boolean enabled)
+        public static void RenderText(this Graphics g, string text, Font font, Brush brush, RectangleF bounds, ContentAlignment alignment, Boolean enabled)
         {
             RenderText(g, text, font, brush, bounds, alignment, enabled, false);
         }
@@ -192,7 +192,7 @@ namespace Solrilor.Utils
         /// The state is saved before the clip is set, so the finally block removes the clip even
         /// when the alignment throws. Only the four handled alignments are accepted.
         /// </summary>
-        public static void RenderText(Graphics g, string text, Font font, Brush brush, RectangleF bounds, ContentAlignment alignment, Boolean enabled, Boolean clip)
+        public static void RenderText(this Graphics g, string text, Font font, Brush brush, RectangleF bounds, ContentAlignment alignment, Boolean enabled, Boolean clip)
         {
             GraphicsState state = g.Save();
             if (clip)
@@ -272,7 +272,7 @@ namespace Solrilor.Utils
         /// </summary>
         /// <param name="alignBounds">The rectangle that should be alignbounds. </param>
         /// <returns>A RectangleF representing the given alignBounds aligned inside bounds.</returns>
-        public static RectangleF AlignBounds(RectangleF bounds, RectangleF alignBounds, ContentAlignment alignment)
+        public static RectangleF AlignBounds(this RectangleF bounds, RectangleF alignBounds, ContentAlignment alignment)
         {
             return AlignBounds(bounds, alignBounds, 0f, alignment);
         }
@@ -281,7 +281,7 @@ namespace Solrilor.Utils
         /// offset moves the result inward from the left or right edge only. MiddleCenter ignores
         /// it. Example: with MiddleRight, bounds right 100, width 20 and offset 4, x = 76.
         /// </summary>
-        public static RectangleF AlignBounds(RectangleF bounds, RectangleF alignBounds, float offset, ContentAlignment alignment)
+        public static RectangleF AlignBounds(this RectangleF bounds, RectangleF alignBounds, float offset, ContentAlignment alignment)
         {
             switch (alignment)
             {

@@ -146,7 +146,7 @@ namespace Solrilor.Utils
         /// Metafiles are re-recorded at the new size and the input metafile is disposed. Raster
         /// images are rescaled into a new Bitmap and the input is left to the caller.
         /// </summary>
-        public static Image ResizeImage(Image image, int width, int height)
+        public static Image ResizeImage(this Image image, int width, int height)
         {
             //In order to prevent an error to create bitmap with width 0 or height 0 when image is very much smaller
             if (width == 0)
@@ -455,7 +455,7 @@ namespace Solrilor.Utils
         /// Draws the image through the greyscale and alpha matrix into a new ARGB bitmap of the
         /// same pixel size. The caller owns the result.
         /// </summary>
-        public static System.Drawing.Image CreateDisabledImage(System.Drawing.Image normalImage)
+        public static System.Drawing.Image CreateDisabledImage(this System.Drawing.Image normalImage)
         {
             ImageAttributes imageAttributes = new ImageAttributes();
             imageAttributes.ClearColorKey();

@@ -7,7 +7,7 @@ namespace Solrilor.Utils.Collections
 {
 	public static class CollectionHelper
 	{
-		public static bool WithinRange(IList list, int index)
+		public static bool WithinRange(this IList list, int index)
 	{
 		return index >= 0 && index < list.Count;
 	}

@@ -968,6 +968,11 @@ namespace Solrilor.Utils.Collections
 
 		#region IList<T> methods
 
+		public T[] ToArray()
+		{
+			return _internalList.ToArray();
+		}
+
 		/// <summary>
 		/// {inheritdoc}
 		/// </summary>

@@ -21,6 +21,11 @@ namespace Solrilor.Utils.GDI
         {
             return new SizeF(rect.Width, rect.Height);
         }
+
+        public static RectangleF ToFloat(this Rectangle rect)
+        {
+            return new RectangleF(rect.X, rect.Y, rect.Width, rect.Height);
+        }
         
     }
 }
