@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Solrilor.Utils.Collections;
 using System.Drawing;
-using Solrilor.Utils.DataStructures;
 
 namespace Solrilor.Controls
 {

@@ -7,7 +7,6 @@ using System.Windows.Forms.Design;
 using System.ComponentModel;
 using System.ComponentModel.Design.Serialization;
 using System.Reflection;
-using ZalraNexControls;
 using System.Globalization;
 
 namespace Solrilor.Controls

@@ -187,7 +187,7 @@ namespace Solrilor.Controls
             {
                 case Orientation.Arc:
                     float angle = 2 * widthText / radius / text.Length;
-                    if (textDirection == Direction.Outward)
+                    if (textDirection == Direction.Clockwise)
                     {
                         for (int counter = 0; counter < text.Length; counter++)
                         {
@@ -218,7 +218,7 @@ namespace Solrilor.Controls
 
                     break;
                 case Orientation.Circle:
-                    if (textDirection == Direction.Outward)
+                    if (textDirection == Direction.Clockwise)
                     {
                         for (int counter = 0; counter < text.Length; counter++)
                         {

@@ -157,7 +157,7 @@ namespace Solrilor.Controls.Containers {
         private void SetSplitterDistanceRelative() {
             double distance;
 
-            if(Orientation == Orientation.Horizontal) {
+            if(Orientation == System.Windows.Forms.Orientation.Horizontal) {
                 distance = 1 - (double)SplitterDistance / Height;
             } else {
                 distance = 1 - (double)SplitterDistance / Width;
@@ -188,7 +188,7 @@ namespace Solrilor.Controls.Containers {
                     return;
                 }
 
-                if(Orientation == Orientation.Horizontal) {
+                if(Orientation == System.Windows.Forms.Orientation.Horizontal) {
                     var y = (int)(Height * splitterDistance);
 
                     if(expanderPanel.IsExpanded) {

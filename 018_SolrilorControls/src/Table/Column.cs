@@ -3,7 +3,7 @@ using System;
 using System.ComponentModel;
 using Solrilor.Utils.GDI;
 using Solrilor.Utils.Events;
-using TableControl;
+using static Solrilor.Controls.Table.TableControl;
 
 namespace Solrilor.Controls.Table {
 	/// <summary>

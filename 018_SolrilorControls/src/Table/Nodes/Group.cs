@@ -12,6 +12,11 @@ namespace Solrilor.Controls.Table.Nodes
         private bool _isExpand;
         private RectangleF _expanderBounds = RectangleF.Empty;
 
+        public Group()
+        {
+            RowEdit = false;
+        }
+
         public Group(float height)
             : base(height)
         {

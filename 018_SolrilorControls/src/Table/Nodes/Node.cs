@@ -42,12 +42,17 @@ namespace Solrilor.Controls.Table.Nodes
         private bool _assignAssociatedColumns;
 
         /// <summary>
-        /// DisposeEvents removes this subscription again.
+        /// DisposeEvents removes this subscription again. The height stays 15 DIP.
         /// </summary>
+        public Node()
+        {
+            Children.SuspendableListChanged += Children_ListChanged;
+        }
+
         public Node(float height)
+            : this()
         {
             Height = height;
-            Children.SuspendableListChanged += Children_ListChanged;
         }
 
         public Node(string text, float height)
@@ -698,6 +703,15 @@ namespace Solrilor.Controls.Table.Nodes
             return size;
         }
 
+        /// <summary>
+        /// The table measures each cell through this overload; by default it hands on to the one
+        /// that takes only the cell size.
+        /// </summary>
+        public virtual SizeF MeasureCellSize(TableGraphicContext ctx, RectangleF cellBound, Column column, int index, object value)
+        {
+            return MeasureCellSize(ctx, cellBound.Size, index, value);
+        }
+
         public virtual SizeF MeasureSize(TableGraphicContext ctx, SizeF size)
         {
             return size;
@@ -711,6 +725,23 @@ namespace Solrilor.Controls.Table.Nodes
         public virtual bool PaintCell(TableGraphicContext ctx, RectangleF cellBounds, int index, object value)
         {
             return true;
+        }
+
+        /// <summary>
+        /// The table paints each cell through this overload; by default it hands on to the one
+        /// without the column. True lets the table draw the value as text afterwards.
+        /// </summary>
+        public virtual bool PaintCell(TableGraphicContext ctx, RectangleF cellBounds, Column column, int index, object value)
+        {
+            return PaintCell(ctx, cellBounds, index, value);
+        }
+
+        /// <summary>
+        /// How a click selects this node; null takes the table's way (Ctrl and Shift select more).
+        /// </summary>
+        public virtual TableSelectionMode? GetSelectionMode()
+        {
+            return null;
         }
 
         public virtual void PaintBackground(TableGraphicContext ctx, RectangleF bounds, int index)
