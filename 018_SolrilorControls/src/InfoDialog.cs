@@ -81,8 +81,10 @@ namespace Solrilor.Controls
 
 			_currentIndex = 0;
 
-			var doc = wbContent.Document.OpenNew(true);
-			doc.Encoding = "utf-8";
+			// Without a browser engine (Mono) there is no Document; the browser then shows the
+			// text itself.
+			if (wbContent.Document != null)
+				wbContent.Document.OpenNew(true).Encoding = "utf-8";
 
 			// Index 0 does not exist when no pages were passed.
 			if (CollectionHelper.WithinRange(_htmlContent, _currentIndex))

@@ -142,7 +142,11 @@ namespace Solrilor.Controls.Table
                 float x = (node.Level + 1) * indent;
                 TableGraphicContext ctx = CreateContext(g, node);
                 List<object> values = _owner.GetCellValues(node);
-                float height = node.Height;
+                // Collapsing a group clears the Bounds, and with them the Height, of its
+                // descendants; such a row starts again from its hosted control or the table's
+                // row height.
+                float baseHeight = node.Height > 0f ? node.Height : (node.UserControl != null ? node.UserControl.Height : _owner.NodeHeight);
+                float height = baseHeight;
                 node.CellBounds.Clear();
                 if (node.AssociatedColumns == null || node.AssociatedColumns.Columns.Count == 0)
                 {
@@ -161,7 +165,7 @@ namespace Solrilor.Controls.Table
                             continue;
                         int index = columns.IndexOf(column);
                         object value = index < values.Count ? values[index] : null;
-                        RectangleF cell = new RectangleF(x, y, column.Width.PixelValue, node.Height);
+                        RectangleF cell = new RectangleF(x, y, column.Width.PixelValue, baseHeight);
                         float cellHeight = node.MeasureCellSize(ctx, cell, column, index, value).Height;
                         if (column.AdaptHeightToContent && value != null)
                             cellHeight = Math.Max(cellHeight, g.MeasureString(value.ToString(), _owner.Font, (int)Math.Max(1f, cell.Width - 2 * CellPadding)).Height);
