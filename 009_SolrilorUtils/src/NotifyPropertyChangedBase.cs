@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using System.Xml.Serialization;
 
 namespace Solrilor.Utils
 {
@@ -12,6 +14,13 @@ namespace Solrilor.Utils
     {
         [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// The value each property had before its last change through SetProperty, by property
+        /// name; handlers of PropertyChanged read the old value here.
+        /// </summary>
+        [XmlIgnore]
+        public Dictionary<string, object> ValuesBefore { get; } = new Dictionary<string, object>();
 
         /// <summary>
         /// Raises PropertyChanged; overrides may replace the event data.
@@ -34,6 +43,7 @@ namespace Solrilor.Utils
         {
             if (Equals(field, value))
                 return false;
+            ValuesBefore[propertyName] = field;
             field = value;
             onChanged?.Invoke();
             RaisePropertyChangedEvent(propertyName);
