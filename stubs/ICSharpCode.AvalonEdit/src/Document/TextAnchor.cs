@@ -7,6 +7,7 @@ namespace ICSharpCode.AvalonEdit.Document
     /// <summary>How an anchor moves when text is inserted exactly at its offset.</summary>
     public enum AnchorMovementType
     {
+        /// <summary>Moves after text inserted at the anchor, as AfterInsertion does.</summary>
         Default,
         BeforeInsertion,
         AfterInsertion,
@@ -46,7 +47,7 @@ namespace ICSharpCode.AvalonEdit.Document
                 return;
             if (Offset == change.Offset)
             {
-                if (change.RemovalLength == 0 && MovementType == AnchorMovementType.AfterInsertion)
+                if (change.RemovalLength == 0 && MovementType != AnchorMovementType.BeforeInsertion)
                     Offset += change.InsertionLength;
                 return;
             }
