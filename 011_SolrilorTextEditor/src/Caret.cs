@@ -30,6 +30,10 @@ namespace Solrilor.TextEditor
         private bool _moveUpOrDown;
         private TextArea _textArea;
         private TextViewPosition _position;
+        /// <summary>
+        /// Drawn in place of the system caret where User32 is missing.
+        /// </summary>
+        private Panel _drawnCaret;
 
         [DllImport("User32.dll")]
         private static extern bool CreateCaret(
@@ -205,13 +209,24 @@ namespace Solrilor.TextEditor
             _textArea.KeyDown -= new EventHandler<KeyEventArgs>(_textArea_KeyDown);
             _textArea.KeyUp -= new EventHandler<KeyEventArgs>(_textArea_KeyUp);
 
-            HideCaret(_textArea.Handle);
-            DestroyCaret();
+            if (_drawnCaret != null)
+            {
+                _drawnCaret.Dispose();
+                _drawnCaret = null;
+            }
+            else
+            {
+                HideCaret(_textArea.Handle);
+                DestroyCaret();
+            }
         }
 
         public void Hide()
         {
-            HideCaret(_textArea.Handle);
+            if (_drawnCaret != null)
+                _drawnCaret.Visible = false;
+            else
+                HideCaret(_textArea.Handle);
         }
 
         public void Show()
@@ -230,14 +245,30 @@ namespace Solrilor.TextEditor
             height *= zoom;
             coords = new PointF(coords.X * zoom, coords.Y * zoom);
 
-            CreateCaret(_textArea.Handle, 0, Width, (int)height);
-            // AutoScrollPosition is zero or negative, so adding it moves the caret into client
-            // coordinates.
-            SetCaretPos(
-                (int)coords.X + _textArea.AutoScrollPosition.X,
-                (int)coords.Y + _textArea.AutoScrollPosition.Y);
+            if (_drawnCaret == null)
+            {
+                try
+                {
+                    CreateCaret(_textArea.Handle, 0, Width, (int)height);
+                    // AutoScrollPosition is zero or negative, so adding it moves the caret into client
+                    // coordinates.
+                    SetCaretPos(
+                        (int)coords.X + _textArea.AutoScrollPosition.X,
+                        (int)coords.Y + _textArea.AutoScrollPosition.Y);
 
-            ShowCaret(_textArea.Handle);
+                    ShowCaret(_textArea.Handle);
+                    return;
+                }
+                catch (Exception e) when (e is EntryPointNotFoundException || e is DllNotFoundException)
+                {
+                    // No User32 (Mono on Linux): a panel of the caret's size stands in for it.
+                    _drawnCaret = new Panel { BackColor = Color.Black, Enabled = false };
+                    _textArea.Controls.Add(_drawnCaret);
+                }
+            }
+            _drawnCaret.Bounds = new Rectangle((int)coords.X + _textArea.AutoScrollPosition.X,
+                (int)coords.Y + _textArea.AutoScrollPosition.Y, Width, (int)height);
+            _drawnCaret.Visible = true;
         }
 
         public void Left()

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Solrilor.TextEditor
+namespace Solrilor.TextEditor.Documents
 {
     /// <summary>
     /// The top of the document model: one Body holding a list of formatted text items.

@@ -1,6 +1,5 @@
 using ICSharpCode.AvalonEdit.Document;
 using ICSharpCode.AvalonEdit.Utils;
-using Solrilor.Document;
 using Solrilor.TextEditor.Elements;
 using Solrilor.Utils;
 using Solrilor.Utils.Collections;
@@ -36,6 +35,9 @@ namespace Solrilor.TextEditor
 		private const string fColAttr = "fcol";
 		private const string bColAttr = "bcol";
 		private const string alignAttr = "align";
+		private const string elementTag = "element";
+		private const string idAttr = "id";
+		private const string typeAttr = "type";
 
 		private TextEditor _editor;
 		private ListWithEvents<IMedia> _medias = new ListWithEvents<IMedia>();
@@ -46,10 +48,15 @@ namespace Solrilor.TextEditor
 		private XmlNode _mediasNode;
 		private XmlDocument _xmlDocument = new XmlDocument();
 		private ProgrammableLexer<TokenType> _lexer = new ProgrammableLexer<TokenType>();
+		/// <summary>
+		/// The images of the document by media id, as stored in the "elements" node.
+		/// </summary>
+		private Dictionary<int, byte[]> _images = new Dictionary<int, byte[]>();
 
 		public ReadWriteXmlDocument(TextEditor editor)
 		{
 			_editor = editor;
+			_medias.SuspendableListChanged += _medias_ListChanged;
 			// Splits text into tokens: "\r" optionally followed by "\n" becomes one newline token,
 			// each tab its own token, and any other run of characters one text token.
 			_lexer.BeginRecording = (ref TokenType recState, char character, ref int index) =>
@@ -121,14 +128,43 @@ namespace Solrilor.TextEditor
 			get { return _editor.LineAlignmentList; }
 		}
 
+		/// <summary>
+		/// A media added by the editor gets this container and a new id; its image is kept for
+		/// GetXml.
+		/// </summary>
+		private void _medias_ListChanged(object sender, ListChangedEventArgs<IMedia> e)
+		{
+			if (e.ChangeType != ChangeType.AddItem)
+				return;
+
+			IMedia item = e.Item;
+			item.Document = this;
+			item.Id = GetUniqueId();
+			var image = item.Media as Image;
+			if (image != null)
+				_images[item.Id] = ImageHelper.ImageToByteArray(image);
+		}
+
+		/// <summary>
+		/// Returns the image stored under id, decoded anew, or null.
+		/// </summary>
 		public object FindElement(int id)
 		{
+			byte[] buffer;
+			if (_images.TryGetValue(id, out buffer))
+				return ImageHelper.ByteArrayToImage(buffer);
 			return null;
 		}
 
+		/// <summary>
+		/// 0 for the first image, otherwise one more than the largest id.
+		/// </summary>
 		public int GetUniqueId()
 		{
-			return -1;
+			int maxId = -1;
+			foreach (int id in _images.Keys)
+				maxId = Math.Max(maxId, id);
+			return maxId + 1;
 		}
 
 		private void InitializeXmlDocument()
@@ -230,6 +266,16 @@ namespace Solrilor.TextEditor
 				line = lineEnd;
 			}
 
+			// Images are written as Base64 text, one "element" node each.
+			foreach (KeyValuePair<int, byte[]> image in _images)
+			{
+				XmlNode elementNode = _xmlDocument.CreateElement(elementTag);
+				CreateAttribute(elementNode, idAttr, image.Key);
+				CreateAttribute(elementNode, typeAttr, "image");
+				elementNode.InnerText = Convert.ToBase64String(image.Value);
+				_mediasNode.AppendChild(elementNode);
+			}
+
 			var settings = new XmlWriterSettings();
 			// Entitizes line breaks inside text so that any "\r" or "\n" left in a segment
 			// survives reading back.
@@ -266,6 +312,23 @@ namespace Solrilor.TextEditor
 
 				_textNode = _documentNode.SelectSingleNode(textTag);
 
+				// The images come back as media under their stored ids; ImageMedia reads them
+				// through FindElement.
+				_mediasNode = _rootNode.SelectSingleNode(elementsTag);
+				_images.Clear();
+				_medias.SuspendEvents();
+				_medias.Clear();
+				if (_mediasNode != null)
+				{
+					foreach (XmlNode node in _mediasNode.SelectNodes(elementTag + "[@" + typeAttr + "='image']"))
+					{
+						int id = int.Parse(node.Attributes[idAttr].Value);
+						_images[id] = Convert.FromBase64String(node.InnerText);
+						_medias.Add(new ImageMedia(null) { Document = this, Id = id });
+					}
+				}
+				_medias.ResumeEvents();
+
 				int offset = 0;
 				StringBuilder sb = new StringBuilder();
 				Dictionary<Point, LineAlignment> lineAlignmentSegments = new Dictionary<Point, LineAlignment>();
@@ -277,7 +340,7 @@ namespace Solrilor.TextEditor
 				CharacterStyleList.Clear();
 				LineAlignmentList.Clear();
 
-				// Only the "text" element is read. Format and elements nodes are ignored on load.
+				// The format node is not read.
 				foreach (XmlNode lineNode in _textNode.ChildNodes)
 				{
 					int startLineOffset = offset;

@@ -80,6 +80,8 @@ namespace Solrilor.TextEditor
 
             CharacterStyleList = new CompressingTreeList<TextStyle>((style1, style2) => style1.Equals(style2));
             LineAlignmentList = new CompressingTreeList<LineAlignment>((alignment1, alignment2) => alignment1 == alignment2);
+            // The empty document already has its first line, which needs its alignment entry too.
+            _document_LineCountChanged(this, EventArgs.Empty);
 
             _caret = new Caret(this);
         }

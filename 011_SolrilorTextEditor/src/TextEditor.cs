@@ -5,9 +5,7 @@ using System.Windows.Forms;
 using ICSharpCode.AvalonEdit.Utils;
 using Solrilor.Utils.GDI;
 using Solrilor.Interfaces.Gdi;
-using Solrilor.Interfaces.DocumentContainer;
 using Solrilor.TextEditor.Elements;
-using Solrilor.TextEditor.Xml;
 using Solrilor.Utils.Collections;
 using Solrilor.Utils;
 using Document = ICSharpCode.AvalonEdit.Document.TextDocument;
@@ -38,10 +36,11 @@ namespace Solrilor.TextEditor
             _textArea.Dock = DockStyle.Fill;
             Controls.Add(_textArea);
 
-            // An image generator is registered by default, so images embedded in the text are laid
-            // out as image elements without callers adding one.
+            // An image generator and a link generator are registered by default, so images and
+            // links embedded in the text are laid out as their elements without callers adding one.
             ImageElementGenerator gen = new ImageElementGenerator();
             ElementGenerators.Add(gen);
+            ElementGenerators.Add(new TextElementGenerator());
         }
 
         public bool WordWrap

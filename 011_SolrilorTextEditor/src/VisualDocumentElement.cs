@@ -291,7 +291,7 @@ namespace Solrilor.TextEditor
         /// </summary>
         public virtual int GetNextCaretPosition(int visualColumn, MovementDirection direction)
         {
-            if (direction == MovementDirection.Right)
+            if (direction == MovementDirection.Forward)
             {
                 if (VisualColumn <= visualColumn && visualColumn < VisualColumnEnd)
                 {

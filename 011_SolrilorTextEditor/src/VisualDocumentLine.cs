@@ -324,7 +324,7 @@ namespace Solrilor.TextEditor
 
         public int GetNextCaretPosition(int visualColumn, MovementDirection direction)
         {
-            if (direction == MovementDirection.Right)
+            if (direction == MovementDirection.Forward)
             {
                 if (Elements.Count == 0)
                 {
