@@ -31,8 +31,10 @@ namespace Solrilor.TextEditor
         private TextArea _textArea;
         private TextViewPosition _position;
         /// <summary>
-        /// Drawn in place of the system caret where User32 is missing.
+        /// User32 with its system caret exists on Windows only; elsewhere _drawnCaret, a panel of
+        /// the caret's size, stands in for it.
         /// </summary>
+        private static readonly bool SystemCaret = Environment.OSVersion.Platform == PlatformID.Win32NT;
         private Panel _drawnCaret;
 
         [DllImport("User32.dll")]
@@ -209,24 +211,24 @@ namespace Solrilor.TextEditor
             _textArea.KeyDown -= new EventHandler<KeyEventArgs>(_textArea_KeyDown);
             _textArea.KeyUp -= new EventHandler<KeyEventArgs>(_textArea_KeyUp);
 
-            if (_drawnCaret != null)
-            {
-                _drawnCaret.Dispose();
-                _drawnCaret = null;
-            }
-            else
+            if (SystemCaret)
             {
                 HideCaret(_textArea.Handle);
                 DestroyCaret();
+            }
+            else if (_drawnCaret != null)
+            {
+                _drawnCaret.Dispose();
+                _drawnCaret = null;
             }
         }
 
         public void Hide()
         {
-            if (_drawnCaret != null)
-                _drawnCaret.Visible = false;
-            else
+            if (SystemCaret)
                 HideCaret(_textArea.Handle);
+            else if (_drawnCaret != null)
+                _drawnCaret.Visible = false;
         }
 
         public void Show()
@@ -245,26 +247,22 @@ namespace Solrilor.TextEditor
             height *= zoom;
             coords = new PointF(coords.X * zoom, coords.Y * zoom);
 
+            if (SystemCaret)
+            {
+                CreateCaret(_textArea.Handle, 0, Width, (int)height);
+                // AutoScrollPosition is zero or negative, so adding it moves the caret into client
+                // coordinates.
+                SetCaretPos(
+                    (int)coords.X + _textArea.AutoScrollPosition.X,
+                    (int)coords.Y + _textArea.AutoScrollPosition.Y);
+
+                ShowCaret(_textArea.Handle);
+                return;
+            }
             if (_drawnCaret == null)
             {
-                try
-                {
-                    CreateCaret(_textArea.Handle, 0, Width, (int)height);
-                    // AutoScrollPosition is zero or negative, so adding it moves the caret into client
-                    // coordinates.
-                    SetCaretPos(
-                        (int)coords.X + _textArea.AutoScrollPosition.X,
-                        (int)coords.Y + _textArea.AutoScrollPosition.Y);
-
-                    ShowCaret(_textArea.Handle);
-                    return;
-                }
-                catch (Exception e) when (e is EntryPointNotFoundException || e is DllNotFoundException)
-                {
-                    // No User32 (Mono on Linux): a panel of the caret's size stands in for it.
-                    _drawnCaret = new Panel { BackColor = Color.Black, Enabled = false };
-                    _textArea.Controls.Add(_drawnCaret);
-                }
+                _drawnCaret = new Panel { BackColor = Color.Black, Enabled = false };
+                _textArea.Controls.Add(_drawnCaret);
             }
             _drawnCaret.Bounds = new Rectangle((int)coords.X + _textArea.AutoScrollPosition.X,
                 (int)coords.Y + _textArea.AutoScrollPosition.Y, Width, (int)height);

@@ -57,8 +57,9 @@ namespace Solrilor.TextEditor
 		{
 			_editor = editor;
 			_medias.SuspendableListChanged += _medias_ListChanged;
-			// Splits text into tokens: "\r" optionally followed by "\n" becomes one newline token,
-			// each tab its own token, and any other run of characters one text token.
+			// Splits text into tokens: "\r" optionally followed by "\n", or a lone "\n" (the line
+			// break under Mono on Linux), becomes one newline token, each tab its own token, and any
+			// other run of characters one text token.
 			_lexer.BeginRecording = (ref TokenType recState, char character, ref int index) =>
 			{
 				switch (recState)
@@ -68,6 +69,11 @@ namespace Solrilor.TextEditor
 						{
 							recState = TokenType.Newline;
 							return RecordingState.Recording;
+						}
+						else if (character.Equals('\n'))
+						{
+							recState = TokenType.Newline;
+							return RecordingState.AddCurrentCharacterAndStopRecording;
 						}
 						else if (character.Equals('\t'))
 						{
