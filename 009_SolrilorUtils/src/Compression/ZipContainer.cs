@@ -859,6 +859,14 @@ namespace Solrilor.Utils.Compression
 
         #region Open
         /// <summary>
+        /// Opens a text file of the zip container.
+        /// </summary>
+        public ZipContentFile<T> OpenContent<T>(string zipFullname)
+        {
+            return OpenContent<T>(zipFullname, ZipContentType.Text);
+        }
+
+        /// <summary>
         /// Opens a XmlContent object for a file. Warning: Can only be opened once.
         /// Open Content
         /// </summary>
@@ -898,6 +906,14 @@ namespace Solrilor.Utils.Compression
         {
             bool created;
             return CreateOrOpenContent<T>(zipFullname, contentType, out created);
+        }
+
+        /// <summary>
+        /// Adds a text file to the zip container, or opens it.
+        /// </summary>
+        public ZipContentFile<T> CreateOrOpenContent<T>(string zipFullname, out bool newlyCreated)
+        {
+            return CreateOrOpenContent<T>(zipFullname, ZipContentType.Text, out newlyCreated);
         }
 
         /// <summary>

@@ -54,6 +54,10 @@ namespace Solrilor.Utils.Compression
 
         ZipContentType ContentType { get; }
 
+        bool IsDisposed { get; }
+
+        event System.EventHandler<ZipContentArgs> BeforeSaving;
+
         event System.EventHandler<ZipContentArgs> Saved;
 
         bool Save();
