@@ -1423,7 +1423,7 @@ namespace Solrilor.Experiment
         public static void CreateNewExperimentSet()
         {
             CreateEventArgs args = new CreateEventArgs();
-            args.Options = ExperimentEventOptions.Set;
+            args.Options = ExperimentEventOptions.SaveExperimentSetFile;
             RaiseCreateEvent(args);
             if (args.SuccessfullyCreated)
             {
@@ -1738,7 +1738,7 @@ namespace Solrilor.Experiment
                         if (CheckIfFormulaEmpty(fnf))
                             fnf = null;
 
-                        string[] temp = filepath.Split(new string[] { "\\" }, StringSplitOptions.None);
+                        string[] temp = filepath.Split(new string[] { Path.DirectorySeparatorChar.ToString() }, StringSplitOptions.None);
                         string directory = temp[temp.Length - 1];
                         string currentExperimentFile = Path.Combine(filepath, directory);
 
@@ -1936,7 +1936,7 @@ namespace Solrilor.Experiment
                     LoadExperimentSet(fileDlg.FileName, true, out isLocked);
                     if (isLocked)
                     {
-                        MsgBox.Show(string.Format(Experiment.Properties.Experiment.FileIsLocked, fileDlg.FileName), "", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        MsgBox.Show(string.Format(Experiment.FileIsLocked, fileDlg.FileName), "", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     }
                 }
             }
@@ -2048,8 +2048,8 @@ namespace Solrilor.Experiment
                 else
                 {
                     // The experiment file takes the folder's own name. For example, "C:\m\a.exp"
-                    // gives "C:\m\a.exp\a.exp". The split is on backslash only.
-                    string[] temp = desiredExperimentSetPath.Split(new string[] { "\\" }, StringSplitOptions.None);
+                    // gives "C:\m\a.exp\a.exp". The split is on the directory separator only.
+                    string[] temp = desiredExperimentSetPath.Split(new string[] { Path.DirectorySeparatorChar.ToString() }, StringSplitOptions.None);
                     string directory = temp[temp.Length - 1];
                     desiredExperimentSetFilename = Path.Combine(desiredExperimentSetPath, directory);
                     SaveExperimentFile(desiredExperimentSetFilename, filepath);
@@ -2576,9 +2576,9 @@ namespace Solrilor.Experiment
             {
                 return filepath;
             }
-            // A plain text replace of "parent\" is used, with case-sensitive matching. A path
-            // under a differently cased parent stays absolute.
-            return filepath.Replace(parentPath + "\\", "");
+            // A plain text replace of the parent and a directory separator is used, with
+            // case-sensitive matching. A path under a differently cased parent stays absolute.
+            return filepath.Replace(parentPath + Path.DirectorySeparatorChar, "");
         }
 
         /// <summary>Makes the relative path.</summary>
@@ -2594,7 +2594,7 @@ namespace Solrilor.Experiment
             {
                 // Only rooted paths under the working directory are shortened, for example
                 // "C:\m\a.exp\a.zip" becomes "a.zip". Relative paths pass through unchanged.
-                return filepath.Replace(ExperimentPath + "\\", "");
+                return filepath.Replace(ExperimentPath + Path.DirectorySeparatorChar, "");
             }
             return filepath;
         }
@@ -2707,7 +2707,7 @@ namespace Solrilor.Experiment
         public static void SaveExperimentAs()
         {
             SaveEventArgs args = new SaveEventArgs();
-            args.Options = ExperimentEventOptions.Experiment;
+            args.Options = ExperimentEventOptions.SaveExperiment;
             args.SaveAs = true;
             RaiseSaveEvent(args);
         }
@@ -2721,7 +2721,7 @@ namespace Solrilor.Experiment
         {
             SaveEventArgs args = new SaveEventArgs();
             args.ExperimentSet = ExperimentSet;
-            args.Options = ExperimentEventOptions.Layout;
+            args.Options = ExperimentEventOptions.SaveLayout;
             SaveExperimentSet(args);
         }
 

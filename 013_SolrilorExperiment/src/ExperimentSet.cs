@@ -112,7 +112,7 @@ namespace Solrilor.Experiment
             this._isValid &= !String.IsNullOrEmpty(fullname);
 
             // open settings
-            _settingsZipContent = _zipContainer.CreateOrOpenContent<ExperimentSetSettings>(SettingsFilename, ZipContentType.Binary);
+            _settingsZipContent = _zipContainer.CreateOrOpenContent<ExperimentSetSettings>(SettingsFilename, ZipContentType.Xml);
             this._isValid &= _settingsZipContent != null;
         }
 
@@ -1063,7 +1063,7 @@ namespace Solrilor.Experiment
             configuration = new DefaultContentConfiguration(this, this._layoutZipContent);
 
             configuration.TemplateFilepath = layTmp;
-            configuration.TemplateType = ExperimentEventOptions.Layout;
+            configuration.TemplateType = ExperimentEventOptions.SaveLayout;
             RaiseCreateDefaultContentEvent(configuration);
             if (this._layoutZipContent != null)
             {
@@ -1079,7 +1079,7 @@ namespace Solrilor.Experiment
             configuration = new DefaultContentConfiguration(this, this._autoSequenceZipContent);
 
             configuration.TemplateFilepath = autTmp;
-            configuration.TemplateType = ExperimentEventOptions.Autosequence;
+            configuration.TemplateType = ExperimentEventOptions.SaveAutosequence;
             RaiseCreateDefaultContentEvent(configuration);
             if (this._autoSequenceZipContent != null)
             {
@@ -1106,7 +1106,7 @@ namespace Solrilor.Experiment
                 }
 
                 configuration.TemplateFilepath = fnfTmp;
-                configuration.TemplateType = ExperimentEventOptions.Formula;
+                configuration.TemplateType = ExperimentEventOptions.SaveFormulas;
                 RaiseCreateDefaultContentEvent(configuration);
             }
 
@@ -1119,7 +1119,7 @@ namespace Solrilor.Experiment
             configuration = new DefaultContentConfiguration(this, this._hardwareSettingsZipContent);
 
             configuration.TemplateFilepath = tpsTmp;
-            configuration.TemplateType = ExperimentEventOptions.HardwareSettings;
+            configuration.TemplateType = ExperimentEventOptions.SaveHardwareSettings;
             RaiseCreateDefaultContentEvent(configuration);
             if (this._hardwareSettingsZipContent != null)
             {
@@ -1135,7 +1135,7 @@ namespace Solrilor.Experiment
             configuration = new DefaultContentConfiguration(this, this._colorSettingsZipContent);
 
             configuration.TemplateFilepath = ctfTmp;
-            configuration.TemplateType = ExperimentEventOptions.ColorSettings;
+            configuration.TemplateType = ExperimentEventOptions.SaveColorSettings;
             RaiseCreateDefaultContentEvent(configuration);
             if (this._colorSettingsZipContent != null)
             {
@@ -1281,7 +1281,7 @@ namespace Solrilor.Experiment
                     if (!String.IsNullOrEmpty(oldXml))
                     {
                         String content = _zipContainer.ReadTextFile(oldXml);
-                        String newXml = RaiseConvertContentEvent(ExperimentEventOptions.Autosequence, content);
+                        String newXml = RaiseConvertContentEvent(ExperimentEventOptions.SaveAutosequence, content);
                         var ignore = this._autoSequenceZipContent.IgnoreCheck;
                         this._autoSequenceZipContent.IgnoreCheck = true;
                         AutoSequence = newXml;
@@ -1400,7 +1400,7 @@ namespace Solrilor.Experiment
         {
             if (this._settingsZipContent == null)
             {
-                this._settingsZipContent = this._zipContainer.CreateOrOpenContent<ExperimentSetSettings>(SettingsFilename, ZipContentType.Binary);
+                this._settingsZipContent = this._zipContainer.CreateOrOpenContent<ExperimentSetSettings>(SettingsFilename, ZipContentType.Xml);
                 if (String.IsNullOrEmpty(this._settingsZipContent.Content.Creator))
                 {
                     this._settingsZipContent.Content.Creator = AssemblyReader.FromEntryAssembly().ProductName;
@@ -1601,7 +1601,7 @@ namespace Solrilor.Experiment
         /// </summary>
         public void SaveLayout()
         {
-            SaveEventArgs args = GetSaveEventArgs(ExperimentEventOptions.Layout);
+            SaveEventArgs args = GetSaveEventArgs(ExperimentEventOptions.SaveLayout);
             ExperimentHandle.SaveExperimentSet(args);
             
             this._layoutZipContent.Save();

@@ -54,7 +54,7 @@ namespace Solrilor.Experiment
       {
         _experimentSet = value;
         if (_experimentSet != null)
-          Options |= ExperimentEventOptions.Set;
+          Options |= ExperimentEventOptions.SaveExperimentSetFile;
       }
     }
 
@@ -65,7 +65,7 @@ namespace Solrilor.Experiment
       {
         _layout = value;
         if (!String.IsNullOrEmpty(_layout))
-          Options |= ExperimentEventOptions.Layout;
+          Options |= ExperimentEventOptions.SaveLayout;
       }
     }
 
@@ -82,7 +82,7 @@ namespace Solrilor.Experiment
       {
         _autosequence = value;
         if (!String.IsNullOrEmpty(_autosequence))
-          Options |= ExperimentEventOptions.Autosequence;
+          Options |= ExperimentEventOptions.SaveAutosequence;
       }
     }
 
@@ -92,7 +92,7 @@ namespace Solrilor.Experiment
       if (String.IsNullOrEmpty(filepath))
         return;
       _formulas.Add(filepath);
-      Options |= ExperimentEventOptions.Formula;
+      Options |= ExperimentEventOptions.SaveFormulas;
     }
 
     public IReadOnlyCollection<string> Formulas => _formulas;
@@ -104,7 +104,7 @@ namespace Solrilor.Experiment
       {
         _hardwareSettings = value;
         if (!String.IsNullOrEmpty(_hardwareSettings))
-          Options |= ExperimentEventOptions.HardwareSettings;
+          Options |= ExperimentEventOptions.SaveHardwareSettings;
       }
     }
 
@@ -115,7 +115,7 @@ namespace Solrilor.Experiment
       {
         _colorSettings = value;
         if (!String.IsNullOrEmpty(_colorSettings))
-          Options |= ExperimentEventOptions.ColorSettings;
+          Options |= ExperimentEventOptions.SaveColorSettings;
       }
     }
 

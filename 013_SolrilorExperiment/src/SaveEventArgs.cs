@@ -34,7 +34,7 @@ namespace Solrilor.Experiment
       {
         _experimentSet = value;
         if (_experimentSet != null)
-          Options = ExperimentEventOptions.Set;
+          Options = ExperimentEventOptions.SaveExperimentSetFile;
       }
     }
 
