@@ -187,9 +187,10 @@ namespace Solrilor.Utils
             if (copyOnlySrcChildren) { destDir = rootSrcPath; }
 
             // Builds the target path relative to the parent of the root, so the root folder's own
-            // name is kept. Example: root C:\a\b, current C:\a\b\c, target D:\t gives D:\t\b\c.
+            // name is kept (with this system's separator). Example: root C:\a\b, current
+            // C:\a\b\c, target D:\t gives D:\t\b\c.
             // With copyOnlySrcChildren the root itself is stripped, giving D:\t\c.
-            string dir = sourcePath.Replace(destDir + @"\", "");            
+            string dir = sourcePath.Replace(destDir + Path.DirectorySeparatorChar, "");            
             dir = Path.Combine(destPath, dir);
 
             // Creates any missing parent folders and does nothing if the folder already exists.
