@@ -12,6 +12,12 @@ namespace Solrilor.Controls
 		LocationChangedLazy,// NOTE: [Lazy] this is not raised as soon as the location has been changed; it has a delay.
 		DragCompleted,
 		DragAborted,
+
+		// Names the callers in 012 and 017 use for the same stages.
+		Drag = LocationChanged,
+		Dropped = DragCompleted,
+		OnEnd = DragCompleted,
+		Exit = DragAborted,
 	}
 
 	/// <summary>

@@ -12,7 +12,14 @@ namespace Solrilor.Controls.Containers
         Top, 
         Bottom,
         Left,
-        Right
+        Right,
+
+        /// <summary>
+        /// Names used by callers: Down opens the content below the header (Top), LeftToRight to
+        /// the right of it (Left).
+        /// </summary>
+        Down = Top,
+        LeftToRight = Left
     };
 
 }

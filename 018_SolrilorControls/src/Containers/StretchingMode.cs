@@ -16,6 +16,10 @@ namespace Solrilor.Controls.Containers
         /// <summary>
         /// Stretching horizontally.
         /// </summary>
-        Horizontally = 2
+        Horizontally = 2,
+        /// <summary>
+        /// The name 062's MfcControl uses for Horizontally.
+        /// </summary>
+        Horizontal = Horizontally
     }
 }
