@@ -122,6 +122,15 @@ namespace Solrilor.Controls.ToolBar
             RecalculateLayout();
         }
 
+        /// <summary>
+        /// Strips count only while shown, so the lines are laid out again when the area appears.
+        /// </summary>
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            RecalculateLayout();
+        }
+
         protected override void OnDockChanged(EventArgs e)
         {
             base.OnDockChanged(e);
