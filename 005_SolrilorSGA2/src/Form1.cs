@@ -995,9 +995,9 @@ namespace Solrilor.SGA2
 		{
 			if (this._sgaDevice != null)
 			{
-				// The cast assumes a real SgaDevice. A demo device is not an SgaDevice.
-				SgaDevice device = (SgaDevice)this._sgaDevice;
-				this.SendCommand(device, this.tbSendCommand.Text);
+				// Commands go to a real SgaDevice's port; the demo device has none.
+				if (this._sgaDevice is SgaDevice device)
+					this.SendCommand(device, this.tbSendCommand.Text);
 			}
 		}
 
