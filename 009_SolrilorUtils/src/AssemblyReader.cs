@@ -159,6 +159,8 @@ namespace Solrilor.Utils
         {
             get
             {
+                // A null assembly reports version 0.0, as AssemblyVersion does.
+                if (this._assembly == null) return new Version();
                 AssemblyFileVersionAttribute assemblyFileVersionAttribute = (AssemblyFileVersionAttribute)this._assembly.GetCustomAttributes(typeof(AssemblyFileVersionAttribute), false)[0];
                 return new Version(assemblyFileVersionAttribute.Version);
             }
