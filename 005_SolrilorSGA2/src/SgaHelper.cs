@@ -16,7 +16,7 @@ namespace Solrilor.SGA2
         /// <summary>
         /// The reply to an unknown command or a value out of range.
         /// </summary>
-        public const string Error = "ERR";
+        internal const string Error = "ERR";
 
         /// <summary>
         /// Sends the command and reads the first reply line, after the read delay of the owner's

@@ -183,6 +183,21 @@ namespace Solrilor.Tests
                 Assert.All(sga.Modules[0].Channels, c => Assert.Equal(10, c.GetGain()));
                 Assert.True(Field<RadioButton>(ChannelControl(form, 0, 3), "rbtGain10").Checked);
 
+                // Auto offset: the last value while the module is busy (100 ms), then about zero.
+                ISgaChannel channel = sga.Modules[0].Channels[1];
+                double before = channel.GetValue();
+                channel.AutoOffset();
+                Assert.Equal(before, channel.GetValue());
+                Thread.Sleep(150);
+                Assert.InRange(channel.GetValue(), -0.01, 0.01);
+
+                // A gain the module refuses raises the channel's error and leaves the gain.
+                bool error = false;
+                channel.ErrorHappened += (s, e) => error = true;
+                channel.SetGain(7);
+                Assert.True(error);
+                Assert.Equal(10, channel.GetGain());
+
                 // The command box: a reply is logged, a refused value is reported.
                 TextBox log = Field<TextBox>(form, "tbSerialOutput");
                 Field<TextBox>(form, "tbSendCommand").Text = "ADD:0;GETGAIN:3;GETBRIDGE:3;";
