@@ -106,7 +106,10 @@ namespace Solrilor.SGA2
                 {
                     try
                     {
-                        string reply = SgaHelper.Transfer(SerialPort, string.Format("ADD:{0};{1}", address, command), readDelay);
+                        string addressed = string.Format("ADD:{0};{1}", address, command);
+                        SgaHelper.Log(SerialPort, "<-", addressed);
+                        string reply = SgaHelper.Transfer(SerialPort, addressed, readDelay);
+                        SgaHelper.Log(SerialPort, "->", reply);
                         if (reply != SgaHelper.Error)
                         {
                             return reply;
@@ -125,7 +128,7 @@ namespace Solrilor.SGA2
                     }
                 }
             }
-            SerialOutputLogger.Instance.Write(string.Format("{0} -> Error: no answer to ADD:{1};{2}", ComPort, address, command), true);
+            SgaHelper.Log(SerialPort, "->", string.Format("Error: no answer to ADD:{0};{1}", address, command));
             return null;
         }
 

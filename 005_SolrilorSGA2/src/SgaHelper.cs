@@ -20,7 +20,8 @@ namespace Solrilor.SGA2
 
         /// <summary>
         /// Sends the command and reads the first reply line, after the read delay of the owner's
-        /// settings. A port that stays silent throws a TimeoutException.
+        /// settings. A port that stays silent throws a TimeoutException. Nothing is logged: the
+        /// device search probes ports on a pool thread, and they need not be SGA2 devices.
         /// </summary>
         /// <returns>false if the module answered with an error.</returns>
         public static bool ReadCommand(SerialPort port, string command, IBroadcast owner, out string reply)
@@ -36,39 +37,41 @@ namespace Solrilor.SGA2
         public static string ReadAndCollectToString<T>(SerialPort port, string command, IBroadcast owner)
         {
             string reply;
+            Log(port, "<-", command);
             ReadCommand(port, command, owner, out reply);
             List<string> values = new List<string>();
             while (true)
             {
+                Log(port, "->", reply);
                 values.Add(Convert.ToString(Convert.ChangeType(reply, typeof(T), CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
                 if (port.BytesToRead == 0)
                 {
                     return string.Join(";", values);
                 }
-                reply = ReadLine(port);
+                reply = port.ReadLine().TrimEnd('\r');
             }
         }
 
         /// <summary>
         /// Writes the command, waits readDelay milliseconds for the module to answer and reads one
-        /// line; both directions go to the serial log.
+        /// line.
         /// </summary>
         internal static string Transfer(SerialPort port, string command, int readDelay)
         {
             port.Write(command);
-            SerialOutputLogger.Instance.Write(string.Format("{0} <- {1}", port.PortName, command), true);
             if (readDelay > 0)
             {
                 Thread.Sleep(readDelay);
             }
-            return ReadLine(port);
+            return port.ReadLine().TrimEnd('\r');
         }
 
-        private static string ReadLine(SerialPort port)
+        /// <summary>
+        /// Writes one direction of the conversation to the serial log.
+        /// </summary>
+        internal static void Log(SerialPort port, string direction, string text)
         {
-            string line = port.ReadLine().TrimEnd('\r');
-            SerialOutputLogger.Instance.Write(string.Format("{0} -> {1}", port.PortName, line), true);
-            return line;
+            SerialOutputLogger.Instance.Write(string.Format("{0} {1} {2}", port.PortName, direction, text), true);
         }
     }
 }

@@ -152,12 +152,18 @@ namespace Solrilor.Tests
                     { UseShellExecute = false, RedirectStandardOutput = true };
                     info.EnvironmentVariables["LD_PRELOAD"] = Path.Combine(dir, "libsgamodemlines.so");
                     info.EnvironmentVariables["SGA2_TEST_PORT"] = link;
-                    using (Process run = Process.Start(info))
+                    // Under load, Mono's first connection to the X server fails now and then (it
+                    // has nothing to do with the device); such a run is started once more.
+                    string output = "Could not open display";
+                    for (int attempt = 0; attempt < 3 && output.Contains("Could not open display"); attempt++)
                     {
-                        string output = run.StandardOutput.ReadToEnd();
-                        run.WaitForExit();
-                        Assert.True(output.Contains("Total: 1, Errors: 0, Failed: 0"), output);
+                        using (Process run = Process.Start(info))
+                        {
+                            output = run.StandardOutput.ReadToEnd();
+                            run.WaitForExit();
+                        }
                     }
+                    Assert.True(output.Contains("Total: 1, Errors: 0, Failed: 0"), output);
                 }
                 finally
                 {
