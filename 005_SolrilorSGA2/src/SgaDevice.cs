@@ -56,9 +56,21 @@ namespace Solrilor.SGA2
         /// </summary>
         internal bool Broadcasting { get; set; }
 
+        /// <summary>
+        /// Opens the port and lists the modules that answer; a port that cannot be opened leaves
+        /// the list empty, which the form shows as not connected.
+        /// </summary>
         public void Connect()
         {
-            SerialPort.Open();
+            try
+            {
+                SerialPort.Open();
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+            {
+                SgaHelper.Log(SerialPort, "->", "Error: " + e.Message);
+                return;
+            }
             List<ISgaModule> modules = new List<ISgaModule>();
             for (int address = 0; address < 26; address++)
             {
