@@ -9,7 +9,7 @@ export PATH="$PWD/stubs/cmd:$PWD/stubs/regasm:$PATH"
 
 install_missing() {
     local need=()
-    for pkg in mono-complete xvfb xauth libgdiplus fonts-dejavu-core libhdf5-103-1 libmono-i18n4.0-all libmono-sqlite4.0-cil libsqlite3-0 libmono-zeroconf1.0-cil libhdf5-hl-100 libgtk-3-0; do
+    for pkg in mono-complete xvfb xauth libgdiplus fonts-dejavu-core libhdf5-103-1 libmono-i18n4.0-all libmono-sqlite4.0-cil libsqlite3-0 libmono-zeroconf1.0-cil libhdf5-hl-100 libgtk-3-0 gcc libc6-dev lame; do
         dpkg -s "$pkg" >/dev/null 2>&1 || need+=("$pkg")
     done
     if [ ${#need[@]} -gt 0 ]; then
@@ -20,6 +20,9 @@ install_missing() {
 }
 
 build() {
+    mkdir -p bin
+    gcc -shared -fPIC -O2 -o bin/libTpcAccess.so stubs/TpcAccess/tpcaccess.c -lm -lpthread
+    gcc -O2 -o bin/tpcaccess-responder stubs/TpcAccess/responder.c
     dotnet build Solrilor.sln -nologo -v q -clp:ErrorsOnly
 }
 
@@ -33,10 +36,10 @@ test)
     build
     runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
     set +e
-    on_display mono "$runner" bin/Solrilor.Tests.dll -noshadow -parallel none | tee /tmp/solrilor-xunit.log
+    on_display mono "$runner" bin/Solrilor.Tests.dll -noshadow -parallel none | tee bin/xunit.log
     status=${PIPESTATUS[0]}
     set -e
-    summary=$(grep -E 'Total: [0-9]+' /tmp/solrilor-xunit.log | tail -1)
+    summary=$(grep -E 'Total: [0-9]+' bin/xunit.log | tail -1)
     total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$summary")
     failed=$(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$summary")
     errors=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$summary")

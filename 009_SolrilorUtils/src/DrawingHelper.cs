@@ -75,7 +75,7 @@ namespace Solrilor.Utils
         /// </summary>
         /// <param name="CornerRadius">The radius the edges should be rounded</param>
         /// <param name="DrawPen">The Pen with which </param>
-        public static void DrawRoundedRectangle(Graphics gfx, RectangleF Bounds, int CornerRadius, Pen DrawPen)
+        public static void DrawRoundedRectangle(this Graphics gfx, RectangleF Bounds, int CornerRadius, Pen DrawPen)
         {
             DrawRoundedRectangle(gfx, Bounds, CornerRadius, DrawPen, null);
         }
@@ -85,7 +85,7 @@ namespace Solrilor.Utils
         /// CornerRadius is the arc's width and height. The fill is drawn before the outline, so the
         /// outline stays on top. Either pen or brush may be null.
         /// </summary>
-        public static void DrawRoundedRectangle(Graphics gfx, RectangleF Bounds, int CornerRadius, Pen DrawPen, Brush FillBrush)
+        public static void DrawRoundedRectangle(this Graphics gfx, RectangleF Bounds, int CornerRadius, Pen DrawPen, Brush FillBrush)
         {
             // The caller's pen is changed here and keeps the round caps after the call.
             if (DrawPen != null)
@@ -127,7 +127,7 @@ namespace Solrilor.Utils
             return col;
         }
 
-        public static PointF GetCenterPoint(RectangleF rect)
+        public static PointF GetCenterPoint(this RectangleF rect)
         {
             return GetCenterPoint(rect, false);
         }
@@ -159,7 +159,7 @@ namespace Solrilor.Utils
         {
             SizeF s = GraphicsHelper.MeasureDisplayString(g, text, font);
             if (enabled)
-                g.DrawString(text, font, brush, center.X - s.Width / 2, center.Y - s.Height / 2);
+                g.DrawText(text, font, brush, center.X - s.Width / 2, center.Y - s.Height / 2);
             else
             {
                 Color col = _palette.DisabledText;
@@ -167,7 +167,7 @@ namespace Solrilor.Utils
                     col = (brush as SolidBrush).Color;
                 using (SolidBrush disabledBrush = new SolidBrush(ColorHelper.ToGray(col)))
                 {
-                    g.DrawString(text, font, disabledBrush, center.X - s.Width / 2, center.Y - s.Height / 2);
+                    g.DrawText(text, font, disabledBrush, center.X - s.Width / 2, center.Y - s.Height / 2);
                 }
             }
         }
@@ -175,15 +175,15 @@ namespace Solrilor.Utils
         public static void DrawTextCentered(Graphics g, string text, Font font, Brush brush, PointF center, StringFormat format)
         {
             SizeF s = GraphicsHelper.MeasureDisplayString(g, text, font);
-            g.DrawString(text, font, brush, center.X - s.Width / 2, center.Y - s.Height / 2, format);
+            g.DrawText(text, font, brush, center.X - s.Width / 2, center.Y - s.Height / 2, format);
         }
 
-        public static void RenderText(Graphics g, string text, Font font, Brush brush, RectangleF bounds, ContentAlignment alignment)
+        public static void RenderText(this Graphics g, string text, Font font, Brush brush, RectangleF bounds, ContentAlignment alignment)
         {
             RenderText(g, text, font, brush, bounds, alignment, true);
         }
 
-        public static void RenderText(Graphics g, string text, Font font, Brush brush, RectangleF bounds, ContentAlignment alignment, Boolean enabled)
+        public static void RenderText(this Graphics g, string text, Font font, Brush brush, RectangleF bounds, ContentAlignment alignment, Boolean enabled)
         {
             RenderText(g, text, font, brush, bounds, alignment, enabled, false);
         }
@@ -192,7 +192,7 @@ namespace Solrilor.Utils
         /// The state is saved before the clip is set, so the finally block removes the clip even
         /// when the alignment throws. Only the four handled alignments are accepted.
         /// </summary>
-        public static void RenderText(Graphics g, string text, Font font, Brush brush, RectangleF bounds, ContentAlignment alignment, Boolean enabled, Boolean clip)
+        public static void RenderText(this Graphics g, string text, Font font, Brush brush, RectangleF bounds, ContentAlignment alignment, Boolean enabled, Boolean clip)
         {
             GraphicsState state = g.Save();
             if (clip)
@@ -272,7 +272,7 @@ namespace Solrilor.Utils
         /// </summary>
         /// <param name="alignBounds">The rectangle that should be alignbounds. </param>
         /// <returns>A RectangleF representing the given alignBounds aligned inside bounds.</returns>
-        public static RectangleF AlignBounds(RectangleF bounds, RectangleF alignBounds, ContentAlignment alignment)
+        public static RectangleF AlignBounds(this RectangleF bounds, RectangleF alignBounds, ContentAlignment alignment)
         {
             return AlignBounds(bounds, alignBounds, 0f, alignment);
         }
@@ -281,7 +281,7 @@ namespace Solrilor.Utils
         /// offset moves the result inward from the left or right edge only. MiddleCenter ignores
         /// it. Example: with MiddleRight, bounds right 100, width 20 and offset 4, x = 76.
         /// </summary>
-        public static RectangleF AlignBounds(RectangleF bounds, RectangleF alignBounds, float offset, ContentAlignment alignment)
+        public static RectangleF AlignBounds(this RectangleF bounds, RectangleF alignBounds, float offset, ContentAlignment alignment)
         {
             switch (alignment)
             {

@@ -43,7 +43,7 @@ namespace Solrilor.FormulaEditor
                 String FileName = args[0].StringValue;
                 // The name is extended by the context before the existence check, so relative
                 // names are tested against the extended path.
-                FileName = ctx.ExtendFilePath(FileName);
+                FileName = ctx.ExtendFilePath(FileName, true);
 
                 int channelIndex = args[1].IntValue;
 
@@ -175,12 +175,12 @@ namespace Solrilor.FormulaEditor
             List<object> lst = (List<object>)value.Value;
             if (lst.Count > 0)
             {
-                if (type == TDataType.Double)
+                if (type == TDataType.dtNumber)
                 {
                     if (!(lst[0] is double))
                         throw new EvalError(FormulaEditor.MismatchOfDataTypes);
                 }
-                else if (type == TDataType.String)
+                else if (type == TDataType.dtString)
                 {
                     if (!(lst[0] is string))
                         throw new EvalError(FormulaEditor.MismatchOfDataTypes);
@@ -197,15 +197,15 @@ namespace Solrilor.FormulaEditor
             {
                 if (lst[0] is double)
                 {
-                    return TDataType.Double;
+                    return TDataType.dtNumber;
                 }
                 else if (lst[0] is string)
                 {
-                    return TDataType.String;
+                    return TDataType.dtString;
                 }
-                return TDataType.Unknown;
+                return TDataType.dtNone;
             }
-            return TDataType.Unknown;
+            return TDataType.dtNone;
         }
 
         public static IpValue ConvertToTrace(IIpContext ctx, string AssingmentVar, IpValue[] args)
@@ -521,7 +521,7 @@ namespace Solrilor.FormulaEditor
 			}
 			else if(args[0].IsComplexArray) {
 				VirtualArray<Complex> ComplexArray = (VirtualArray<Complex>)args[0].Value;
-				VirtualArray<Complex> vArray = Signal.Pad<Complex>(ComplexArray, 0, NrOfZeros, Complex.Zero, Complex.Zero);
+				VirtualArray<Complex> vArray = Signal.Pad<Complex>(ComplexArray, 0, NrOfZeros, System.Numerics.Complex.Zero, System.Numerics.Complex.Zero);
 				vArray.Tag = ComplexArray.Tag;
 				return new IpValue(vArray);
 			}
@@ -608,7 +608,7 @@ namespace Solrilor.FormulaEditor
 				// The format text is wrapped as "{0:fmt}", so "F2" becomes "{0:F2}" and goes
 				// through the custom provider. A fmt that holds braces changes the composite
 				// format.
-				string ret = String.Format(provider, formater.ToString(), val.Value);
+				string ret = string.Format(provider, formater.ToString(), val.Value);
 
 				return new IpValue(ret);
 			}
@@ -639,7 +639,7 @@ namespace Solrilor.FormulaEditor
         {
             //Get parameters
             String FileName = args[0].StringValue;
-            FileName = ctx.ExtendFilePath(FileName);
+            FileName = ctx.ExtendFilePath(FileName, false);
 
             bool readOnly = args[1].BoolValue;
             bool display = args[2].BoolValue;

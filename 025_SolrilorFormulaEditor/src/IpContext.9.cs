@@ -7,7 +7,7 @@ using Solrilor.SignalProcessing.Waveform;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.Utils;
 using Microsoft.CSharp.RuntimeBinder;
-using Parser;
+using static Solrilor.FormulaEditor.Parser;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -252,7 +252,7 @@ namespace Solrilor.FormulaEditor
                 else
                 {
                     // An identifier that is not a char is kept as a string value, unchanged.
-                    return new IpValue(TDataType.IpString, ident.Identifier);
+                    return new IpValue(TDataType.dtString, ident.Identifier);
                 }
             }
 

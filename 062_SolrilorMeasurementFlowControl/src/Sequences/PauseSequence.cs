@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using Solrilor.FormulaEditor.FormulaFunctions;
-using Solrilor.FormulaEditor.PauseDialog;
+using PauseAction = Solrilor.FormulaEditor.PauseDialog.PauseAction;
 using Solrilor.FormulaInterface;
 
 namespace Solrilor.MeasurementFlowControl.Sequences
@@ -48,7 +48,7 @@ namespace Solrilor.MeasurementFlowControl.Sequences
                 {
                     // Missing variables are created: strings start empty and numbers start at 0.0.
                     // They are added to memory so later steps can see them.
-                    IpValue v = new IpValue(varData.ArgumentType == UserInterface.Constraints.ArgumentType.String ? TDataType.dtString : TDataType.dtReal, "");
+                    IpValue v = new IpValue(varData.ArgumentType == UserInterface.Constraints.ArgumentType.String ? TDataType.dtString : TDataType.dtNumber, "");
                     if (varData.ArgumentType == UserInterface.Constraints.ArgumentType.Number)
                     {
                         v.Value = 0.0;
@@ -59,7 +59,7 @@ namespace Solrilor.MeasurementFlowControl.Sequences
                 }
             }
 
-            action = AutosequenceFunctions.PauseDialog(context.SynchronizationContext, data.Message, dialogVariables, context.Worker);
+            action = (PauseAction)AutosequenceFunctions.PauseDialog(context.SynchronizationContext, data.Message, dialogVariables, context.Worker);
 
             switch (action)
             {
@@ -68,14 +68,9 @@ namespace Solrilor.MeasurementFlowControl.Sequences
                         context.StopCalculation();
                     }
                     break;
-                case PauseAction.GoOn:
+                case PauseAction.Continue:
                     {
 
-                    }
-                    break;
-                case PauseAction.GoOnWithNewValues:
-                    {
-                        
                     }
                     break;
                 default:

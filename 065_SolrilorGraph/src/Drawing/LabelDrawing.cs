@@ -165,7 +165,7 @@ namespace Solrilor.Graph.Drawing
 
         public override void SetDrawingBounds(RectangleF bounds, DrawingContext ctx)
         {
-            ContainerSpaceData d = this.ContainerData;
+            object d = this.ContainerData;
 
             base.SetDrawingBounds(bounds, ctx);
         }
@@ -180,7 +180,7 @@ namespace Solrilor.Graph.Drawing
                     StringContent content = (StringContent)this.Content;
                     // Only StringContent is drawn; other content types draw nothing beyond the
                     // base.
-                    c.graphics.DrawString(content.Text, content.Font, b, new PointF(this.ContentBounds.X, this.ContentBounds.Y), GraphicsHelper.GetStringFormat());
+                    c.graphics.DrawText(content.Text, content.Font, b, new PointF(this.ContentBounds.X, this.ContentBounds.Y), GraphicsHelper.GetStringFormat());
                 }
             }
         }
