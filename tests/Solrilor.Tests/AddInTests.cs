@@ -81,7 +81,7 @@ namespace Solrilor.Tests
         }
 
         [Fact]
-        public void AddInInBin_FoundByMef_LoadedIntoTheHost()
+        public void AddInInBin_FoundByMef_LoadedIntoTheHost() => ControlsTests.Ui(() =>
         {
             // The catalog MefCore adds for a plug-in folder, limited to the add-in's file: bin/ also
             // holds assemblies bound to WPF, whose types do not load under Mono.
@@ -106,6 +106,6 @@ namespace Solrilor.Tests
                 Assert.Equal(new[] { "Test|" + uid + "|" + typeof(Label).GUID }, host.Windows);
                 Assert.NotNull(found.Value.CreateControl(typeof(Label).GUID.ToString(), out string title, "<layout />"));
             }
-        }
+        });
     }
 }

@@ -65,7 +65,7 @@ namespace Solrilor.Tests
         /// callback (BackgroundWorker completion, BeginInvoke through the synchronization context)
         /// to the first thread that made a control, so all UI tests share that thread.
         /// </summary>
-        private static void Ui(Action action)
+        internal static void Ui(Action action)
         {
             lock (typeof(ControlsTests))
             {

@@ -58,7 +58,7 @@ namespace Solrilor.Tests
         }
 
         [Fact]
-        public void StyledTextWithImageAndLink_SavedLoadedAndDrawn()
+        public void StyledTextWithImageAndLink_SavedLoadedAndDrawn() => ControlsTests.Ui(() =>
         {
             using (var editor = NewEditor())
             using (var loaded = NewEditor())
@@ -81,10 +81,10 @@ namespace Solrilor.Tests
                 Assert.Equal("site", elements.OfType<VisualLinkElement>().Single().ToString());
                 Assert.Equal(400, CountPixels(Draw(loaded), Color.Red));
             }
-        }
+        });
 
         [Fact]
-        public void Images_KeepTheirOwnIdsThroughSaving()
+        public void Images_KeepTheirOwnIdsThroughSaving() => ControlsTests.Ui(() =>
         {
             using (var editor = NewEditor())
             using (var loaded = NewEditor())
@@ -98,10 +98,10 @@ namespace Solrilor.Tests
                 Assert.Equal(400, CountPixels(drawn, Color.Red));
                 Assert.Equal(400, CountPixels(drawn, Color.Blue));
             }
-        }
+        });
 
         [Fact]
-        public void LineAlignments_SurviveSaving()
+        public void LineAlignments_SurviveSaving() => ControlsTests.Ui(() =>
         {
             using (var editor = NewEditor())
             using (var loaded = NewEditor())
@@ -116,6 +116,6 @@ namespace Solrilor.Tests
                 Assert.Equal(new[] { LineAlignment.Left, LineAlignment.Right }, loaded.LineAlignmentList.ToArray());
                 Assert.Equal(editor.Text, loaded.Text);
             }
-        }
+        });
     }
 }
