@@ -239,6 +239,11 @@ namespace Solrilor.HdfFiles.FileStructure
             throw new NotSupportedException();
         }
 
+        public void ClearData()
+        {
+            throw new NotSupportedException();
+        }
+
         public void SetMetaData(IBlock sourceBlock)
         {
             throw new NotSupportedException();

@@ -809,6 +809,17 @@ namespace Solrilor.HdfFiles.FileStructure
         /// used instead of Dataset.Append, because the first Dimension shows incorrect length
         /// </summary>
         /// <param name="nrOfBlocks">the reference number of Blocks</param>
+        public void ClearData()
+        {
+            if (!_canAppend)
+                throw new InvalidOperationException(ResTpc5File.CanNotWriteToExistingBlockCanOnlyWriteToCreatedBlocks);
+            lock (SyncRoot)
+            {
+                _data.ClearData();
+                _currentLength = 0;
+            }
+        }
+
         public void RemoveLastDataset(int nrOfBlocks)
         {
             //get all datasets with name data@
@@ -893,6 +904,8 @@ namespace Solrilor.HdfFiles.FileStructure
             public abstract void AppendData(Array data, int offset, int count, bool lastDataItemIsIncomplete, bool nextBlock, int nrOfDefinitionsBlocks, BinaryBlock block);
 
             public abstract void ClearForNextBlock(ulong nextBlkWritePos);
+
+            public abstract void ClearData();
         }
         /// <summary>
         /// Daten mit fester Groesse
@@ -1031,6 +1044,19 @@ namespace Solrilor.HdfFiles.FileStructure
                     return OpenOrCreateReduced(potentialName, false);
                 return null;
             }
+            public override void ClearData()
+            {
+                // Writing starts again at entry 0 on this level and on every coarser level.
+                writePos = 0;
+                hasIncompleteSample = false;
+                minMaxAdded = 0;
+                minMax = null;
+                if (nextReduced != null)
+                {
+                    nextReduced.ClearData();
+                }
+            }
+
             public override void ClearForNextBlock(ulong nextBlkWritePos)
             {
                 // reset reduced array for the next continuous block

@@ -62,6 +62,11 @@ namespace Solrilor.HdfFiles.FileStructure
       return M0.AppendChannel();
     }
 
+    public IChannel AppendRawChannel()
+    {
+      return M0.AppendRawChannel();
+    }
+
     public IChannel AppendRawChannel(int analogMask, int markerMask)
     {
       if (M0 == null)

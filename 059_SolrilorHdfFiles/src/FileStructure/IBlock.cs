@@ -91,6 +91,11 @@ namespace Solrilor.HdfFiles.FileStructure
         /// nrOfBlocks sets how many trailing data pieces are removed.
         /// </summary>
         void RemoveLastDataset(int nrOfBlocks);
+
+        /// <summary>
+        /// Drops the samples written so far; the next append starts the block again at sample 0.
+        /// </summary>
+        void ClearData();
     }
 
     /// <summary>
@@ -101,5 +106,10 @@ namespace Solrilor.HdfFiles.FileStructure
         Volt = 0,
 
         PhysicalUnit = 1,
+
+        /// <summary>
+        /// The measured values in the unit of the measured quantity, as PhysicalUnit.
+        /// </summary>
+        MetrologicalData = PhysicalUnit,
     }
 }

@@ -27,6 +27,11 @@ namespace Solrilor.HdfFiles.FileStructure
 
         IChannel AppendRawChannel(int analogMask, int markerMask);
 
+        /// <summary>
+        /// A raw channel of 16 bit samples without marker bits.
+        /// </summary>
+        IChannel AppendRawChannel();
+
         IChannel AppendChannel(IChannel templateChannel, bool copyBlocks);
 
         // hw-settings

@@ -182,6 +182,11 @@ namespace Solrilor.HdfFiles.FileStructure
             }
         }
 
+        public IChannel AppendRawChannel()
+        {
+            return AppendRawChannel(0xFFFF, 0);
+        }
+
         public IChannel AppendRawChannel(int analogMask, int markerMask)
         {
             lock (_file.SyncRoot)

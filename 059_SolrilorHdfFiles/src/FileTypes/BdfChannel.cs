@@ -465,5 +465,9 @@ namespace Solrilor.HdfFiles.FileTypes
 		public void RemoveLastDataset(int nrOfBlocks) {
 			throw BdfFile.ReadOnlyException();
 		}
+
+		public void ClearData() {
+			throw BdfFile.ReadOnlyException();
+		}
 	}
 }

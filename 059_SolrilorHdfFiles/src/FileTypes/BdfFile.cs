@@ -231,6 +231,10 @@ namespace Solrilor.HdfFiles.FileTypes
 			throw FileTypes.BdfFile.ReadOnlyException();
 		}
 
+		IChannel IMeasurement.AppendRawChannel() {
+			throw FileTypes.BdfFile.ReadOnlyException();
+		}
+
 		IChannel IMeasurement.AppendChannel(IChannel templateChannel, bool copyBlocks) {
 			throw FileTypes.BdfFile.ReadOnlyException();
 		}
@@ -321,6 +325,10 @@ namespace Solrilor.HdfFiles.FileTypes
 		}
 
 		IChannel IMeasurement.AppendRawChannel(int analogMask, int markerMask) {
+			throw FileTypes.BdfFile.ReadOnlyException();
+		}
+
+		IChannel IMeasurement.AppendRawChannel() {
 			throw FileTypes.BdfFile.ReadOnlyException();
 		}
 

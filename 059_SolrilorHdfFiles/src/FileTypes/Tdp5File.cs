@@ -198,6 +198,11 @@ namespace Solrilor.HdfFiles.FileTypes
                 return M0.AppendChannel();
             }
         
+            public IChannel AppendRawChannel()
+            {
+                return M0.AppendRawChannel();
+            }
+
             public IChannel AppendRawChannel(int analogMask, int markerMask)
             {
                 return M0.AppendRawChannel(analogMask, markerMask);
