@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using Solrilor.TpcAccess.Enumerations;
-using Solrilor.Utils.Arrays;
 
 namespace Solrilor.TransPC.Devices.Api2
 {

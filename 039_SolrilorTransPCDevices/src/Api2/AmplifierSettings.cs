@@ -1,6 +1,5 @@
 using System;
 using Solrilor.TpcAccess.Enumerations;
-using Solrilor.Utils.Exceptions;
 
 namespace Solrilor.TransPC.Devices.Api2
 {

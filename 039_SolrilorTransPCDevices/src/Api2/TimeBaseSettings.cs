@@ -4,7 +4,6 @@ using Solrilor.TpcAccess.Enumerations;
 using Solrilor.TpcAccess;
 using Solrilor.Utils.Collections;
 using Solrilor.VirtualSystem.Interfaces;
-using Solrilor.VirtualSystem.Interfaces.TransportObjects;
 
 namespace Solrilor.TransPC.Devices.Api2
 {
@@ -720,7 +719,7 @@ namespace Solrilor.TransPC.Devices.Api2
             {
                 // Only Stored settings can be written; the other set describes a measurement
                 // already running.
-                if (settingsType == SettingsType.Stored)
+                if (settingsType == SettingsType.Current)
                 {
                     // The cache entry is dropped rather than updated, so the next read fetches
                     // whatever value the board actually accepted, which may differ from the one
@@ -744,7 +743,7 @@ namespace Solrilor.TransPC.Devices.Api2
         {
             lock (_syncRoot)
             {
-                if (settingsType == SettingsType.Stored)
+                if (settingsType == SettingsType.Current)
                 {
                     double value = double.NaN;
                     lock (_currentCachedParameters)

@@ -1,4 +1,3 @@
-using Solrilor.TransPC.Devices.Api2.Utils;
 
 namespace Solrilor.TransPC.Devices.Api2
 {

@@ -96,7 +96,7 @@ namespace Solrilor.TransPC.Devices.Connectors
 
         public ulong GetTotalDiskSpace(int deviceIndex)
         {
-            return _access.GetFreeDiskSpace(deviceIndex);
+            return _access.GetTotalDiskSpace(deviceIndex);
         }
 
         public int NewSystem()

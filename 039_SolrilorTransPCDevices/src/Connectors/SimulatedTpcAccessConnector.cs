@@ -1,4 +1,3 @@
-using Solrilor.Devices;
 using Solrilor.TpcAccess.Enumerations;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.TransPC.Devices.Api2.Internal;

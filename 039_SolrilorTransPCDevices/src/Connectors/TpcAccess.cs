@@ -1376,6 +1376,7 @@ namespace Solrilor.TransPC.Devices.Connectors
 		{
 			if (err != ErrorCode.NOERROR)
 			{
+				throw new TransPCException(err);
 			}
 		}
 
@@ -1499,7 +1500,7 @@ namespace Solrilor.TransPC.Devices.Connectors
 			retVal.FirmwareVersion = ConvertVersion(boardInfo.firmwareVersion);
 			retVal.NumberOfInputs = boardInfo.numberOfInputs;
 			retVal.MaxMemory = boardInfo.maxMemory;
-			retVal.MaxSpeed = boardInfo.maxSpeed;
+			retVal.MaxSpeed = (int)boardInfo.maxSpeed;
 			retVal.OperationModeOptions = boardInfo.operationModeOptions;
 			retVal.AverageOptions = boardInfo.averageOptions;
 			retVal.TriggerOptions = boardInfo.triggerOptions;

@@ -1269,22 +1269,22 @@ namespace Solrilor.TransPC.Devices.Connectors
                 {
                     if (item is EnvelopeDataRequest)
                     {
-                        Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeferredRequest item2 = new Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeferredRequest(item.DeviceIx, item.BoardAddress, item.InputNumber, item.BlockNumber, (ulong)item.DataStart, (ulong)item.DataLength, item.ResultLength, raw: false, minMaxNotEnvelope: true);
+                        Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeferredRequest item2 = new Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeferredRequest(item.DeviceIx, item.BoardAddress, item.InputNumber, item.BlockNumber, (ulong)item.DataStart, (ulong)item.DataLength, item.ResultLength, isRaw: false, isEnvelope: true);
                         list.Add(item2);
                     }
                     else if (item is UserDefinedDataRequest)
                     {
-                        Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeferredRequest item3 = new Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeferredRequest(item.DeviceIx, item.BoardAddress, item.InputNumber, item.BlockNumber, (ulong)item.DataStart, (ulong)item.DataLength, raw: false, minMaxNotEnvelope: true);
+                        Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeferredRequest item3 = new Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeferredRequest(item.DeviceIx, item.BoardAddress, item.InputNumber, item.BlockNumber, (ulong)item.DataStart, (ulong)item.DataLength, isRaw: false, isEnvelope: true);
                         list.Add(item3);
                     }
                     else if (item is EnvelopeRawDataRequest)
                     {
-                        Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeferredRequest item4 = new Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeferredRequest(item.DeviceIx, item.BoardAddress, item.InputNumber, item.BlockNumber, (ulong)item.DataStart, (ulong)item.DataLength, item.ResultLength, raw: true, minMaxNotEnvelope: true);
+                        Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeferredRequest item4 = new Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeferredRequest(item.DeviceIx, item.BoardAddress, item.InputNumber, item.BlockNumber, (ulong)item.DataStart, (ulong)item.DataLength, item.ResultLength, isRaw: true, isEnvelope: true);
                         list.Add(item4);
                     }
                     else if (item is RawDataRequest)
                     {
-                        Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeferredRequest item5 = new Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeferredRequest(item.DeviceIx, item.BoardAddress, item.InputNumber, item.BlockNumber, (ulong)item.DataStart, (ulong)item.DataLength, raw: true, minMaxNotEnvelope: false);
+                        Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeferredRequest item5 = new Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeferredRequest(item.DeviceIx, item.BoardAddress, item.InputNumber, item.BlockNumber, (ulong)item.DataStart, (ulong)item.DataLength, isRaw: true, isEnvelope: false);
                         list.Add(item5);
                     }
                     else

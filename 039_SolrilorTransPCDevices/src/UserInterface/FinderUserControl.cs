@@ -9,11 +9,9 @@ using Solrilor.Controls.Table;
 using Solrilor.Controls.Table.Nodes;
 using Solrilor.NetworkTpcFinder;
 using Solrilor.Utils;
-using Solrilor.Utils.Threading;
 using Solrilor.TransPC.Devices.UserInterface.Nodes;
-using Solrilor.NetworkTpcFinder.Setting;
+using static Solrilor.NetworkTpcFinder.Setting;
 using Solrilor.TransPC.Devices.Api2;
-using Solrilor.TransPC.Devices.Api;
 
 namespace Solrilor.TransPC.Devices.UserInterface
 {

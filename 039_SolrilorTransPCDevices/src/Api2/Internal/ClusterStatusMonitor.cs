@@ -130,7 +130,7 @@ namespace Solrilor.TransPC.Devices.Api2.Internal
             newMeasScope = false;
             recStateChanged = false;
 
-            if ((DeviceError)status.DeviceError != DeviceError.NoError)
+            if ((DeviceErrorCode)status.DeviceError != DeviceErrorCode.NoError)
                 return;
 
             //First fetch any new boards
