@@ -22,7 +22,7 @@ namespace Solrilor.TransPC.Devices.Api2
         /// </summary>
         /// <param name="errorCode">Error code</param>
         public TransPCException(ErrorCode errorCode)
-            : base(TpcSystemHolder.TheTpcSystem.Connector.ErrorToString(errorCode))
+            : base(TpcSystemHolder.TheTpcSystem != null ? TpcSystemHolder.TheTpcSystem.Connector.ErrorToString(errorCode) : errorCode.ToString())
         {
             this.errorCode = errorCode;
         }

@@ -425,7 +425,15 @@ namespace Solrilor.TransPC.Devices.Api2
                 }
 
                 _monitor.UpdateStatus(device, status, out recStateChanged, out newMeasScope);
-                _monitor.DoMetaDataUpdateWork();
+                try
+                {
+                    _monitor.DoMetaDataUpdateWork();
+                }
+                catch (TransPCException)
+                {
+                    // Metadata of a block the device does not give yet (e.g. block 0 of an armed
+                    // scope); it is asked for again with the next status.
+                }
                 newData = _monitor.MakeNewDataPublic();
 
                 bool wasActive = _status.IsRecordingActive;
