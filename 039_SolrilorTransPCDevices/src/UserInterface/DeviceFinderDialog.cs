@@ -18,7 +18,7 @@ namespace Solrilor.TransPC.Devices.UserInterface
             _finder.Connect += Finder_Connect;
             Controls.Add(_finder);
             Text = "TransPC Device Finder";
-            ClientSize = new Size(640, 360);
+            ClientSize = new Size(820, 400);
             StartPosition = FormStartPosition.CenterScreen;
             ShowInTaskbar = false;
         }
