@@ -51,8 +51,8 @@ namespace Solrilor.TransPC.Devices.Api2
 
         public TransPCSystem()
         {
-            ReceiveTimeout = 5000;
-            SendTimeout = 5000;
+            ReceiveTimeout = 20;
+            SendTimeout = 60;
             _connector = new ServiceConnector(this);
             SystemId = _connector.NewSystem();
             _monitor = new ClusterStatusMonitor(this);
@@ -132,7 +132,8 @@ namespace Solrilor.TransPC.Devices.Api2
         }
 
         /// <summary>
-        /// Receive and send timeouts handed to the API for each device added.
+        /// Receive and send timeouts in seconds, handed to the API for each device added; the
+        /// connection of the devices is waited for as long as the receive timeout.
         /// </summary>
         public int ReceiveTimeout { get; set; }
         public int SendTimeout { get; set; }
@@ -225,17 +226,24 @@ namespace Solrilor.TransPC.Devices.Api2
                     string[] urls = _urls.ToArray();
 
                     _connector.BeginSystemDefinition(SystemId);
-                    foreach (Device device in oldDevices)
+                    try
                     {
-                        if (Array.IndexOf(urls, device.Url) < 0)
-                            _connector.RemoveDevice(SystemId, device.Url);
+                        foreach (Device device in oldDevices)
+                        {
+                            if (Array.IndexOf(urls, device.Url) < 0)
+                                _connector.RemoveDevice(SystemId, device.Url);
+                        }
+                        foreach (string url in urls)
+                        {
+                            if (!oldDevices.Any(d => d.Url == url))
+                                _connector.AddDevice(SystemId, url, ReceiveTimeout, SendTimeout);
+                        }
                     }
-                    foreach (string url in urls)
+                    finally
                     {
-                        if (!oldDevices.Any(d => d.Url == url))
-                            _connector.AddDevice(SystemId, url, ReceiveTimeout, SendTimeout);
+                        // Devices that cannot be reached are listed with their error status.
+                        _connector.EndSystemDefinition(SystemId, ReceiveTimeout * 1000);
                     }
-                    _connector.EndSystemDefinition(SystemId, Math.Max(ReceiveTimeout, 1000));
 
                     var devices = new List<Device>();
                     foreach (DeviceEntry entry in _connector.GetDeviceList(SystemId))
@@ -318,7 +326,7 @@ namespace Solrilor.TransPC.Devices.Api2
                     _connector.BeginSystemDefinition(SystemId);
                     foreach (Device device in old)
                         _connector.RemoveDevice(SystemId, device.Url);
-                    _connector.EndSystemDefinition(SystemId, Math.Max(ReceiveTimeout, 1000));
+                    _connector.EndSystemDefinition(SystemId, ReceiveTimeout * 1000);
                 }
                 if (deleteSystem)
                     _connector.DeleteSystem(SystemId);
