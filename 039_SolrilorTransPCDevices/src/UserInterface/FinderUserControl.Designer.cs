@@ -16,6 +16,8 @@ namespace Solrilor.TransPC.Devices.UserInterface
             if (disposing)
             {
                 tcDevices.Nodes.SuspendableListChanged -= Nodes_ListChanged;
+                // The device rows follow the system's connect events until they are disposed.
+                tcDevices.Nodes.Clear(true);
                 Solrilor.NetworkTpcFinder.NetworkHelper.ResolvedServices.SuspendableListChanged -= ResolvedServices_ListChanged;
                 _worker.DoWork -= _worker_DoWork;
                 _worker.RunWorkerCompleted -= _worker_RunWorkerCompleted;
