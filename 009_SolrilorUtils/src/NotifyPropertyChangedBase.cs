@@ -22,6 +22,29 @@ namespace Solrilor.Utils
         [XmlIgnore]
         public Dictionary<string, object> ValuesBefore { get; } = new Dictionary<string, object>();
 
+        [NonSerialized]
+        private int _suspendCount;
+
+        /// <summary>
+        /// Name of the property changed last through SetProperty.
+        /// </summary>
+        [XmlIgnore]
+        public string PropertyName { get; private set; }
+
+        /// <summary>
+        /// Until the matching ResumeEvents, changes are stored but PropertyChanged is not raised.
+        /// </summary>
+        public void SuspendEvents()
+        {
+            _suspendCount++;
+        }
+
+        public void ResumeEvents()
+        {
+            if (_suspendCount > 0)
+                _suspendCount--;
+        }
+
         /// <summary>
         /// Raises PropertyChanged; overrides may replace the event data.
         /// </summary>
@@ -32,6 +55,8 @@ namespace Solrilor.Utils
 
         protected void RaisePropertyChangedEvent(string propertyName)
         {
+            if (_suspendCount > 0)
+                return;
             OnPropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
 
@@ -44,6 +69,7 @@ namespace Solrilor.Utils
             if (Equals(field, value))
                 return false;
             ValuesBefore[propertyName] = field;
+            PropertyName = propertyName;
             field = value;
             onChanged?.Invoke();
             RaisePropertyChangedEvent(propertyName);
