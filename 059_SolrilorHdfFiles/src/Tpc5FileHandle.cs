@@ -21,6 +21,14 @@ namespace Solrilor.HdfFiles
         /// </summary>
         public event EventHandler<StatusChangedEventArgs> StatusChanged;
 
+        /// <summary>
+        /// Removes every handler of StatusChanged.
+        /// </summary>
+        public void ClearStatusChangedEvent()
+        {
+            this.StatusChanged = null;
+        }
+
         protected void RaiseChangedEvent(StatusChangedEventArgs e)
         {
             if (this.StatusChanged != null)
