@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Solrilor.TpcAccess;
 using Solrilor.SignalProcessing;
-using Solrilor.FFT.Serialization;
 using Solrilor.FFT;
 using Solrilor.Utils;
 using Solrilor.TransPC.Devices.Api2;

@@ -105,6 +105,10 @@ namespace Solrilor.DataSources {
             throw new NotImplementedException();
         }
 
+        public void ClearData() {
+            throw new NotImplementedException();
+        }
+
         #endregion
 
         #region Default Properties
@@ -119,7 +123,7 @@ namespace Solrilor.DataSources {
         /// Always reports the system time base; assigning it throws, as do the other read-only
         /// defaults below.
         /// </summary>
-        public TimeBaseSource TimeBaseSource { get { return TimeBaseSource.System; } set { throw new NotImplementedException(); } }
+        public TimeBaseSource TimeBaseSource { get { return TimeBaseSource.Internal; } set { throw new NotImplementedException(); } }
 
         /// <summary>
         /// -1 is not a valid rate, so dividing by it gives negative durations instead of an error.

@@ -7,7 +7,6 @@ using Solrilor.HdfFiles.FileStructure;
 using Solrilor.HdfFiles.FileTypes;
 using Solrilor.TransPC.Devices;
 using Solrilor.Utils;
-using AmplitudeScaling = Solrilor.SignalProcessing.Filters.AmplitudeScaling;
 
 namespace Solrilor.DataSources
 {

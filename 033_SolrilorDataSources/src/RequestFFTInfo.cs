@@ -1,5 +1,4 @@
 using System;
-using AmplitudeScaling = Solrilor.SignalProcessing.Filters.AmplitudeScaling;
 
 namespace Solrilor.DataSources
 {

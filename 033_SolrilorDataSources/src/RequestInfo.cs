@@ -1,4 +1,3 @@
-using AmplitudeScaling = Solrilor.SignalProcessing.Filters.AmplitudeScaling;
 
 namespace Solrilor.DataSources
 {

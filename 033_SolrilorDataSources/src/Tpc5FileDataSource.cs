@@ -581,7 +581,7 @@ namespace Solrilor.DataSources
                     }
                 }
 
-                return blockPtr.GetData(start, (Int32)length, Solrilor.HdfFiles.FileStructure.DataType_File.Physical);
+                return blockPtr.GetData(start, (Int32)length, Solrilor.HdfFiles.FileStructure.DataType_File.PhysicalUnit);
             }
         }
 
@@ -956,7 +956,7 @@ namespace Solrilor.DataSources
                                 {
                                     // Non-raw channels are read as Amplitude here, while GetData
                                     // reads Physical.
-                                    request.Data = block.GetData(request.StartSample + shiftSample, (Int32)request.NumberOfSamples, Solrilor.HdfFiles.FileStructure.DataType_File.Amplitude);
+                                    request.Data = block.GetData(request.StartSample + shiftSample, (Int32)request.NumberOfSamples, Solrilor.HdfFiles.FileStructure.DataType_File.Volt);
                                 }
                             }
                             this.RaiseRequestedDataAvailableEvent();

@@ -12,7 +12,6 @@ using Solrilor.Interfaces;
 #endregion
 
 #region TransPC internal
-using Solrilor.TransPC.Devices.Api2.Structures;
 #endregion
 
 #region TransPC MeasurementMetaData
@@ -23,10 +22,8 @@ using System.Threading;
 using System.Collections.ObjectModel;
 using Solrilor.HdfFiles;
 using System.Collections;
-using Solrilor.TpcAccess.RunTime;
 
 using System.CodeDom.Compiler;
-using Solrilor.TpcAccess.RunTime.Builder;
 using Solrilor.Utils;
 using Solrilor.Graph.Drawing;
 using Solrilor.Graph;
@@ -664,7 +661,7 @@ namespace Solrilor.DataSources
         {
             if (MathType == CalculationType.AveragingFFT)
             {
-                FFT.PeakToAmpScale(data, scale); // caclculate ScaleFactor with actual FFFScaling
+                Solrilor.FFT.FFT.PeakToAmpScale(data, scale); // caclculate ScaleFactor with actual FFFScaling
             }
         }
 

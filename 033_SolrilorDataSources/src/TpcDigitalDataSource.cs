@@ -5,7 +5,6 @@ using WaveformDataSourceClass = Solrilor.DataSources.WaveformDataSource;
 using Solrilor.TpcAccess;
 using Solrilor.MeasurementMetaData;
 
-using HdfDataTypes = Solrilor.HdfFiles.DataTypes;
 using Solrilor.HdfFiles;
 using Solrilor.HdfFiles.FileStructure;
 using Solrilor.TransPC.Devices;

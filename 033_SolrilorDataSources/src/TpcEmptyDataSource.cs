@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using DataSources = Solrilor.DataSources;
 using Solrilor.MeasurementMetaData;
-using HdfDataTypes = Solrilor.HdfFiles.DataTypes;
 using Solrilor.HdfFiles;
 using Solrilor.HdfFiles.FileStructure;
 using Solrilor.TransPC.Devices.Api2;

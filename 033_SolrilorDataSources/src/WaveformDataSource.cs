@@ -440,13 +440,13 @@ namespace Solrilor.DataSources
             // null at the start of each job block.
             if (doMultiBlock)
             {
-                channel.Measurement.File.BlockFormat = HdfFormatVersion.MultiBlock;
+                channel.Measurement.File.BlockFormat = (int)HdfFormatVersion.MultiBlock;
 
                 hdfBlk = channel.AppendBlock();
             }
             else
             {
-                channel.Measurement.File.BlockFormat = HdfFormatVersion.SingleDataset;
+                channel.Measurement.File.BlockFormat = (int)HdfFormatVersion.SingleDataset;
             }
 
             ulong totalSize = 0;
@@ -557,7 +557,7 @@ namespace Solrilor.DataSources
                                 // for the 'save as' pane in the graph controller.
                                 TpcFFTDataSource srcFft = ((TpcFFTDataSource)this);
                                 TpcFFTDataSource.Inverse_dB(data, srcFft.AmplitudeScaling, srcFft.FFTYAxisMode);
-                                data = FFT.AmplitudeScaleToPeak(data, srcFft.AmplitudeScaling);
+                                data = Solrilor.FFT.FFT.AmplitudeScaleToPeak(data, srcFft.AmplitudeScaling);
                             }
 
                             if ((reductionEngine.ReductionInfo.Type == DataReductionType.MinMax)
@@ -652,7 +652,7 @@ namespace Solrilor.DataSources
                 // Trigger and stop trigger are placed at the end of the data, and the trigger time
                 // is length divided by rate. For example, 1000000 samples at 100 kHz gives 10 s.
                 hdfBlk.StopTriggerSample = hdfBlk.BlockLength;
-                hdfBlk.TimeBaseSource = TimeBaseSource.ExternalAcquisitionEvent;
+                hdfBlk.TimeBaseSource = TimeBaseSource.External;
                 hdfBlk.TriggerSample = hdfBlk.BlockLength;
                 hdfBlk.TriggerTimeSeconds = 1.0 / blkRate * hdfBlk.BlockLength;
             }
