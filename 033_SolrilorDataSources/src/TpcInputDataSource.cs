@@ -22,6 +22,7 @@ namespace Solrilor.DataSources
         private readonly char _boardAddress = 'A';
         private readonly int _inputNumber = -1;
         private Input _input;
+        private string _lastDataState;
         private readonly List<DataRequest> _requests = new List<DataRequest>();
 
         /// <summary>
@@ -51,8 +52,6 @@ namespace Solrilor.DataSources
         /// </summary>
         protected override void InitializeConstructor()
         {
-            TpcSystemHolder.NewDataAvailable += TpcSystemHolder_NewDataAvailable;
-            TpcSystemHolder.NewMeasurementStarted += TpcSystemHolder_NewMeasurementStarted;
             TpcSystemHolder.TpcSystemChanged += TpcSystemHolder_HardwareChanged;
             TpcSystemHolder.InstalledHardwareChanged += TpcSystemHolder_HardwareChanged;
         }
@@ -79,23 +78,20 @@ namespace Solrilor.DataSources
         }
 
         /// <summary>
-        /// Device, board and one-based input, e.g. "0A1".
+        /// Board and one-based input, e.g. "A1".
         /// </summary>
         public override string Name_BI
         {
-            get { return String.Format("{0}{1}{2}", _deviceIndex, _boardAddress, _inputNumber + 1); }
+            get { return String.Format("{0}{1}", _boardAddress, _inputNumber + 1); }
         }
 
         /// <summary>
-        /// Name_BI and the channel name of the input, e.g. "0A1.Voltage".
+        /// Device index and Name_BI, e.g. "0.A1" (the name a channel saved from it is given as
+        /// "A1 (0.A1)", as WaveformDescription.SetChannelName writes it).
         /// </summary>
         public override string Name
         {
-            get
-            {
-                Input input = _input;
-                return input == null ? Name_BI : Name_BI + "." + input.Name;
-            }
+            get { return String.Format("{0}.{1}", _deviceIndex, Name_BI); }
         }
 
         public override string DeviceName
@@ -172,7 +168,20 @@ namespace Solrilor.DataSources
         public void ForceToFindInput()
         {
             TransPCSystem system = TpcSystemHolder.TheTpcSystem;
-            _input = system == null ? null : system.GetInput(_deviceIndex, _boardAddress, _inputNumber);
+            SetInput(system == null ? null : system.GetInput(_deviceIndex, _boardAddress, _inputNumber));
+        }
+
+        private void SetInput(Input input)
+        {
+            if (_input != null)
+            {
+                _input.NewDataAvailable -= Input_NewDataAvailable;
+            }
+            _input = input;
+            if (_input != null)
+            {
+                _input.NewDataAvailable += Input_NewDataAvailable;
+            }
         }
 
         /// <summary>
@@ -184,20 +193,24 @@ namespace Solrilor.DataSources
             TpcInputDataCache.TheCache.Clear();
         }
 
-        private void TpcSystemHolder_NewDataAvailable(object sender, NewDataAvailableEventArgs e)
+        /// <summary>
+        /// Reported once per change of what the input holds (measurement, blocks, samples); the
+        /// recorder may announce the same data more than once.
+        /// </summary>
+        private void Input_NewDataAvailable(object sender, InputNewDataAvailableEventArgs e)
         {
-            if (_input != null)
+            Input input = _input;
+            if (input == null)
             {
-                RaiseDataChangedEvent();
+                return;
             }
-        }
-
-        private void TpcSystemHolder_NewMeasurementStarted(object sender, NewMeasurementStartedEventArgs e)
-        {
-            if (_input != null)
+            string state = String.Format("{0}/{1}/{2}", input.TransPCSystem.Status.MeasurementNumber, input.RecordedBlocks.Count, input.RecordedBlocks.TotalBlockLength);
+            if (state == _lastDataState)
             {
-                RaiseDataChangedEvent();
+                return;
             }
+            _lastDataState = state;
+            RaiseDataChangedEvent();
         }
 
         private void TpcSystemHolder_HardwareChanged(object sender, EventArgs e)
@@ -211,8 +224,7 @@ namespace Solrilor.DataSources
         {
             if (disposing)
             {
-                TpcSystemHolder.NewDataAvailable -= TpcSystemHolder_NewDataAvailable;
-                TpcSystemHolder.NewMeasurementStarted -= TpcSystemHolder_NewMeasurementStarted;
+                SetInput(null);
                 TpcSystemHolder.TpcSystemChanged -= TpcSystemHolder_HardwareChanged;
                 TpcSystemHolder.InstalledHardwareChanged -= TpcSystemHolder_HardwareChanged;
             }
@@ -278,8 +290,9 @@ namespace Solrilor.DataSources
             {
                 return null;
             }
-            AmplitudeMetaData amd = new AmplitudeMetaData(input.Name);
-            amd.SetPhysicalConversion(input.GetMetaDataAttribute("ChPhysUnit") ?? "V", y.VoltToPhysicalFactor, y.VoltToPhysicalConstant);
+            string unit = input.GetMetaDataAttribute("ChPhysUnit");
+            AmplitudeMetaData amd = new AmplitudeMetaData(String.IsNullOrEmpty(input.Name) ? Name_BI : input.Name);
+            amd.SetPhysicalConversion(String.IsNullOrEmpty(unit) ? "V" : unit, y.VoltToPhysicalFactor, y.VoltToPhysicalConstant);
             amd.SetRawDataInfo(y.AnalogMask, y.MarkerMask, y.BinToVoltFactor, y.BinToVoltConstant);
             amd.HasData = y.InputActive;
             return amd;
