@@ -72,7 +72,7 @@ namespace Solrilor.FileImport.Ifc
             // e.g. directory "C:\Out", prefix "run1", extension "xyz" gives "C:\Out\run1.xyz".
             if (Directory != null && Info.Key != null)
             {
-               return Directory + "\\" + FilenamePrefix + "." + _fileConvertExtension;
+               return Path.Combine(Directory, FilenamePrefix + "." + _fileConvertExtension);
             }
             else
             {
@@ -246,13 +246,15 @@ namespace Solrilor.FileImport.Ifc
       public abstract void ImportData(string importFile, List<ImportChannelDescription> channels, IWorker worker);
       /// <summary>
       /// Each file is imported in turn. A failing file sets HasError and ErrorMessage (last message
-      /// only) and the loop carries on. HasError is never reset here. With an empty array no events
+      /// only) and the loop carries on. HasError is cleared at the start. With an empty array no events
       /// are raised and AllFilesImported stays false. Worker must not be null.
       /// </summary>
       public virtual void ImportData(string[] importFilePaths, IWorker worker)
       {
          _filePaths = importFilePaths;
          _allFilesImported = false;
+         HasError = false;
+         StartImportingFiles(importFilePaths, worker);
          string errorMessage = "";
          for (int i = 0; i < importFilePaths.Length; i++)
          {
@@ -395,7 +397,7 @@ namespace Solrilor.FileImport.Ifc
          {
             // Uses the same "ImportDialog" key that SetSettings reads with GetInitialPath.
             // DataPath is the start folder.
-            var dataPath = EnvironmentPathManager.Instance.GetEnvironmentVariable("DataPath") + "\\";
+            var dataPath = EnvironmentPathManager.Instance.GetEnvironmentVariable("DataPath") + Path.DirectorySeparatorChar;
             var res = FileHelper.ShowDialog(folderDialog, this, "ImportDialog", dataPath);
             if (res == DialogResult.OK)
             {
