@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Solrilor.TransPC.Devices;
+using Solrilor.TransPC.Devices.Api2;
+using Solrilor.TpcAccess.Enumerations;
+using Solrilor.DataSources;
+using Solrilor.FFT;
+using Solrilor.Graph.Drawing;
+using Solrilor.HdfFiles;
+using Solrilor.HdfFiles.FileStructure;
+using Xunit;
+
+namespace Solrilor.Tests
+{
+    public class DataSourcesTests
+    {
+        static int RawSample(int i, int b) => (i * 7 + b) % 4096 | (i % 2 == 0 ? 0x1000 : 0);
+
+        [Fact]
+        public void FileChannelDeliversBlocksSamplesAndMinMaxForARange()
+        {
+            string path = HdfFilesTests.WriteTwoChannelFile(TestPaths.NewTempDirectory());
+            using (var source = new Tpc5FileDataSource(path, 0, 0, false, false))
+            {
+                Assert.True(source.IsValid, source.ErrorText);
+                Assert.Equal("two.tpc5[0,0] (A1)", source.Name);
+                Assert.Equal(3, source.NrOfBlocks);
+                Assert.Equal(302, source.BlockLength(2));
+                Assert.Equal(102, source.GetTimeMetaData(2).TriggerSample);
+                Assert.Equal("bar", source.GetAmplitudeMetaData().PhysicalUnit);
+                // physical values, the read clipped at the block end
+                double[] data = source.GetData(2, 290, 20);
+                Assert.Equal(12, data.Length);
+                Assert.Equal(((RawSample(290, 2) & 0x0FFF) * 0.01 - 20.48) * 2 + 1, data[0], 9);
+
+                var plain = new DataRequest(1, 10, 5);
+                var envelope = new DataRequest(0, 0, 256, 2);
+                int raised = 0;
+                source.RequestedDataAvailable += (s, e) => raised++;
+                source.SetRequests(new[] { plain, envelope });
+                Assert.Equal(1, raised);
+                Assert.Equal(Enumerable.Range(10, 5).Select(i => RawSample(i, 1)), plain.RawData);
+                Assert.True(envelope.IsEnvelope);
+                for (int pair = 0; pair < 2; pair++)
+                {
+                    var run = Enumerable.Range(pair * 128, 128).Select(i => RawSample(i, 0) & 0x0FFF).ToArray();
+                    Assert.Equal(run.Min(), envelope.RawMinData[pair] & 0x0FFF);
+                    Assert.Equal(run.Max(), envelope.RawMaxData[pair] & 0x0FFF);
+                }
+
+                // blocks 1 and 2 start at 0.5 s and 1.0 s (trigger at sample 101/102 of 1 MHz)
+                source.GetBlockIndexes(TimeAxisType.None, 0.5, 0.9, out int first, out int last);
+                Assert.Equal((1, 1), (first, last));
+            }
+        }
+    
+        /// <summary>
+        /// Recorder stand-in 127.0.0.1:10010 as the program connects it (TpcSystemHolder); both boards
+        /// record one scope block of 4096 samples per start.
+        /// </summary>
+        static TransPCSystem ConnectRecorder()
+        {
+            var system = new TransPCSystem();
+            TpcSystemHolder.TheTpcSystem = system;
+            system.Urls.Add("127.0.0.1:10010");
+            foreach (Board board in system.Devices[0].Boards)
+            {
+                board.TimeBaseSettings.TimeBaseMode = TimeBaseMode.Scope;
+                board.TimeBaseSettings.SamplingFrequency = 1e6;
+                board.TimeBaseSettings.ScopeBlockLength = 4096;
+                board.TimeBaseSettings.ScopeAutoTrigger = true;
+                board.TimeBaseSettings.ScopeSingleShot = true;
+            }
+            return system;
+        }
+
+        [Fact]
+        public void LiveInputDeliversEachRecordingAndAveragingMeansThem()
+        {
+            TransPCSystem system = ConnectRecorder();
+            var averaged = new SemaphoreSlim(0);
+            try
+            {
+                var avg = (TpcAveragingDataSource)TpcDataSourceManager.Instance.CreateOrGetDataSource(WaveformDataSourceType.YT, 0, 'A', 1, CalculationType.AveragingYT, new SynchronizationContext());
+                var input = (TpcInputDataSource)avg.FirstLinkedDataSource;
+                avg.MaxAveragingRuns = 2;
+                avg.StartAveraging = true;
+                avg.AverageCounterChanged += (s, e) => averaged.Release();
+                var changed = new SemaphoreSlim(0);
+                avg.DataChanged += (s, e) => changed.Release();
+
+                var recordings = new List<double[]>();
+                foreach (double rate in new[] { 1e6, 5e5 })
+                {
+                    system.Devices[0].Boards[0].TimeBaseSettings.SamplingFrequency = rate;
+                    system.StartMeasurement();
+                    // the new block is announced through the chain's DataChanged
+                    Assert.True(changed.Wait(5000));
+                    Board board = system.Devices[0].Boards[0];
+                    for (int wait = 0; wait < 500 && board.RecordingStatus.RecordingState != RecordingState.Stopped; wait++)
+                    {
+                        Thread.Sleep(10);
+                        system.UpdateStatusManually();
+                    }
+                    recordings.Add(input.GetData(0, 0, 4096));
+                    avg.SetRequests(new[] { new DataRequest(0, 0, 4096) });
+                    Assert.True(averaged.Wait(5000));
+                }
+
+                Assert.Equal(("0.A2", "A2", "V"), (input.Name, input.GetAmplitudeMetaData().Name, input.GetAmplitudeMetaData().PhysicalUnit));
+                // input 2 carries 2 kHz at 1 V: sample 2 at 1 MHz is sample 1 at 500 kHz
+                Assert.Equal(recordings[0][2], recordings[1][1], 9);
+                Assert.Equal(1.0, recordings[0].Max(), 2);
+                Assert.Equal(2, avg.AveragingCounter);
+                double[] mean = avg.GetData(0, 0, 4096);
+                for (int k = 0; k < 4096; k += 97)
+                    Assert.Equal((recordings[0][k] + recordings[1][k]) / 2, mean[k], 9);
+                avg.Dispose();
+            }
+            finally
+            {
+                TpcSystemHolder.TheTpcSystem = null;
+                system.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// One channel of 1000 volt samples at 10 kHz: 0.5 V offset and a 2 V sine of 1250 Hz.
+        /// </summary>
+        static string WriteSineFile(string dir)
+        {
+            string path = Path.Combine(dir, "sine.tpc5");
+            using (Tpc5FileWriteHandle handle = Tpc5FileManager.OpenFileForWrite(path, false))
+            {
+                handle.Tpc5File.AppendMeasurement();
+                IChannel channel = handle.Tpc5File.Measurements[0].AppendChannel();
+                channel.Name = "S";
+                channel.PhysicalUnit = "V";
+                IBlock block = channel.AppendBlock();
+                block.SampleRateHertz = 1e4;
+                block.AppendData(Enumerable.Range(0, 1000).Select(i => 0.5 + 2 * Math.Sin(2 * Math.PI * 1250 * i / 1e4)).ToArray(), 0, 1000);
+            }
+            return path;
+        }
+
+        static DataRequest SpectrumRequest(FFTAmplitudeScaling scale, TransAsFFTAxisMode mode) =>
+            new DataRequest(0, 0, 1000) { UserData = new RequestFFTInfo(10, 1, 0, 0, 0, "S", "V", DateTime.Now, TFFTWeightingWindow.Rectangle, scale, mode) };
+
+        [Fact]
+        public void FftOfAFileChannelHasItsPeakWhereTheSignalHasIt()
+        {
+            using (var file = new Tpc5FileDataSource(WriteSineFile(TestPaths.NewTempDirectory()), 0, 0, false, false))
+            {
+                var fft = new TpcFFTDataSource(null, false) { CalculateImmediately = true };
+                file.SetLinkedDataDrain(fft);
+                int raised = 0;
+                fft.RequestedDataAvailable += (s, e) => raised++;
+                fft.SetRequests(new[] { SpectrumRequest(FFTAmplitudeScaling.Peak, TransAsFFTAxisMode.Lin) });
+
+                Assert.Equal(1, raised);
+                var amplitude = (TimeData)fft.CurrentCalculatedSpectrum.Amplitude[0];
+                double[] y = amplitude.YData;
+                int peak = Array.IndexOf(y, y.Skip(1).Max());
+                Assert.Equal(1250.0, amplitude.XData[peak], 9);
+                Assert.Equal(2.0, y[peak], 6);
+                Assert.Equal(0.5, y[0], 6);
+                Assert.Equal(501, fft.BlockLength(0));
+                Assert.Equal(y, fft.GetData(0, 0, 501));
+                Assert.Equal(2.0, fft.CurrentCalculatedSpectrum.MaxAmplitude, 6);
+            }
+        }
+    }
+}
