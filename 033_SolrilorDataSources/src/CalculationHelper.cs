@@ -1,3 +1,5 @@
+using System.Reflection;
+
 namespace Solrilor.DataSources
 {
     public class CalculationHelper
@@ -21,6 +23,22 @@ namespace Solrilor.DataSources
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// The name a file stores for the type: the first name the enum declares for the value
+        /// (ToString may give any of the other names other parts use for it).
+        /// </summary>
+        public static string GetName(CalculationType type)
+        {
+            foreach (FieldInfo field in typeof(CalculationType).GetFields(BindingFlags.Public | BindingFlags.Static))
+            {
+                if ((CalculationType)field.GetValue(null) == type)
+                {
+                    return field.Name;
+                }
+            }
+            return type.ToString();
         }
     }
 }

@@ -12,7 +12,11 @@ namespace Solrilor.DataSources
     public enum MeasureType
     {
         Time,
-        Amplitude
+        Amplitude,
+
+        // Names the plots' arrow indicators (022) use.
+        XMeasure = Time,
+        YMeasure = Amplitude,
     }
 
     public enum RefChangeType
@@ -30,7 +34,19 @@ namespace Solrilor.DataSources
     {
         None,
         ZeroAtTrigger,
-        Samples
+        Samples,
+
+        // Absolute seconds the formula editor (025) asks for; looked up as relative time.
+        UtcSeconds,
+        LocalSeconds,
+
+        // Names the plots (022) and formula editor (025) use for the types above.
+        Relative = None,
+        Normal = None,
+        Seconds = None,
+        TimeZeroAtStart = None,
+        TimeZeroAtTrigger = ZeroAtTrigger,
+        SampleOfSegmentZeroAtTrigger = Samples,
     }
 
     public enum TransAsFFTAxisMode
@@ -39,6 +55,26 @@ namespace Solrilor.DataSources
         Lin,
         Log,
         Phase,
-        dBUnit
+        dBUnit,
+
+        // A linear axis the plots' Y axis (022) tells from Lin.
+        FFTmVLin,
+
+        // Names the plots (022) and formula editor (025) use for the modes above.
+        MagnitudeLinear = Lin,
+        Amplitude = Lin,
+        FFTmVGrad = Phase,
+        DecibelV = dBUnit,
+        Amplitude_dB = dBUnit,
+    }
+
+    /// <summary>
+    /// Which part of a stored spectrum a request asks for: the amplitude (block 0) or the phase
+    /// (block 1).
+    /// </summary>
+    public enum DisplayAxis
+    {
+        Real,
+        Phase,
     }
 }

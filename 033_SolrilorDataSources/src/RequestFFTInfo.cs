@@ -33,5 +33,14 @@ namespace Solrilor.DataSources
             this.AmplitudeScale = AmplitudeScale;
             this.FFTYAxisMode = FFTYAxisMode;
         }
+
+        /// <summary>
+        /// The form the formula editor (025) calls for stored spectra, naming the part (amplitude
+        /// or phase) instead of the block.
+        /// </summary>
+        public RequestFFTInfo(double df, double yf, double yc, int analogMask, DisplayAxis axis, string name, string physUnit, DateTime startDate, FFT.TFFTWeightingWindow WeightingWindow, FFT.FFTAmplitudeScaling AmplitudeScale, TransAsFFTAxisMode FFTYAxisMode)
+            : this(df, yf, yc, analogMask, (int)axis, name, physUnit, startDate, WeightingWindow, AmplitudeScale, FFTYAxisMode)
+        {
+        }
 	}
 }

@@ -377,19 +377,20 @@ namespace Solrilor.DataSources
         /// </summary>
         /// <param name="type"></param>
         /// <returns></returns>
-        public IEnumerable<WaveformDataSource> SearchDataSources(params CalculationType[] types)
+        public WaveformDataSource[] SearchDataSources(params CalculationType[] types)
         {
-
+            List<WaveformDataSource> found = new List<WaveformDataSource>();
             foreach (WaveformDataSource DataSource in _dataSourceList)
             {
                 foreach (CalculationType type in types)
                 {
                     if (DataSource.MathType == type)
                     {
-                        yield return DataSource;
+                        found.Add(DataSource);
                     }
                 }
             }
+            return found.ToArray();
         }
 
         public WaveformDataSource SearchDataSource(WaveformDataSource DataSource)

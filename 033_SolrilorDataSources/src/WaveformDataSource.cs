@@ -255,7 +255,7 @@ namespace Solrilor.DataSources
             // Name must contain a '.', otherwise index 1 is out of range and this throws. For
             // example, "Dev.Ch1" gives "Ch1 (Dev.Ch1)".
             channel.ChannelName = Name.Split('.')[1] + " (" + Name + ")";
-            channel.ChannelType = MathType.ToString();
+            channel.ChannelType = CalculationHelper.GetName(MathType);
 
             return channel;
         }
@@ -291,7 +291,7 @@ namespace Solrilor.DataSources
             var splits = Name.Split('.');
             // A name without a dot is used unchanged, and "A.B.C" gives "B (A.B.C)".
             channel.ChannelName = splits.Length > 1 ? splits[1] + " (" + Name + ")" : Name;
-            channel.ChannelType = MathType.ToString();
+            channel.ChannelType = CalculationHelper.GetName(MathType);
 
             return channel;
         }

@@ -9,6 +9,14 @@ namespace Solrilor.DataSources
         FFTMemory,
         YT,
         YTMemory,
-        XY
+        XY,
+
+        // Names the plots (022) use for the types above.
+        Simple = YT,
+        Tpc = YT,
+        TpcInput = YT,
+        Math = YT,
+        Device = FFT,
+        Experiment = FFT,
 	}
 }

@@ -31,7 +31,30 @@ namespace Solrilor.DataSources
 		XY,
 		Marker,
 		MarkerBus,
-		MarkerFile
+		MarkerFile,
+
+		// Names the plots (022) and scalar tables (067) use for the types above.
+		Unknown = None,
+		YTWaveform = YT,
+		TimeDomain = YT,
+		TpcFileWfm = YT,
+		AltTpc5Waveform = YTFile,
+		TpcPoint = XYPoint,
+		TpcXY = XY,
+		AltXYWaveform = XY,
+		TpcDigitalWaveform = Marker,
+		TpcMarkerWfm = Marker,
+		DigitalWaveform = Marker,
+		TpcBusWaveform = MarkerBus,
+		DigitalBusWaveform = MarkerBus,
+		TpcFileMarker = MarkerFile,
+
+		// Types the scalar tables (067) name that no curve of this assembly has.
+		Raw = 100,
+		AltTpc5ECR,
+		TimeCorrelation,
+		Xcorr,
+		Ratio,
 	}
 
 
@@ -43,6 +66,36 @@ namespace Solrilor.DataSources
 		AveragingFFT,
 
         AvrgFFTListener,
+
+        // Calculations the plots (022), formula editor (025) and scalar tables (067) name that no
+        // source of this assembly does.
+        Trigger,
+        InverseFFT,
+        Magnitude,
+        Measured,
+        DC,
+        RMS,
+        ChannelStandardDeviation,
+        ChannelPowerSpectrum,
+        OldTSFrequency,
+        OldTSFrequencyAndHilbert,
+
+        // Names those parts and the export (045) use for the types above.
+        All = None,
+        Raw = None,
+        RawDataSource = None,
+        Normal = None,
+        Primary = None,
+        Standard = None,
+        ChannelData = None,
+        MeasuringChannel = None,
+        Self = FFT,
+        FFT_Phase = AvrgFFTListener,
+        Averaging = AveragingYT,
+        TimeAveraging = AveragingYT,
+        Velocity = AveragingYT,
+        Envelope = AveragingYT,
+        Average = AveragingFFT,
 	}
 
 	/// <summary>
@@ -120,7 +173,7 @@ namespace Solrilor.DataSources
             this.YPos = yBand;
         }
 
-        public WaveformDescription(string filePath, int measurementIndex, int channelIndex, WaveformType type, Color color, bool showMarker, int yBand, int yRuler) : this(yBand, yRuler)
+        public WaveformDescription(string filePath, int measurementIndex, int channelIndex, WaveformType type, Color color, bool showMarker = false, int yBand = 0, int yRuler = 0) : this(yBand, yRuler)
         {
             WaveformType = type;
             this.DeviceIndex = -1;
@@ -136,7 +189,7 @@ namespace Solrilor.DataSources
         /// <summary>
         /// board is a letter: 'A' maps to 0 and 'C' to 2, and BoardAddr converts back.
         /// </summary>
-        public WaveformDescription(int deviceIndex, char board, int input ,WaveformType type, Color color, bool showMarker, int yBand, int yRuler) : this(yBand, yRuler)
+        public WaveformDescription(int deviceIndex, char board, int input ,WaveformType type, Color color, bool showMarker = false, int yBand = 0, int yRuler = 0) : this(yBand, yRuler)
 		{
 			this.WaveformType = type;
 			this.DeviceIndex = deviceIndex;

@@ -11,6 +11,10 @@ using Solrilor.FFT;
 using Solrilor.Graph.Drawing;
 using Solrilor.HdfFiles;
 using Solrilor.HdfFiles.FileStructure;
+using Solrilor.Interfaces.Application;
+using Solrilor.SignalProcessing.VirtualArray;
+using Solrilor.SignalProcessing.Waveform;
+using Solrilor.Utils;
 using Xunit;
 
 namespace Solrilor.Tests
@@ -171,6 +175,105 @@ namespace Solrilor.Tests
                 Assert.Equal(y, fft.GetData(0, 0, 501));
                 Assert.Equal(2.0, fft.CurrentCalculatedSpectrum.MaxAmplitude, 6);
             }
+        }
+    
+        [Fact]
+        public void ComputedTraceSavedToTpc5ReadsBackAndMemoryPointsAnswerRequests()
+        {
+            double[] samples = Enumerable.Range(0, 50).Select(i => i * 0.5 - 3).ToArray();
+            var computed = new TpcVirtualArrayDataSource("calc", new Waveform(new VirtualArray<double>(samples), new XAxis(-0.001, 1e-4, 10, "s", null), "bar"), false);
+            Assert.Equal((1e4, 10L), (computed.GetTimeMetaData(0).SampleRateHertz, computed.GetTimeMetaData(0).TriggerSample));
+            Assert.Equal(0.0, computed.GetTimeMetaData(0).TriggerTimeSeconds, 12);
+
+            string path = Path.Combine(TestPaths.NewTempDirectory(), "calc.tpc5");
+            var opened = new List<IDisposable>();
+            HdfHelper.SaveFilesTPC5(new List<DataSourceJob> { HdfHelper.PrepareDataSourceJob(computed, opened) }, path, null, false, HdfFormatVersion.SingleDataset, null, null, null);
+            using (var file = new Tpc5FileDataSource(path, 0, 0, false, false))
+            {
+                Assert.Equal(("calc", "bar", "None"), (file.ChannelName, file.GetAmplitudeMetaData().PhysicalUnit, file.Channel.ChannelType));
+                Assert.Equal(samples, file.GetData(0, 0, 50));
+                Assert.Equal(1e4, file.GetTimeMetaData(0).SampleRateHertz);
+            }
+
+            var points = new MemoryPointDataSource("pts") { Unit = "V" };
+            foreach (var point in new[] { new System.Windows.Point(0, 1), new System.Windows.Point(0.5, 2), new System.Windows.Point(1.5, 4) })
+                points.MemorySource.Add(point);
+            using (var memory = new TpcPointDataSource(points))
+            {
+                Assert.NotNull(TpcDataSourceManager.Instance.GetMemorySource("pts", CalculationType.None));
+                var request = new DataRequest(0, 1, 2);
+                memory.SetRequests(new[] { request });
+                Assert.Equal(new[] { 0.5, 1.5 }, request.PointData.Select(p => p.X));
+                Assert.Equal(2.0, points.SampleRate);
+            }
+        }
+
+        [Fact]
+        public void ReferencesHoldChannelsAndReportTheirChanges()
+        {
+            var changes = new List<RefChangeType>();
+            EventHandler<ReferenceEventArgs> onChange = (s, e) => changes.Add(e.ChangeType);
+            ReferenceManager.Instance.ReferenceChanged += onChange;
+            try
+            {
+                IReferenceObject reference = ReferenceManager.Instance.GetOrCreateReference("dsref");
+                Assert.Same(reference, ReferenceManager.Instance.FindReference("DSREF"));
+                reference.Data = new List<string> { "0A1", "0A2" };
+                reference.Data = new List<string> { "0A1", "0A2" };
+                Assert.Equal(2, reference.Children.Length);
+                Assert.Equal("dsref.1", reference.Children[1].ToString());
+                reference.SuspendEvents();
+                reference.Name = "dsref2";
+                reference.ResumeEvents();
+                ReferenceManager.Instance.RemoveReference(reference);
+                Assert.Equal(new[] { RefChangeType.Added, RefChangeType.DataChanged, RefChangeType.Removed }, changes.ToArray());
+                Assert.Null(ReferenceManager.Instance.FindReference("dsref2"));
+            }
+            finally
+            {
+                ReferenceManager.Instance.ReferenceChanged -= onChange;
+            }
+        }
+
+        [Fact]
+        public void ChannelSelectionParsesInputsBlocksReductionsAndRejectsBadParts()
+        {
+            JobDescr job = JobDescr.FromString("0A1-3[2-4:Avg10], @1b2[5], %0A4", false);
+            Assert.True(job.Success);
+            Assert.Equal(new[] { "0A0None", "0A1None", "0A2None", "1B1AveragingYT", "0A3AveragingFFT" },
+                job.Inputs.Select(i => "" + i.DevIx + i.Board + i.InputIx + CalculationHelper.GetName(i.MathType)));
+            InputDesignation second = job.Inputs.First(i => i.InputIx == 1 && i.DevIx == 0);
+            RedInfo inRange = job.CheckBlock(second, 4);
+            Assert.Equal((DataReductionType.Average, 10), (inRange.DataReductionType, inRange.DataReductionFactor));
+            Assert.Same(RedInfo.dontSave, job.CheckBlock(second, 5));
+            Assert.Equal(1, job.CheckBlock(job.Inputs.Last(), 7).DataReductionFactor);
+            Assert.Equal(CalculationType.AvrgFFTListener, JobDescr.FromString("@0A1", true).Inputs.Single().MathType);
+
+            Assert.False(JobDescr.FromString("0A9", false).Success);
+            Assert.False(JobDescr.FromString("0A1,", false).Success);
+            Assert.False(JobDescr.FromString("0A1[3:Skip]", false).Success);
+        }
+
+        [Fact]
+        public void SavedDisplaySettingsComeBackFromXml()
+        {
+            var description = new WaveformDescription(0, 'B', 2, WaveformType.FFT, System.Drawing.Color.FromArgb(128, 10, 20, 30));
+            description.MathType = CalculationType.AveragingFFT;
+            description.PlotLabels.Add(new PlotLabelDescription { Text = "peak", BackColor = System.Drawing.Color.Transparent });
+            string xml = ObjectHelper.SerializeObjectUTF8(description);
+            Assert.Contains("<MathType>AveragingFFT</MathType>", xml);
+
+            var back = (WaveformDescription)new System.Xml.Serialization.XmlSerializer(typeof(WaveformDescription)).Deserialize(new StringReader(xml.Substring(xml.IndexOf('<'))));
+            Assert.True(back.Equals(description));
+            Assert.Equal(System.Drawing.Color.FromArgb(128, 10, 20, 30).ToArgb(), ((System.Drawing.Color)back.Color).ToArgb());
+            Assert.Equal(System.Drawing.Color.Transparent, (System.Drawing.Color)back.PlotLabels[0].BackColor);
+            Assert.Equal(('B', "B3 (0.B3)"), (back.BoardAddr, ChannelNameOf(back)));
+        }
+
+        static string ChannelNameOf(WaveformDescription d)
+        {
+            d.SetChannelName();
+            return d.ChannelName;
         }
     }
 }
