@@ -466,6 +466,7 @@ namespace Solrilor.DataSources
         {
             List<AbstractTimeData> amplitudes = new List<AbstractTimeData>();
             List<AbstractTimeData> phases = new List<AbstractTimeData>();
+            List<AbstractTimeData> bands = new List<AbstractTimeData>();
             bool storedSpectrum = IsStoredSpectrum;
 
             foreach (DataRequest request in requests)
@@ -530,6 +531,13 @@ namespace Solrilor.DataSources
                     TimeData curve = new TimeData(0.0, df, shown);
                     curve.Tag = tag;
                     amplitudes.Add(curve);
+                    if (DoOctaveAnalysis || DoTerzAnalysis)
+                    {
+                        TimeData levels = GetBandLevels(new TimeData(0.0, df, amplitude), DoOctaveAnalysis);
+                        Calculate_dB(levels.YData, scale, info.FFTYAxisMode);
+                        levels.Tag = tag;
+                        bands.Add(levels);
+                    }
                     _amplitudeScaling = scale;
                     if (info.FFTYAxisMode != TransAsFFTAxisMode.Phase)
                     {
@@ -555,11 +563,6 @@ namespace Solrilor.DataSources
             SpectrumData result = new SpectrumData(amplitudes, minAmplitude, maxAmplitude, phases, minPhase, maxPhase);
             if (DoOctaveAnalysis || DoTerzAnalysis)
             {
-                List<AbstractTimeData> bands = new List<AbstractTimeData>();
-                foreach (TimeData curve in amplitudes)
-                {
-                    bands.Add(GetBandLevels(curve, DoOctaveAnalysis));
-                }
                 result.SetTerz(bands);
             }
             _spectrum = result;
@@ -661,7 +664,7 @@ namespace Solrilor.DataSources
 
         /// <summary>
         /// Level of each band up to the last frequency of the spectrum: the root of the summed
-        /// squares of the amplitudes in [lower edge, upper edge), drawn from edge to edge.
+        /// squares of the (linear) amplitudes in [lower edge, upper edge), drawn from edge to edge.
         /// </summary>
         private static TimeData GetBandLevels(TimeData amplitude, bool octave)
         {
@@ -695,9 +698,7 @@ namespace Solrilor.DataSources
                 x.Add(upper);
                 y.Add(Math.Sqrt(sum));
             }
-            TimeData levels = new TimeData(x.ToArray(), y.ToArray());
-            levels.Tag = amplitude.Tag;
-            return levels;
+            return new TimeData(x.ToArray(), y.ToArray());
         }
         #endregion
 

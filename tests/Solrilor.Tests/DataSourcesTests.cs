@@ -275,5 +275,114 @@ namespace Solrilor.Tests
             d.SetChannelName();
             return d.ChannelName;
         }
+    
+        [Fact]
+        public void SpectrumInDbSavesAsPeakAndComesBackFromTheSpectrumFile()
+        {
+            double[] values = { 10, 100 };
+            TpcFFTDataSource.Calculate_dB(values, FFTAmplitudeScaling.Peak, TransAsFFTAxisMode.dBUnit);
+            Assert.Equal(new[] { 20.0, 40.0 }, values);
+            TpcFFTDataSource.Inverse_dB(values, FFTAmplitudeScaling.Peak, TransAsFFTAxisMode.dBUnit);
+            TpcFFTDataSource.Calculate_dB(values, FFTAmplitudeScaling.Power, TransAsFFTAxisMode.dBUnit);
+            Assert.Equal(new[] { 10.0, 20.0 }, values.Select(v => Math.Round(v, 9)));
+            TpcFFTDataSource.Calculate_dB(values, FFTAmplitudeScaling.Peak, TransAsFFTAxisMode.Lin);
+            Assert.Equal(new[] { 10.0, 20.0 }, values.Select(v => Math.Round(v, 9)));
+            Assert.Equal(new[] { 20, 21 }, TpcFFTDataSource.GetOctavePairSamples(1000));
+            Assert.Equal(new[] { 60, 61 }, TpcFFTDataSource.GetTerzPairSamples(1000));
+            Assert.Null(TpcFFTDataSource.GetOctavePairSamples(0.5));
+
+            string dir = TestPaths.NewTempDirectory();
+            string spectrumPath = Path.Combine(dir, "sine.tps5");
+            using (var file = new Tpc5FileDataSource(WriteSineFile(dir), 0, 0, false, false))
+            {
+                var fft = new TpcFFTDataSource(null, false) { CalculateImmediately = true, DoOctaveAnalysis = true };
+                file.SetLinkedDataDrain(fft);
+                fft.SetRequests(new[] { SpectrumRequest(FFTAmplitudeScaling.RMS, TransAsFFTAxisMode.dBUnit) });
+                Assert.Equal(20 * Math.Log10(Math.Sqrt(2)), fft.GetData(0, 125, 1)[0], 6);
+                Assert.Equal(501, fft.BlockLength(1));
+                // the 1 kHz octave (707..1414 Hz) holds the 1250 Hz line
+                var bands = (TimeData)fft.CurrentCalculatedSpectrum.Terz[0];
+                Assert.Equal(20 * Math.Log10(Math.Sqrt(2)), bands.YData[20], 6);
+
+                HdfHelper.SaveFilesTPC5(new List<DataSourceJob> { HdfHelper.PrepareDataSourceJob(fft, new List<IDisposable>()) }, spectrumPath, null, false, HdfFormatVersion.SingleDataset, null, null, null);
+            }
+
+            using (var stored = new Tpc5FileDataSource(spectrumPath, 0, 0, false, false))
+            {
+                Assert.Equal(("FFT", 2), (stored.Channel.ChannelType, stored.NrOfBlocks));
+                Assert.Equal(2.0, stored.GetData(0, 125, 1)[0], 6);
+                var fft = new TpcFFTDataSource(null, false) { CalculateImmediately = true };
+                stored.SetLinkedDataDrain(fft);
+                fft.SetRequests(new[] { new DataRequest(0, 0, 501) { UserData = new RequestFFTInfo(10, 1, 0, 0, DisplayAxis.Real, "S", "V", DateTime.Now, TFFTWeightingWindow.Rectangle, FFTAmplitudeScaling.Peak, TransAsFFTAxisMode.Lin) } });
+                var amplitude = (TimeData)fft.CurrentCalculatedSpectrum.Amplitude.Single();
+                Assert.Equal((1250.0, 2.0), (amplitude.XData[125], Math.Round(amplitude.YData[125], 6)));
+            }
+        }
+
+        [Fact]
+        public void FileChannelSliceShiftAndMissingChannel()
+        {
+            string path = HdfFilesTests.WriteTwoChannelFile(TestPaths.NewTempDirectory());
+            using (var source = new Tpc5FileDataSource(path, 0, 1, false, false))
+            {
+                // block 1: 200 samples at 2 kHz, sample 0 at 0.5 s; the slice keeps samples 21..40
+                source.TStart = 0.51025;
+                source.TEnd = 0.520;
+                Assert.Equal(20, source.GetTimeMetaData(1).BlockLength);
+                Assert.Equal(Math.Sin(21 * 0.1) + 1, source.GetData(1, 0, 1)[0], 9);
+                source.TShift = 0.0012;
+                Assert.Equal(0.5 - 0.001, source.GetTimeMetaData(1).TriggerTimeSeconds, 9);
+                Assert.Null(source.GetData(3, 0, 1));
+            }
+            using (var missing = new Tpc5FileDataSource(path, 0, 5, false, false))
+            {
+                Assert.False(missing.IsValid);
+                Assert.Equal(("<no data>", 0), (missing.ErrorText, missing.NrOfBlocks));
+            }
+        }
+
+        [Fact]
+        public void SaveSelectionTakesTheBlocksAndSamplesCheckBlockGives()
+        {
+            string path = HdfFilesTests.WriteTwoChannelFile(TestPaths.NewTempDirectory());
+            var opened = new List<IDisposable>();
+            var reduction = new DataReductionInfo(DataReductionType.Skip, 2);
+            HdfHelper.CheckBlock onlyBlock1 = (WaveformDataSource ds, int block, double t0, double t1, out long start, out long end, object meta) =>
+            {
+                start = 10;
+                end = 29;
+                return block == 1;
+            };
+            List<DataSourceJob> jobs = HdfHelper.PrepareDataSourceJobs(new List<object> { new Tpc5FileDef(path, 0, 1, "B1", null) }, opened, 0, 1, reduction, DataReductionInfo.None, onlyBlock1);
+            BlockSaveJob saved = jobs.Single().Blocks.Single();
+            Assert.Equal((1, 10L, 29L, reduction), (saved.BlockNr, saved.StartSample, saved.EndSample, saved.ReductionInfo));
+
+            string copy = Path.Combine(Path.GetDirectoryName(path), "copy.tpc5");
+            HdfHelper.SaveFilesTPC5(jobs, copy, null, false, HdfFormatVersion.SingleDataset, null, null, null);
+            opened.ForEach(d => d.Dispose());
+            using (var file = new Tpc5FileDataSource(copy, 0, 0, false, false))
+            {
+                Assert.Equal((1, "B1", 1e3, 10L), (file.NrOfBlocks, file.ChannelName, file.GetTimeMetaData(0).SampleRateHertz, file.BlockLength(0)));
+                Assert.Equal(new[] { 10, 12, 14 }.Select(i => Math.Round(Math.Sin(i * 0.1) + 1, 6)), file.GetData(0, 0, 3).Select(v => Math.Round(v, 6)));
+            }
+        }
+
+        [Fact]
+        public void ManagerReusesAveragingChainsAndLetsAHandlerKeepASource()
+        {
+            var manager = TpcDataSourceManager.Instance;
+            var first = manager.CreateOrGetDataSource(WaveformDataSourceType.YT, 3, 'B', 2, CalculationType.AveragingYT, null);
+            manager.AddDataSource(first);
+            Assert.Same(first, manager.CreateOrGetDataSource(WaveformDataSourceType.YT, 3, 'B', 2, CalculationType.AveragingYT, null));
+            Assert.Same(first, manager.SearchDataSource(3, 'B', 2, CalculationType.AveragingYT));
+            Assert.Null(manager.SearchDataSource(3, 'B', 2, CalculationType.AveragingFFT));
+
+            EventHandler<TpcDataSourceManager.DataSourceItem> keep = (s, e) => e.ShouldRemoveItem = false;
+            manager.BeforeRemovingDataSource += keep;
+            Assert.False(manager.RemoveDataSource(first));
+            manager.BeforeRemovingDataSource -= keep;
+            first.Dispose();
+            Assert.Null(manager.SearchDataSource(3, 'B', 2, CalculationType.AveragingYT));
+        }
     }
 }
