@@ -45,6 +45,7 @@ namespace Solrilor.DataSources
         public TpcInputDataSource(Input input)
             : this(input.Device.DeviceIndex, input.Board.BoardAddress, input.InputIndex)
         {
+            SetInput(input);
         }
 
         /// <summary>
