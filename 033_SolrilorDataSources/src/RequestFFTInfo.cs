@@ -1,5 +1,4 @@
 using System;
-using AmplitudeScaling = Solrilor.SignalProcessing.Filters.AmplitudeScaling;
 
 namespace Solrilor.DataSources
 {
@@ -33,6 +32,15 @@ namespace Solrilor.DataSources
             this.WeightingWindow = WeightingWindow;
             this.AmplitudeScale = AmplitudeScale;
             this.FFTYAxisMode = FFTYAxisMode;
+        }
+
+        /// <summary>
+        /// The form the formula editor (025) calls for stored spectra, naming the part (amplitude
+        /// or phase) instead of the block.
+        /// </summary>
+        public RequestFFTInfo(double df, double yf, double yc, int analogMask, DisplayAxis axis, string name, string physUnit, DateTime startDate, FFT.TFFTWeightingWindow WeightingWindow, FFT.FFTAmplitudeScaling AmplitudeScale, TransAsFFTAxisMode FFTYAxisMode)
+            : this(df, yf, yc, analogMask, (int)axis, name, physUnit, startDate, WeightingWindow, AmplitudeScale, FFTYAxisMode)
+        {
         }
 	}
 }
