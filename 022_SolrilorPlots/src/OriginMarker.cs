@@ -4,7 +4,6 @@ namespace Solrilor.Plots
     using System.Drawing.Drawing2D;
     using Solrilor.Graph.DataDependency;
     using Solrilor.Graph.Scales;
-    using Solrilor.TpcAccess.Scripting;
     using Solrilor.Utils.Command;
     using Solrilor.DataSources;
 

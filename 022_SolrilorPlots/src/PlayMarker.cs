@@ -6,7 +6,6 @@ namespace Solrilor.Plots
     using System.Windows.Forms;
     using Solrilor.Graph.DataDependency;
     using Solrilor.Graph.Scales;
-    using Solrilor.TpcAccess.Scripting;
     using Solrilor.Utils.Command;
     using Solrilor.DataSources;
     using System.Linq;

@@ -11,7 +11,6 @@ namespace Solrilor.Plots
     using Solrilor.MeasurementMetaData;
     using Solrilor.DataSources;
     using Solrilor.Utils.Extensions;
-    using Solrilor.GraphComponents;
 
     /// <summary>
     /// Text element tied to a TrackCursor. Whenever the element is invalidated, "%X" and "%Y" in

@@ -8,7 +8,6 @@ using Solrilor.Graph.Drawing;
 using Solrilor.HdfFiles;
 using Solrilor.Utils;
 using Solrilor.Utils.Command;
-using Solrilor.Utils.Drawing;
 using Solrilor.Utils.Extensions;
 using Solrilor.Utils.Language;
 using Font = System.Drawing.Font;

@@ -1,8 +1,6 @@
 using Solrilor.Graph.DataDependency;
 using Solrilor.Graph.Misc;
-using Solrilor.HdfFiles.Tpc;
 using Solrilor.MeasurementMetaData;
-using Solrilor.Plots.Misc;
 using System;
 using System.Collections.Generic;
 

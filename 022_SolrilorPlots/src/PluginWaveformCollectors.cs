@@ -5,7 +5,6 @@ using System.IO;
 using System.Reflection;
 using Solrilor.DataSources;
 using Solrilor.Graph.Drawing;
-using Solrilor.TpcAccess.General;
 using Solrilor.Utils.Plugin;
 using Solrilor.Graph;
 using System.Linq;
@@ -65,15 +64,9 @@ namespace Solrilor.Plots
         /// </summary>
         public static void InitList(string searchPattern = null)
         {
-            // CodeBase is a URI, so the "file:" prefix is stripped before it can be used as a
-            // path.
-            string folder = Assembly.GetEntryAssembly().CodeBase;
-            // The three-slash form is checked first; otherwise the shorter "file:" check would
-            // leave the slashes in place.
-            if (folder.StartsWith("file:///"))
-                folder = folder.Remove(0, 8);
-            if (folder.StartsWith("file:"))
-                folder = folder.Remove(0, 5);
+            // CodeBase is a URI, so it is turned into a local path (on Linux it keeps its leading
+            // slash).
+            string folder = new Uri(Assembly.GetEntryAssembly().CodeBase).LocalPath;
 
             // Null or empty means every file, and the extension filter below narrows that to
             // executables and libraries.

@@ -8,7 +8,6 @@ using Solrilor.Graph.Drawing;
 using Solrilor.Graph.Scales;
 using Solrilor.Utils;
 using Solrilor.Utils.Command;
-using Solrilor.Graph.Interaction;
 using Solrilor.MeasurementMetaData;
 
 namespace Solrilor.Plots

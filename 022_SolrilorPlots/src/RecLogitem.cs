@@ -5,7 +5,6 @@ using System.Windows.Forms.Design;
 using System.Windows.Forms;
 using System.Drawing.Design;
 using Solrilor.Graph.DataDependency;
-using Solrilor.Graph.Interaction;
 using Solrilor.Utils.Command;
 using Solrilor.Graph;
 using Solrilor.Graph.Drawing;

@@ -1,6 +1,5 @@
 using Solrilor.DataSources;
 using Solrilor.Graph.Drawing;
-using Solrilor.Graph.Drawing.WinForms;
 using Solrilor.Utils.Collections;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using Solrilor.Graph;
 using Solrilor.Graph.Drawing;
 using Solrilor.Utils;
 using Solrilor.DataSources;
-using Solrilor.Graph.Axis;
 using Solrilor.Utils.Collections;
 using System.Drawing;
 using Solrilor.Plots.UserInterface;

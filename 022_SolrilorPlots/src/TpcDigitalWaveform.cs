@@ -6,8 +6,6 @@ using Solrilor.Graph.Drawing;
 using Solrilor.TransPC.Devices;
 using Solrilor.Utils;
 using Solrilor.DataSources;
-using Solrilor.DataSources.SignalProcessing;
-using Solrilor.DataSources.SignalProcessing.ParamClasses;
 using Solrilor.Controls.CrashReport;
 using Solrilor.Utils.Collections;
 using System.Drawing;

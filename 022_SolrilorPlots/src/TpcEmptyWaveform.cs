@@ -4,7 +4,6 @@ using Solrilor.Graph;
 using Solrilor.Graph.Drawing;
 using Solrilor.Experiment;
 using Solrilor.HdfFiles;
-using Solrilor.Controls.Commands;
 using Solrilor.DataSources;
 using Solrilor.Utils;
 using Solrilor.GlobalRecordingLogs;

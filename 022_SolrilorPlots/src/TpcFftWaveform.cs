@@ -1,7 +1,6 @@
 using System;
 using Solrilor.Experiment;
 using Solrilor.HdfFiles;
-using Solrilor.HdfFiles.HLBase;
 using Solrilor.DataSources;
 using Solrilor.Graph;
 using Solrilor.Graph.Drawing;

@@ -12,7 +12,7 @@ using Solrilor.Utils;
 using System.IO;
 using Solrilor.FFT;
 using Solrilor.Utils.Collections;
-using Solrilor.Utils.Misc;
+using static Solrilor.Utils.Misc;
 using Solrilor.Graph.Scales;
 
 using Solrilor.DataSources;
@@ -20,10 +20,7 @@ using Solrilor.TransPC.ColorSystem;
 using Solrilor.TransPC.Devices;
 
 using Solrilor.MeasurementMetaData;
-using Solrilor.Utils.MathHelper;
-using UnitConversionTable = Solrilor.MeasurementMetaData.UnitConversionTable;
 using Solrilor.SignalProcessing;
-using Solrilor.Utils.KnownIssuesJournal;
 
 
 

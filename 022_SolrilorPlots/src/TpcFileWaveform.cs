@@ -7,7 +7,6 @@ using Solrilor.HdfFiles;
 using Solrilor.TpcAccess;
 using Solrilor.MeasurementMetaData;
 using Solrilor.SignalProcessing;
-using System.Windows.Threading;
 
 namespace Solrilor.Plots
 {

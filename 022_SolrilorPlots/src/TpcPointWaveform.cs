@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
 using System.Windows.Forms;
 using Solrilor.DataSources;
 using Solrilor.Controls.CrashReport;

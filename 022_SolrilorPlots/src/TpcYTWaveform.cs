@@ -1,6 +1,5 @@
 using Solrilor.DataSources;
 using Solrilor.Graph.Drawing;
-using Solrilor.TpcAccess.General;
 
 namespace Solrilor.Plots
 {
@@ -50,5 +49,16 @@ namespace Solrilor.Plots
         }
 
         public override bool ActivateAutoscroll => true;
+
+        /// <summary>
+        /// The copy reads the same data source and takes over the display settings through the
+        /// description.
+        /// </summary>
+        public override TpcWaveformBase Clone()
+        {
+            var waveform = new TpcYTWaveform((TpcYTDataSource)DataSource);
+            waveform.SetProperties(GetDescription());
+            return waveform;
+        }
     }
 }

@@ -20,9 +20,7 @@ using Solrilor.HdfFiles;
 using Solrilor.GlobalRecordingLogs;
 using Solrilor.TpcAccess;
 using Solrilor.TpcAccess.Enumerations;
-using Solrilor.Utils.Types;
 using Solrilor.Utils.Extensions;
-using Solrilor.GlobalRecordingLogs.Markers;
 
 namespace Solrilor.Plots
 {

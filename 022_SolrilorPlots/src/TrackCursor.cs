@@ -10,7 +10,6 @@ using Solrilor.Graph.Scales;
 
 using Solrilor.Utils;
 using Solrilor.Graph.DataDependency;
-using Solrilor.Graph.Drawing.PlotElements;
 using Solrilor.Graph;
 using Solrilor.MeasurementMetaData;
 

@@ -1,9 +1,6 @@
 using Solrilor.Graph;
-using Solrilor.Graph.Axis;
 using Solrilor.Graph.Drawing;
-using Solrilor.Graph.Drawing.CartesianAxis;
-using Solrilor.Graph.UserInterface;
-using Solrilor.Graph.Drawing.GraphExtensions;
+using static Solrilor.Graph.Drawing.CartesianAxis;
 using Solrilor.Graph.Scales;
 using Solrilor.Utils.Command;
 
@@ -15,7 +12,7 @@ using System.Drawing.Drawing2D;
 using System.Collections;
 using System.Windows.Forms;
 
-using ResUIPlot = Solrilor.Resources.UI.Plot;
+using ResUIPlot = Solrilor.Plots.ResUIPlot;
 using Solrilor.Plots;
 
 namespace Solrilor.Plots

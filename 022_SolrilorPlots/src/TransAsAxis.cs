@@ -6,7 +6,6 @@ namespace Solrilor.Plots
     using Solrilor.DataSources;
     using Solrilor.Graph;
     using Solrilor.Graph.Drawing;
-    using Solrilor.Graph.Executors;
     using Solrilor.Graph.Mappings;
     using Solrilor.Graph.Misc;
     using Solrilor.Graph.Scales;

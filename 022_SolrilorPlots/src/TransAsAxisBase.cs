@@ -12,8 +12,6 @@ using Solrilor.Graph.Misc;
 using Solrilor.Graph.Scales;
 using Solrilor.Utils;
 using Solrilor.Utils.Command;
-using Solrilor.Plots.Properties;
-using Solrilor.Utils.LogRecording;
 
 
 namespace Solrilor.Plots

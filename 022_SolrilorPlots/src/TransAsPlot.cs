@@ -9,7 +9,6 @@ using Solrilor.Graph.DataDependency;
 using Solrilor.Graph.Misc;
 using Solrilor.Graph.Scales;
 using Solrilor.Graph.Scales.NumberInterpretations;
-using Solrilor.Utils.Gui;
 using Solrilor.Utils.Command;
 using Solrilor.Utils;
 using Solrilor.Utils.Collections;
@@ -19,7 +18,6 @@ using Solrilor.TransPC.Devices;
 using Solrilor.MeasurementMetaData;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.DataSources;
-using Solrilor.TransPC.Devices.Utils;
 
 namespace Solrilor.Plots
 {

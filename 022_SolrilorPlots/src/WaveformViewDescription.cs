@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using Solrilor.Utils;
-using TransAsAxis;
+using static Solrilor.Plots.TransAsAxis;
 using Solrilor.Plots.Printing;
 using Solrilor.DataSources;
 using Solrilor.Graph.Drawing;
-using Solrilor.Graph.Drawing.CartesianAxis;
+using static Solrilor.Graph.Drawing.CartesianAxis;
 using Solrilor.Graph.Misc;
+using FontDescription = Solrilor.Utils.FontDescription;
 
 namespace Solrilor.Plots {
     /**

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using TransAsAxis;
+using static Solrilor.Plots.TransAsAxis;
 using Solrilor.DataSources;
 
 namespace Solrilor.Plots {

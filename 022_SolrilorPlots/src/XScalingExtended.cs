@@ -1,12 +1,8 @@
-using Solrilor.Graph.UserInterface;
 using Solrilor.Graph;
 using Solrilor.Graph.Scales;
-using Solrilor.Graph.Axis;
 using Solrilor.Graph.Drawing;
 using Solrilor.Graph.DataDependency;
 using Solrilor.Graph.Misc;
-using Solrilor.Graph.Extensions;
-using Solrilor.Graph.IntervalSets;
 using Solrilor.Graph.Mappings;
 using Solrilor.Utils.Command;
 

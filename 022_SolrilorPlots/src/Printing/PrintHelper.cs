@@ -5,13 +5,10 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
 using System.Windows.Forms;
-using Solrilor.Controls.Windows;
-using Solrilor.DataSources.WaveformCurves;
 using Solrilor.Graph.DataDependency;
 using Solrilor.Graph.Drawing;
 using Solrilor.Graph.Misc;
 using Solrilor.HdfFiles;
-using Resources;
 
 namespace Solrilor.Plots.Printing
 {
