@@ -22,7 +22,7 @@ namespace Solrilor.Plots
         public const int DefaultNumberOfDigits = 4;
 
         private TransASPlotBase _plot;
-        private BorderType _borderType = BorderType.Outside;
+        private BorderType _borderType = BorderType.Square;
         private float _borderThickness = 0.5f;
         private Color _textColor = Color.White;
         private NumberFormattingMode _NumberFormat;
@@ -89,7 +89,7 @@ namespace Solrilor.Plots
         /// <summary>
         /// Type of Border for the Measurement Arrow Indicator or None.
         /// </summary>
-        /// <remarks>Outside means that a Rectangle is drawn around the Location of the DrawingIndicator.</remarks>
+        /// <remarks>Square means that a Rectangle is drawn around the Location of the DrawingIndicator.</remarks>
         public BorderType BorderType
         {
             get { return _borderType; }
@@ -732,7 +732,7 @@ namespace Solrilor.Plots
                                     (float)(Cursor1.YScale.ToScreen(InitialArrowPosition) - _txtLineOffset - height),
                                     width, sz.Height);
 
-                                if (BorderType == BorderType.Rounded)
+                                if (BorderType == BorderType.Round)
                                 {
                                     // A rounded border is grown by 1 on each side so the corners
                                     // do not clip the text.
@@ -771,7 +771,7 @@ namespace Solrilor.Plots
                                     top + (bottom - top) / 2 - width / 2,
                                     height, width);
 
-                                if (BorderType == BorderType.Rounded)
+                                if (BorderType == BorderType.Round)
                                 {
                                     _boxBounds.Inflate(1, 1);
                                 }

@@ -169,8 +169,8 @@ namespace Solrilor.Plots
         _pickButtonPressed = false;
         NeedsRedraw();
         }
-        // Passes MouseState.None so the base class ends any drag that MouseDown began.
-        base.MouseUp(e, mousePosMm, true, MouseState.None);
+        // Passes MouseState.Inactive so the base class ends any drag that MouseDown began.
+        base.MouseUp(e, mousePosMm, true, MouseState.Inactive);
       }
 		}
 
@@ -179,7 +179,7 @@ namespace Solrilor.Plots
       if (_isEnabled)
       {
         // A left press is consumed here and never reaches the base drag handling; other buttons
-        // fall through with MouseState.Dragging.
+        // fall through with MouseState.Clicked.
         if (e.Button == MouseButtons.Left)
         {
         // Relies on the hover flags from the last PointTest; a press with neither flag set changes
@@ -194,7 +194,7 @@ namespace Solrilor.Plots
         }
         NeedsRedraw();
         return true; }
-        return base.MouseDown(e, point, true, MouseState.Dragging);
+        return base.MouseDown(e, point, true, MouseState.Clicked);
       }
       return false;
 		}

@@ -528,9 +528,9 @@ namespace Solrilor.Plots
                 RectangleF r1 = LanguageEngine.CalculateBoxBounds(c.graphics, (float)x, (float)y, font, TextElements, cachedObjects, out texts);
                 this.GdiTextElements = texts;
                 _boxBounds = new RectangleF((float)x, (float)y, r1.Width, r1.Height);
-                if (BorderType == BorderType.ModernGradient)
+                if (BorderType == BorderType.Gradient)
                 {
-                    // A ModernGradient border adds 1 px on each side: a 100×20 box becomes 102×22,
+                    // A Gradient border adds 1 px on each side: a 100×20 box becomes 102×22,
                     // moved 1 px up and left.
                     _boxBounds.Inflate(1, 1);
                 }

@@ -64,7 +64,7 @@ namespace Solrilor.Plots
             _cursor = cursor;
         }
 
-        private BorderType _borderType = BorderType.SimpleBorder;
+        private BorderType _borderType = BorderType.Simple;
         public BorderType BorderType
         {
             get { return _borderType; }
@@ -583,7 +583,7 @@ namespace Solrilor.Plots
                 {
                     RequestDoubleClick();
                 }
-                base.MouseUp(e, mousePosMm, true, MouseState.IsMouseDown);
+                base.MouseUp(e, mousePosMm, true, MouseState.Clicked);
             }
             SetMouseUp();
         }

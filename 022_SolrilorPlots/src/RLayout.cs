@@ -139,7 +139,7 @@ namespace Solrilor.Plots
                 }
             }
 
-            return base.MouseDown(e, mousePosMm, true, MouseState.Handled);
+            return base.MouseDown(e, mousePosMm, true, MouseState.Clicked);
         }
 
         public override bool MouseMove(System.Windows.Forms.MouseEventArgs e, PointF mousePosMm, bool isSender, MouseState mouseState, CartesianAxis axis)
@@ -174,7 +174,7 @@ namespace Solrilor.Plots
                 if (x < rulerWidthLeft.Value + 1) x = rulerWidthLeft.Value + 1;
                 this.rulerWidthRight.Value = BorderBounds.Width - x;
             }
-            return base.MouseMove(e, mousePosMm, isSender, MouseState.Unhandled, null);
+            return base.MouseMove(e, mousePosMm, isSender, MouseState.Inactive, null);
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace Solrilor.Plots
         public override void MouseUp(System.Windows.Forms.MouseEventArgs e, PointF mousePosMm, bool isSender, MouseState mouseState)
         {
             state = 0;
-            base.MouseUp(e, mousePosMm, true, MouseState.Unhandled);
+            base.MouseUp(e, mousePosMm, true, MouseState.Inactive);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Solrilor.Plots
             using (SolidBrush bk = new SolidBrush(backColor))
             using (Pen lp = new Pen(borderColor, borderThickness))
             {
-                if (borderType == BorderType.Rounded)
+                if (borderType == BorderType.Round)
 
                 {
                     DrawingHelper.DrawRoundedRectangle(

@@ -270,7 +270,7 @@ namespace Solrilor.Plots
                         {
                             switch (part.Type)
                             {
-                                case CurveDrawingPart.ItemType.UpTriangle:
+                                case CurveDrawingPart.ItemType.LineStretch:
                                     // The points are walked forward shifted up, then backward
                                     // shifted down, and the ends are joined into a closed band.
                                     // Only segments inside the span are kept.
@@ -301,9 +301,9 @@ namespace Solrilor.Plots
                                             curve.PathPoints[curve.PathPoints.Length - 1].Y,
                                             curve.PathPoints[0].X, curve.PathPoints[0].Y);
                                     break;
-                                // DownTriangle uses the following part as its lower edge, so that
+                                // An envelope border uses the following part as its lower edge, so that
                                 // part must exist. j++ skips it.
-                                case CurveDrawingPart.ItemType.DownTriangle:
+                                case CurveDrawingPart.ItemType.EnvelopeBorder:
                                     var upperTrianglePart = part;
                                     var lowerTrianglePart = item.DrawingParts[j + 1];
                                     for (int i = 0; i < upperTrianglePart.Points.Length; i++)

@@ -38,7 +38,7 @@ namespace Solrilor.Plots
             this.color = color;
             this.commandStack = commandStack;
             _plot = plot;
-            DockStyle = Solrilor.Graph.Layout.DockStyle.Vertical;
+            DockStyle = Solrilor.Graph.Layout.DockStyle.Fill;
             // The plot's x-domain changes are watched so a screen-locked window can be moved back
             // to the same screen fraction after a pan or zoom.
             _plot.XAxisDomainValueHolder.ChangedEvent += XAxisDomainValueHolder_ChangedEvent;
@@ -521,9 +521,9 @@ namespace Solrilor.Plots
         {
             commandStack.BreakMerging();
             state = 0;
-            // The base MouseUp receives isSender true and MouseState.None regardless of the
+            // The base MouseUp receives isSender true and MouseState.Inactive regardless of the
             // incoming arguments.
-            base.MouseUp(e, mousePosMm, true, MouseState.None);
+            base.MouseUp(e, mousePosMm, true, MouseState.Inactive);
             RaiseMouseUpEvent();
             XPos1.EventEnabled = true;
             XPos2.EventEnabled = true;

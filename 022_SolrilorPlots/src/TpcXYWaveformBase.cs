@@ -312,7 +312,7 @@ namespace Solrilor.Plots
                         pt[i] = new PointF((float)xScreen[i], (float)yScreen[i]);
 
                     List<CurveDrawingPart> drawingPart = new List<CurveDrawingPart>();
-                    drawingPart.Add(new CurveDrawingPart(CurveDrawingPart.ItemType.Line, pt));
+                    drawingPart.Add(new CurveDrawingPart(CurveDrawingPart.ItemType.LineStretch, pt));
                     foreach (CurveDrawingPart part in drawingPart)
                     {
                         // The tag carries the dual-block flag to OnDraw.
@@ -352,7 +352,7 @@ namespace Solrilor.Plots
 
         protected override void DrawPart(Graphics g, CurveDrawingPart part, bool printer)
         {
-            if (part.Type == CurveDrawingPart.ItemType.Line)
+            if (part.Type == CurveDrawingPart.ItemType.LineStretch)
             {
                 var pts = part.Points;
                 var lenA = pts.Length;

@@ -303,7 +303,7 @@ namespace Solrilor.Plots
         public override bool MouseMove(MouseEventArgs e, PointF mousePosMm, bool isSender, MouseState mouseState, CartesianAxis axis)
         {
             _lastMousePos = mousePosMm;
-            return base.MouseMove(e, mousePosMm, isSender, MouseState.None, null);
+            return base.MouseMove(e, mousePosMm, isSender, MouseState.Inactive, null);
         }
 
         PointF _lastMousePos;

@@ -113,7 +113,7 @@ namespace Solrilor.Plots
             }
 
             // Clicks outside any box, or with other buttons, are handed to the base element.
-            return base.MouseDown(e, point, true, Graph.Drawing.MouseState.InsideElement);
+            return base.MouseDown(e, point, true, Graph.Drawing.MouseState.Clicked);
         }
 
         public override bool MouseMove(MouseEventArgs e, PointF point, bool isSender, Graph.Drawing.MouseState mouseState, Graph.Drawing.CartesianAxis axis)
@@ -181,7 +181,7 @@ namespace Solrilor.Plots
             // strip cannot leave hover tracking switched off.
             _dragOperation = false;
           
-            base.MouseUp(e,mousePosMm,true,Graph.Drawing.MouseState.Normal);
+            base.MouseUp(e,mousePosMm,true,Graph.Drawing.MouseState.Inactive);
         }
 
         /// <summary>

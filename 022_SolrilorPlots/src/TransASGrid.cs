@@ -57,7 +57,7 @@ namespace Solrilor.Plots
         {
             // Hit-testing is only done while tracking; during a drag or other action the grid
             // yields nothing, so it does not compete with the dragged element.
-            if (ctx.State != MouseAction.Tracking) // only while the user just moves the cursor
+            if (ctx.State != MouseAction.None) // only while the user just moves the cursor
             {
                 yield break;
             }
@@ -104,7 +104,7 @@ namespace Solrilor.Plots
             {
                 // Shift alone zooms only the time axis. The test is for equality, so Shift
                 // combined with another modifier falls through to the vertical zoom.
-                XAxis.MouseWheel(e, mousePosMm, isSender, MouseState.Timer_AxisChanged);
+                XAxis.MouseWheel(e, mousePosMm, isSender, MouseState.ZoomingWheel);
             }
 
             /////////// Zoom XAxis and y Axises
@@ -114,12 +114,12 @@ namespace Solrilor.Plots
                 // With Ctrl the time axis and every value axis get the same wheel event. Each
                 // value axis is cast to TransAsAxisBase and used without a null check, so every
                 // entry in YAxes must be of that type.
-                XAxis.MouseWheel(e, mousePosMm, isSender, MouseState.MouseWheel);
+                XAxis.MouseWheel(e, mousePosMm, isSender, MouseState.ZoomingWheel);
 
                 for (int yi = 0; yi < YAxes.Length; yi++)
                 {
                     TransAsAxisBase axy = YAxes[yi] as TransAsAxisBase;
-                    axy.MouseWheel(e, mousePosMm, isSender, MouseState.MouseWheel);
+                    axy.MouseWheel(e, mousePosMm, isSender, MouseState.ZoomingWheel);
                 }
             }
 
@@ -130,7 +130,7 @@ namespace Solrilor.Plots
                 for (int yi = 0; yi < YAxes.Length; yi++)
                 {
                     TransAsAxisBase axy = YAxes[yi] as TransAsAxisBase;
-                    axy.MouseWheel(e, mousePosMm, isSender, MouseState.Timer_AxisChanged);                    
+                    axy.MouseWheel(e, mousePosMm, isSender, MouseState.ZoomingWheel);                    
                 }
             }
         }

@@ -355,7 +355,7 @@ namespace Solrilor.Plots
             // Merging is broken at both the start and the end of a drag. Each drag then becomes
             // its own undo step, while the moves within it may merge.
             _CommandStack.BreakMerging();
-            base.MouseDown(e, point, true, MouseState.Dragging);
+            base.MouseDown(e, point, true, MouseState.Clicked);
             return true;
         }
 
@@ -368,7 +368,7 @@ namespace Solrilor.Plots
                 SetToScreenPos(point.X - dragOfsX, point.Y - dragOfsY);
                 NeedsRedraw();
             }
-            base.MouseMove(e, point, isSender, MouseState.Hover, null);
+            base.MouseMove(e, point, isSender, MouseState.Inactive, null);
             return true;
     }
 
@@ -381,7 +381,7 @@ namespace Solrilor.Plots
             {
                 RequestPopupMenu();
             }
-            base.MouseUp(e, mousePosMm, true, MouseState.Hover);
+            base.MouseUp(e, mousePosMm, true, MouseState.Inactive);
         }
 
         /// <summary>

@@ -215,9 +215,9 @@ namespace Solrilor.Plots
 			float end = (float)axisScaling.ScreenRange.Last;
 			if (IsVertical)
 			{
-				if (side == ScaleSide.Left2)
+				if (side == ScaleSide.Right)
 				{
-					// Left2 axes take their zoom strip from the left two thirds, leaving the right
+					// Right-side axes take their zoom strip from the left two thirds, leaving the right
 					// third for shifting; other vertical axes mirror this.
 					return new RectangleF(inner.Left + 5f, end, (2f * inner.Width / 3f) - 5f, start - end);
 				}
@@ -242,7 +242,7 @@ namespace Solrilor.Plots
 			// only the top shghtly in zoom regin is considered the shifting region
 			if (IsVertical)
 			{
-				if (side == ScaleSide.Left2)
+				if (side == ScaleSide.Right)
 				{
 					return new RectangleF(inner.Left + (2f * inner.Width / 3f), end, inner.Width / 3f, start - end);
 				}
@@ -463,7 +463,7 @@ namespace Solrilor.Plots
 		{
 			if (!this.IsInvisible())
 			{
-				if (CurrentMouseState == MouseState.Up && !mouseInside)
+				if (CurrentMouseState == MouseState.Inactive && !mouseInside)
 				{
 					mouseInside = true;
 					NeedsRedraw();
@@ -508,7 +508,7 @@ namespace Solrilor.Plots
 			{
 				bool result;
 				// The base call always runs as sender in the Down state, whatever was passed in.
-				result = base.MouseDown(e, point, true, MouseState.Down);
+				result = base.MouseDown(e, point, true, MouseState.Clicked);
 				if (result)
 				{
 					// A new drag must not merge into the previous undo entry.
@@ -531,7 +531,7 @@ namespace Solrilor.Plots
 		{
 			if (!IsInvisible())
 			{
-				base.MouseUp(e, mousePosMm, isSender, MouseState.Up);
+				base.MouseUp(e, mousePosMm, isSender, MouseState.Inactive);
 				_CommandStack.BreakMerging();
 				if (IsAxisLocked & isSender && OnMouseUp != null)
 				{
@@ -546,15 +546,15 @@ namespace Solrilor.Plots
 				InvertedZoom = Plot.WfmDisplay.ExternDisplayElements.InvertedZoom;
 				InvertedScroll = Plot.WfmDisplay.ExternDisplayElements.InvertedScroll;
 				// Work around: derive the mouse state from the pointer position when no state is set yet.
-				if (mouseState == MouseState.Up)
+				if (mouseState == MouseState.Inactive)
 				{
 					if (PointInShiftRegion(point.X, point.Y))
 					{
-						mouseState = MouseState.Scrolling;
+						mouseState = MouseState.ShiftingWheel;
 					}
 					else if (PointInZoomRegion(point.X, point.Y))
 					{
-						mouseState = MouseState.ZoomingIn;
+						mouseState = MouseState.ZoomingWheel;
 					}
 				}
 				if (IsAxisLocked & IsSender && OnZooming != null)

@@ -1817,7 +1817,7 @@ namespace Solrilor.Plots
         public override void CreateXAxis(CommandStack commandStack)
         {
             // x-axis
-            xAxis = new Solrilor.Plots.TransAsAxis(Solrilor.Graph.Drawing.CartesianAxis.ScaleSide.AxisBelow, xScaling, commandStack, this, this);
+            xAxis = new Solrilor.Plots.TransAsAxis(Solrilor.Graph.Drawing.CartesianAxis.ScaleSide.Bottom, xScaling, commandStack, this, this);
             xAxis.SetAllColors(Color.Black);
             xAxis.GraduationMaxLevel = 1;
             xAxis.MarkLength = new float[] { 3.9f, 2.1f, 1.1f };
@@ -1826,7 +1826,7 @@ namespace Solrilor.Plots
             xAxis.LabelFontFamilyName = "Arial Narrow";
             xAxis.LabelFontEmSize = 9;
             layout.Add(xAxis, 2, 2, 0, 2);
-            xAxis.DockStyle = Solrilor.Graph.Layout.DockStyle.FillWithBorders;
+            xAxis.DockStyle = Solrilor.Graph.Layout.DockStyle.Fill;
             xAxis.Label = ResUIPlot.TimeS;
             xAxis.AutoScrollOff += (a, b) => AutoScrollOff();
 

@@ -676,7 +676,7 @@ namespace Solrilor.Plots {
                 ColorRectPressed = false;
                 NeedsRedraw();
             }
-            base.MouseUp(e, mousePosMm, true, MouseState.none);
+            base.MouseUp(e, mousePosMm, true, MouseState.Inactive);
         }
         public override void MouseLeave() {
             ColorRectPointed = false;

@@ -481,7 +481,7 @@ namespace Solrilor.Plots {
                       color = PlotLabel.BlackAlpha;
                     }
                   }                  
-                  Renderer.DrawBorder(c.graphics, rect, BorderType.Tube, color, waveform.Color, lineWidth);
+                  Renderer.DrawBorder(c.graphics, rect, BorderType.Round, color, waveform.Color, lineWidth);
                   p.Dispose();
                   c.graphics.DrawString(mbox.text, Font, GetTxtBrush(c), rect.X + 2 * lw, rect.Y + rect.Height / 2 - mbox.textSize.Height / 2, GraphicsHelper.GetStringFormat());
                 }

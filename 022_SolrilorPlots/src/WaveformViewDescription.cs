@@ -295,7 +295,7 @@ namespace Solrilor.Plots {
         /// New texts have transparent background and border colours and no border.
         /// </summary>
         public ColorDescription BackColor = System.Drawing.Color.Transparent;
-        public BorderType BorderType = BorderType.NoBorder;
+        public BorderType BorderType = BorderType.None;
         public ColorDescription BorderColor = System.Drawing.Color.Transparent;
         public float BorderThickness = 0.5f;
 

@@ -527,7 +527,7 @@ namespace Solrilor.Plots
                 return true;
             }         
             
-            return base.MouseDown(e, mousePosMm, true, MouseState.Selected);
+            return base.MouseDown(e, mousePosMm, true, MouseState.Clicked);
         }
 
         /// <summary>
@@ -586,7 +586,7 @@ namespace Solrilor.Plots
             // first.
             state = 0;
             ClearDragStartPoint();
-            base.MouseUp(e, mousePosMm, true, MouseState.None);
+            base.MouseUp(e, mousePosMm, true, MouseState.Inactive);
         }
 
     }

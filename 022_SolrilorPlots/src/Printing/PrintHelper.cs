@@ -461,7 +461,7 @@ namespace Solrilor.Plots.Printing
                     }
                     else
                     {
-                        printPreviewForm.PrintLineThickness = AbstractCurve.Thickness.NORMAL;
+                        printPreviewForm.PrintLineThickness = AbstractCurve.Thickness.normal;
                     }
 
                     printPreviewForm.InvalidatePrintPreview();
