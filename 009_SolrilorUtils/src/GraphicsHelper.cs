@@ -329,13 +329,13 @@ namespace Solrilor.Utils
             return pen;
         }
 
-        public enum WrapContent { Top, Bottom, Left, Right }
+        public enum WrapContent { Top, Bottom, Left, Right, WrapXOnly }
 
         public enum PositionContent { Top, Bottom, Left, Right, Center }
 
         /// <summary>
         /// Flips the box to the other side of point when it extends past the cell on the side given
-        /// by wrap; an unknown value returns Empty.
+        /// by wrap (WrapXOnly: the right, then the left side); an unknown value returns Empty.
         /// </summary>
         public static RectangleF WrapContentAround(RectangleF CellBounds, RectangleF BoxBounds, PointF point, WrapContent wrap)
         {
@@ -368,6 +368,9 @@ namespace Solrilor.Utils
                         return new RectangleF(BoxBounds.X, point.Y, BoxBounds.Width, BoxBounds.Height);
                     }
                     return BoxBounds;
+
+                case WrapContent.WrapXOnly:
+                    return WrapContentAround(CellBounds, WrapContentAround(CellBounds, BoxBounds, point, WrapContent.Right), point, WrapContent.Left);
                 default:
                     return RectangleF.Empty;
             }
