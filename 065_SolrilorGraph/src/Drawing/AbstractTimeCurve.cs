@@ -131,6 +131,15 @@ namespace Solrilor.Graph.Drawing
             return (float)Math.Max(clip.Top, Math.Min(clip.Bottom, y));
         }
 
+        /// <summary>
+        /// The preparation of a plain cartesian element, for curves that build their drawing
+        /// parts themselves.
+        /// </summary>
+        protected void CartesianDrawingElementOnPrepareDrawing(DrawingContext c, int pass, out bool ok)
+        {
+            base.OnPrepareDrawing(c, pass, out ok);
+        }
+
         protected virtual Brush GetEnvelopeBrush(bool printer)
         {
             return new SolidBrush(Color);

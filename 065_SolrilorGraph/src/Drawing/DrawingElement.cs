@@ -836,7 +836,23 @@ namespace Solrilor.Graph.Drawing
                 container.BubblePopupMenu(this);
         }
 
-        internal void RequestDoubleClick()
+        /// <summary>
+        /// True when the mouse event belongs to a double click.
+        /// </summary>
+        protected bool CheckForDoubleClick(MouseEventArgs e)
+        {
+            return e.Clicks > 1;
+        }
+
+        /// <summary>
+        /// Elements held by this element; a plain element holds none.
+        /// </summary>
+        public virtual IEnumerable<DrawingElement> ContainedElements
+        {
+            get { yield break; }
+        }
+
+        protected internal void RequestDoubleClick()
         {
             DrawingElementContainer container = Container ?? this as DrawingElementContainer;
             if (container != null)

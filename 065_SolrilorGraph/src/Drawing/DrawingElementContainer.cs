@@ -24,6 +24,11 @@ namespace Solrilor.Graph.Drawing
             get { return _elements; }
         }
 
+        public override IEnumerable<DrawingElement> ContainedElements
+        {
+            get { return _elements; }
+        }
+
         /// <summary>
         /// WinForms controls shown over this element; ControlInfo says where (millimetres).
         /// </summary>

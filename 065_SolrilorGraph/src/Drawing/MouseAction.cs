@@ -24,6 +24,10 @@ namespace Solrilor.Graph.Drawing
         /// <summary>
         /// The mouse cursor moves over any control area.
         /// </summary>
-        DragOver = 4
+        DragOver = 4,
+        /// <summary>
+        /// A divider between the lanes of a digital trace is being dragged.
+        /// </summary>
+        DragDivider = 5
     }
 }
