@@ -532,6 +532,17 @@ namespace Solrilor.Graph.Drawing
         }
 
         /// <summary>
+        /// Reports a change; with resetDrawing, what was computed for the current bounds is
+        /// dropped first, so it is computed anew.
+        /// </summary>
+        public void NeedsRedraw(bool resetDrawing)
+        {
+            if (resetDrawing)
+                ResetDrawing();
+            NeedsRedraw();
+        }
+
+        /// <summary>
         /// Drops what was computed for the current bounds, e.g. curve points or graduations.
         /// </summary>
         public void ResetDrawing()
