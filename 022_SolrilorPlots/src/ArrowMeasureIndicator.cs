@@ -12,8 +12,8 @@ using Solrilor.Utils.Extensions;
 namespace Solrilor.Plots
 {
     /// <summary>
-    /// Measurement arrow drawn between two track cursors. XMeasure draws a horizontal arrow with
-    /// the label box above it, and YMeasure draws a vertical arrow with the label box to its left
+    /// Measurement arrow drawn between two track cursors. Time draws a horizontal arrow with
+    /// the label box above it, and Amplitude draws a vertical arrow with the label box to its left
     /// and the text rotated.
     /// </summary>
     public class ArrowMeasureIndicator
@@ -229,8 +229,8 @@ namespace Solrilor.Plots
                 {
                     switch (MeasureType)
                     {
-                        case MeasureType.XMeasure: _ReplaceText = "%X"; break;
-                        case MeasureType.YMeasure: _ReplaceText = "%Y"; break;
+                        case MeasureType.Time: _ReplaceText = "%X"; break;
+                        case MeasureType.Amplitude: _ReplaceText = "%Y"; break;
                     }
                 }
                 return _ReplaceText;
@@ -497,7 +497,7 @@ namespace Solrilor.Plots
             string r = "";
             switch (type)
             {
-                case MeasureType.XMeasure:
+                case MeasureType.Time:
                     // "s" is the default unit unless the x axis is an XScaling with its own SI
                     // unit.
                     string usedUnit = "s";
@@ -508,7 +508,7 @@ namespace Solrilor.Plots
                     else
                         r = number.NumberToString(NumberFormat, NumberOfDigits);
                     break;
-                case MeasureType.YMeasure:
+                case MeasureType.Amplitude:
                     Solrilor.MeasurementMetaData.AmplitudeMetaData amplMeta =
                         waveform.DataSource != null ? waveform.DataSource.TryGetAmplitudeMetaData() : null;
                     r = number.NumberToString(NumberFormat, NumberOfDigits);
@@ -542,7 +542,7 @@ namespace Solrilor.Plots
                 PointF start, end;
                 switch (MeasureType)
                 {
-                    case MeasureType.XMeasure:
+                    case MeasureType.Time:
                         start = va[0];
                         end = vb[0];
                         if (va[0].X > vb[0].X)
@@ -552,7 +552,7 @@ namespace Solrilor.Plots
                         }
                         return new RectangleF(start.X, _boxBounds.Bottom + arrowLineThickness / 2, end.X - start.X,
                             arrowLineThickness);
-                    case MeasureType.YMeasure:
+                    case MeasureType.Amplitude:
                         start = va[0];
                         end = vb[0];
                         if (va[0].Y > vb[0].Y)
@@ -583,11 +583,11 @@ namespace Solrilor.Plots
             float x = ctx.X;
             float y = ctx.Y;
             if (_boxBounds.Contains(x, y))
-                yield return new PointTestResult(this, 0, InteractionMode.Move);
+                yield return new PointTestResult(this, 0, 2);
             if (GetArrowBounds().Contains(x, y))
             {
                 _insideArrowBounds = true;
-                yield return new PointTestResult(this, 0, InteractionMode.Move);
+                yield return new PointTestResult(this, 0, 2);
             }
         }
 
@@ -601,12 +601,12 @@ namespace Solrilor.Plots
             {
                 switch (MeasureType)
                 {
-                    case MeasureType.XMeasure:
-                        // XMeasure stores the arrow position on the Y scale and YMeasure stores it
+                    case MeasureType.Time:
+                        // Time stores the arrow position on the Y scale and Amplitude stores it
                         // on the X scale. The offset must use the same scale that MouseMove uses.
                         dragOffset = mousePosMm.Y - (float)(Cursor1.YScale.ToScreen(InitialArrowPosition));
                         break;
-                    case MeasureType.YMeasure:
+                    case MeasureType.Amplitude:
                         dragOffset = mousePosMm.X - (float)(Cursor1.Scale.ToScreen(InitialArrowPosition));
                         break;
                 }
@@ -644,12 +644,12 @@ namespace Solrilor.Plots
             {
                 switch (MeasureType)
                 {
-                    case MeasureType.XMeasure:
+                    case MeasureType.Time:
                         // Converting back from screen keeps the arrow in data units, so it stays
                         // in place when the plot is zoomed or scrolled.
                         InitialArrowPosition = Cursor1.YScale.FromScreen(mousePosMm.Y - dragOffset);
                         break;
-                    case MeasureType.YMeasure:
+                    case MeasureType.Amplitude:
                         InitialArrowPosition = Cursor1.Scale.FromScreen(mousePosMm.X - dragOffset);
                         break;
                 }
@@ -663,9 +663,9 @@ namespace Solrilor.Plots
             if (_insideArrowBounds)
                 switch (MeasureType)
                 {
-                    case MeasureType.XMeasure:
+                    case MeasureType.Time:
                         return Cursors.SizeNS;
-                    case MeasureType.YMeasure:
+                    case MeasureType.Amplitude:
                         return Cursors.SizeWE;
                     default:
                         return Cursors.SizeNS;
@@ -702,7 +702,7 @@ namespace Solrilor.Plots
             {
                 switch (MeasureType)
                 {
-                    case MeasureType.XMeasure:
+                    case MeasureType.Time:
                         {
                             // The X difference keeps its sign. With Cursor2 at 3e-3 and Cursor1 at
                             // 1e-3, the difference is 2e-3. Swapping the cursors gives -2e-3.
@@ -742,7 +742,7 @@ namespace Solrilor.Plots
                         }
                         break;
 
-                    case MeasureType.YMeasure:
+                    case MeasureType.Amplitude:
                         {
                             // The Y measure uses cursor values (amplitudes), not positions.
                             double number = Cursor2.GetValue() - Cursor1.GetValue();
@@ -787,7 +787,7 @@ namespace Solrilor.Plots
         }
 
         /// <summary>
-        /// Orders the cursors by their value for XMeasure, or by their position for YMeasure, and
+        /// Orders the cursors by their value for Time, or by their position for Amplitude, and
         /// returns the smaller first.
         /// </summary>
         private TrackCursor[] SortCursor()
@@ -797,7 +797,7 @@ namespace Solrilor.Plots
 
             switch (MeasureType)
             {
-                case MeasureType.XMeasure:
+                case MeasureType.Time:
                     // determine the order of measurement and order of cursors accordingly
                     double val1 = crs1.GetValue();
                     double val2 = crs2.GetValue();
@@ -807,7 +807,7 @@ namespace Solrilor.Plots
                         crs2 = Cursor1;
                     }
                     break;
-                case MeasureType.YMeasure:
+                case MeasureType.Amplitude:
                     double xVal1 = crs1.GetPosition();
                     double xVal2 = crs2.GetPosition();
                     if (xVal1 > xVal2)
@@ -852,7 +852,7 @@ namespace Solrilor.Plots
                             PlotText.ScaleTextSize(c, ref descr);
                         switch (MeasureType)
                         {
-                            case MeasureType.XMeasure:
+                            case MeasureType.Time:
                                 {
                                     PointF start = va[0];
                                     PointF end = vb[0];
@@ -905,7 +905,7 @@ namespace Solrilor.Plots
                                     }
                                     break;
                                 }
-                            case MeasureType.YMeasure:
+                            case MeasureType.Amplitude:
                                 {
                                     PointF start = va[0];
                                     PointF end = vb[0];

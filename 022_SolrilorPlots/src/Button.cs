@@ -416,12 +416,12 @@ namespace Solrilor.Plots
 			{
 				_pointedButton = true;
 				// NOTE : pickbutton ska inte finnas med
-				yield return new PointTestResult(this, 0, PointTestMode.MouseOver);
+				yield return new PointTestResult(this, 0, 2);
 			}
 			else if (pickButtonBound.Contains(x, y))
 			{
 				_pointedPickButton = true;
-				yield return new PointTestResult(this, 0, PointTestMode.MouseOver);
+				yield return new PointTestResult(this, 0, 2);
 			}
 		}
 		public override Cursor GetCursor()

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using Solrilor.Plots.UserInterface;
+using Button = System.Windows.Forms.Button;
 
 namespace Solrilor.Plots
 {

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
+using FontDescription = Solrilor.Utils.FontDescription;
 
 namespace Solrilor.Plots
 {

@@ -1,3 +1,4 @@
+using Button = System.Windows.Forms.Button;
 namespace Solrilor.Plots
 {
     using System;

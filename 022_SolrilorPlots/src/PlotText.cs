@@ -511,7 +511,7 @@ namespace Solrilor.Plots
             RectangleF bound = _boxBounds;
             if (bound.Contains(ctx.X, ctx.Y))
             {
-                yield return new PointTestResult(this, 0, PickTests.ExactPosition);
+                yield return new PointTestResult(this, 0, 2);
             }
         }
 

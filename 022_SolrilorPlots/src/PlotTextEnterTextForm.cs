@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Solrilor.Controls.Containers;
 using Solrilor.Utils;
 using Solrilor.Utils.Language;
+using Button = System.Windows.Forms.Button;
 
 namespace Solrilor.Plots
 {

@@ -12,6 +12,7 @@ using System.Drawing;
 using Solrilor.TransPC.ColorSystem;
 using Solrilor.Plots.UserInterface;
 using Solrilor.TransPC.Devices.Api2;
+using EnvelopeData = Solrilor.Graph.Drawing.EnvelopeData;
 
 namespace Solrilor.Plots
 {

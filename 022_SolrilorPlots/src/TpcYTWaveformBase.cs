@@ -21,6 +21,7 @@ using Solrilor.GlobalRecordingLogs;
 using Solrilor.TpcAccess;
 using Solrilor.TpcAccess.Enumerations;
 using Solrilor.Utils.Extensions;
+using EnvelopeData = Solrilor.Graph.Drawing.EnvelopeData;
 
 namespace Solrilor.Plots
 {

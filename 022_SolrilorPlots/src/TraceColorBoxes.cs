@@ -347,7 +347,7 @@ namespace Solrilor.Plots
             // Any point within the bounds, gaps included, hits this element, so clicks between
             // boxes are not passed to elements underneath.
             if (BorderBounds.Contains(ctx.X, ctx.Y))
-                yield return new PointTestResult(this, 0.0, TraceColorBoxPartCode.Background);
+                yield return new PointTestResult(this, 0.0, 2);
 
             yield break;
         }

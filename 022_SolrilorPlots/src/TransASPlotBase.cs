@@ -17,6 +17,7 @@ using Solrilor.Utils.Command;
 using Solrilor.Utils.Extensions;
 
 using Solrilor.DataSources;
+using ContentAlignment = Solrilor.Graph.Layout.ContentAlignment;
 
 namespace Solrilor.Plots
 {

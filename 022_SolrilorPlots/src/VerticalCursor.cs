@@ -14,6 +14,7 @@ using Solrilor.Plots;
 using Solrilor.Utils;
 using Solrilor.Utils.GDI;
 using Solrilor.Utils.Extensions;
+using FontDescription = Solrilor.Utils.FontDescription;
 
 namespace Solrilor.Plots {
 
