@@ -300,7 +300,7 @@ namespace Solrilor.Plots
                 {
                     List<AbstractCurveData> signals = blocks[block];
                     AbstractCurveData outputData = DigitalDataUtils.AnalyzeSignals(signals, IsMsb);
-                    List<AbstractDrawingPart> digitalParts = DigitalDataUtils.DigitalConvertDataToDrawingPart(outputData, this, isSlaveMode, NumberSystem, MnemonicTable);
+                    IList<AbstractDigitalCurveDrawingPart> digitalParts = DigitalDataUtils.DigitalConvertDataToDrawingPart(outputData, this, isSlaveMode, NumberSystem, MnemonicTable);
                     foreach (AbstractDigitalCurveDrawingPart part in digitalParts)
                     {
                         part.PrepareDrawing(c.graphics);
