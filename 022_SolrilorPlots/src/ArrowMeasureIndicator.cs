@@ -504,7 +504,7 @@ namespace Solrilor.Plots
                     if (waveform.XAxis is Graph.Scales.XScaling)
                         usedUnit = ((Graph.Scales.XScaling)waveform.XAxis).XAxisSIUnit;
                     if (ShowUnit)
-                        r = usedUnit.SIUnit(1E-17, 1E19).NumberToString(number, NumberFormat, NumberOfDigits, ShowUnit);
+                        r = PhysicalUnit.SIUnit(usedUnit, 1E-17, 1E19).NumberToString(number, NumberFormat, NumberOfDigits, ShowUnit);
                     else
                         r = number.NumberToString(NumberFormat, NumberOfDigits);
                     break;
@@ -901,7 +901,7 @@ namespace Solrilor.Plots
 
                                         PointF center = _boxBounds.GetCenterPoint();
 
-                                        c.graphics.DrawTextCentered(this.Text, f, tb, center);
+                                        DrawingHelper.DrawTextCentered(c.graphics, this.Text, f, tb, center);
                                     }
                                     break;
                                 }

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using Solrilor.Plots.UserInterface;
-using Button = System.Windows.Forms.Button;
 
 namespace Solrilor.Plots
 {
@@ -15,7 +14,7 @@ namespace Solrilor.Plots
    {
       private List<string> _list = new List<string>() ; 
       private IExternDisplayElements _externDisplayElements ;
-      private List<Button> _removeButtons = new List<Button>();
+      private List<System.Windows.Forms.Button> _removeButtons = new List<System.Windows.Forms.Button>();
       private List<FormulaLine> _formulaLines = new List<FormulaLine>();
       private int _activeFormula;
 
@@ -155,7 +154,7 @@ namespace Solrilor.Plots
          //shift addButton to an additional row         
          tblFormulas.SetRow(btAddFormula, newIdx + 1);
 
-         Button btnRemove = new Button
+         System.Windows.Forms.Button btnRemove = new System.Windows.Forms.Button
                             {
                                Anchor = AnchorStyles.Top | AnchorStyles.Left,
                                BackgroundImage = ResUIPlot.remove,
@@ -223,7 +222,7 @@ namespace Solrilor.Plots
       {
          // Works because the lists are parallel. The designer's dummyButton has no click handler,
          // so index 0 is never removed here.
-         var buttonPosInArray = _removeButtons.IndexOf(sender as Button);
+         var buttonPosInArray = _removeButtons.IndexOf(sender as System.Windows.Forms.Button);
          var line = _formulaLines[buttonPosInArray];
          RemoveFormulaLine(line);
       }

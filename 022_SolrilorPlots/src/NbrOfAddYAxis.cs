@@ -1,4 +1,3 @@
-using Button = System.Windows.Forms.Button;
 namespace Solrilor.Plots
 {
     using System;
@@ -12,8 +11,8 @@ namespace Solrilor.Plots
     public class NbrOfAddYAxis : Form
     {
         private IContainer components;
-        private Button btCancel;
-        private Button btOK;
+        private System.Windows.Forms.Button btCancel;
+        private System.Windows.Forms.Button btOK;
         private NumericUpDown numericUpDown1;
         private Label label1;
 
@@ -50,8 +49,8 @@ namespace Solrilor.Plots
         private void InitializeComponent()
         {
             ComponentResourceManager resources = new ComponentResourceManager(typeof(NbrOfAddYAxis));
-            this.btCancel = new Button();
-            this.btOK = new Button();
+            this.btCancel = new System.Windows.Forms.Button();
+            this.btOK = new System.Windows.Forms.Button();
             this.numericUpDown1 = new NumericUpDown();
             this.label1 = new Label();
             ((ISupportInitialize)(this.numericUpDown1)).BeginInit();

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Solrilor.Controls.Containers;
 using Solrilor.Utils;
 using Solrilor.Utils.Language;
-using Button = System.Windows.Forms.Button;
 
 namespace Solrilor.Plots
 {
@@ -61,8 +60,8 @@ namespace Solrilor.Plots
         private TableLayoutPanel tableLayoutPanel1;
         private TextBox textBox1;
         private FlowLayoutPanel flowLayoutPanel1;
-        private Button button1;
-        private Button button2;
+        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button button2;
         private Label lbFormulaSyntax;
         private Expander expander1;
         private ImageSelector imageSelector1;

@@ -47,7 +47,7 @@ namespace Solrilor.Plots
             TpcFftFileWaveform waveClone = new TpcFftFileWaveform(this.FilePath, this.MeasurementIndex, this.ChannelIndex);
 
             WaveformDescription connol = this.GetDescription();
-            waveClone.SetDescription(connol);
+            waveClone.SetProperties(connol);
 
             return waveClone;
         }

@@ -17,7 +17,7 @@ namespace Solrilor.Plots
     /// <summary>
     /// Handling of a pair of waveforms in one moving XY(Lissajous) cursor mode
     /// </summary>
-    public abstract class TpcXYWaveformBase : TpcWaveformBase
+    public abstract partial class TpcXYWaveformBase : TpcWaveformBase
     {
         private List<XyData> _DataSet = new List<XyData>();
 

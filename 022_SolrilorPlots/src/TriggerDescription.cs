@@ -45,9 +45,9 @@ namespace Solrilor.Plots
                 var waveform = Waveforms[0];
                 double offset, scaling;
 
-                (waveform.XAxis as TransAsAxis).GetXAxisScaling(this.TimeMetaData, out offset, out scaling);
+                (waveform.Plot.GetXAxis() as TransAsAxis).GetXAxisScaling(this.TimeMetaData, out offset, out scaling);
 
-                return (float)(waveform.XScaling.ToScreen(offset + (TimeMetaData.TriggerSample * scaling)));
+                return (float)(waveform.XAxis.ToScreen(offset + (TimeMetaData.TriggerSample * scaling)));
             }
         }
 
