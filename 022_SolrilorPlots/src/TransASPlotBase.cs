@@ -17,7 +17,7 @@ using Solrilor.Utils.Command;
 using Solrilor.Utils.Extensions;
 
 using Solrilor.DataSources;
-using ContentAlignment = Solrilor.Graph.Layout.ContentAlignment;
+using ContentAlignment = System.Drawing.ContentAlignment;
 
 namespace Solrilor.Plots
 {
