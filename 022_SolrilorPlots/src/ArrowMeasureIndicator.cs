@@ -370,8 +370,8 @@ namespace Solrilor.Plots
             ArrowMeasureIndicatorDescription arrow = new ArrowMeasureIndicatorDescription();
             arrow.CrsPos1 = Cursor1.GetPosition();
             arrow.CrsPos2 = Cursor2.GetPosition();
-            arrow.CursorLayout1 = Cursor1.CursorLayout;
-            arrow.CursorLayout2 = Cursor2.CursorLayout;
+            arrow.CursorLayout1 = (VerticalCursorLayout)Cursor1.CursorLayout;
+            arrow.CursorLayout2 = (VerticalCursorLayout)Cursor2.CursorLayout;
             // An ID is stored only when the cursors follow different waveforms. On restore, an
             // absent ID leaves Cursor2's waveform as it is.
             if (!ReferenceEquals(Cursor1.AttachedWaveform, Cursor2.AttachedWaveform))

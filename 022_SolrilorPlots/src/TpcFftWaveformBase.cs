@@ -726,7 +726,7 @@ namespace Solrilor.Plots
             }
             catch (Solrilor.TransPC.Devices.Api2.TransPCException e)
             {
-                int err = e.ErrorCode;
+                int err = (int)e.ErrorCode;
             }
             catch (Exception ex)
             {

@@ -163,7 +163,7 @@ namespace Solrilor.Plots
 			}
 
 			var src = DataSource as TpcPointDataSource;
-			src.GetXRange(ref min, ref max);
+			src.GetXRange(out min, out max);
 		}
 
 		public override void GetYRange(out double min, out double max)
@@ -175,7 +175,7 @@ namespace Solrilor.Plots
 				return;
 			}
 			var src = DataSource as TpcPointDataSource;
-			src.GetYRange(ref min, ref max);
+			src.GetYRange(out min, out max);
 		}
 
 		protected override List<AbstractTimeData> OnGetData()

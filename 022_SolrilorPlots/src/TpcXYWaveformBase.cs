@@ -305,8 +305,8 @@ namespace Solrilor.Plots
                 DrawingParts = new List<CurveDrawingPart>();
                 foreach (XyData series in _DataSet)
                 {
-                    double[] xScreen = xAxis.ToScreen(series.XData);
-                    double[] yScreen = yAxis.ToScreen(series.YData);
+                    double[] xScreen = xAxis.Mapping.MapBToA(series.XData);
+                    double[] yScreen = yAxis.Mapping.MapBToA(series.YData);
                     PointF[] pt = new PointF[xScreen.Length];
                     for (int i = 0; i < xScreen.Length; i++)
                         pt[i] = new PointF((float)xScreen[i], (float)yScreen[i]);

@@ -617,7 +617,7 @@ namespace Solrilor.Plots
                 double textMinDist = sizef.Width * 2;
                 // hole Anfangs- und Endwert
 
-                Mappings.IntervalBijection mapping = axisScaling.Mapping;
+                Solrilor.Graph.Mappings.IntervalBijection mapping = axisScaling.Mapping;
                 Interval<double> domainB = mapping.DomainB;
                 double gradMin = domainB.First;
                 domainB = mapping.DomainB;

@@ -781,11 +781,11 @@ namespace Solrilor.Plots
         public VerticalCursorLayout[] GetCursorLayout()
         {
             var curLays = new VerticalCursorLayout[2 + crsC.Length];
-            curLays[0] = crsA.CursorLayout;
-            curLays[1] = crsB.CursorLayout;
+            curLays[0] = (VerticalCursorLayout)crsA.CursorLayout;
+            curLays[1] = (VerticalCursorLayout)crsB.CursorLayout;
             for (int i = 0; i < crsC.Length; i++)
             {
-                curLays[i + 2] = crsC[i].CursorLayout;
+                curLays[i + 2] = (VerticalCursorLayout)crsC[i].CursorLayout;
             }
 
             return curLays;
@@ -810,11 +810,11 @@ namespace Solrilor.Plots
             for (int b = 0; b < horizontalBand.Count; b++)
             {
                 curLays[b] = new HorizontalCursorLayout[2 + crsC.Length];
-                curLays[b][0] = horizontalBand[b].CrsAHorizontal.CursorLayout;
-                curLays[b][1] = horizontalBand[b].CrsBHorizontal.CursorLayout;
+                curLays[b][0] = (HorizontalCursorLayout)horizontalBand[b].CrsAHorizontal.CursorLayout;
+                curLays[b][1] = (HorizontalCursorLayout)horizontalBand[b].CrsBHorizontal.CursorLayout;
                 for (int i = 0; i < horizontalBand[b].CrsCHorizontal.Length; i++)
                 {
-                    curLays[b][i + 2] = horizontalBand[b].CrsCHorizontal[i].CursorLayout;
+                    curLays[b][i + 2] = (HorizontalCursorLayout)horizontalBand[b].CrsCHorizontal[i].CursorLayout;
                 }
             }
 
@@ -2028,14 +2028,12 @@ namespace Solrilor.Plots
 
             List<CartesianDrawingElement> list = GetCartesianDrawingElements();
             
-            // minElem and maxElem are reused between elements, so an element that does not write
-            // them passes on the previous element's values.
-            Double minElem = 0, maxElem = 0;
+            Double minElem, maxElem;
             foreach (CartesianDrawingElement elem in list)
             {
                 if (elem != null && elem.Visible)
                 {
-                    elem.GetXRange(ref minElem, ref maxElem);
+                    elem.GetXRange(out minElem, out maxElem);
                     if (!Double.IsInfinity(minElem) && minElem < min)
                     {
                         min = minElem;

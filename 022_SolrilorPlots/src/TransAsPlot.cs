@@ -871,8 +871,8 @@ namespace Solrilor.Plots
         private void AbsTimeToRelTime()
         {
             Interval<double> oldDomain = xAxis.AxisScaling.DomainValueHolder.Value;
-            double min = ((Solrilor.Graph.Mathematics.AffineMapping)xAxis.AxisScaling.Mapping).First;
-            double max = ((Solrilor.Graph.Mathematics.AffineMapping)xAxis.AxisScaling.Mapping).Last;
+            double min = xAxis.AxisScaling.Mapping.DomainB.First;
+            double max = xAxis.AxisScaling.Mapping.DomainB.Last;
             double diff = 0;
             double X0 = 0d;
             bool multiBlock = HasMultiBlockCurve();
@@ -1061,8 +1061,8 @@ namespace Solrilor.Plots
         private void RelTimeToAbsTime()
         {
             Interval<double> oldDomain = xAxis.AxisScaling.DomainValueHolder.Value;
-            double min = ((Solrilor.Graph.Mathematics.AffineMapping)xAxis.AxisScaling.Mapping).First;
-            double max = ((Solrilor.Graph.Mathematics.AffineMapping)xAxis.AxisScaling.Mapping).Last;
+            double min = xAxis.AxisScaling.Mapping.DomainB.First;
+            double max = xAxis.AxisScaling.Mapping.DomainB.Last;
             double diff = 0;
             double X0 = 0;
             bool multiBlock = HasMultiBlockCurve();

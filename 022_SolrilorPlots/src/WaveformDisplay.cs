@@ -158,8 +158,8 @@ namespace Solrilor.Plots
 
             _mainDrawing.CursorValueChanged += (s, e) => RaiseCursorValueChanged();
             _mainDrawing.NumberOfCursorsChanged += (s, e) => { if (NumberOfCursorsChanged != null) NumberOfCursorsChanged(this, EventArgs.Empty); };
-            _mainDrawing.WaveformAdded += (s, e) => { if (WaveformsAdded != null) WaveformsAdded(this, EventArgs.Empty); };
-            _mainDrawing.WaveformRemoved += (s, e) => { if (WaveformsDeleted != null) WaveformsDeleted(this, EventArgs.Empty); };
+            _mainDrawing.WaveformAdded += (s, e) => { if (WaveformsAdded != null) WaveformsAdded(this, new WaveformEventArgs(this, e.DrawingElement as TpcWaveformBase)); };
+            _mainDrawing.WaveformRemoved += (s, e) => { if (WaveformsDeleted != null) WaveformsDeleted(this, new WaveformEventArgs(this, e.DrawingElement as TpcWaveformBase)); };
             _mainDrawing.WaveformDataChanged += (s, e) => { if (WaveformDataChanged != null) WaveformDataChanged(this, EventArgs.Empty); };
             _mainDrawing.RulersLeftRemoving += (s, e) => RaiseRulerChanged();
             _mainDrawing.RulersRightRemoving += (s, e) => RaiseRulerChanged();
@@ -341,8 +341,8 @@ namespace Solrilor.Plots
         public event EventHandler CursorValueChanged;
         public event EventHandler NumberOfCursorsChanged;
         public event EventHandler AxisModeChanged;
-        public event EventHandler WaveformsAdded;
-        public event EventHandler WaveformsDeleted;
+        public event EventHandler<WaveformEventArgs> WaveformsAdded;
+        public event EventHandler<WaveformEventArgs> WaveformsDeleted;
         public event EventHandler WaveformDataChanged;
         public event EventHandler CurveScalingChanged;
         public event EventHandler MasterTimeWindowChanged;
