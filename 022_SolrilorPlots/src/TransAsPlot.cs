@@ -1340,9 +1340,9 @@ namespace Solrilor.Plots
             TransAsXAxisMode T1O = TransAsXAxisMode.TimeZeroAtTrigger;
             TransAsXAxisMode ISMpl = TransAsXAxisMode.SamplesZeroAtTriggerOverlay;
 
-            if (oldMode == TransAsXAxisMode.SamplesZeroAtFirstSample)
+            if (oldMode == TransAsXAxisMode.SamplesZeroAtFirstSampleOverlay)
             {
-                // SamplesZeroAtFirstSample is handled as SamplesZeroAtTriggerOverlay, so both
+                // SamplesZeroAtFirstSampleOverlay is handled as SamplesZeroAtTriggerOverlay, so both
                 // sample modes share the same conversions.
                 oldMode = TransAsXAxisMode.SamplesZeroAtTriggerOverlay;
             }
@@ -1596,7 +1596,7 @@ namespace Solrilor.Plots
         {
             get
             {
-                return XAxisMode == TransAsXAxisMode.SamplesZeroAtFirstSample
+                return XAxisMode == TransAsXAxisMode.SamplesZeroAtFirstSampleOverlay
                     || XAxisMode == TransAsXAxisMode.SamplesZeroAtTriggerOverlay;
             }
         }
