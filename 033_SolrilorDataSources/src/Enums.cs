@@ -39,6 +39,7 @@ namespace Solrilor.DataSources
         Lin,
         Log,
         Phase,
-        dBUnit
+        dBUnit,
+        FFTmVLin
     }
 }

@@ -31,7 +31,8 @@ namespace Solrilor.DataSources
 		XY,
 		Marker,
 		MarkerBus,
-		MarkerFile
+		MarkerFile,
+		TpcDigitalWaveform
 	}
 
 
@@ -43,6 +44,13 @@ namespace Solrilor.DataSources
 		AveragingFFT,
 
         AvrgFFTListener,
+        Envelope,
+        FFT_Phase,
+        InverseFFT,
+        Magnitude,
+        RawDataSource,
+        Self,
+        Trigger
 	}
 
 	/// <summary>
