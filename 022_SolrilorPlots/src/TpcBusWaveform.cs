@@ -181,7 +181,7 @@ namespace Solrilor.Plots
             {
                 desc.Children.Add(waveform.GetDescription());
             }
-            desc.WaveformType = Solrilor.DataSources.WaveformType.DigitalBusWaveform;
+            desc.WaveformType = Solrilor.DataSources.WaveformType.MarkerBus;
             desc.IsMsb = IsMsb;
             desc.NumberSystem = NumberSystem;
             if (MnemonicTable != null)

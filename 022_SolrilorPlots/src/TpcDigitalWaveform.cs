@@ -224,7 +224,7 @@ namespace Solrilor.Plots
                 desc.MeasurementIndex = fileDs.MeasurementIndex;
                 desc.ChannelIndex = fileDs.ChannelIndex;
             }
-            desc.WaveformType = Solrilor.DataSources.WaveformType.DigitalWaveform;
+            desc.WaveformType = Solrilor.DataSources.WaveformType.TpcDigitalWaveform;
             return desc;
         }
 

@@ -41,7 +41,7 @@ namespace Solrilor.Plots
             // Cloning rebuilds a separate source chain so the clone does not share live sources
             // with this waveform. The branches assume DataSource is the input source in the
             // averaging and raw cases.
-            if (lastDataSource.MathType == CalculationType.Averaging)//CASE 1: Averaging
+            if (lastDataSource.MathType == CalculationType.AveragingYT)//CASE 1: Averaging
             {
                 var averagingDataSource = (TpcAveragingDataSource)lastDataSource;
                 var inputSource = (TpcInputDataSource)this.DataSource;
@@ -57,7 +57,7 @@ namespace Solrilor.Plots
 
                 // The clone's averaging copies the run limit and starts averaging immediately.
                 // Samples already averaged are not carried over.
-                var averagingDataSourceClone = new TpcAveragingDataSource(CalculationType.Averaging, false, TpcWaveformBase.ExternDisplayElements.MainGuiSyncCtx);
+                var averagingDataSourceClone = new TpcAveragingDataSource(CalculationType.AveragingYT, false, TpcWaveformBase.ExternDisplayElements.MainGuiSyncCtx);
                 averagingDataSourceClone.MaxAveragingRuns = averagingDataSource.MaxAveragingRuns;
                 averagingDataSourceClone.StartAveraging = true;
 
@@ -77,7 +77,7 @@ namespace Solrilor.Plots
                 // Raw input case: a new FFT source is created through the data source manager for
                 // the same device, board and input.
                 var fftDataSource = (TpcFFTDataSource)Solrilor.DataSources.TpcDataSourceManager.Instance.CreateDataSource( 
-                    Solrilor.DataSources.WaveformDataSourceType.Experiment, 
+                    Solrilor.DataSources.WaveformDataSourceType.FFT, 
                     inputSource.DeviceIndex,
                     inputSource.BoardAddress,
                     inputSource.InputNumber,

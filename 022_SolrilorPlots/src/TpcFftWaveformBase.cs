@@ -62,7 +62,7 @@ namespace Solrilor.Plots
             // Prepare it for running later
             TpcAveragingDataSource avg =
                 (TpcAveragingDataSource)TpcDataSourceManager.Instance.CreateOrGetDataSource(
-                WaveformDataSourceType.Math, description.DeviceIndex, description.BoardAddr, description.Input, CalculationType.FFT,
+                WaveformDataSourceType.FFT, description.DeviceIndex, description.BoardAddr, description.Input, CalculationType.FFT,
                 ExternDisplayElements.MainGuiSyncCtx);
 
             TpcFFTDataSource fft = null;
@@ -102,11 +102,11 @@ namespace Solrilor.Plots
                 TpcFftWaveform wfm = null;
 
                 // Prepare it for running later
-                if (description.MathType == CalculationType.Average)
+                if (description.MathType == CalculationType.AveragingFFT)
                 {
                     TpcAveragingDataSource avg =
                         (TpcAveragingDataSource)TpcDataSourceManager.Instance.CreateDataSource(
-                        WaveformDataSourceType.Device, description.DeviceIndex, description.BoardAddr, description.Input, CalculationType.Average,
+                        WaveformDataSourceType.FFT, description.DeviceIndex, description.BoardAddr, description.Input, CalculationType.AveragingFFT,
                         ExternDisplayElements.MainGuiSyncCtx);
                     wfm = new TpcFftWaveform(avg);
                 }
@@ -134,7 +134,7 @@ namespace Solrilor.Plots
                 string ext = Path.GetExtension(description.FilePath).ToLower();
                 // .tdp files that hold FFT or averaged data, like .tps5 files, are treated as
                 // stored spectra; all other files are transformed from time data.
-                bool fftCalculationType = (ext == ".tdp") && ((description.MathType == CalculationType.Average) || (description.MathType == CalculationType.FFT) || (description.MathType == CalculationType.FFT_Phase));
+                bool fftCalculationType = (ext == ".tdp") && ((description.MathType == CalculationType.AveragingFFT) || (description.MathType == CalculationType.FFT) || (description.MathType == CalculationType.FFT_Phase));
 
                 if (ext == ".tps5" || fftCalculationType)
                 {
@@ -444,7 +444,7 @@ namespace Solrilor.Plots
             {
                 base.DataSource_OnDataChanged(sender, e);
             }
-            else if (DataSource.LastLinkedDataSource.MathType == CalculationType.Average)
+            else if (DataSource.LastLinkedDataSource.MathType == CalculationType.AveragingFFT)
             {
 
                 // Averaging always requests linear V scaling, whatever scale the axis shows.
@@ -715,7 +715,7 @@ namespace Solrilor.Plots
                 {
                     DataSource.LastLinkedDataSource.SetRequests(reqs);
                 }
-                else if (DataSource.LastLinkedDataSource.MathType == CalculationType.Average)
+                else if (DataSource.LastLinkedDataSource.MathType == CalculationType.AveragingFFT)
                 {
                     DataSource.LastLinkedDataSource.SetSourceRequest(reqs);
                 }
@@ -746,7 +746,7 @@ namespace Solrilor.Plots
             blockStart = -1;
             blockEnd = -1;
 
-            TimeAxisType timeAxisType = TimeAxisType.Relative;
+            TimeAxisType timeAxisType = TimeAxisType.None;
             // Without a master display, both indexes stay -1, and GetRequestList then requests
             // nothing.
             if(Plot.WfmDisplay.Master == null)

@@ -244,7 +244,7 @@ namespace Solrilor.Plots
             description.FilePath = this.FilePath;
             description.MeasurementIndex = this.MeasurementIndex;
             description.ChannelIndex = this.ChannelIndex;
-            description.WaveformType = WaveformType.TpcFileWfm;
+            description.WaveformType = WaveformType.YTFile;
             description.ShowMarker = this.ShowMarker;
             description.SetChannelName();
             if (LastLinkedDataSource != null)

@@ -209,7 +209,7 @@ namespace Solrilor.Plots
 			desc.MeasurementIndex = MeasurementIndex;
 			desc.ChannelIndex = ChannelIndex;
 
-			desc.WaveformType = WaveformType.TpcFileMarker;
+			desc.WaveformType = WaveformType.MarkerFile;
 
 			// Marker symbols are never shown for marker traces, whatever the base description
 			// says.

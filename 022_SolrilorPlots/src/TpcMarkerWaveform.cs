@@ -113,7 +113,7 @@ namespace Solrilor.Plots
             // The board letter is stored as an offset from 'A', e.g. board 'C' becomes 2.
             description.Board = source.BoardAddress - 'A';
             description.Input = source.InputNumber;
-            description.WaveformType = WaveformType.TpcMarkerWfm;
+            description.WaveformType = WaveformType.Marker;
             // Marker curves always describe themselves with markers turned off, whatever the
             // current setting is.
             description.ShowMarker = false;

@@ -106,7 +106,7 @@ namespace Solrilor.Plots
 		{
 			double x0 = xAxis.Domain.First;
 			double x1 = xAxis.Domain.Last;
-			DataSource.GetBlockIndexes(TimeAxisType.Normal, x0, x1, out blockStart, out blockEnd);
+			DataSource.GetBlockIndexes(TimeAxisType.None, x0, x1, out blockStart, out blockEnd);
 		}
 
 		public override double[] GetYFromX(double x)
@@ -316,7 +316,7 @@ namespace Solrilor.Plots
 						var lastDataSource = WaveformDataSource.GetLastDataSource(DataSource);
 						lastDataSource.SetSourceRequest(rl);
 					}
-					else if (DataSource.MathType == CalculationType.Normal || DataSource.MathType == CalculationType.Magnitude)
+					else if (DataSource.MathType == CalculationType.None || DataSource.MathType == CalculationType.Magnitude)
 					{
 						DataSource.SetRequests(rl);
 					}
@@ -443,7 +443,7 @@ namespace Solrilor.Plots
 		public override WaveformDescription GetDescription()
 		{
 			var desc = base.GetDescription();
-			desc.WaveformType = WaveformType.TpcPoint;
+			desc.WaveformType = WaveformType.XYPoint;
 			return desc;
 		}
 	}

@@ -85,7 +85,7 @@ namespace Solrilor.Plots
             if (src.MathType == CalculationType.None)
             {
                 var tpcSrc = (TpcInputDataSource)DataSource;
-                var cloneSource = TpcDataSourceManager.Instance.CreateDataSource(WaveformDataSourceType.Simple, tpcSrc.DeviceIndex, tpcSrc.BoardAddress, tpcSrc.InputNumber,
+                var cloneSource = TpcDataSourceManager.Instance.CreateDataSource(WaveformDataSourceType.YT, tpcSrc.DeviceIndex, tpcSrc.BoardAddress, tpcSrc.InputNumber,
                                                                                  CalculationType.None, Plot.WfmDisplay.ExternDisplayElements.MainGuiSyncCtx);
                 var waveform = new TpcWaveform(cloneSource);
 
@@ -194,7 +194,7 @@ namespace Solrilor.Plots
             description.DeviceIndex = deviceIndex;
             description.Board = boardAddress - 'A';
             description.Input = inputNumber;
-            description.WaveformType = WaveformType.TpcFileWfm;
+            description.WaveformType = WaveformType.YT;
             // LastLinkedDataSource is read without a null check, unlike in the file waveform.
             description.ReferenceID = LastLinkedDataSource.UniqueDataSourceID;
             description.SetChannelName();

@@ -148,7 +148,7 @@ namespace Solrilor.Plots
             description.FilePath = FilePath;
             description.MeasurementIndex = MeasurementIndex;
             description.ChannelIndex = ChannelIndex;
-            description.WaveformType = WaveformType.TpcXY;
+            description.WaveformType = WaveformType.XY;
             description.ShowMarker = false;
             description.SetChannelName();
             // With no data source, the reference ID is null.

@@ -126,7 +126,7 @@ namespace Solrilor.Plots
             // The board letter is stored as a zero-based number, so 'A' is 0 and 'C' is 2.
             description.Board = tpcDataSource.BoardAddress - 'A';
             description.Input = tpcDataSource.InputNumber;
-            description.WaveformType = WaveformType.TpcXY;
+            description.WaveformType = WaveformType.XY;
             description.ShowMarker = false;
             // The reference ID and math type come from the last linked source, which for a
             // calculated waveform is the end of the link chain.

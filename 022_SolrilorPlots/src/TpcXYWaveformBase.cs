@@ -169,9 +169,9 @@ namespace Solrilor.Plots
                 TpcXYWaveform waveform = null;
                 // Averaging channels need a shared averaging data source; other hardware channels
                 // build their own.
-                if (description.MathType == CalculationType.Averaging)
+                if (description.MathType == CalculationType.AveragingYT)
                 {
-                    TpcAveragingDataSource source = (TpcAveragingDataSource)TpcDataSourceManager.Instance.CreateOrGetDataSource(WaveformDataSourceType.Tpc, description.DeviceIndex, description.BoardAddr, description.Input, CalculationType.Averaging, TpcWaveformBase.ExternDisplayElements.MainGuiSyncCtx);
+                    TpcAveragingDataSource source = (TpcAveragingDataSource)TpcDataSourceManager.Instance.CreateOrGetDataSource(WaveformDataSourceType.YT, description.DeviceIndex, description.BoardAddr, description.Input, CalculationType.AveragingYT, TpcWaveformBase.ExternDisplayElements.MainGuiSyncCtx);
                     waveform = new TpcXYWaveform(source);
                 }
                 else

@@ -226,7 +226,7 @@ namespace Solrilor.Plots
                     if (description.MathType == CalculationType.Envelope)
                     {
                         TpcAveragingDataSource source = (TpcAveragingDataSource)TpcDataSourceManager.Instance.CreateOrGetDataSource(
-                            WaveformDataSourceType.TpcInput,
+                            WaveformDataSourceType.YT,
                             description.DeviceIndex,
                             description.BoardAddr,
                             description.Input,
@@ -239,7 +239,7 @@ namespace Solrilor.Plots
                         if (description.WaveformType == WaveformType.TpcDigitalWaveform)
                             return TpcDigitalWaveform.FromDescription(description);
 
-                        if (description.WaveformType == WaveformType.TpcBusWaveform)
+                        if (description.WaveformType == WaveformType.MarkerBus)
                             return TpcBusWaveform.FromDescription(description);
 
 
@@ -255,7 +255,7 @@ namespace Solrilor.Plots
                     if (description.WaveformType == WaveformType.TpcDigitalWaveform)
                         return TpcDigitalWaveform.FromDescription(description);
 
-                    if (description.WaveformType == WaveformType.TpcBusWaveform)
+                    if (description.WaveformType == WaveformType.MarkerBus)
                         return TpcBusWaveform.FromDescription(description);
 
                     TpcFileWaveform wf = new TpcFileWaveform(description.FilePath, description.MeasurementIndex,

@@ -131,7 +131,7 @@ namespace Solrilor.Plots
                     this.FFTYAxisMode = mode;
                     this.FFTAmplitudeScaling = AmplitudeScaling;
                     break;
-                case TransAsFFTAxisMode.FFTmVGrad:
+                case TransAsFFTAxisMode.Phase:
                     this.SetYAxisLogMode(false);
                     this.FFTYAxisMode = mode;
                     this.FFTAmplitudeScaling = AmplitudeScaling;

@@ -1119,14 +1119,14 @@ namespace Solrilor.Plots
 
         public static TimeAxisType GetTimeAxisType(TransAsXAxisMode mode)
         {
-            TimeAxisType type = TimeAxisType.TimeZeroAtStart;
+            TimeAxisType type = TimeAxisType.None;
             if (mode == TransAsXAxisMode.TimeZeroAtTrigger)
             {
-                type = TimeAxisType.TimeZeroAtTrigger;
+                type = TimeAxisType.ZeroAtTrigger;
             }
             else if (mode == TransAsXAxisMode.SamplesZeroAtTriggerOverlay)
             {
-                type = TimeAxisType.SampleOfSegmentZeroAtTrigger;
+                type = TimeAxisType.Samples;
             }
 
             return type;
