@@ -10,6 +10,7 @@ using Solrilor.Graph.Mappings;
 using Solrilor.Graph.Misc;
 using Solrilor.Graph.Scales;
 using Solrilor.MeasurementMetaData;
+using Solrilor.TransPC.ColorSystem;
 using Solrilor.Utils;
 using Solrilor.Utils.Command;
 using ContentAlignment = System.Drawing.ContentAlignment;
@@ -64,6 +65,9 @@ namespace Solrilor.Plots
                 bool left = i < 12;
                 var holder = new ValueHolder<Interval<double>>(new Interval<double>(-1.0, 1.0));
                 var scaling = new YScaling(new LinearMapping(0.0, 1.0, 0.0, 1.0), holder);
+                // The scaling takes its screen range from the plot area it is laid out in.
+                scaling.DockStyle = DockStyle.Fill;
+                Add(scaling, 0, MainColumn);
                 CartesianAxis.ScaleSide side = left ? CartesianAxis.ScaleSide.Left : CartesianAxis.ScaleSide.Right;
                 TransAsAxis axis = plot is TransASFFTPlot
                     ? new TransASFFTYAxis(side, scaling, commandStack, this, plot)
@@ -353,6 +357,8 @@ namespace Solrilor.Plots
         {
             foreach (TpcWaveformBase curve in curves)
             {
+                if (curve.Color.A == 0)
+                    curve.Color = NextTraceColor();
                 curve.YRuler = ruler;
                 curve.XAxis = _plot.xScaling;
                 curve.YAxis = _yAxes[ruler].AxisScaling;
@@ -366,6 +372,20 @@ namespace Solrilor.Plots
                 curve.InvalidateTraceData();
             }
             NeedsRedraw();
+        }
+
+        /// <summary>
+        /// The colour of the next waveform without one: the host's trace colours in turn, else
+        /// the trace colour list of the colour system.
+        /// </summary>
+        private Color NextTraceColor()
+        {
+            int index = _plot.GetWaveforms().Count;
+            IExternDisplayElements ext = _plot.WfmDisplay == null ? null : _plot.WfmDisplay.ExternDisplayElements;
+            if (ext != null && ext.TraceColors != null && ext.TraceColors.Length > 0)
+                return Color.FromArgb(ext.TraceColors[index % ext.TraceColors.Length]);
+            List<Color> colors = ColorPickerEngine.Instance.TraceColorList;
+            return colors[index % colors.Count];
         }
 
         public void AddDrawingElement(CartesianDrawingElement element, int yAxisIndex)
