@@ -951,7 +951,7 @@ namespace Solrilor.Plots
                                         // that was set earlier.
                                         c.graphics.TranslateTransform(_boxBounds.Left, center.Y + _boxBounds.Height / 2);
                                         c.graphics.RotateTransform(-90f);
-                                        c.graphics.DrawString(Text, f, tb, 0, 0);
+                                        c.graphics.DrawText(Text, f, tb, 0, 0);
                                         c.graphics.ResetTransform();
                                     }
                                     break;

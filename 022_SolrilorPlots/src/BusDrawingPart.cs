@@ -72,8 +72,8 @@ namespace Solrilor.Plots
                     g.DrawPolygon(pen, _cells[i]);
                     RectangleF bounds = _textBounds[i];
                     // A value is written only where its text fits into the cell.
-                    if (bounds.Width > g.MeasureString(_texts[i], font).Width)
-                        g.DrawString(_texts[i], font, textBrush, bounds, format);
+                    if (bounds.Width > g.MeasureText(_texts[i], font).Width)
+                        g.DrawText(_texts[i], font, textBrush, bounds, format);
                 }
             }
         }

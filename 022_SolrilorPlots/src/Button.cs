@@ -319,8 +319,8 @@ namespace Solrilor.Plots
 				// Width and height go through TransformPoints as a point; this is correct only
 				// while the page-to-device mapping has no offset.
 				PointF[] pts2 = new PointF[1] { new PointF(bounds.Width, bounds.Height) };
-				c.graphics.TransformPoints(CoordinateSpace.Device, CoordinateSpace.Page, pts);
-				c.graphics.TransformPoints(CoordinateSpace.Device, CoordinateSpace.Page, pts2);
+				GraphicsHelper.TransformPoints(c.graphics, CoordinateSpace.Device, CoordinateSpace.Page, pts);
+				GraphicsHelper.TransformPoints(c.graphics, CoordinateSpace.Device, CoordinateSpace.Page, pts2);
 
 				GraphicsUnit oldGraphicsUnit = c.graphics.PageUnit;
 				c.graphics.PageUnit = GraphicsUnit.Pixel;

@@ -180,7 +180,7 @@ namespace Solrilor.Plots
                 {
                     g.DrawRectangle(pen, textRect.X, textRect.Y, textRect.Width, textRect.Height);
                     g.FillRectangle(Brushes.LightGray, textRect);
-                    g.DrawString(MarkerName, dataFont, Brushes.Black, new PointF(textRect.X + 1, textRect.Y + textRect.Height / 2f - size.Height / 2f));
+                    g.DrawText(MarkerName, dataFont, Brushes.Black, new PointF(textRect.X + 1, textRect.Y + textRect.Height / 2f - size.Height / 2f));
                 }
             }
 

@@ -181,7 +181,7 @@ namespace Solrilor.Plots
                     {
                         g.DrawRectangle(pen, textRect);
                         g.FillRectangle(Brushes.LightGray, textRect);
-                        g.DrawString(MarkerName, dataFont, Brushes.Black, new PointF(textRect.X + 1, textRect.Y + (textRect.Height / 2f - size.Height / 2f)));
+                        g.DrawText(MarkerName, dataFont, Brushes.Black, new PointF(textRect.X + 1, textRect.Y + (textRect.Height / 2f - size.Height / 2f)));
                     }
                 }
                 }

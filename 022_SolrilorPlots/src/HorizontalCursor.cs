@@ -223,7 +223,7 @@ namespace Solrilor.Plots
 
                 c.graphics.DrawLine(pen, pts[0], pts[1]);
                 using (Brush brush = new SolidBrush(color))
-                    c.graphics.DrawString(CursorName, Font, brush, labelRect.X, labelRect.Y, stringFormat);
+                    c.graphics.DrawText(CursorName, Font, brush, labelRect.X, labelRect.Y, stringFormat);
 
                 if (MeasureIndicatorEnabled)
                 {
@@ -241,7 +241,7 @@ namespace Solrilor.Plots
                         c.graphics.FillRectangle(brush, cRect);
                     using (Pen tPen = GraphicsHelper.CreatePen(color, lineWidth, DashStyle.Solid))
                         c.graphics.DrawRectangle(tPen, unitLabelRect.X, unitLabelRect.Y, unitLabelRect.Width, unitLabelRect.Height);
-                    c.graphics.DrawString(s, Font, GetTxtBrush(c),
+                    c.graphics.DrawText(s, Font, GetTxtBrush(c),
                         cRect.X + 2f * GraphicsHelper.RoundMMPerPixel(c.graphics, lineWidth),
                         cRect.Y,
                         stringFormat);

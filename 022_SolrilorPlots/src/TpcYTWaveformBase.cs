@@ -433,8 +433,8 @@ namespace Solrilor.Plots
                     // The shift index is drawn just above the shifted zero line. The height of "Z"
                     // is used as the text height.
                     double yp = yAxis.ToScreen(ShiftOffset);
-                    SizeF size = g.MeasureString("Z", f);
-                    g.DrawString(ShiftIndex.ToString(), f, b, CellBounds.Left, (float)yp - size.Height);
+                    SizeF size = g.MeasureText("Z", f);
+                    g.DrawText(ShiftIndex.ToString(), f, b, CellBounds.Left, (float)yp - size.Height);
                 }
             }
         }

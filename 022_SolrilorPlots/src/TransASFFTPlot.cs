@@ -280,7 +280,7 @@ namespace Solrilor.Plots
             PointF[] ap = new PointF[] { p };
             var old_pageunit = g.PageUnit;
             g.PageUnit = GraphicsUnit.Millimeter;
-            g.TransformPoints(System.Drawing.Drawing2D.CoordinateSpace.Page, System.Drawing.Drawing2D.CoordinateSpace.Device, ap);
+            GraphicsHelper.TransformPoints(g, System.Drawing.Drawing2D.CoordinateSpace.Page, System.Drawing.Drawing2D.CoordinateSpace.Device, ap);
             g.PageUnit = old_pageunit;
             return layout.GetCellSpanBounds(0, 0, 0, 2).Contains(ap[0]);
         }
@@ -428,9 +428,9 @@ namespace Solrilor.Plots
 
                 // The "m" width is the unit for the minimum label gap; "1000" plus one "m"
                 // estimates a four-digit label with margin.
-                SizeF sizef = c.graphics.MeasureString("m", markFont);
+                SizeF sizef = c.graphics.MeasureText("m", markFont);
                 oneDigitWidth = sizef.Width;
-                sizef = c.graphics.MeasureString("1000", markFont);
+                sizef = c.graphics.MeasureText("1000", markFont);
                 digitWidth = sizef.Width + oneDigitWidth;
                 skipFrequencyBandCenter = false;
                 graduationLinesExcludedAtTheLeft = new List<int>();
@@ -451,7 +451,7 @@ namespace Solrilor.Plots
                 {
                     RevisitGraduationTexts(g);
 
-                    sizef = c.graphics.MeasureString(g[0].Text, markFont);
+                    sizef = c.graphics.MeasureText(g[0].Text, markFont);
                     var previousLabelWidth = sizef.Width;
                     var previousGraduationPos = markPlacement.GetMarkPosition(g[0].Value);
                     var minGap = float.PositiveInfinity;
@@ -463,7 +463,7 @@ namespace Solrilor.Plots
 
                     for (int i = 1; i < g.Count; i++)
                     {
-                        sizef = c.graphics.MeasureString(g[i].Text, markFont);
+                        sizef = c.graphics.MeasureText(g[i].Text, markFont);
                         var currentLabelWidth = sizef.Width;
                         var currentGraduationPos = markPlacement.GetMarkPosition(g[i].Value);
                         if (currentGraduationPos.X < scaleEndPointFirst.X)
@@ -613,7 +613,7 @@ namespace Solrilor.Plots
         {
             using (Font markFont = CreateMarkFont())
             {
-                SizeF sizef = c.graphics.MeasureString("0123", markFont);
+                SizeF sizef = c.graphics.MeasureText("0123", markFont);
                 double textMinDist = sizef.Width * 2;
                 // hole Anfangs- und Endwert
 

@@ -492,7 +492,7 @@ namespace Solrilor.Plots
             using (Font font = CreateLabelFont(FontDescription))
             {
                 float[] maxTextLength = GetMaxTextLengths(c, font, GetLegendTexts());
-                SizeF fullSize = c.graphics.MeasureString("Abcdefg", font);     // textBox heigth
+                SizeF fullSize = c.graphics.MeasureText("Abcdefg", font);     // textBox heigth
                 float fullHeight = fullSize.Height;
                 return ComputeSize(maxTextLength, fullHeight);
             }
@@ -506,7 +506,7 @@ namespace Solrilor.Plots
             float[] widths = new float[maxRows];
             for (int i = 0; i < texts.Length; i++)
             {
-                SizeF size = c.graphics.MeasureString(texts[i], font);
+                SizeF size = c.graphics.MeasureText(texts[i], font);
                 float width = size.Width;
                 int col = i % columns;      // column to be processed
                 widths[col] = Math.Max(widths[col], width);
@@ -538,7 +538,7 @@ namespace Solrilor.Plots
                 {
                     string[] texts = GetLegendTexts();
                     float[] maxTextLength = GetMaxTextLengths(context, font, texts);
-                    SizeF fullSize = context.graphics.MeasureString("Abcdefg", font);     // textBox heigth
+                    SizeF fullSize = context.graphics.MeasureText("Abcdefg", font);     // textBox heigth
                     float fullHeight = fullSize.Height;
 
                     DrawBackground(context, box);
@@ -567,7 +567,7 @@ namespace Solrilor.Plots
                         bp.Width -= 11;
                         visibleEntries[i].DrawLegendSample(context, leg);
 
-                        context.graphics.DrawString(texts[i], font, brush, bp);
+                        context.graphics.DrawText(texts[i], font, brush, bp);
                         context.graphics.SetClip(clip);
                     }
 

@@ -2248,7 +2248,7 @@ namespace Solrilor.Plots
             PointF[] temp = { p };
             GraphicsUnit unit = g.PageUnit;
             g.PageUnit = GraphicsUnit.Millimeter;
-            g.TransformPoints(System.Drawing.Drawing2D.CoordinateSpace.Page, System.Drawing.Drawing2D.CoordinateSpace.Device, temp);
+            GraphicsHelper.TransformPoints(g, System.Drawing.Drawing2D.CoordinateSpace.Page, System.Drawing.Drawing2D.CoordinateSpace.Device, temp);
             g.PageUnit = unit;
 
             return _yBands.GetIndexAtPos(temp[0]);
@@ -2387,7 +2387,7 @@ namespace Solrilor.Plots
                             c.graphics.PageUnit = System.Drawing.GraphicsUnit.Millimeter;
                             try
                             {
-                                c.graphics.DrawString(title, font2, brush, headerBounds, format);
+                                c.graphics.DrawText(title, font2, brush, headerBounds, format);
                                 using (Pen pen = new Pen(Brushes.Black, 0.5f))
                                 {
                                     c.graphics.DrawRectangle(pen, headerBounds.X, headerBounds.Y + headerBounds.Height - 1f, headerBounds.Width, bounds.Height);//Print diagram frame
@@ -2397,7 +2397,7 @@ namespace Solrilor.Plots
                                 // pageNr 0 of nPages 3 prints as page 1 of 3.
                                 String pageText = String.Format(ResUIPlot.PageNumbers, pageNr + 1, nPages);
                                 SizeF size = GraphicsHelper.MeasureDisplayString(graphics, pageText, font1);
-                                c.graphics.DrawString(pageText, font1, brush, new PointF(footerBounds.Left + footerBounds.Width / 2 - size.Width / 2, footerBounds.Bottom - size.Height));
+                                c.graphics.DrawText(pageText, font1, brush, new PointF(footerBounds.Left + footerBounds.Width / 2 - size.Width / 2, footerBounds.Bottom - size.Height));
                             }
                             finally
                             {

@@ -2,6 +2,7 @@ using Solrilor.Graph;
 using Solrilor.Graph.Drawing;
 using static Solrilor.Graph.Drawing.CartesianAxis;
 using Solrilor.Graph.Scales;
+using Solrilor.Utils;
 using Solrilor.Utils.Command;
 
 using System;
@@ -131,7 +132,7 @@ namespace Solrilor.Plots
 			PointF[] ptF = { p };
 			GraphicsUnit orgUnit = g.PageUnit;
 			g.PageUnit = GraphicsUnit.Millimeter;
-			g.TransformPoints(CoordinateSpace.Page, CoordinateSpace.Device, ptF);
+			Solrilor.Utils.GraphicsHelper.TransformPoints(g, CoordinateSpace.Page, CoordinateSpace.Device, ptF);
 			g.PageUnit = orgUnit;
 			// Cell span (2,2,0,2) is the one the X axis was added to in CreateXAxis.
 			return layout.GetCellSpanBounds(2,2,0,2).Contains(ptF[0]);
@@ -142,7 +143,7 @@ namespace Solrilor.Plots
 			PointF[] ptF = { p };
 			GraphicsUnit orgUnit = g.PageUnit;
 			g.PageUnit = GraphicsUnit.Millimeter;
-			g.TransformPoints(CoordinateSpace.Page, CoordinateSpace.Device, ptF);
+			Solrilor.Utils.GraphicsHelper.TransformPoints(g, CoordinateSpace.Page, CoordinateSpace.Device, ptF);
 			g.PageUnit = orgUnit;
 			// Cell span (0,0,0,2) is the one the trigger strip was added to in CreateXAxis.
 			return layout.GetCellSpanBounds(0,0,0,2).Contains(ptF[0]);
@@ -447,7 +448,7 @@ namespace Solrilor.Plots
 
 
             // measure the letter T
-            SizeF sizeT = c.graphics.MeasureString("T", _arialNarrowFont);
+            SizeF sizeT = c.graphics.MeasureText("T", _arialNarrowFont);
 
             using (Pen pen = new Pen(col, .25f))
             {
@@ -457,14 +458,14 @@ namespace Solrilor.Plots
                     {
                         float triggerScreenPos = td.TriggerScreenPos;
                         c.graphics.DrawLine(pen, triggerScreenPos, trigAxisStartPosition, triggerScreenPos, trigAxisEndPosition);
-                        SizeF sizeDescr = c.graphics.MeasureString(td.BlockDescritpion, _font);
+                        SizeF sizeDescr = c.graphics.MeasureText(td.BlockDescritpion, _font);
 
                         // The T letter is left out when cursor letters are shown in the status bar
                         // instead.
                         if (!_plot.WfmDisplay.ExternDisplayElements.CursorLettersInStatusbar)
-                            c.graphics.DrawString("T", _arialNarrowFont, B, new PointF(triggerScreenPos - sizeT.Width / 2f, r.Top + 2 - sizeT.Height / 2f));
+                            c.graphics.DrawText("T", _arialNarrowFont, B, new PointF(triggerScreenPos - sizeT.Width / 2f, r.Top + 2 - sizeT.Height / 2f));
                         if (ShowBlockDescription)
-                            c.graphics.DrawString(td.BlockDescritpion, _font, B,
+                            c.graphics.DrawText(td.BlockDescritpion, _font, B,
                                 new PointF(triggerScreenPos - sizeDescr.Width / 2f, r.Bottom - 4));
                     }
                 }

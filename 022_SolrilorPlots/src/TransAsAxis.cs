@@ -836,7 +836,7 @@ namespace Solrilor.Plots
         {
             using (Font font = this.CreateMarkFont())
             {
-                SizeF size = c.graphics.MeasureString("0123", font);
+                SizeF size = c.graphics.MeasureText("0123", font);
                 // Labels need at least two text heights of vertical space. This sets how many
                 // decades can be labelled.
                 double vMaxDistance = size.Height * 2.0;

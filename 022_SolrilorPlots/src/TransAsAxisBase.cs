@@ -270,7 +270,7 @@ namespace Solrilor.Plots
 			{
 				if (IsVertical)
 				{
-					SizeF size = c.graphics.MeasureString("0123", font);
+					SizeF size = c.graphics.MeasureText("0123", font);
 					// Vertical labels are stacked, so only their height decides spacing: two text
 					// heights between majors.
 					double gap = size.Height * 2; // Gap required between scale numbers which are longitudinal
@@ -283,10 +283,10 @@ namespace Solrilor.Plots
 					MarkPlacement placement = new MarkPlacement(axisScaling.Mapping, Start, End);
 					// calculate the width of a space (as 'm') and the maximum width of a number (as '1000')
 					// they are adjusted for current font size.
-					double space = c.graphics.MeasureString("m", font).Width;
+					double space = c.graphics.MeasureText("m", font).Width;
 					// Start from the width of a four-digit number plus one space, then grow the
 					// division until real texts do not crowd.
-					double number = c.graphics.MeasureString("1000", font).Width + space;
+					double number = c.graphics.MeasureText("1000", font).Width + space;
 					MajorDivision = numberInterpreter.GetMajorDivision(axisScaling.Mapping, number);
 
 					// there could be a chance that no major divisions are found in the display,
@@ -306,13 +306,13 @@ namespace Solrilor.Plots
 						RevisitGraduationTexts(grad);
 
 						// calculate the smallest gap between neighbouring major texts
-						float startwidth = c.graphics.MeasureString(grad[0].Text, font).Width;
+						float startwidth = c.graphics.MeasureText(grad[0].Text, font).Width;
 						PointF start = placement.GetMarkPosition(grad[0].Value);
 						float gap = Single.PositiveInfinity;
 
 						for (int i = 1; i < grad.Count; i++)
 						{
-							float endwidth = c.graphics.MeasureString(grad[i].Text, font).Width;
+							float endwidth = c.graphics.MeasureText(grad[i].Text, font).Width;
 							PointF end = placement.GetMarkPosition(grad[i].Value);
 							float distance = end.X - (start.X + startwidth);
 							if (distance < gap)

@@ -1901,7 +1901,7 @@ namespace Solrilor.Plots
                         System.Drawing.PointF[] points = new System.Drawing.PointF[]{
                                 new PointF( btAutoScroll.BorderBounds.X, btAutoScroll.BorderBounds.Y) };
 
-                        g.TransformPoints(System.Drawing.Drawing2D.CoordinateSpace.Device,
+                        GraphicsHelper.TransformPoints(g, System.Drawing.Drawing2D.CoordinateSpace.Device,
                             System.Drawing.Drawing2D.CoordinateSpace.Page, points);
 
                         Point edPos = WfmDisplay.PointToScreen(
@@ -2371,7 +2371,7 @@ namespace Solrilor.Plots
             // restored so the caller's Graphics is left unchanged.
             GraphicsUnit tmp = g.PageUnit;
             g.PageUnit = GraphicsUnit.Millimeter;
-            g.TransformPoints(
+            GraphicsHelper.TransformPoints(g, 
                 System.Drawing.Drawing2D.CoordinateSpace.Page,
                 System.Drawing.Drawing2D.CoordinateSpace.Device, pDev);
             g.PageUnit = tmp;

@@ -444,13 +444,13 @@ namespace Solrilor.Plots {
             float xRight = (float)this.XScaling.ScreenRange.Last;
 
             // Half the width of "T", so each trigger letter is centred on its screen position.
-            float descpos = c.graphics.MeasureString("T", arialNarrowFont).Width / 2;
+            float descpos = c.graphics.MeasureText("T", arialNarrowFont).Width / 2;
             #region draw T
             if (_plot.WfmDisplay.ExternDisplayElements.CursorLettersInStatusbar) {               
                 foreach (TriggerDescription trig in _TriggerDescriptions) {
 
                     if (trig.IsTriggerVisible)
-                        c.graphics.DrawString("T", arialNarrowFont, c.IsPrinter || c.IsSnapshot ? Brushes.Black : TriggerAndCursorDescBrush, trig.TriggerScreenPos - descpos, bounds.Bottom - 3.5f);
+                        c.graphics.DrawText("T", arialNarrowFont, c.IsPrinter || c.IsSnapshot ? Brushes.Black : TriggerAndCursorDescBrush, trig.TriggerScreenPos - descpos, bounds.Bottom - 3.5f);
                   
                 }
             }
@@ -460,7 +460,7 @@ namespace Solrilor.Plots {
                 foreach (VerticalCursor vc in _cursors) {
 
                     if (vc.Visible) {
-                        float width = c.graphics.MeasureString(vc.CursorName, arialNarrowFont).Width;
+                        float width = c.graphics.MeasureText(vc.CursorName, arialNarrowFont).Width;
                         float centerPos = (float)_xScaling.ToScreen(vc.GetPosition());
                         // The screen position is clamped to the visible range, so a cursor outside
                         // the view still shows its letter at the nearest edge. PointTest clamps
@@ -469,14 +469,14 @@ namespace Solrilor.Plots {
                             centerPos = (float)xLeft;
                         if (centerPos > xRight)
                             centerPos = (float)xRight;
-                        c.graphics.DrawString(vc.CursorName, arialNarrowFont, c.IsPrinter || c.IsSnapshot ? Brushes.Black : TriggerAndCursorDescBrush, centerPos - width / 2, bounds.Bottom - 3.5f);
+                        c.graphics.DrawText(vc.CursorName, arialNarrowFont, c.IsPrinter || c.IsSnapshot ? Brushes.Black : TriggerAndCursorDescBrush, centerPos - width / 2, bounds.Bottom - 3.5f);
                     }
                 }
             }
             #endregion
             #region draw index marker
             if (_plot.WfmDisplay.ExternDisplayElements.CursorLettersInStatusbar && _PlayMarker != null && _PlayMarker.Visible) {
-                float width = c.graphics.MeasureString(_PlayMarker.CursorName, arialNarrowFont).Width;
+                float width = c.graphics.MeasureText(_PlayMarker.CursorName, arialNarrowFont).Width;
                 float centerPos = (float)_xScaling.ToScreen(_PlayMarker.GetPosition());
                 if (centerPos < xLeft)
                     centerPos = (float)xLeft;
@@ -484,18 +484,18 @@ namespace Solrilor.Plots {
                     centerPos = (float)xRight;
                 // Markers always use the black brush, unlike cursors and triggers, which take
                 // TriggerAndCursorDescBrush on screen.
-                c.graphics.DrawString(_PlayMarker.CursorName, arialNarrowFont, blackBrush, centerPos - width / 2, bounds.Bottom - 3.5f);
+                c.graphics.DrawText(_PlayMarker.CursorName, arialNarrowFont, blackBrush, centerPos - width / 2, bounds.Bottom - 3.5f);
             }
             #endregion
             #region draw origin marker
             if (_plot.WfmDisplay.ExternDisplayElements.CursorLettersInStatusbar && _OriginMarker != null && _OriginMarker.Visible) {
-                float width = c.graphics.MeasureString(_OriginMarker.CursorName, arialNarrowFont).Width;
+                float width = c.graphics.MeasureText(_OriginMarker.CursorName, arialNarrowFont).Width;
                 float centerPos = (float)_xScaling.ToScreen(_OriginMarker.GetPosition());
                 if (centerPos < xLeft)
                     centerPos = (float)xLeft;
                 if (centerPos > xRight)
                     centerPos = (float)xRight;
-                c.graphics.DrawString(_OriginMarker.CursorName, arialNarrowFont, blackBrush, centerPos - width / 2, bounds.Bottom - 3.5f);
+                c.graphics.DrawText(_OriginMarker.CursorName, arialNarrowFont, blackBrush, centerPos - width / 2, bounds.Bottom - 3.5f);
             }
             #endregion
             if (_ShowStatusLine && !string.IsNullOrEmpty(_InfoString)) {
@@ -514,7 +514,7 @@ namespace Solrilor.Plots {
                 statusbackground.Height = (float)NumberHelper.CeilingAfterDecimal(size.Height, 1);
                 using (Brush statusbackgroundBrush = new SolidBrush(c.IsPrinter ? Color.White : _plot.WfmDisplay.EnableBeginnerMode ? Color.Black : Color.FromKnownColor(KnownColor.Control)))
                     c.graphics.FillRectangle(statusbackgroundBrush, statusbackground);
-                c.graphics.DrawString(_InfoString, arialNarrowFont, _plot.WfmDisplay.EnableBeginnerMode && !c.IsPrinter && !c.IsSnapshot ? whiteBrush : blackBrush, statusbackground, format);
+                c.graphics.DrawText(_InfoString, arialNarrowFont, _plot.WfmDisplay.EnableBeginnerMode && !c.IsPrinter && !c.IsSnapshot ? whiteBrush : blackBrush, statusbackground, format);
                 #endregion
             }
             // restrict drawing of the color rect to the top of the strip

@@ -231,15 +231,15 @@ namespace Solrilor.Plots {
         // page unit, so the following drawing works in whole pixels whatever page unit the caller
         // set.
         lineWidth = DIP.ToPixelsF(lineWidth);
-        c.graphics.TransformPoints(CoordinateSpace.Device, CoordinateSpace.Page, points);
-        c.graphics.TransformPoints(CoordinateSpace.Device, CoordinateSpace.Page, bounds);
+        GraphicsHelper.TransformPoints(c.graphics, CoordinateSpace.Device, CoordinateSpace.Page, points);
+        GraphicsHelper.TransformPoints(c.graphics, CoordinateSpace.Device, CoordinateSpace.Page, bounds);
         // Harmonic points come in pairs. Transforming with one point or none is skipped, since no
         // pair can be drawn from them.
-        if (harmonicPoints.Length > 1) c.graphics.TransformPoints(CoordinateSpace.Device, CoordinateSpace.Page, harmonicPoints);
+        if (harmonicPoints.Length > 1) GraphicsHelper.TransformPoints(c.graphics, CoordinateSpace.Device, CoordinateSpace.Page, harmonicPoints);
         c.graphics.PageUnit = GraphicsUnit.Pixel;
-        c.graphics.TransformPoints(CoordinateSpace.Page, CoordinateSpace.Device, points);
-        c.graphics.TransformPoints(CoordinateSpace.Page, CoordinateSpace.Device, bounds);
-        if (harmonicPoints.Length > 1) c.graphics.TransformPoints(CoordinateSpace.Page, CoordinateSpace.Device, harmonicPoints);
+        GraphicsHelper.TransformPoints(c.graphics, CoordinateSpace.Page, CoordinateSpace.Device, points);
+        GraphicsHelper.TransformPoints(c.graphics, CoordinateSpace.Page, CoordinateSpace.Device, bounds);
+        if (harmonicPoints.Length > 1) GraphicsHelper.TransformPoints(c.graphics, CoordinateSpace.Page, CoordinateSpace.Device, harmonicPoints);
 
       }
 
@@ -253,7 +253,7 @@ namespace Solrilor.Plots {
             // two thirds of a text height down, so the two do not overlap.
             if (!Plot.WfmDisplay.ExternDisplayElements.CursorLettersInStatusbar) {
               tmp_p = new PointF(points[0].X, points[0].Y + txt_size.Height / 1.5f);
-              c.graphics.DrawString(CursorName, _arialNarrowFont, GetTxtBrush(c), tmp_p.X - txt_size.Width / 2, points[0].Y - txt_size.Height / 2);
+              c.graphics.DrawText(CursorName, _arialNarrowFont, GetTxtBrush(c), tmp_p.X - txt_size.Width / 2, points[0].Y - txt_size.Height / 2);
             }
             c.graphics.DrawLine(pen, tmp_p, points[1]);
           }
@@ -484,7 +484,7 @@ namespace Solrilor.Plots {
                   }                  
                   Renderer.DrawBorder(c.graphics, rect, BorderType.Round, color, waveform.Color, lineWidth);
                   p.Dispose();
-                  c.graphics.DrawString(mbox.text, Font, GetTxtBrush(c), rect.X + 2 * lw, rect.Y + rect.Height / 2 - mbox.textSize.Height / 2, GraphicsHelper.GetStringFormat());
+                  c.graphics.DrawText(mbox.text, Font, GetTxtBrush(c), rect.X + 2 * lw, rect.Y + rect.Height / 2 - mbox.textSize.Height / 2, GraphicsHelper.GetStringFormat());
                 }
               }
             }

@@ -160,7 +160,7 @@ namespace Solrilor.Plots
                 {
                     DrawingHelper.DrawRectangle(g, rectPen, rect);
                 }
-                g.DrawString(
+                g.DrawText(
                     PhysicalUnit.Seconds.NumberToString(value, new PhysicalUnitPrefix("ms", 0.001)),
                     Font, GetTxtBrush(ctx), textLeft, textTop);
             }

@@ -9,6 +9,7 @@ using Solrilor.Graph.DataDependency;
 using Solrilor.Graph.Drawing;
 using Solrilor.Graph.Misc;
 using Solrilor.HdfFiles;
+using Solrilor.Utils;
 
 namespace Solrilor.Plots.Printing
 {
@@ -574,7 +575,7 @@ namespace Solrilor.Plots.Printing
                         text.Alignment = StringAlignment.Center;
                         text.LineAlignment = StringAlignment.Center;
 
-                        g.DrawString(header, titleFont, plainText, headerBounds, text);
+                        g.DrawText(header, titleFont, plainText, headerBounds, text);
                     }
 
                     float x = printBounds.X;
@@ -587,7 +588,7 @@ namespace Solrilor.Plots.Printing
                     // include the "Attributes" header itself.
                     for (int i = 0; i < _logEntriesStart; i++)
                     {
-                        float width = g.MeasureString(_coverEntries[i][0], elementFont).Width + 5;
+                        float width = g.MeasureText(_coverEntries[i][0], elementFont).Width + 5;
                         if (width > attribMaxWidth)
                             attribMaxWidth = width;
                     }
@@ -596,8 +597,8 @@ namespace Solrilor.Plots.Printing
                         string key = _coverEntries[i][0];
                         string value = _coverEntries[i][1];
 
-                        SizeF keysize = g.MeasureString(key, elementFont);
-                        SizeF valuesize = g.MeasureString(value, elementFont);
+                        SizeF keysize = g.MeasureText(key, elementFont);
+                        SizeF valuesize = g.MeasureText(value, elementFont);
 
                         // A row that would cross the bottom edge is not drawn.
                         // _coverEntriesPosition still points at it, so it becomes the first row of
@@ -615,7 +616,7 @@ namespace Solrilor.Plots.Printing
                             // is not left alone at the bottom of a page.
                             if (y + keysize.Height * 2.5f > printBounds.Bottom)
                                 return false;
-                            g.DrawString(key, attributeFont, plainText, 0, y);
+                            g.DrawText(key, attributeFont, plainText, 0, y);
                             y += keysize.Height * 1.5f;
                         }
                         else
@@ -625,8 +626,8 @@ namespace Solrilor.Plots.Printing
                             // their timestamp at a 7.5 mm offset.
                             indentedArea.X = i < _logEntriesStart ? attribMaxWidth : keysize.Width + 7.5f;
 
-                            g.DrawString(key, elementFont, plainText, 0, y);
-                            g.DrawString(value, elementFont, plainText, indentedArea);
+                            g.DrawText(key, elementFont, plainText, 0, y);
+                            g.DrawText(value, elementFont, plainText, indentedArea);
 
                             y += valuesize.Height + 0.5f;
                         }
@@ -715,7 +716,7 @@ namespace Solrilor.Plots.Printing
                 if (!string.IsNullOrEmpty(header))
                 {
                     // Reserve space at top equal to one line. Then cut away that space
-                    var headerBounds = new RectangleF(bounds.X, bounds.Y, bounds.Width, g.MeasureString("Ag", titleFont).Height*1.25f);
+                    var headerBounds = new RectangleF(bounds.X, bounds.Y, bounds.Width, g.MeasureText("Ag", titleFont).Height*1.25f);
 
                     bounds.Y = headerBounds.Bottom;
                     bounds.Height -= headerBounds.Height;
@@ -724,7 +725,7 @@ namespace Solrilor.Plots.Printing
                     text.Alignment = StringAlignment.Center;
                     text.LineAlignment = StringAlignment.Center;
 
-                    g.DrawString(header, titleFont, plainText, headerBounds, text);
+                    g.DrawText(header, titleFont, plainText, headerBounds, text);
                 }
 
                 var tableAlignment = new StringFormat();
