@@ -36,9 +36,9 @@ namespace Solrilor.Plots
         {
             get
             {
-                // The cast is to Tpc5FileDataSource while CreateDataSource stores the FFT end of
-                // the chain.
-                return (Tpc5FileDataSource)this.DataSource;
+                // CreateDataSource stores the FFT end of the chain; the file source is its first
+                // link.
+                return (Tpc5FileDataSource)this.DataSource.FirstLinkedDataSource;
             }
         }
 
