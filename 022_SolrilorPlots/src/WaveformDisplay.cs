@@ -993,6 +993,62 @@ namespace Solrilor.Plots
 
         #endregion
 
+        /// <summary>
+        /// Binds the display to the master of the given title (bind false only remembers the
+        /// title until FinishSetDisplayName).
+        /// </summary>
+        public void SetMasterPage(string title, bool bind)
+        {
+            if (_dependentWindow == null)
+                return;
+            if (bind)
+                _dependentWindow.SetWfmDisplayInstanceByName(title);
+            else
+                _dependentWindow.PrepareWfmDisplayName(title);
+        }
+
+        public void SetWfmDisplayInstanceName(string title)
+        {
+            SetMasterPage(title, true);
+        }
+
+        public void ClearAllPointDescriptions()
+        {
+            foreach (TpcWaveformBase wfm in GetWaveforms())
+                wfm.ClearPointDescriptions();
+        }
+
+        /// <summary>
+        /// Requests the data of every waveform anew.
+        /// </summary>
+        public void UpdateAllWaveforms()
+        {
+            foreach (TpcWaveformBase wfm in GetWaveforms())
+                wfm.InvalidateTraceData();
+        }
+
+        /// <summary>
+        /// Resolves the variables of every text anew.
+        /// </summary>
+        public void UpdatePlotTexts()
+        {
+            foreach (HorizontalBand band in _mainDrawing.GetHorizontalBands())
+                foreach (DrawingElement element in band.Elements)
+                    if (element is PlotText)
+                        ((PlotText)element).InvalidateElement();
+        }
+
+        public float ZoomFactor
+        {
+            get { return _controller.ZoomFactor; }
+            set { _controller.ZoomFactor = value; }
+        }
+
+        public SizeF CurrentSizeOnScreen
+        {
+            get { return new SizeF(Width, Height); }
+        }
+
         public void RefreshImmediately()
         {
             _controller.RefreshControlImmediately();
