@@ -73,166 +73,218 @@ namespace Solrilor.Tests
             }
         }
 
+        static Control _uiControl;
+
+        /// <summary>
+        /// Runs the test body on a UI thread of its own that keeps its message loop, as the
+        /// program's displays live on the UI thread (Mono's WinForms context posts to the thread
+        /// that created it first, so the test thread must not become that thread).
+        /// </summary>
+        static void Ui(Action action)
+        {
+            lock (typeof(PlotsTests))
+            {
+                if (_uiControl == null)
+                {
+                    var ready = new System.Threading.ManualResetEvent(false);
+                    var thread = new System.Threading.Thread(() =>
+                    {
+                        _uiControl = new Control();
+                        _uiControl.CreateControl();
+                        ready.Set();
+                        Application.Run();
+                    });
+                    thread.SetApartmentState(System.Threading.ApartmentState.STA);
+                    thread.IsBackground = true;
+                    thread.Start();
+                    ready.WaitOne();
+                }
+            }
+            Exception error = null;
+            var done = new System.Threading.ManualResetEvent(false);
+            _uiControl.BeginInvoke(new Action(() =>
+            {
+                try { action(); }
+                catch (Exception e) { error = e; }
+                finally { done.Set(); }
+            }));
+            Assert.True(done.WaitOne(TimeSpan.FromSeconds(120)), "The UI did not finish");
+            if (error != null)
+                throw new Exception(error.Message, error);
+        }
+
         [Fact]
         public void YtDisplay_ShowsFileChannelsWithCursorValuesAnnotationsAndUndoableZoom()
         {
-            using (var shown = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
+            Ui(() =>
             {
-                WaveformDisplay display = shown.Display;
-                display.AddFile(WriteSineFile());
-                Shown.Pump();
-                var waveforms = display.GetWaveforms();
-                Assert.Equal(new[] { "Ch1", "Ch2" }, waveforms.Select(w => w.LegendText.Split(' ')[0]));
-                Assert.NotEqual(waveforms[0].Color, waveforms[1].Color);
-                // The channels were requested and drawn.
-                Assert.All(waveforms, w => Assert.NotEmpty(w.DrawingParts));
-                // 0.05 s is the crest of the 5 Hz sine.
-                Assert.Equal(2.0, waveforms[1].GetYFromX(0.05)[0], 3);
+                using (var shown = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
+                {
+                    WaveformDisplay display = shown.Display;
+                    display.AddFile(WriteSineFile());
+                    Shown.Pump();
+                    var waveforms = display.GetWaveforms();
+                    Assert.Equal(new[] { "Ch1", "Ch2" }, waveforms.Select(w => w.LegendText.Split(' ')[0]));
+                    Assert.NotEqual(waveforms[0].Color, waveforms[1].Color);
+                    // The channels were requested and drawn.
+                    Assert.All(waveforms, w => Assert.NotEmpty(w.DrawingParts));
+                    // 0.05 s is the crest of the 5 Hz sine.
+                    Assert.Equal(2.0, waveforms[1].GetYFromX(0.05)[0], 3);
 
-                display.MainDrawingBase.ShowCursors = true;
-                display.SetCursorA(0.1);
-                display.SetCursorB(0.35);
-                Assert.Equal("100 ms", display.GetCursorAText());
-                Assert.Equal("350 ms", display.GetCursorBText());
-                Assert.Equal("250 ms", display.GetCursorDiffText());
+                    display.MainDrawingBase.ShowCursors = true;
+                    display.SetCursorA(0.1);
+                    display.SetCursorB(0.35);
+                    Assert.Equal("100 ms", display.GetCursorAText());
+                    Assert.Equal("350 ms", display.GetCursorBText());
+                    Assert.Equal("250 ms", display.GetCursorDiffText());
 
-                PlotLabel label = waveforms[0].AddPlotLabel("%Y", double.NaN, 0.05, null, 5, -5, NumberFormattingMode.FixedPoint, 2, false, 0);
-                Assert.Same(label, waveforms[0].GetPlotLabels().Single());
-                display.MainDrawingBase.AddText(new PlotText(display.CommandStack, "note", 0.5, 0.5, display.MainDrawingBase), 0);
-                Assert.Equal("note", display.MainDrawingBase.GetPlotTexts(0).Single().Text);
+                    PlotLabel label = waveforms[0].AddPlotLabel("%Y", double.NaN, 0.05, null, 5, -5, NumberFormattingMode.FixedPoint, 2, false, 0);
+                    Assert.Same(label, waveforms[0].GetPlotLabels().Single());
+                    display.MainDrawingBase.AddText(new PlotText(display.CommandStack, "note", 0.5, 0.5, display.MainDrawingBase), 0);
+                    Assert.Equal("note", display.MainDrawingBase.GetPlotTexts(0).Single().Text);
 
-                Interval<double> full = display.MainDrawingBase.XAxisDomainValueHolder.Value;
-                display.MainDrawingBase.scaleX(0.2, 0.4);
-                Assert.Equal(0.2, display.MainDrawingBase.XAxisDomainValueHolder.Value.First, 9);
-                display.CommandStack.Undo();
-                Assert.Equal(full.First, display.MainDrawingBase.XAxisDomainValueHolder.Value.First, 9);
-                display.CommandStack.Redo();
-                Assert.Equal(0.4, display.MainDrawingBase.XAxisDomainValueHolder.Value.Last, 9);
-            }
+                    Interval<double> full = display.MainDrawingBase.XAxisDomainValueHolder.Value;
+                    display.MainDrawingBase.scaleX(0.2, 0.4);
+                    Assert.Equal(0.2, display.MainDrawingBase.XAxisDomainValueHolder.Value.First, 9);
+                    display.CommandStack.Undo();
+                    Assert.Equal(full.First, display.MainDrawingBase.XAxisDomainValueHolder.Value.First, 9);
+                    display.CommandStack.Redo();
+                    Assert.Equal(0.4, display.MainDrawingBase.XAxisDomainValueHolder.Value.Last, 9);
+                }
+            });
         }
 
         [Fact]
         public void DependentDisplays_FollowTheTimeWindowOfTheirMaster()
         {
-            using (var master = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
-            using (var zoom = new Shown(WaveformDisplay.WfmSlaveMode.Zoom))
-            using (var fft = new Shown(WaveformDisplay.WfmSlaveMode.FFT))
+            Ui(() =>
             {
-                master.Display.AddFile(WriteSineFile());
-                zoom.Display.DependentWindow.SetWfmDisplayInstance(master.Display);
-                fft.Display.DependentWindow.SetWfmDisplayInstance(master.Display);
-                Assert.Same(master.Display, fft.Display.Master);
-                Assert.True(master.Display.MainDrawing.TimeWindowIndicator.Visible);
+                using (var master = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
+                using (var zoom = new Shown(WaveformDisplay.WfmSlaveMode.Zoom))
+                using (var fft = new Shown(WaveformDisplay.WfmSlaveMode.FFT))
+                {
+                    master.Display.AddFile(WriteSineFile());
+                    zoom.Display.DependentWindow.SetWfmDisplayInstance(master.Display);
+                    fft.Display.DependentWindow.SetWfmDisplayInstance(master.Display);
+                    Assert.Same(master.Display, fft.Display.Master);
+                    Assert.True(master.Display.MainDrawing.TimeWindowIndicator.Visible);
 
-                master.Display.MainDrawing.SetTwi(0.6, 0.2);
-                double t1, t2;
-                Assert.True(fft.Display.GetTWinFromMaster(out t1, out t2));
-                Assert.Equal(0.2, t1, 9);
-                Assert.Equal(0.6, t2, 9);
-                Interval<double> zoomed = zoom.Display.MainDrawingBase.XAxisDomainValueHolder.Value;
-                Assert.Equal(0.2, zoomed.First, 9);
-                Assert.Equal(0.6, zoomed.Last, 9);
+                    master.Display.MainDrawing.SetTwi(0.6, 0.2);
+                    double t1, t2;
+                    Assert.True(fft.Display.GetTWinFromMaster(out t1, out t2));
+                    Assert.Equal(0.2, t1, 9);
+                    Assert.Equal(0.6, t2, 9);
+                    Interval<double> zoomed = zoom.Display.MainDrawingBase.XAxisDomainValueHolder.Value;
+                    Assert.Equal(0.2, zoomed.First, 9);
+                    Assert.Equal(0.6, zoomed.Last, 9);
 
-                // A trace dragged from the master becomes a spectrum in the FFT display.
-                var trace = new WaveformDisplay.DraggedTrace(master.Display.GetWaveforms()[0], master.Display);
-                long s, e;
-                Assert.True(fft.Display.GetTimeWindowSamples(trace.TraceReference, 0, out s, out e));
-                Assert.Equal(200, s);
-                Assert.Equal(600, e);
+                    // A trace dragged from the master becomes a spectrum in the FFT display.
+                    var trace = new WaveformDisplay.DraggedTrace(master.Display.GetWaveforms()[0], master.Display);
+                    long s, e;
+                    Assert.True(fft.Display.GetTimeWindowSamples(trace.TraceReference, 0, out s, out e));
+                    Assert.Equal(200, s);
+                    Assert.Equal(600, e);
 
-                zoom.Display.DependentWindow.SetWfmDisplayInstance(null);
-                Assert.Null(zoom.Display.Master);
-                Assert.False(zoom.Display.GetTWinFromMaster(out t1, out t2));
-            }
+                    zoom.Display.DependentWindow.SetWfmDisplayInstance(null);
+                    Assert.Null(zoom.Display.Master);
+                    Assert.False(zoom.Display.GetTWinFromMaster(out t1, out t2));
+                }
+            });
         }
 
         [Fact]
         public void ViewDescription_SavedAsXmlRestoresWaveformsScalesAndCursors()
         {
-            string xml;
-            string file = WriteSineFile();
-            using (var shown = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
+            Ui(() =>
             {
-                WaveformDisplay display = shown.Display;
-                display.AddFile(file);
-                display.MainDrawingBase.NrOfAreas = 2;
-                display.MainDrawingBase.ShowCursors = true;
-                display.SetCursorA(0.125);
-                display.MainDrawingBase.scaleX(0.1, 0.7);
-                var serializer = new XmlSerializer(typeof(WaveformViewDescription));
-                using (var writer = new StringWriter())
+                string xml;
+                string file = WriteSineFile();
+                using (var shown = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
                 {
-                    serializer.Serialize(writer, display.GetPageDescription());
-                    xml = writer.ToString();
+                    WaveformDisplay display = shown.Display;
+                    display.AddFile(file);
+                    display.MainDrawingBase.NrOfAreas = 2;
+                    display.MainDrawingBase.ShowCursors = true;
+                    display.SetCursorA(0.125);
+                    display.MainDrawingBase.scaleX(0.1, 0.7);
+                    var serializer = new XmlSerializer(typeof(WaveformViewDescription));
+                    using (var writer = new StringWriter())
+                    {
+                        serializer.Serialize(writer, display.GetPageDescription());
+                        xml = writer.ToString();
+                    }
                 }
-            }
-            using (var shown = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
-            {
-                var desc = (WaveformViewDescription)new XmlSerializer(typeof(WaveformViewDescription)).Deserialize(new StringReader(xml));
-                shown.Display.SetPageDescription(desc, false, true);
-                Assert.Equal(2, shown.Display.GetWaveforms().Count);
-                Assert.Equal(file, shown.Display.GetWaveforms()[1].GetDescription().FilePath);
-                Assert.Equal(2, shown.Display.MainDrawingBase.NrOfAreas);
-                Assert.True(shown.Display.MainDrawingBase.ShowCursors);
-                Assert.Equal(0.125, shown.Display.MainDrawingBase.CrsA, 9);
-                Assert.Equal(0.7, shown.Display.MainDrawingBase.XAxisDomainValueHolder.Value.Last, 9);
-            }
+                using (var shown = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
+                {
+                    var desc = (WaveformViewDescription)new XmlSerializer(typeof(WaveformViewDescription)).Deserialize(new StringReader(xml));
+                    shown.Display.SetPageDescription(desc, false, true);
+                    Assert.Equal(2, shown.Display.GetWaveforms().Count);
+                    Assert.Equal(file, shown.Display.GetWaveforms()[1].GetDescription().FilePath);
+                    Assert.Equal(2, shown.Display.MainDrawingBase.NrOfAreas);
+                    Assert.True(shown.Display.MainDrawingBase.ShowCursors);
+                    Assert.Equal(0.125, shown.Display.MainDrawingBase.CrsA, 9);
+                    Assert.Equal(0.7, shown.Display.MainDrawingBase.XAxisDomainValueHolder.Value.Last, 9);
+                }
+            });
         }
 
         [Fact]
         public void Printing_PutsTheRecordingLogOnACoverPageBeforeThePlot()
         {
-            var log = Solrilor.GlobalRecordingLogs.GlobalRecordingLogHolder.TheLog;
-            log.RecordingLogEntries.Add(new RecordingLogEntry(new DateTime(2024, 1, 1, 12, 0, 1), "valve opened"));
-            try
+            Ui(() =>
             {
-                using (var shown = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
+                var log = Solrilor.GlobalRecordingLogs.GlobalRecordingLogHolder.TheLog;
+                log.RecordingLogEntries.Add(new RecordingLogEntry(new DateTime(2024, 1, 1, 12, 0, 1), "valve opened"));
+                try
                 {
-                    shown.Display.AddFile(WriteSineFile());
-                    var helper = shown.Display.PrintHelper;
-                    helper.DoPrintCover = true;
-                    PrintDocument document = helper.PrintDocument;
-                    document.PrintController = new PreviewPrintController();
-                    typeof(PrintDocument).GetMethod("OnBeginPrint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(document, new object[] { new PrintEventArgs() });
-                    int white = Color.White.ToArgb();
-                    bool[] more = new bool[2];
-                    int[] inked = new int[2];
-                    for (int p = 0; p < 2; p++)
+                    using (var shown = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
                     {
-                        using (var page = new Bitmap(827, 1169))
+                        shown.Display.AddFile(WriteSineFile());
+                        var helper = shown.Display.PrintHelper;
+                        helper.DoPrintCover = true;
+                        PrintDocument document = helper.PrintDocument;
+                        document.PrintController = new PreviewPrintController();
+                        typeof(PrintDocument).GetMethod("OnBeginPrint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(document, new object[] { new PrintEventArgs() });
+                        int white = Color.White.ToArgb();
+                        bool[] more = new bool[2];
+                        int[] inked = new int[2];
+                        for (int p = 0; p < 2; p++)
                         {
-                            page.SetResolution(100, 100);
-                            using (Graphics g = Graphics.FromImage(page))
+                            using (var page = new Bitmap(827, 1169))
                             {
-                                g.Clear(Color.White);
-                                var args = new PrintPageEventArgs(g, new Rectangle(100, 100, 627, 969), new Rectangle(0, 0, 827, 1169), new PageSettings());
-                                try
+                                page.SetResolution(100, 100);
+                                using (Graphics g = Graphics.FromImage(page))
                                 {
-                                    typeof(PrintDocument).GetMethod("OnPrintPage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(document, new object[] { args });
+                                    g.Clear(Color.White);
+                                    var args = new PrintPageEventArgs(g, new Rectangle(100, 100, 627, 969), new Rectangle(0, 0, 827, 1169), new PageSettings());
+                                    try
+                                    {
+                                        typeof(PrintDocument).GetMethod("OnPrintPage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(document, new object[] { args });
+                                    }
+                                    catch (TargetInvocationException e) when (e.InnerException is InvalidPrinterException)
+                                    {
+                                        // Mono reads the printer resolution only from an installed
+                                        // (CUPS) printer; the page has been drawn before that.
+                                    }
+                                    more[p] = args.HasMorePages;
                                 }
-                                catch (TargetInvocationException e) when (e.InnerException is InvalidPrinterException)
-                                {
-                                    // Mono reads the printer resolution only from an installed
-                                    // (CUPS) printer; the page has been drawn before that.
-                                }
-                                more[p] = args.HasMorePages;
+                                for (int y = 0; y < page.Height; y += 4)
+                                    for (int x = 0; x < page.Width; x += 4)
+                                        if (page.GetPixel(x, y).ToArgb() != white)
+                                            inked[p]++;
                             }
-                            for (int y = 0; y < page.Height; y += 4)
-                                for (int x = 0; x < page.Width; x += 4)
-                                    if (page.GetPixel(x, y).ToArgb() != white)
-                                        inked[p]++;
                         }
+                        // The cover announces the plot page; both pages carry ink.
+                        Assert.True(more[0]);
+                        Assert.True(inked[0] > 0);
+                        Assert.True(inked[1] > inked[0]);
                     }
-                    // The cover announces the plot page; both pages carry ink.
-                    Assert.True(more[0]);
-                    Assert.True(inked[0] > 0);
-                    Assert.True(inked[1] > inked[0]);
                 }
-            }
-            finally
-            {
-                log.RecordingLogEntries.Clear();
-            }
+                finally
+                {
+                    log.RecordingLogEntries.Clear();
+                }
+            });
         }
     }
 }
