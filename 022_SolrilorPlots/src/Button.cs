@@ -169,8 +169,8 @@ namespace Solrilor.Plots
         _pickButtonPressed = false;
         NeedsRedraw();
         }
-        // Passes MouseState.None so the base class ends any drag that MouseDown began.
-        base.MouseUp(e, mousePosMm, true, MouseState.None);
+        // Passes MouseState.Inactive so the base class ends any drag that MouseDown began.
+        base.MouseUp(e, mousePosMm, true, MouseState.Inactive);
       }
 		}
 
@@ -179,7 +179,7 @@ namespace Solrilor.Plots
       if (_isEnabled)
       {
         // A left press is consumed here and never reaches the base drag handling; other buttons
-        // fall through with MouseState.Dragging.
+        // fall through with MouseState.Clicked.
         if (e.Button == MouseButtons.Left)
         {
         // Relies on the hover flags from the last PointTest; a press with neither flag set changes
@@ -194,7 +194,7 @@ namespace Solrilor.Plots
         }
         NeedsRedraw();
         return true; }
-        return base.MouseDown(e, point, true, MouseState.Dragging);
+        return base.MouseDown(e, point, true, MouseState.Clicked);
       }
       return false;
 		}
@@ -319,8 +319,8 @@ namespace Solrilor.Plots
 				// Width and height go through TransformPoints as a point; this is correct only
 				// while the page-to-device mapping has no offset.
 				PointF[] pts2 = new PointF[1] { new PointF(bounds.Width, bounds.Height) };
-				c.graphics.TransformPoints(CoordinateSpace.Device, CoordinateSpace.Page, pts);
-				c.graphics.TransformPoints(CoordinateSpace.Device, CoordinateSpace.Page, pts2);
+				GraphicsHelper.TransformPoints(c.graphics, CoordinateSpace.Device, CoordinateSpace.Page, pts);
+				GraphicsHelper.TransformPoints(c.graphics, CoordinateSpace.Device, CoordinateSpace.Page, pts2);
 
 				GraphicsUnit oldGraphicsUnit = c.graphics.PageUnit;
 				c.graphics.PageUnit = GraphicsUnit.Pixel;
@@ -416,12 +416,12 @@ namespace Solrilor.Plots
 			{
 				_pointedButton = true;
 				// NOTE : pickbutton ska inte finnas med
-				yield return new PointTestResult(this, 0, PointTestMode.MouseOver);
+				yield return new PointTestResult(this, 0, 2);
 			}
 			else if (pickButtonBound.Contains(x, y))
 			{
 				_pointedPickButton = true;
-				yield return new PointTestResult(this, 0, PointTestMode.MouseOver);
+				yield return new PointTestResult(this, 0, 2);
 			}
 		}
 		public override Cursor GetCursor()

@@ -8,7 +8,6 @@ using Solrilor.Graph.Drawing;
 using Solrilor.HdfFiles;
 using Solrilor.Utils;
 using Solrilor.Utils.Command;
-using Solrilor.Utils.Drawing;
 using Solrilor.Utils.Extensions;
 using Solrilor.Utils.Language;
 using Font = System.Drawing.Font;
@@ -65,7 +64,7 @@ namespace Solrilor.Plots
             _cursor = cursor;
         }
 
-        private BorderType _borderType = BorderType.SimpleBorder;
+        private BorderType _borderType = BorderType.Simple;
         public BorderType BorderType
         {
             get { return _borderType; }
@@ -512,7 +511,7 @@ namespace Solrilor.Plots
             RectangleF bound = _boxBounds;
             if (bound.Contains(ctx.X, ctx.Y))
             {
-                yield return new PointTestResult(this, 0, PickTests.ExactPosition);
+                yield return new PointTestResult(this, 0, 2);
             }
         }
 
@@ -584,7 +583,7 @@ namespace Solrilor.Plots
                 {
                     RequestDoubleClick();
                 }
-                base.MouseUp(e, mousePosMm, true, MouseState.IsMouseDown);
+                base.MouseUp(e, mousePosMm, true, MouseState.Clicked);
             }
             SetMouseUp();
         }

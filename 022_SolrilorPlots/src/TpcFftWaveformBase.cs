@@ -12,7 +12,7 @@ using Solrilor.Utils;
 using System.IO;
 using Solrilor.FFT;
 using Solrilor.Utils.Collections;
-using Solrilor.Utils.Misc;
+using static Solrilor.Utils.Misc;
 using Solrilor.Graph.Scales;
 
 using Solrilor.DataSources;
@@ -20,10 +20,7 @@ using Solrilor.TransPC.ColorSystem;
 using Solrilor.TransPC.Devices;
 
 using Solrilor.MeasurementMetaData;
-using Solrilor.Utils.MathHelper;
-using UnitConversionTable = Solrilor.MeasurementMetaData.UnitConversionTable;
 using Solrilor.SignalProcessing;
-using Solrilor.Utils.KnownIssuesJournal;
 
 
 
@@ -65,7 +62,7 @@ namespace Solrilor.Plots
             // Prepare it for running later
             TpcAveragingDataSource avg =
                 (TpcAveragingDataSource)TpcDataSourceManager.Instance.CreateOrGetDataSource(
-                WaveformDataSourceType.Math, description.DeviceIndex, description.BoardAddr, description.Input, CalculationType.FFT,
+                WaveformDataSourceType.FFT, description.DeviceIndex, description.BoardAddr, description.Input, CalculationType.FFT,
                 ExternDisplayElements.MainGuiSyncCtx);
 
             TpcFFTDataSource fft = null;
@@ -105,11 +102,11 @@ namespace Solrilor.Plots
                 TpcFftWaveform wfm = null;
 
                 // Prepare it for running later
-                if (description.MathType == CalculationType.Average)
+                if (description.MathType == CalculationType.AveragingFFT)
                 {
                     TpcAveragingDataSource avg =
                         (TpcAveragingDataSource)TpcDataSourceManager.Instance.CreateDataSource(
-                        WaveformDataSourceType.Device, description.DeviceIndex, description.BoardAddr, description.Input, CalculationType.Average,
+                        WaveformDataSourceType.FFT, description.DeviceIndex, description.BoardAddr, description.Input, CalculationType.AveragingFFT,
                         ExternDisplayElements.MainGuiSyncCtx);
                     wfm = new TpcFftWaveform(avg);
                 }
@@ -137,7 +134,7 @@ namespace Solrilor.Plots
                 string ext = Path.GetExtension(description.FilePath).ToLower();
                 // .tdp files that hold FFT or averaged data, like .tps5 files, are treated as
                 // stored spectra; all other files are transformed from time data.
-                bool fftCalculationType = (ext == ".tdp") && ((description.MathType == CalculationType.Average) || (description.MathType == CalculationType.FFT) || (description.MathType == CalculationType.FFT_Phase));
+                bool fftCalculationType = (ext == ".tdp") && ((description.MathType == CalculationType.AveragingFFT) || (description.MathType == CalculationType.FFT) || (description.MathType == CalculationType.FFT_Phase));
 
                 if (ext == ".tps5" || fftCalculationType)
                 {
@@ -447,7 +444,7 @@ namespace Solrilor.Plots
             {
                 base.DataSource_OnDataChanged(sender, e);
             }
-            else if (DataSource.LastLinkedDataSource.MathType == CalculationType.Average)
+            else if (DataSource.LastLinkedDataSource.MathType == CalculationType.AveragingFFT)
             {
 
                 // Averaging always requests linear V scaling, whatever scale the axis shows.
@@ -718,7 +715,7 @@ namespace Solrilor.Plots
                 {
                     DataSource.LastLinkedDataSource.SetRequests(reqs);
                 }
-                else if (DataSource.LastLinkedDataSource.MathType == CalculationType.Average)
+                else if (DataSource.LastLinkedDataSource.MathType == CalculationType.AveragingFFT)
                 {
                     DataSource.LastLinkedDataSource.SetSourceRequest(reqs);
                 }
@@ -729,7 +726,7 @@ namespace Solrilor.Plots
             }
             catch (Solrilor.TransPC.Devices.Api2.TransPCException e)
             {
-                int err = e.ErrorCode;
+                int err = (int)e.ErrorCode;
             }
             catch (Exception ex)
             {
@@ -749,7 +746,7 @@ namespace Solrilor.Plots
             blockStart = -1;
             blockEnd = -1;
 
-            TimeAxisType timeAxisType = TimeAxisType.Relative;
+            TimeAxisType timeAxisType = TimeAxisType.None;
             // Without a master display, both indexes stay -1, and GetRequestList then requests
             // nothing.
             if(Plot.WfmDisplay.Master == null)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
 using System.Windows.Forms;
 using Solrilor.DataSources;
 using Solrilor.Controls.CrashReport;
@@ -107,7 +106,7 @@ namespace Solrilor.Plots
 		{
 			double x0 = xAxis.Domain.First;
 			double x1 = xAxis.Domain.Last;
-			DataSource.GetBlockIndexes(TimeAxisType.Normal, x0, x1, out blockStart, out blockEnd);
+			DataSource.GetBlockIndexes(TimeAxisType.None, x0, x1, out blockStart, out blockEnd);
 		}
 
 		public override double[] GetYFromX(double x)
@@ -164,7 +163,7 @@ namespace Solrilor.Plots
 			}
 
 			var src = DataSource as TpcPointDataSource;
-			src.GetXRange(ref min, ref max);
+			src.GetXRange(out min, out max);
 		}
 
 		public override void GetYRange(out double min, out double max)
@@ -176,7 +175,7 @@ namespace Solrilor.Plots
 				return;
 			}
 			var src = DataSource as TpcPointDataSource;
-			src.GetYRange(ref min, ref max);
+			src.GetYRange(out min, out max);
 		}
 
 		protected override List<AbstractTimeData> OnGetData()
@@ -317,7 +316,7 @@ namespace Solrilor.Plots
 						var lastDataSource = WaveformDataSource.GetLastDataSource(DataSource);
 						lastDataSource.SetSourceRequest(rl);
 					}
-					else if (DataSource.MathType == CalculationType.Normal || DataSource.MathType == CalculationType.Magnitude)
+					else if (DataSource.MathType == CalculationType.None || DataSource.MathType == CalculationType.Magnitude)
 					{
 						DataSource.SetRequests(rl);
 					}
@@ -444,7 +443,7 @@ namespace Solrilor.Plots
 		public override WaveformDescription GetDescription()
 		{
 			var desc = base.GetDescription();
-			desc.WaveformType = WaveformType.TpcPoint;
+			desc.WaveformType = WaveformType.XYPoint;
 			return desc;
 		}
 	}

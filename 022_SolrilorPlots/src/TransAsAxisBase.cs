@@ -12,8 +12,6 @@ using Solrilor.Graph.Misc;
 using Solrilor.Graph.Scales;
 using Solrilor.Utils;
 using Solrilor.Utils.Command;
-using Solrilor.Plots.Properties;
-using Solrilor.Utils.LogRecording;
 
 
 namespace Solrilor.Plots
@@ -217,9 +215,9 @@ namespace Solrilor.Plots
 			float end = (float)axisScaling.ScreenRange.Last;
 			if (IsVertical)
 			{
-				if (side == ScaleSide.Left2)
+				if (side == ScaleSide.Right)
 				{
-					// Left2 axes take their zoom strip from the left two thirds, leaving the right
+					// Right-side axes take their zoom strip from the left two thirds, leaving the right
 					// third for shifting; other vertical axes mirror this.
 					return new RectangleF(inner.Left + 5f, end, (2f * inner.Width / 3f) - 5f, start - end);
 				}
@@ -244,7 +242,7 @@ namespace Solrilor.Plots
 			// only the top shghtly in zoom regin is considered the shifting region
 			if (IsVertical)
 			{
-				if (side == ScaleSide.Left2)
+				if (side == ScaleSide.Right)
 				{
 					return new RectangleF(inner.Left + (2f * inner.Width / 3f), end, inner.Width / 3f, start - end);
 				}
@@ -272,7 +270,7 @@ namespace Solrilor.Plots
 			{
 				if (IsVertical)
 				{
-					SizeF size = c.graphics.MeasureString("0123", font);
+					SizeF size = c.graphics.MeasureText("0123", font);
 					// Vertical labels are stacked, so only their height decides spacing: two text
 					// heights between majors.
 					double gap = size.Height * 2; // Gap required between scale numbers which are longitudinal
@@ -285,10 +283,10 @@ namespace Solrilor.Plots
 					MarkPlacement placement = new MarkPlacement(axisScaling.Mapping, Start, End);
 					// calculate the width of a space (as 'm') and the maximum width of a number (as '1000')
 					// they are adjusted for current font size.
-					double space = c.graphics.MeasureString("m", font).Width;
+					double space = c.graphics.MeasureText("m", font).Width;
 					// Start from the width of a four-digit number plus one space, then grow the
 					// division until real texts do not crowd.
-					double number = c.graphics.MeasureString("1000", font).Width + space;
+					double number = c.graphics.MeasureText("1000", font).Width + space;
 					MajorDivision = numberInterpreter.GetMajorDivision(axisScaling.Mapping, number);
 
 					// there could be a chance that no major divisions are found in the display,
@@ -308,13 +306,13 @@ namespace Solrilor.Plots
 						RevisitGraduationTexts(grad);
 
 						// calculate the smallest gap between neighbouring major texts
-						float startwidth = c.graphics.MeasureString(grad[0].Text, font).Width;
+						float startwidth = c.graphics.MeasureText(grad[0].Text, font).Width;
 						PointF start = placement.GetMarkPosition(grad[0].Value);
 						float gap = Single.PositiveInfinity;
 
 						for (int i = 1; i < grad.Count; i++)
 						{
-							float endwidth = c.graphics.MeasureString(grad[i].Text, font).Width;
+							float endwidth = c.graphics.MeasureText(grad[i].Text, font).Width;
 							PointF end = placement.GetMarkPosition(grad[i].Value);
 							float distance = end.X - (start.X + startwidth);
 							if (distance < gap)
@@ -465,7 +463,7 @@ namespace Solrilor.Plots
 		{
 			if (!this.IsInvisible())
 			{
-				if (CurrentMouseState == MouseState.Up && !mouseInside)
+				if (CurrentMouseState == MouseState.Inactive && !mouseInside)
 				{
 					mouseInside = true;
 					NeedsRedraw();
@@ -510,7 +508,7 @@ namespace Solrilor.Plots
 			{
 				bool result;
 				// The base call always runs as sender in the Down state, whatever was passed in.
-				result = base.MouseDown(e, point, true, MouseState.Down);
+				result = base.MouseDown(e, point, true, MouseState.Clicked);
 				if (result)
 				{
 					// A new drag must not merge into the previous undo entry.
@@ -533,7 +531,7 @@ namespace Solrilor.Plots
 		{
 			if (!IsInvisible())
 			{
-				base.MouseUp(e, mousePosMm, isSender, MouseState.Up);
+				base.MouseUp(e, mousePosMm, isSender, MouseState.Inactive);
 				_CommandStack.BreakMerging();
 				if (IsAxisLocked & isSender && OnMouseUp != null)
 				{
@@ -548,15 +546,15 @@ namespace Solrilor.Plots
 				InvertedZoom = Plot.WfmDisplay.ExternDisplayElements.InvertedZoom;
 				InvertedScroll = Plot.WfmDisplay.ExternDisplayElements.InvertedScroll;
 				// Work around: derive the mouse state from the pointer position when no state is set yet.
-				if (mouseState == MouseState.Up)
+				if (mouseState == MouseState.Inactive)
 				{
 					if (PointInShiftRegion(point.X, point.Y))
 					{
-						mouseState = MouseState.Scrolling;
+						mouseState = MouseState.ShiftingWheel;
 					}
 					else if (PointInZoomRegion(point.X, point.Y))
 					{
-						mouseState = MouseState.ZoomingIn;
+						mouseState = MouseState.ZoomingWheel;
 					}
 				}
 				if (IsAxisLocked & IsSender && OnZooming != null)

@@ -76,5 +76,6 @@ namespace Solrilor.DataSources
     {
         Real,
         Phase,
+        FFTmVLin
     }
 }

@@ -55,6 +55,7 @@ namespace Solrilor.DataSources
 		TimeCorrelation,
 		Xcorr,
 		Ratio,
+		TpcDigitalWaveform
 	}
 
 
@@ -96,6 +97,11 @@ namespace Solrilor.DataSources
         Velocity = AveragingYT,
         Envelope = AveragingYT,
         Average = AveragingFFT,
+        Envelope,
+        FFT_Phase,
+        RawDataSource,
+        Self,
+        Trigger
 	}
 
 	/// <summary>
