@@ -30,6 +30,12 @@ namespace Solrilor.TextEditor
         private bool _moveUpOrDown;
         private TextArea _textArea;
         private TextViewPosition _position;
+        /// <summary>
+        /// User32 with its system caret exists on Windows only; elsewhere _drawnCaret, a panel of
+        /// the caret's size, stands in for it.
+        /// </summary>
+        private static readonly bool SystemCaret = Environment.OSVersion.Platform == PlatformID.Win32NT;
+        private Panel _drawnCaret;
 
         [DllImport("User32.dll")]
         private static extern bool CreateCaret(
@@ -205,13 +211,24 @@ namespace Solrilor.TextEditor
             _textArea.KeyDown -= new EventHandler<KeyEventArgs>(_textArea_KeyDown);
             _textArea.KeyUp -= new EventHandler<KeyEventArgs>(_textArea_KeyUp);
 
-            HideCaret(_textArea.Handle);
-            DestroyCaret();
+            if (SystemCaret)
+            {
+                HideCaret(_textArea.Handle);
+                DestroyCaret();
+            }
+            else if (_drawnCaret != null)
+            {
+                _drawnCaret.Dispose();
+                _drawnCaret = null;
+            }
         }
 
         public void Hide()
         {
-            HideCaret(_textArea.Handle);
+            if (SystemCaret)
+                HideCaret(_textArea.Handle);
+            else if (_drawnCaret != null)
+                _drawnCaret.Visible = false;
         }
 
         public void Show()
@@ -230,14 +247,26 @@ namespace Solrilor.TextEditor
             height *= zoom;
             coords = new PointF(coords.X * zoom, coords.Y * zoom);
 
-            CreateCaret(_textArea.Handle, 0, Width, (int)height);
-            // AutoScrollPosition is zero or negative, so adding it moves the caret into client
-            // coordinates.
-            SetCaretPos(
-                (int)coords.X + _textArea.AutoScrollPosition.X,
-                (int)coords.Y + _textArea.AutoScrollPosition.Y);
+            if (SystemCaret)
+            {
+                CreateCaret(_textArea.Handle, 0, Width, (int)height);
+                // AutoScrollPosition is zero or negative, so adding it moves the caret into client
+                // coordinates.
+                SetCaretPos(
+                    (int)coords.X + _textArea.AutoScrollPosition.X,
+                    (int)coords.Y + _textArea.AutoScrollPosition.Y);
 
-            ShowCaret(_textArea.Handle);
+                ShowCaret(_textArea.Handle);
+                return;
+            }
+            if (_drawnCaret == null)
+            {
+                _drawnCaret = new Panel { BackColor = Color.Black, Enabled = false };
+                _textArea.Controls.Add(_drawnCaret);
+            }
+            _drawnCaret.Bounds = new Rectangle((int)coords.X + _textArea.AutoScrollPosition.X,
+                (int)coords.Y + _textArea.AutoScrollPosition.Y, Width, (int)height);
+            _drawnCaret.Visible = true;
         }
 
         public void Left()
