@@ -29,6 +29,11 @@ namespace Solrilor.Utils
         /// </summary>
         private static IColorPalette _palette;
 
+        /// <summary>
+        /// The DPI that pixel sizes of images and icons are given in (96, 100 % scaling).
+        /// </summary>
+        public const float DefaultDPI = 96f;
+
         public enum TriangleDirection
         {
             Up = 0,
