@@ -60,7 +60,7 @@ namespace Solrilor.TransPC.ControlPanel
     /// <example>
     /// Calling <c>RoundGeometric(321, 1, 2, 5)</c> yields 250.
     /// </example>
-    public static double RoundGeometric(double x, double[] factors) {
+    public static double RoundGeometric(double x, params double[] factors) {
       // Rounding needs a ratio between the last and first factors, so one factor is rejected
       // before any work.
       if (factors.Length < 2) {

@@ -27,6 +27,7 @@ using Solrilor.Utils.GDI;
 using Solrilor.Utils.Win32.Dialog;
 using Solrilor.VirtualSystem.Interfaces;
 using SettingFiles = Solrilor.TransPC.Devices.Api2.Internal.SettingFiles;
+using Device = Solrilor.TransPC.Devices.Api2.Device;
 
 namespace Solrilor.TransPC.ControlPanel
 {
@@ -1243,12 +1244,12 @@ namespace Solrilor.TransPC.ControlPanel
 
         private void SaveConfigSettings()
         {
-            DirectoryInfo info = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Solrilor");
+            DirectoryInfo info = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Solrilor"));
             if (!info.Exists)
             {
                 Directory.CreateDirectory(info.ToString());
             }
-            System.String configFpathAndName = info.ToString() + "//cpconfig.xml";
+            System.String configFpathAndName = Path.Combine(info.ToString(), "cpconfig.xml");
             CPConfig configToSerialize = new CPConfig();
             foreach (object item in physUnitControl1.comboBoxUnit.Items)
             {
@@ -1259,8 +1260,8 @@ namespace Solrilor.TransPC.ControlPanel
 
         private void LoadConfigSettings()
         {
-            DirectoryInfo info = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Solrilor");
-            System.String configFpathAndName = info.ToString() + "//cpconfig.xml";
+            DirectoryInfo info = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Solrilor"));
+            System.String configFpathAndName = Path.Combine(info.ToString(), "cpconfig.xml");
             if (File.Exists(configFpathAndName))
             {
                 try

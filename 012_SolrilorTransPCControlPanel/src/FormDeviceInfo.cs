@@ -10,6 +10,7 @@ using Solrilor.Utils;
 using Solrilor.Utils.Collections;
 using Solrilor.Utils.GDI;
 using Solrilor.Utils.Win32.Dialog;
+using Device = Solrilor.TransPC.Devices.Api2.Device;
 
 namespace Solrilor.TransPC.ControlPanel
 {

@@ -2,7 +2,6 @@ using Solrilor.Controls;
 using Solrilor.TpcAccess.Enumerations;
 using Solrilor.TransPC.Devices;
 using Solrilor.TransPC.Devices.Api2;
-using Solrilor.Utils.ComponentModel;
 using System.Windows.Forms;
 
 namespace Solrilor.TransPC.ControlPanel

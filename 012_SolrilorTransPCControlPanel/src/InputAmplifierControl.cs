@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Solrilor.Controls;
 using Solrilor.TpcAccess.Enumerations;
 using Solrilor.TransPC.Devices.Api2.Internal.SettingFiles;
+using Parameter = Solrilor.TransPC.Devices.Api2.Internal.SettingFiles.Parameter;
 using Solrilor.Utils;
 using Solrilor.VirtualSystem.Interfaces;
 using Api2 = Solrilor.TransPC.Devices.Api2;

@@ -94,9 +94,9 @@ namespace Solrilor.TransPC.ControlPanel
             // dcPulseWidth
             // 
             resources.ApplyResources(dcPulseWidth, "dcPulseWidth");
-            dcPulseWidth.AlternateUnit = Solrilor.Controls.DurationEditUnit.Time;
+            dcPulseWidth.AlternateUnit = DurationEditUnit.Time;
             dcPulseWidth.ButtonSwapEnabled = true;
-            dcPulseWidth.EditUnit = Solrilor.Controls.DurationEditUnit.Samples;
+            dcPulseWidth.EditUnit = DurationEditUnit.Samples;
             dcPulseWidth.MaxSamples = double.PositiveInfinity;
             dcPulseWidth.MaxSamplesChoose = null;
             dcPulseWidth.MaxTime = double.PositiveInfinity;
@@ -105,7 +105,7 @@ namespace Solrilor.TransPC.ControlPanel
             dcPulseWidth.MinText = null;
             dcPulseWidth.MinTime = 0;
             dcPulseWidth.Name = "dcPulseWidth";
-            dcPulseWidth.PrioritySwapping = Solrilor.Controls.PrioritySwappingUnit.None;
+            dcPulseWidth.PrioritySwapping = PrioritySwappingUnit.None;
             dcPulseWidth.EditValueChanged += new EventHandler(dcPulseWidth_EditValueChanged);
             // 
             // label2

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.TransPC.Devices.Api2.Internal.SettingFiles;
+using Input = Solrilor.TransPC.Devices.Api2.Input;
 
 namespace Solrilor.TransPC.ControlPanel
 {

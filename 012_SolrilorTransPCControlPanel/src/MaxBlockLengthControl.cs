@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Solrilor.TpcAccess.Enumerations;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.TransPC.Devices.Api2.Internal.SettingFiles;
+using Parameter = Solrilor.TransPC.Devices.Api2.Internal.SettingFiles.Parameter;
 
 namespace Solrilor.TransPC.ControlPanel
 {

@@ -93,7 +93,7 @@ namespace Solrilor.TransPC.ControlPanel
                     foreach (Input i in inputs)
                     {
                         //Not ready
-                        if (i.Device.Status.DeviceCurrentState != DeviceCurrentState.Ready)
+                        if (i.Device.Status.DeviceCurrentState != DeviceCurrentState.Ok)
                             return false;
                     }
                 }
@@ -103,7 +103,7 @@ namespace Solrilor.TransPC.ControlPanel
                     foreach (MarkerInput mi in markerInputs)
                     {
                         //Not ready
-                        if (mi.Input.Device.Status.DeviceCurrentState != DeviceCurrentState.Ready)
+                        if (mi.Input.Device.Status.DeviceCurrentState != DeviceCurrentState.Ok)
                             return false;
                     }
                 }
@@ -129,7 +129,7 @@ namespace Solrilor.TransPC.ControlPanel
                     foreach (Input i in inputs)
                     {
                         //Not ready
-                        if (i.Device.Status.DeviceCurrentState != DeviceCurrentState.Ready)
+                        if (i.Device.Status.DeviceCurrentState != DeviceCurrentState.Ok)
                             return false;
                     }
                 }
@@ -139,7 +139,7 @@ namespace Solrilor.TransPC.ControlPanel
                     foreach (MarkerInput mi in markerInputs)
                     {
                         //Not ready
-                        if (mi.Input.Device.Status.DeviceCurrentState != DeviceCurrentState.Ready)
+                        if (mi.Input.Device.Status.DeviceCurrentState != DeviceCurrentState.Ok)
                             return false;
                     }
                 }

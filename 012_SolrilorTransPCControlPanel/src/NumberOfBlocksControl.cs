@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.TransPC.Devices.Api2.Internal.SettingFiles;
+using Parameter = Solrilor.TransPC.Devices.Api2.Internal.SettingFiles.Parameter;
 using Solrilor.TpcAccess;
 using Solrilor.Utils;
 using Solrilor.TpcAccess.Enumerations;

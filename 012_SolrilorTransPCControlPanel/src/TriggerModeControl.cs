@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Solrilor.TransPC.Devices.Api2;
-using Solrilor.TransPC.Devices.Api2.Exceptions;
 using Solrilor.TpcAccess.Enumerations;
 using Solrilor.Controls;
 using System.Linq;
-using Tracing;
 
 using InternalSettingFiles = Solrilor.TransPC.Devices.Api2.Internal.SettingFiles;
 
@@ -198,7 +196,7 @@ namespace Solrilor.TransPC.ControlPanel
             // With the internal clock, the stored sampling frequency is used directly. With an
             // external clock, the external frequency is divided by the divisor; for example 10 MHz
             // with divisor 4 gives 2.5 MHz.
-            if ((SampleClockModes)ControlPanel.GetParameterValue(timebaseParameters, "TimebaseSource") == SampleClockModes.Internal)
+            if ((TimeBaseSource)ControlPanel.GetParameterValue(timebaseParameters, "TimebaseSource") == TimeBaseSource.Internal)
                 tmpSamplingFrequency = ControlPanel.GetParameterValue(timebaseParameters, "SamplingFrequency");
             else
                 tmpSamplingFrequency = ControlPanel.GetParameterValue(timebaseParameters, "ExternalClockSamplingFrequency")
@@ -616,6 +614,15 @@ namespace Solrilor.TransPC.ControlPanel
             this.upDownEditTime.Enabled = IsEnabled;
             this.upDownEditT1.Enabled = IsEnabled;
             this.comperatorControlStart.Enabled = IsEnabled;
+        }
+
+        /// <summary>
+        /// Advanced trigger (the second duration field T1 of the equal/not-equal modes) is there
+        /// when all selected boards support the advanced (slew rate) trigger.
+        /// </summary>
+        private void AdvancedTriggerOptions()
+        {
+            this._HasAdvTrigger = this.supportsSlewRateTrigger == true;
         }
 
         /// <summary>

@@ -123,12 +123,11 @@ namespace Solrilor.TransPC.ControlPanel.Nodes
             Graphics g = ctx.Graphics;
             try
             {
-                // Cells are drawn only while the cluster algorithm has started; on failure or
-                // error only the error text shows, and other states leave the cells as base drew
-                // them.
+                // Cells are drawn while the device is ok; on error only the error text shows, and
+                // other states leave the cells as base drew them.
                 switch (Device.Status.DeviceCurrentState)
                 {
-                    case DeviceCurrentState.ClusterAlgorithmStarted:
+                    case DeviceCurrentState.Ok:
                         if (index == 0)
                         {
                             using (Icon icon = ResTpcControls.Board_22x16)
@@ -165,7 +164,7 @@ namespace Solrilor.TransPC.ControlPanel.Nodes
                         }
                         else if (index == StatusSymbols && Device.Boards.Count > 0)
                         {
-                            bool isSynclink = Device.Info.SyncLinkMode == SyncLinkMode.Master;
+                            bool isSynclink = Device.Info.SyncLinkMode == SyncLinkMode.Detected;
                             bool isPPS = Device.Boards[0].Inputs[0].GetParameter(TpcAccess.Enumerations.Parameter.xPPS) == 1;
                             double lxiSyncMode =
                             Device.Boards[0].Inputs[0].GetParameter(TpcAccess.Enumerations.Parameter.xLxiSyncMode_RW);
@@ -281,7 +280,6 @@ namespace Solrilor.TransPC.ControlPanel.Nodes
                             }
                         }
                         break;
-                    case DeviceCurrentState.ClusterAlgorithmFailed:
                     case DeviceCurrentState.Error:
                         RenderError(g, cellBounds, index);
                         break;

@@ -10,6 +10,7 @@ namespace Solrilor.TransPC.ControlPanel.Nodes
     using Solrilor.TpcAccess.Enumerations;
     using Solrilor.TransPC.Devices.Api2;
     using Solrilor.Utils;
+    using GDI = Solrilor.Utils.GDI;
 
     /// <summary>
     /// Table row for one Device; cell indexes follow the order the four columns are added in the
@@ -249,7 +250,7 @@ namespace Solrilor.TransPC.ControlPanel.Nodes
                             // temperatures included.
                             if (Device.Boards.Count > 0)
                             {
-                                var isSyncLinkOn = Device.Info.SyncLinkMode == SyncLinkMode.Tdc;
+                                var isSyncLinkOn = Device.Info.SyncLinkMode == SyncLinkMode.Detected;
                                 var isPPSOn = Device.Boards[0].Inputs[0].GetParameter(Parameter.HwUseEdgeInPps) == 1;
                                 // LXI mode values: 1 shows the sending symbol, 2 the receiving
                                 // symbol, 3 the combined symbol; any other value shows none.
@@ -372,7 +373,7 @@ namespace Solrilor.TransPC.ControlPanel.Nodes
                     case DeviceCurrentState.Error:
                     // Unreachable devices still show their icon; every other cell goes through
                     // RenderError, which draws text only in the name cell.
-                    case DeviceCurrentState.NotDetected:
+                    case DeviceCurrentState.Offline:
                         if (index == IconId)
                         {
                             var icon = ResTpcControls.Computer_16x16;

@@ -13,7 +13,6 @@ using Solrilor.TransPC.Devices.Api2;
 using Solrilor.TransPC.ColorSystem;
 using Solrilor.Utils;
 using Solrilor.Utils.GDI;
-using Solrilor.Utils.ReflectionObjectModel;
 
 namespace Solrilor.TransPC.ControlPanel.Nodes
 {
