@@ -191,10 +191,10 @@ namespace Solrilor.Controls
         {
             foreach (Control control in tabPage.Controls)
             {
-                // The corner is converted through screen coordinates into the page's client
-                // coordinates, so controls nested in the page are measured relative to the page.
-                Point p = control.Parent.PointToScreen(new Point(control.Bounds.Right, control.Bounds.Bottom));
-                p = tabPage.PointToClient(p);
+                // The controls are the page's own, so their bounds are already in the page's client
+                // coordinates (converting through the screen created the page's window during
+                // layout, and Mono then showed the page empty).
+                Point p = new Point(control.Bounds.Right, control.Bounds.Bottom);
                 if (right < p.X) right = p.X;
                 if (bottom < p.Y) bottom = p.Y;
             }

@@ -27,7 +27,8 @@ namespace Solrilor.Controls.Containers
 		private int _cachedHeight;
 		private ContentPanel _content;
 		
-		private string _headerText;
+		// Empty, not null, as Control.Text never is: Mono creates the header window with this text.
+		private string _headerText = string.Empty;
 		private OrientedTextLabel _header;
 		
 		private ExpanderDirection _direction;
