@@ -162,7 +162,8 @@ namespace Solrilor.TransPC.ControlPanel
       // 
       // propertyGrid1
       // 
-      this.propertyGrid1.DisabledItemForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(127)))), ((int)(((byte)(1)))), ((int)(((byte)(0)))), ((int)(((byte)(0)))));
+      // Set through reflection: Mono's PropertyGrid has no DisabledItemForeColor.
+      typeof(System.Windows.Forms.PropertyGrid).GetProperty("DisabledItemForeColor")?.SetValue(this.propertyGrid1, System.Drawing.Color.FromArgb(((int)(((byte)(127)))), ((int)(((byte)(1)))), ((int)(((byte)(0)))), ((int)(((byte)(0))))));
       resources.ApplyResources(this.propertyGrid1, "propertyGrid1");
       this.propertyGrid1.Name = "propertyGrid1";
       this.propertyGrid1.PropertySort = System.Windows.Forms.PropertySort.Categorized;

@@ -437,9 +437,9 @@ namespace Solrilor.TransPC.ControlPanel.Nodes
                 if (trig.MasterDisable || trig.ComparatorMode == ComparatorMode.COMPARATOR_MODE_DISABLED)
                 {
                     values[i++] = "Off";
-                    // These four cells are the description, link, level and hysteresis columns.
-                    // Skipping them keeps IDelay and OffsetCorr in their fixed columns.
-                    i += 4; //skip windowing and pulse measuring;
+                    // "Off" stands in the description column; the link, level and hysteresis
+                    // columns are skipped, which keeps IDelay and OffsetCorr in their fixed columns.
+                    i += 3; //skip windowing and pulse measuring;
                 }
                 else
                 {
