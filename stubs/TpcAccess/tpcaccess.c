@@ -1170,6 +1170,11 @@ int TPC_SetParameter(int deviceIndex, int boardAddress, int inputNumber, int par
             in->overloadMeas = 0;
     } else if (!err) {
         *param_slot(b, in, index, 0) = accepted;
+        /* The boards of one cluster share their time base: a board parameter goes to all of them. */
+        if (params[index].level == L_BOARD && r->clusters[b - r->b] > 0)
+            for (int i = 0; i < SIM_BOARDS; i++)
+                if (r->clusters[i] == r->clusters[b - r->b])
+                    r->b[i].prm[index] = accepted;
         r->settingsCounter++;
     }
     pthread_mutex_unlock(&lock);
