@@ -8,6 +8,9 @@ namespace Solrilor.TransPC.ControlPanel
         public ArmedSyncOutDialog()
         {
             InitializeComponent();
+            // The dialog only grows from its designed size (Mono shrank it over its anchored
+            // group box).
+            AutoSizeMode = AutoSizeMode.GrowOnly;
             frequencyControlSyncOut1.EditUnit = FrequencyEditUnit.Frequency;
             // Runs after InitializeComponent, which sets ClockFrequency to infinity and Frequency
             // to NaN; the last entry of SampleRates replaces that clock value, and 1000 becomes

@@ -149,9 +149,11 @@ namespace Solrilor.TransPC.ControlPanel
             textRect.Width += dataGridView1.HorizontalScrollingOffset;
             textRect.X += 2;
             textRect.Width -= 2;
-            // Vertically center one line of text in the row.
-            textRect.Y += (rect.Height - e.InheritedRowStyle.Font.Height) / 2;
-            textRect.Height = e.InheritedRowStyle.Font.Height;
+            // Vertically center one line of text in the row (Mono's row style has no font; the
+            // grid's is the one inherited).
+            Font font = e.InheritedRowStyle.Font ?? dataGridView1.Font;
+            textRect.Y += (rect.Height - font.Height) / 2;
+            textRect.Height = font.Height;
             RectangleF clip = textRect;
             // Clip starts at x = 1 so text scrolled left of the grid is cut off rather than drawn
             // over the left border.
@@ -160,7 +162,7 @@ namespace Solrilor.TransPC.ControlPanel
             // Clip the device id with the cell width
             RectangleF oldRect = e.Graphics.ClipBounds;
             e.Graphics.SetClip(clip);
-            e.Graphics.DrawString(text, e.InheritedRowStyle.Font, fontBrush, textRect);
+            e.Graphics.DrawString(text, font, fontBrush, textRect);
             // Restore the clip so later painting of other rows is not limited to this text band.
             e.Graphics.SetClip(oldRect);
           }

@@ -504,5 +504,14 @@ namespace Solrilor.TransPC.ControlPanel
 		{
 			get { return upDownEdit; }
 		}
+
+		/// <summary>Mono sizes the table's auto-size columns without the up-down field that spans
+		/// both, so the field's own width is taken in as well.</summary>
+		public override Size GetPreferredSize(Size proposedSize)
+		{
+			Size size = base.GetPreferredSize(proposedSize);
+			int width = upDownEdit.GetPreferredSize(proposedSize).Width + upDownEdit.Margin.Horizontal;
+			return new Size(Math.Max(size.Width, width), size.Height);
+		}
 	}
 }
