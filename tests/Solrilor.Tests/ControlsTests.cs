@@ -76,7 +76,10 @@ namespace Solrilor.Tests
                     {
                         _uiControl = new Control();
                         _uiControl.CreateControl();
-                        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                        // Posts go to this thread's control: Mono's WindowsFormsSynchronizationContext
+                        // posts to the first thread of the run that made any control, which need not be this one.
+                        WindowsFormsSynchronizationContext.AutoInstall = false;
+                        SynchronizationContext.SetSynchronizationContext(new UiContext());
                         ready.Set();
                         Application.Run();
                     });
@@ -98,6 +101,15 @@ namespace Solrilor.Tests
                 throw new TimeoutException("The UI did not finish (a dialog left open?)");
             if (error != null)
                 throw new Exception(error.Message, error);
+        }
+
+        private class UiContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) { _uiControl.BeginInvoke(d, state); }
+
+            public override void Send(SendOrPostCallback d, object state) { _uiControl.Invoke(d, state); }
+
+            public override SynchronizationContext CreateCopy() { return this; }
         }
 
         private static object Call(object target, string method, params object[] args)
