@@ -31,21 +31,10 @@ namespace Solrilor.Tests
             public bool ShowTemperatureDialog { get; set; }
         }
 
-        /// <summary>
-        /// Runs the test on the one UI thread of the test run, the one ControlsTests starts: Mono
-        /// hands WinForms callbacks through the synchronization context to the first thread that
-        /// made a control, so a second UI thread would take the other tests' callbacks.
-        /// </summary>
+        /// <summary>Runs the test on the one UI thread of the test run (see ControlsTests.Ui).</summary>
         private static void Ui(Action action)
         {
-            try
-            {
-                typeof(ControlsTests).GetMethod("Ui", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { action });
-            }
-            catch (TargetInvocationException e)
-            {
-                throw e.InnerException;
-            }
+            ControlsTests.Ui(action);
         }
 
         private static void Pump(Func<bool> until, string what)
