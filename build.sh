@@ -23,6 +23,7 @@ build() {
     mkdir -p bin
     gcc -shared -fPIC -O2 -o bin/libTpcAccess.so stubs/TpcAccess/tpcaccess.c -lm -lpthread
     gcc -O2 -o bin/tpcaccess-responder stubs/TpcAccess/responder.c
+    gcc -shared -fPIC -O2 -o bin/libnilibddc.so stubs/nilibddc/nilibddc.c
     dotnet build Solrilor.sln -nologo -v q -clp:ErrorsOnly
 }
 

@@ -169,7 +169,7 @@ namespace Solrilor.FileExport.TDM {
       get {
         if (directory != null && Info.Key != null) {
           // Example: directory "C:\data" and prefix "run" give "C:\data\run.tdm".
-          return directory + "\\" + filenamePrefix + "." + Info.Key;
+          return System.IO.Path.Combine(directory, filenamePrefix + "." + Info.Key);
         } else {
           return "";
         }

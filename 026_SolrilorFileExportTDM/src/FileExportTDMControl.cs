@@ -81,8 +81,8 @@ namespace Solrilor.FileExport.TDM {
     }
     private void buttonChangeDirectory_Click(object sender, EventArgs e) {
       using (VistaFolderBrowserDialog dialog = new VistaFolderBrowserDialog()) {
-        // The base folder is the "DataPath" environment variable with a trailing backslash.
-        var baseDir = EnvironmentPathManager.Instance.GetEnvironmentVariable("DataPath") + "\\";
+        // The base folder is the "DataPath" environment variable with a trailing separator.
+        var baseDir = EnvironmentPathManager.Instance.GetEnvironmentVariable("DataPath") + Path.DirectorySeparatorChar;
         var result = FileHelper.ShowDialog(dialog, this, "ExportDialog", baseDir);
         if (result == DialogResult.OK) {
           textBoxDirectory.Text = dialog.SelectedPath;

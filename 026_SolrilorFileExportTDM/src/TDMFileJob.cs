@@ -63,7 +63,7 @@ namespace Solrilor.FileExport.TDM
 					// channel. Example: 4 channels give 125,000,000 samples per part.
 					long maxPartLength = 1000000000L / (long)(count * 2);
 					int partNumber = 1;
-					long remaining = block.BlockLength;
+					long remaining = block.ReducedBlockLength;
 					long offset = 0L;
 					while (remaining > 0L)
 					{
@@ -86,7 +86,7 @@ namespace Solrilor.FileExport.TDM
 				else
 				{
 					string blockFilename = Path.Combine(fileExport.Directory, path + ".tdm");
-					this.WriteTDMFilePart(blockFilename, fileExport.FilenamePrefix, this.Channels, i, 0L, block.BlockLength);
+					this.WriteTDMFilePart(blockFilename, fileExport.FilenamePrefix, this.Channels, i, 0L, block.ReducedBlockLength);
 				}
 			}
 		}

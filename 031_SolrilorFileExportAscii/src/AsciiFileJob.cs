@@ -295,10 +295,10 @@ namespace Solrilor.FileExport.Ascii
 
             try
             {
-                // The first channel's block length sets how many samples are read from every
-                // channel.
+                // The first channel's (reduced) block length sets how many samples are read from
+                // every channel.
                 Solrilor.FileExport.Ifc.IBlock block1 = channels[0].Blocks[blkIndex];
-                long nrOfSamples = block1.BlockLength;
+                long nrOfSamples = block1.ReducedBlockLength;
                 if (separator == "<Tab>")
                 {
                     separator = "\t";

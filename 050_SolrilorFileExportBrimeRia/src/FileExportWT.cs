@@ -76,7 +76,7 @@ namespace Solrilor.FileExport.BrimeRia
                         if (channel.Blocks.Count > 0)
                         {
                             IBlock block = channel.Blocks[0];
-                            long blockLength = block.BlockLength;
+                            long blockLength = block.ReducedBlockLength;
                             double factor;
                             double constant;
                             // With no raw data, the bin-to-volt scaling is derived from the first
@@ -257,7 +257,7 @@ namespace Solrilor.FileExport.BrimeRia
                 // Info.Key is always "awt", so only a null directory yields an empty path. For
                 // example, a directory of C:\data and a prefix of run1 give C:\data\run1.awt.
                 if (_directory != null && Info.Key != null)
-                    return _directory + @"\" + _filenamePrefix + "." + Info.Key;
+                    return System.IO.Path.Combine(_directory, _filenamePrefix + "." + Info.Key);
                 return "";
             }
         }
