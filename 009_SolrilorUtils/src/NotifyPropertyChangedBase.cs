@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using System.Xml.Serialization;
 
 namespace Solrilor.Utils
 {
@@ -14,6 +16,36 @@ namespace Solrilor.Utils
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
+        /// The value each property had before its last change through SetProperty, by property
+        /// name; handlers of PropertyChanged read the old value here.
+        /// </summary>
+        [XmlIgnore]
+        public Dictionary<string, object> ValuesBefore { get; } = new Dictionary<string, object>();
+
+        [NonSerialized]
+        private int _suspendCount;
+
+        /// <summary>
+        /// Name of the property changed last through SetProperty.
+        /// </summary>
+        [XmlIgnore]
+        public string PropertyName { get; private set; }
+
+        /// <summary>
+        /// Until the matching ResumeEvents, changes are stored but PropertyChanged is not raised.
+        /// </summary>
+        public void SuspendEvents()
+        {
+            _suspendCount++;
+        }
+
+        public void ResumeEvents()
+        {
+            if (_suspendCount > 0)
+                _suspendCount--;
+        }
+
+        /// <summary>
         /// Raises PropertyChanged; overrides may replace the event data.
         /// </summary>
         protected virtual void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -23,6 +55,8 @@ namespace Solrilor.Utils
 
         protected void RaisePropertyChangedEvent(string propertyName)
         {
+            if (_suspendCount > 0)
+                return;
             OnPropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
 
@@ -34,6 +68,8 @@ namespace Solrilor.Utils
         {
             if (Equals(field, value))
                 return false;
+            ValuesBefore[propertyName] = field;
+            PropertyName = propertyName;
             field = value;
             onChanged?.Invoke();
             RaisePropertyChangedEvent(propertyName);
