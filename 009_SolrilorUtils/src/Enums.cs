@@ -23,6 +23,22 @@ namespace Solrilor.Utils
     }
 
     /// <summary>
+    /// Which part of the displayed data a save or export takes: everything, the range between
+    /// the cursors, or the visible (zoomed) x range. The names after the first three are the
+    /// dialog's names of the same choices.
+    /// </summary>
+    public enum FileSaveType
+    {
+        All = 0,
+        DisplayedArea = 1,
+        ZoomedOut = 2,
+
+        Everything = All,
+        BetweenCursors = DisplayedArea,
+        VisibleSection = ZoomedOut,
+    }
+
+    /// <summary>
     /// Byte order of binary data. Little and Big are other names of LittleEndian and BigEndian.
     /// </summary>
     public enum Endianness
