@@ -77,9 +77,9 @@ namespace Solrilor.FileExport.UserInterface
             var mainChannels = new Group();
             foreach (var ix in jobs.Inputs)
             {
-                // Only inputs with CalculationType.All are read from devices. Other calculation
+                // Only plain inputs (CalculationType.None) are read from devices. Other calculation
                 // types are skipped here.
-                if (ix.MathType == CalculationType.All)
+                if (ix.MathType == CalculationType.None)
                 {
                     // The board count is compared against Board - 65 while Boards is then indexed
                     // with Board itself, so the board is indexed by its address value.
@@ -99,13 +99,13 @@ namespace Solrilor.FileExport.UserInterface
                                 var ch = new Channel(input);
                                 List<BlockDescriptionJob> blocks = new List<BlockDescriptionJob>();
                                 var id = new InputDesignation(input.Device.DeviceIndex, input.Board.BoardAddress,
-                                    input.InputIndex, CalculationType.All);
+                                    input.InputIndex, CalculationType.None);
                                 // The lookup key is rebuilt from the resolved input with
-                                // CalculationType.All, so block ranges only attach when they were
+                                // CalculationType.None, so block ranges only attach when they were
                                 // given for that exact input.
                                 if (jobs.Blocks.ContainsKey(id))
                                 {
-                                    var bloks = jobs.Blocks[ix];
+                                    var bloks = jobs.Blocks[id];
                                     foreach (var b in bloks)
                                     {
                                         // The block range is inclusive; BlkFrom 2 and BlkTo 4 give

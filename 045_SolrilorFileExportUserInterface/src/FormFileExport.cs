@@ -10,7 +10,6 @@ namespace Solrilor.FileExport.UserInterface
     using System.Linq;
     using System.Windows.Forms;
     using Solrilor.FileExport.Ifc;
-    using Solrilor.TransPC.Devices.Implementation;
     using Solrilor.Utils;
     using Solrilor.MeasurementMetaData;
     using Solrilor.Plots;

@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+using Solrilor.DataSources;
+using IFileExport = Solrilor.FileExport.Ifc.IFileExport;
+using Solrilor.FileExport.UserInterface;
+using Solrilor.FileImport.Ifc;
+using Solrilor.FileImport.UserInterface;
+using Solrilor.HdfFiles;
+using Solrilor.HdfFiles.FileStructure;
+using Solrilor.Utils;
+using Xunit;
+
+namespace Solrilor.Tests
+{
+    public class ExportTests : IDisposable
+    {
+        readonly CultureInfo _culture = Thread.CurrentThread.CurrentCulture;
+
+        // The ASCII header holds the start time as the user's culture writes it; the importer
+        // reads the US and German forms.
+        public ExportTests() => Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+
+        public void Dispose() => Thread.CurrentThread.CurrentCulture = _culture;
+
+        /// <summary>Physical values of HdfFilesTests' raw channel A1, block b (raw 12 bit, 2 marker bits).</summary>
+        static IEnumerable<double> A1(int b) =>
+            Enumerable.Range(0, 300 + b).Select(i => ((i * 7 + b) % 4096 * 0.01 - 20.48) * 2 + 1);
+
+        static IEnumerable<double> B1(int b) => Enumerable.Range(0, 200).Select(i => Math.Sin(i * 0.1) + b);
+
+        /// <summary>The export plug-in of the extension, found in bin/ as the program finds it, set to write into dir.</summary>
+        static IFileExport Exporter(string extension, string dir, string prefix)
+        {
+            IFileExport export = ExportFunctions.GetFileExport(extension);
+            Assert.NotNull(export);
+            export.SetSettings(new Dictionary<string, string> { { "Directory", dir }, { "FilenamePrefix", prefix } });
+            return export;
+        }
+
+        /// <summary>Imports a file as the program does (plug-in by extension, tpc5 beside it) and hands its measurement on.</summary>
+        static void ImportAndCheck(string path, Action<IMeasurement> check)
+        {
+            Assert.True(ImportFunctions.HasFileImport(Path.GetExtension(path), out IFileImport import));
+            Assert.True(ImportFunctions.ImportToTpc5(import, path), import.ErrorMessage);
+            using (Tpc5FileReadHandle handle = Tpc5FileManager.OpenFileForRead(Path.ChangeExtension(path, "tpc5"), false))
+            {
+                Assert.True(handle.IsOpen, handle.ErrorString);
+                check(handle.Tpc5File.Measurements.Single());
+            }
+        }
+
+        static double[] Values(IChannel channel, int block = 0) =>
+            channel.Blocks[block].GetData(0, (int)channel.Blocks[block].BlockLength, DataType_File.PhysicalUnit);
+
+        class Tolerance : IEqualityComparer<double>
+        {
+            readonly double _tolerance;
+            public Tolerance(double tolerance) { _tolerance = tolerance; }
+            public bool Equals(double x, double y) => Math.Abs(x - y) <= _tolerance;
+            public int GetHashCode(double obj) => 0;
+        }
+
+        /// <summary>The file channels as the export dialog hands them to the job.</summary>
+        static FileExportingJob FileJob(string path, double tStart, double tEnd, DataReductionType type, int factor)
+        {
+            var job = new FileExportingJob();
+            job.Initialize(new List<object> { new Tpc5FileDef(path, 0, 0, "A1", null), new Tpc5FileDef(path, 0, 1, "B1", null) }, tStart, tEnd, type, factor);
+            return job;
+        }
+
+        [Fact]
+        public void AsciiExportOfAFileWritesOneFilePerBlockThatImportsBack()
+        {
+            string source = HdfFilesTests.WriteTwoChannelFile(TestPaths.NewTempDirectory());
+            string dir = TestPaths.NewTempDirectory();
+            using (FileExportingJob job = FileJob(source, double.NegativeInfinity, double.PositiveInfinity, DataReductionType.None, 1))
+            {
+                FileExportingJob.DoSave(null, Exporter(".asd", dir, "run"), job);
+            }
+
+            // channels of other timing go to files of their own, blocks counted from 1
+            Assert.Equal(new[] { "run_A1_001.asd", "run_A1_002.asd", "run_A1_003.asd", "run_B1_001.asd", "run_B1_002.asd", "run_B1_003.asd" },
+                Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+            ImportAndCheck(Path.Combine(dir, "run_A1_003.asd"), m =>
+            {
+                IChannel channel = m.Channels.Single();
+                Assert.Equal("A1", channel.Name);
+                Assert.Equal("bar", channel.PhysicalUnit);
+                Assert.Equal(A1(2), Values(channel), new Tolerance(1e-4));
+                Assert.Equal(1e6, channel.Blocks[0].SampleRateHertz, 3);
+                Assert.Equal(102, channel.Blocks[0].TriggerSample);
+                Assert.Equal(new DateTime(2024, 3, 1, 12, 30, 15), channel.Blocks[0].StartTime);
+            });
+            ImportAndCheck(Path.Combine(dir, "run_B1_002.asd"), m => Assert.Equal(B1(1), Values(m.Channels.Single()), new Tolerance(1e-4)));
+        }
+
+        [Fact]
+        public void ReducedExportHoldsOneAverageOfEveryFactorSamples()
+        {
+            string source = HdfFilesTests.WriteTwoChannelFile(TestPaths.NewTempDirectory());
+            string dir = TestPaths.NewTempDirectory();
+            using (FileExportingJob job = FileJob(source, double.NegativeInfinity, double.PositiveInfinity, DataReductionType.Average, 10))
+            {
+                var block = job.Groups.SelectMany(g => g.Channels.Keys).Single(c => c.Name == "B1").Blocks[0];
+                Assert.Equal(20, block.ReducedBlockLength);
+                Assert.Equal(200, block.ReducedSampleRateHertz);
+                FileExportingJob.DoSave(null, Exporter(".asd", dir, "avg"), job);
+            }
+
+            var averages = Enumerable.Range(0, 20).Select(k => B1(0).Skip(k * 10).Take(10).Average());
+            ImportAndCheck(Path.Combine(dir, "avg_B1_001.asd"), m => Assert.Equal(averages, Values(m.Channels.Single()), new Tolerance(1e-4)));
+        }
+
+        [Fact]
+        public void CancelledExportFailsAndLeavesNoFile()
+        {
+            string source = HdfFilesTests.WriteTwoChannelFile(TestPaths.NewTempDirectory());
+            string dir = TestPaths.NewTempDirectory();
+            using (var src = new Tpc5FileDataSource(source, 0, 0))
+            {
+                Assert.False(ExportFunctions.Save(Path.Combine(dir, "stop.asd"), null, null, new List<WaveformDataSource> { src }, null, null, () => true));
+            }
+            Assert.Empty(Directory.GetFiles(dir));
+        }
+
+        /// <summary>Values of a channel of a TDM file: its local column's value block in the TDX file.</summary>
+        static double[] TdmValues(string tdmPath, string channel, out XElement tdmChannel)
+        {
+            XDocument doc = XDocument.Load(tdmPath);
+            Func<string, XElement> byId = reference => doc.Descendants().Single(e => (string)e.Attribute("id") == reference.Split('"')[1]);
+            tdmChannel = doc.Descendants("tdm_channel").Single(e => (string)e.Element("name") == channel);
+            XElement values = byId((string)byId((string)tdmChannel.Element("local_columns")).Element("values"));
+            XElement block = doc.Descendants("block").Single(e => (string)e.Attribute("id") == (string)values.Element("values").Attribute("external"));
+            XElement file = block.Parent;
+            var data = File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(tdmPath), (string)file.Attribute("url")));
+            long offset = (long)block.Attribute("byteOffset");
+            return Enumerable.Range(0, (int)block.Attribute("length")).Select(i => BitConverter.ToDouble(data, (int)(offset + i * 8))).ToArray();
+        }
+
+        [Fact]
+        public void TdmExportWritesTdmAndTdxThatReadBack()
+        {
+            string source = HdfFilesTests.WriteTwoChannelFile(TestPaths.NewTempDirectory());
+            string dir = TestPaths.NewTempDirectory();
+            using (var a1 = new Tpc5FileDataSource(source, 0, 0))
+            using (var b1 = new Tpc5FileDataSource(source, 0, 1))
+            {
+                // the formula editor's SaveFile: format by extension, all blocks of the sources
+                Assert.True(ExportFunctions.Save(Path.Combine(dir, "m.tdm"), null, new List<string> { "P1", "V1" }, new List<WaveformDataSource> { a1, b1 }, null, null, null));
+            }
+
+            string tdm = Path.Combine(dir, "m_P1_002.tdm");
+            Assert.True(File.Exists(Path.ChangeExtension(tdm, "tdx")));
+            Assert.Equal(A1(1), TdmValues(tdm, "P1", out XElement channel), new Tolerance(1e-4));
+            Assert.Equal("bar", (string)channel.Element("unit_string"));
+            Assert.Equal("101", channel.Descendants("string_attribute").Single(e => (string)e.Attribute("name") == "Triggersample").Value);
+            Assert.Equal(B1(2), TdmValues(Path.Combine(dir, "m_V1_003.tdm"), "V1", out channel), new Tolerance(1e-6));
+            // the options control's overwrite question finds the files of the prefix
+            Assert.Equal(6, Solrilor.FileExport.TDM.FileExportTDMControl.GetExistingFiles(dir, "m").Count);
+        }
+
+        [Fact]
+        public void AwtExportWritesOneFileThatImportsBack()
+        {
+            string source = HdfFilesTests.WriteTwoChannelFile(TestPaths.NewTempDirectory());
+            string dir = TestPaths.NewTempDirectory();
+            using (FileExportingJob job = FileJob(source, double.NegativeInfinity, double.PositiveInfinity, DataReductionType.None, 1))
+            {
+                FileExportingJob.DoSave(null, Exporter(".awt", dir, "wt"), job);
+            }
+
+            // block 0 of each channel; the scaled channel is quantised to 16 bits over its range
+            ImportAndCheck(Path.Combine(dir, "wt.awt"), m =>
+            {
+                Assert.Equal(new[] { "bar", "V" }, m.Channels.Select(c => c.PhysicalUnit));
+                Assert.Equal(A1(0), Values(m.Channels[0]), new Tolerance(1e-4));
+                Assert.Equal(B1(0), Values(m.Channels[1]), new Tolerance(2.0 / 65535));
+                Assert.Equal(100, m.Channels[0].Blocks[0].TriggerSample);
+            });
+        }
+    }
+}
