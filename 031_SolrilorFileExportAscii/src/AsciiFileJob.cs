@@ -684,8 +684,9 @@ namespace Solrilor.FileExport.Ascii
 
         private void OkButtonMarkerSelection_Click(object sender, EventArgs e)
         {
-            // Relies on the dialog being the active form when OK is clicked.
-            MarkerSelection markerSelection = (MarkerSelection)Form.ActiveForm;
+            // The dialog is the form of the OK button (the active form is unknown where no window
+            // has the focus).
+            MarkerSelection markerSelection = (MarkerSelection)((Control)sender).FindForm();
 
             Control[] controlArray = new Control[1];
             for (int i = 0; i < channels.Count; i++)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using System.Threading;
 using System.Xml.Linq;
 using Solrilor.DataSources;
@@ -183,5 +184,63 @@ namespace Solrilor.Tests
                 Assert.Equal(100, m.Channels[0].Blocks[0].TriggerSample);
             });
         }
+
+        static void OnUiThread(Action action) => UiThread.Run(() =>
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            try { action(); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+        });
+
+        [Fact]
+        public void ProgressDialogRunsTheExportJobAndClosesItself() => OnUiThread(() =>
+        {
+            string source = HdfFilesTests.WriteTwoChannelFile(TestPaths.NewTempDirectory());
+            string dir = TestPaths.NewTempDirectory();
+            using (FileExportingJob job = FileJob(source, double.NegativeInfinity, double.PositiveInfinity, DataReductionType.None, 1))
+            using (var dialog = new ExportProgressDialog())
+            {
+                dialog.DoFileSave(null, Exporter(".tdm", dir, "p"), job);
+            }
+            Assert.Equal(12, Directory.GetFiles(dir, "p_*_00?.td?").Length);
+        });
+
+        [Fact]
+        public void MarkerExportWritesTheBitsOfTheChannelsChosenInTheDialog() => OnUiThread(() =>
+        {
+            string source = Path.Combine(TestPaths.NewTempDirectory(), "markers.tpc5");
+            using (Tpc5FileWriteHandle handle = Tpc5FileManager.OpenFileForWrite(source, false))
+            {
+                handle.Tpc5File.AppendMeasurement();
+                IChannel raw = handle.Tpc5File.Measurements[0].AppendRawChannel(0xFFFC, 0x3);
+                raw.Name = "M1";
+                HdfFiles.FileStructure.IBlock block = raw.AppendBlock();
+                block.SampleRateHertz = 1000;
+                block.AppendRawData(Enumerable.Range(0, 8).Select(i => i << 2 | i % 4).ToArray(), 0, 8);
+            }
+            string dir = TestPaths.NewTempDirectory();
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MarkerSelection");
+                if (dialog == null || !dialog.Visible)
+                    return;
+                timer.Stop();
+                dialog.Controls.OfType<CheckBox>().Single(c => c.Text == "M1").Checked = true;
+                ((Button)dialog.Controls.Find("OkButtonClick", false).Single()).PerformClick();
+            };
+            timer.Start();
+            using (var src = new Tpc5FileDataSource(source, 0, 0))
+            {
+                Assert.True(ExportFunctions.Save(Path.Combine(dir, "mk.asd"), new[] { "Conversion", "Marker" }, null, new List<WaveformDataSource> { src }, null, null, null));
+            }
+            timer.Dispose();
+
+            string[] lines = File.ReadAllLines(Path.Combine(dir, "mk_M1_001.asd"));
+            Assert.Equal("Channel\tM1\tM1\t", lines[6]);
+            // time, then bit 0 and bit 1 of each sample
+            Assert.Equal(Enumerable.Range(0, 8).Select(i => FormattableString.Invariant($"{i * 0.001}\t{i % 2}\t{i % 4 / 2}")), lines.Skip(11).Take(8));
+        });
     }
 }

@@ -314,24 +314,10 @@ namespace Solrilor.Tests
         }
 
         /// <summary>
-        /// Runs the action on a thread of its own that has the WinForms synchronization context of
-        /// a program's UI thread, so that worker events come back to it.
+        /// Runs the action on the test run's UI thread (see UiThread), so that worker events come
+        /// back to it.
         /// </summary>
-        static void OnUiThread(Action action)
-        {
-            Exception error = null;
-            var thread = new Thread(() =>
-            {
-                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-                try { action(); }
-                catch (Exception e) { error = e; }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(60000), "The dialogs did not close.");
-            if (error != null)
-                throw new Exception(error.Message, error);
-        }
+        static void OnUiThread(Action action) => UiThread.Run(action);
 
         [Fact]
         public void ImportDialogListsThePluginsAndTheProgressDialogRunsTheImport() => OnUiThread(() =>

@@ -1,0 +1,51 @@
+using System;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Solrilor.Tests
+{
+    /// <summary>
+    /// Runs WinForms code on one UI thread that stays for the whole test run. Mono posts the
+    /// callbacks of every WindowsFormsSynchronizationContext (a worker's progress and completion)
+    /// to the first thread that made one, so that thread must keep running and pumping messages.
+    /// </summary>
+    internal static class UiThread
+    {
+        private static Control _uiControl;
+
+        public static void Run(Action action)
+        {
+            lock (typeof(UiThread))
+            {
+                if (_uiControl == null)
+                {
+                    var ready = new ManualResetEvent(false);
+                    var thread = new Thread(() =>
+                    {
+                        _uiControl = new Control();
+                        _uiControl.CreateControl();
+                        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                        ready.Set();
+                        Application.Run();
+                    });
+                    thread.SetApartmentState(ApartmentState.STA);
+                    thread.IsBackground = true;
+                    thread.Start();
+                    ready.WaitOne();
+                }
+            }
+            Exception error = null;
+            var done = new ManualResetEvent(false);
+            _uiControl.BeginInvoke(new Action(() =>
+            {
+                try { action(); }
+                catch (Exception e) { error = e; }
+                finally { done.Set(); }
+            }));
+            Assert.True(done.WaitOne(60000), "The dialogs did not close.");
+            if (error != null)
+                throw new Exception(error.Message, error);
+        }
+    }
+}
