@@ -13,6 +13,9 @@ using Solrilor.FileImport.Ifc;
 using Solrilor.FileImport.UserInterface;
 using Solrilor.HdfFiles;
 using Solrilor.HdfFiles.FileStructure;
+using Solrilor.TpcAccess.Enumerations;
+using Solrilor.TransPC.Devices;
+using Solrilor.TransPC.Devices.Api2;
 using Solrilor.Utils;
 using Xunit;
 
@@ -242,5 +245,51 @@ namespace Solrilor.Tests
             // time, then bit 0 and bit 1 of each sample
             Assert.Equal(Enumerable.Range(0, 8).Select(i => FormattableString.Invariant($"{i * 0.001}\t{i % 2}\t{i % 4 / 2}")), lines.Skip(11).Take(8));
         });
+
+        [Fact]
+        public void RecorderInputsOfAChannelSpecAreExportedWithTheirHardwareNames()
+        {
+            var system = new TransPCSystem();
+            TpcSystemHolder.TheTpcSystem = system;
+            string dir = TestPaths.NewTempDirectory();
+            double[] recorded;
+            try
+            {
+                system.Urls.Add("127.0.0.1:10050");
+                foreach (Board board in system.Devices[0].Boards)
+                {
+                    board.TimeBaseSettings.TimeBaseMode = TimeBaseMode.Blocks;
+                    board.TimeBaseSettings.SamplingFrequency = 1e6;
+                    board.TimeBaseSettings.BlkBlockLength = 1000;
+                }
+                system.Devices[0].Boards['A'].Inputs[1].Name = "Force";
+                var armed = new ManualResetEventSlim();
+                system.RecordingStatusChanged += (s, e) =>
+                {
+                    if (system.GetRecordingStatusOfCluster(1).RecordingState == RecordingState.Armed)
+                        armed.Set();
+                };
+                system.StartMeasurement();
+                Assert.True(armed.Wait(5000));
+                Assert.True(system.SoftwareTrigger());
+                Assert.True(SpinWait.SpinUntil(() => !system.IsRecording(), 5000));
+
+                // the formula editor's SaveFile with a channel spec: recorder 0, board A, inputs 2 and 3
+                Assert.True(ExportFunctions.Save(Path.Combine(dir, "rec.asd"), "0A2-3", null, null, null));
+                recorded = system.Devices[0].Boards['A'].Inputs[1].RecordedBlocks.Single().GetData(DataType.Scaled);
+            }
+            finally
+            {
+                system.Dispose();
+                TpcSystemHolder.TheTpcSystem = null;
+            }
+            // inputs of one board share the file, named by the first
+            string[] lines = File.ReadAllLines(Path.Combine(dir, "rec_Force_001.asd"));
+            Assert.Equal(new[] { "TriggerSample\t200", "Samplerate\t1000000 Hz", "Blocklength\t1000" }, lines.Skip(2).Take(3));
+            Assert.Equal("Channel\tForce\t0A3.\t", lines[6]);
+            var rows = lines.Skip(11).Select(l => l.Split('\t').Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray()).ToArray();
+            Assert.Equal(Enumerable.Range(0, 1000).Select(k => (k - 200) / 1e6), rows.Select(r => r[0]), new Tolerance(1e-12));
+            Assert.Equal(recorded, rows.Select(r => r[1]), new Tolerance(1e-9));
+        }
     }
 }

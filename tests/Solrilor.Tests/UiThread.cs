@@ -8,11 +8,16 @@ namespace Solrilor.Tests
     /// <summary>
     /// Runs WinForms code on one UI thread that stays for the whole test run. Mono posts the
     /// callbacks of every WindowsFormsSynchronizationContext (a worker's progress and completion)
-    /// to the first thread that made one, so that thread must keep running and pumping messages.
+    /// to the first thread that made one, so that thread must keep running and pumping messages:
+    /// it is started when the test assembly is loaded, before any test shows a form on a thread
+    /// of its own.
     /// </summary>
     internal static class UiThread
     {
         private static Control _uiControl;
+
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Start() => Run(() => { });
 
         public static void Run(Action action)
         {
@@ -47,5 +52,16 @@ namespace Solrilor.Tests
             if (error != null)
                 throw new Exception(error.Message, error);
         }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>
+    /// Marks a method the compiler calls when the module is loaded (the attribute is not in net48).
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }
