@@ -8,7 +8,6 @@ using Solrilor.Graph.Drawing;
 using Solrilor.Graph.Scales;
 using Solrilor.Utils;
 using Solrilor.Utils.Command;
-using Solrilor.Graph.Interaction;
 using Solrilor.MeasurementMetaData;
 
 namespace Solrilor.Plots
@@ -140,7 +139,7 @@ namespace Solrilor.Plots
                 }
             }
 
-            return base.MouseDown(e, mousePosMm, true, MouseState.Handled);
+            return base.MouseDown(e, mousePosMm, true, MouseState.Clicked);
         }
 
         public override bool MouseMove(System.Windows.Forms.MouseEventArgs e, PointF mousePosMm, bool isSender, MouseState mouseState, CartesianAxis axis)
@@ -175,7 +174,7 @@ namespace Solrilor.Plots
                 if (x < rulerWidthLeft.Value + 1) x = rulerWidthLeft.Value + 1;
                 this.rulerWidthRight.Value = BorderBounds.Width - x;
             }
-            return base.MouseMove(e, mousePosMm, isSender, MouseState.Unhandled, null);
+            return base.MouseMove(e, mousePosMm, isSender, MouseState.Inactive, null);
         }
 
         /// <summary>
@@ -193,7 +192,7 @@ namespace Solrilor.Plots
         public override void MouseUp(System.Windows.Forms.MouseEventArgs e, PointF mousePosMm, bool isSender, MouseState mouseState)
         {
             state = 0;
-            base.MouseUp(e, mousePosMm, true, MouseState.Unhandled);
+            base.MouseUp(e, mousePosMm, true, MouseState.Inactive);
         }
     }
 }

@@ -5,7 +5,6 @@ using Solrilor.Graph;
 using Solrilor.Graph.Drawing;
 using Solrilor.Utils;
 using Solrilor.DataSources;
-using Solrilor.Graph.Axis;
 using Solrilor.Utils.Collections;
 using System.Drawing;
 using Solrilor.Plots.UserInterface;
@@ -182,7 +181,7 @@ namespace Solrilor.Plots
             {
                 desc.Children.Add(waveform.GetDescription());
             }
-            desc.WaveformType = Solrilor.DataSources.WaveformType.DigitalBusWaveform;
+            desc.WaveformType = Solrilor.DataSources.WaveformType.MarkerBus;
             desc.IsMsb = IsMsb;
             desc.NumberSystem = NumberSystem;
             if (MnemonicTable != null)
@@ -301,7 +300,7 @@ namespace Solrilor.Plots
                 {
                     List<AbstractCurveData> signals = blocks[block];
                     AbstractCurveData outputData = DigitalDataUtils.AnalyzeSignals(signals, IsMsb);
-                    List<AbstractDrawingPart> digitalParts = DigitalDataUtils.DigitalConvertDataToDrawingPart(outputData, this, isSlaveMode, NumberSystem, MnemonicTable);
+                    IList<AbstractDigitalCurveDrawingPart> digitalParts = DigitalDataUtils.DigitalConvertDataToDrawingPart(outputData, this, isSlaveMode, NumberSystem, MnemonicTable);
                     foreach (AbstractDigitalCurveDrawingPart part in digitalParts)
                     {
                         part.PrepareDrawing(c.graphics);

@@ -6,14 +6,13 @@ using Solrilor.Graph.Drawing;
 using Solrilor.TransPC.Devices;
 using Solrilor.Utils;
 using Solrilor.DataSources;
-using Solrilor.DataSources.SignalProcessing;
-using Solrilor.DataSources.SignalProcessing.ParamClasses;
 using Solrilor.Controls.CrashReport;
 using Solrilor.Utils.Collections;
 using System.Drawing;
 using Solrilor.TransPC.ColorSystem;
 using Solrilor.Plots.UserInterface;
 using Solrilor.TransPC.Devices.Api2;
+using EnvelopeData = Solrilor.Graph.Drawing.EnvelopeData;
 
 namespace Solrilor.Plots
 {
@@ -225,7 +224,7 @@ namespace Solrilor.Plots
                 desc.MeasurementIndex = fileDs.MeasurementIndex;
                 desc.ChannelIndex = fileDs.ChannelIndex;
             }
-            desc.WaveformType = Solrilor.DataSources.WaveformType.DigitalWaveform;
+            desc.WaveformType = Solrilor.DataSources.WaveformType.TpcDigitalWaveform;
             return desc;
         }
 

@@ -17,7 +17,7 @@ namespace Solrilor.Plots
     /// <summary>
     /// Handling of a pair of waveforms in one moving XY(Lissajous) cursor mode
     /// </summary>
-    public abstract class TpcXYWaveformBase : TpcWaveformBase
+    public abstract partial class TpcXYWaveformBase : TpcWaveformBase
     {
         private List<XyData> _DataSet = new List<XyData>();
 
@@ -169,9 +169,9 @@ namespace Solrilor.Plots
                 TpcXYWaveform waveform = null;
                 // Averaging channels need a shared averaging data source; other hardware channels
                 // build their own.
-                if (description.MathType == CalculationType.Averaging)
+                if (description.MathType == CalculationType.AveragingYT)
                 {
-                    TpcAveragingDataSource source = (TpcAveragingDataSource)TpcDataSourceManager.Instance.CreateOrGetDataSource(WaveformDataSourceType.Tpc, description.DeviceIndex, description.BoardAddr, description.Input, CalculationType.Averaging, TpcWaveformBase.ExternDisplayElements.MainGuiSyncCtx);
+                    TpcAveragingDataSource source = (TpcAveragingDataSource)TpcDataSourceManager.Instance.CreateOrGetDataSource(WaveformDataSourceType.YT, description.DeviceIndex, description.BoardAddr, description.Input, CalculationType.AveragingYT, TpcWaveformBase.ExternDisplayElements.MainGuiSyncCtx);
                     waveform = new TpcXYWaveform(source);
                 }
                 else
@@ -305,14 +305,14 @@ namespace Solrilor.Plots
                 DrawingParts = new List<CurveDrawingPart>();
                 foreach (XyData series in _DataSet)
                 {
-                    double[] xScreen = xAxis.ToScreen(series.XData);
-                    double[] yScreen = yAxis.ToScreen(series.YData);
+                    double[] xScreen = xAxis.Mapping.MapBToA(series.XData);
+                    double[] yScreen = yAxis.Mapping.MapBToA(series.YData);
                     PointF[] pt = new PointF[xScreen.Length];
                     for (int i = 0; i < xScreen.Length; i++)
                         pt[i] = new PointF((float)xScreen[i], (float)yScreen[i]);
 
                     List<CurveDrawingPart> drawingPart = new List<CurveDrawingPart>();
-                    drawingPart.Add(new CurveDrawingPart(CurveDrawingPart.ItemType.Line, pt));
+                    drawingPart.Add(new CurveDrawingPart(CurveDrawingPart.ItemType.LineStretch, pt));
                     foreach (CurveDrawingPart part in drawingPart)
                     {
                         // The tag carries the dual-block flag to OnDraw.
@@ -352,7 +352,7 @@ namespace Solrilor.Plots
 
         protected override void DrawPart(Graphics g, CurveDrawingPart part, bool printer)
         {
-            if (part.Type == CurveDrawingPart.ItemType.Line)
+            if (part.Type == CurveDrawingPart.ItemType.LineStretch)
             {
                 var pts = part.Points;
                 var lenA = pts.Length;

@@ -20,9 +20,8 @@ using Solrilor.HdfFiles;
 using Solrilor.GlobalRecordingLogs;
 using Solrilor.TpcAccess;
 using Solrilor.TpcAccess.Enumerations;
-using Solrilor.Utils.Types;
 using Solrilor.Utils.Extensions;
-using Solrilor.GlobalRecordingLogs.Markers;
+using EnvelopeData = Solrilor.Graph.Drawing.EnvelopeData;
 
 namespace Solrilor.Plots
 {
@@ -227,7 +226,7 @@ namespace Solrilor.Plots
                     if (description.MathType == CalculationType.Envelope)
                     {
                         TpcAveragingDataSource source = (TpcAveragingDataSource)TpcDataSourceManager.Instance.CreateOrGetDataSource(
-                            WaveformDataSourceType.TpcInput,
+                            WaveformDataSourceType.YT,
                             description.DeviceIndex,
                             description.BoardAddr,
                             description.Input,
@@ -240,7 +239,7 @@ namespace Solrilor.Plots
                         if (description.WaveformType == WaveformType.TpcDigitalWaveform)
                             return TpcDigitalWaveform.FromDescription(description);
 
-                        if (description.WaveformType == WaveformType.TpcBusWaveform)
+                        if (description.WaveformType == WaveformType.MarkerBus)
                             return TpcBusWaveform.FromDescription(description);
 
 
@@ -256,7 +255,7 @@ namespace Solrilor.Plots
                     if (description.WaveformType == WaveformType.TpcDigitalWaveform)
                         return TpcDigitalWaveform.FromDescription(description);
 
-                    if (description.WaveformType == WaveformType.TpcBusWaveform)
+                    if (description.WaveformType == WaveformType.MarkerBus)
                         return TpcBusWaveform.FromDescription(description);
 
                     TpcFileWaveform wf = new TpcFileWaveform(description.FilePath, description.MeasurementIndex,
@@ -305,7 +304,7 @@ namespace Solrilor.Plots
         public override bool MouseMove(MouseEventArgs e, PointF mousePosMm, bool isSender, MouseState mouseState, CartesianAxis axis)
         {
             _lastMousePos = mousePosMm;
-            return base.MouseMove(e, mousePosMm, isSender, MouseState.None, null);
+            return base.MouseMove(e, mousePosMm, isSender, MouseState.Inactive, null);
         }
 
         PointF _lastMousePos;
@@ -434,8 +433,8 @@ namespace Solrilor.Plots
                     // The shift index is drawn just above the shifted zero line. The height of "Z"
                     // is used as the text height.
                     double yp = yAxis.ToScreen(ShiftOffset);
-                    SizeF size = g.MeasureString("Z", f);
-                    g.DrawString(ShiftIndex.ToString(), f, b, CellBounds.Left, (float)yp - size.Height);
+                    SizeF size = g.MeasureText("Z", f);
+                    g.DrawText(ShiftIndex.ToString(), f, b, CellBounds.Left, (float)yp - size.Height);
                 }
             }
         }

@@ -113,7 +113,7 @@ namespace Solrilor.Plots
             }
 
             // Clicks outside any box, or with other buttons, are handed to the base element.
-            return base.MouseDown(e, point, true, Graph.Drawing.MouseState.InsideElement);
+            return base.MouseDown(e, point, true, Graph.Drawing.MouseState.Clicked);
         }
 
         public override bool MouseMove(MouseEventArgs e, PointF point, bool isSender, Graph.Drawing.MouseState mouseState, Graph.Drawing.CartesianAxis axis)
@@ -181,7 +181,7 @@ namespace Solrilor.Plots
             // strip cannot leave hover tracking switched off.
             _dragOperation = false;
           
-            base.MouseUp(e,mousePosMm,true,Graph.Drawing.MouseState.Normal);
+            base.MouseUp(e,mousePosMm,true,Graph.Drawing.MouseState.Inactive);
         }
 
         /// <summary>
@@ -347,7 +347,7 @@ namespace Solrilor.Plots
             // Any point within the bounds, gaps included, hits this element, so clicks between
             // boxes are not passed to elements underneath.
             if (BorderBounds.Contains(ctx.X, ctx.Y))
-                yield return new PointTestResult(this, 0.0, TraceColorBoxPartCode.Background);
+                yield return new PointTestResult(this, 0.0, 2);
 
             yield break;
         }

@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using Solrilor.Utils;
-using TransAsAxis;
+using static Solrilor.Plots.TransAsAxis;
 using Solrilor.Plots.Printing;
 using Solrilor.DataSources;
 using Solrilor.Graph.Drawing;
-using Solrilor.Graph.Drawing.CartesianAxis;
+using static Solrilor.Graph.Drawing.CartesianAxis;
 using Solrilor.Graph.Misc;
+using FontDescription = Solrilor.Utils.FontDescription;
 
 namespace Solrilor.Plots {
     /**
@@ -294,7 +295,7 @@ namespace Solrilor.Plots {
         /// New texts have transparent background and border colours and no border.
         /// </summary>
         public ColorDescription BackColor = System.Drawing.Color.Transparent;
-        public BorderType BorderType = BorderType.NoBorder;
+        public BorderType BorderType = BorderType.None;
         public ColorDescription BorderColor = System.Drawing.Color.Transparent;
         public float BorderThickness = 0.5f;
 

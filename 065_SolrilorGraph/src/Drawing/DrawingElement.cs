@@ -532,6 +532,17 @@ namespace Solrilor.Graph.Drawing
         }
 
         /// <summary>
+        /// Reports a change; with resetDrawing, what was computed for the current bounds is
+        /// dropped first, so it is computed anew.
+        /// </summary>
+        public void NeedsRedraw(bool resetDrawing)
+        {
+            if (resetDrawing)
+                ResetDrawing();
+            NeedsRedraw();
+        }
+
+        /// <summary>
         /// Drops what was computed for the current bounds, e.g. curve points or graduations.
         /// </summary>
         public void ResetDrawing()
@@ -836,7 +847,23 @@ namespace Solrilor.Graph.Drawing
                 container.BubblePopupMenu(this);
         }
 
-        internal void RequestDoubleClick()
+        /// <summary>
+        /// True when the mouse event belongs to a double click.
+        /// </summary>
+        protected bool CheckForDoubleClick(MouseEventArgs e)
+        {
+            return e.Clicks > 1;
+        }
+
+        /// <summary>
+        /// Elements held by this element; a plain element holds none.
+        /// </summary>
+        public virtual IEnumerable<DrawingElement> ContainedElements
+        {
+            get { yield break; }
+        }
+
+        protected internal void RequestDoubleClick()
         {
             DrawingElementContainer container = Container ?? this as DrawingElementContainer;
             if (container != null)
