@@ -252,6 +252,30 @@ namespace Solrilor.Plots
             get { return _mainDrawing as TransASPlot; }
         }
 
+        /// <summary>
+        /// Samples of the source's blocks whose time on this display's x axis lies between min and
+        /// max (every sample for infinite bounds); the export dialog counts with it.
+        /// </summary>
+        public long GetNrOfVisibleSamples(WaveformDataSource source, double min, double max)
+        {
+            TransASPlot plot = MainDrawing;
+            long samples = 0;
+            for (int i = 0; i < source.NrOfBlocks; i++)
+            {
+                TimeMetaData tMetaData = source.TryGetTimeMetaData(i);
+                if (tMetaData == null)
+                    continue;
+                double t0 = 0, dt = 1;
+                if (plot != null)
+                    plot.xAxis.GetXAxisScaling(tMetaData, out t0, out dt);
+                double first = Math.Max(0, Math.Ceiling((min - t0) / dt));
+                double last = Math.Min(tMetaData.BlockLength - 1, Math.Floor((max - t0) / dt));
+                if (last >= first)
+                    samples += (long)(last - first) + 1;
+            }
+            return samples;
+        }
+
         public WaveformDisplayViewModel ViewModel
         {
             get { return _viewModel; }
