@@ -7,12 +7,15 @@ using System.Windows.Forms;
 using System.Threading;
 using System.Xml.Linq;
 using Solrilor.DataSources;
+using IExternalExportElements = Solrilor.FileExport.Ifc.IExternalExportElements;
 using IFileExport = Solrilor.FileExport.Ifc.IFileExport;
 using Solrilor.FileExport.UserInterface;
 using Solrilor.FileImport.Ifc;
 using Solrilor.FileImport.UserInterface;
 using Solrilor.HdfFiles;
 using Solrilor.HdfFiles.FileStructure;
+using Solrilor.Plots;
+using Button = System.Windows.Forms.Button;
 using Solrilor.TpcAccess.Enumerations;
 using Solrilor.TransPC.Devices;
 using Solrilor.TransPC.Devices.Api2;
@@ -291,5 +294,91 @@ namespace Solrilor.Tests
             Assert.Equal(Enumerable.Range(0, 1000).Select(k => (k - 200) / 1e6), rows.Select(r => r[0]), new Tolerance(1e-12));
             Assert.Equal(recorded, rows.Select(r => r[1]), new Tolerance(1e-9));
         }
+
+        /// <summary>What the program hands the export dialog: the formats of bin/ and the settings kept per format.</summary>
+        class ExportElements : IExternalExportElements
+        {
+            readonly Dictionary<string, Dictionary<string, string>> _settings = new Dictionary<string, Dictionary<string, string>>();
+            public string LastFileExportType { get; set; }
+            public IList<IFileExport> FileExportFormats => Solrilor.FileExport.UserInterface.FileExportFormats.List;
+            public Dictionary<string, string> GetFileExportSettings(string key) =>
+                _settings.TryGetValue(key, out var dict) ? dict : (_settings[key] = new Dictionary<string, string>());
+        }
+
+        [Fact]
+        public void ExportDialogListsTheFormatsCountsTheRangeAndItsChoiceIsExported() => OnUiThread(() =>
+        {
+            string source = HdfFilesTests.WriteTwoChannelFile(TestPaths.NewTempDirectory());
+            string dir = TestPaths.NewTempDirectory();
+            var elements = new ExportElements();
+            elements.GetFileExportSettings("ascii")["Directory"] = dir;
+            elements.GetFileExportSettings("ascii")["FilenamePrefix"] = "dlg";
+            string[] formats = null;
+            string titleBetweenCursors = null, titleEverything = null;
+            IFileExport fileExport;
+            IList<object> selection;
+            using (var form = new Form { Width = 800, Height = 500 })
+            {
+                // the file viewer's display of the file, cursors at 10 and 50 ms
+                var display = new WaveformDisplay(WaveformDisplay.WfmSlaveMode.Normal, new DefaultExternDisplayElements()) { Dock = DockStyle.Fill };
+                form.Controls.Add(display);
+                form.Show();
+                display.AddFile(source);
+                display.MainDrawingBase.ShowCursors = true;
+                display.SetCursorA(0.01);
+                display.SetCursorB(0.05);
+
+                using (var dlg = new FormFileExport())
+                {
+                    dlg.ExternalExportElements = elements;
+                    dlg.WaveformDisplay = display;
+                    dlg.EnableCursors = true;
+                    dlg.SaveType = FileSaveType.BetweenCursors;
+                    dlg.SelectedFileFormatExtension = "ascii";
+                    dlg.ClearItems();
+                    var defs = display.MainDrawingBase.GetWaveforms().Cast<TpcFileWaveform>().Select(w => w.GetFileDef()).ToList();
+                    foreach (var def in defs)
+                        dlg.AddFileItem(def, def.DataSource.HasRawData());
+                    dlg.FinishAddingItems();
+                    dlg.Preselect(new List<object> { defs.Single(d => d.ChannelIndex == 1) });
+
+                    int ticks = 0;
+                    var timer = new System.Windows.Forms.Timer { Interval = 300 };
+                    timer.Tick += (s, e) =>
+                    {
+                        if (++ticks == 1)
+                        {
+                            formats = ((ComboBox)dlg.Controls.Find("comboBoxFileFormat", true).Single()).Items.Cast<object>().Select(i => i.ToString()).ToArray();
+                            titleBetweenCursors = dlg.Text;
+                            ((RadioButton)dlg.Controls.Find("radioButtonEverything", true).Single()).Checked = true;
+                            return;
+                        }
+                        timer.Stop();
+                        titleEverything = dlg.Text;
+                        ((Button)dlg.Controls.Find("buttonOK", true).Single()).PerformClick();
+                    };
+                    timer.Start();
+                    Assert.Equal(DialogResult.OK, dlg.ShowDialog(form));
+                    timer.Dispose();
+                    Assert.Equal(FileSaveType.Everything, dlg.SaveType);
+                    fileExport = dlg.FileExport;
+                    selection = dlg.GetSelectedItems();
+                }
+            }
+            Assert.Equal(new[] { "AWT", "Ascii File (*.asd)", "DIAdem (TDM)" }, formats.OrderBy(f => f, StringComparer.Ordinal));
+            // B1: 3 blocks of 200 samples at 2 kHz; between the cursors lie samples 20..100 of block 0
+            // (the others start 0.5 and 1 s later)
+            Assert.Equal("Export (81 Samples)", titleBetweenCursors);
+            Assert.Equal("Export (600 Samples)", titleEverything);
+            Assert.Equal("Ascii File (*.asd)", elements.LastFileExportType);
+
+            // the viewer exports the choice as a job of the selected channels
+            using (var job = new FileExportingJob())
+            {
+                job.Initialize(selection, double.NegativeInfinity, double.PositiveInfinity, DataReductionType.None, 1);
+                FileExportingJob.DoSave(null, fileExport, job);
+            }
+            Assert.Equal(new[] { "dlg_B1_001.asd", "dlg_B1_002.asd", "dlg_B1_003.asd" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+        });
     }
 }
