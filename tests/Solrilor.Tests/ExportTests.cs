@@ -172,6 +172,22 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void SampleRangeOfABlockJobIsExportedWithTheTriggerMovedAlong()
+        {
+            string source = HdfFilesTests.WriteTwoChannelFile(TestPaths.NewTempDirectory());
+            string dir = TestPaths.NewTempDirectory();
+            using (var src = new Tpc5FileDataSource(source, 0, 0))
+            {
+                // the formula editor's SaveFile of data source jobs: samples 50..149 of block 1
+                var job = new DataSourceJob(src);
+                job.AddBlockSaveJob(new BlockSaveJob(1, 50, 149));
+                Assert.True(ExportFunctions.Save(Path.Combine(dir, "cut.tdm"), null, null, new List<DataSourceJob> { job }, null, null, null));
+            }
+            Assert.Equal(A1(1).Skip(50).Take(100), TdmValues(Path.Combine(dir, "cut_A1_001.tdm"), "A1", out XElement channel), new Tolerance(1e-9));
+            Assert.Equal("51", channel.Descendants("string_attribute").Single(e => (string)e.Attribute("name") == "Triggersample").Value);
+        }
+
+        [Fact]
         public void AwtExportWritesOneFileThatImportsBack()
         {
             string source = HdfFilesTests.WriteTwoChannelFile(TestPaths.NewTempDirectory());
