@@ -229,6 +229,27 @@ namespace Solrilor.Tests
         });
 
         [Fact]
+        public void ProgressDialogWritesTheViewersTpc5Saver() => OnUiThread(() =>
+        {
+            string source = HdfFilesTests.WriteTwoChannelFile(TestPaths.NewTempDirectory());
+            string target = Path.Combine(TestPaths.NewTempDirectory(), "saved.tpc5");
+            using (var src = new Tpc5FileDataSource(source, 0, 1))
+            using (var dialog = new ExportProgressDialog())
+            {
+                var sources = new HdfFileSaver.DataSourceCollection();
+                var job = new DataSourceJob(src);
+                job.AddBlockSaveJob(new BlockSaveJob(2, 0, 199));
+                sources.AddDataSourceJob(job);
+                dialog.DoFileSave(null, new HdfFileSaver(target, sources, HdfFormatVersion.Auto));
+            }
+            using (Tpc5FileReadHandle handle = Tpc5FileManager.OpenFileForRead(target, false))
+            {
+                Assert.True(handle.IsOpen, handle.ErrorString);
+                Assert.Equal(B1(2), Values(handle.Tpc5File.Measurements.Single().Channels.Single()), new Tolerance(1e-6));
+            }
+        });
+
+        [Fact]
         public void MarkerExportWritesTheBitsOfTheChannelsChosenInTheDialog() => OnUiThread(() =>
         {
             string source = Path.Combine(TestPaths.NewTempDirectory(), "markers.tpc5");
