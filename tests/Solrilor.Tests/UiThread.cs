@@ -32,7 +32,13 @@ namespace Solrilor.Tests
                         _uiControl.CreateControl();
                         SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
                         ready.Set();
-                        Application.Run();
+                        // Mono's X11 driver may throw out of the loop on an expose of a window
+                        // another thread has just destroyed; the loop is entered again.
+                        while (true)
+                        {
+                            try { Application.Run(); }
+                            catch (NullReferenceException) { }
+                        }
                     });
                     thread.SetApartmentState(ApartmentState.STA);
                     thread.IsBackground = true;
