@@ -295,10 +295,10 @@ namespace Solrilor.FileExport.Ascii
 
             try
             {
-                // The first channel's block length sets how many samples are read from every
-                // channel.
+                // The first channel's (reduced) block length sets how many samples are read from
+                // every channel.
                 Solrilor.FileExport.Ifc.IBlock block1 = channels[0].Blocks[blkIndex];
-                long nrOfSamples = block1.BlockLength;
+                long nrOfSamples = block1.ReducedBlockLength;
                 if (separator == "<Tab>")
                 {
                     separator = "\t";
@@ -684,8 +684,9 @@ namespace Solrilor.FileExport.Ascii
 
         private void OkButtonMarkerSelection_Click(object sender, EventArgs e)
         {
-            // Relies on the dialog being the active form when OK is clicked.
-            MarkerSelection markerSelection = (MarkerSelection)Form.ActiveForm;
+            // The dialog is the form of the OK button (the active form is unknown where no window
+            // has the focus).
+            MarkerSelection markerSelection = (MarkerSelection)((Control)sender).FindForm();
 
             Control[] controlArray = new Control[1];
             for (int i = 0; i < channels.Count; i++)
