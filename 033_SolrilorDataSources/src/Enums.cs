@@ -76,6 +76,5 @@ namespace Solrilor.DataSources
     {
         Real,
         Phase,
-        FFTmVLin
     }
 }

@@ -55,7 +55,6 @@ namespace Solrilor.DataSources
 		TimeCorrelation,
 		Xcorr,
 		Ratio,
-		TpcDigitalWaveform
 	}
 
 
@@ -97,11 +96,6 @@ namespace Solrilor.DataSources
         Velocity = AveragingYT,
         Envelope = AveragingYT,
         Average = AveragingFFT,
-        Envelope,
-        FFT_Phase,
-        RawDataSource,
-        Self,
-        Trigger
 	}
 
 	/// <summary>
