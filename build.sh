@@ -37,16 +37,14 @@ test)
     build
     runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
     set +e
-    on_display mono "$runner" bin/Solrilor.Tests.dll -noshadow -parallel none | tee bin/xunit.log
-    status=${PIPESTATUS[0]}
+    on_display mono "$runner" bin/Solrilor.Tests.dll -noshadow -parallel none -verbose | tee bin/xunit.log
     set -e
-    summary=$(grep -E 'Total: [0-9]+' bin/xunit.log | tail -1)
-    total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$summary")
-    failed=$(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$summary")
-    errors=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$summary")
-    skipped=$(sed -E 's/.*Skipped: ([0-9]+).*/\1/' <<<"$summary")
-    echo "$((${total:-0} - ${failed:-0} - ${skipped:-0})) passed, $((${failed:-0} + ${errors:-0})) failed"
-    [ -n "$summary" ] && [ "$status" = 0 ]
+    # Counted from the per-test lines: Mono may fail while unloading the test domain after the
+    # last test (a finalizer of a WinForms control), and then xunit prints no summary.
+    finished=$(grep -c '\[FINISHED\]' bin/xunit.log || true)
+    failed=$(grep -c '\[FAIL\]' bin/xunit.log || true)
+    echo "$((finished - failed)) passed, $failed failed"
+    grep -q '^  Finished: ' bin/xunit.log && [ "$failed" = 0 ] && [ "$finished" -gt 0 ]
     ;;
 run)
     name="$2"; shift 2

@@ -58,59 +58,8 @@ namespace Solrilor.Tests
 
     public class ControlsTests
     {
-        private static Control _uiControl;
-
-        /// <summary>
-        /// Runs WinForms code on the one UI thread of the test run. Mono hands every WinForms
-        /// callback (BackgroundWorker completion, BeginInvoke through the synchronization context)
-        /// to the first thread that made a control, so all UI tests share that thread.
-        /// </summary>
-        internal static void Ui(Action action)
-        {
-            lock (typeof(ControlsTests))
-            {
-                if (_uiControl == null)
-                {
-                    ManualResetEvent ready = new ManualResetEvent(false);
-                    Thread thread = new Thread(() =>
-                    {
-                        _uiControl = new Control();
-                        _uiControl.CreateControl();
-                        // Posts go to this thread's control: Mono's WindowsFormsSynchronizationContext
-                        // posts to the first thread of the run that made any control, which need not be this one.
-                        WindowsFormsSynchronizationContext.AutoInstall = false;
-                        SynchronizationContext.SetSynchronizationContext(new UiContext());
-                        ready.Set();
-                        Application.Run();
-                    });
-                    thread.SetApartmentState(ApartmentState.STA);
-                    thread.IsBackground = true;
-                    thread.Start();
-                    ready.WaitOne();
-                }
-            }
-            Exception error = null;
-            ManualResetEvent done = new ManualResetEvent(false);
-            _uiControl.BeginInvoke(new Action(() =>
-            {
-                try { action(); }
-                catch (Exception e) { error = e; }
-                finally { done.Set(); }
-            }));
-            if (!done.WaitOne(TimeSpan.FromSeconds(60)))
-                throw new TimeoutException("The UI did not finish (a dialog left open?)");
-            if (error != null)
-                throw new Exception(error.Message, error);
-        }
-
-        private class UiContext : SynchronizationContext
-        {
-            public override void Post(SendOrPostCallback d, object state) { _uiControl.BeginInvoke(d, state); }
-
-            public override void Send(SendOrPostCallback d, object state) { _uiControl.Invoke(d, state); }
-
-            public override SynchronizationContext CreateCopy() { return this; }
-        }
+        /// <summary>Runs WinForms code on the one UI thread of the test run (see UiThread).</summary>
+        internal static void Ui(Action action) => UiThread.Run(action);
 
         private static object Call(object target, string method, params object[] args)
         {

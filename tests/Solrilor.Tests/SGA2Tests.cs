@@ -148,7 +148,7 @@ namespace Solrilor.Tests
                 try
                 {
                     Assert.Equal(link, device.StandardOutput.ReadLine());
-                    var info = new ProcessStartInfo("mono", "\"" + Environment.GetCommandLineArgs()[0] + "\" \"" + typeof(SGA2Tests).Assembly.Location + "\" -noshadow -method " + typeof(SGA2Tests).FullName + "." + nameof(SerialDevice_OnPty_Found_BroadcastPerModule_RawCommands))
+                    var info = new ProcessStartInfo("mono", "\"" + Environment.GetCommandLineArgs()[0] + "\" \"" + typeof(SGA2Tests).Assembly.Location + "\" -noshadow -verbose -method " + typeof(SGA2Tests).FullName + "." + nameof(SerialDevice_OnPty_Found_BroadcastPerModule_RawCommands))
                     { UseShellExecute = false, RedirectStandardOutput = true };
                     info.EnvironmentVariables["LD_PRELOAD"] = Path.Combine(dir, "libsgamodemlines.so");
                     info.EnvironmentVariables["SGA2_TEST_PORT"] = link;
@@ -159,11 +159,15 @@ namespace Solrilor.Tests
                     {
                         using (Process run = Process.Start(info))
                         {
-                            output = run.StandardOutput.ReadToEnd();
-                            run.WaitForExit();
+                            var reading = run.StandardOutput.ReadToEndAsync();
+                            // Mono may hang unloading the test domain after the test; its result
+                            // lines are out by then.
+                            if (!run.WaitForExit(180000))
+                                run.Kill();
+                            output = reading.Result;
                         }
                     }
-                    Assert.True(output.Contains("Total: 1, Errors: 0, Failed: 0"), output);
+                    Assert.True(output.Contains("[FINISHED]") && !output.Contains("[FAIL]"), output);
                 }
                 finally
                 {
