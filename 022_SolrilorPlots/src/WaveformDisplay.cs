@@ -361,6 +361,15 @@ namespace Solrilor.Plots
 
         #region Events
 
+        /// <summary>
+        /// Take the place of the display's own drag and drop handling when set (the File Viewer
+        /// imports dropped files): the event, the pointer on the display, whether it is over the
+        /// trigger strip, whether over the x ruler. DragOver returns whether the drop is taken.
+        /// </summary>
+        public Func<DragEventArgs, Point, bool, bool, bool> CustomDragOver { get; set; }
+
+        public Func<DragEventArgs, Point, bool, bool, bool> CustomDragDrop { get; set; }
+
         public event EventHandler SetTitle;
         public event EventHandler CursorValueChanged;
         public event EventHandler NumberOfCursorsChanged;
@@ -564,6 +573,35 @@ namespace Solrilor.Plots
         /// <summary>
         /// Removes all waveforms; dispose also releases their data sources.
         /// </summary>
+        /// <summary>
+        /// Image of the drawing as shown (a metafile for vector), a bitmap at dpi otherwise.
+        /// </summary>
+        public Image GetSnapshot(bool useVector, int dpi)
+        {
+            return GetSnapshot(-1, -1, dpi, useVector);
+        }
+
+        public Image GetSnapshot(int width, int height, int dpi, bool useVector)
+        {
+            if (useVector)
+                return _mainDrawing.CreateVectorImage(null, width, height, Color.White);
+            return _mainDrawing.CreateBitmap(width, height, dpi, Color.White);
+        }
+
+        /// <summary>
+        /// Prints the time section the display shows: in the print preview, else with the
+        /// printer dialog or straight to the printer.
+        /// </summary>
+        public void PrintAsShown(bool preview, bool withDialog)
+        {
+            if (preview)
+                PrintHelper.PrintPreview();
+            else if (withDialog)
+                PrintHelper.PrintWithDialog(true);
+            else
+                PrintHelper.PrintCurrentWithoutDialog();
+        }
+
         public void RemoveAllWaveforms(bool dispose)
         {
             foreach (TpcWaveformBase wfm in GetWaveforms())
@@ -919,6 +957,12 @@ namespace Solrilor.Plots
 
         private void Controller_DragOver(object sender, DragDropEventArgs e)
         {
+            if (CustomDragOver != null)
+            {
+                if (!CustomDragOver(e.DragEvent, PointToClient(new Point(e.X, e.Y)), e.DrawingElement is TriggerStrip, e.DrawingElement == _mainDrawing.GetXAxis()))
+                    e.Effect = DragDropEffects.None;
+                return;
+            }
             if (e.Data.GetDataPresent(typeof(DraggedTrace)) || e.Data.GetDataPresent(DataFormats.FileDrop))
                 e.Effect = DragDropEffects.Copy;
         }
@@ -929,6 +973,11 @@ namespace Solrilor.Plots
         /// </summary>
         private void Controller_DragDrop(object sender, DragDropEventArgs e)
         {
+            if (CustomDragDrop != null)
+            {
+                CustomDragDrop(e.DragEvent, PointToClient(new Point(e.X, e.Y)), e.DrawingElement is TriggerStrip, e.DrawingElement == _mainDrawing.GetXAxis());
+                return;
+            }
             if (e.Data.GetDataPresent(typeof(DraggedTrace)))
             {
                 DraggedTrace trace = (DraggedTrace)e.Data.GetData(typeof(DraggedTrace));

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using Solrilor.Utils;
-using Solrilor.Plots;
 
-namespace Solrilor.SyroRen
+namespace Solrilor.Plots
 {
     /// <summary>
     /// Remembers the last save choices for one display so the next save dialog for that display can
