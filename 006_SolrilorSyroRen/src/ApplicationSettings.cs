@@ -41,7 +41,7 @@ namespace Solrilor.SyroRen
             FormulaEditor_ScalarValueFormat = NumberFormattingMode.Exponential;
             FormulaEditor_NumberOfDigits = 5;
             FormulaEditor_ShowUnit = true;
-            TpcFileSaveDirectory = "C:\\";
+            TpcFileSaveDirectory = ApplicationInfo.DataPath;
             EnableDifferentDataReductionForECREvents = false;
             FileSaveDialog_Width = 450;
             FileSaveDialog_Height = 600;
@@ -52,7 +52,7 @@ namespace Solrilor.SyroRen
             DefaultTextItemFont = new FontDescription("Arial", 12);
             DefaultTextItemColor = Color.White;
             LoadLastViewFile = true;
-            LastViewFile = Path.Combine(Program.FileViewerPath, "SolrilorTemplate\\SolrilorTemplate.efv"); ;
+            LastViewFile = Path.Combine(Program.FileViewerPath, "SolrilorTemplate", "SolrilorTemplate.efv"); ;
         }
 
         public static void Store(string filename)

@@ -24,6 +24,8 @@ using System.Resources;
 using System.Globalization;
 using Solrilor.Experiment;
 using Solrilor.SyroRen.StartupPage;
+using AnchorStyles = System.Windows.Forms.AnchorStyles;
+using DockStyle = System.Windows.Forms.DockStyle;
 
 namespace Solrilor.SyroRen
 {
@@ -91,9 +93,9 @@ namespace Solrilor.SyroRen
 
             // set the grid of the WaveformDisplay
             if (ApplicationSettings.AppzSettings.MinorGrid)
-                Display.MainDrawingBase.GridType = GridType.Both;
+                Display.MainDrawingBase.GridType = GridType.Minor;
             else
-                Display.MainDrawingBase.GridType = GridType.OnlyMajor;
+                Display.MainDrawingBase.GridType = GridType.Major;
 
             // set the grid color of the WaveformDisplay
             Display.MainDrawingBase.GridColor = Color.FromArgb(ApplicationSettings.AppzSettings.ARGBGridColor);
@@ -513,7 +515,7 @@ namespace Solrilor.SyroRen
 
                 using (var dlg = new SaveFileDialog())
                 {
-                    if (e.Display.Mode == WaveformDisplay.WfmSlaveMode.FftLog)
+                    if (e.Display.Mode == WaveformDisplay.WfmSlaveMode.FFT)
                     {
                         dlg.Filter = @"Spectrum File (*.tps5)|*.tps5";
                     }
@@ -1038,7 +1040,7 @@ namespace Solrilor.SyroRen
                 {
                     WaveformDisplay display = metaData.WaveformDisplay;
                     if (display != null && display.MainDrawing != null)
-                        xAxisTransformation = display.MainDrawing.XAxis;
+                        xAxisTransformation = display.MainDrawing.xAxis;
                 }
 
                 if (metaData.Contains("SaveType"))
@@ -1434,7 +1436,7 @@ namespace Solrilor.SyroRen
                 CalculateSampleRangeToSave(saveType, out tStart, out tEnd, display);
 
                 // Sample ranges are computed against the display's x-axis.
-                fileSave.Initialize(selection, tStart, tEnd, type, factor, display.MainDrawing.XAxis);
+                fileSave.Initialize(selection, tStart, tEnd, type, factor, display.MainDrawing.xAxis);
                 Solrilor.FileExport.UserInterface.FileExportingJob.DoSave(this, fileExport, fileSave);
             }
         }

@@ -284,7 +284,7 @@ namespace Solrilor.SyroRen.StartupPage
         {
             if (FileHelper.CheckFileStatus(filepath) == FileHelper.FileStatus.Locked)
             {
-                Win32.Dialog.MsgBox.Show(string.Format(Resource1.FileIsLocked, filepath), "", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Utils.Win32.Dialog.MsgBox.Show(string.Format(Resource1.FileIsLocked, filepath), "", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return true;
             }
             return false;
