@@ -375,15 +375,16 @@ namespace Solrilor.Plots
         }
 
         /// <summary>
-        /// The colour of the next waveform without one: the host's trace colours in turn, else
-        /// the trace colour list of the colour system.
+        /// The colour of the next waveform without one: the host's trace colours in turn (kept as
+        /// RGB without alpha, so they are made opaque), else the trace colour list of the colour
+        /// system.
         /// </summary>
         private Color NextTraceColor()
         {
             int index = _plot.GetWaveforms().Count;
             IExternDisplayElements ext = _plot.WfmDisplay == null ? null : _plot.WfmDisplay.ExternDisplayElements;
             if (ext != null && ext.TraceColors != null && ext.TraceColors.Length > 0)
-                return Color.FromArgb(ext.TraceColors[index % ext.TraceColors.Length]);
+                return Color.FromArgb(255, Color.FromArgb(ext.TraceColors[index % ext.TraceColors.Length]));
             List<Color> colors = ColorPickerEngine.Instance.TraceColorList;
             return colors[index % colors.Count];
         }
