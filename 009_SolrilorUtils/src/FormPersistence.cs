@@ -24,12 +24,25 @@ namespace Solrilor.Utils
         [DllImport("User32.dll", SetLastError = true)]
         static extern int GetWindowPlacement(IntPtr hWnd, ref WINDOWPLACEMENT lpwndpl);
 
+        /// <summary>
+        /// user32 exists only on Windows; elsewhere (Mono) the placement is taken from and given to
+        /// the form itself.
+        /// </summary>
+        static readonly bool HasUser32 = Environment.OSVersion.Platform == PlatformID.Win32NT;
+
         public static WindowPlacement GetFormPlacement(Form form)
         {
             WindowPlacement placement = new WindowPlacement();
             placement.windowPlacement = new WINDOWPLACEMENT();
             // The native call requires length to be set to the structure size before it is made.
             placement.windowPlacement.length = (uint)Marshal.SizeOf(placement.windowPlacement);
+            if (!HasUser32)
+            {
+                Rectangle normal = form.WindowState == FormWindowState.Normal ? form.Bounds : form.RestoreBounds;
+                placement.windowPlacement.showCmd = form.WindowState == FormWindowState.Maximized ? 3u : form.WindowState == FormWindowState.Minimized ? 2u : 1u;
+                placement.windowPlacement.rcNormalPosition = new RECT { left = normal.Left, top = normal.Top, right = normal.Right, bottom = normal.Bottom };
+                return placement;
+            }
 
             if (GetWindowPlacement(form.Handle, ref placement.windowPlacement) == 0)
             {
@@ -90,6 +103,12 @@ namespace Solrilor.Utils
             form.WindowState = FormWindowState.Normal;
             // The length is set again because the saved value may be missing or wrong.
             wp.length = (uint)Marshal.SizeOf(wp);
+            if (!HasUser32)
+            {
+                form.Bounds = rect;
+                form.WindowState = wp.showCmd == 3 ? FormWindowState.Maximized : FormWindowState.Normal;
+                return;
+            }
 
             if (SetWindowPlacement(form.Handle, ref wp) == 0)
             {
