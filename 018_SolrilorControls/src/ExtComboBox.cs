@@ -16,10 +16,11 @@ namespace Solrilor.Controls
     public class ExtComboBox : ComboBox
     {
         /// <summary>
-        /// Private field of ComboBox that holds its item collection; replacing it makes the base
-        /// control use ExtObjectCollection.
+        /// Private field of ComboBox that holds its item collection ("items" in Mono's ComboBox);
+        /// replacing it makes the base control use ExtObjectCollection.
         /// </summary>
-        private readonly FieldInfo _itemsField = typeof(ComboBox).GetField("itemsCollection", BindingFlags.NonPublic | BindingFlags.Instance);
+        private readonly FieldInfo _itemsField = typeof(ComboBox).GetField("itemsCollection", BindingFlags.NonPublic | BindingFlags.Instance)
+            ?? typeof(ComboBox).GetField("items", BindingFlags.NonPublic | BindingFlags.Instance);
         private int _lastWidth;
         private string _minText;
         private bool _isSuspended;
