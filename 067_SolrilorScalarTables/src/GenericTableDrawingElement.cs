@@ -1,9 +1,7 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Solrilor.Controls.WinFormsPropertyGrid;
 using Solrilor.Graph;
 using Solrilor.Graph.Drawing;
-using Solrilor.ScalarTables.CustomStringFormating;
 
 namespace Solrilor.ScalarTables
 {

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 
 using Solrilor.Utils;
 using Solrilor.Utils.GDI;
-using Solrilor.Utils.GDI.Font;
 using Solrilor.Graph;
 using Solrilor.Graph.Drawing;
 using Solrilor.Graph.MainDrawings;
@@ -21,7 +20,6 @@ using Crownwood.DotNetMagic.Common;
 using Crownwood.DotNetMagic.Controls;
 using Solrilor.MeasurementMetaData;
 using Solrilor.FFT;
-using Solrilor.MeasurementMetaData.Extensions;
 
 namespace Solrilor.ScalarTables
 {
@@ -193,7 +191,7 @@ namespace Solrilor.ScalarTables
         {
             foreach (WaveformItem wfmItem in cBoxTrace.Items)
             {
-                if (wfmItem.Waveform.IsDisposed && _wfmInst != null)
+                if (wfmItem.Waveform.Disposed && _wfmInst != null)
                 {
                     List<TpcWaveformBase> waveforms = _wfmInst.MainDrawingBase.GetWaveforms();
                     // A disposed waveform is replaced by the live waveform with the same reference
@@ -600,7 +598,7 @@ namespace Solrilor.ScalarTables
                 case 5: content = baseFreq * harmNr; unit = "Hz"; break;
                 case 6: content = phase; unit = "°"; break;
             }
-            CellValue result = new CellValue(CellState.Valid, content, unit);
+            CellValue result = new CellValue(CellState.Value, content, unit);
             return result;
         }
 
@@ -637,7 +635,7 @@ namespace Solrilor.ScalarTables
             WaveformItem wfmItem = cBoxTrace.SelectedItem as WaveformItem;
             if (wfmItem == null) return;
             TpcWaveformBase wfm = wfmItem.Waveform;
-            if (wfm == null || wfm.IsDisposed || wfm.DataSource == null)
+            if (wfm == null || wfm.Disposed || wfm.DataSource == null)
                 return;
             // Cursor indices count the two main cursors plus the additional ones. An index past
             // that count would overrun crsPositions below.
@@ -1853,7 +1851,7 @@ namespace Solrilor.ScalarTables
         private Label label2;
         private Label lblBaseFreq1;
         private Label lblBaseFreq2;
-        private Button btnOptions;
+        private System.Windows.Forms.Button btnOptions;
         private Label lblOptions;
 
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -145,26 +146,38 @@ namespace Solrilor.ScalarTables
         }
         public NumberFormattingMode NumberFormatPeak
         {
-            // The combo index is cast straight to the enum, so the item order must match
-            // NumberFormattingMode. No selection gives -1.
-            get { return (NumberFormattingMode)cBoxNumberFormatPeak.SelectedIndex; }
-            set { cBoxNumberFormatPeak.SelectedIndex = (int)value; }
+            get { return GetFormat(cBoxNumberFormatPeak); }
+            set { SetFormat(cBoxNumberFormatPeak, value); }
         }
         public NumberFormattingMode NumberFormatMagnitude
         {
-            get { return (NumberFormattingMode)cBoxNumberFormatMagnitude.SelectedIndex; }
-            set { cBoxNumberFormatMagnitude.SelectedIndex = (int)value; }
+            get { return GetFormat(cBoxNumberFormatMagnitude); }
+            set { SetFormat(cBoxNumberFormatMagnitude, value); }
         }
         public NumberFormattingMode NumberFormatFrequency
         {
-            get { return (NumberFormattingMode)cBoxNumberFormatFrequency.SelectedIndex; }
-            set { cBoxNumberFormatFrequency.SelectedIndex = (int)value; }
+            get { return GetFormat(cBoxNumberFormatFrequency); }
+            set { SetFormat(cBoxNumberFormatFrequency, value); }
         }
         public NumberFormattingMode NumberFormatPhase
         {
-            get { return (NumberFormattingMode)cBoxNumberFormatPhase.SelectedIndex; }
-            set { cBoxNumberFormatPhase.SelectedIndex = (int)value; }
+            get { return GetFormat(cBoxNumberFormatPhase); }
+            set { SetFormat(cBoxNumberFormatPhase, value); }
         }
+        /// <summary>
+        /// The combo items are format names. Several names stand for one value, so an item is
+        /// found by the value its name stands for. No selection gives -1.
+        /// </summary>
+        private static NumberFormattingMode GetFormat(ComboBox box)
+        {
+            return box.SelectedIndex < 0 ? (NumberFormattingMode)(-1) : (NumberFormattingMode)Enum.Parse(typeof(NumberFormattingMode), (string)box.SelectedItem);
+        }
+
+        private static void SetFormat(ComboBox box, NumberFormattingMode value)
+        {
+            box.SelectedIndex = box.Items.Cast<string>().ToList().FindIndex(item => (NumberFormattingMode)Enum.Parse(typeof(NumberFormattingMode), item) == value);
+        }
+
         public int NumPeakDigits
         {
             get { return (int)upDownPeakDigits.Value; }

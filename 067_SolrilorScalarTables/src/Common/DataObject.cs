@@ -1,4 +1,3 @@
-using Solrilor.Utils.Serialization;
 using System.Windows.Forms;
 
 namespace Solrilor.ScalarTables.Common

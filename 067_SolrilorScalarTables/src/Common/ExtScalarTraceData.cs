@@ -106,7 +106,7 @@ namespace Solrilor.ScalarTables.Common
             {
                 // Throws with a resource message instead of returning 0, so callers can tell a
                 // missing trace or data source from an empty one.
-                if (Waveform == null || Waveform.IsDisposed)
+                if (Waveform == null || Waveform.Disposed)
                     throw new Exception(ResScalarFunctions.NoTrace);
                 if (Waveform.DataSource == null || Waveform.DataSource.IsValid == false)
                     throw new Exception(ResScalarFunctions.NoData);

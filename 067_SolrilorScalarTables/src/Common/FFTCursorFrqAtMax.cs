@@ -1,3 +1,4 @@
+using System;
 using Solrilor.Mathematic;
 using Solrilor.Plots;
 using Solrilor.Graph.Drawing;

@@ -20,7 +20,7 @@ namespace Solrilor.ScalarTables.Common
 		{
 			// Starts empty; the formula fills info only when periods are detected.
 			PeriodicData info = default(PeriodicData);
-			Result = ScalarFormulas.RMSPeriodic(PrimaryTrace, ref info);
+			Result = ScalarFormulas.RMSPeriodic(PrimaryTrace, out info);
 
 			// The check is on info.Info, so markers can appear even with an error result.
 			if (info.Info != null)

@@ -21,7 +21,7 @@ namespace Solrilor.ScalarTables.Common
 		{
 			// The formula fills info, and info.Info stays null when no periods were found.
 			PeriodicData info = default(PeriodicData);
-			Result = ScalarFormulas.RectifiedMeanPeriodic(PrimaryTrace, ref info);
+			Result = ScalarFormulas.RectifiedMeanPeriodic(PrimaryTrace, out info);
 
 			// Markers are drawn based on whether period info exists, not on Result.HasError.
 			if (info.Info != null)

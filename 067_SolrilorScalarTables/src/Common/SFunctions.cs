@@ -1,7 +1,6 @@
 using System;
 using Solrilor.Mathematic;
 using Solrilor.DataSources;
-using Solrilor.Utils.Math;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.Utils;
 using Solrilor.Graph.Drawing;

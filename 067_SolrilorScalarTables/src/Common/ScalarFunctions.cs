@@ -326,7 +326,7 @@ namespace Solrilor.ScalarTables.Common
 		/// <param name="abbreviation">The abbreviation.</param>
 		/// <param name="unit">The unit.</param>
 		/// <param name="parameters">The parameters.</param>
-		public ScalarFunction (SFuncID id, string name, string abbreviation, string unit, IEnumerable<SFuncParam> parameters) : this (id, name, abbreviation, unit)
+		public ScalarFunction (SFuncID id, string name, string abbreviation, string unit, params SFuncParam[] parameters) : this (id, name, abbreviation, unit)
 		{
 			// Copies the sequence, so later changes to the caller's collection do not affect this
 			// function.
@@ -647,9 +647,9 @@ namespace Solrilor.ScalarTables.Common
 
 		private void setYUnit (ScalarFunctionParameter_Trace trace, ScalarTraceData data)
 		{
-			// Only a cursor ratio on a ratio waveform gets the dB unit.
+			// Only a cursor ratio on an FFT waveform, where it is worked out in dB, gets the dB unit.
 			if ((trace.TraceDescription.TraceDesc != null) &&
-			    (trace.TraceDescription.TraceDesc.WaveformType == Solrilor.DataSources.WaveformType.Ratio) &&
+			    (trace.TraceDescription.TraceDesc.WaveformType == Solrilor.DataSources.WaveformType.FFT) &&
 			    (this.ID == SFuncID.Cursor_Ratio) &&
 			    (data != null))
 			{
@@ -693,14 +693,14 @@ namespace Solrilor.ScalarTables.Common
 			// Includes the FFT cursor functions, which CursorsFunctions omits.
 			switch (funcId)
 			{
-			case SFuncID.Cursor_Amplitude:
-			case SFuncID.Cursor_Delta_Amplitude:
-			case SFuncID.Cursor_Delta_Position:
+			case SFuncID.Cursor_Readout:
+			case SFuncID.Cursor_Difference_Value:
+			case SFuncID.Cursor_Difference_Position:
 			case SFuncID.Cursor_Position:
 			case SFuncID.Cursor_Ratio:
 
-			case SFuncID.FFT_Cursor_Delta_Position:
-			case SFuncID.FFT_Cursor_Position:
+			case SFuncID.Cursor_Difference_Position_FFT:
+			case SFuncID.Cursor_Position_FFT:
 
 				return true;
 
@@ -741,10 +741,10 @@ namespace Solrilor.ScalarTables.Common
 		{
 			// Stays -1 when no maximum is found, so no marker point is added.
 			long index = -1;
-			Result = ScalarFormulas.AbsoluteMaximum (PrimaryTrace, ref index);
+			Result = ScalarFormulas.AbsoluteMaximum (PrimaryTrace, out index);
 			if (index >= 0)
 			{
-				var point = new ScalarPointDescription (ClassName (), _cursor1, _cursor2);
+				var point = new ScalarPointDescription (ClassName (), new int[] { _cursor1, _cursor2 });
 				PrimaryTrace.Waveform.AddPointDescription (new PointDescription (PrimaryTrace.Waveform, PrimaryTrace.BlockNr, (double)index, markerSize, ScalarFunction.circle, point));
 			}
 			return Result;
@@ -783,7 +783,7 @@ namespace Solrilor.ScalarTables.Common
 			Result = ScalarFormulas.ApparentPower (PrimaryTrace, RefTrace);
 			if ((PrimaryTrace != null) && (RefTrace != null) && (!Result.HasError))
 			{
-				var point = new ScalarPointDescription (ClassName (), _cursor1, _cursor2);
+				var point = new ScalarPointDescription (ClassName (), new int[] { _cursor1, _cursor2 });
 				// Both markers use the primary trace's offset and period bounds, marking start of
 				// first and end of last period.
 				PrimaryTrace.Waveform.AddPointDescription (new PointDescription (PrimaryTrace.Waveform, PrimaryTrace.BlockNr, PrimaryTrace.OffsetToOriginal + PrimaryTrace.PeriodInfo.StartOfFirstPeriod, markerSize, ScalarFunction.square, point));

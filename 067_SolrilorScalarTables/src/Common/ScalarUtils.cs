@@ -164,7 +164,7 @@ namespace Solrilor.ScalarTables.Common
 			desc.DeviceIndex = -1;
 			desc.Board = 0;
 			desc.Input = -1;
-			desc.MathType = CalculationType.Measured;
+			desc.MathType = CalculationType.None;
 		}
 
 		/// <summary>
@@ -265,9 +265,7 @@ namespace Solrilor.ScalarTables.Common
 							if (description.EqualsFFTHardware(refDesc) &&
 								StringHelper.CompareString(description.ReferenceName, refDesc.ReferenceName))
 							{
-                                // In FFT mode the ID is written to the waveform, not to the
-                                // description as in the other branches.
-                                wb.ReferenceID = wb.LastLinkedDataSource.UniqueDataSourceID;
+								description.ReferenceID = wb.LastLinkedDataSource.UniqueDataSourceID;
 								return wb;
 							}
 						}
@@ -276,7 +274,7 @@ namespace Solrilor.ScalarTables.Common
 							if (description.EqualsFFTFile(refDesc) &&
 								StringHelper.CompareString(description.ReferenceName, refDesc.ReferenceName))
 							{
-                                wb.ReferenceID = wb.LastLinkedDataSource.UniqueDataSourceID;
+								description.ReferenceID = wb.LastLinkedDataSource.UniqueDataSourceID;
 								return wb;
 							}
 						}

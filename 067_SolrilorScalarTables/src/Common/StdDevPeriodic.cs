@@ -21,7 +21,7 @@ namespace Solrilor.ScalarTables.Common
 		{
 			// The formula fills info, and it stays null when no periods are found.
 			PeriodicData info = default(PeriodicData);
-			Result = ScalarFormulas.StdDevPeriodic(PrimaryTrace, ref info);
+			Result = ScalarFormulas.StdDevPeriodic(PrimaryTrace, out info);
 
 			// Markers depend on period detection, not on Result.HasError.
 			if (info.Info != null)

@@ -36,7 +36,7 @@ namespace Solrilor.ScalarTables.Common
 				new PointDescription(PrimaryTrace.Waveform,
 				PrimaryTrace.BlockNr, _t,
 				2f,
-				PointMarker.RoundedRect,pd));
+				PointMarker.Square,pd));
 			
 			return Result;
 		}

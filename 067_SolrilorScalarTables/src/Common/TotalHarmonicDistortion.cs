@@ -1,6 +1,5 @@
 using Solrilor;
 using Solrilor.Mathematic;
-using Solrilor.Utils.Math;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.ScalarTables.Common;
 using Solrilor.SignalProcessing.VirtualArray;
@@ -11,7 +10,6 @@ using Solrilor.Graph.Drawing;
 using Solrilor.Plots;
 using Solrilor.DataSources;
 using Solrilor.SignalProcessing.Solrilor;
-using Solrilor.ScalarTables.Properties;
 using Solrilor.Help;
 
 namespace Solrilor.ScalarTables.Common
@@ -57,7 +55,7 @@ namespace Solrilor.ScalarTables.Common
 					new PointDescription(PrimaryTrace.Waveform,
 					PrimaryTrace.BlockNr, PrimaryTrace.OffsetToOriginal + data.Info.StartOfFirstPeriod,
 					2f,
-					PointMarker.RoundedRect, pd));
+					PointMarker.Square, pd));
 
 				pd = new ScalarPointDescription(
 					ClassName(2),
@@ -66,7 +64,7 @@ namespace Solrilor.ScalarTables.Common
 					new PointDescription(PrimaryTrace.Waveform,
 					PrimaryTrace.BlockNr, PrimaryTrace.OffsetToOriginal + data.Info.EndOfLastPeriod,
 					2f,
-					PointMarker.RoundedRect, pd));
+					PointMarker.Square, pd));
 			}
 
 			return Result;

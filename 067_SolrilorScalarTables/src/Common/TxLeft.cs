@@ -7,7 +7,6 @@ using Solrilor.ScalarTables.Common;
 using Solrilor.SignalProcessing.Solrilor;
 using Solrilor.SignalProcessing.VirtualArray;
 using Solrilor.Utils.GDI;
-using Solrilor.Utils.Math;
 using Solrilor.Help;
 
 namespace Solrilor.ScalarTables.Common

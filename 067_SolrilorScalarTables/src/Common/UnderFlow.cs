@@ -1,6 +1,5 @@
 using Solrilor;
 using Solrilor.Mathematic;
-using Solrilor.Utils.Math;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.ScalarTables.Common;
 using Solrilor.SignalProcessing.VirtualArray;
@@ -11,7 +10,6 @@ using Solrilor.Graph.Drawing;
 using Solrilor.Plots;
 using Solrilor.DataSources;
 using Solrilor.SignalProcessing.Solrilor;
-using Solrilor.ScalarTables.Properties;
 using Solrilor.Help;
 
 namespace Solrilor.ScalarTables.Common

@@ -1,6 +1,5 @@
 using Solrilor;
 using Solrilor.Mathematic;
-using Solrilor.Utils.Math;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.ScalarTables.Common;
 using Solrilor.SignalProcessing.VirtualArray;
@@ -11,7 +10,6 @@ using Solrilor.Graph.Drawing;
 using Solrilor.Plots;
 using Solrilor.DataSources;
 using Solrilor.SignalProcessing.Solrilor;
-using Solrilor.ScalarTables.Properties;
 using Solrilor.Help;
 
 namespace Solrilor.ScalarTables.Common
@@ -46,7 +44,7 @@ namespace Solrilor.ScalarTables.Common
 				new PointDescription(this.PrimaryTrace.Waveform,
 				this.PrimaryTrace.BlockNr, (double)this.Cursor1,
 				2f,
-				PointMarker.RoundedRect,pdMin));
+				PointMarker.Square,pdMin));
 
 			ScalarPointDescription pdMax = new ScalarPointDescription(
 				ClassName(2),
@@ -55,7 +53,7 @@ namespace Solrilor.ScalarTables.Common
 				new PointDescription(this.PrimaryTrace.Waveform,
 				this.PrimaryTrace.BlockNr, (double)this.Cursor2,
 				2f,
-				PointMarker.RoundedRect, pdMax));
+				PointMarker.Square, pdMax));
 			
 			return this.Result;
 		}

@@ -6,7 +6,7 @@ using Solrilor.Controls;
 using Solrilor.Help;
 using Solrilor.Help.ScalarFunction;
 using Solrilor.Plots;
-using Solrilor.Plots.WaveformDisplay;
+using static Solrilor.Plots.WaveformDisplay;
 using Solrilor.ScalarTables.Common;
 using Solrilor.Utils;
 using Solrilor.Utils.Win32.Dialog;
@@ -99,11 +99,10 @@ namespace Solrilor.ScalarTables.ScalarTableA
                 }
                 return NumberFormattingMode.NDigitsFloat;
             }
-            // Assumes the combo items are in enum-name order and the enum values run 0, 1, 2 and
-            // so on. Only then does the integer value equal the item's index.
+            // The item is found by name, as the enum has several names for one value.
             set
             {
-                cbNumberFormat.SelectedIndex = (int) value;
+                cbNumberFormat.SelectedItem = value.ToString();
             }
         }
 
@@ -669,9 +668,13 @@ namespace Solrilor.ScalarTables.ScalarTableA
                 String htmlText = HtmlHelper.CreateScalarHtml(scalarFunction);
                 // Opens the document afresh and replaces the history entry, so switching functions
                 // does not build up back navigation. The encoding is set to UTF-8 before the new
-                // HTML is loaded.
-                var documentStream = webBrowser1.Document.OpenNew(replaceInHistory: true);
-                documentStream.Encoding = "utf-8";
+                // HTML is loaded. Without a browser engine (Mono) there is no Document; the
+                // browser then shows the text itself.
+                if (webBrowser1.Document != null)
+                {
+                    var documentStream = webBrowser1.Document.OpenNew(replaceInHistory: true);
+                    documentStream.Encoding = "utf-8";
+                }
                 webBrowser1.DocumentText = htmlText;
             }
             else

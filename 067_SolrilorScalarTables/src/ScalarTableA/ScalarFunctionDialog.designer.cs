@@ -73,7 +73,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
             this.cbParam3 = new System.Windows.Forms.CheckBox();
             this.cbParam2 = new System.Windows.Forms.CheckBox();
             this.cbParam1 = new System.Windows.Forms.CheckBox();
-            this.webBrowser1 = new System.Windows.Forms.WebBrowser();
+            this.webBrowser1 = new Solrilor.Controls.ZoomWebBrowser();
             this.errorProvider1 = new System.Windows.Forms.ErrorProvider(this.components);
             this.lblNumDigits = new System.Windows.Forms.Label();
             this.numUpDownDigits = new System.Windows.Forms.NumericUpDown();
@@ -350,7 +350,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
         private System.Windows.Forms.CheckBox cbParam1;
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.ComboBox cbNumberFormat;
-        private System.Windows.Forms.WebBrowser webBrowser1;
+        private Solrilor.Controls.ZoomWebBrowser webBrowser1;
 
     }
 }

@@ -23,7 +23,6 @@ using Solrilor.SignalProcessing.Waveform;
 using Solrilor.Graph.Drawing;
 using Solrilor.Utils;
 using Solrilor.Utils.GDI;
-using Solrilor.Utils.Xml;
 using Solrilor.Utils.Win32.Dialog;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.TransPC.Devices;
@@ -310,7 +309,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 			{
 				rowndx = this.PageDescription.Rows[i];
 				// The trace name is "<device><board><input>" with an optional "_<suffix>", e.g.
-				// "2B3_Peak". The suffix must equal the amplitude scaling of an AltTpc5 trace, and
+				// "2B3_Peak". The suffix must equal the amplitude scaling of an FFT trace, and
 				// must be empty for YT and XY traces.
 				var DevBoardInputStrArr = traceName.Split('_');
 				HardwareDescription BoardDescription;
@@ -325,8 +324,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 					suffix = DevBoardInputStrArr[1];
 				}
 				if (null != rowndx.TrcSrcDescr && 
-					  (  rowndx.TrcSrcDescr.WaveformType == WaveformType.AltTpc5Waveform ||
-					  rowndx.TrcSrcDescr.WaveformType == WaveformType.AltTpc5ECR ) )
+					  rowndx.TrcSrcDescr.WaveformType == WaveformType.FFT)
 				{
 					if (!(BoardDescription.DeviceAddress.Equals(rowndx.TrcSrcDescr.DeviceIndex) &&
 						BoardDescription.BoardAddress.Equals(rowndx.TrcSrcDescr.BoardAddr) &&
@@ -342,7 +340,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
                         continue;
 					}
 				}
-				if (null != rowndx.TrcSrcDescr && (rowndx.TrcSrcDescr.WaveformType == WaveformType.YTWaveform || rowndx.TrcSrcDescr.WaveformType == WaveformType.AltXYWaveform))
+				if (null != rowndx.TrcSrcDescr && (rowndx.TrcSrcDescr.WaveformType == WaveformType.YT || rowndx.TrcSrcDescr.WaveformType == WaveformType.XY))
 				{
 					if (BoardDescription.DeviceAddress.Equals(rowndx.TrcSrcDescr.DeviceIndex) &&
 						BoardDescription.BoardAddress.Equals(rowndx.TrcSrcDescr.BoardAddr) &&
@@ -450,7 +448,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 					suffix = DevBoardInputStrArr[1];
 				}
 				
-				if (null != rowndx.TrcSrcDescr && (rowndx.TrcSrcDescr.WaveformType == WaveformType.AltTpc5Waveform ))
+				if (null != rowndx.TrcSrcDescr && (rowndx.TrcSrcDescr.WaveformType == WaveformType.FFT ))
 				{
 					if (BoardDescription.DeviceAddress.Equals(rowndx.TrcSrcDescr.DeviceIndex) &&
 						BoardDescription.BoardAddress.Equals(rowndx.TrcSrcDescr.BoardAddr) &&
@@ -460,7 +458,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 						trcRow = i;
 					}
 				}
-				else if (null != rowndx.TrcSrcDescr && rowndx.TrcSrcDescr.WaveformType == WaveformType.YTWaveform)
+				else if (null != rowndx.TrcSrcDescr && rowndx.TrcSrcDescr.WaveformType == WaveformType.YT)
 				{
 					if (BoardDescription.DeviceAddress.Equals(rowndx.TrcSrcDescr.DeviceIndex) &&
 						BoardDescription.BoardAddress.Equals(rowndx.TrcSrcDescr.BoardAddr) &&
@@ -998,7 +996,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 			// Keeps one empty trailing column. When the last column has a function, an empty
 			// ColDescr is appended. Appending a function edits that placeholder through
 			// SelectScalarFunction(Columns.Count).
-			if (page.Columns.Count > 0 && page.Columns[page.Columns.Count - 1].SFuncID != SFuncID.NoFunction)
+			if (page.Columns.Count > 0 && page.Columns[page.Columns.Count - 1].SFuncID != SFuncID.None)
 			{
 				_table.InsertColumn(page.Columns.Count + 1, new ColDescr());
 			}
@@ -1316,7 +1314,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 						{
 							VirtualArray<double> peakArray = null;
 							double? phase = null;
-							SignalMath.PeriodInfo periodInfo = null;
+							SignalProcessing.SignalMath.PeriodInfo periodInfo = null;
 
 							double xOffset, xScale;
 							var timeMetaData = trace.DataSource.TryGetTimeMetaData(bestBlock);
@@ -1717,7 +1715,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 						}
 						// New functions go before the empty trailing placeholder when there is
 						// one, and otherwise after the last column.
-						if (PageDescription.Columns[PageDescription.Columns.Count - 1].SFuncID == SFuncID.NoFunction)
+						if (PageDescription.Columns[PageDescription.Columns.Count - 1].SFuncID == SFuncID.None)
 						{
 							lastValidCol--;
 						}
@@ -2146,7 +2144,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 						}
 					}
 					if (trace != null && 
-						! trace.IsDisposed && 
+						! trace.Disposed && 
 						!string.IsNullOrEmpty(trace.LegendText))
 					{
 						WaveformNameParts parts = StringUtils.ParseWaveformName(trace.LegendText);
@@ -2512,7 +2510,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 			{
 				return null;
 			}
-			return new Solrilor.DataSources.WaveformDescription(devIx, board, input, Solrilor.DataSources.WaveformType.Unknown, System.Drawing.Color.Red, false, 0, 0);
+			return new Solrilor.DataSources.WaveformDescription(devIx, board, input, Solrilor.DataSources.WaveformType.None, System.Drawing.Color.Red, false, 0, 0);
 		}
 
 
@@ -2566,7 +2564,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 									IMeasurement meas = t5File.Measurements[measNr];
 									for (int channelNr = 0; channelNr < meas.Channels.Count; channelNr++)
 									{
-										WaveformDescription desc = new WaveformDescription(tpc5FileDesc.FilePath, measNr, channelNr, WaveformType.Unknown, Color.Red, false, 0, 0);
+										WaveformDescription desc = new WaveformDescription(tpc5FileDesc.FilePath, measNr, channelNr, WaveformType.None, Color.Red, false, 0, 0);
 										drops.Add(desc);
 									}
 								}
@@ -2576,7 +2574,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 				}
 				else
 				{
-					WaveformDescription desc = new WaveformDescription(tpc5FileDesc.FilePath, tpc5FileDesc.MeasurementNumber, tpc5FileDesc.Channel, WaveformType.Unknown, Color.Red, false, 0, 0);
+					WaveformDescription desc = new WaveformDescription(tpc5FileDesc.FilePath, tpc5FileDesc.MeasurementNumber, tpc5FileDesc.Channel, WaveformType.None, Color.Red, false, 0, 0);
 					drops.Add(desc);
 				}
 			}

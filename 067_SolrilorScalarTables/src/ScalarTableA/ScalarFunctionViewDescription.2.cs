@@ -80,7 +80,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
         {
             foreach (var r in _rowData)
             {
-                if (r != null && r.Waveform != null && !r.Waveform.IsDisposed && r.Waveform.DataSource != null)
+                if (r != null && r.Waveform != null && !r.Waveform.Disposed && r.Waveform.DataSource != null)
                 {
                     r.Waveform.ClearPointDescriptions();
                 }
@@ -417,7 +417,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 
             if (td.Waveform == null) return false;
 
-            if (td.Waveform.IsDisposed) return false;
+            if (td.Waveform.Disposed) return false;
 
             if (td.Waveform.DataSource == null) return false;
             if (!td.Waveform.DataSource.IsValid) return false;
@@ -430,7 +430,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
         public void SetRowData(int row, ExtScalarTraceData traceData)
         {            
             var td = _rowData[row];
-            if (td != null && td.Waveform != null && !td.Waveform.IsDisposed && td.Waveform.DataSource != null)
+            if (td != null && td.Waveform != null && !td.Waveform.Disposed && td.Waveform.DataSource != null)
             {
                 td.Dispose();
                 td = null;
@@ -638,7 +638,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
         public static CellResult GetRightmostValue(TpcWaveformBase wfm, string unit, int nDigits, bool engMode, NumberFormattingMode nrFormat)
         {
             // find value at rightmost fraction
-            if (wfm != null && !wfm.IsDisposed)
+            if (wfm != null && !wfm.Disposed)
             {
                 var ditrtWavForm = wfm as TpcYTWaveformBase;
                 if (ditrtWavForm != null && ditrtWavForm.RightmostValue.HasValue)

@@ -346,7 +346,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
 
         /// <summary>
         /// traceName has the form "&lt;hardware&gt;" or "&lt;hardware&gt;_&lt;scaling&gt;". The
-        /// scaling part is only compared for FFT and Xcorr traces. When no cell matches, the result
+        /// scaling part is only compared for FFT traces. When no cell matches, the result
         /// is 0.0, which cannot be told apart from a real zero result.
         /// </summary>
         public double GetScalarValueDouble(string traceName, SFuncID scalarID, string cursorParameters)
@@ -378,9 +378,9 @@ namespace Solrilor.ScalarTables.ScalarTableB
                         ampScale = traceNameSplit[1];
                     }
 
-                    if (wfmDesc != null && (wfmDesc.WaveformType == WaveformType.FFT || wfmDesc.WaveformType == WaveformType.Xcorr))
+                    if (wfmDesc != null && wfmDesc.WaveformType == WaveformType.FFT)
                     {
-                        // An FFT or Xcorr cell that does not match skips the cursor check and
+                        // An FFT cell that does not match skips the cursor check and
                         // moves on to the next cell.
                         if ((wfmDesc.DeviceIndex != hardware.DeviceAddress || wfmDesc.BoardAddr != hardware.BoardAddress || wfmDesc.ChannelIndex != hardware.InputAddress || !wfmDesc.AmplitudeScaling.ToString().Equals(ampScale)))
                         {
@@ -392,7 +392,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
                         }
                     }
 
-                    if (wfmDesc != null && (wfmDesc.WaveformType == WaveformType.TimeDomain || wfmDesc.WaveformType == WaveformType.TimeCorrelation))
+                    if (wfmDesc != null && wfmDesc.WaveformType == WaveformType.YT)
                     {
                         if (wfmDesc.DeviceIndex == hardware.DeviceAddress
                          && wfmDesc.BoardAddr == hardware.BoardAddress
@@ -408,7 +408,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
         }
 
         /// <summary>
-        /// Same matching as GetScalarValueDouble, except that only FFT and TimeDomain traces are
+        /// Same matching as GetScalarValueDouble, except that only FFT and YT traces are
         /// considered here. The unit is appended only when the cell shows units and the unit is not
         /// empty. No match gives an empty string.
         /// </summary>
@@ -459,7 +459,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
                         }
                     }
 
-                    if (wfmDesc != null && wfmDesc.WaveformType == WaveformType.TimeDomain)
+                    if (wfmDesc != null && wfmDesc.WaveformType == WaveformType.YT)
                     {
                         if (wfmDesc.DeviceIndex == hardware.DeviceAddress
                          && wfmDesc.BoardAddr == hardware.BoardAddress
@@ -1353,7 +1353,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
                 return null;
             }
 
-            return new WaveformDescription(devIx, boardAddr, channelIndex, WaveformType.Raw, Color.Red);
+            return new WaveformDescription(devIx, boardAddr, channelIndex, WaveformType.YT, Color.Red, false, 0, 0);
         }
 
         public SFTBPageDescription GetPageDescription()
@@ -1621,7 +1621,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
         /// </summary>
         private object ExtractCellValue(CellData cellData, out CellState cellState, out string unit)
         {
-            cellState = CellState.NONE;
+            cellState = CellState.Unknown;
             unit = "";
             object value;
             if (cellData.Function != null && cellData.Function.ID == SFuncID.None)
@@ -1630,12 +1630,12 @@ namespace Solrilor.ScalarTables.ScalarTableB
             }
             else if (cellData.Function != null && cellData.Function.Result.Error != null)
             {
-                cellState = CellState.ERROR;
+                cellState = CellState.Error;
                 value = cellData.Function.Result.Error.ToString();
             }
             else
             {
-                cellState = CellState.VALID;
+                cellState = CellState.Value;
                 value = cellData.Function.Result.Value;
                 unit = cellData.Function.ID == SFuncID.UserSpecific ? cellData.Function.Result.Unit : cellData.Function.Unit;
             }
@@ -1647,7 +1647,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
         /// </summary>
         public CellValue GetCellValue(int column, int row)
         {
-            CellState cellState = CellState.NONE;
+            CellState cellState = CellState.Unknown;
             object value = null;
             string unit = "";
             if (VerticalLayout)
@@ -1655,7 +1655,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
                 CellData cellData = _cellData[row];
                 if (column == 0)
                 {
-                    cellState = CellState.VALID;
+                    cellState = CellState.Value;
                     value = ExtractCellTitle(cellData, row);
                 }
                 else if (column == 1)
@@ -1668,7 +1668,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
                 CellData cellData = _cellData[column];
                 if (row == 0)
                 {
-                    cellState = CellState.VALID;
+                    cellState = CellState.Value;
                     value = ExtractCellTitle(cellData, column);
                 }
                 else if (row == 1)
@@ -2446,7 +2446,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
                                     IMeasurement meas = tpcFile.Measurements[i];
                                     for (int k = 0; k < meas.Channels.Count; k++)
                                     {
-                                        WaveformDescription wfmDesc = new WaveformDescription(tvd.FilePath, i, k, WaveformType.Raw, Color.Red);
+                                        WaveformDescription wfmDesc = new WaveformDescription(tvd.FilePath, i, k, WaveformType.YT, Color.Red, false, 0, 0);
                                         traceDescriptions.Add(wfmDesc);
                                     }
                                 }
@@ -2456,7 +2456,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
                 }
                 else
                 {
-                    WaveformDescription wfmDesc = new WaveformDescription(tvd.FilePath, tvd.MeasurementNumber, tvd.Channel, WaveformType.Raw, Color.Red);
+                    WaveformDescription wfmDesc = new WaveformDescription(tvd.FilePath, tvd.MeasurementNumber, tvd.Channel, WaveformType.YT, Color.Red, false, 0, 0);
                     traceDescriptions.Add(wfmDesc);
                 }
             }
@@ -3065,7 +3065,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
             this.chkDisableUpdateOnRecordingActive.Appearance = System.Windows.Forms.Appearance.Button;
             this.chkDisableUpdateOnRecordingActive.Checked = true;
             this.chkDisableUpdateOnRecordingActive.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.chkDisableUpdateOnRecordingActive.Image = global::Solrilor.ScalarTables.ScalarTableB.ResScalarFunctions.arrow_circle_double;
+            this.chkDisableUpdateOnRecordingActive.Image = global::Solrilor.ScalarTables.ResScalarFunctions.arrow_circle_double;
             this.chkDisableUpdateOnRecordingActive.Name = "chkDisableUpdateOnRecordingActive";
             this.chkDisableUpdateOnRecordingActive.CheckedChanged += new System.EventHandler(this.chkDisableUpdateOnRecordingActive_CheckedChanged);
             // 
@@ -3128,7 +3128,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
             // btSaveScalar
             // 
             resources.ApplyResources(this.btSaveScalar, "btSaveScalar");
-            this.btSaveScalar.Image = global::Solrilor.ScalarTables.ScalarTableB.ResScalarFunctions.SaveScalar;
+            this.btSaveScalar.Image = global::Solrilor.ScalarTables.ResScalarFunctions.SaveScalar;
             this.btSaveScalar.Name = "btSaveScalar";
             this.btSaveScalar.Click += new System.EventHandler(this.btSaveScalar_Click);
             // 
