@@ -436,7 +436,7 @@ namespace Solrilor.ScalarTables
                     RectangleF r = new RectangleF(left, top, wid, hgtHeader);
                     string text = gridCol.HeaderText;
                     if (!string.IsNullOrEmpty(text))
-                        gfx.DrawString(text, dataTable.ColumnHeadersDefaultCellStyle.Font, Brushes.Black, r, strfmt);
+                        gfx.DrawText(text, dataTable.ColumnHeadersDefaultCellStyle.Font, Brushes.Black, r, strfmt);
 
                     left += wid;
                 }
@@ -470,7 +470,7 @@ namespace Solrilor.ScalarTables
                             using (Brush foreBrush = new SolidBrush(foreColor))
                             {
                                 gfx.FillRectangle(backBrush, r);
-                                gfx.DrawString(text, font, foreBrush, r, strfmt);
+                                gfx.DrawText(text, font, foreBrush, r, strfmt);
                             }
                         }
 
@@ -568,9 +568,7 @@ namespace Solrilor.ScalarTables
             double peakValue = GetMagnitudeFromFreq(_spectrum.Amplitude, baseFreq * harmNr, _deltaFreq);
             double magnitude = peakValue * RMS_FACTOR;
             double percent = magnitude / fundMagnitude * 100;
-            // This uses the natural log times 10, not log10. The dB column follows that formula as
-            // written.
-            double db = 10 * Math.Log(magnitude / fundMagnitude);
+            double db = 20 * Math.Log10(magnitude / fundMagnitude);
             _correctionAngle = 0;
             double phase = GetPhaseFromFreq(_spectrum.Phase, baseFreq * harmNr, _deltaFreq, _correctionAngle);
             // A fixed 90° offset is added to every phase read from the spectrum.
@@ -756,7 +754,7 @@ namespace Solrilor.ScalarTables
                     double peakValue = GetMagnitudeFromFreq(_spectrum.Amplitude, baseFreq * i, _deltaFreq);
                     double magnitude = peakValue * RMS_FACTOR;
                     double percent = magnitude / fundMagnitude * 100;
-                    double db = 10 * Math.Log(magnitude / fundMagnitude);
+                    double db = 20 * Math.Log10(magnitude / fundMagnitude);
                     _correctionAngle = 0;
                     double phase = GetPhaseFromFreq(_spectrum.Phase, baseFreq * i, _deltaFreq, _correctionAngle);
                     phase += 90;

@@ -2026,7 +2026,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 						{
 							DataGridViewColumnHeaderCell headerCell = dataGridView1.Columns[i].HeaderCell;
 							Font font = headerCell.Style.Font != null ? headerCell.Style.Font : dataGridView1.ColumnHeadersDefaultCellStyle.Font;
-							g.DrawString(text, font, Brushes.Black, headerRect, textFormat);
+							g.DrawText(text, font, Brushes.Black, headerRect, textFormat);
 						}
 						
 						x += width; 
@@ -2052,7 +2052,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 								using (Brush color = new SolidBrush(GetCellColor(i, j)))
 								{
 									g.FillRectangle(background, cellRect);
-									g.DrawString(text, font, color, cellRect, textFormat);
+									g.DrawText(text, font, color, cellRect, textFormat);
 								}
 							}
 							x += width;

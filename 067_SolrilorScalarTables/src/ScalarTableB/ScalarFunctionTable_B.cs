@@ -1724,7 +1724,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
                                 g.FillRectangle(background, cellRect);
                             }
                         }
-                        g.DrawString(cellValue, _cellData[i].HeaderFont != null ? _cellData[i].HeaderFont : dataTable.Font, Brushes.Black, cellRect, format);
+                        g.DrawText(cellValue, _cellData[i].HeaderFont != null ? _cellData[i].HeaderFont : dataTable.Font, Brushes.Black, cellRect, format);
                     }
                     if (VerticalLayout)
                     {
@@ -1756,7 +1756,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
                             using (Brush foreground = new SolidBrush(_cellData[i].ForeColor))
                             {
                                 g.FillRectangle(background, cellRect);
-                                g.DrawString(cellValue, _cellData[i].Font, foreground, cellRect, format);
+                                g.DrawText(cellValue, _cellData[i].Font, foreground, cellRect, format);
                             }
                         }
                     }
