@@ -7,7 +7,6 @@ using Solrilor.HdfFiles;
 using Solrilor.TpcAccess;
 using Solrilor.MeasurementMetaData;
 using Solrilor.SignalProcessing;
-using System.Windows.Threading;
 
 namespace Solrilor.Plots
 {
@@ -245,7 +244,7 @@ namespace Solrilor.Plots
             description.FilePath = this.FilePath;
             description.MeasurementIndex = this.MeasurementIndex;
             description.ChannelIndex = this.ChannelIndex;
-            description.WaveformType = WaveformType.TpcFileWfm;
+            description.WaveformType = WaveformType.YTFile;
             description.ShowMarker = this.ShowMarker;
             description.SetChannelName();
             if (LastLinkedDataSource != null)

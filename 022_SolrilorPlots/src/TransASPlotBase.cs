@@ -17,6 +17,7 @@ using Solrilor.Utils.Command;
 using Solrilor.Utils.Extensions;
 
 using Solrilor.DataSources;
+using ContentAlignment = System.Drawing.ContentAlignment;
 
 namespace Solrilor.Plots
 {
@@ -780,11 +781,11 @@ namespace Solrilor.Plots
         public VerticalCursorLayout[] GetCursorLayout()
         {
             var curLays = new VerticalCursorLayout[2 + crsC.Length];
-            curLays[0] = crsA.CursorLayout;
-            curLays[1] = crsB.CursorLayout;
+            curLays[0] = (VerticalCursorLayout)crsA.CursorLayout;
+            curLays[1] = (VerticalCursorLayout)crsB.CursorLayout;
             for (int i = 0; i < crsC.Length; i++)
             {
-                curLays[i + 2] = crsC[i].CursorLayout;
+                curLays[i + 2] = (VerticalCursorLayout)crsC[i].CursorLayout;
             }
 
             return curLays;
@@ -809,11 +810,11 @@ namespace Solrilor.Plots
             for (int b = 0; b < horizontalBand.Count; b++)
             {
                 curLays[b] = new HorizontalCursorLayout[2 + crsC.Length];
-                curLays[b][0] = horizontalBand[b].CrsAHorizontal.CursorLayout;
-                curLays[b][1] = horizontalBand[b].CrsBHorizontal.CursorLayout;
+                curLays[b][0] = (HorizontalCursorLayout)horizontalBand[b].CrsAHorizontal.CursorLayout;
+                curLays[b][1] = (HorizontalCursorLayout)horizontalBand[b].CrsBHorizontal.CursorLayout;
                 for (int i = 0; i < horizontalBand[b].CrsCHorizontal.Length; i++)
                 {
-                    curLays[b][i + 2] = horizontalBand[b].CrsCHorizontal[i].CursorLayout;
+                    curLays[b][i + 2] = (HorizontalCursorLayout)horizontalBand[b].CrsCHorizontal[i].CursorLayout;
                 }
             }
 
@@ -1118,14 +1119,14 @@ namespace Solrilor.Plots
 
         public static TimeAxisType GetTimeAxisType(TransAsXAxisMode mode)
         {
-            TimeAxisType type = TimeAxisType.TimeZeroAtStart;
+            TimeAxisType type = TimeAxisType.None;
             if (mode == TransAsXAxisMode.TimeZeroAtTrigger)
             {
-                type = TimeAxisType.TimeZeroAtTrigger;
+                type = TimeAxisType.ZeroAtTrigger;
             }
             else if (mode == TransAsXAxisMode.SamplesZeroAtTriggerOverlay)
             {
-                type = TimeAxisType.SampleOfSegmentZeroAtTrigger;
+                type = TimeAxisType.Samples;
             }
 
             return type;
@@ -2027,14 +2028,12 @@ namespace Solrilor.Plots
 
             List<CartesianDrawingElement> list = GetCartesianDrawingElements();
             
-            // minElem and maxElem are reused between elements, so an element that does not write
-            // them passes on the previous element's values.
-            Double minElem = 0, maxElem = 0;
+            Double minElem, maxElem;
             foreach (CartesianDrawingElement elem in list)
             {
                 if (elem != null && elem.Visible)
                 {
-                    elem.GetXRange(ref minElem, ref maxElem);
+                    elem.GetXRange(out minElem, out maxElem);
                     if (!Double.IsInfinity(minElem) && minElem < min)
                     {
                         min = minElem;
@@ -2249,7 +2248,7 @@ namespace Solrilor.Plots
             PointF[] temp = { p };
             GraphicsUnit unit = g.PageUnit;
             g.PageUnit = GraphicsUnit.Millimeter;
-            g.TransformPoints(System.Drawing.Drawing2D.CoordinateSpace.Page, System.Drawing.Drawing2D.CoordinateSpace.Device, temp);
+            GraphicsHelper.TransformPoints(g, System.Drawing.Drawing2D.CoordinateSpace.Page, System.Drawing.Drawing2D.CoordinateSpace.Device, temp);
             g.PageUnit = unit;
 
             return _yBands.GetIndexAtPos(temp[0]);
@@ -2388,7 +2387,7 @@ namespace Solrilor.Plots
                             c.graphics.PageUnit = System.Drawing.GraphicsUnit.Millimeter;
                             try
                             {
-                                c.graphics.DrawString(title, font2, brush, headerBounds, format);
+                                c.graphics.DrawText(title, font2, brush, headerBounds, format);
                                 using (Pen pen = new Pen(Brushes.Black, 0.5f))
                                 {
                                     c.graphics.DrawRectangle(pen, headerBounds.X, headerBounds.Y + headerBounds.Height - 1f, headerBounds.Width, bounds.Height);//Print diagram frame
@@ -2398,7 +2397,7 @@ namespace Solrilor.Plots
                                 // pageNr 0 of nPages 3 prints as page 1 of 3.
                                 String pageText = String.Format(ResUIPlot.PageNumbers, pageNr + 1, nPages);
                                 SizeF size = GraphicsHelper.MeasureDisplayString(graphics, pageText, font1);
-                                c.graphics.DrawString(pageText, font1, brush, new PointF(footerBounds.Left + footerBounds.Width / 2 - size.Width / 2, footerBounds.Bottom - size.Height));
+                                c.graphics.DrawText(pageText, font1, brush, new PointF(footerBounds.Left + footerBounds.Width / 2 - size.Width / 2, footerBounds.Bottom - size.Height));
                             }
                             finally
                             {

@@ -9,7 +9,6 @@ using Solrilor.Graph.DataDependency;
 using Solrilor.Graph.Misc;
 using Solrilor.Graph.Scales;
 using Solrilor.Graph.Scales.NumberInterpretations;
-using Solrilor.Utils.Gui;
 using Solrilor.Utils.Command;
 using Solrilor.Utils;
 using Solrilor.Utils.Collections;
@@ -19,7 +18,6 @@ using Solrilor.TransPC.Devices;
 using Solrilor.MeasurementMetaData;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.DataSources;
-using Solrilor.TransPC.Devices.Utils;
 
 namespace Solrilor.Plots
 {
@@ -873,8 +871,8 @@ namespace Solrilor.Plots
         private void AbsTimeToRelTime()
         {
             Interval<double> oldDomain = xAxis.AxisScaling.DomainValueHolder.Value;
-            double min = ((Solrilor.Graph.Mathematics.AffineMapping)xAxis.AxisScaling.Mapping).First;
-            double max = ((Solrilor.Graph.Mathematics.AffineMapping)xAxis.AxisScaling.Mapping).Last;
+            double min = xAxis.AxisScaling.Mapping.DomainB.First;
+            double max = xAxis.AxisScaling.Mapping.DomainB.Last;
             double diff = 0;
             double X0 = 0d;
             bool multiBlock = HasMultiBlockCurve();
@@ -1063,8 +1061,8 @@ namespace Solrilor.Plots
         private void RelTimeToAbsTime()
         {
             Interval<double> oldDomain = xAxis.AxisScaling.DomainValueHolder.Value;
-            double min = ((Solrilor.Graph.Mathematics.AffineMapping)xAxis.AxisScaling.Mapping).First;
-            double max = ((Solrilor.Graph.Mathematics.AffineMapping)xAxis.AxisScaling.Mapping).Last;
+            double min = xAxis.AxisScaling.Mapping.DomainB.First;
+            double max = xAxis.AxisScaling.Mapping.DomainB.Last;
             double diff = 0;
             double X0 = 0;
             bool multiBlock = HasMultiBlockCurve();
@@ -1342,9 +1340,9 @@ namespace Solrilor.Plots
             TransAsXAxisMode T1O = TransAsXAxisMode.TimeZeroAtTrigger;
             TransAsXAxisMode ISMpl = TransAsXAxisMode.SamplesZeroAtTriggerOverlay;
 
-            if (oldMode == TransAsXAxisMode.SamplesZeroAtFirstSample)
+            if (oldMode == TransAsXAxisMode.SamplesZeroAtFirstSampleOverlay)
             {
-                // SamplesZeroAtFirstSample is handled as SamplesZeroAtTriggerOverlay, so both
+                // SamplesZeroAtFirstSampleOverlay is handled as SamplesZeroAtTriggerOverlay, so both
                 // sample modes share the same conversions.
                 oldMode = TransAsXAxisMode.SamplesZeroAtTriggerOverlay;
             }
@@ -1598,7 +1596,7 @@ namespace Solrilor.Plots
         {
             get
             {
-                return XAxisMode == TransAsXAxisMode.SamplesZeroAtFirstSample
+                return XAxisMode == TransAsXAxisMode.SamplesZeroAtFirstSampleOverlay
                     || XAxisMode == TransAsXAxisMode.SamplesZeroAtTriggerOverlay;
             }
         }
@@ -1819,7 +1817,7 @@ namespace Solrilor.Plots
         public override void CreateXAxis(CommandStack commandStack)
         {
             // x-axis
-            xAxis = new Solrilor.Plots.TransAsAxis(Solrilor.Graph.Drawing.CartesianAxis.ScaleSide.AxisBelow, xScaling, commandStack, this, this);
+            xAxis = new Solrilor.Plots.TransAsAxis(Solrilor.Graph.Drawing.CartesianAxis.ScaleSide.Bottom, xScaling, commandStack, this, this);
             xAxis.SetAllColors(Color.Black);
             xAxis.GraduationMaxLevel = 1;
             xAxis.MarkLength = new float[] { 3.9f, 2.1f, 1.1f };
@@ -1828,7 +1826,7 @@ namespace Solrilor.Plots
             xAxis.LabelFontFamilyName = "Arial Narrow";
             xAxis.LabelFontEmSize = 9;
             layout.Add(xAxis, 2, 2, 0, 2);
-            xAxis.DockStyle = Solrilor.Graph.Layout.DockStyle.FillWithBorders;
+            xAxis.DockStyle = Solrilor.Graph.Layout.DockStyle.Fill;
             xAxis.Label = ResUIPlot.TimeS;
             xAxis.AutoScrollOff += (a, b) => AutoScrollOff();
 
@@ -1903,7 +1901,7 @@ namespace Solrilor.Plots
                         System.Drawing.PointF[] points = new System.Drawing.PointF[]{
                                 new PointF( btAutoScroll.BorderBounds.X, btAutoScroll.BorderBounds.Y) };
 
-                        g.TransformPoints(System.Drawing.Drawing2D.CoordinateSpace.Device,
+                        GraphicsHelper.TransformPoints(g, System.Drawing.Drawing2D.CoordinateSpace.Device,
                             System.Drawing.Drawing2D.CoordinateSpace.Page, points);
 
                         Point edPos = WfmDisplay.PointToScreen(
@@ -2373,7 +2371,7 @@ namespace Solrilor.Plots
             // restored so the caller's Graphics is left unchanged.
             GraphicsUnit tmp = g.PageUnit;
             g.PageUnit = GraphicsUnit.Millimeter;
-            g.TransformPoints(
+            GraphicsHelper.TransformPoints(g, 
                 System.Drawing.Drawing2D.CoordinateSpace.Page,
                 System.Drawing.Drawing2D.CoordinateSpace.Device, pDev);
             g.PageUnit = tmp;
