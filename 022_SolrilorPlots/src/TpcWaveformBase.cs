@@ -205,6 +205,11 @@ namespace Solrilor.Plots
         /// </summary>
         public string Reference { get; set; }
 
+        /// <summary>
+        /// Index of the waveform within its reference, kept with the description.
+        /// </summary>
+        public int ReferenceIndex { get; set; } = -1;
+
         public string ReferenceID
         {
             get { return LastLinkedDataSource == null ? null : LastLinkedDataSource.UniqueDataSourceID; }
@@ -588,6 +593,7 @@ namespace Solrilor.Plots
             description.ActiveFormulaIdx = _activeFormulaIdx;
             description.FormulaName = FormulaName;
             description.ReferenceName = Reference;
+            description.ReferenceIndex = ReferenceIndex;
             foreach (PlotLabel label in GetPlotLabels())
             {
                 PlotLabelDescription labelDescription = label.GetDescription();
@@ -611,6 +617,7 @@ namespace Solrilor.Plots
             if (desc.LineWidth > 0)
                 LineWidth = desc.LineWidth;
             Reference = desc.ReferenceName;
+            ReferenceIndex = desc.ReferenceIndex;
             YRuler = desc.XPos;
             SetSingleFormula(desc.ActiveFormulaIdx >= 0 && desc.Formulas != null && desc.ActiveFormulaIdx < desc.Formulas.Count
                 ? desc.Formulas[desc.ActiveFormulaIdx] : null);

@@ -596,6 +596,20 @@ namespace Solrilor.Plots
             return _mainDrawing.NumAddCrs;
         }
 
+        public bool GetCrsPositions(out double crsA, out double crsB)
+        {
+            return _mainDrawing.GetCrsPositions(out crsA, out crsB);
+        }
+
+        /// <summary>
+        /// Removes the points scalar functions marked on every waveform of the display.
+        /// </summary>
+        public void ClearAllPointDescriptions()
+        {
+            foreach (TpcWaveformBase waveform in GetWaveforms())
+                waveform.ClearPointDescriptions();
+        }
+
         public void SetCursorA(double position)
         {
             _mainDrawing.SetCursorA(position);
