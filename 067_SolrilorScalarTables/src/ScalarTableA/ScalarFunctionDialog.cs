@@ -270,7 +270,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
             // None inserted at the top. YT modes also add one group per SFuncGroup, sorted by
             // group name. Ids that FromId does not resolve are skipped. Functions that are not
             // enabled are still listed, with their enabled flag passed to the item.
-            if (_mode == WfmSlaveMode.wfYT || _mode == WfmSlaveMode.wfCCurveYT)
+            if (_mode == WfmSlaveMode.Normal || _mode == WfmSlaveMode.Zoom)
             {
                 type = ScalarFunctionDescription.ScalarType.None;
                 object[] ytFunctions = ScalarFunctionDescription.FunctionListYT;
@@ -306,7 +306,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
                     lstScalarFunctions.Items.Add(listGroup);
                 }
             }
-            else if (_mode == WfmSlaveMode.wfFFT)
+            else if (_mode == WfmSlaveMode.FFT)
             {
                 type = ScalarFunctionDescription.ScalarType.FFT;
                 object[] fftFunctions = ScalarFunctionDescription.FunctionListFFT;

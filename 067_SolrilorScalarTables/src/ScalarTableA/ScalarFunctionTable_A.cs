@@ -69,7 +69,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 			Solrilor.Utils.ApplicationVersion.Instance.ApplicationVersionTypeChanged += Instance_ApplicationVersionTypeChanged;
 			this.SuspendLayout();
 			
-            WfmSlaveMode[] slaveModes = {WfmSlaveMode.Normal, WfmSlaveMode.ZoomOffsetLocal, WfmSlaveMode.Analyzer};
+            WfmSlaveMode[] slaveModes = {WfmSlaveMode.Normal, WfmSlaveMode.Zoom, WfmSlaveMode.FFT};
             this.dependentWindowControl.Initialize(externDisplayElements, slaveModes, this);
             SetMainform(externScalarTableElements);
 
@@ -1438,10 +1438,10 @@ namespace Solrilor.ScalarTables.ScalarTableA
 								var timeMetaData = dataSource.TryGetTimeMetaData(bestBlock);
 								ScalarUtils.GetScaling(WfmDisplayInstance, timeMetaData, trace, out yScale, out yOffset);
 								var xAxisUnit = "S";
-								// Only the Normal and ZoomOffsetLocal modes can show seconds
+								// Only the Normal and Zoom modes can show seconds
 								// ("s"). The other modes keep the sample unit "S".
 								if (WfmDisplayInstance.Mode == WfmSlaveMode.Normal ||
-									WfmDisplayInstance.Mode == WfmSlaveMode.ZoomOffsetLocal)
+									WfmDisplayInstance.Mode == WfmSlaveMode.Zoom)
 								{
 									xAxisUnit = WfmDisplayInstance.MainDrawing.IsXAxisInSamplesMode
 									            	? "S"
@@ -2624,14 +2624,14 @@ namespace Solrilor.ScalarTables.ScalarTableA
 				}
 				UpdateRowsAndColumns();
 			}
-			if (WaveformDisplayMode == WfmSlaveMode.ZoomOffsetLocal)
+			if (WaveformDisplayMode == WfmSlaveMode.Zoom)
 			{
 				var tableData = this.TableData;
 
 				var rowDescriptions = tableData.Description;
 				foreach (var rowDescription in rowDescriptions.Rows)
 				{
-					// In ZoomOffsetLocal mode, every row gets a 0.5 baseline after a drop.
+					// In Zoom mode, every row gets a 0.5 baseline after a drop.
 					rowDescription.BaseLine = 0.5;
 				}
 			}

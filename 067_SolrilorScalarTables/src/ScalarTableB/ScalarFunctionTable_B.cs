@@ -98,7 +98,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
 
             VerticalLayout = vertical;
 
-            dependentWindowControl.Initialize(externDisplayElements, new WaveformDisplay.WfmSlaveMode[] { WaveformDisplay.WfmSlaveMode.Active, WaveformDisplay.WfmSlaveMode.InProgress, WaveformDisplay.WfmSlaveMode.Inactive }, this);
+            dependentWindowControl.Initialize(externDisplayElements, new WaveformDisplay.WfmSlaveMode[] { WaveformDisplay.WfmSlaveMode.Normal, WaveformDisplay.WfmSlaveMode.Zoom, WaveformDisplay.WfmSlaveMode.FFT }, this);
             _invalidateTimer = new System.Windows.Forms.Timer();
             _invalidateTimer.Interval = 100;
             _invalidateTimer.Tick += new EventHandler(invalidateTimer_Tick);
