@@ -1150,7 +1150,7 @@ namespace Solrilor.ScalarTables
             // the same time as this worker.
             lock (EvroTo.NumericalLibrary.Signal.Fft.Default)
             {
-                _spectrum = Solrilor.FFT.FFT.CalcSpectrum(sourceData, TFFTWeightingWindow.Hann, FFTAmplitudeScaling.VRMS);
+                _spectrum = Solrilor.FFT.FFT.CalcSpectrum(sourceData, TFFTWeightingWindow.Hann, FFTAmplitudeScaling.Peak);
                 // Bin spacing assumes the amplitude array holds N/2+1 bins of an N-point
                 // transform, so N = (Length - 1) * 2. Example: 1025 bins at 10000 Hz gives 10000 /
                 // 2048 ≈ 4.88 Hz per bin.

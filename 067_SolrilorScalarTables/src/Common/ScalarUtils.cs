@@ -194,8 +194,8 @@ namespace Solrilor.ScalarTables.Common
                     description.WaveformType = WaveformType.FFT;
 				}
 
-				if ((display.Mode == WaveformDisplay.WfmSlaveMode.Scalar) ||
-					(display.Mode == WaveformDisplay.WfmSlaveMode.XYLissajous))
+				// Every display but an FFT one shows time (YT) waveforms.
+				if (display.Mode != WaveformDisplay.WfmSlaveMode.FFT)
 				{
 					// First pass demands an exact formula name match; the second pass below falls
 					// back to a waveform without formula.

@@ -59,8 +59,9 @@ namespace Solrilor.ScalarTables.ScalarTableA
             var buttons = new FlowLayoutPanel { FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Dock = DockStyle.Fill };
             buttons.Controls.Add(btnCancel);
             buttons.Controls.Add(btnOk);
-            table.Controls.Add(buttons);
+            table.Controls.Add(buttons, 0, table.RowCount);
             table.SetColumnSpan(buttons, 3);
+            table.RowCount++;
             AcceptButton = btnOk;
             CancelButton = btnCancel;
             Controls.Add(table);
@@ -69,12 +70,11 @@ namespace Solrilor.ScalarTables.ScalarTableA
 
         private static void AddRow(TableLayoutPanel table, string label, Control control, Control extra)
         {
-            table.Controls.Add(new Label { Text = label, AutoSize = true, Anchor = AnchorStyles.Left });
-            table.Controls.Add(control);
+            table.Controls.Add(new Label { Text = label, AutoSize = true, Anchor = AnchorStyles.Left }, 0, table.RowCount);
+            table.Controls.Add(control, 1, table.RowCount);
             if (extra != null)
-                table.Controls.Add(extra);
-            else
-                table.Controls.Add(new Label { AutoSize = true });
+                table.Controls.Add(extra, 2, table.RowCount);
+            table.RowCount++;
         }
 
         /// <summary>

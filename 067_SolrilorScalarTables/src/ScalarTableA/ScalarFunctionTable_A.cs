@@ -1785,6 +1785,9 @@ namespace Solrilor.ScalarTables.ScalarTableA
 		/// </summary>
 		private void dataGridView1_ColumnWidthChanged(object sender, DataGridViewColumnEventArgs e)
 		{
+			// Mono sizes auto-size columns already in InitializeComponent, before the table
+			// data exists; those widths are set again when the columns are built.
+			if (_table == null) return;
 			var pixelWidth = e.Column.Width;
 			if (e.Column.Index == 0)
 			{

@@ -23,6 +23,7 @@ namespace Solrilor.ScalarTables.ScalarTableB {
 		private readonly ComboBox _cBoxFunction = new ComboBox();
 		private readonly TraceSelectionControl _primaryTraceControl = new TraceSelectionControl();
 		private readonly TableLayoutPanel _paramTable = new TableLayoutPanel();
+		private readonly TableLayoutPanel _layout = new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(8) };
 		private readonly ComboBox _cBoxCursor1 = new ComboBox();
 		private readonly ComboBox _cBoxCursor2 = new ComboBox();
 		private readonly NumericUpDown _upDownDigits = new NumericUpDown();
@@ -37,10 +38,8 @@ namespace Solrilor.ScalarTables.ScalarTableB {
 			MinimizeBox = false;
 			ShowInTaskbar = false;
 			StartPosition = FormStartPosition.CenterParent;
-			AutoSize = true;
-			AutoSizeMode = AutoSizeMode.GrowAndShrink;
 
-			var table = new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(8) };
+			var table = _layout;
 			_cBoxFunction.DropDownStyle = ComboBoxStyle.DropDownList;
 			_cBoxFunction.Width = 250;
 			_cBoxFunction.Items.AddRange(display != null && display.Mode == WaveformDisplay.WfmSlaveMode.FFT ? ScalarFunctionList.FunctionsFFT : ScalarFunctionList.FunctionsYT);
@@ -61,8 +60,7 @@ namespace Solrilor.ScalarTables.ScalarTableB {
 
 			AddRow(table, "Function", _cBoxFunction);
 			AddRow(table, ResScalarFunctions.PrimaryTrace, _primaryTraceControl);
-			table.Controls.Add(_paramTable);
-			table.SetColumnSpan(_paramTable, 2);
+			AddRow(table, _paramTable);
 			AddRow(table, "Cursor 1", _cBoxCursor1);
 			AddRow(table, "Cursor 2", _cBoxCursor2);
 			AddRow(table, "Digits", _upDownDigits);
@@ -74,8 +72,7 @@ namespace Solrilor.ScalarTables.ScalarTableB {
 			var buttons = new FlowLayoutPanel { FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Dock = DockStyle.Fill };
 			buttons.Controls.Add(btnCancel);
 			buttons.Controls.Add(btnOk);
-			table.Controls.Add(buttons);
-			table.SetColumnSpan(buttons, 2);
+			AddRow(table, buttons);
 			AcceptButton = btnOk;
 			CancelButton = btnCancel;
 			Controls.Add(table);
@@ -87,8 +84,14 @@ namespace Solrilor.ScalarTables.ScalarTableB {
 		}
 
 		private static void AddRow(TableLayoutPanel table, string label, Control control) {
-			table.Controls.Add(new Label { Text = label, AutoSize = true, Anchor = AnchorStyles.Left });
-			table.Controls.Add(control);
+			table.Controls.Add(new Label { Text = label, AutoSize = true, Anchor = AnchorStyles.Left }, 0, table.RowCount);
+			table.Controls.Add(control, 1, table.RowCount++);
+		}
+
+		private static void AddRow(TableLayoutPanel table, Control control) {
+			table.Controls.Add(control, 0, table.RowCount);
+			table.SetColumnSpan(control, 2);
+			table.RowCount++;
 		}
 
 		/// <summary>
@@ -172,15 +175,18 @@ namespace Solrilor.ScalarTables.ScalarTableB {
 				control.Dispose();
 			_paramTable.Controls.Clear();
 			_paramControls.Clear();
+			_paramTable.RowCount = 0;
 			foreach(SFuncParam param in function.Parameters) {
 				Control control = param.GetControl(_display);
 				_paramControls.Add(control);
-				_paramTable.Controls.Add(new Label { Text = param.Name, AutoSize = true, Anchor = AnchorStyles.Left });
-				_paramTable.Controls.Add(control);
-				_paramTable.Controls.Add(new Label { Text = param.Unit, AutoSize = true, Anchor = AnchorStyles.Left });
+				_paramTable.Controls.Add(new Label { Text = param.Name, AutoSize = true, Anchor = AnchorStyles.Left }, 0, _paramTable.RowCount);
+				_paramTable.Controls.Add(control, 1, _paramTable.RowCount);
+				_paramTable.Controls.Add(new Label { Text = param.Unit, AutoSize = true, Anchor = AnchorStyles.Left }, 2, _paramTable.RowCount++);
 			}
 			_paramTable.ResumeLayout();
 			_shownFunction = function;
+			// The dialog takes the size its rows need for the parameters shown.
+			ClientSize = _layout.GetPreferredSize(System.Drawing.Size.Empty);
 		}
 
 		/// <summary>
