@@ -184,7 +184,8 @@ namespace Solrilor.ScalarTables.ScalarTableA
                         PhysicalUnit.SIUnit(cellResult.Unit, 1e-17, 1e19).
                         NumberToString(cellResult.Value, "N" + cellResult.NumberOfDigits.ToString());
                 }
-                else if( (int)cellResult.NumberFormat == 1)
+                // An SI prefix closes the number text, so the unit follows it directly.
+                else if (cellResult.NumberFormat == NumberFormattingMode.SI)
                     text += cellResult.Unit;
                 else
                     text = text + " " + cellResult.Unit;
