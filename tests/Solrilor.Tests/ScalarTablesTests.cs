@@ -108,6 +108,46 @@ namespace Solrilor.Tests
             }
         }
 
+        static Control _uiControl;
+
+        /// <summary>
+        /// Runs the test body on a UI thread of its own that keeps its message loop (Mono's
+        /// WinForms context posts to the thread that created it first, so the test thread must
+        /// not become that thread).
+        /// </summary>
+        static void Ui(Action action)
+        {
+            lock (typeof(ScalarTablesTests))
+            {
+                if (_uiControl == null)
+                {
+                    var ready = new System.Threading.ManualResetEvent(false);
+                    var thread = new System.Threading.Thread(() =>
+                    {
+                        _uiControl = new Control();
+                        _uiControl.CreateControl();
+                        ready.Set();
+                        Application.Run();
+                    });
+                    thread.SetApartmentState(System.Threading.ApartmentState.STA);
+                    thread.IsBackground = true;
+                    thread.Start();
+                    ready.WaitOne();
+                }
+            }
+            Exception error = null;
+            var done = new System.Threading.ManualResetEvent(false);
+            _uiControl.BeginInvoke(new Action(() =>
+            {
+                try { action(); }
+                catch (Exception e) { error = e; }
+                finally { done.Set(); }
+            }));
+            Assert.True(done.WaitOne(TimeSpan.FromSeconds(120)), "The UI did not finish");
+            if (error != null)
+                throw new Exception(error.Message, error);
+        }
+
         /// <summary>
         /// Works off the UI messages and the idle work (the tables repaint on idle).
         /// </summary>
@@ -142,39 +182,42 @@ namespace Solrilor.Tests
         [Fact]
         public void TableA_MeanRmsMaxOfTheFileTraces_FollowTheCursorRange()
         {
-            string file = WriteFile(1000, 1000, Channel("Ch1", "V", Sine), Channel("Ch2", "V", t => 2 * Sine(t) + 0.5));
-            using (var page = new Page(file))
+            Ui(() =>
             {
-                var table = new ScalarFunctionTable_A(page.Host, new DefaultExternScalarElements());
-                page.Add(table);
-                page.Display.SetCursorA(0);
-                page.Display.SetCursorB(0.999);
-                // One row per trace of the display, then the columns (grid index 1 is the first after the trace names).
-                table.SetWfmDisplayInstanceName("YT 1", true);
-                table.TableData.InsertColumn(1, new ColDescr(SFuncID.Mean));
-                table.TableData.InsertColumn(2, new ColDescr(SFuncID.RMS));
-                table.TableData.InsertColumn(3, new ColDescr(SFuncID.Maximum));
-                table.UpdateRowsAndColumns();
-                table.InvalidateAll();
-                Calculated(() => table.IsCalculating);
+                string file = WriteFile(1000, 1000, Channel("Ch1", "V", Sine), Channel("Ch2", "V", t => 2 * Sine(t) + 0.5));
+                using (var page = new Page(file))
+                {
+                    var table = new ScalarFunctionTable_A(page.Host, new DefaultExternScalarElements());
+                    page.Add(table);
+                    page.Display.SetCursorA(0);
+                    page.Display.SetCursorB(0.999);
+                    // One row per trace of the display, then the columns (grid index 1 is the first after the trace names).
+                    table.SetWfmDisplayInstanceName("YT 1", true);
+                    table.TableData.InsertColumn(1, new ColDescr(SFuncID.Mean));
+                    table.TableData.InsertColumn(2, new ColDescr(SFuncID.RMS));
+                    table.TableData.InsertColumn(3, new ColDescr(SFuncID.Maximum));
+                    table.UpdateRowsAndColumns();
+                    table.InvalidateAll();
+                    Calculated(() => table.IsCalculating);
 
-                Assert.Equal(new[] { "Trace", "Mean", "RMS", "Max" }, table.DataGridView.Columns.Cast<DataGridViewColumn>().Take(4).Select(c => c.HeaderText));
-                Assert.StartsWith("Ch1", table.GetRowText(1, "\t"));
-                Assert.Equal(0.0, table.GetScalarValueDouble(1, 0), 3);
-                Assert.Equal(0.707, table.GetScalarValueDouble(2, 0), 3);
-                Assert.Equal(1.0, table.GetScalarValueDouble(3, 0), 3);
-                Assert.Equal(0.5, table.GetScalarValueDouble(1, 1), 3);
-                Assert.Equal(1.5, table.GetScalarValueDouble(2, 1), 3);
-                Assert.Equal("2.500 V", table.GetScalarValueString(3, 1));
+                    Assert.Equal(new[] { "Trace", "Mean", "RMS", "Max" }, table.DataGridView.Columns.Cast<DataGridViewColumn>().Take(4).Select(c => c.HeaderText));
+                    Assert.StartsWith("Ch1", table.GetRowText(1, "\t"));
+                    Assert.Equal(0.0, table.GetScalarValueDouble(1, 0), 3);
+                    Assert.Equal(0.707, table.GetScalarValueDouble(2, 0), 3);
+                    Assert.Equal(1.0, table.GetScalarValueDouble(3, 0), 3);
+                    Assert.Equal(0.5, table.GetScalarValueDouble(1, 1), 3);
+                    Assert.Equal(1.5, table.GetScalarValueDouble(2, 1), 3);
+                    Assert.Equal("2.500 V", table.GetScalarValueString(3, 1));
 
-                // The negative half wave between the cursors: mean -2/π, maximum 0.
-                page.Display.SetCursorA(0.1);
-                page.Display.SetCursorB(0.2);
-                Calculated(() => table.IsCalculating);
-                Assert.Equal(-0.63, table.GetScalarValueDouble(1, 0), 2);
-                Assert.Equal(0.0, table.GetScalarValueDouble(3, 0), 2);
-                Assert.Equal(0.5, table.GetScalarValueDouble(3, 1), 2);
-            }
+                    // The negative half wave between the cursors: mean -2/π, maximum 0.
+                    page.Display.SetCursorA(0.1);
+                    page.Display.SetCursorB(0.2);
+                    Calculated(() => table.IsCalculating);
+                    Assert.Equal(-0.63, table.GetScalarValueDouble(1, 0), 2);
+                    Assert.Equal(0.0, table.GetScalarValueDouble(3, 0), 2);
+                    Assert.Equal(0.5, table.GetScalarValueDouble(3, 1), 2);
+                }
+            });
         }
 
         /// <summary>
@@ -199,76 +242,82 @@ namespace Solrilor.Tests
         [Fact]
         public void TableB_CellsOfTraceFunctions_LayoutSavedAndRestored()
         {
-            using (var page = new Page(WriteHarmonicFile()))
+            Ui(() =>
             {
-                var table = new ScalarFunctionTable_B(true, page.Host, new DefaultExternScalarElements());
-                page.Add(table);
-                page.Display.SetCursorA(0);
-                page.Display.SetCursorB(1);
-                table.SetWfmDisplayInstanceName("YT 1", false);
-                WaveformDescription trace = page.Display.GetWaveforms()[0].GetDescription();
-                foreach (SFuncID id in new[] { SFuncID.RMS, SFuncID.Total_Harmonic_Distortion, SFuncID.Frequency })
-                    table.TableCellData.Add(Cell(id, trace));
-                // A cell whose trace is not in the display.
-                table.TableCellData.Add(Cell(SFuncID.Mean, new WaveformDescription("other.tpc5", 0, 0, WaveformType.YT, System.Drawing.Color.Red, false, 0, 0)));
-                table.UpdateTable();
-                table.InvalidateDataGridView();
-                Calculated(() => table.IsCalculating);
-
-                Action<ScalarFunctionTable_B> check = t =>
+                using (var page = new Page(WriteHarmonicFile()))
                 {
-                    Assert.StartsWith("RMS(U", (string)t.GetCellValue(0, 0).Value);
-                    Assert.Equal(Math.Sqrt((1 + 0.04 + 0.01) / 2), (double)t.GetCellValue(1, 0).Value, 3);
-                    Assert.Equal("V", t.GetCellValue(1, 0).Unit);
-                    Assert.Equal(22.36, (double)t.GetCellValue(1, 1).Value, 0);
-                    Assert.Equal("%", t.GetCellValue(1, 1).Unit);
-                    Assert.Equal(64.0, (double)t.GetCellValue(1, 2).Value, 3);
-                    Assert.Equal(CellState.Error, t.GetCellValue(1, 3).State);
-                    Assert.Equal(ResScalarFunctions.NoData, t.GetCellValue(1, 3).Value);
-                };
-                check(table);
+                    var table = new ScalarFunctionTable_B(true, page.Host, new DefaultExternScalarElements());
+                    page.Add(table);
+                    page.Display.SetCursorA(0);
+                    page.Display.SetCursorB(1);
+                    table.SetWfmDisplayInstanceName("YT 1", false);
+                    WaveformDescription trace = page.Display.GetWaveforms()[0].GetDescription();
+                    foreach (SFuncID id in new[] { SFuncID.RMS, SFuncID.Total_Harmonic_Distortion, SFuncID.Frequency })
+                        table.TableCellData.Add(Cell(id, trace));
+                    // A cell whose trace is not in the display.
+                    table.TableCellData.Add(Cell(SFuncID.Mean, new WaveformDescription("other.tpc5", 0, 0, WaveformType.YT, System.Drawing.Color.Red, false, 0, 0)));
+                    table.UpdateTable();
+                    table.InvalidateDataGridView();
+                    Calculated(() => table.IsCalculating);
 
-                // The page is saved with the experiment and opened again.
-                var serializer = new XmlSerializer(typeof(SFTBPageDescription));
-                var xml = new StringWriter();
-                serializer.Serialize(xml, table.GetPageDescription());
-                table.Dispose();
-                var restored = new ScalarFunctionTable_B(true, page.Host, new DefaultExternScalarElements());
-                page.Add(restored);
-                restored.SetPageDescription((SFTBPageDescription)serializer.Deserialize(new StringReader(xml.ToString())));
-                restored.FinishSetDisplayName();
-                Calculated(() => restored.IsCalculating);
-                Assert.Same(page.Display, restored.WfmDisplayInstance);
-                check(restored);
-            }
+                    Action<ScalarFunctionTable_B> check = t =>
+                    {
+                        Assert.StartsWith("RMS(U", (string)t.GetCellValue(0, 0).Value);
+                        Assert.Equal(Math.Sqrt((1 + 0.04 + 0.01) / 2), (double)t.GetCellValue(1, 0).Value, 3);
+                        Assert.Equal("V", t.GetCellValue(1, 0).Unit);
+                        Assert.Equal(22.36, (double)t.GetCellValue(1, 1).Value, 0);
+                        Assert.Equal("%", t.GetCellValue(1, 1).Unit);
+                        Assert.Equal(64.0, (double)t.GetCellValue(1, 2).Value, 3);
+                        Assert.Equal(CellState.Error, t.GetCellValue(1, 3).State);
+                        Assert.Equal(ResScalarFunctions.NoData, t.GetCellValue(1, 3).Value);
+                    };
+                    check(table);
+
+                    // The page is saved with the experiment and opened again.
+                    var serializer = new XmlSerializer(typeof(SFTBPageDescription));
+                    var xml = new StringWriter();
+                    serializer.Serialize(xml, table.GetPageDescription());
+                    table.Dispose();
+                    var restored = new ScalarFunctionTable_B(true, page.Host, new DefaultExternScalarElements());
+                    page.Add(restored);
+                    restored.SetPageDescription((SFTBPageDescription)serializer.Deserialize(new StringReader(xml.ToString())));
+                    restored.FinishSetDisplayName();
+                    Calculated(() => restored.IsCalculating);
+                    Assert.Same(page.Display, restored.WfmDisplayInstance);
+                    check(restored);
+                }
+            });
         }
 
         [Fact]
         public void HarmonicsTable_FundamentalAndHarmonicsOfTheTrace()
         {
-            using (var page = new Page(WriteHarmonicFile()))
+            Ui(() =>
             {
-                var table = new HarmonicsTable(page.Host);
-                page.Add(table);
-                page.Display.SetCursorA(0);
-                page.Display.SetCursorB(1);
-                table.SetWfmDisplayInstanceName("YT 1");
-                table.FinishSetDisplayName();
-                Calculated(() => table.IsCalculating);
+                using (var page = new Page(WriteHarmonicFile()))
+                {
+                    var table = new HarmonicsTable(page.Host);
+                    page.Add(table);
+                    page.Display.SetCursorA(0);
+                    page.Display.SetCursorB(1);
+                    table.SetWfmDisplayInstanceName("YT 1");
+                    table.FinishSetDisplayName();
+                    Calculated(() => table.IsCalculating);
 
-                // Columns: Nr., %, peak, RMS, dB, frequency, phase; rows: harmonics 1, 2, ...
-                Func<int, int, double> value = (column, harmonic) => Convert.ToDouble(table.GetCellValue(column, harmonic - 1).Value);
-                Assert.Equal(64.0, value(5, 1), 6);
-                Assert.Equal(1.0, value(2, 1), 3);
-                Assert.Equal(0.707, value(3, 1), 3);
-                Assert.Equal(20.0, value(1, 3), 2);
-                Assert.Equal(192.0, value(5, 3), 6);
-                Assert.Equal(-14.0, value(4, 3), 1);
-                Assert.Equal(10.0, value(1, 5), 2);
-                Assert.Equal(0.0, value(1, 2), 3);
-                Assert.Equal(0.0, value(1, 4), 3);
-                Assert.StartsWith("1\t100.00\t1.000", table.GetRowText(1));
-            }
+                    // Columns: Nr., %, peak, RMS, dB, frequency, phase; rows: harmonics 1, 2, ...
+                    Func<int, int, double> value = (column, harmonic) => Convert.ToDouble(table.GetCellValue(column, harmonic - 1).Value);
+                    Assert.Equal(64.0, value(5, 1), 6);
+                    Assert.Equal(1.0, value(2, 1), 3);
+                    Assert.Equal(0.707, value(3, 1), 3);
+                    Assert.Equal(20.0, value(1, 3), 2);
+                    Assert.Equal(192.0, value(5, 3), 6);
+                    Assert.Equal(-14.0, value(4, 3), 1);
+                    Assert.Equal(10.0, value(1, 5), 2);
+                    Assert.Equal(0.0, value(1, 2), 3);
+                    Assert.Equal(0.0, value(1, 4), 3);
+                    Assert.StartsWith("1\t100.00\t1.000", table.GetRowText(1));
+                }
+            });
         }
 
         /// <summary>
@@ -278,85 +327,91 @@ namespace Solrilor.Tests
         [Fact]
         public void ScalarFunctions_PeriodicCursorTwoTraceAndTextFamilies()
         {
-            string file = WriteFile(1000, 1000, Channel("U", "V", Sine), Channel("I", "A", t => 2 * Math.Sin(2 * Math.PI * 5 * t - Math.PI / 3)));
-            using (var page = new Page(file))
+            Ui(() =>
             {
-                page.Display.SetCursorA(0.05);
-                page.Display.SetCursorB(0.85);
-                List<TpcWaveformBase> traces = page.Display.GetWaveforms();
-                Func<SFuncID, ScalarFunction> calculate = id =>
+                string file = WriteFile(1000, 1000, Channel("U", "V", Sine), Channel("I", "A", t => 2 * Math.Sin(2 * Math.PI * 5 * t - Math.PI / 3)));
+                using (var page = new Page(file))
                 {
-                    ScalarFunction f = ScalarFunctionList.GetScalarFunction(id);
-                    f.TraceParameter.TraceDescription = new TraceDescription(traces[0].GetDescription(), double.NaN, double.NaN);
-                    foreach (ScalarFunctionParameter_Trace reference in f.Parameters.OfType<ScalarFunctionParameter_Trace>())
-                        reference.TraceDescription = new TraceDescription(traces[1].GetDescription(), double.NaN, double.NaN);
-                    f.Cursor1 = 0;
-                    f.Cursor2 = 1;
-                    f.PrepareCalculation(page.Display);
-                    f.Calculate();
-                    return f;
-                };
+                    page.Display.SetCursorA(0.05);
+                    page.Display.SetCursorB(0.85);
+                    List<TpcWaveformBase> traces = page.Display.GetWaveforms();
+                    Func<SFuncID, ScalarFunction> calculate = id =>
+                    {
+                        ScalarFunction f = ScalarFunctionList.GetScalarFunction(id);
+                        f.TraceParameter.TraceDescription = new TraceDescription(traces[0].GetDescription(), double.NaN, double.NaN);
+                        foreach (ScalarFunctionParameter_Trace reference in f.Parameters.OfType<ScalarFunctionParameter_Trace>())
+                            reference.TraceDescription = new TraceDescription(traces[1].GetDescription(), double.NaN, double.NaN);
+                        f.Cursor1 = 0;
+                        f.Cursor2 = 1;
+                        f.PrepareCalculation(page.Display);
+                        f.Calculate();
+                        return f;
+                    };
 
-                // Periodic functions find the periods between baseline and hysteresis.
-                Assert.Equal(5.0, calculate(SFuncID.Frequency).Result.DoubleValue, 6);
-                Assert.Equal(0.7071, calculate(SFuncID.RMS_Period).Result.DoubleValue, 2);
-                Assert.Equal(50.0, calculate(SFuncID.Duty_Cycle).Result.DoubleValue, 1);
-                // Cursor functions read the trace at the cursors named by their parameters.
-                ScalarFunction readout = calculate(SFuncID.Cursor_Readout);
-                Assert.Equal(1.0, readout.Result.DoubleValue, 6);
-                Assert.Equal("A(U (signals.tpc5[0,0]))", readout.Abbreviation);
-                Assert.Equal(0.8, calculate(SFuncID.Cursor_Difference_Position).Result.DoubleValue, 6);
-                // Two-trace functions take the reference trace parameter and mix the units.
-                ScalarFunction real = calculate(SFuncID.RealPower);
-                Assert.Equal(0.5, real.Result.DoubleValue, 4);
-                Assert.Equal("W", real.Unit);
-                Assert.Equal(1.0, calculate(SFuncID.ApparentPower).Result.DoubleValue, 2);
-                Assert.Equal(60.0, calculate(SFuncID.Phase).Result.DoubleValue, 2);
-                // '*' and '#' of a unit template stand for the trace's y and x units.
-                Assert.Equal("V·s", calculate(SFuncID.Area).Unit);
-                // None and Text give no number.
-                Assert.True(calculate(SFuncID.None).Result.HasError);
-                Assert.Equal("Value", calculate(SFuncID.Text).Result.ToString());
-                // Each caller gets its own copy of a function.
-                Assert.NotSame(ScalarFunctionList.GetScalarFunction(SFuncID.Mean), ScalarFunctionList.GetScalarFunction(SFuncID.Mean));
-                Assert.True(ScalarFunctionList.NeedsBaselineAndHyst(ScalarFunctionList.GetScalarFunction(SFuncID.Frequency)));
-                Assert.False(ScalarFunctionList.NeedsBaselineAndHyst(ScalarFunctionList.GetScalarFunction(SFuncID.Mean)));
-            }
+                    // Periodic functions find the periods between baseline and hysteresis.
+                    Assert.Equal(5.0, calculate(SFuncID.Frequency).Result.DoubleValue, 6);
+                    Assert.Equal(0.7071, calculate(SFuncID.RMS_Period).Result.DoubleValue, 2);
+                    Assert.Equal(50.0, calculate(SFuncID.Duty_Cycle).Result.DoubleValue, 1);
+                    // Cursor functions read the trace at the cursors named by their parameters.
+                    ScalarFunction readout = calculate(SFuncID.Cursor_Readout);
+                    Assert.Equal(1.0, readout.Result.DoubleValue, 6);
+                    Assert.Equal("A(U (signals.tpc5[0,0]))", readout.Abbreviation);
+                    Assert.Equal(0.8, calculate(SFuncID.Cursor_Difference_Position).Result.DoubleValue, 6);
+                    // Two-trace functions take the reference trace parameter and mix the units.
+                    ScalarFunction real = calculate(SFuncID.RealPower);
+                    Assert.Equal(0.5, real.Result.DoubleValue, 4);
+                    Assert.Equal("W", real.Unit);
+                    Assert.Equal(1.0, calculate(SFuncID.ApparentPower).Result.DoubleValue, 2);
+                    Assert.Equal(60.0, calculate(SFuncID.Phase).Result.DoubleValue, 2);
+                    // '*' and '#' of a unit template stand for the trace's y and x units.
+                    Assert.Equal("V·s", calculate(SFuncID.Area).Unit);
+                    // None and Text give no number.
+                    Assert.True(calculate(SFuncID.None).Result.HasError);
+                    Assert.Equal("Value", calculate(SFuncID.Text).Result.ToString());
+                    // Each caller gets its own copy of a function.
+                    Assert.NotSame(ScalarFunctionList.GetScalarFunction(SFuncID.Mean), ScalarFunctionList.GetScalarFunction(SFuncID.Mean));
+                    Assert.True(ScalarFunctionList.NeedsBaselineAndHyst(ScalarFunctionList.GetScalarFunction(SFuncID.Frequency)));
+                    Assert.False(ScalarFunctionList.NeedsBaselineAndHyst(ScalarFunctionList.GetScalarFunction(SFuncID.Mean)));
+                }
+            });
         }
 
         [Fact]
         public void SelectScalarFunctionDialog_GivesTheChosenFunctionOnTheTrace_CancelKeepsTheOld()
         {
-            using (var page = new Page(WriteHarmonicFile()))
+            Ui(() =>
             {
-                ScalarFunction old = ScalarFunctionList.GetScalarFunction(SFuncID.Mean);
-                using (var dialog = new SelectScalarFunctionDialog(page.Display))
+                using (var page = new Page(WriteHarmonicFile()))
                 {
-                    dialog.ScalarFunction = old;
-                    dialog.Cursor1 = 0;
-                    dialog.Cursor2 = 5;
-                    // An index beyond the display's cursors selects the last one.
-                    Assert.Equal(page.Display.GetNumAddCrs() + 1, dialog.Cursor2);
-                    dialog.Shown += (s, e) =>
+                    ScalarFunction old = ScalarFunctionList.GetScalarFunction(SFuncID.Mean);
+                    using (var dialog = new SelectScalarFunctionDialog(page.Display))
                     {
-                        var function = (ComboBox)dialog.Controls[0].Controls.Cast<Control>().First(c => c is ComboBox);
-                        function.SelectedItem = function.Items.Cast<ScalarFunction>().First(f => f.ID == SFuncID.RMS);
-                        dialog.PrimaryTraceControl.TraceComboBox.SelectedIndex = 0;
-                        ((IButtonControl)dialog.AcceptButton).PerformClick();
-                    };
-                    Assert.Equal(DialogResult.OK, dialog.ShowDialog());
-                    Assert.Equal(SFuncID.RMS, dialog.ScalarFunction.ID);
-                    Assert.Equal(page.Display.GetWaveforms()[0].GetDescription(), dialog.ScalarFunction.TraceParameter.TraceDescription.TraceDesc);
-                    Assert.Null(old.TraceParameter.TraceDescription.TraceDesc);
+                        dialog.ScalarFunction = old;
+                        dialog.Cursor1 = 0;
+                        dialog.Cursor2 = 5;
+                        // An index beyond the display's cursors selects the last one.
+                        Assert.Equal(page.Display.GetNumAddCrs() + 1, dialog.Cursor2);
+                        dialog.Shown += (s, e) =>
+                        {
+                            var function = (ComboBox)dialog.Controls[0].Controls.Cast<Control>().First(c => c is ComboBox);
+                            function.SelectedItem = function.Items.Cast<ScalarFunction>().First(f => f.ID == SFuncID.RMS);
+                            dialog.PrimaryTraceControl.TraceComboBox.SelectedIndex = 0;
+                            ((IButtonControl)dialog.AcceptButton).PerformClick();
+                        };
+                        Assert.Equal(DialogResult.OK, dialog.ShowDialog());
+                        Assert.Equal(SFuncID.RMS, dialog.ScalarFunction.ID);
+                        Assert.Equal(page.Display.GetWaveforms()[0].GetDescription(), dialog.ScalarFunction.TraceParameter.TraceDescription.TraceDesc);
+                        Assert.Null(old.TraceParameter.TraceDescription.TraceDesc);
+                    }
+                    using (var dialog = new SelectScalarFunctionDialog(page.Display))
+                    {
+                        dialog.ScalarFunction = old;
+                        dialog.Shown += (s, e) => ((IButtonControl)dialog.CancelButton).PerformClick();
+                        Assert.Equal(DialogResult.Cancel, dialog.ShowDialog());
+                        Assert.Null(old.TraceParameter.TraceDescription.TraceDesc);
+                    }
                 }
-                using (var dialog = new SelectScalarFunctionDialog(page.Display))
-                {
-                    dialog.ScalarFunction = old;
-                    dialog.Shown += (s, e) => ((IButtonControl)dialog.CancelButton).PerformClick();
-                    Assert.Equal(DialogResult.Cancel, dialog.ShowDialog());
-                    Assert.Null(old.TraceParameter.TraceDescription.TraceDesc);
-                }
-            }
+            });
         }
     }
 }
