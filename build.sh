@@ -9,7 +9,7 @@ export PATH="$PWD/stubs/cmd:$PWD/stubs/regasm:$PATH"
 
 install_missing() {
     local need=()
-    for pkg in mono-complete xvfb xauth libgdiplus fonts-dejavu-core libhdf5-103-1 libmono-i18n4.0-all libmono-sqlite4.0-cil libsqlite3-0 libmono-zeroconf1.0-cil libhdf5-hl-100 libgtk-3-0 gcc libc6-dev lame; do
+    for pkg in mono-complete xvfb xauth libgdiplus fonts-dejavu-core libhdf5-103-1 libmono-i18n4.0-all libmono-sqlite4.0-cil libsqlite3-0 libmono-zeroconf1.0-cil libhdf5-hl-100 libgtk-3-0 gcc libc6-dev lame python3; do
         dpkg -s "$pkg" >/dev/null 2>&1 || need+=("$pkg")
     done
     if [ ${#need[@]} -gt 0 ]; then
@@ -23,6 +23,7 @@ build() {
     mkdir -p bin
     gcc -shared -fPIC -O2 -o bin/libTpcAccess.so stubs/TpcAccess/tpcaccess.c -lm -lpthread
     gcc -O2 -o bin/tpcaccess-responder stubs/TpcAccess/responder.c
+    gcc -shared -fPIC -O2 -o bin/libnilibddc.so stubs/nilibddc/nilibddc.c
     dotnet build Solrilor.sln -nologo -v q -clp:ErrorsOnly
 }
 
@@ -36,16 +37,14 @@ test)
     build
     runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
     set +e
-    on_display mono "$runner" bin/Solrilor.Tests.dll -noshadow -parallel none | tee bin/xunit.log
-    status=${PIPESTATUS[0]}
+    on_display mono "$runner" bin/Solrilor.Tests.dll -noshadow -parallel none -verbose | tee bin/xunit.log
     set -e
-    summary=$(grep -E 'Total: [0-9]+' bin/xunit.log | tail -1)
-    total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$summary")
-    failed=$(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$summary")
-    errors=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$summary")
-    skipped=$(sed -E 's/.*Skipped: ([0-9]+).*/\1/' <<<"$summary")
-    echo "$((${total:-0} - ${failed:-0} - ${skipped:-0})) passed, $((${failed:-0} + ${errors:-0})) failed"
-    [ -n "$summary" ] && [ "$status" = 0 ]
+    # Counted from the per-test lines: Mono may fail while unloading the test domain after the
+    # last test (a finalizer of a WinForms control), and then xunit prints no summary.
+    finished=$(grep -c '\[FINISHED\]' bin/xunit.log || true)
+    failed=$(grep -c '\[FAIL\]' bin/xunit.log || true)
+    echo "$((finished - failed)) passed, $failed failed"
+    grep -q '^  Finished: ' bin/xunit.log && [ "$failed" = 0 ] && [ "$finished" -gt 0 ]
     ;;
 run)
     name="$2"; shift 2
