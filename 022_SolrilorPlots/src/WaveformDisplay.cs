@@ -571,9 +571,6 @@ namespace Solrilor.Plots
         }
 
         /// <summary>
-        /// Removes all waveforms; dispose also releases their data sources.
-        /// </summary>
-        /// <summary>
         /// Image of the drawing as shown (a metafile for vector), a bitmap at dpi otherwise.
         /// </summary>
         public Image GetSnapshot(bool useVector, int dpi)
@@ -602,6 +599,9 @@ namespace Solrilor.Plots
                 PrintHelper.PrintCurrentWithoutDialog();
         }
 
+        /// <summary>
+        /// Removes all waveforms; dispose also releases their data sources.
+        /// </summary>
         public void RemoveAllWaveforms(bool dispose)
         {
             foreach (TpcWaveformBase wfm in GetWaveforms())
