@@ -807,13 +807,16 @@ namespace Solrilor.Plots
         }
 
         /// <summary>
-        /// Shows a described view. Waveforms are added on their band and ruler; with
+        /// Shows a described view in place of the shown one (the File Viewer's empty view clears
+        /// the display through it). Waveforms are added on their band and ruler; with
         /// copyDisplayReferenceID the master is bound by the name the description holds.
         /// </summary>
         public void SetPageDescription(WaveformViewDescription desc, bool copyDisplayReferenceID, bool createWaveforms)
         {
             if (desc == null)
                 return;
+            if (createWaveforms)
+                RemoveAllWaveforms(true);
             _mainDrawing.SuspendFullScale();
             try
             {
