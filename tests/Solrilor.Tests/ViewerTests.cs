@@ -280,7 +280,7 @@ namespace Solrilor.Tests
             viewer.ShowStartupPage = true;
             Pump(300);
             Assert.Equal(view, Find<Button>(viewer, "v1.efv").Tag);
-            viewer.Display.RemoveAllWaveforms(true);
+            // opened again, the view takes the place of the shown one
             AnswerFileDialog(view);
             Find<Button>(viewer, "Open view").PerformClick();
             Assert.False(viewer.ShowStartupPage);
