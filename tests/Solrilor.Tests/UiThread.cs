@@ -43,7 +43,7 @@ namespace Solrilor.Tests
                     thread.SetApartmentState(ApartmentState.STA);
                     thread.IsBackground = true;
                     thread.Start();
-                    ready.WaitOne();
+                    Assert.True(ready.WaitOne(60000), "The UI thread did not start (no display?).");
                 }
             }
             Exception error = null;
