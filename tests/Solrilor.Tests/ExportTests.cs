@@ -323,10 +323,10 @@ namespace Solrilor.Tests
                 system.Dispose();
                 TpcSystemHolder.TheTpcSystem = null;
             }
-            // inputs of one board share the file, named by the first
+            // inputs of one board share the file, named by the first; an unnamed input by board and input
             string[] lines = File.ReadAllLines(Path.Combine(dir, "rec_Force_001.asd"));
             Assert.Equal(new[] { "TriggerSample\t200", "Samplerate\t1000000 Hz", "Blocklength\t1000" }, lines.Skip(2).Take(3));
-            Assert.Equal("Channel\tForce\t0A3.\t", lines[6]);
+            Assert.Equal("Channel\tForce\tA3\t", lines[6]);
             var rows = lines.Skip(11).Select(l => l.Split('\t').Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray()).ToArray();
             Assert.Equal(Enumerable.Range(0, 1000).Select(k => (k - 200) / 1e6), rows.Select(r => r[0]), new Tolerance(1e-12));
             Assert.Equal(recorded, rows.Select(r => r[1]), new Tolerance(1e-9));

@@ -73,50 +73,10 @@ namespace Solrilor.Tests
             }
         }
 
-        static Control _uiControl;
-
-        /// <summary>
-        /// Runs the test body on a UI thread of its own that keeps its message loop, as the
-        /// program's displays live on the UI thread (Mono's WinForms context posts to the thread
-        /// that created it first, so the test thread must not become that thread).
-        /// </summary>
-        static void Ui(Action action)
-        {
-            lock (typeof(PlotsTests))
-            {
-                if (_uiControl == null)
-                {
-                    var ready = new System.Threading.ManualResetEvent(false);
-                    var thread = new System.Threading.Thread(() =>
-                    {
-                        _uiControl = new Control();
-                        _uiControl.CreateControl();
-                        ready.Set();
-                        Application.Run();
-                    });
-                    thread.SetApartmentState(System.Threading.ApartmentState.STA);
-                    thread.IsBackground = true;
-                    thread.Start();
-                    ready.WaitOne();
-                }
-            }
-            Exception error = null;
-            var done = new System.Threading.ManualResetEvent(false);
-            _uiControl.BeginInvoke(new Action(() =>
-            {
-                try { action(); }
-                catch (Exception e) { error = e; }
-                finally { done.Set(); }
-            }));
-            Assert.True(done.WaitOne(TimeSpan.FromSeconds(120)), "The UI did not finish");
-            if (error != null)
-                throw new Exception(error.Message, error);
-        }
-
         [Fact]
         public void YtDisplay_ShowsFileChannelsWithCursorValuesAnnotationsAndUndoableZoom()
         {
-            Ui(() =>
+            UiThread.Run(() =>
             {
                 using (var shown = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
                 {
@@ -157,7 +117,7 @@ namespace Solrilor.Tests
         [Fact]
         public void DependentDisplays_FollowTheTimeWindowOfTheirMaster()
         {
-            Ui(() =>
+            UiThread.Run(() =>
             {
                 using (var master = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
                 using (var zoom = new Shown(WaveformDisplay.WfmSlaveMode.Zoom))
@@ -195,7 +155,7 @@ namespace Solrilor.Tests
         [Fact]
         public void ViewDescription_SavedAsXmlRestoresWaveformsScalesAndCursors()
         {
-            Ui(() =>
+            UiThread.Run(() =>
             {
                 string xml;
                 string file = WriteSineFile();
@@ -231,7 +191,7 @@ namespace Solrilor.Tests
         [Fact]
         public void Printing_PutsTheRecordingLogOnACoverPageBeforeThePlot()
         {
-            Ui(() =>
+            UiThread.Run(() =>
             {
                 var log = Solrilor.GlobalRecordingLogs.GlobalRecordingLogHolder.TheLog;
                 log.RecordingLogEntries.Add(new RecordingLogEntry(new DateTime(2024, 1, 1, 12, 0, 1), "valve opened"));

@@ -57,11 +57,15 @@ namespace Solrilor.Tests
             return window;
         }
 
+        /// <summary>
+        /// Runs the test on the run's UI thread (a form of another thread races it for the X
+        /// connection: a TextBox scrolled there waited forever for its expose event).
+        /// </summary>
         static void WithConfigHome(Action test)
         {
             string oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", TestPaths.NewTempDirectory());
-            try { test(); }
+            try { UiThread.Run(test); }
             finally { Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome); }
         }
 
