@@ -43,6 +43,15 @@ namespace Solrilor.Utils
         }
 
         /// <summary>
+        /// The number with the prefix of the unit chosen among the SI prefixes from minScale to
+        /// maxScale, e.g. 0.25 with "s" and both scales 1e-3 gives "250.000ms" (3 digits).
+        /// </summary>
+        public static string NumberToString(this double number, NumberFormattingMode mode, int nDigits, string unit, double minScale, double maxScale)
+        {
+            return PhysicalUnit.SIUnit(unit, minScale, maxScale).NumberToString(number, mode, nDigits, true);
+        }
+
+        /// <summary>
         /// Numbers below min or above max are written as min or max. trailingZerosSuppression
         /// removes zeros at the end of the decimals.
         /// </summary>
