@@ -204,6 +204,18 @@ namespace Solrilor.Plots
                 Plot.RaiseCursorRightClicked(e);
             };
             this.ValueChanging += new EventHandler<CursorEventArgs>(Position_ChangingEvent);
+            this.ValueChanged += new EventHandler<CursorEventArgs>(Position_ChangedEvent);
+        }
+
+        /// <summary>
+        /// A move of the marker (not one made by SetPlayMarkerPosition, which turns the cursor
+        /// events off) seeks the movie slave to the event time at the marker.
+        /// </summary>
+        private void Position_ChangedEvent(object sender, CursorEventArgs e)
+        {
+            var transAsPlot = this.Plot as TransASPlot;
+            if (VlcControl != null && transAsPlot != null)
+                VlcControl.SetEventTimePlayedDelayed(e.Value - transAsPlot.VideoMarker.XPos1.Value);
         }
 
         protected override void Dispose(bool disposing)
@@ -213,6 +225,7 @@ namespace Solrilor.Plots
                 Plot.RaiseCursorRightClicked(e);
             };
             this.ValueChanging -= new EventHandler<CursorEventArgs>(Position_ChangingEvent);
+            this.ValueChanged -= new EventHandler<CursorEventArgs>(Position_ChangedEvent);
 
             base.Dispose(disposing);
         }

@@ -659,6 +659,7 @@ namespace Solrilor.Plots
             _mainDrawing.PlayMarker.VlcControl = slave;
             _mainDrawing.PlayMarker.Visible = true;
             _mainDrawing.OriginMarker.Visible = true;
+            MainDrawing.VideoMarker.Visible = true;
             RefreshImmediately();
         }
 
@@ -669,19 +670,83 @@ namespace Solrilor.Plots
                 _mainDrawing.PlayMarker.VlcControl = null;
                 _mainDrawing.PlayMarker.Visible = false;
                 _mainDrawing.OriginMarker.Visible = false;
+                MainDrawing.VideoMarker.Visible = false;
                 RefreshImmediately();
             }
         }
 
         /// <summary>
-        /// The origin of the event on the time axis: the play marker stands at the origin plus
-        /// the time the movie slave has played.
+        /// The event time (from the start of the movie) that stands at the origin marker: the
+        /// video marker, the play marker's range and the play marker follow.
         /// </summary>
         public void SetOriginSettings(double eventTimeOrigin)
         {
+            _mainDrawing.OriginMarker.EventTimeOrigin = eventTimeOrigin;
+            double min, max;
+            SetVideoMarkerPosition(eventTimeOrigin, out min, out max);
+            _mainDrawing.PlayMarker.UpdatePlayMarkerBoundary();
             IMovieSlave slave = _mainDrawing.PlayMarker.VlcControl;
             if (slave != null)
-                _mainDrawing.PlayMarker.SetPositionWithoutLock(eventTimeOrigin + slave.EventTimePlayed);
+                SetPlayMarkerPosition(slave.EventTimePlayed);
+        }
+
+        /// <summary>
+        /// The origin marker at a position of the time axis, standing for the event time
+        /// eventTimeOrigin of the movie.
+        /// </summary>
+        public void SetOriginMarkerPosition(double position, double eventTimeOrigin)
+        {
+            _mainDrawing.OriginMarker.SetPositionWithoutLock(position);
+            _mainDrawing.OriginMarker.EventTimeOrigin = eventTimeOrigin;
+        }
+
+        public double GetEventTimeOrigin()
+        {
+            return _mainDrawing.OriginMarker.EventTimeOrigin;
+        }
+
+        /// <summary>
+        /// Frame rates of the movie slave; the video marker spans the event duration they give.
+        /// </summary>
+        public void SetVideoSettings(double videoFps, double eventFps)
+        {
+            _mainDrawing.PlayMarker.FramesPerSecond = videoFps;
+            _mainDrawing.PlayMarker.EventFPS = eventFps;
+            double min, max;
+            SetVideoMarkerPosition(GetEventTimeOrigin(), out min, out max);
+        }
+
+        /// <summary>
+        /// The video marker from the start of the movie (eventTimeOrigin before the origin
+        /// marker) to its end (the slave's event duration later).
+        /// </summary>
+        public void SetVideoMarkerPosition(double eventTimeOrigin, out double minVideoPos, out double maxVideoPos)
+        {
+            IMovieSlave slave = _mainDrawing.PlayMarker.VlcControl;
+            minVideoPos = _mainDrawing.OriginMarker.Position - eventTimeOrigin;
+            maxVideoPos = minVideoPos + (slave != null ? slave.EventDuration : 0);
+            MainDrawing.VideoMarker.XPos1.Value = minVideoPos;
+            MainDrawing.VideoMarker.XPos2.Value = maxVideoPos;
+            MainDrawing.VideoMarker.NeedsRedraw();
+        }
+
+        /// <summary>
+        /// The play marker at the event time eventSeconds of the movie.
+        /// </summary>
+        public void SetPlayMarkerPosition(double eventSeconds)
+        {
+            _mainDrawing.PlayMarker.SetPlayMarkerPosition(eventSeconds);
+        }
+
+        public void SetPlayMarkerMinMaxPosition(double min, double max)
+        {
+            _mainDrawing.PlayMarker.MinTime = min;
+            _mainDrawing.PlayMarker.MaxTime = max;
+        }
+
+        public void SetPlayMarkerStartPos()
+        {
+            _mainDrawing.PlayMarker.SetPlayMarkerStartPos();
         }
 
         #endregion
