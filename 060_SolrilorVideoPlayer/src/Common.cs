@@ -29,7 +29,7 @@ namespace Solrilor.VideoPlayer
 
   public enum VideoState
   {
-    None,
+    NotLoaded,
     Loaded,
     Paused,
     Playing,

@@ -69,7 +69,7 @@ namespace Solrilor.VideoPlayer {
             g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighSpeed;
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor;
 
-            var cliprect = (RectangleF)(e.ClipRectangle);
+            var cliprect = (RectangleF)(ClientRectangle);
 
             try {
                 if (Image != null) {

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using Solrilor.Plots;
 using Solrilor.Utils;
-using Solrilor.Interfaces.Media;
 using Solrilor.Interfaces.Gdi;
 using Solrilor.Experiment;
 using System.ComponentModel;
@@ -38,8 +37,9 @@ namespace Solrilor.VideoPlayer
 				string location= Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 				
 				// The native library is chosen to match the process bitness, because a 32-bit
-				// process cannot load a 64-bit library and the reverse also fails.
-				string dll = Path.Combine(location, ApplicationHelper.Is64BitProcess() ? "x64\\cvextern.dll" : "x86\\cvextern.dll");
+				// process cannot load a 64-bit library and the reverse also fails. Elsewhere than on
+				// Windows it is the Emgu.CV stand-in's OpenCvSharp library beside the assemblies.
+				string dll = Path.Combine(location, Environment.OSVersion.Platform == PlatformID.Unix ? "libOpenCvSharpExtern.so" : ApplicationHelper.Is64BitProcess() ? "x64\\cvextern.dll" : "x86\\cvextern.dll");
 				return dll;
 			} 
         }
@@ -217,7 +217,7 @@ namespace Solrilor.VideoPlayer
 					// The player asks for the frame size scaled to fit the surface with its aspect
 					// ratio kept, so frames arrive already sized for display.
 					var s = pbVideo.ResizeAndCenterImageToBounds(new RectangleF(0, 0, pbVideo.Width, pbVideo.Height),
-						_player.Width, _player.Height);
+						(float)_player.Width, (float)_player.Height);
 					return new Size((int)s.Width, (int)s.Height);
 				};
 				EventFps = 1000;
@@ -506,8 +506,8 @@ namespace Solrilor.VideoPlayer
 						_player.StopFrameIndex = (int)(MaxCursorEventTimeBoundary / (1.0 / EventFps));
 					}
 
-					_master.MainDrawingBase.CursorA.LockPosition = true;
-					_master.MainDrawingBase.CursorB.LockPosition = true;
+					_master.MainDrawingBase.CursorA.CanMoveCursor = false;
+					_master.MainDrawingBase.CursorB.CanMoveCursor = false;
 					_master.MainDrawing.PlayMarker.UpdatePlayMarkerBoundary();
 				}
 			}
@@ -520,8 +520,8 @@ namespace Solrilor.VideoPlayer
 					_player.StartFrameIndex = 0;
 					_player.StopFrameIndex = _player.Frames - 1;
 
-					_master.MainDrawingBase.CursorA.LockPosition = false;
-					_master.MainDrawingBase.CursorB.LockPosition = false;
+					_master.MainDrawingBase.CursorA.CanMoveCursor = true;
+					_master.MainDrawingBase.CursorB.CanMoveCursor = true;
 					_master.MainDrawing.PlayMarker.UpdatePlayMarkerBoundary();
 				}
 			}
@@ -664,7 +664,7 @@ namespace Solrilor.VideoPlayer
 					Uri fileUri = new Uri(filePath);
 					// The movie path is stored relative to the experiment folder when the file
 					// lies inside it. SetPageDescription combines it back with that folder.
-					filePath = fileUri.LocalPath.Replace(ExperimentHandle.ExperimentPath + "\\", "");
+					filePath = fileUri.LocalPath.Replace(ExperimentHandle.ExperimentPath + Path.DirectorySeparatorChar, "");
 
 
 				}
