@@ -620,6 +620,11 @@ namespace Solrilor.Plots
             return _mainDrawing.NumAddCrs;
         }
 
+        public bool GetCrsPositions(out double crsA, out double crsB)
+        {
+            return _mainDrawing.GetCrsPositions(out crsA, out crsB);
+        }
+
         public void SetCursorA(double position)
         {
             _mainDrawing.SetCursorA(position);

@@ -164,7 +164,7 @@ namespace Solrilor.ScalarTables.Common
 			desc.DeviceIndex = -1;
 			desc.Board = 0;
 			desc.Input = -1;
-			desc.MathType = CalculationType.Measured;
+			desc.MathType = CalculationType.None;
 		}
 
 		/// <summary>
@@ -194,8 +194,8 @@ namespace Solrilor.ScalarTables.Common
                     description.WaveformType = WaveformType.FFT;
 				}
 
-				if ((display.Mode == WaveformDisplay.WfmSlaveMode.Scalar) ||
-					(display.Mode == WaveformDisplay.WfmSlaveMode.XYLissajous))
+				// Every display but an FFT one shows time (YT) waveforms.
+				if (display.Mode != WaveformDisplay.WfmSlaveMode.FFT)
 				{
 					// First pass demands an exact formula name match; the second pass below falls
 					// back to a waveform without formula.
@@ -265,9 +265,7 @@ namespace Solrilor.ScalarTables.Common
 							if (description.EqualsFFTHardware(refDesc) &&
 								StringHelper.CompareString(description.ReferenceName, refDesc.ReferenceName))
 							{
-                                // In FFT mode the ID is written to the waveform, not to the
-                                // description as in the other branches.
-                                wb.ReferenceID = wb.LastLinkedDataSource.UniqueDataSourceID;
+								description.ReferenceID = wb.LastLinkedDataSource.UniqueDataSourceID;
 								return wb;
 							}
 						}
@@ -276,7 +274,7 @@ namespace Solrilor.ScalarTables.Common
 							if (description.EqualsFFTFile(refDesc) &&
 								StringHelper.CompareString(description.ReferenceName, refDesc.ReferenceName))
 							{
-                                wb.ReferenceID = wb.LastLinkedDataSource.UniqueDataSourceID;
+								description.ReferenceID = wb.LastLinkedDataSource.UniqueDataSourceID;
 								return wb;
 							}
 						}
