@@ -35,6 +35,9 @@ case "$1" in
 test)
     install_missing
     build
+    # The tests' settings and logs stay in bin/ (not the user's ~/.config).
+    export XDG_CONFIG_HOME="$PWD/bin/test-config"
+    rm -rf "$XDG_CONFIG_HOME"; mkdir -p "$XDG_CONFIG_HOME"
     runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
     set +e
     on_display mono "$runner" bin/Solrilor.Tests.dll -noshadow -parallel none -verbose | tee bin/xunit.log

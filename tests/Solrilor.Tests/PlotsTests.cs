@@ -86,9 +86,10 @@ namespace Solrilor.Tests
                     var waveforms = display.GetWaveforms();
                     Assert.Equal(new[] { "Ch1", "Ch2" }, waveforms.Select(w => w.LegendText.Split(' ')[0]));
                     Assert.NotEqual(waveforms[0].Color, waveforms[1].Color);
-                    // The channels were requested and drawn (painted now: a paint queued behind the
-                    // pump's end would leave the parts of the data just read unbuilt).
-                    shown.Form.Refresh();
+                    // The channels were requested and drawn (the data is read on a worker: painted
+                    // until its parts are built, or 15 s).
+                    for (DateTime end = DateTime.Now.AddSeconds(15); waveforms.Any(w => w.DrawingParts == null) && DateTime.Now < end; Application.DoEvents())
+                        shown.Form.Refresh();
                     Assert.All(waveforms, w => Assert.NotEmpty(w.DrawingParts));
                     // 0.05 s is the crest of the 5 Hz sine.
                     Assert.Equal(2.0, waveforms[1].GetYFromX(0.05)[0], 3);
