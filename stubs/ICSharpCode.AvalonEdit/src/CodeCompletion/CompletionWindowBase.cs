@@ -67,6 +67,20 @@ namespace ICSharpCode.AvalonEdit.CodeCompletion
             base.OnClosed(e);
             DetachEvents();
         }
+
+        /// <summary>Raises the preview event on target and, unless that handled it, the event;
+        /// tells whether either was handled.</summary>
+        protected static bool RaiseEventPair(UIElement target, RoutedEvent previewEvent, RoutedEvent @event, RoutedEventArgs args)
+        {
+            args.RoutedEvent = previewEvent;
+            target.RaiseEvent(args);
+            if (!args.Handled)
+            {
+                args.RoutedEvent = @event;
+                target.RaiseEvent(args);
+            }
+            return args.Handled;
+        }
     }
 
     /// <summary>A window showing help for the code at the caret.</summary>

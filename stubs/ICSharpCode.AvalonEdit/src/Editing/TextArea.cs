@@ -127,5 +127,7 @@ namespace ICSharpCode.AvalonEdit.Editing
     /// <summary>The margin that shows line numbers.</summary>
     public class LineNumberMargin : AbstractMargin
     {
+        /// <summary>The margin's background brush.</summary>
+        public static readonly DependencyProperty BackgroundProperty = Control.BackgroundProperty.AddOwner(typeof(LineNumberMargin));
     }
 }
