@@ -574,6 +574,36 @@ namespace Solrilor.Plots
             }
         }
 
+        /// <summary>
+        /// Shows the channel of a file description, as a waveform of this display's kind, on the
+        /// ruler (X: Y axis, Y: horizontal band), tied to a reference (name and index) where one is
+        /// given.
+        /// </summary>
+        public void AppendFileDescriptionWaveforms(Tpc5FileDescription description, Point ruler, bool doFullScale, bool openAsynchronously, string reference, int referenceIndex)
+        {
+            string path = description.FilePath;
+            TpcWaveformBase waveform;
+            switch (_mode)
+            {
+                case WfmSlaveMode.FFT:
+                    waveform = new TpcFftFileWaveform(path, description.MeasurementNumber, description.Channel);
+                    break;
+                case WfmSlaveMode.XY:
+                case WfmSlaveMode.XYLissajous:
+                    waveform = new TpcXYFileWaveform(path, description.MeasurementNumber, description.Channel);
+                    break;
+                default:
+                    waveform = new TpcFileWaveform(path, description.MeasurementNumber, description.Channel, openAsynchronously);
+                    break;
+            }
+            if (!string.IsNullOrEmpty(reference))
+            {
+                waveform.Reference = reference;
+                waveform.ReferenceIndex = referenceIndex;
+            }
+            _mainDrawing.AddCurve(waveform, ruler, doFullScale, -1);
+        }
+
         public void AllFullScale()
         {
             _mainDrawing.FullScaleX();
@@ -653,6 +683,39 @@ namespace Solrilor.Plots
         public string GetCursorDiffReciprocalText()
         {
             return _mainDrawing.GetCursorDiffReciprocalText();
+        }
+
+        /// <summary>
+        /// Position of the additional cursor index (0 is cursor C).
+        /// </summary>
+        public double GetCrsCPosition(int index)
+        {
+            return _mainDrawing.GetCursorC(index);
+        }
+
+        public void SetCursorC(int index, double position)
+        {
+            _mainDrawing.SetCursorC(index, position);
+        }
+
+        /// <summary>
+        /// Position of a horizontal cursor of an area (horizontal band): index 0 is cursor A, 1 is
+        /// B, 2 and on are C and on.
+        /// </summary>
+        public double GetHCrsPosition(int areaIndex, int index)
+        {
+            return GetHorizontalCursor(areaIndex, index).GetPosition();
+        }
+
+        public void SetHCursorPosition(int areaIndex, int index, double position)
+        {
+            GetHorizontalCursor(areaIndex, index).SetPosition(position);
+        }
+
+        private HorizontalCursor GetHorizontalCursor(int areaIndex, int index)
+        {
+            HorizontalBand band = _mainDrawing.GetHorizontalBands()[areaIndex];
+            return index == 0 ? band.CrsAHorizontal : index == 1 ? band.CrsBHorizontal : band.CrsCHorizontal[index - 2];
         }
 
         #endregion
