@@ -133,7 +133,7 @@ namespace Solrilor.Utils
         /// Walks every element of an array of any rank in row-major order and returns the values as
         /// nested braces. Each call to the iterator receives the element and its index vector.
         /// </summary>
-        public static string IterateArray(Array array, Func<object, int[], object> iterator)
+        public static string IterateArray(this Array array, Func<object, int[], object> iterator)
         {
             return IterateArray<object>(array, iterator);
         }
@@ -153,7 +153,7 @@ namespace Solrilor.Utils
         /// A single index vector is allocated here and reused for every element. The iterator must
         /// copy it if it needs the indices after returning.
         /// </summary>
-        public static string IterateArray<T>(Array array, Func<T, int[], T> iterator, ref bool cancel)
+        public static string IterateArray<T>(this Array array, Func<T, int[], T> iterator, ref bool cancel)
         {            
             int[] indices = new int[array.Rank];
             return IterateArray<T>(array, iterator, 0, indices, ref cancel).ToString();            
@@ -885,7 +885,7 @@ namespace Solrilor.Utils
         /// Truncates toward zero through an int cast, so -2.7 becomes -2 and 2.7 becomes 2. The
         /// result array still holds double elements.
         /// </summary>
-        public static Array Integer(Array array)
+        public static Array Integer(this Array array)
         {
             Type resultType;
             Array result = EvaluateResultType(array, out resultType);
