@@ -15,7 +15,6 @@ using System.Text;
 using Solrilor.Utils.Collections;
 using System.Windows.Controls;
 using ICSharpCode.AvalonEdit;
-using Solrilor.FormulaInterface.Sessions;
 using Solrilor.Utils.Compression;
 using Solrilor.Controls.Overlays;
 using System.Windows.Input;

@@ -10,8 +10,6 @@ using Solrilor.TransPC.Devices;
 using Solrilor.Utils;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.DataSources;
-using Solrilor.TransPC.Devices.Api2.InputSetup;
-using Solrilor.TransPC.Devices.Api2.InputSetup.ScalarTableSetup;
 using Solrilor.ScalarTables;
 
 

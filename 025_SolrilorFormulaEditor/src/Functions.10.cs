@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using Solrilor.FormulaEditor;
 using Solrilor.FormulaInterface;
 using Solrilor.Utils;
-using Solrilor.Graph.Input;
-using Solrilor.Experiment.FormulaCalculation;
 
 using Solrilor.Mathematic;
 
@@ -13,24 +11,19 @@ using System.IO;
 using System.Numerics;
 using Solrilor.SignalProcessing.Waveform;
 using Solrilor.SignalProcessing.VirtualArray;
-using Solrilor.SignalProcessing.MultidimensionalArray;
 using Solrilor.Plots;
 
 
 
 using Dt = System.DateTime;
 using Solrilor.DataSources;
-using Solrilor.FormulaInterface.Type;
-using Solrilor.Plots.Plot2d;
 using sp = Solrilor.SignalProcessing;
-using Solrilor.ScalarTables.Table;
 using Solrilor.Experiment;
 using Solrilor.HdfFiles;
  
 
 using Solrilor.FileExport.Ifc;
 using Solrilor.FileExport.UserInterface;
-using Solrilor.ScalarTables.Ifc;
 #pragma warning disable 1591
 namespace Solrilor.FormulaEditor
 {

@@ -15,7 +15,6 @@ namespace Solrilor.FormulaEditor
     using Solrilor.DataSources;
     using Solrilor.Experiment;
     using Solrilor.FormulaInterface;
-    using Solrilor.Graph.Document;
     using Solrilor.HdfFiles;
     using Solrilor.HdfFiles.FileStructure;
     using Solrilor.HdfFiles.FileTypes;

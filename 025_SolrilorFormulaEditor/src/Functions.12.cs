@@ -358,16 +358,16 @@ namespace Solrilor.FormulaEditor
 
             // Curves are appended only outside the Y-over-X mode. In that mode the call returns
             // without change.
-            if(display.Mode != WaveformDisplay.WfmSlaveMode.XYMode_YxX)
+            if(display.Mode != WaveformDisplay.WfmSlaveMode.XY)
             {
                 IpValue trace = args[4];
                 if (!trace.IsTrace)
                     throw new InvalidOperationException("Excpected a time curve");
                 string path = ctx.ExtendFilePath(Path.Combine(ctx.ExpressionDirectory, trace.Name), true);
                 // The curve is loaded from a file resolved against the expression directory.
-                Tpc5FileDescription description = new Tpc5FileDescription(path, 0, 0);
-                // The Point carries the band index and the channel index as its X and Y.
-                display.AppendFileDescriptionWaveforms(description, new System.Drawing.Point(index_area, index_channel), false, false, "", -1);
+                Tpc5FileDescription description = new Tpc5FileDescription(path, 0, index_channel);
+                // The ruler is the Y axis (X) in the area (Y).
+                display.AppendFileDescriptionWaveforms(description, new System.Drawing.Point(index_axis, index_area), false, false, "", -1);
             }
 
             return null;

@@ -2,23 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Solrilor.FormulaInterface;
-using Solrilor.AbstractSyntaxTree;
-using Solrilor.Drawing;
-using FormulaEditor = Solrilor.FormulaInterface.FormulaEditor;
-using ForTools = Solrilor.FormulaInterface.FormulaTools;
 using Solrilor.Experiment;
-using Solrilor.Helpers;
-using Solrilor.Plots.Base;
-using Solrilor.Plots.Graph;
-using Solrilor.Plots.Template;
-using Solrilor.Plots.XY;
-using Solrilor.Plots.YT;
-using Solrilor.Plots.XYSpectrum;
-using Solrilor.Base.Extensions;
-using Solrilor.Shell.Extensions;
-using Solrilor.Shell.Utils;
-using Solrilor.ScalarTables.Contracts;
-using Solrilor.FormulaInterface.Extensions;
 using Solrilor.SignalProcessing.VirtualArray;
 
 namespace Solrilor.FormulaEditor

@@ -8,15 +8,9 @@ using Solrilor.Utils;
 using Solrilor.DataSources;
 using Solrilor.FormulaInterface;
 using Solrilor.MeasurementMetaData;
-using Solrilor.ScalarTables.ScalarTable;
-using Solrilor.SignalProcessing.Extremum;
-using Solrilor.SignalProcessing.Spectrum;
 using Solrilor.SignalProcessing.VirtualArray;
 using Solrilor.SignalProcessing.Waveform;
 using Solrilor.TransPC.Devices;
-using Solrilor.Formula.AST;
-using Solrilor.SignalProcessing.Statistics;
-using Solrilor.TransPC.Devices.Api2.ExtendedFunctions;
 using Formulas = Solrilor.Mathematic.Formulas;
 
 namespace Solrilor.FormulaEditor
@@ -91,7 +85,7 @@ namespace Solrilor.FormulaEditor
                 // seen yet, and again on any later pass where the previous count was still zero.
                 if (nrOfBlocksAvailable == 0)
                 {
-                    yield return new IpValue(TDataType.dtVariant, new MetaData());
+                    yield return new IpValue(TDataType.dtVariant, new Solrilor.Utils.Collections.MetaDataContainer());
                 }
 
                 nrOfBlocksAvailable = newNrOfBlocks;
@@ -114,7 +108,7 @@ namespace Solrilor.FormulaEditor
                     if (i < nrOfBlocksAvailable)
                     {
                         var input = TpcSystemHolder.TheTpcSystem.GetInput(deviceNr, boardAddress, inputNr);
-                        var value = new IpValue(TDataType.dtVariant, input.ToSource(DataType.Measurement, i));
+                        var value = new IpValue(TDataType.dtVariant, new TpcDataVirtualArray(input, i, DataType.Measurement));
                         yield return value;
                         i++;
                         continue;

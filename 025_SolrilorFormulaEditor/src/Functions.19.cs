@@ -195,7 +195,7 @@ namespace Solrilor.FormulaEditor
             }
 
             string blkDefFile = ctx.ExtendFilePath("tmpDef.xml", false);
-            string xmlText = blkDefs.SerializeObjectUTF8();
+            string xmlText = ObjectHelper.SerializeObjectUTF8(blkDefs);
             System.IO.File.WriteAllText(blkDefFile, xmlText);
 
             blockWrite.BlockDefinitions = blkDefs;
@@ -204,7 +204,7 @@ namespace Solrilor.FormulaEditor
             // Trigger and stop trigger are placed at the end of the merged data, and the trigger
             // time is its length in seconds, e.g. 1000 samples at 100 Hz give 10 s.
             blockWrite.StopTriggerSample = blockWrite.BlockLength;
-            blockWrite.TimeBaseSource = HdfFiles.FileStructure.TimeBaseSource.Hardware;
+            blockWrite.TimeBaseSource = HdfFiles.FileStructure.TimeBaseSource.Internal;
             blockWrite.TriggerSample = blockWrite.BlockLength;
             blockWrite.TriggerTimeSeconds = 1.0 / sampleRateHertz * blockWrite.BlockLength;
           }

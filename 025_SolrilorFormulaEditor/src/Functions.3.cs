@@ -17,8 +17,6 @@ using Solrilor.SignalProcessing.Solrilor;
 using Solrilor.Interfaces;
 using NAudio.Codecs;
 using Solrilor.FileExport;
-using Solrilor.DataSources.Streaming;
-using Solrilor.DataSources.TranspcDevice;
 
 
 namespace Solrilor.FormulaEditor

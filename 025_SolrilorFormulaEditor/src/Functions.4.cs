@@ -7,13 +7,10 @@ using System.Windows.Forms;
 using Solrilor.Controls;
 using Solrilor.FormulaInterface;
 using Solrilor.HdfFiles;
-using Solrilor.HelpClasses;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.HdfFiles.FileTypes;
-using Solrilor.TpcAccess.FileFormat;
 using Solrilor.TransPC.Devices;
 using Solrilor.Utils;
-using Tpc5File = Solrilor.TpcAccess.FileFormat.Tpc5File;
 using NAudio.Wave;
 using Solrilor.Experiment;
 using Solrilor.Interfaces.Application;
@@ -419,7 +416,6 @@ namespace Solrilor.FormulaEditor
 
         public static IEnumerable GetAllChannels(IIpContext context)
         {
-            var obj = context.Monitor.MetaData;
             var channels = new List<Dictionary<string, object>>();
             var channelInfo = new Dictionary<string, object>();
             dynamic values = null;

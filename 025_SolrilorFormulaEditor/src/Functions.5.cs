@@ -12,7 +12,6 @@ using Solrilor.FileImport.Ifc;
 using Solrilor.Interfaces.Application;
 using Solrilor.SignalProcessing;
 using Solrilor.FFT;
-using Solrilor.Mathematic.Wavy;
 using Solrilor.Graph;
 using System.Security.Cryptography;
 using Microsoft.CSharp.RuntimeBinder;
@@ -95,7 +94,7 @@ namespace Solrilor.FormulaEditor
 					{
 						// Input index is shifted to 1-based here, matching the minus one applied
 						// when ChannelInfo is resolved in GetChName.
-						chInfo = new ChannelInfo(inpDes.DevIx, (int)inpDes.Board, inpDes.InputIx + 1, chIx, 1);
+						chInfo = new ChannelInfo(inpDes.DevIx, inpDes.Board, inpDes.InputIx + 1, chIx, 1);
 						chInfo.CalculationType = inpDes.MathType;
 					}
 					else  // Not formel Input

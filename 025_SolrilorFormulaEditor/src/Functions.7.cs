@@ -8,8 +8,6 @@ using Solrilor.SignalProcessing.Waveform;
 using Solrilor.SignalProcessing.SignalMath;
 using Solrilor.Utils;
 using Solrilor.FormulaInterface;
-using Solrilor.FormulaInterface.Functions;
-using Solrilor.FormulaInterface.Utils;
 using Solrilor.SignalProcessing.VirtualArray;
 using Solrilor.SignalProcessing.VirtualArray.Functions;
 using Solrilor.Mathematic;

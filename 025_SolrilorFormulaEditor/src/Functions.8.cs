@@ -19,9 +19,7 @@ using Solrilor.SignalProcessing.VirtualArray;
 using Solrilor.Utils;
 using Solrilor.Interfaces;
 using Solrilor.TpcAccess;
-using Solrilor.Application;
 using Solrilor.DataSources;
-using Solrilor.Application.UserInterface;
 using Solrilor.HdfFiles;
 
 using System.Collections.Concurrent;
@@ -419,13 +417,13 @@ namespace Solrilor.FormulaEditor
             // 2 Position, 3 Number.
             switch (display.MainDrawing.xAxis.AxisMode)
             {
-                case TransAsXAxisMode.Date:
+                case TransAsXAxisMode.AbsoluteTime:
                     return (IpValue)(int)0;
-                case TransAsXAxisMode.Time:
+                case TransAsXAxisMode.TimeZeroAtTrigger:
                     return (IpValue)(int)1;
-                case TransAsXAxisMode.Position:
+                case TransAsXAxisMode.SamplesZeroAtTriggerOverlay:
                     return (IpValue)(int)2;
-                case TransAsXAxisMode.Number:
+                case TransAsXAxisMode.SamplesZeroAtFirstSampleOverlay:
                     return (IpValue)(int)3;
                 default:
                     throw new NotSupportedException("This axis mode is not supported yet");
@@ -453,16 +451,16 @@ namespace Solrilor.FormulaEditor
                 switch (axisMode)
                 {
                     case 0:
-                        waveformDisplay.MainDrawing.SetXAxisMode(TransAsXAxisMode.Date, true);
+                        waveformDisplay.MainDrawing.SetXAxisMode(TransAsXAxisMode.AbsoluteTime, true);
                         break;
                     case 1:
-                        waveformDisplay.MainDrawing.SetXAxisMode(TransAsXAxisMode.Time, true);
+                        waveformDisplay.MainDrawing.SetXAxisMode(TransAsXAxisMode.TimeZeroAtTrigger, true);
                         break;
                     case 2:
-                        waveformDisplay.MainDrawing.SetXAxisMode(TransAsXAxisMode.Position, true);
+                        waveformDisplay.MainDrawing.SetXAxisMode(TransAsXAxisMode.SamplesZeroAtTriggerOverlay, true);
                         break;
 					case 3:
-                        waveformDisplay.MainDrawing.SetXAxisMode(TransAsXAxisMode.Number, true);
+                        waveformDisplay.MainDrawing.SetXAxisMode(TransAsXAxisMode.SamplesZeroAtFirstSampleOverlay, true);
                         break;
 
                 }

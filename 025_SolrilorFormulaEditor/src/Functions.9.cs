@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Solrilor.DataSources;
 using Solrilor.FormulaInterface;
-using Solrilor.FormulaInterface.Commands;
 using Solrilor.HdfFiles;
 using Solrilor.SignalProcessing.Waveform;
 
@@ -206,7 +205,7 @@ namespace Solrilor.FormulaEditor
                 // fewer jobs than files, or none.
                 try
                 {
-                    var curJobs = HdfHelper.PrepareDataSourceJobs(dataSources, openedFiles, double.NegativeInfinity, double.PositiveInfinity, new Utils.DataReductionInfo(), new Utils.DataReductionInfo(), CheckBlock);
+                    var curJobs = HdfHelper.PrepareDataSourceJobs(dataSources, openedFiles, double.NegativeInfinity, double.PositiveInfinity, Utils.DataReductionInfo.None, Utils.DataReductionInfo.None, CheckBlock);
                     jobs.AddRange(curJobs);
                 }
                 catch (Exception)
@@ -250,7 +249,7 @@ namespace Solrilor.FormulaEditor
 
                 try
                 {
-                    var curJobs = HdfHelper.PrepareDataSourceJobs(dataSources, openedFiles, double.NegativeInfinity, double.PositiveInfinity, new Utils.DataReductionInfo(), new Utils.DataReductionInfo(), CheckBlock);
+                    var curJobs = HdfHelper.PrepareDataSourceJobs(dataSources, openedFiles, double.NegativeInfinity, double.PositiveInfinity, Utils.DataReductionInfo.None, Utils.DataReductionInfo.None, CheckBlock);
                     jobs.AddRange(curJobs);
                 }
                 catch (Exception)
@@ -380,7 +379,7 @@ namespace Solrilor.FormulaEditor
                 else if (trace is IpValue && ((IpValue)trace).IsTraceFile)
                 {
                     IpValue ipVal = (IpValue)trace;
-                    Waveform wf = ctx.OpenFile(ipVal.StringValue);
+                    Waveform wf = ctx.OpenFile(ipVal.StringValue, 0, 0, 0, -1);
                     TpcVirtualArrayDataSource ds = new TpcVirtualArrayDataSource(name, wf, false);
                     DataSourceJob job = HdfHelper.PrepareDataSourceJob(ds, openedFiles);
                     jobs.Add(job);

@@ -8,7 +8,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Solrilor.AddIn;
-using Solrilor.AddIn.Stdf;
 using Solrilor.DataSources;
 using Solrilor.FileImport.Ifc;
 using Solrilor.FormulaInterface;
@@ -16,7 +15,6 @@ using Solrilor.Mathematic;
 using Solrilor.SignalProcessing.VirtualArray;
 using Solrilor.SignalProcessing.Waveform;
 using Solrilor.TransPC.Devices;
-using Functions = Solrilor.AddIn.Functions;
 
 #endregion
 
@@ -68,7 +66,7 @@ namespace Solrilor.FormulaEditor
             if (channelInfo.CalculationType == CalculationType.DC ||
                 channelInfo.CalculationType == CalculationType.TimeAveraging)
             {
-                var yValues = dsAvg.GetDataArray(0, Solrilor.TransPC.Devices.Api2.DataType.Scaled);
+                VirtualArray<double> yValues = dsAvg.GetDataArray(0, Solrilor.TransPC.Devices.Api2.DataType.Scaled);
 
                 if (yValues == null)
                 {
@@ -445,7 +443,7 @@ namespace Solrilor.FormulaEditor
 
                 return result;
             }
-            catch (AddIn.Functions.EvalError e)
+            catch (Functions.EvalError e)
             {
                 int lineNr, nodeStart, nodeLength;
                 // An ArgNr outside the argument list falls back to the position of the whole call.

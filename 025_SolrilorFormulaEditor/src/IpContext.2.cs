@@ -3,24 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using Solrilor.Utils.Collections;
 using Solrilor.Mathematic;
-using Solrilor.FormulaViewer;
 using static Solrilor.FormulaEditor.Parser;
 using System.IO;
 using Solrilor.Utils;
 using System.Threading;
 using System.Collections;
-using Solrilor.FormCommon;
-using Solrilor.FormulaEditor.Properties;
 using Solrilor.FormulaInterface;
 using Solrilor.SignalProcessing.VirtualArray;
 using System.Numerics;
-using Solrilor.SignalProcessing.VirtualArray.Maths;
-using Solrilor.Json;
-using Solrilor.SignalProcessing.FFT;
 using Solrilor.FileImport;
 using Solrilor.MeasurementMetaData;
-using Solrilor.MetaDataAddin;
-using Solrilor.FileImport.Core;
 using Solrilor.SignalProcessing.Waveform;
 
 

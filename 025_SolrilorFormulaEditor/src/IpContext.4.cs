@@ -152,7 +152,7 @@ namespace Solrilor.FormulaEditor
 				else if (array.IsDoubleArray)
 				{
 
-					var arr = (VirtualArray.VirtualArray<double>)array.Value;
+					var arr = (SignalProcessing.VirtualArray.VirtualArray<double>)array.Value;
 
 					if (!val.IsNumber) { throw new Parser.EEvalError(FormulaEditor.MixedDataTypes, tn.LineNr, tn.NodeStart, tn.NodeLength, tn.SourcePath); }
 
@@ -161,7 +161,7 @@ namespace Solrilor.FormulaEditor
 				else if (array.IsStringArray)
 				{
 
-					var arr = (VirtualArray.VirtualArray<string>)array.Value;
+					var arr = (SignalProcessing.VirtualArray.VirtualArray<string>)array.Value;
 
 					if (!val.IsString) { throw new Parser.EEvalError(FormulaEditor.MixedDataTypes, tn.LineNr, tn.NodeStart, tn.NodeLength, tn.SourcePath); }
 

@@ -23,11 +23,10 @@ using Solrilor.SignalProcessing.Waveform;
 using Solrilor.TpcAccess;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.Utils;
+using Solrilor.Annotations;
 using Solrilor.FFT;
-using Solrilor.Mathematic.Numbers;
 using Solrilor.HdfFiles;
 using System.Linq;
-using Solrilor.Interfaces.Data;
 
 namespace Solrilor.FormulaEditor
 {
@@ -650,6 +649,9 @@ namespace Solrilor.FormulaEditor
           // by zero and yields infinity.
           double deltaF = trace1MetaData.SampleRateHertz / ((trace1Length - 1) * 2);
 
+          // The file scale by name (Phase has none in FFT terms: None).
+          FFTAmplitudeScaling fftScaling;
+          Enum.TryParse(scaling.ToString(), out fftScaling);
           RequestFFTInfo requestFFT = new RequestFFTInfo(
               deltaF,
               amplitude.BinToPhysicalFactor,
@@ -660,7 +662,7 @@ namespace Solrilor.FormulaEditor
 			  amplitude.PhysicalUnit,
 			  DateTime.Now,
 			  TFFTWeightingWindow.Rectangle,
-			  scaling,
+			  fftScaling,
 			  (!isDbScaled) ? DataSources.TransAsFFTAxisMode.MagnitudeLinear : DataSources.TransAsFFTAxisMode.DecibelV);
           request1.UserData = requestFFT;
 
@@ -674,7 +676,7 @@ namespace Solrilor.FormulaEditor
               amplitude.PhysicalUnit,
               DateTime.Now,
               TFFTWeightingWindow.Rectangle,
-              scaling,
+              fftScaling,
               TransAsFFTAxisMode.Phase);
           request2.UserData = requestFFTImag;
 
@@ -816,7 +818,7 @@ namespace Solrilor.FormulaEditor
 
             try
             {
-               dataArray = source.GetDataArray(block, DataType.Trace);
+               dataArray = source.GetDataArray(block, DataType.Waveform);
                lock(Tpc5FileManager.LockObject)
                   CurrentScope.Disposables.Add(dataArray);
 

@@ -8,7 +8,6 @@ using Solrilor.DataSources;
 using Solrilor.HdfFiles;
 using Solrilor.HdfFiles.FileStructure;
 using Solrilor.HdfFiles.FileTypes;
-using Solrilor.HdfFiles.HdfFormat;
 using Solrilor.Mathematic;
 using Solrilor.SignalProcessing.Waveform;
 using Solrilor.Experiment;

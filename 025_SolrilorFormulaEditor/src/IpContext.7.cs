@@ -9,7 +9,6 @@ using Solrilor.FormulaInterface;
 using Solrilor.HdfFiles;
 using Solrilor.HdfFiles.FileTypes;
 using Solrilor.HdfFiles.FileStructure;
-using Solrilor.HdfFiles.FileSegments;
 using Solrilor.SignalProcessing.Waveform;
 using Solrilor.SignalProcessing.VirtualArray;
 

@@ -10,8 +10,6 @@ using Solrilor.Experiment;
 using Solrilor.MeasurementMetaData;
 using Solrilor.FormulaInterface;
 using Solrilor.ScalarTables;
-using Solrilor.Interfaces.Math;
-using Solrilor.Interfaces.Plot;
 using Solrilor.SignalProcessing;
 using Solrilor.SignalProcessing.Waveform;
 

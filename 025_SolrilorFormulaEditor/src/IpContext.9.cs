@@ -1,7 +1,6 @@
 using Solrilor.DataSources;
 using Solrilor.Experiment;
 using Solrilor.FormulaInterface;
-using Solrilor.HdfFiles.LlmFile;
 using Solrilor.Interfaces.Application;
 using Solrilor.SignalProcessing.Waveform;
 using Solrilor.TransPC.Devices.Api2;

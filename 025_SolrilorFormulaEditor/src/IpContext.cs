@@ -7,16 +7,13 @@ using System.Threading;
 using Solrilor.AddIn;
 using Solrilor.ExcelOpenXML;
 using Solrilor.DataSources;
-using Solrilor.DynemoSettingsFile;
 using Solrilor.Experiment;
 using Solrilor.FFT;
 using Solrilor.FileExport.Ifc;
 using Solrilor.FileImport.Ifc;
 using Solrilor.FormulaInterface;
-using Solrilor.Generators;
 using Solrilor.HdfFiles;
 using Solrilor.Interfaces;
-using Solrilor.Interfaces.Measurement;
 using Solrilor.Licenses;
 using Solrilor.Mathematic;
 using Solrilor.MeasurementMetaData;
@@ -32,7 +29,6 @@ using Solrilor.Utils.Compression;
 using Solrilor.Utils.Services;
 using NAudio.Wave;
 using static Solrilor.FormulaEditor.Parser;
-using Solrilor.Windows.Helper;
 
 namespace Solrilor.FormulaEditor {
     public partial class IpContext : MarshalByRefObject, IIpContext, IDisposable {

@@ -1883,7 +1883,7 @@ namespace Solrilor.FormulaEditor
             RightParanthese(args.Count > 0);
 
             TIpCallMethodNode callMethodNode =
-                new TIpCallMethodNode(SourcePath, ident, args);
+                new TIpCallMethodNode(SourcePath, ident, args, null);
             callMethodNode.HeaderCollapsed = Scanner.Text.Substring(function.Start, Token.End - function.Start);
             result = callMethodNode;
             AddCallMethod((TIpCallMethodNode)result);

@@ -18,7 +18,6 @@ using Solrilor.FormulaEditor.Encryption;
 using Solrilor.Utils.Win32.Dialog;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
-using Solrilor.FormulaEditor.SyntaxCheck;
 using Antlr4.StringTemplate;
 
 namespace Solrilor.FormulaEditor

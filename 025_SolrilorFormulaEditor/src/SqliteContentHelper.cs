@@ -1,5 +1,4 @@
 using Solrilor.FormulaInterface;
-using Solrilor.FormulaInterface.Contracts;
 using Solrilor.Help;
 using Solrilor.Help.Formula;
 using Solrilor.Utils;
@@ -7,7 +6,6 @@ using System;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Solrilor.FormulaInterface.Parse;
 using System.IO;
 using System.Net.Http;
 

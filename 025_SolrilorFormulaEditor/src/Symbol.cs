@@ -1,5 +1,4 @@
 using Solrilor.FormulaInterface;
-using Solrilor.FormulaInterface.Contracts;
 
 // Description: Die Klasse Symbol kapselt den Namen eines Symbols.
 

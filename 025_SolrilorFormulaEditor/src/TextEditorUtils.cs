@@ -1,6 +1,5 @@
 using Solrilor.DataSources;
 using Solrilor.Experiment;
-using Solrilor.FormulaInterface.Contracts;
 using Solrilor.FormulaEditor.AvalonEdit.AddIn;
 using Solrilor.FormulaEditor.Parsers;
 using Solrilor.FormulaInterface;

@@ -6,7 +6,6 @@ namespace Solrilor.FormulaEditor
     using Solrilor.Plots;
     using Solrilor.ScalarTables;
     using Solrilor.DataSources;
-    using Solrilor.DataSources.Groups;
 
     public partial class TraceMath : MarshalByRefObject, IDisposable
     {

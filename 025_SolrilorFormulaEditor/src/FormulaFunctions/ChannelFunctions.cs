@@ -63,7 +63,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
       }
 
       var dataSource = (TpcAveragingDataSource)ds;
-      var arr = dataSource.GetDataArray(0);
+      var arr = dataSource.GetDataArray(0, Solrilor.TransPC.Devices.Api2.DataType.Double);
 
       if (arr == null)
         return new IpValue(double.NaN);

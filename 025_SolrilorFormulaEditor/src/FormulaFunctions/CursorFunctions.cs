@@ -71,7 +71,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
 
       SignalKernelFunctions.ScanPeriods(wf.Samples, posBInSample, period, interval / 2,
                                         interval / 2,
-                                        out stepCount, out drainSensitivtiy, out sourceSensitivity, out thresholdDown, out thresholdUp, out parts);
+                                        out stepCount, out drainSensitivtiy, out sourceSensitivity, out thresholdDown, out thresholdUp, out parts, null, null);
 
 
 

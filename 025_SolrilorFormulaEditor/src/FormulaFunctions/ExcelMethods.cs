@@ -9,7 +9,6 @@ using System.Threading;
 using System.Windows.Forms;
 using Solrilor.ExcelOpenXML;
 using Solrilor.FormulaInterface;
-using Solrilor.FormulaInterface.IpUtils;
 using Solrilor.Help;
 using Solrilor.Licenses;
 using Solrilor.Plots;
