@@ -19,19 +19,36 @@ namespace Solrilor.Plugin.Utils
 		{
 			List<Type> compatibleTypes = new List<Type>();
 			
-			Type[] types = assembly.GetTypes();
-			// find all compatible types
-			foreach(Type subType in assembly.GetTypes()) 
+			Type[] types;
+			try
 			{
-				if (subType.IsPublic && subType.IsClass && !subType.IsAbstract)
+				types = assembly.GetTypes();
+			}
+			catch (ReflectionTypeLoadException e)
+			{
+				// Types built on an assembly this runtime lacks (WPF under Mono) come back null;
+				// the others are still searched.
+				types = e.Types;
+			}
+			// find all compatible types
+			foreach(Type subType in types) 
+			{
+				try
 				{
-					if (!requireDefaultConstructor || HasDefaultConstructor(subType))
+					if (subType != null && subType.IsPublic && subType.IsClass && !subType.IsAbstract)
 					{
-						if (type.IsAssignableFrom(subType))
+						if (!requireDefaultConstructor || HasDefaultConstructor(subType))
 						{
-							compatibleTypes.Add(subType);
+							if (type.IsAssignableFrom(subType))
+							{
+								compatibleTypes.Add(subType);
+							}
 						}
 					}
+				}
+				catch (TypeLoadException)
+				{
+					// Mono loads a type's fields on first use: one with a field of such a type is skipped here.
 				}
 			}
 			
