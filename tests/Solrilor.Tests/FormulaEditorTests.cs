@@ -2,25 +2,30 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
+using System.Xml.Serialization;
 using Solrilor.FormulaEditor;
+using Solrilor.FormulaEditor.Encryption;
 using Solrilor.FormulaInterface;
+using Solrilor.HdfFiles;
+using Solrilor.HdfFiles.FileStructure;
+using Solrilor.TransPC.Devices.Api2;
 using Xunit;
 
 namespace Solrilor.Tests
 {
     /// <summary>
     /// 025's formula language as its hosts join it (062's task context, 042's calculation service):
-    /// a TraceMath with the function packages of bin/ loaded, a formula file loaded with
-    /// FormulaUtils.LoadFile and run by a FormulaCalculation. The editor itself (FormulaEditorManager,
-    /// SingleFormelEditor) holds WPF types, which Mono does not have.
+    /// a TraceMath with the function packages of bin/ loaded by the plug-in scan, a formula file
+    /// loaded with FormulaUtils.LoadFile and run by a FormulaCalculation. The editor itself
+    /// (FormulaEditorManager, SingleFormelEditor) holds WPF types, which Mono does not have.
     /// </summary>
     public class FormulaEditorTests
     {
         private static readonly Lazy<TraceMath> Functions = new Lazy<TraceMath>(() => new TraceMath(true));
 
-        /// <summary>Writes the formula to a .for file of a new folder and runs it there.</summary>
+        /// <summary>Writes the formula to a .for file of the folder and runs it there.</summary>
         private static CalculationResults Run(string formula, string dir = null)
         {
             dir = dir ?? TestPaths.NewTempDirectory();
@@ -37,10 +42,19 @@ namespace Solrilor.Tests
                 calculation.Context.GlobalScope.Symbols);
         }
 
-        [Fact]
-        public void Formula_WithVariablesLoopsIfElseAndUserFunctions_Runs()
+        private static IReadOnlyDictionary<string, IpValue> RunOk(string formula, string dir = null)
         {
-            CalculationResults results = Run(string.Join("\n",
+            CalculationResults results = Run(formula, dir);
+            Assert.True(results.Error == null, results.Error?.LineNr + ":" + results.Error?.Pos + " " + results.Error?.Text);
+            return results.Results;
+        }
+
+        private static string Lines(params string[] lines) => string.Join("\n", lines);
+
+        [Fact]
+        public void Formula_WithVariablesLoopsIfElseAndUserFunctions_Runs_ErrorsGiveLineAndPosition()
+        {
+            var results = RunOk(Lines(
                 "Function square(x)",
                 "  square = x * x",
                 "EndFunction",
@@ -55,8 +69,154 @@ namespace Solrilor.Tests
                 "  EndIf",
                 "Next",
                 "text = \"n=\" + total"));
-            Assert.True(results.Error == null, results.Error?.LineNr + ":" + results.Error?.Pos + " " + results.Error?.Text);
-            Assert.Equal(114.0, results.Results["total"].DoubleValue);
+            Assert.Equal(114.0, results["total"].DoubleValue);
+            Assert.Equal("n=114", results["text"].StringValue);
+
+            CalculationError syntax = Run(Lines("total = 0", "x = 1 +")).Error;
+            Assert.Equal((2, 17), (syntax.LineNr, syntax.Pos));
+            CalculationError runtime = Run(Lines("a = 1", "b = \"x\" * a")).Error;
+            Assert.Equal(2, runtime.LineNr);
+        }
+
+        [Fact]
+        public void TraceFunctions_OnTpc5Channel_ResultWrittenToNewTpc5()
+        {
+            string dir = TestPaths.NewTempDirectory();
+            using (Tpc5FileWriteHandle handle = Tpc5FileManager.OpenFileForWrite(Path.Combine(dir, "in.tpc5"), false))
+            {
+                handle.Tpc5File.AppendMeasurement();
+                IChannel channel = handle.Tpc5File.Measurements[0].AppendChannel();
+                channel.Name = "A1";
+                channel.PhysicalUnit = "V";
+                IBlock block = channel.AppendBlock();
+                block.SampleRateHertz = 1000;
+                block.StartTime = new DateTime(2024, 1, 1);
+                block.AppendData(Enumerable.Range(0, 1000).Select(i => Math.Sin(2 * Math.PI * 50 * i / 1000.0)).ToArray(), 0, 1000);
+            }
+            var results = RunOk(Lines(
+                "a = File(\"in.tpc5\", 0)",
+                "r = Rms(a)",
+                "spectrum = FFT(a)",
+                "filtered = LowPass(a, 2, 4, 10)",
+                "n = SaveFile(\"out.tpc5\", filtered)",
+                "b = File(\"out.tpc5\", 0)",
+                "rb = Rms(b)"), dir);
+            Assert.Equal(Math.Sqrt(0.5), results["r"].DoubleValue, 6);
+            // 50 Hz through a 4th order 10 Hz Butterworth low pass: little is left, and it is in the new file.
+            Assert.InRange(results["rb"].DoubleValue, 1e-4, 0.05);
+            Assert.True(File.Exists(Path.Combine(dir, "out.tpc5")));
+        }
+
+        [Fact]
+        public void StringJsonAndFileFunctions_Run_ExcelFunctionsNeedTheirLicence()
+        {
+            string dir = TestPaths.NewTempDirectory();
+            var results = RunOk(Lines(
+                "j = ParseJSON(\"{'a': 3, 'b': [{'v': 1}, {'v': 2}]}\")",
+                "v = j(\"b\")(1)(\"v\") + j(\"a\")",
+                "parts = SplitString(\"x;y;z\", \";\")",
+                "s = ReplaceString(\"a-b\", \"-\", \"+\") + parts(1)",
+                "WriteLine(\"t.txt\", \"hello;world\")",
+                "CloseFile(\"t.txt\")",
+                "line = ReadLineSeparator(\"t.txt\", \";\")",
+                "e = FileExist(\"t.txt\")"), dir);
+            Assert.Equal(5.0, results["v"].DoubleValue);
+            Assert.Equal("a+by", results["s"].StringValue);
+            Assert.Equal("world", results["line"].StringArray[1]);
+            Assert.Equal(1.0, results["e"].DoubleValue);
+
+            // No licence here has the ExcelReport feature, so the Excel functions stay switched off.
+            CalculationError excel = Run("x = XlCreateEmptyFile()").Error;
+            Assert.Contains("XlCreateEmptyFile", excel.Text);
+        }
+
+        [Fact]
+        public void RecorderFunctions_SetParameterStartAndWaitForEndOfRecording()
+        {
+            TransPCSystem system = TransPCDevicesTests.Connect("127.0.0.1:10190");
+            try
+            {
+                var results = RunOk(Lines(
+                    "SetParameter(0, 0, 1, 1, 1)",
+                    "SetParameter(0, 0, 1, 4, 100000)",
+                    "SetParameter(0, 0, 1, 8, 1000)",
+                    "rate = GetParameter(0, 0, 1, 4)",
+                    "StartRecording()",
+                    "recording = IsRecording()",
+                    "Trigger()",
+                    "WaitOnEOR()",
+                    "after = IsRecording()"));
+                Assert.Equal(100000.0, results["rate"].DoubleValue);
+                Assert.Equal((1.0, 0.0), (results["recording"].DoubleValue, results["after"].DoubleValue));
+                Assert.Equal(1000, system.Devices[0].Boards[0].Inputs[0].RecordedBlocks.Single().TMetaData.BlockLength);
+            }
+            finally
+            {
+                TransPCDevicesTests.Release(system);
+            }
+        }
+
+        [Fact]
+        public void Debugging_BreakpointStopsTheWorker_VariablesRead_RunContinues()
+        {
+            string dir = TestPaths.NewTempDirectory();
+            string path = Path.Combine(dir, "debug.for");
+            File.WriteAllText(path, Lines("x = 5", "y = x * 2", "z = y + 1"));
+            var calculation = new FormulaCalculation(path, null, new Solrilor.Utils.TaskWorker(), Functions.Value, null, null);
+            var stopped = new ManualResetEventSlim();
+            var finished = new ManualResetEventSlim();
+            int stopLine = 0, stopThread = 0;
+            // As CalculationSessionManager does when a run starts: the editor's breakpoints go to the context.
+            calculation.StartingCalculation += (s, e) =>
+            {
+                calculation.Context.BreakPointList.Add(new IpContext.BreakPointInfo(2, path));
+                calculation.Context.DebugStepInto += (s2, step) =>
+                {
+                    stopLine = step.LineNr;
+                    stopThread = Thread.CurrentThread.ManagedThreadId;
+                    stopped.Set();
+                };
+            };
+            calculation.CalculationFinished += (s, e) => finished.Set();
+            FormulaStartResult start = calculation.StartCalc(dir, Path.Combine(dir, "expr"), path, FormulaUtils.LoadFile(path, Functions.Value).Attachement, null, true, false, null, null, "", null);
+            Assert.True(start.Started);
+
+            Assert.True(stopped.Wait(10000));
+            Assert.Equal(2, stopLine);
+            Assert.NotEqual(Thread.CurrentThread.ManagedThreadId, stopThread);
+            IScope<IpValue> scope = calculation.Context.CurrentDebugScope;
+            Assert.Equal(5.0, scope.ResolveSymbol("x").DoubleValue);
+            Assert.False(scope.HasSymbol("z"));
+            Assert.False(finished.Wait(300));
+
+            calculation.Context.ContinueDebug = true;
+            Assert.True(finished.Wait(10000));
+            Assert.Equal(11.0, calculation.Context.GlobalScope.ResolveSymbol("z").DoubleValue);
+        }
+
+        [Fact]
+        public void FormulaFiles_LoadAndSave_EncryptedFunctionFileOpensWithItsPassword()
+        {
+            string dir = TestPaths.NewTempDirectory();
+            string library = Path.Combine(dir, "lib.fnc");
+            string text = Lines("Function twice(x)", "  twice = 2 * x", "EndFunction");
+            // A function file saved with a password, as SingleFormelEditor.GetAttachement writes it.
+            string phrase = (string)typeof(EncryptionHelper).GetField("StoredPasswordPhrase", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var attachement = new FormulaAttachement
+            {
+                Attachement = EncryptionHelper.EncryptRijndael(text, "secret"),
+                EncryptedPassword = EncryptionHelper.EncryptRijndael("secret", phrase),
+                RuntimeVersion = "1.0",
+            };
+            using (var stream = File.Create(library))
+                new XmlSerializer(typeof(FormulaAttachement)).Serialize(stream, attachement);
+            Assert.DoesNotContain("twice", File.ReadAllText(library));
+
+            // The password the user entered and chose to keep opens the file without asking again.
+            FormulaPasswords.SetFormulaCode(library, "secret", false);
+            Assert.Equal(text, FormulaUtils.LoadFile(library, Functions.Value).Attachement.Replace("\r\n", "\n"));
+            var results = RunOk(Lines("Using \"lib.fnc\"", "y = twice(21)"), dir);
+            Assert.Equal(42.0, results["y"].DoubleValue);
         }
     }
 }
