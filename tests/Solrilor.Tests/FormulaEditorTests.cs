@@ -127,7 +127,7 @@ namespace Solrilor.Tests
 
             // No licence here has the ExcelReport feature, so the Excel functions stay switched off.
             CalculationError excel = Run("x = XlCreateEmptyFile()").Error;
-            Assert.Contains("XlCreateEmptyFile", excel.Text);
+            Assert.Equal("Not supported function -> XlCreateEmptyFile", excel.Text);
         }
 
         [Fact]
