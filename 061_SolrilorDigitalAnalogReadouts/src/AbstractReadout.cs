@@ -826,7 +826,7 @@ namespace Solrilor.DigitalAnalogReadouts
 				}
 
 				// If the readout shall be deactivated
-				if (ScalarFunc.ID == SFuncID.NONE)
+				if (ScalarFunc.ID == SFuncID.None)
 				{
                     // NONE means the readout is switched off, so the value becomes NaN and the
                     // error text is empty.
@@ -1019,7 +1019,7 @@ namespace Solrilor.DigitalAnalogReadouts
 			base(externElements)
 		{
 			EnableBorder = true;
-			BorderType = BorderType.Bottom;
+			BorderType = BorderType.Simple;
 			BorderColor = Color.White;
 			this.BorderThickness = 0.25F;
 

@@ -6,7 +6,6 @@ using Solrilor.ScalarTables.Common;
 using Solrilor.Utils;
 using Solrilor.ScalarTables;
 using Solrilor.DataSources;
-using Solrilor.Graph.Drawing.Events;
 
 namespace Solrilor.DigitalAnalogReadouts
 {
@@ -29,7 +28,7 @@ namespace Solrilor.DigitalAnalogReadouts
         {
             Type = AbstractReadoutType.DigitalReadout;
             EnableBorder = true;
-            BorderType = Graph.Drawing.BorderType.All;
+            BorderType = Graph.Drawing.BorderType.Simple;
             BorderColor = Color.White;
             BorderThickness = 0.25f;
 
@@ -37,7 +36,7 @@ namespace Solrilor.DigitalAnalogReadouts
             _MainGrid.SetPadding(1.0f);
             _MainGrid.SetMargin(1.0f);            
             _MainGrid.Rows[0].Height = 6.5f;
-            _MainGrid.Rows[0].Type = SizeType.AsNeeded;
+            _MainGrid.Rows[0].Type = SizeType.AutoSize;
 
             _MainGrid.Add(LbDependentWindow, 0, 0);
             _MainGrid.Add(LbScalarFunc, 0, 1);
@@ -75,7 +74,7 @@ namespace Solrilor.DigitalAnalogReadouts
                 if (value == false)
                 {
                     _MainGrid.Columns[0].MinimumWidth = 0;
-                    _MainGrid.Columns[0].Type = SizeType.AsNeeded;
+                    _MainGrid.Columns[0].Type = SizeType.AutoSize;
                     _MainGrid.Columns[0].Width = 0;
                     ReadoutMenuStrip.Items[0].Visible = false;
                 }
@@ -122,7 +121,7 @@ namespace Solrilor.DigitalAnalogReadouts
             try
             {
                 // Function NONE shows only the abbreviation, with no channel.
-                if (LbScalarFunc != null && ScalarFunc != null && ScalarFunc.ID == SFuncID.NONE)
+                if (LbScalarFunc != null && ScalarFunc != null && ScalarFunc.ID == SFuncID.None)
                 {
                     LbScalarFunc.Text = Abbreviation;
                 }

@@ -43,7 +43,7 @@ namespace Solrilor.DigitalAnalogReadouts
             Type = AbstractReadoutType.LevelReadout;
             NrOfDigits = 1;
             EnableBorder = true;
-            BorderType = BorderType.RoundedAngle;
+            BorderType = BorderType.Round;
             BorderColor = Color.White;
             BorderThickness = 0.25f;
 

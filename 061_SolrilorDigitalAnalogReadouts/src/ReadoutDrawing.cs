@@ -59,8 +59,7 @@ namespace Solrilor.DigitalAnalogReadouts
 
             panelDrawing.Add(_grid);
             drawing.Add(panelDrawing);
-            // Subscribes to the static Application.Idle event. This keeps the control referenced
-            // until it is unsubscribed.
+            // Subscribes to the static Application.Idle event until the control is disposed.
             Application.Idle += new EventHandler(Application_Idle);
             _controller.PopupMenuRequested += new EventHandler<DrawingElementEventArgs>(_controller_PopupMenuRequested);
         }
@@ -69,6 +68,7 @@ namespace Solrilor.DigitalAnalogReadouts
         {
             if (disposing)
             {
+                Application.Idle -= Application_Idle;
                 _controller.Dispose();
             }
 

@@ -1,7 +1,6 @@
 using Solrilor.Plots;
 using System.Windows.Forms;
 using Solrilor.ScalarTables;
-using Solrilor.PropertyDesign;
 using Solrilor.TransPC.Devices;
 using Solrilor.Utils;
 

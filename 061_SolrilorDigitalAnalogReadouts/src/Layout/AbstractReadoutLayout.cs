@@ -10,9 +10,7 @@ namespace Solrilor.DigitalAnalogReadouts.Layout
     using Solrilor.Utils;
     using Solrilor.Utils.Collections;
     using Solrilor.Utils.Extensions;
-    using Solrilor.Mathematic.InternalTypes;
     using Solrilor.TransPC.Devices;
-    using Solrilor.TransPC.Devices.Events;
     using Solrilor.ScalarTables;
     using Solrilor.ScalarTables.Common;
     using Solrilor.Graph;
@@ -87,12 +85,12 @@ namespace Solrilor.DigitalAnalogReadouts.Layout
         {
             LayoutContainer = container;
            
-            container.DockStyle = DockStyle.Fill;
+            container.DockStyle = Solrilor.Graph.Layout.DockStyle.Fill;
             Add(container);
             _externElements = externElements;
             _timer.Elapsed += timer_Tick;
             // Recalculation period of 350 ms. System.Timers.Timer raises Elapsed on a thread-pool
-            // thread, not on the UI thread.
+            // thread; timer_Tick hands the recalculation to the UI thread.
             _timer.Interval = 350;
             _timer.Start();
           
@@ -160,7 +158,7 @@ namespace Solrilor.DigitalAnalogReadouts.Layout
             readout.Display = GlobalDisplay;
             readout.Waveform = GlobalWaveform;
            
-            readout.DockStyle = DockStyle.Fill;
+            readout.DockStyle = Solrilor.Graph.Layout.DockStyle.Fill;
             
             _AbstractReadout.Add(readout);
              AddToContainer(readout);
@@ -187,11 +185,22 @@ namespace Solrilor.DigitalAnalogReadouts.Layout
         private void timer_Tick(object sender, ElapsedEventArgs e)
         {
             _timer.Stop();
+            // The readouts change drawing elements, so they are recalculated on the thread of the
+            // control that shows them.
+            Control control = DrawingSurface != null ? DrawingSurface.DrawingControl : null;
+            if (control != null && control.InvokeRequired)
+                control.Invoke(new MethodInvoker(CalculateReadouts));
+            else
+                CalculateReadouts();
+            _timer.Start();
+        }
+
+        private void CalculateReadouts()
+        {
             foreach (var item in AbstractReadout)
             {
                 item.ChannelCalculation.CallFunction();
             }
-            _timer.Start();
         }
 
         /// <summary>
