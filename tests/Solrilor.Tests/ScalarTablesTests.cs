@@ -24,7 +24,7 @@ namespace Solrilor.Tests
         /// <summary>
         /// A .tpc5 file of one block per channel: (name, unit, value at time t).
         /// </summary>
-        static string WriteFile(double rate, int samples, params Tuple<string, string, Func<double, double>>[] channels)
+        internal static string WriteFile(double rate, int samples, params Tuple<string, string, Func<double, double>>[] channels)
         {
             string path = Path.Combine(TestPaths.NewTempDirectory(), "signals.tpc5");
             using (Tpc5FileWriteHandle handle = Tpc5FileManager.OpenFileForWrite(path, false))
@@ -45,7 +45,7 @@ namespace Solrilor.Tests
             return path;
         }
 
-        static Tuple<string, string, Func<double, double>> Channel(string name, string unit, Func<double, double> f)
+        internal static Tuple<string, string, Func<double, double>> Channel(string name, string unit, Func<double, double> f)
         {
             return Tuple.Create(name, unit, f);
         }
@@ -54,7 +54,7 @@ namespace Solrilor.Tests
         /// The host's displays, found by name as the tables ask for them (as a page of the main
         /// program does).
         /// </summary>
-        sealed class Host : DefaultExternDisplayElements, IExternDisplayElements
+        internal sealed class Host : DefaultExternDisplayElements, IExternDisplayElements
         {
             public readonly List<WaveformDisplay> Displays = new List<WaveformDisplay>();
 
@@ -73,7 +73,7 @@ namespace Solrilor.Tests
         /// A YT display of a file above a table in a shown form, with the TransPC system the main
         /// programs create at start (the tables calculate only while one is there).
         /// </summary>
-        sealed class Page : IDisposable
+        internal sealed class Page : IDisposable
         {
             public readonly Host Host = new Host();
             public readonly Form Form = new Form { Width = 900, Height = 700 };
@@ -111,7 +111,7 @@ namespace Solrilor.Tests
         /// <summary>
         /// Works off the UI messages and the idle work (the tables repaint on idle).
         /// </summary>
-        static void Pump(int milliseconds)
+        internal static void Pump(int milliseconds)
         {
             DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
             while (DateTime.Now < end)
@@ -134,7 +134,7 @@ namespace Solrilor.Tests
             Pump(300);
         }
 
-        static double Sine(double t)
+        internal static double Sine(double t)
         {
             return Math.Sin(2 * Math.PI * 5 * t);
         }
