@@ -64,10 +64,18 @@ namespace Solrilor.Graph.Drawing
             NeedsRedraw();
         }
 
+        /// <summary>
+        /// Raised with the element as sender before it leaves this container (it still holds its
+        /// ContainerData then).
+        /// </summary>
+        public event EventHandler BeforeElementRemovedEvent;
+
         public virtual void Remove(DrawingElement element)
         {
-            if (!_elements.Remove(element))
+            if (!_elements.Contains(element))
                 return;
+            BeforeElementRemovedEvent?.Invoke(element, EventArgs.Empty);
+            _elements.Remove(element);
             element.Container = null;
             ElementRemoved(element);
             NeedsRedraw();
