@@ -186,6 +186,20 @@ namespace Solrilor.TransPC.Devices.Api2
 
 
 		/// <summary>
+		/// Gets the hysteresis of the easy trigger in percent, as SetTrigger set it.
+		/// </summary>
+		public double Hysteresis
+		{
+			get
+			{
+				double level, hysteresis;
+				input.GetTrigger(out level, out hysteresis);
+				return hysteresis;
+			}
+		}
+
+
+		/// <summary>
 		/// Gets or sets the slew rate hysteresis.
 		/// </summary>
 		public double SlewRateHysteresis
