@@ -7,7 +7,7 @@ using Solrilor.Graph.Drawing;
 using Solrilor.Graph.Layout;
 using Solrilor.Plots;
 using Solrilor.Utils;
-using Solrilor.Plots.WaveformDisplay;
+using static Solrilor.Plots.WaveformDisplay;
 using Solrilor.ScalarTables.ScalarTableB;
 using Solrilor.ScalarTables.Common;
 using Solrilor.Graph.Drawing.SimpleDrawing;
@@ -18,7 +18,6 @@ using Solrilor.Mathematic;
 using Solrilor.TransPC.Devices;
 using System.Threading;
 using Solrilor.DataSources;
-using Solrilor.Scope.LimitTest;
 using System.Timers;
 using ContentAlignment = Solrilor.Graph.Layout.ContentAlignment;
 using DockStyle = Solrilor.Graph.Layout.DockStyle;
@@ -259,11 +258,11 @@ namespace Solrilor.Scope
             this.EnableBackground = ytWaveform != null ? ytWaveform.Visible : false;
             this.BorderColor = Color.FromArgb(ColorItem.InputColor.A, ColorItem.InputColor.R, ColorItem.InputColor.G, ColorItem.InputColor.B);
             this.BackgroundColor = Color.FromArgb(ColorItem.InputColor.A, ColorItem.InputColor.R, ColorItem.InputColor.G, ColorItem.InputColor.B);
-            this.BorderType = BorderType.RectOpenDashed;
+            this.BorderType = BorderType.Simple;
             ColorItem.ColorChanged += new EventHandler<TransPC.ColorSystem.ColorInputEventArgs>(InputItem_ColorChanged);
 
             _grid = new GridLayoutDrawing(5, 2);
-            _grid.Columns[0].Type = SizeType.Pixel;
+            _grid.Columns[0].Type = SizeType.Absolute;
             _grid.Columns[0].Width = 10;
             _grid.Columns[1].Type = SizeType.Percent;
             _grid.Columns[1].Width = 100;
@@ -271,7 +270,7 @@ namespace Solrilor.Scope
             _grid.SetMargin(2.5f);
 
             _lbChannelName = new LabelDrawing(ChannelName);
-            _lbChannelName.ContentAlignment = ContentAlignment.Middle | ContentAlignment.Right;
+            _lbChannelName.ContentAlignment = ContentAlignment.MiddleRight;
             _lbChannelName.DockStyle = DockStyle.Fill;
             _lbChannelName.EnableSelection = true;
             _lbChannelName.Click += ChannelBox_Click;
@@ -286,7 +285,7 @@ namespace Solrilor.Scope
 
             lbCrsAData.EnableSelection = true;
             lbCrsAData.Click += lbCrsAData_Click;
-            lbCrsAData.ContentAlignment = ContentAlignment.Middle | ContentAlignment.Center;
+            lbCrsAData.ContentAlignment = ContentAlignment.MiddleCenter;
             _grid.Add(lbCrsA, 1, 1, 0, 1);
             _grid.Add(lbCrsAData, 1, 1, 1, 1);
 
@@ -298,7 +297,7 @@ namespace Solrilor.Scope
 
             lbCrsBData.EnableSelection = true;
             lbCrsBData.Click += lbCrsBData_Click;
-            lbCrsBData.ContentAlignment = ContentAlignment.Middle | ContentAlignment.Center;
+            lbCrsBData.ContentAlignment = ContentAlignment.MiddleCenter;
             _grid.Add(lbCrsB, 2, 1, 0, 1);
             _grid.Add(lbCrsBData, 2, 1, 1, 1);
 
@@ -310,7 +309,7 @@ namespace Solrilor.Scope
 
             lbRMSData.EnableSelection = true;
             lbRMSData.Click += lbRMSData_Click;
-            lbRMSData.ContentAlignment = ContentAlignment.Middle | ContentAlignment.Center;
+            lbRMSData.ContentAlignment = ContentAlignment.MiddleCenter;
             _grid.Add(lbRMS, 3, 1, 0, 1);
             _grid.Add(lbRMSData, 3, 1, 1, 1);
 
@@ -322,7 +321,7 @@ namespace Solrilor.Scope
 
             lbPkPkData.EnableSelection = true;
             lbPkPkData.Click += lbPkPkData_Click;
-            lbPkPkData.ContentAlignment = ContentAlignment.Middle | ContentAlignment.Center;
+            lbPkPkData.ContentAlignment = ContentAlignment.MiddleCenter;
             _grid.Add(lbPkPk, 4, 1, 0, 1);
             _grid.Add(lbPkPkData, 4, 1, 1, 1);
             this.Add(_grid);
@@ -420,7 +419,7 @@ namespace Solrilor.Scope
                     ytWfm.Color = newColor;
                 }
 
-                ColorItem.SetInputColor(newColor);
+                ColorItem.SetInputColor(newColor, true);
                 BackgroundColor = newColor;
                 BorderColor = newColor;
             }
@@ -464,6 +463,15 @@ namespace Solrilor.Scope
                 }
             }
             return base.MouseMove(e, mousePosMm, IsSender, mouseState, axis);
+        }
+
+        /// <summary>
+        /// Drags the trace out of the drawing control, as the plot's trace boxes do; displays,
+        /// tables and readouts take it on drop.
+        /// </summary>
+        private void StartDragDrop(DraggedTrace trace)
+        {
+            DrawingSurface.DrawingControl.DoDragDrop(trace, DragDropEffects.Copy | DragDropEffects.Move);
         }
 
         public override void MouseUp(MouseEventArgs e, PointF mousePosMm, bool IsSender, MouseState mouseState)
@@ -1063,7 +1071,7 @@ namespace Solrilor.Scope
                     return;
                 }
 
-                if (func.ID == SFuncID.SC_NOTUSED)
+                if (func.ID == SFuncID.None)
                 {
                     labelResult.Text = "";  // nothing to do
                 }
@@ -1168,9 +1176,9 @@ namespace Solrilor.Scope
             }
             else
             {
-                // For the SC_CDH function the unit comes from the result rather than from the
+                // For the UserSpecific function the unit comes from the result rather than from the
                 // function.
-                String unitStr = (func.ID == SFuncID.SC_CDH) ? result.Unit : func.Unit;
+                String unitStr = (func.ID == SFuncID.UserSpecific) ? result.Unit : func.Unit;
                 // Leading-sign format joins number and unit with no space. Other formats put one
                 // space between them.
                 formattedNumber = mode == NumberFormattingMode.LeadingSign ? formattedNumber + unitStr : formattedNumber + " " + unitStr;

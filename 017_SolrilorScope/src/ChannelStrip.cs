@@ -75,7 +75,7 @@ namespace Solrilor.Scope
             MarkTriggerAboveBelow markTriggerAboveBelow = new MarkTriggerAboveBelow(0);
             this.MarkTriggers.Add(markTriggerAboveBelow);
             _plot.AddDrawingElementToMain(markTriggerAboveBelow, 0);
-            // System.Timers.Timer raises Elapsed on a thread-pool thread, not the UI thread.
+            // System.Timers.Timer raises Elapsed on a thread-pool thread; timer_Tick hands the work to the UI thread.
             _timer.Elapsed += new ElapsedEventHandler(timer_Tick);
             _timer.Interval = 350;
             _timer.Start();
@@ -114,19 +114,11 @@ namespace Solrilor.Scope
                 // The timer is stopped during the tick so a slow round cannot overlap the next
                 // one. The finally block restarts it, even after an exception.
                 _timer.Stop();
-
-                foreach (ChannelBox channelBox in _channelBoxes)
-                {
-                    if (channelBox.ChannelCalculation.EnableCalculation)
-                    {
-                        channelBox.ClearScalarDataText();
-                    }
-                    else
-                    {
-                        channelBox.ChannelCalculation.CallFunction();
-                    }
-                }
-
+                // The boxes change drawing elements, so they are recalculated on the scope's thread.
+                if (_scope.InvokeRequired)
+                    _scope.Invoke(new System.Windows.Forms.MethodInvoker(CalculateBoxes));
+                else
+                    CalculateBoxes();
             }
             catch (Exception)
             {
@@ -136,6 +128,21 @@ namespace Solrilor.Scope
             finally
             {
                 _timer.Start();
+            }
+        }
+
+        private void CalculateBoxes()
+        {
+            foreach (ChannelBox channelBox in _channelBoxes)
+            {
+                if (channelBox.ChannelCalculation.EnableCalculation)
+                {
+                    channelBox.ClearScalarDataText();
+                }
+                else
+                {
+                    channelBox.ChannelCalculation.CallFunction();
+                }
             }
         }
 
@@ -175,22 +182,22 @@ namespace Solrilor.Scope
             {
                 case ToolContainerDrawing.ToolLocation.Left:
 
-                    this.FlowDirection = FlowDirection.Vertical;
+                    this.FlowDirection = FlowDirection.TopDown;
 
                     break;
                 case ToolContainerDrawing.ToolLocation.Right:
 
-                    this.FlowDirection = FlowDirection.Vertical;
+                    this.FlowDirection = FlowDirection.TopDown;
 
                     break;
                 case ToolContainerDrawing.ToolLocation.Top:
 
-                    this.FlowDirection = FlowDirection.Horizontal;
+                    this.FlowDirection = FlowDirection.LeftToRight;
 
                     break;
                 case ToolContainerDrawing.ToolLocation.Bottom:
 
-                    this.FlowDirection = FlowDirection.Horizontal;
+                    this.FlowDirection = FlowDirection.LeftToRight;
 
                     break;
             }

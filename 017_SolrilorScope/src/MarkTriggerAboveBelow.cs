@@ -6,10 +6,8 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Windows.Forms;
 
-using Solrilor.Graph.Presentation;
 using Solrilor.Graph.Drawing;
 using Solrilor.Utils;
-using Solrilor.Utils.Reflection;
 using Solrilor.Graph;
 using Solrilor.MeasurementMetaData;
 

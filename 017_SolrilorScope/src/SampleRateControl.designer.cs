@@ -75,20 +75,20 @@ namespace Solrilor.Scope
             // 
             // frequencyControl
             // 
-            this.frequencyControl.AlternateUnit = Solrilor.TransPC.ControlPanel.FrequencyEditUnit.Hertz;
+            this.frequencyControl.AlternateUnit = Solrilor.TransPC.ControlPanel.FrequencyEditUnit.Frequency;
             resources.ApplyResources(this.frequencyControl, "frequencyControl");
             this.frequencyControl.ButtonSwapEnabled = true;
             this.frequencyControl.ClockFrequency = double.PositiveInfinity;
             this.frequencyControl.Divisor = double.NaN;
-            this.frequencyControl.EditUnit = Solrilor.TransPC.ControlPanel.FrequencyEditUnit.Kilohertz;
+            this.frequencyControl.EditUnit = Solrilor.TransPC.ControlPanel.FrequencyEditUnit.Frequency;
             this.frequencyControl.ForeColor = System.Drawing.Color.Black;
             this.frequencyControl.Frequency = double.NaN;
             this.frequencyControl.MaxFrequency = double.PositiveInfinity;
             this.frequencyControl.Name = "frequencyControl";
             this.frequencyControl.OwnSampleRateList = false;
             this.frequencyControl.Period = double.NaN;
-            this.frequencyControl.PrioritySwapping = Solrilor.TransPC.ControlPanel.PrioritySwappingUnit.FrequencyToPeriod;
-            this.frequencyControl.UnitModes = Solrilor.TransPC.ControlPanel.FrequencyEditUnitModes.Value;
+            this.frequencyControl.PrioritySwapping = Solrilor.TransPC.ControlPanel.PrioritySwappingUnit.None;
+            this.frequencyControl.UnitModes = Solrilor.TransPC.ControlPanel.FrequencyEditUnitModes.FrequencyPeriod;
             this.frequencyControl.EditValueChanged += new System.EventHandler(this.frequencyControl_EditValueChanged);
             // 
             // SampleRateControl

@@ -7,11 +7,9 @@ using Solrilor.Graph.Layout;
 using Solrilor.Plots;
 using Solrilor.TransPC.Devices;
 using Solrilor.TransPC.Devices.Api2;
-using Solrilor.TransPC.Controls;
 using System.Drawing;
 using Solrilor.Graph.MainDrawings;
 using Solrilor.TpcAccess.Enumerations;
-using Solrilor.TransPC.Common;
 using Solrilor.DigitalAnalogReadouts;
 using Solrilor.DigitalAnalogReadouts.Layout;
 using DockStyle = Solrilor.Graph.Layout.DockStyle;
@@ -64,8 +62,8 @@ namespace Solrilor.Scope
 			GridLay = gridlay;
 			GridLay.MaxColumns = 1;
 			GridLay.MaxRows = 2;
-			GridLay.Columns[0].Type = SizeType.Dynamic;
-			GridLay.Rows[0].Type = SizeType.Dynamic;
+			GridLay.Columns[0].Type = SizeType.AutoSize;
+			GridLay.Rows[0].Type = SizeType.AutoSize;
 			GridLay.EnableAutomaticCellAdding = true;
 			GridLay.EnableResizeMode = true;
 

@@ -133,7 +133,7 @@ namespace Solrilor.Scope
 
             #region timewindow
             System.Windows.Forms.Label lblTimeWindow = new System.Windows.Forms.Label();
-            lblTimeWindow.Anchor = AnchorStyles.Left;
+            lblTimeWindow.Anchor = System.Windows.Forms.AnchorStyles.Left;
             lblTimeWindow.AutoSize = true;
             lblTimeWindow.Text = SolrilorScope.TimeWindow;
             lblTimeWindow.ForeColor = Color.White;
@@ -141,7 +141,7 @@ namespace Solrilor.Scope
             
             _timeWindowControl = new TimeWindow(timebaseInfos);
             _timeWindowControl.ShowAlternateUnit = false;
-            _timeWindowControl.Anchor = AnchorStyles.Left;
+            _timeWindowControl.Anchor = System.Windows.Forms.AnchorStyles.Left;
             // The unit is Samples, so the editor value relates to the block length and not only to
             // a duration.
             _timeWindowControl.AlternateUnit = DurationEditUnit.Samples;
@@ -155,7 +155,7 @@ namespace Solrilor.Scope
 
             #region Trigger Delay
             System.Windows.Forms.Label lblTriggerDelay = new System.Windows.Forms.Label();
-            lblTriggerDelay.Anchor = AnchorStyles.Left;
+            lblTriggerDelay.Anchor = System.Windows.Forms.AnchorStyles.Left;
             lblTriggerDelay.AutoSize = true;
             lblTriggerDelay.Text = SolrilorScope.TriggerDelay;
             lblTriggerDelay.ForeColor = Color.White;
@@ -163,7 +163,7 @@ namespace Solrilor.Scope
             
             _durationControl = new DurationControl();
             _durationControl.ShowAlternateUnit = false;
-            _durationControl.Anchor = AnchorStyles.Left;
+            _durationControl.Anchor = System.Windows.Forms.AnchorStyles.Left;
             _durationControl.AlternateUnit = DurationEditUnit.Percent;
             _durationControl.ButtonSwapEnabled = true;
             // Trigger delay is edited in percent of the block. SetTriggerDelay sets the range,
@@ -172,7 +172,7 @@ namespace Solrilor.Scope
             _durationControl.EditValueChanged += new EventHandler(_DurationControl_EditValueChanged);
 
             _draggableTrigger = new DraggableTrigger();
-            _draggableTrigger.Anchor = AnchorStyles.Left;
+            _draggableTrigger.Anchor = System.Windows.Forms.AnchorStyles.Left;
             _draggableTrigger.Size = new Size(120, 20).ToPixels();
 
 

@@ -9,7 +9,6 @@ using Solrilor.Scope;
 using Solrilor.Graph.Layout;
 using Solrilor.Graph.Drawing;
 using Solrilor.TransPC.ControlPanel;
-using Solrilor.TransPC.Devices.ApiProxies;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.TransPC.Devices;
 using Solrilor.Controls;

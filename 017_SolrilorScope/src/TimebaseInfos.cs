@@ -3,7 +3,6 @@ using Solrilor.Graph.Drawing;
 using Solrilor.Graph.Layout;
 using Solrilor.TransPC.Devices;
 using Solrilor.TransPC.Devices.Api2;
-using Solrilor.TransPC.Devices.OnlineInfoSources;
 using Solrilor.Utils;
 using System;
 using System.Collections.Generic;
@@ -248,7 +247,7 @@ namespace Solrilor.Scope
                 // Time window in seconds, for example 100000 samples / 1 MHz = 0.1 s.
                 double len = tb.BlkBlockLength / tb.SamplingFrequency;
                 string unit = "";
-                string str = DurationControl.TimeString(len, ref unit);
+                string str = DurationControl.TimeString(len, out unit);
 
                 // The duration text is re-parsed so the label shows its value with the unit
                 // appended.
@@ -326,7 +325,7 @@ namespace Solrilor.Scope
             // 2, 5, 10, 20, 50 and so on, stopping at maxFreq/10.
             Double sampFreq = 1;
             Double maxFreq = settings.GetMaximumSampleFrequency();
-            for (; sampFreq <= 1E+12; sampFreq = AuxMath.RoundGeometric(sampFreq * 2, new double[] { 1, 2, 5, 10}))
+            for (; sampFreq <= 1E+12; sampFreq = Solrilor.TransPC.ControlPanel.AuxMath.RoundGeometric(sampFreq * 2, new double[] { 1, 2, 5, 10}))
             {
                 if (sampFreq >= maxFreq / 10)
                     break;
@@ -486,7 +485,7 @@ namespace Solrilor.Scope
         public override string ToString()
         {
             string unit = "";
-            string str = DurationControl.TimeString(this.TimeWindow, ref unit);
+            string str = DurationControl.TimeString(this.TimeWindow, out unit);
             return str + unit;
         }
     }

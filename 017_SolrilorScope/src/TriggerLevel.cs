@@ -1039,8 +1039,8 @@ namespace Solrilor.Scope
 
                     using (Graphics g = _scope.CreateGraphics())
                     {
-                        x = g.MMtoPixel(x);
-                        y = g.MMtoPixel(y);
+                        x = GraphicsHelper.MMtoPixel(g, x);
+                        y = GraphicsHelper.MMtoPixel(g, y);
                     }
 
                     InputColorItem item = ColorPickerEngine.Instance.GetInputColorItem(_InputSource.Input);
