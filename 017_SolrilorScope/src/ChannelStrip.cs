@@ -68,13 +68,13 @@ namespace Solrilor.Scope
 
             // A single dialog is shared by every channel box.
             _dialog = new ChannelDialog(); //create single instance of dialog
-            InitializeSimpleScope();
-            this.Name = "ChannelStrip";
-            this.DockStyle = DockStyle.Fill;
-            //create single mark triggers and place them in Scope area:
+            //create single mark triggers and place them in Scope area (before the boxes, whose trigger levels report to it):
             MarkTriggerAboveBelow markTriggerAboveBelow = new MarkTriggerAboveBelow(0);
             this.MarkTriggers.Add(markTriggerAboveBelow);
             _plot.AddDrawingElementToMain(markTriggerAboveBelow, 0);
+            InitializeSimpleScope();
+            this.Name = "ChannelStrip";
+            this.DockStyle = DockStyle.Fill;
             // System.Timers.Timer raises Elapsed on a thread-pool thread; timer_Tick hands the work to the UI thread.
             _timer.Elapsed += new ElapsedEventHandler(timer_Tick);
             _timer.Interval = 350;

@@ -163,7 +163,7 @@ namespace Solrilor.Scope
             TransPCSystem system = TpcSystemHolder.TheTpcSystem;
             if (system != null)
             {
-                var boards = system.GetBoardsWithClusterNr(0);
+                var boards = system.GetBoardsWithClusterNr(1); // the first cluster; 0 holds the boards left out of the measurement
                 if (boards.Count > 0)
                     tbSettings = boards[0].TimeBaseSettings;
             }

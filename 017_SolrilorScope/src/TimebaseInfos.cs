@@ -281,7 +281,7 @@ namespace Solrilor.Scope
 
             if (device != null)
             {
-                var boards = device.GetBoardsWithClusterNr(0);
+                var boards = device.GetBoardsWithClusterNr(1); // the first cluster; 0 holds the boards left out of the measurement
                 if (boards.Count > 0)
                 {
                     settings = boards[0].TimeBaseSettings;

@@ -191,7 +191,7 @@ namespace Solrilor.Scope
             // When there is no input source, the method returns before base.Dispose runs.
             if (_InputSource == null)
                 return;
-            var ts = _InputSource.Input.TransPCSystem;
+            var ts = _InputSource.Input?.TransPCSystem; // the waveform's data source may have let go of its input first
             if (ts != null)
             {
                 ts.ConfigurationChanged -= system_ConfigurationChanged;

@@ -1,0 +1,114 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using Solrilor.Graph.Drawing;
+using Solrilor.Plots;
+using Solrilor.Scope;
+using Solrilor.TpcAccess.Enumerations;
+using Solrilor.TransPC.Devices;
+using Solrilor.TransPC.Devices.Api2;
+using Xunit;
+using static Solrilor.Tests.ScalarTablesTests;
+
+namespace Solrilor.Tests
+{
+    /// <summary>
+    /// 017's scope page as 042's TabbedSkeleton.AddNewScopeDisplay opens it (a new Drawing and the
+    /// host's display elements), on the simulated recorder of bin/libTpcAccess.so connected by URL
+    /// (2 boards of 4 inputs; input n of board 0 gives 0.5·(n+1) V at (n+1) kHz).
+    /// </summary>
+    public class ScopeTests
+    {
+        static void WithScope(string url, Action<Scope.Scope, TransPCSystem> test)
+        {
+            using (var form = new Form { ClientSize = new Size(1100, 700) })
+            {
+                IntPtr handle = form.Handle;
+                var system = new TransPCSystem();
+                TpcSystemHolder.TheTpcSystem = system;
+                system.SynchronizingObject = form;
+                try
+                {
+                    // The main program's colour engine is there before a recorder connects; it gives each input its colour.
+                    var colors = Solrilor.TransPC.ColorSystem.ColorPickerEngine.Instance;
+                    system.Urls.Add(url);
+                    Until(() => system.Devices.Count == 1 && colors.GetInputColorItem(system.Devices[0].Boards[0].Inputs[0]) != null, "the recorder at " + url);
+                    // The recorder in scope mode, as the control panel sets it for the scope page.
+                    foreach (Board board in system.Devices[0].Boards)
+                        board.TimeBaseSettings.TimeBaseMode = TimeBaseMode.Scope;
+                    var scope = new Scope.Scope(new Solrilor.Graph.MainDrawings.Drawing(), new DefaultExternDisplayElements()) { Dock = DockStyle.Fill };
+                    form.Controls.Add(scope);
+                    form.Show();
+                    Pump(500);
+                    test(scope, system);
+                    ScopeMainNavigationStrip.StopMeasurement();
+                    Pump(300);
+                    scope.Dispose();
+                }
+                finally
+                {
+                    system.Dispose();
+                    TpcSystemHolder.TheTpcSystem = null;
+                }
+            }
+        }
+
+        static void Until(Func<bool> condition, string what)
+        {
+            DateTime end = DateTime.Now.AddSeconds(20);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < end, "Waited in vain for " + what);
+                Pump(50);
+            }
+        }
+
+        /// <summary>A left click on the navigation button with this text.</summary>
+        static void Press(Scope.Scope scope, string text)
+        {
+            ButtonDrawing button = scope.Drawing.GetObjectsOfType<ButtonDrawing>().First(b => b.GetObjectsOfType<LabelDrawing>().Any(l => l.Text == text));
+            RectangleF bounds = button.BorderBounds;
+            var at = new PointF(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2);
+            var e = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
+            button.MouseDown(e, at, true, MouseState.Inactive);
+            button.MouseUp(e, at, true, MouseState.Inactive);
+        }
+
+        [Fact]
+        public void Scope_AutoShowsTheLiveSignal_DraggedLevelGoesToTheRecorder_SingleWaitsForTheTrigger()
+        {
+            UiThread.Run(() => WithScope("127.0.0.1:10091", (scope, system) =>
+            {
+                // One box per input (at most 8), each with its trace and trigger level.
+                Assert.Equal(8, scope.ChannelStrip.ChannelBoxes.Count);
+                ChannelBox box = scope.ChannelStrip.ChannelBoxes[0];
+                TimeBaseSettings timeBase = system.Devices[0].Boards[0].TimeBaseSettings;
+
+                Press(scope, "Auto");
+                Until(() => system.Status.IsRecordingActive && timeBase.ScopeAutoTrigger, "the auto recording");
+                // Input A1 gives 0.5 V at 1 kHz; the box's RMS and peak-peak over one period between the cursors.
+                Until(() => box.GetObjectsOfType<LabelDrawing>().Any(l => l.Text == "0.35 V"), "the RMS of the live signal");
+                Assert.Contains(box.GetObjectsOfType<LabelDrawing>(), l => l.Text == "1.00 V");
+
+                // A trigger level let go after a drag is written to the input's trigger.
+                Input input = system.Devices[0].Boards[0].Inputs[0];
+                TriggerLevel level = scope.Display.MainDrawingBase.GetObjectsOfType<TriggerLevel>().First(t => t.InputSource.Input == input);
+                level.TriggerLevelValue = 0.25;
+                level.MouseUp(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0), PointF.Empty, true, MouseState.Inactive);
+                double recorderLevel, hysteresis;
+                input.GetTrigger(out recorderLevel, out hysteresis);
+                Assert.Equal((0.25 - input.GetParameter(Parameter.PARAM_OFFSET)) / input.GetParameter(Parameter.PARAM_GAIN), recorderLevel, 6);
+
+                Press(scope, "Single");
+                Until(() => timeBase.ScopeSingleShot && !timeBase.ScopeAutoTrigger && system.Status.IsRecordingActive, "the single shot");
+                Pump(1000);
+                Assert.True(system.Status.IsRecordingActive);
+                Press(scope, "Man. Trig");
+                Until(() => !system.Status.IsRecordingActive, "the end of the triggered single shot");
+            }));
+        }
+    }
+}
