@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using Solrilor.Graph.Drawing;
 using Solrilor.Plots;
+using Solrilor.ScalarTables.Common;
 using Solrilor.Scope;
 using Solrilor.TpcAccess.Enumerations;
 using Solrilor.TransPC.Devices;
@@ -108,6 +109,38 @@ namespace Solrilor.Tests
                 Assert.True(system.Status.IsRecordingActive);
                 Press(scope, "Man. Trig");
                 Until(() => !system.Status.IsRecordingActive, "the end of the triggered single shot");
+            }));
+        }
+    
+        /// <summary>
+        /// The page as 042 saves it in the layout file (XML) and opens it again.
+        /// </summary>
+        [Fact]
+        public void ScopePage_SavedAndRestoredThroughXml_RestoredPageShowsTheLiveSignal()
+        {
+            UiThread.Run(() => WithScope("127.0.0.1:10092", (scope, system) =>
+            {
+                scope.ChannelStrip.ChannelBoxes[1].NrOfDigitsF3 = 4;
+                scope.ReadoutGrid.AddDigitalReadout(1, 0).ScalarFunc = ScalarFunctionList.GetScalarFunction(SFuncID.Maximum);
+                var serializer = new XmlSerializer(typeof(ScopeDescription));
+                var xml = new StringWriter();
+                serializer.Serialize(xml, scope.GetPageDescription());
+                // The page is closed (WithScope disposes it) and a new one opened from the file.
+                Control host = scope.Parent;
+                host.Controls.Remove(scope);
+
+                var restored = new Scope.Scope(new Solrilor.Graph.MainDrawings.Drawing(), new DefaultExternDisplayElements()) { Dock = DockStyle.Fill };
+                host.Controls.Add(restored);
+                restored.SetPageDescription((ScopeDescription)serializer.Deserialize(new StringReader(xml.ToString())));
+                Assert.Equal(8, restored.Display.GetWaveforms().Count);
+                Assert.Equal(new[] { SFuncID.Cursor_Readout, SFuncID.Maximum }, restored.ReadoutGrid.AbstractReadout.Select(r => r.ScalarFunc.ID).ToArray());
+                ChannelBox box = restored.ChannelStrip.ChannelBoxes[1];
+                Assert.Equal(4, box.NrOfDigitsF3);
+
+                Pump(500);
+                Press(restored, "Auto");
+                // Input A2 gives 1 V: its RMS (0.707 V) now with 4 digits.
+                Until(() => box.GetObjectsOfType<LabelDrawing>().Any(l => System.Text.RegularExpressions.Regex.IsMatch(l.Text, @"^0\.707\d V$")), "the RMS of the live signal on the restored page");
             }));
         }
     }
