@@ -47,13 +47,9 @@ namespace Solrilor.MeasurementFlowControl
         /// <param name="searchPattern">The search pattern.</param>
         public static void Add(string startPath, string searchPattern)
         {
-            if (startPath.StartsWith("file:///"))
-            {
-                startPath = startPath.Remove(0, 8);
-            }
             if (startPath.StartsWith("file:"))
             {
-                startPath = startPath.Remove(0, 5);
+                startPath = new Uri(startPath).LocalPath;
             }
 
             if (string.IsNullOrEmpty(searchPattern))

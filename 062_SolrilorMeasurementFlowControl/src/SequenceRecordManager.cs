@@ -3,6 +3,11 @@ using System.Collections.Generic;
 
 using Solrilor.Utils;
 using Solrilor.MeasurementFlowControl.Sequences;
+using Solrilor.MeasurementFlowControl.Actions;
+using Solrilor.MeasurementFlowControl.Events;
+using Solrilor.MeasurementFlowControl.Logic;
+using Solrilor.MeasurementFlowControl.Operations;
+using Solrilor.MeasurementFlowControl.Repeats;
 using System.Windows.Forms;
 using System.IO;
 
@@ -43,6 +48,7 @@ namespace Solrilor.MeasurementFlowControl
 			Records.Add(new IfSequence());		
             				
             Records.Add(new LockSequence());
+            Records.Add(new MeasureTime());
 			Records.Add(new PauseSequence());
 			Records.Add(new QuitApplicationSequence());
 			Records.Add(new RepeatSequence());

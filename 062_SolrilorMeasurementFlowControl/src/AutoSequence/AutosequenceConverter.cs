@@ -5,6 +5,9 @@ using System.Text;
 using Solrilor.Utils;
 using Solrilor.Utils.Collections;
 using Solrilor.MeasurementFlowControl.Sequences;
+using Solrilor.MeasurementFlowControl.Actions;
+using Solrilor.MeasurementFlowControl.Events;
+using Solrilor.MeasurementFlowControl.Operations;
 using Solrilor.MeasurementFlowControl.UserInterface.Xml;
 
 namespace Solrilor.MeasurementFlowControl.AutoSequence

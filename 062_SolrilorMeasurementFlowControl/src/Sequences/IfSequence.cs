@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Solrilor.MeasurementFlowControl.Logic;
 
 namespace Solrilor.MeasurementFlowControl.Sequences
 {

@@ -34,7 +34,7 @@ namespace Solrilor.MeasurementFlowControl.Sequences
 
             List<IpValue> dialogVariables = new List<IpValue>();
 
-            foreach (UserInterface.Constraints.VariableData varData in data.Variables)
+            foreach (VariableData varData in data.Variables)
             {
                 string varName = varData.VariableName;
 

@@ -14,6 +14,8 @@ using Solrilor.MeasurementFlowControl.UserInterface.Constraints;
 using Solrilor.Utils.Command;
 using System.Windows.Forms.Design;
 using Solrilor.Controls;
+using Solrilor.Controls.Containers;
+using Button = System.Windows.Forms.Button;
 using System.Drawing.Imaging;
 
 namespace Solrilor.MeasurementFlowControl.UserInterface

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Solrilor.Utils.Collections;
 using System.Drawing;
-using Solrilor.Utils.Math;
 using Solrilor.MeasurementFlowControl.UserInterface.Xml;
 using Solrilor.Utils;
 using Solrilor.MeasurementFlowControl.AutoSequence;

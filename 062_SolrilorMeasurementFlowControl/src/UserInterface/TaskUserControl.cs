@@ -5,7 +5,6 @@ using Solrilor.Experiment;
 using Solrilor.Experiment.MeasurementDataBase;
 using Solrilor.Utils.Collections;
 using Solrilor.Utils;
-using Solrilor.Utils.Math;
 using Solrilor.MeasurementFlowControl.AutoSequence;
 using Solrilor.MeasurementFlowControl.UserInterface.Xml;
 

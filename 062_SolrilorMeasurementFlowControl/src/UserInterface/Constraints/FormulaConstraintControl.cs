@@ -1,7 +1,5 @@
 using Solrilor.FormulaEditor;
 using Solrilor.FormulaEditor.ViewModel;
-using Solrilor.MeasurementFlowControl.UserInterface.DynamicControls;
-using Solrilor.MeasurementFlowControl.UserInterface.Sequences;
 using System.Windows.Forms;
 
 namespace Solrilor.MeasurementFlowControl.UserInterface.Constraints
