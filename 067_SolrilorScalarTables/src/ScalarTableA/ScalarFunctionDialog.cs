@@ -6,7 +6,7 @@ using Solrilor.Controls;
 using Solrilor.Help;
 using Solrilor.Help.ScalarFunction;
 using Solrilor.Plots;
-using Solrilor.Plots.WaveformDisplay;
+using static Solrilor.Plots.WaveformDisplay;
 using Solrilor.ScalarTables.Common;
 using Solrilor.Utils;
 using Solrilor.Utils.Win32.Dialog;
@@ -99,11 +99,10 @@ namespace Solrilor.ScalarTables.ScalarTableA
                 }
                 return NumberFormattingMode.NDigitsFloat;
             }
-            // Assumes the combo items are in enum-name order and the enum values run 0, 1, 2 and
-            // so on. Only then does the integer value equal the item's index.
+            // The item is found by name, as the enum has several names for one value.
             set
             {
-                cbNumberFormat.SelectedIndex = (int) value;
+                cbNumberFormat.SelectedItem = value.ToString();
             }
         }
 
@@ -271,7 +270,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
             // None inserted at the top. YT modes also add one group per SFuncGroup, sorted by
             // group name. Ids that FromId does not resolve are skipped. Functions that are not
             // enabled are still listed, with their enabled flag passed to the item.
-            if (_mode == WfmSlaveMode.wfYT || _mode == WfmSlaveMode.wfCCurveYT)
+            if (_mode == WfmSlaveMode.Normal || _mode == WfmSlaveMode.Zoom)
             {
                 type = ScalarFunctionDescription.ScalarType.None;
                 object[] ytFunctions = ScalarFunctionDescription.FunctionListYT;
@@ -307,7 +306,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
                     lstScalarFunctions.Items.Add(listGroup);
                 }
             }
-            else if (_mode == WfmSlaveMode.wfFFT)
+            else if (_mode == WfmSlaveMode.FFT)
             {
                 type = ScalarFunctionDescription.ScalarType.FFT;
                 object[] fftFunctions = ScalarFunctionDescription.FunctionListFFT;
@@ -669,9 +668,13 @@ namespace Solrilor.ScalarTables.ScalarTableA
                 String htmlText = HtmlHelper.CreateScalarHtml(scalarFunction);
                 // Opens the document afresh and replaces the history entry, so switching functions
                 // does not build up back navigation. The encoding is set to UTF-8 before the new
-                // HTML is loaded.
-                var documentStream = webBrowser1.Document.OpenNew(replaceInHistory: true);
-                documentStream.Encoding = "utf-8";
+                // HTML is loaded. Without a browser engine (Mono) there is no Document; the
+                // browser then shows the text itself.
+                if (webBrowser1.Document != null)
+                {
+                    var documentStream = webBrowser1.Document.OpenNew(replaceInHistory: true);
+                    documentStream.Encoding = "utf-8";
+                }
                 webBrowser1.DocumentText = htmlText;
             }
             else
