@@ -67,7 +67,7 @@ namespace Solrilor.Utils
 			File.WriteAllText(filepath, xmlAsString);
 		}
 
-		public static String SerializeObjectUTF8<T>(T toSerialize)
+		public static String SerializeObjectUTF8<T>(this T toSerialize)
 		{
 			return SerializeObject<T>(toSerialize, Encoding.UTF8);
 		}
