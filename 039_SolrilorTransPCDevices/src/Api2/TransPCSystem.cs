@@ -564,6 +564,29 @@ namespace Solrilor.TransPC.Devices.Api2
                 _connector.StopAutosequence(device.DeviceId);
         }
 
+        /// <summary>
+        /// The autosequence text the first recorder holds ("" without recorders).
+        /// </summary>
+        public string GetAutosequence()
+        {
+            return _devices.Count > 0 ? _connector.GetAutosequence(_devices[0].DeviceId) : "";
+        }
+
+        /// <summary>
+        /// Loads the autosequence text (the TpcServer's format) into every recorder.
+        /// </summary>
+        public void LoadAutosequence(string text)
+        {
+            foreach (Device device in _devices)
+                _connector.LoadAutosequence(device.DeviceId, text);
+        }
+
+        public void StartAutosequence()
+        {
+            foreach (Device device in _devices)
+                _connector.StartAutosequence(device.DeviceId);
+        }
+
         public void BeginSet()
         {
             _connector.BeginSet(SystemId);
