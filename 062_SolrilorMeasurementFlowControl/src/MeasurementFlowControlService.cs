@@ -156,15 +156,15 @@ namespace Solrilor.MeasurementFlowControl
 
                 // current elapsed value
                 double val = 0;
-                // Time intervals report elapsed seconds, counters and rounds report the summed
+                // Time intervals report elapsed seconds, samples and blocks report the summed
                 // count; any other type reports 0.
                 switch (task.IntervalType)
                 {
                     case IntervalType.Time:
                         val = task.TimeIntervalElapsed.TotalSeconds;
                         break;
-                    case IntervalType.Counter:
-                    case IntervalType.Rounds:
+                    case IntervalType.Samples:
+                    case IntervalType.Blocks:
                         val = task.IntervalSum;
                         break;
                 }

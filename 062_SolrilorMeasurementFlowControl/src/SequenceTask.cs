@@ -439,9 +439,9 @@ namespace Solrilor.MeasurementFlowControl
                     switch (this.IntervalType)
                     {
                         case IntervalType.Time:
-                        case IntervalType.BlocksPerSecond:
-                        case IntervalType.SamplesPerSecond:
-                            // For time and rate based intervals the EventTask drives the runs;
+                        case IntervalType.Blocks:
+                        case IntervalType.Samples:
+                            // For time, block and sample intervals the EventTask drives the runs;
                             // this thread only polls for cancellation every 50 ms and then
                             // disposes it. IntervalSum, ProcessingMeasurementNumber and
                             // TimeIntervalElapsed read from it only while it exists.
@@ -451,13 +451,6 @@ namespace Solrilor.MeasurementFlowControl
                                 this.TaskContext.Sleep50ms();
                             this.EventTask.Dispose();
                             this.EventTask = null;
-                            break;
-
-                        case IntervalType.Blocks:
-                        case IntervalType.Samples:
-                            // Block and sample counts run the sequences here, once, on this
-                            // thread, since Rule is Interval and not Repeat.
-                            this.RunTaskSequences();
                             break;
                     }
                 }

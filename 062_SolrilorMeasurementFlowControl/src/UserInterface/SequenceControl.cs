@@ -1605,10 +1605,10 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
                 Image warningImage = Resource.ErrorMfc_32x32;
                 Size imageSize = warningImage.Size.ToPixels();                
                 SizeF textMeasure = g.MeasureString(_error.ErrorMessage, this.Font, (int)Math.Round(sequence.BoundsOfText.Width - imageSize.Width - ((DIP)10).PixelValue), format);
-                float errorBoundsHeight = textMeasure.Height  + ((DIP)6).PixelValueF;
-                if (errorBoundsHeight < imageSize.Height + ((DIP)6).PixelValueF)
+                float errorBoundsHeight = textMeasure.Height  + ((DIP)6).PixelValue;
+                if (errorBoundsHeight < imageSize.Height + ((DIP)6).PixelValue)
                 {
-                    errorBoundsHeight = imageSize.Height + ((DIP)6).PixelValueF;
+                    errorBoundsHeight = imageSize.Height + ((DIP)6).PixelValue;
                 }
                 // The error box goes under the inline editor when one is open, or else under the
                 // text.
@@ -1622,7 +1622,7 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
                 // removes it.
                 if (this.IsCalculating)
                 {                    
-                    sequence.BoundsOfRestartTaskButton = new RectangleF(sequence.BoundsOfErrorText.X, sequence.BoundsOfErrorInfoText.Bottom, sequence.BoundsOfErrorText.Width, ((DIP)25).PixelValueF);
+                    sequence.BoundsOfRestartTaskButton = new RectangleF(sequence.BoundsOfErrorText.X, sequence.BoundsOfErrorInfoText.Bottom, sequence.BoundsOfErrorText.Width, ((DIP)25).PixelValue);
                     _btRestartTask.Width = (int)sequence.BoundsOfRestartTaskButton.Width + 1;
                     _btRestartTask.Height = (int)sequence.BoundsOfRestartTaskButton.Height + 1;
                     _btRestartTask.Location = new Point((int)sequence.BoundsOfRestartTaskButton.X, (int)sequence.BoundsOfRestartTaskButton.Y + 1);

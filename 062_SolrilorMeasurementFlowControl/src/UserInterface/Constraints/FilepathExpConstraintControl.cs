@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Solrilor.Utils;
 using System.IO;
 using Solrilor.Experiment;
+using Solrilor.FormulaEditor;
 
 
 namespace Solrilor.MeasurementFlowControl.UserInterface.Constraints
@@ -113,7 +114,7 @@ namespace Solrilor.MeasurementFlowControl.UserInterface.Constraints
         /// </summary>
         private string GetFullzipPath(string filename) {
             if (filename.EndsWith(".zip", StringComparison.OrdinalIgnoreCase)) {
-                if (FileType == FileConstraintType.Experiment) {
+                if (FileType == FileConstraintType.Layout) {
                     using (var f = ExperimentSet.OpenExperimentSet(filename)) {
                         filename = Path.Combine(filename, f.LayoutFilepath);
                     }
