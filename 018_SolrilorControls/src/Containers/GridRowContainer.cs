@@ -18,7 +18,7 @@ namespace Solrilor.Controls.Containers
         {
             AutoSize = true;
             AutoSizeMode = AutoSizeMode.GrowAndShrink;
-            GrowStyle = TableLayoutPanelGrowStyle.FixedSize;
+            GrowStyle = TableLayoutPanelGrowStyle.AddColumns;
             Arrange();
         }
 
