@@ -24,7 +24,7 @@ namespace Solrilor.Tests
         /// <summary>
         /// A .tpc5 file of one block per channel: (name, unit, value at time t).
         /// </summary>
-        static string WriteFile(double rate, int samples, params Tuple<string, string, Func<double, double>>[] channels)
+        internal static string WriteFile(double rate, int samples, params Tuple<string, string, Func<double, double>>[] channels)
         {
             string path = Path.Combine(TestPaths.NewTempDirectory(), "signals.tpc5");
             using (Tpc5FileWriteHandle handle = Tpc5FileManager.OpenFileForWrite(path, false))
@@ -45,7 +45,7 @@ namespace Solrilor.Tests
             return path;
         }
 
-        static Tuple<string, string, Func<double, double>> Channel(string name, string unit, Func<double, double> f)
+        internal static Tuple<string, string, Func<double, double>> Channel(string name, string unit, Func<double, double> f)
         {
             return Tuple.Create(name, unit, f);
         }
@@ -54,7 +54,7 @@ namespace Solrilor.Tests
         /// The host's displays, found by name as the tables ask for them (as a page of the main
         /// program does).
         /// </summary>
-        sealed class Host : DefaultExternDisplayElements, IExternDisplayElements
+        internal sealed class Host : DefaultExternDisplayElements, IExternDisplayElements
         {
             public readonly List<WaveformDisplay> Displays = new List<WaveformDisplay>();
 
@@ -73,7 +73,7 @@ namespace Solrilor.Tests
         /// A YT display of a file above a table in a shown form, with the TransPC system the main
         /// programs create at start (the tables calculate only while one is there).
         /// </summary>
-        sealed class Page : IDisposable
+        internal sealed class Page : IDisposable
         {
             public readonly Host Host = new Host();
             public readonly Form Form = new Form { Width = 900, Height = 700 };
@@ -108,50 +108,10 @@ namespace Solrilor.Tests
             }
         }
 
-        static Control _uiControl;
-
-        /// <summary>
-        /// Runs the test body on a UI thread of its own that keeps its message loop (Mono's
-        /// WinForms context posts to the thread that created it first, so the test thread must
-        /// not become that thread).
-        /// </summary>
-        static void Ui(Action action)
-        {
-            lock (typeof(ScalarTablesTests))
-            {
-                if (_uiControl == null)
-                {
-                    var ready = new System.Threading.ManualResetEvent(false);
-                    var thread = new System.Threading.Thread(() =>
-                    {
-                        _uiControl = new Control();
-                        _uiControl.CreateControl();
-                        ready.Set();
-                        Application.Run();
-                    });
-                    thread.SetApartmentState(System.Threading.ApartmentState.STA);
-                    thread.IsBackground = true;
-                    thread.Start();
-                    ready.WaitOne();
-                }
-            }
-            Exception error = null;
-            var done = new System.Threading.ManualResetEvent(false);
-            _uiControl.BeginInvoke(new Action(() =>
-            {
-                try { action(); }
-                catch (Exception e) { error = e; }
-                finally { done.Set(); }
-            }));
-            Assert.True(done.WaitOne(TimeSpan.FromSeconds(120)), "The UI did not finish");
-            if (error != null)
-                throw new Exception(error.Message, error);
-        }
-
         /// <summary>
         /// Works off the UI messages and the idle work (the tables repaint on idle).
         /// </summary>
-        static void Pump(int milliseconds)
+        internal static void Pump(int milliseconds)
         {
             DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
             while (DateTime.Now < end)
@@ -174,7 +134,7 @@ namespace Solrilor.Tests
             Pump(300);
         }
 
-        static double Sine(double t)
+        internal static double Sine(double t)
         {
             return Math.Sin(2 * Math.PI * 5 * t);
         }
@@ -182,7 +142,7 @@ namespace Solrilor.Tests
         [Fact]
         public void TableA_MeanRmsMaxOfTheFileTraces_FollowTheCursorRange()
         {
-            Ui(() =>
+            UiThread.Run(() =>
             {
                 string file = WriteFile(1000, 1000, Channel("Ch1", "V", Sine), Channel("Ch2", "V", t => 2 * Sine(t) + 0.5));
                 using (var page = new Page(file))
@@ -242,7 +202,7 @@ namespace Solrilor.Tests
         [Fact]
         public void TableB_CellsOfTraceFunctions_LayoutSavedAndRestored()
         {
-            Ui(() =>
+            UiThread.Run(() =>
             {
                 using (var page = new Page(WriteHarmonicFile()))
                 {
@@ -292,7 +252,7 @@ namespace Solrilor.Tests
         [Fact]
         public void HarmonicsTable_FundamentalAndHarmonicsOfTheTrace()
         {
-            Ui(() =>
+            UiThread.Run(() =>
             {
                 using (var page = new Page(WriteHarmonicFile()))
                 {
@@ -327,7 +287,7 @@ namespace Solrilor.Tests
         [Fact]
         public void ScalarFunctions_PeriodicCursorTwoTraceAndTextFamilies()
         {
-            Ui(() =>
+            UiThread.Run(() =>
             {
                 string file = WriteFile(1000, 1000, Channel("U", "V", Sine), Channel("I", "A", t => 2 * Math.Sin(2 * Math.PI * 5 * t - Math.PI / 3)));
                 using (var page = new Page(file))
@@ -379,7 +339,7 @@ namespace Solrilor.Tests
         [Fact]
         public void SelectScalarFunctionDialog_GivesTheChosenFunctionOnTheTrace_CancelKeepsTheOld()
         {
-            Ui(() =>
+            UiThread.Run(() =>
             {
                 using (var page = new Page(WriteHarmonicFile()))
                 {
@@ -391,14 +351,13 @@ namespace Solrilor.Tests
                         dialog.Cursor2 = 5;
                         // An index beyond the display's cursors selects the last one.
                         Assert.Equal(page.Display.GetNumAddCrs() + 1, dialog.Cursor2);
-                        dialog.Shown += (s, e) =>
-                        {
-                            var function = (ComboBox)dialog.Controls[0].Controls.Cast<Control>().First(c => c is ComboBox);
-                            function.SelectedItem = function.Items.Cast<ScalarFunction>().First(f => f.ID == SFuncID.RMS);
-                            dialog.PrimaryTraceControl.TraceComboBox.SelectedIndex = 0;
-                            ((IButtonControl)dialog.AcceptButton).PerformClick();
-                        };
-                        Assert.Equal(DialogResult.OK, dialog.ShowDialog());
+                        dialog.Show();
+                        Pump(300);
+                        var function = (ComboBox)dialog.Controls[0].Controls.Cast<Control>().First(c => c is ComboBox);
+                        function.SelectedItem = function.Items.Cast<ScalarFunction>().First(f => f.ID == SFuncID.RMS);
+                        dialog.PrimaryTraceControl.TraceComboBox.SelectedIndex = 0;
+                        ((IButtonControl)dialog.AcceptButton).PerformClick();
+                        Assert.Equal(DialogResult.OK, dialog.DialogResult);
                         Assert.Equal(SFuncID.RMS, dialog.ScalarFunction.ID);
                         Assert.Equal(page.Display.GetWaveforms()[0].GetDescription(), dialog.ScalarFunction.TraceParameter.TraceDescription.TraceDesc);
                         Assert.Null(old.TraceParameter.TraceDescription.TraceDesc);
@@ -406,8 +365,10 @@ namespace Solrilor.Tests
                     using (var dialog = new SelectScalarFunctionDialog(page.Display))
                     {
                         dialog.ScalarFunction = old;
-                        dialog.Shown += (s, e) => ((IButtonControl)dialog.CancelButton).PerformClick();
-                        Assert.Equal(DialogResult.Cancel, dialog.ShowDialog());
+                        dialog.Show();
+                        Pump(300);
+                        ((IButtonControl)dialog.CancelButton).PerformClick();
+                        Assert.Equal(DialogResult.Cancel, dialog.DialogResult);
                         Assert.Null(old.TraceParameter.TraceDescription.TraceDesc);
                     }
                 }
