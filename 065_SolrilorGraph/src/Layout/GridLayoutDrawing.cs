@@ -590,10 +590,13 @@ namespace Solrilor.Graph.Layout
                         {
                             if (element != null)
                             {
+                                // An element without a width of its own (one filling its cell)
+                                // takes the column's width.
+                                float elementWidth = element.Width > 0 ? element.Width : column.Width;
                                 // An auto-size column is never narrower than its minimum width
                                 // unless it is clipped at the inner bounds.
-                                if (widthPrevious + element.Width <= InnerBounds.Width)
-                                    column.ActualWidth = element.Width < column.MinimumWidth ? column.MinimumWidth : element.Width;
+                                if (widthPrevious + elementWidth <= InnerBounds.Width)
+                                    column.ActualWidth = elementWidth < column.MinimumWidth ? column.MinimumWidth : elementWidth;
                                 else
                                     column.ActualWidth = InnerBounds.Width - widthPrevious;
                             }
