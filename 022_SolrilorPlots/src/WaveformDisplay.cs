@@ -112,6 +112,9 @@ namespace Solrilor.Plots
         private readonly DependentWindowControl _dependentWindow;
         private readonly List<DependentWindowControl> _masterDependentWindowControl = new List<DependentWindowControl>();
         private readonly WaveformDisplayViewModel _viewModel;
+        // Whether the x axis was ever scaled (full scale, zoom, view); until then the first data of a
+        // trace scales it (a live trace added before its first measurement has no range to scale to).
+        private bool _xScaled;
         private WaveformDisplay _master;
         private string _title;
         private PrintHelper _printHelper;
@@ -160,7 +163,7 @@ namespace Solrilor.Plots
             _mainDrawing.NumberOfCursorsChanged += (s, e) => { if (NumberOfCursorsChanged != null) NumberOfCursorsChanged(this, EventArgs.Empty); };
             _mainDrawing.WaveformAdded += (s, e) => { if (WaveformsAdded != null) WaveformsAdded(this, new WaveformEventArgs(this, e.DrawingElement as TpcWaveformBase)); };
             _mainDrawing.WaveformRemoved += (s, e) => { if (WaveformsDeleted != null) WaveformsDeleted(this, new WaveformEventArgs(this, e.DrawingElement as TpcWaveformBase)); };
-            _mainDrawing.WaveformDataChanged += (s, e) => { if (WaveformDataChanged != null) WaveformDataChanged(this, EventArgs.Empty); };
+            _mainDrawing.WaveformDataChanged += (s, e) => { if (!_xScaled) _mainDrawing.FullScaleX(); if (WaveformDataChanged != null) WaveformDataChanged(this, EventArgs.Empty); };
             _mainDrawing.RulersLeftRemoving += (s, e) => RaiseRulerChanged();
             _mainDrawing.RulersRightRemoving += (s, e) => RaiseRulerChanged();
             if (MainDrawing != null)
@@ -168,7 +171,7 @@ namespace Solrilor.Plots
                 MainDrawing.XAxisModeChanged += (s, e) => { if (AxisModeChanged != null) AxisModeChanged(this, EventArgs.Empty); };
                 MainDrawing.TwiChanged += (s, e) => RaiseMasterTimeWindowChangedOnSlaves();
             }
-            _mainDrawing.XAxisDomainValueHolder.ChangedEvent += (s, e) => RaiseMasterTimeWindowChangedOnSlaves();
+            _mainDrawing.XAxisDomainValueHolder.ChangedEvent += (s, e) => { _xScaled = true; RaiseMasterTimeWindowChangedOnSlaves(); };
 
             if (IsSlaveMode)
             {
