@@ -93,6 +93,11 @@ namespace Solrilor.Tests
                 // Input A1 gives 0.5 V at 1 kHz; the box's RMS and peak-peak over one period between the cursors.
                 Until(() => box.GetObjectsOfType<LabelDrawing>().Any(l => l.Text == "0.35 V"), "the RMS of the live signal");
                 Assert.Contains(box.GetObjectsOfType<LabelDrawing>(), l => l.Text == "1.00 V");
+                // The plot draws the trace across the time window (-0.82 ms .. 3.28 ms), not squeezed into one x.
+                TpcWaveformBase trace = scope.Display.GetWaveforms()[0];
+                Until(() => trace.DrawingParts != null && trace.DrawingParts.Count > 0, "the drawn trace");
+                float[] xs = trace.DrawingParts.SelectMany(p => p.Points).Select(p => p.X).ToArray();
+                Assert.True(xs.Max() - xs.Min() > 0.9 * trace.InnerBounds.Width, "trace drawn " + xs.Min() + ".." + xs.Max() + " mm");
 
                 // A trigger level let go after a drag is written to the input's trigger.
                 Input input = system.Devices[0].Boards[0].Inputs[0];
