@@ -13,9 +13,10 @@ namespace Solrilor.FormulaEditor
             InitializeComponent();
 
 			// Loading a blank page first creates the Document, so the encoding can be set on the
-			// next line; before any navigation Document would be null.
+			// next line; without a browser engine (Mono) there is no Document to set it on.
 			WebBrowser.Navigate("about:blank");
-            WebBrowser.Document.Encoding = "utf-8";
+            if (WebBrowser.Document != null)
+                WebBrowser.Document.Encoding = "utf-8";
 		}
 
         public WebBrowser WebBrowser
