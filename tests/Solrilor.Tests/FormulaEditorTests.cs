@@ -218,5 +218,30 @@ namespace Solrilor.Tests
             var results = RunOk(Lines("Using \"lib.fnc\"", "y = twice(21)"), dir);
             Assert.Equal(42.0, results["y"].DoubleValue);
         }
+
+        [Fact]
+        public void Manager_AsTheMainProgramMakesIt_CalculatesTheEditorsFormula()
+        {
+            // As 042's TabbedSkeleton: made on the UI thread (InitializeFormulaEditor), the function
+            // packages loaded, and a page's "Calculate current formula" runs the editor's text.
+            FormulaEditorManager manager = null;
+            SingleFormelEditor editor = null;
+            var finished = new ManualResetEvent(false);
+            InterpreterError error = null;
+            UiThread.Run(() =>
+            {
+                manager = new FormulaEditorManager(SynchronizationContext.Current, null, null, null);
+                manager.CalculationFinished += (s, e) => finished.Set();
+                manager.CalculationErrorHappened += (s, e) => error = e;
+                manager.TraceMath.LoadAllExternalFormulas();
+                editor = manager.CreateFormulaEditor();
+                editor.Text = Lines("x = 6", "y = x * 7");
+                Assert.Null(manager.StartCalculation(new FormulaContext(), editor));
+            });
+            Assert.True(finished.WaitOne(30000));
+            Assert.True(error == null, error?.LineNr + ": " + error?.Text);
+            Assert.Equal(42.0, manager.FormulaCalculation.Context.GlobalScope.Symbols["y"].DoubleValue);
+            UiThread.Run(() => manager.Dispose());
+        }
     }
 }
