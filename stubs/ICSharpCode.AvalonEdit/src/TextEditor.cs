@@ -1,5 +1,5 @@
 // Stand-in for AvalonEdit's WPF TextEditor, TextEditorOptions and TextViewPosition (AvalonEdit is not
-// served). WPF does not run under Mono, so this editor surface only has to compile: it keeps the
+// served). Over the WPF stand-ins nothing is drawn: this editor surface keeps the
 // state the code sets and reads and hands text work on to the TextDocument.
 using System;
 using System.Windows;

@@ -1,6 +1,6 @@
 // Stand-in for AvalonEdit's WPF code completion (CompletionWindowBase, InsightWindow, CompletionList,
-// ICompletionData; AvalonEdit is not served). WPF does not run under Mono, so these only have to
-// compile; the window tracks the stretch of text being completed.
+// ICompletionData; AvalonEdit is not served). Over the WPF stand-ins nothing is drawn, so these only have to
+// keep state; the window tracks the stretch of text being completed.
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,6 +1,6 @@
 // Stand-in for AvalonEdit's WPF editing classes TextArea, Caret, Selection, AbstractMargin and
-// LineNumberMargin (AvalonEdit is not served). WPF does not run under Mono, so they only have to
-// compile; caret and selection keep their offsets, the rest is state.
+// LineNumberMargin (AvalonEdit is not served). Over the WPF stand-ins nothing is drawn, so they only have to
+// keep state; caret and selection keep their offsets, the rest is state.
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;

@@ -1,5 +1,5 @@
 // Stand-in for AvalonEdit's folding (FoldingManager, FoldingSection, NewFolding; AvalonEdit is not
-// served). WPF does not run under Mono, so nothing is drawn; the manager keeps the foldings it is
+// served). Nothing is drawn over the WPF stand-ins; the manager keeps the foldings it is
 // given in step with the document.
 using System.Collections.Generic;
 using System.Linq;

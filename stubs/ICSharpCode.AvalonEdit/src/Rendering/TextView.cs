@@ -1,6 +1,6 @@
 // Stand-in for AvalonEdit's WPF rendering classes (TextView, VisualLine, VisualLineElement,
 // VisualLineElementGenerator, IBackgroundRenderer, BackgroundGeometryBuilder; AvalonEdit is not
-// served). WPF does not run under Mono, so these only have to compile: a text view without a
+// served). Over the WPF stand-ins nothing is drawn: a text view without a
 // layout has no visual lines.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for AvalonEdit's search panel (AvalonEdit is not served); the code only names the
-// namespace, and WPF does not run under Mono.
+// namespace; nothing is drawn.
 using System.Windows.Controls;
 
 namespace ICSharpCode.AvalonEdit.Search
