@@ -105,7 +105,7 @@ namespace System.Windows.Input
     /// <summary>Keyboard state: the modifier keys as Windows Forms sees them.</summary>
     public static class Keyboard
     {
-        public static ModifierKeys Modifiers
+        private static ModifierKeys Modifiers
         {
             get
             {

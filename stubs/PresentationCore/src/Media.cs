@@ -30,17 +30,10 @@ namespace System.Windows.Media
     {
         public static Color Black => Color.FromRgb(0, 0, 0);
 
-        public static Color White => Color.FromRgb(255, 255, 255);
-
-        public static Color Red => Color.FromRgb(255, 0, 0);
-
-        public static Color Transparent => Color.FromArgb(0, 255, 255, 255);
     }
 
     public abstract class Brush
     {
-        public double Opacity { get; set; } = 1;
-
         public void Freeze()
         {
         }
@@ -60,11 +53,6 @@ namespace System.Windows.Media
     {
         public static SolidColorBrush Black => new SolidColorBrush(Colors.Black);
 
-        public static SolidColorBrush White => new SolidColorBrush(Colors.White);
-
-        public static SolidColorBrush Red => new SolidColorBrush(Colors.Red);
-
-        public static SolidColorBrush Transparent => new SolidColorBrush(Colors.Transparent);
     }
 
     public sealed class Pen
@@ -127,8 +115,6 @@ namespace System.Windows.Media
         public string Text { get; }
 
         public double Width => 0;
-
-        public double Height => 0;
     }
 
     /// <summary>Drawing instructions; no surface to draw on.</summary>

@@ -22,13 +22,6 @@ namespace System.Windows
         Direct,
     }
 
-    public enum Visibility
-    {
-        Visible,
-        Hidden,
-        Collapsed,
-    }
-
     public enum FlowDirection
     {
         LeftToRight,
@@ -81,8 +74,6 @@ namespace System.Windows
         public bool Handled { get; set; }
 
         public object Source { get; set; }
-
-        public object OriginalSource => Source;
     }
 
     /// <summary>An element: routed event handlers, focus and visibility state.</summary>
@@ -183,8 +174,6 @@ namespace System.Windows
             add { AddHandler(LostFocusEvent, value); }
             remove { RemoveHandler(LostFocusEvent, value); }
         }
-
-        public Visibility Visibility { get; set; }
 
         /// <summary>The laid-out size; nothing is laid out here.</summary>
         public Size RenderSize { get; set; }

@@ -205,7 +205,8 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty FontWeightProperty = DependencyProperty.Register("FontWeight", typeof(FontWeight), typeof(TextBlock), new PropertyMetadata(new FontWeight()));
         public static readonly DependencyProperty FontStretchProperty = DependencyProperty.Register("FontStretch", typeof(FontStretch), typeof(TextBlock), new PropertyMetadata(new FontStretch()));
 
-        public string Text { get; set; }
+        /// <summary>The text of the inlines.</summary>
+        public string Text => Inlines.ToString();
 
         public System.Windows.Documents.InlineCollection Inlines { get; } = new System.Windows.Documents.InlineCollection();
     }
