@@ -314,7 +314,8 @@ namespace Solrilor.Plots
                 min -= 1;
                 max += 1;
             }
-            double margin = (max - min) * 0.05;
+            // A logarithmic axis (FFT) takes the range as is: a linear margin could reach below 0.
+            double margin = _yAxes[ruler].Logarithmic ? 0 : (max - min) * 0.05;
             scaleY(ruler, min - margin, max + margin);
         }
 

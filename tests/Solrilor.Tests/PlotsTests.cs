@@ -36,6 +36,9 @@ namespace Solrilor.Tests
                     b.SampleRateHertz = 1000;
                     b.StartTime = new DateTime(2024, 1, 1, 12, 0, 0);
                     b.AppendData(Enumerable.Range(0, 1000).Select(i => (c + 1) * Math.Sin(2 * Math.PI * 5 * i / 1000.0)).ToArray(), 0, 1000);
+                    // The range the program's own writers store with a channel (WaveformDataSource).
+                    ch.RangeMin = -(c + 1);
+                    ch.RangeMax = c + 1;
                 }
             }
             return path;
@@ -147,6 +150,22 @@ namespace Solrilor.Tests
                     Assert.True(fft.Display.GetTimeWindowSamples(trace.TraceReference, 0, out s, out e));
                     Assert.Equal(200, s);
                     Assert.Equal(600, e);
+
+                    // Dropped onto the FFT display, it is shown as the spectrum of that window
+                    // (400 samples, 2.5 Hz apart) on the logarithmic axis: the peak is the 5 Hz
+                    // sine of amplitude 1.
+                    PictureBox box = fft.Display.PictureBox;
+                    Point p = box.PointToScreen(new Point(box.Width / 2, box.Height / 2));
+                    typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box,
+                        new object[] { new DragEventArgs(new DataObject(trace), 0, p.X, p.Y, DragDropEffects.Copy, DragDropEffects.Copy) });
+                    var spectrum = (TpcFftWaveformBase)fft.Display.GetWaveforms().Single();
+                    for (DateTime end = DateTime.Now.AddSeconds(15); (spectrum.DrawingParts == null || spectrum.DrawingParts.Count == 0) && DateTime.Now < end; Application.DoEvents())
+                        fft.Form.Refresh();
+                    Assert.NotEmpty(spectrum.DrawingParts);
+                    var amplitude = (Solrilor.Graph.Drawing.TimeData)((Solrilor.DataSources.TpcFFTDataSource)spectrum.DataSource).CurrentCalculatedSpectrum.Amplitude[0];
+                    int peak = Array.IndexOf(amplitude.YData, amplitude.YData.Max());
+                    Assert.Equal(5.0, amplitude.XData[peak], 9);
+                    Assert.Equal(1.0, amplitude.YData[peak], 3);
 
                     zoom.Display.DependentWindow.SetWfmDisplayInstance(null);
                     Assert.Null(zoom.Display.Master);
