@@ -23,6 +23,9 @@ namespace Solrilor.DataSources
     {
         private const int FirstOctave = -10;
         private const int FirstTerz = -30;
+        // Fft.Default (063), which every spectrum is calculated with, keeps its chirp table in
+        // the instance: calculations on pool threads take turns.
+        private static readonly object FftLock = new object();
 
         private readonly int _deviceAddress = -1;
         private readonly char _boardAddress = 'A';
@@ -510,7 +513,11 @@ namespace Solrilor.DataSources
                     }
                     else
                     {
-                        AmplitudeAndPhase spectrum = Solrilor.FFT.FFT.CalcSpectrum(samples, info.WeightingWindow, scale);
+                        AmplitudeAndPhase spectrum;
+                        lock (FftLock)
+                        {
+                            spectrum = Solrilor.FFT.FFT.CalcSpectrum(samples, info.WeightingWindow, scale);
+                        }
                         amplitude = spectrum.Amplitude;
                         phase = spectrum.Phase;
                     }

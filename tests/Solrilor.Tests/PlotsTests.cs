@@ -175,6 +175,49 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void LiveDisplay_DrawsTheRecorderInputWhileItRecords()
+        {
+            // The recorder stand-in as the program connects it; it records 4096 samples at 1 MHz
+            // again and again (auto trigger) until stopped.
+            var system = new Solrilor.TransPC.Devices.Api2.TransPCSystem();
+            Solrilor.TransPC.Devices.TpcSystemHolder.TheTpcSystem = system;
+            system.Urls.Add("127.0.0.1:10010");
+            try
+            {
+                foreach (var board in system.Devices[0].Boards)
+                {
+                    board.TimeBaseSettings.TimeBaseMode = Solrilor.TpcAccess.Enumerations.TimeBaseMode.Scope;
+                    board.TimeBaseSettings.SamplingFrequency = 1e6;
+                    board.TimeBaseSettings.ScopeBlockLength = 4096;
+                    board.TimeBaseSettings.ScopeAutoTrigger = true;
+                    board.TimeBaseSettings.ScopeSingleShot = false;
+                }
+                UiThread.Run(() =>
+                {
+                    using (var shown = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
+                    {
+                        var live = new TpcWaveform(0, 'A', 1);
+                        shown.Display.MainDrawingBase.AddCurve(live, new Point(0, 0), true, -1);
+                        system.StartMeasurement();
+                        for (DateTime end = DateTime.Now.AddSeconds(15); (live.DrawingParts == null || live.DrawingParts.Count == 0) && DateTime.Now < end; Application.DoEvents())
+                            shown.Form.Refresh();
+                        Assert.True(system.Status.IsRecordingActive);
+                        Assert.NotEmpty(live.DrawingParts);
+                        Assert.Equal("A2", live.LegendText);
+                        // Input 2 carries 2 kHz at 1 V: one period (500 samples) holds its crest.
+                        Assert.Equal(1.0, Enumerable.Range(0, 500).Max(i => live.GetYFromX(i * 1e-6)[0]), 2);
+                        system.AbortMeasurement();
+                    }
+                });
+            }
+            finally
+            {
+                Solrilor.TransPC.Devices.TpcSystemHolder.TheTpcSystem = null;
+                system.Dispose();
+            }
+        }
+
+        [Fact]
         public void ViewDescription_SavedAsXmlRestoresWaveformsScalesAndCursors()
         {
             UiThread.Run(() =>
