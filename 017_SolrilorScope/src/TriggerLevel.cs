@@ -191,7 +191,7 @@ namespace Solrilor.Scope
             // When there is no input source, the method returns before base.Dispose runs.
             if (_InputSource == null)
                 return;
-            var ts = _InputSource.Input.TransPCSystem;
+            var ts = _InputSource.Input?.TransPCSystem; // the waveform's data source may have let go of its input first
             if (ts != null)
             {
                 ts.ConfigurationChanged -= system_ConfigurationChanged;
@@ -1039,8 +1039,8 @@ namespace Solrilor.Scope
 
                     using (Graphics g = _scope.CreateGraphics())
                     {
-                        x = g.MMtoPixel(x);
-                        y = g.MMtoPixel(y);
+                        x = GraphicsHelper.MMtoPixel(g, x);
+                        y = GraphicsHelper.MMtoPixel(g, y);
                     }
 
                     InputColorItem item = ColorPickerEngine.Instance.GetInputColorItem(_InputSource.Input);
