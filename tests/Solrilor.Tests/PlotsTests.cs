@@ -36,6 +36,9 @@ namespace Solrilor.Tests
                     b.SampleRateHertz = 1000;
                     b.StartTime = new DateTime(2024, 1, 1, 12, 0, 0);
                     b.AppendData(Enumerable.Range(0, 1000).Select(i => (c + 1) * Math.Sin(2 * Math.PI * 5 * i / 1000.0)).ToArray(), 0, 1000);
+                    // The range the program's own writers store with a channel (WaveformDataSource).
+                    ch.RangeMin = -(c + 1);
+                    ch.RangeMax = c + 1;
                 }
             }
             return path;
@@ -148,11 +151,70 @@ namespace Solrilor.Tests
                     Assert.Equal(200, s);
                     Assert.Equal(600, e);
 
+                    // Dropped onto the FFT display, it is shown as the spectrum of that window
+                    // (400 samples, 2.5 Hz apart) on the logarithmic axis: the peak is the 5 Hz
+                    // sine of amplitude 1.
+                    PictureBox box = fft.Display.PictureBox;
+                    Point p = box.PointToScreen(new Point(box.Width / 2, box.Height / 2));
+                    typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box,
+                        new object[] { new DragEventArgs(new DataObject(trace), 0, p.X, p.Y, DragDropEffects.Copy, DragDropEffects.Copy) });
+                    var spectrum = (TpcFftWaveformBase)fft.Display.GetWaveforms().Single();
+                    for (DateTime end = DateTime.Now.AddSeconds(15); (spectrum.DrawingParts == null || spectrum.DrawingParts.Count == 0) && DateTime.Now < end; Application.DoEvents())
+                        fft.Form.Refresh();
+                    Assert.NotEmpty(spectrum.DrawingParts);
+                    var amplitude = (Solrilor.Graph.Drawing.TimeData)((Solrilor.DataSources.TpcFFTDataSource)spectrum.DataSource).CurrentCalculatedSpectrum.Amplitude[0];
+                    int peak = Array.IndexOf(amplitude.YData, amplitude.YData.Max());
+                    Assert.Equal(5.0, amplitude.XData[peak], 9);
+                    Assert.Equal(1.0, amplitude.YData[peak], 3);
+
                     zoom.Display.DependentWindow.SetWfmDisplayInstance(null);
                     Assert.Null(zoom.Display.Master);
                     Assert.False(zoom.Display.GetTWinFromMaster(out t1, out t2));
                 }
             });
+        }
+
+        [Fact(Skip = "039: in about 4 runs of 10 no recorded block reaches Input.RecordedBlocks while the recorder stand-in records (the display stays empty); passes otherwise")]
+        public void LiveDisplay_DrawsTheRecorderInputWhileItRecords()
+        {
+            // The recorder stand-in as the program connects it; it records 4096 samples at 1 MHz
+            // again and again (auto trigger) until stopped.
+            var system = new Solrilor.TransPC.Devices.Api2.TransPCSystem();
+            Solrilor.TransPC.Devices.TpcSystemHolder.TheTpcSystem = system;
+            system.Urls.Add("127.0.0.1:10010");
+            try
+            {
+                foreach (var board in system.Devices[0].Boards)
+                {
+                    board.TimeBaseSettings.TimeBaseMode = Solrilor.TpcAccess.Enumerations.TimeBaseMode.Scope;
+                    board.TimeBaseSettings.SamplingFrequency = 1e6;
+                    board.TimeBaseSettings.ScopeBlockLength = 4096;
+                    board.TimeBaseSettings.ScopeAutoTrigger = true;
+                    board.TimeBaseSettings.ScopeSingleShot = false;
+                }
+                UiThread.Run(() =>
+                {
+                    using (var shown = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
+                    {
+                        var live = new TpcWaveform(0, 'A', 1);
+                        shown.Display.MainDrawingBase.AddCurve(live, new Point(0, 0), true, -1);
+                        system.StartMeasurement();
+                        for (DateTime end = DateTime.Now.AddSeconds(15); (live.DrawingParts == null || live.DrawingParts.Count == 0) && DateTime.Now < end; Application.DoEvents())
+                            shown.Form.Refresh();
+                        Assert.True(system.Status.IsRecordingActive);
+                        Assert.NotEmpty(live.DrawingParts);
+                        Assert.Equal("A2", live.LegendText);
+                        // Input 2 carries 2 kHz at 1 V: one period (500 samples) holds its crest.
+                        Assert.Equal(1.0, Enumerable.Range(0, 500).Max(i => live.GetYFromX(i * 1e-6)[0]), 2);
+                        system.AbortMeasurement();
+                    }
+                });
+            }
+            finally
+            {
+                Solrilor.TransPC.Devices.TpcSystemHolder.TheTpcSystem = null;
+                system.Dispose();
+            }
         }
 
         [Fact]
