@@ -11,6 +11,8 @@ using System.Linq;
 
 using Crownwood.DotNetMagic.Controls;
 using Crownwood.DotNetMagic.Docking;
+using TabPage = Crownwood.DotNetMagic.Controls.TabPage;
+using PasswordDialog = Solrilor.Controls.PasswordDialog;
 
 using Solrilor.Plots;
 using Solrilor.DataSources;
@@ -19,8 +21,6 @@ using Solrilor.Controls;
 using Solrilor.Controls.Overlays;
 using Solrilor.FormulaEditor;
 using Solrilor.MeasurementFlowControl;
-using Solrilor.MeasurementFlowControl.MeasurementFlowControlBase;
-using Solrilor.MeasurementFlowControl.UserInterface.Forms;
 using Solrilor.MeasurementFlowControl.UserInterface.Xml;
 using Solrilor.Documentation.Layout;
 
@@ -28,9 +28,7 @@ using Solrilor.Experiment;
 using Solrilor.HdfFiles;
 using Solrilor.Skeletons.Layout;
 using Solrilor.Skeletons.UserInterface;
-using Solrilor.Interfaces.Experiments;
 using Solrilor.Interfaces.Layout;
-using Solrilor.Experiment.Attributes;
 using Solrilor.TransPC.Devices;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.TransPC.Devices.Api2.Internal.SettingFiles;
@@ -39,16 +37,13 @@ using Solrilor.TransPC.ColorSystem;
 
 using Solrilor.AddIn;
 using Solrilor.AddIn.Layout;
-using Solrilor.AddIn.Controls;
 
 using Solrilor.Utils;
 using Solrilor.Utils.Compression;
 using Solrilor.Utils.Win32.Dialog;
 
 using Solrilor.VideoPlayer;
-using Solrilor.Utils.Dialog;
 
-using Solrilor.Experiment.ProjectManagement;
 
 namespace Solrilor.Skeletons
 {
@@ -560,8 +555,8 @@ namespace Solrilor.Skeletons
                     }
                     else
                     {
-                        XmlSequenceManager file = new XmlSequenceManager();
-                        content = ObjectHelper.SerializeObject<XmlSequenceManager>(file);
+                        XmlSequenceManager sequenceFile = new XmlSequenceManager();
+                        content = ObjectHelper.SerializeObject<XmlSequenceManager>(sequenceFile);
                     }
 
                     zipFile.Content = content;
@@ -1571,7 +1566,7 @@ namespace Solrilor.Skeletons
             try
             {
                 TbMainTabbedPane.CloseAllPages();
-                TbMainTabbedPane.AddNewDisplayPage(true);
+                TbMainTabbedPane.AddNewDisplayPage(true, null);
             }
             catch (Exception)//suppress error here, to prevent restarting whole application
             {

@@ -5,6 +5,8 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Crownwood.DotNetMagic.Controls;
 using Crownwood.DotNetMagic.Common;
+using TabPage = Crownwood.DotNetMagic.Controls.TabPage;
+using TabControl = Crownwood.DotNetMagic.Controls.TabControl;
 using Solrilor.Experiment;
 using Solrilor.Documentation.Layout;
 using Solrilor.DataSources;

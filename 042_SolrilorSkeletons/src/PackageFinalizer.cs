@@ -9,7 +9,6 @@ using Solrilor.ScalarTables;
 using Solrilor.ScalarTables.ScalarTableA;
 using Solrilor.ScalarTables.ScalarTableB;
 using Solrilor.DataSources;
-using Solrilor.TransPC.Common;
 using Solrilor.Plots;
 using Solrilor.Utils;
 using Solrilor.Experiment;
@@ -21,7 +20,6 @@ using Solrilor.MeasurementFlowControl;
 using Solrilor.HdfFiles;
 using Solrilor.TransPC.Devices;
 using Solrilor.FormulaEditor;
-using Solrilor.PlotGraphicsClassic;
 using Solrilor.TransPC.Devices.Api2;
 
 namespace Solrilor.Skeletons

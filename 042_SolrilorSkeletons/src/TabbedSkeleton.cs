@@ -24,7 +24,6 @@ using Solrilor.Documentation.Elements;
 using Solrilor.Documentation.Layout;
 using Solrilor.Documentation.ResizingComponents;
 using Solrilor.Experiment;
-using Solrilor.Experiment.UserInterface;
 using Solrilor.FormulaEditor;
 using Solrilor.FormulaInterface;
 using Solrilor.Graph.MainDrawings;
@@ -45,6 +44,7 @@ using Solrilor.Utils.GDI;
 using Win32Dialogs = Solrilor.Utils.Win32.Dialog;
 using TabPage = Crownwood.DotNetMagic.Controls.TabPage;
 using TabControl = Crownwood.DotNetMagic.Controls.TabControl;
+using RenamedEventArgs = Solrilor.FormulaEditor.RenamedEventArgs;
 
 namespace Solrilor.Skeletons
 {
@@ -1110,11 +1110,11 @@ namespace Solrilor.Skeletons
             }
             else
             {
-                TabPage page = this.ActiveTabPage;
-                if (page == null)
+                TabPage tabPage = this.ActiveTabPage;
+                if (tabPage == null)
                     return;
 
-                DisplayPageTabbedGroups groups = page.Control as DisplayPageTabbedGroups;
+                DisplayPageTabbedGroups groups = tabPage.Control as DisplayPageTabbedGroups;
                 if (groups == null)
                     return;
 
@@ -3017,15 +3017,15 @@ namespace Solrilor.Skeletons
             State s = State.DockRight;
             switch (dockLocation)
             {
-                case (DockLocation.left): s = State.DockLeft;
+                case (DockLocation.Left): s = State.DockLeft;
                     break;
-                case (DockLocation.right): s = State.DockRight;
+                case (DockLocation.Right): s = State.DockRight;
                     break;
-                case (DockLocation.top): s = State.DockTop;
+                case (DockLocation.Top): s = State.DockTop;
                     break;
-                case (DockLocation.bottom): s = State.DockBottom;
+                case (DockLocation.Bottom): s = State.DockBottom;
                     break;
-                case (DockLocation.floating): s = State.Floating;
+                case (DockLocation.Floating): s = State.Floating;
                     break;
                 default:
                     break;

@@ -4,17 +4,13 @@ using Solrilor.FormulaInterface;
 using Solrilor.Scope;
 using Solrilor.Utils;
 using Solrilor.Controls;
-using Solrilor.Controls.Dialog;
 using Solrilor.Experiment;
 using Solrilor.Plots;
 using Solrilor.Plots.UserInterface;
 using Solrilor.Utils.Win32.Dialog;
 using Solrilor.DataSources;
-using Solrilor.DataSources.UserInterface;
-using Solrilor.Plots.Engine;
 
 using Solrilor.TransPC.Devices;
-using Solrilor.TransPC.UserInterface;
 using Solrilor.MeasurementFlowControl;
 
 namespace Solrilor.Skeletons.FormulaFunctions

@@ -7,7 +7,6 @@ using Solrilor.Plots.UserInterface;
 using Solrilor.ScalarTables;
 using System.Windows.Forms;
 using Solrilor.AddIn;
-using Solrilor.Plots.Engine;
 using Solrilor.Utils;
 using Solrilor.Documentation.Layout;
 using Solrilor.Documentation;

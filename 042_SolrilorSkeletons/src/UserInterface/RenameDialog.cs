@@ -93,7 +93,7 @@ namespace Solrilor.Skeletons.UserInterface {
                             ExperimentSet openSet = ExperimentHandle.ExperimentSet;
                             // Inside the open set the entry is renamed by name, so entries in
                             // subfolders of the archive resolve only by their file name.
-                            if (!openSet.Rename(oldName, dialog.Filename, ref renameResult)) {
+                            if (!openSet.Rename(oldName, dialog.Filename, out renameResult)) {
                                 if (renameResult == RenameResult.AlreadyExists) {
                                     MsgBox.Show(SkeletonsResources.RenameFileAlreadyExists, "", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                                 }
@@ -106,7 +106,7 @@ namespace Solrilor.Skeletons.UserInterface {
                             // is treated as a plain file.
                             if (extension.Equals(".zip", StringComparison.OrdinalIgnoreCase)) {
                                 using (ExperimentSet experimentSet = ExperimentSet.OpenExperimentSet(zipPath, FileAccess.ReadWrite, entriesChanged)) {
-                                    if (!experimentSet.Rename(oldName, dialog.Filename, ref renameResult)) {
+                                    if (!experimentSet.Rename(oldName, dialog.Filename, out renameResult)) {
                                         if (renameResult == RenameResult.AlreadyExists) {
                                             MsgBox.Show(SkeletonsResources.RenameFileAlreadyExists, "", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                                         }

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Solrilor.Experiment;
-using Solrilor.Utils.IdentifierString;
 using Solrilor.Utils.Collections;
 using Solrilor.Utils.Compression;
 
