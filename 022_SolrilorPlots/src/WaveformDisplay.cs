@@ -48,7 +48,10 @@ namespace Solrilor.Plots
             ZoomTime = Zoom,
             HiSpeed = Zoom,
             Overlay = Zoom,
-            MarkerTime = Marker
+            MarkerTime = Marker,
+            RawWaveform = Normal,
+            BodePlot = XY,
+            CheckPoints = Marker
         }
 
         /// <summary>
@@ -318,6 +321,21 @@ namespace Solrilor.Plots
         /// </summary>
         public Color DistinctiveColor { get; set; }
 
+        /// <summary>
+        /// Scalings of the x and y axes the user went through, kept for all displays across
+        /// experiment sets (the host saves and restores them with the layout).
+        /// </summary>
+        public static List<double[]> xScalingHistory;
+        public static List<double[]> scalingHistory;
+
+        /// <summary>
+        /// Name by which slave displays and descriptions refer to this display.
+        /// </summary>
+        public string ReferenceID
+        {
+            get { return _dependentWindow != null ? _dependentWindow.WindowName ?? "" : ""; }
+        }
+
         public ToolTip ToolTip { get; set; }
 
         public SplitSaveInfo SplitSaveInfo { get; set; }
@@ -542,6 +560,14 @@ namespace Solrilor.Plots
         {
             if (_dependentWindow != null)
                 _dependentWindow.FinishSetDisplayName();
+        }
+
+        /// <summary>
+        /// XY waveforms take their data sources when they are created from a description
+        /// (CreateWaveform), so after a layout is loaded nothing is left to bind.
+        /// </summary>
+        public void FinishSetXYDataSources()
+        {
         }
 
         #endregion
