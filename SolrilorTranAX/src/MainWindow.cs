@@ -1,0 +1,393 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using Crownwood.DotNetMagic.Common;
+using Crownwood.DotNetMagic.Docking;
+using Solrilor.AddIn.Host;
+using Solrilor.DataSources;
+using Solrilor.Experiment;
+using Solrilor.FormulaEditor;
+using Solrilor.FormulaInterface;
+using Solrilor.HdfFiles;
+using Solrilor.Interfaces.Application;
+using Solrilor.MeasurementFlowControl;
+using Solrilor.MeasurementFlowControl.UserInterface;
+using Solrilor.Plots;
+using Solrilor.Plots.UserInterface;
+using Solrilor.ScalarTables;
+using Solrilor.Skeletons;
+using Solrilor.Skeletons.Layout;
+using Solrilor.TransPC.ControlPanel;
+using Solrilor.TransPC.Devices;
+using Solrilor.TransPC.Devices.Api2;
+using Solrilor.Utils;
+using Solrilor.Utils.Command;
+using Solrilor.Utils.Services;
+
+namespace Solrilor.TranAX
+{
+    /// <summary>
+    /// Main window: the workspace of pages (TabbedSkeleton) with its experiment handling, the docked
+    /// control panel of the recorders, the measurement flow control and a ribbon whose buttons call
+    /// the workspace's and the experiment's commands.
+    /// </summary>
+    public class MainWindow : Form, ISaveLoadApplication, IExternControlPanel, IMfcExternals
+    {
+        private Ribbon _ribbon;
+        private RibbonTab _pluginTab;
+        private TabbedSkeleton _skeleton;
+        private ExperimentHandleSaveLoad _saveLoad;
+        private ControlPanel _controlPanel;
+        private MFCControl _mfcControl;
+        private ServiceDictionary _services = new ServiceDictionary();
+        private AveragingControlInfo _averagingLayout;
+        private SignalSourceBrowserDescription _signalSourceBrowserLayout = new SignalSourceBrowserDescription();
+
+        public MainWindow()
+        {
+            Text = ApplicationInfo.ProductName;
+            ClientSize = new Size(1280, 800);
+
+            _ribbon = new Ribbon { Dock = DockStyle.Top };
+            _skeleton = new TabbedSkeleton { Dock = DockStyle.Fill };
+            _skeleton.SetExternElements(new DefaultExternDisplayElements(), new DefaultExternScalarElements());
+            Controls.Add(_skeleton);
+            Controls.Add(_ribbon);
+            _skeleton.DockingManager = new DockingManager(this, VisualStyle.IDE);
+
+            _saveLoad = new ExperimentHandleSaveLoad(this, _skeleton, this);
+            _skeleton.InitializeFormulaEditor(this);
+            _skeleton.PropertyChanged += (s, e) => PropertyChanged?.Invoke(this, e);
+
+            _controlPanel = new ControlPanel(false, this);
+            _controlPanel.AssignTransPCSystem(TpcSystemHolder.TheTpcSystem);
+            _skeleton.CreateDockableWindow("Control panel", _controlPanel, null, DockLocation.Left);
+
+            _mfcControl = new MFCControl();
+            _mfcControl.Manager.MpcExternals = this;
+            _skeleton.CreateDockableWindow("Measurement flow control", _mfcControl, null, DockLocation.Bottom);
+
+            CreateRibbon();
+        }
+
+        private void CreateRibbon()
+        {
+            RibbonTab home = AddTab("Home");
+            AddButtons(home, "Experiment",
+                "New experiment", () => ExperimentHandle.CreateNewExperiment(this),
+                "New experiment set", () => _saveLoad.NewExperimentSet(),
+                "Open experiment set", () => ExperimentHandle.LoadExperimentSet(this),
+                "Save experiment set", () => ExperimentHandle.SaveExperimentSet(),
+                "Save experiment set as", () => ExperimentHandle.SaveExperimentSetAs(),
+                "Save as template", () => ExperimentHandle.SaveExperimentSetAsTemplate(),
+                "Save with externals", () => ExperimentHandle.FinalizeExperimentSet(new ExperimentSettings { IncludeDataFolder = true, IncludeExpressionFolder = true, IncludeFormulas = true, IncludeSystemInfos = true }),
+                "Load layout", () => _saveLoad.LoadFileWithDialog(ExperimentEventOptions.SaveLayout),
+                "Save layout", () => _saveLoad.SaveWithDialog(ExperimentEventOptions.SaveLayout));
+            AddButtons(home, "Pages",
+                "New page", () => _skeleton.AddNewDisplayPage(true, null),
+                "Waveform", () => _skeleton.AddNewWaveformPanel(),
+                "FFT", () => _skeleton.AddNewFFTWaveformDisplay(),
+                "Zoom", () => _skeleton.AddNewZoomWaveformDisplay(),
+                "XY", () => _skeleton.AddNewXYWaveformDisplay(),
+                "Marker", () => _skeleton.AddNewMarkerWaveformDisplay(),
+                "Scope", () => _skeleton.AddNewScopeDisplay(),
+                "Scalar table A", () => _skeleton.AddNewScalarFunctionTable_A(),
+                "Scalar table B", () => _skeleton.AddNewScalarFunctionTable_B(),
+                "Harmonics", () => _skeleton.AddNewHarmonicsTable(),
+                "Video", () => _skeleton.AddNewVideoWindow(),
+                "Documentation", () => _skeleton.AddNewDocumentationPaper(),
+                "Formula", () => _skeleton.AddNewFormulaPage("Formula", true),
+                "Rename page", () => _skeleton.EditPageTitle(),
+                "Rename display", () => _skeleton.EditTitle(),
+                "Close page", () => { if (_skeleton.ActiveTabPage != null) _skeleton.CloseTabPage(_skeleton.ActiveTabPage); });
+            _pluginTab = AddTab("Plug-ins");
+        }
+
+        private RibbonTab AddTab(string text)
+        {
+            RibbonTab tab = new RibbonTab { Text = text };
+            _ribbon.Tabs.Add(tab);
+            return tab;
+        }
+
+        /// <summary>Adds a panel to tab with one button per (text, action) pair.</summary>
+        private static void AddButtons(RibbonTab tab, string panelText, params object[] textsAndActions)
+        {
+            RibbonPanel panel = new RibbonPanel { Text = panelText };
+            tab.Panels.Add(panel);
+            for (int i = 0; i < textsAndActions.Length; i += 2)
+            {
+                RibbonButton button = new RibbonButton((string)textsAndActions[i]);
+                Action action = (Action)textsAndActions[i + 1];
+                button.Click += (s, e) => action();
+                panel.Items.Add(button);
+            }
+        }
+
+        public TabbedSkeleton Skeleton
+        {
+            get { return _skeleton; }
+        }
+
+        public ExperimentHandleSaveLoad SaveLoad
+        {
+            get { return _saveLoad; }
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            _saveLoad.Dispose();
+            base.OnFormClosed(e);
+        }
+
+        #region ISaveLoadApplication
+
+        public Form MainForm
+        {
+            get { return this; }
+        }
+
+        public bool IsViewerMode
+        {
+            get { return ApplicationVersion.Instance.VersionType == ApplicationVersionType.Viewer; }
+        }
+
+        public ControlPanel ControlPanel
+        {
+            get { return _controlPanel; }
+        }
+
+        public MnemonicData MnemonicData { get; set; } = new MnemonicData();
+
+        public int Column0Width { get; set; }
+
+        public Ribbon Ribbon
+        {
+            get { return _ribbon; }
+        }
+
+        public RibbonTab PluginTab
+        {
+            get { return _pluginTab; }
+        }
+
+        public bool ShowStartupPage { get; set; }
+
+        public bool ShowCloseButtonOnStartupPage { get; set; }
+
+        public HdfFormatVersion HdfBlockFormat
+        {
+            get { return HdfFormatVersion.Auto; }
+        }
+
+        public string GlobalColorSettingsFilepath
+        {
+            get
+            {
+                string path = Path.Combine(ApplicationInfo.ApplicationDataPath, "GlobalColors.xml");
+                return File.Exists(path) ? path : null;
+            }
+        }
+
+        public void SetAveragingLayout(AveragingControlInfo layout)
+        {
+            _averagingLayout = layout;
+        }
+
+        public AveragingControlInfo GetAveragingLayout()
+        {
+            return _averagingLayout;
+        }
+
+        public void AveragingControlSetDefaultLayout()
+        {
+            _averagingLayout = null;
+        }
+
+        public void UpdateAveragingState()
+        {
+        }
+
+        public void SaveAutosequence(ExperimentSet set)
+        {
+            set.AutoSequence = _mfcControl.GetXmlLayout();
+        }
+
+        public void SaveAutosequence(string filepath)
+        {
+            File.WriteAllText(filepath, _mfcControl.GetXmlLayout());
+        }
+
+        public void LoadAutoSeq(string filePath, bool isText, bool isExternalMfcEnabled)
+        {
+            _mfcControl.SetXmlLayout(isText ? filePath : File.ReadAllText(filePath));
+        }
+
+        public void SetActiveTabControl(Control control)
+        {
+            ActiveControl = control;
+        }
+
+        public void BeforeLoadingLayout()
+        {
+            SuspendLayout();
+        }
+
+        public void AfterLoadingLayout()
+        {
+            ResumeLayout(true);
+        }
+
+        public SignalSourceBrowserDescription GetSignalSourceBrowserLayout()
+        {
+            return _signalSourceBrowserLayout;
+        }
+
+        public void SetSignalSourceBrowserLayout(SignalSourceBrowserDescription layout)
+        {
+            _signalSourceBrowserLayout = layout ?? new SignalSourceBrowserDescription();
+        }
+
+        public IReferenceObject GetReferenceObject(string referenceName)
+        {
+            return GetReferenceDescription().Find(r => r.Name == referenceName);
+        }
+
+        public List<ReferenceObject> GetReferenceDescription()
+        {
+            return _signalSourceBrowserLayout.ReferenceObjects ?? new List<ReferenceObject>();
+        }
+
+        #endregion
+
+        #region IExternControlPanel
+
+        public bool ShowTemperatureDialog { get; set; }
+
+        #endregion
+
+        #region IMfcExternals
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public FormulaEditorManager FormulaEditorManager
+        {
+            get { return _skeleton.FormulaEditorManager; }
+        }
+
+        public ICommand FunctionBrowserCommand
+        {
+            get { return _skeleton.FunctionBrowserCommand; }
+        }
+
+        public ICommand TracesCommand
+        {
+            get { return _skeleton.TracesCommand; }
+        }
+
+        public ICommand ResultsCommand
+        {
+            get { return _skeleton.ResultsCommand; }
+        }
+
+        public ICommand HelpCommand
+        {
+            get { return _skeleton.HelpCommand; }
+        }
+
+        public ICommand ErrorsCommand
+        {
+            get { return _skeleton.ErrorsCommand; }
+        }
+
+        public bool IsFunctionBrowserVisible
+        {
+            get { return _skeleton.IsFunctionBrowserVisible; }
+            set { _skeleton.IsFunctionBrowserVisible = value; }
+        }
+
+        public bool IsTracesControlVisible
+        {
+            get { return _skeleton.IsTracesControlVisible; }
+            set { _skeleton.IsTracesControlVisible = value; }
+        }
+
+        public bool IsResultsControlVisible
+        {
+            get { return _skeleton.IsResultsControlVisible; }
+            set { _skeleton.IsResultsControlVisible = value; }
+        }
+
+        public bool IsHelpControlVisible
+        {
+            get { return _skeleton.IsHelpControlVisible; }
+            set { _skeleton.IsHelpControlVisible = value; }
+        }
+
+        public bool IsErrorControlVisible
+        {
+            get { return _skeleton.IsErrorControlVisible; }
+            set { _skeleton.IsErrorControlVisible = value; }
+        }
+
+        public ServiceDictionary Services
+        {
+            get { return _services; }
+        }
+
+        public CalculationError StartCalculation(TaskContext context, ServiceDictionary services)
+        {
+            return FormulaEditorManager.StartCalculation();
+        }
+
+        public void AbortCalculation(TaskContext context)
+        {
+            FormulaEditorManager.StopCalculation();
+        }
+
+        public string ExtendPath(string path)
+        {
+            return ExperimentHandle.ExtendFilePath(path);
+        }
+
+        public void QuitApplication(TaskContext context)
+        {
+            BeginInvoke(new Action(Close));
+        }
+
+        public string GetWorkingDirectory()
+        {
+            return ExperimentHandle.ExperimentPath;
+        }
+
+        public void UpdateResults(string id, string tabText, IpContext context)
+        {
+            FormulaEditorManager.ResultBrowser.UpdateResults(id, tabText, context);
+        }
+
+        public void UpdateTraces(string id, string tabText, IpContext context)
+        {
+            FormulaEditorManager.TracesControl.UpdateTraces(id, tabText, context);
+        }
+
+        public bool WaitForCalculations(TaskContext context, out string error)
+        {
+            return WaitForCalculations(context, true, false, false, out error);
+        }
+
+        /// <summary>
+        /// True while the formula still calculates (the caller waits and asks again).
+        /// </summary>
+        public bool WaitForCalculations(TaskContext context, bool waitForFormula, bool waitForScalarTables,
+            bool waitForHarmonics, out string error)
+        {
+            error = null;
+            return waitForFormula && FormulaEditorManager.IsCalculating;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Windows.Forms;
+using Solrilor.TransPC.Devices;
+using Solrilor.TransPC.Devices.Api2;
+using Solrilor.TransPC.Devices.UserInterface;
+
+namespace Solrilor.TranAX
+{
+    /// <summary>
+    /// Starts the main program: the recorder system first (TpcSystemHolder), then the main window.
+    /// </summary>
+    static class Program
+    {
+        public static MainWindow MainForm;
+
+        [STAThread]
+        private static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+
+            TransPCSystem tpcSys = new TransPCSystem();
+            TpcSystemHolder.TheTpcSystem = tpcSys;
+            tpcSys.ReceiveTimeout = 20;
+            tpcSys.SendTimeout = 60;
+
+            MainForm = new MainWindow();
+            tpcSys.SynchronizingObject = MainForm;
+            if (tpcSys.Urls.Count == 0)
+            {
+                MainForm.Shown += (s, e) =>
+                {
+                    using (DeviceFinderDialog dlg = new DeviceFinderDialog())
+                    {
+                        dlg.ShowDialog(MainForm);
+                    }
+                };
+            }
+            Application.Run(MainForm);
+
+            tpcSys.Dispose();
+            TpcSystemHolder.TheTpcSystem = null;
+        }
+    }
+}
