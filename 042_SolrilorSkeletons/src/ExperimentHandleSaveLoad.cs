@@ -860,7 +860,7 @@ namespace Solrilor.Skeletons
                 // experiment folder. For example, "<exp>\data\a.for" becomes "data\a.for".
                 if (!String.IsNullOrEmpty(editor.Filepath) && !editor.Filepath.Equals(ExperimentHandle.ExperimentSet.Filepath, StringComparison.OrdinalIgnoreCase))
                 {
-                    description.FilePath = editor.Filepath.Replace(ExperimentHandle.ExperimentPath + "\\", "");
+                    description.FilePath = editor.Filepath.Replace(ExperimentHandle.ExperimentPath + Path.DirectorySeparatorChar, "");
                 }
                 description.ZipFullname = editor.ZipContentFile != null ? editor.ZipContentFile.Fullname : "";
                 description.IsMainFormula = editor.IsMainFormula;

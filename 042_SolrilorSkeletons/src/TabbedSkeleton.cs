@@ -204,7 +204,7 @@ namespace Solrilor.Skeletons
                     {
                         string dir = Path.GetDirectoryName(filepath);
                         string name = Path.GetFileNameWithoutExtension(filepath);
-                        string newDir = dir + "\\" + name + ".exp";
+                        string newDir = Path.Combine(dir, name + ".exp");
                         string zipName = string.Format("{0}.{1}", name, "zip");
 
                         string zipPath = Path.Combine(newDir, zipName);

@@ -284,8 +284,7 @@ namespace Solrilor.Skeletons.AddIn
                 var assemblyPath = Path.GetDirectoryName(assembly.Location);
                 // The local folder is "Plugins\<product name>" under the entry assembly folder,
                 // and is used only if it exists.
-                string localPluginsPath = Path.Combine(assemblyPath,
-                    $"Plugins\\{ApplicationInfo.AssemblyProduct}");
+                string localPluginsPath = Path.Combine(assemblyPath, "Plugins", ApplicationInfo.AssemblyProduct);
                 if (Directory.Exists(localPluginsPath))
                 {
                     AddPluginPath(localPluginsPath);
