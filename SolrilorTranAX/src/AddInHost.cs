@@ -18,23 +18,23 @@ namespace Solrilor.TranAX
 
         private TabbedSkeleton Skeleton
         {
-            get { return Program.MainForm.Skeleton; }
+            get { return MainWindow.Current.Skeleton; }
         }
 
         public T GetService<T>()
         {
             object service;
-            return Program.MainForm.Services.TryGetValue(typeof(T), out service) ? (T)service : default(T);
+            return MainWindow.Current.Services.TryGetValue(typeof(T), out service) ? (T)service : default(T);
         }
 
         public Ribbon Ribbon
         {
-            get { return Program.MainForm.Ribbon; }
+            get { return MainWindow.Current.Ribbon; }
         }
 
         public RibbonTab PluginTab
         {
-            get { return Program.MainForm.PluginTab; }
+            get { return MainWindow.Current.PluginTab; }
         }
 
         public RibbonPanel PluginPanel

@@ -48,6 +48,7 @@ namespace Solrilor.TranAX
 
         public MainWindow()
         {
+            Current = this;
             Text = ApplicationInfo.ProductName;
             ClientSize = new Size(1280, 800);
 
@@ -126,6 +127,11 @@ namespace Solrilor.TranAX
                 panel.Items.Add(button);
             }
         }
+
+        /// <summary>
+        /// The main window of this run (add-ins reach it through their host).
+        /// </summary>
+        public static MainWindow Current { get; private set; }
 
         public TabbedSkeleton Skeleton
         {
