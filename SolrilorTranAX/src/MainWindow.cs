@@ -65,11 +65,11 @@ namespace Solrilor.TranAX
 
             _controlPanel = new ControlPanel(false, this);
             _controlPanel.AssignTransPCSystem(TpcSystemHolder.TheTpcSystem);
-            _skeleton.CreateDockableWindow("Control panel", _controlPanel, null, DockLocation.Left);
+            _skeleton.CreateDockableWindow("ControlPanel", "Control panel", _controlPanel, null, DockLocation.Left);
 
             _mfcControl = new MFCControl();
             _mfcControl.Manager.MpcExternals = this;
-            _skeleton.CreateDockableWindow("Measurement flow control", _mfcControl, null, DockLocation.Bottom);
+            _skeleton.CreateDockableWindow("MFCControl", "Measurement flow control", _mfcControl, null, DockLocation.Bottom);
 
             CreateRibbon();
         }
