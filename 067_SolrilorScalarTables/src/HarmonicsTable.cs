@@ -7,7 +7,6 @@ using System.Windows.Forms;
 
 using Solrilor.Utils;
 using Solrilor.Utils.GDI;
-using Solrilor.Utils.GDI.Font;
 using Solrilor.Graph;
 using Solrilor.Graph.Drawing;
 using Solrilor.Graph.MainDrawings;
@@ -21,7 +20,6 @@ using Crownwood.DotNetMagic.Common;
 using Crownwood.DotNetMagic.Controls;
 using Solrilor.MeasurementMetaData;
 using Solrilor.FFT;
-using Solrilor.MeasurementMetaData.Extensions;
 
 namespace Solrilor.ScalarTables
 {
@@ -193,7 +191,7 @@ namespace Solrilor.ScalarTables
         {
             foreach (WaveformItem wfmItem in cBoxTrace.Items)
             {
-                if (wfmItem.Waveform.IsDisposed && _wfmInst != null)
+                if (wfmItem.Waveform.Disposed && _wfmInst != null)
                 {
                     List<TpcWaveformBase> waveforms = _wfmInst.MainDrawingBase.GetWaveforms();
                     // A disposed waveform is replaced by the live waveform with the same reference
@@ -438,7 +436,7 @@ namespace Solrilor.ScalarTables
                     RectangleF r = new RectangleF(left, top, wid, hgtHeader);
                     string text = gridCol.HeaderText;
                     if (!string.IsNullOrEmpty(text))
-                        gfx.DrawString(text, dataTable.ColumnHeadersDefaultCellStyle.Font, Brushes.Black, r, strfmt);
+                        gfx.DrawText(text, dataTable.ColumnHeadersDefaultCellStyle.Font, Brushes.Black, r, strfmt);
 
                     left += wid;
                 }
@@ -472,7 +470,7 @@ namespace Solrilor.ScalarTables
                             using (Brush foreBrush = new SolidBrush(foreColor))
                             {
                                 gfx.FillRectangle(backBrush, r);
-                                gfx.DrawString(text, font, foreBrush, r, strfmt);
+                                gfx.DrawText(text, font, foreBrush, r, strfmt);
                             }
                         }
 
@@ -570,9 +568,7 @@ namespace Solrilor.ScalarTables
             double peakValue = GetMagnitudeFromFreq(_spectrum.Amplitude, baseFreq * harmNr, _deltaFreq);
             double magnitude = peakValue * RMS_FACTOR;
             double percent = magnitude / fundMagnitude * 100;
-            // This uses the natural log times 10, not log10. The dB column follows that formula as
-            // written.
-            double db = 10 * Math.Log(magnitude / fundMagnitude);
+            double db = 20 * Math.Log10(magnitude / fundMagnitude);
             _correctionAngle = 0;
             double phase = GetPhaseFromFreq(_spectrum.Phase, baseFreq * harmNr, _deltaFreq, _correctionAngle);
             // A fixed 90° offset is added to every phase read from the spectrum.
@@ -600,7 +596,7 @@ namespace Solrilor.ScalarTables
                 case 5: content = baseFreq * harmNr; unit = "Hz"; break;
                 case 6: content = phase; unit = "°"; break;
             }
-            CellValue result = new CellValue(CellState.Valid, content, unit);
+            CellValue result = new CellValue(CellState.Value, content, unit);
             return result;
         }
 
@@ -637,7 +633,7 @@ namespace Solrilor.ScalarTables
             WaveformItem wfmItem = cBoxTrace.SelectedItem as WaveformItem;
             if (wfmItem == null) return;
             TpcWaveformBase wfm = wfmItem.Waveform;
-            if (wfm == null || wfm.IsDisposed || wfm.DataSource == null)
+            if (wfm == null || wfm.Disposed || wfm.DataSource == null)
                 return;
             // Cursor indices count the two main cursors plus the additional ones. An index past
             // that count would overrun crsPositions below.
@@ -758,7 +754,7 @@ namespace Solrilor.ScalarTables
                     double peakValue = GetMagnitudeFromFreq(_spectrum.Amplitude, baseFreq * i, _deltaFreq);
                     double magnitude = peakValue * RMS_FACTOR;
                     double percent = magnitude / fundMagnitude * 100;
-                    double db = 10 * Math.Log(magnitude / fundMagnitude);
+                    double db = 20 * Math.Log10(magnitude / fundMagnitude);
                     _correctionAngle = 0;
                     double phase = GetPhaseFromFreq(_spectrum.Phase, baseFreq * i, _deltaFreq, _correctionAngle);
                     phase += 90;
@@ -1154,7 +1150,7 @@ namespace Solrilor.ScalarTables
             // the same time as this worker.
             lock (EvroTo.NumericalLibrary.Signal.Fft.Default)
             {
-                _spectrum = Solrilor.FFT.FFT.CalcSpectrum(sourceData, TFFTWeightingWindow.Hann, FFTAmplitudeScaling.VRMS);
+                _spectrum = Solrilor.FFT.FFT.CalcSpectrum(sourceData, TFFTWeightingWindow.Hann, FFTAmplitudeScaling.Peak);
                 // Bin spacing assumes the amplitude array holds N/2+1 bins of an N-point
                 // transform, so N = (Length - 1) * 2. Example: 1025 bins at 10000 Hz gives 10000 /
                 // 2048 ≈ 4.88 Hz per bin.
@@ -1853,7 +1849,7 @@ namespace Solrilor.ScalarTables
         private Label label2;
         private Label lblBaseFreq1;
         private Label lblBaseFreq2;
-        private Button btnOptions;
+        private System.Windows.Forms.Button btnOptions;
         private Label lblOptions;
 
 
