@@ -13,7 +13,7 @@ namespace Solrilor.Utils.Command
             set { _stack = value; }
         }
 
-        public abstract bool CanExecute { get; set; }
+        public virtual bool CanExecute { get; set; }
 
         public abstract void CanExecuteChanged();
 
