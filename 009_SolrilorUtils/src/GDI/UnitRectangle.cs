@@ -40,6 +40,14 @@ namespace Solrilor.Utils.GDI
             return new RectangleF(point, size);
         }
 
+        /// <summary>
+        /// In pixels of the dpi given.
+        /// </summary>
+        public RectangleF ConvertF(float dpi)
+        {
+            return ConvertF(dpi, Unit.Pixel);
+        }
+
         public Rectangle Convert(float dpi, Unit destUnit)
         {
             var rectF = ConvertF(dpi, destUnit);
