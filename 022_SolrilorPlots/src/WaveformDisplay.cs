@@ -25,7 +25,7 @@ namespace Solrilor.Plots
     /// a picture box, with its controller, command stack and print helper. Displays in a slave
     /// mode show a selector for their master display and follow its time window.
     /// </summary>
-    public class WaveformDisplay : UserControl
+    public class WaveformDisplay : UserControl, Solrilor.Interfaces.Gdi.IControlDrawing
     {
         /// <summary>
         /// The kind of display. Time, YT and the other aliases are the names other parts use for
@@ -48,7 +48,19 @@ namespace Solrilor.Plots
             ZoomTime = Zoom,
             HiSpeed = Zoom,
             Overlay = Zoom,
-            MarkerTime = Marker
+            MarkerTime = Marker,
+            // as 015's documentation pages name the modes
+            Regular = Normal,
+            Master = Normal,
+            AmplitudeEnvelope = Normal,
+            SlaveFft = FFT,
+            AmplitudeFFT = FFT,
+            SlaveZoomed = Zoom,
+            TimeScaleZoom = Zoom,
+            SlaveXY = Marker,
+            TimeScalePeak = Marker,
+            StandAloneXY = XY,
+            AmplitudeVersusAmplitude = XY
         }
 
         /// <summary>
@@ -533,6 +545,16 @@ namespace Solrilor.Plots
         {
             if (_dependentWindow != null)
                 _dependentWindow.FinishSetDisplayName();
+        }
+
+        /// <summary>
+        /// After a whole layout is loaded: an XY display asks its traces' data anew, as their X and
+        /// Y sources may stand on pages loaded after it.
+        /// </summary>
+        public void FinishSetXYDataSources()
+        {
+            if (_mode == WfmSlaveMode.XY || _mode == WfmSlaveMode.XYLissajous)
+                UpdateAllWaveforms();
         }
 
         #endregion
@@ -1141,6 +1163,14 @@ namespace Solrilor.Plots
         public SizeF CurrentSizeOnScreen
         {
             get { return new SizeF(Width, Height); }
+        }
+
+        /// <summary>
+        /// Draws the plot into rect of a page (a documentation paper, its print and snapshot).
+        /// </summary>
+        public void DrawOn(Solrilor.Interfaces.Gdi.GdiDrawingContext context, RectangleF rect)
+        {
+            _mainDrawing.PrintOn(new DrawingContext(context.Graphics, context.IsPrinting), rect, System.Drawing.Drawing2D.CoordinateSpace.Page);
         }
 
         public void RefreshImmediately()
