@@ -337,7 +337,7 @@ namespace Solrilor.Documentation
                 ResizableSelection resizable = (ResizableSelection)element;
                 // Only waveform displays in XT mode get the waveform wrapper. Other modes fall to
                 // the generic SelectionPropertyWrapper at the end of this chain.
-                if (resizable.ChildControl is WaveformDisplay && ((WaveformDisplay)resizable.ChildControl).Mode == DisplayMode.XT)
+                if (resizable.ChildControl is WaveformDisplay && ((WaveformDisplay)resizable.ChildControl).Mode == WaveformDisplay.WfmSlaveMode.YT)
                 {
                     WaveformDisplay waveform = (WaveformDisplay)resizable.ChildControl;
                     WaveformDisplayInfo info = _infoContainer.GetWaveformDisplayInfo(waveform);

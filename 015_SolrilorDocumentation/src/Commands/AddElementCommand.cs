@@ -8,10 +8,9 @@ using Solrilor.Documentation.Elements;
 using Solrilor.Documentation.ResizingComponents;
 using Solrilor.Documentation.GdiGraphics;
 using Solrilor.Utils.GDI;
-using Solrilor.Plots.WaveformDisplay;
+using static Solrilor.Plots.WaveformDisplay;
 using System.Windows.Forms;
 using Solrilor.ScalarTables;
-using Solrilor.Plots.Histogram;
 using System.Drawing;
 
 namespace Solrilor.Documentation.Commands

@@ -12,7 +12,6 @@ using Solrilor.Interfaces.Gdi;
 using Solrilor.Utils;
 using Solrilor.Utils.Collections;
 using Solrilor.Utils.GDI;
-using Solrilor.Utils.Serializer;
 using Solrilor.Utils.Services;
 
 using Solrilor.AddIn.Layout;

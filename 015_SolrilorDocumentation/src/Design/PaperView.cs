@@ -563,7 +563,7 @@ namespace Solrilor.Documentation.Design
 
 		public void SetScaleFactor()
 		{
-			List<ResizableSelection> workareaElements = _infoContainer.ResizableItems;
+			IList<ResizableSelection> workareaElements = _infoContainer.ResizableItems;
 			foreach (ResizableSelection resizableElement in workareaElements)
 			{
 				if (resizableElement.ChildControl is WaveformDisplay)
@@ -576,7 +576,7 @@ namespace Solrilor.Documentation.Design
 
 		private void ScaleResizableElements()
 		{
-			List<ResizableSelection> workareaElements = _infoContainer.ResizableItems;
+			IList<ResizableSelection> workareaElements = _infoContainer.ResizableItems;
 			foreach (ResizableSelection resizableElement in workareaElements)
 			{
 				Control control = resizableElement.ChildControl;

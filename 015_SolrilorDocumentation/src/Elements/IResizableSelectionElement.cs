@@ -3,7 +3,6 @@ using Solrilor.ScalarTables;
 using Solrilor.Documentation.ResizingComponents;
 using Solrilor.Utils.GDI;
 using Solrilor.Documentation.Layout;
-using Solrilor.Plots.WaveformDisplay.Resizing;
 using System.Windows.Forms;
 using Solrilor.Documentation.Design;
 

@@ -5,10 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Solrilor.Plots;
 using Solrilor.TextEditor;
-using Solrilor.Interfaces.Events;
-using Solrilor.Interfaces.Ports;
 using Solrilor.Documentation.Design;
-using Solrilor.Utils.UI.Editor.PropertyEditors;
 using Solrilor.Interfaces;
 using Solrilor.Interfaces.Gdi;
 using System.Text.RegularExpressions;
@@ -245,7 +242,7 @@ namespace Solrilor.Documentation.Elements
                         variables[variableName].Value = StringUtils.NumberToString((Double)scalarWrapper.Value, this.NumberFormatting, this.NumberOfDigits);
                     }
                 }
-                xmlTxt = _designPanel.ExternDisplayElements.SetVariableValues(variables, xmlTxt, identifierValueCheck: true, openTag: "&lt;", endTag: "&gt;");
+                xmlTxt = _designPanel.ExternDisplayElements.SetVariableValues(variables, xmlTxt, true, "&lt;", "&gt;");
 
                 // Built-in tags are resolved after the external variables, on the text those
                 // variables have already replaced.

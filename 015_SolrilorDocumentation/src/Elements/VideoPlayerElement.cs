@@ -1,10 +1,7 @@
 using System;
 using System.Windows.Forms;
-using Solrilor.Utils.UI.Editor.UITypeEditors;
 using Solrilor.Plots;
 using Solrilor.VideoPlayer;
-using TrackBar = Solrilor.Utils.UI.TrackBar;
-using Button = Solrilor.Utils.UI.Button;
 using Solrilor.ScalarTables;
 
 namespace Solrilor.Documentation.Elements

@@ -3,15 +3,12 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Solrilor.Graph.Misc;
 using Solrilor.Plots;
-using Solrilor.Utils.UI.Editor.UITypeEditors;
 using Solrilor.Graph.Drawing;
 using Solrilor.ScalarTables;
-using Solrilor.Graph.Display;
 using System.Drawing.Drawing2D;
 using Solrilor.DataSources;
 using Solrilor.SignalProcessing;
 using Solrilor.Graph.DataDependency;
-using Solrilor.Graph.CustomPlot;
 
 namespace Solrilor.Documentation.Elements
 {
