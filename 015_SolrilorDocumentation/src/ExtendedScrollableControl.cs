@@ -790,9 +790,11 @@ namespace Solrilor.Documentation
 
         internal void UpdateScrolling()
         {
-            // Reads the non-public Control.IsLayoutSuspended by reflection, so nothing is
-            // recalculated while SuspendLayout is in effect.
-            var val = (bool)typeof(ExtendedScrollableControl).GetProperty("IsLayoutSuspended", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(this, null);
+            // Reads the non-public Control.IsLayoutSuspended by reflection (Mono: the count
+            // layout_suspended), so nothing is recalculated while SuspendLayout is in effect.
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            var property = typeof(ExtendedScrollableControl).GetProperty("IsLayoutSuspended", flags);
+            var val = property != null ? (bool)property.GetValue(this, null) : (int)typeof(Control).GetField("layout_suspended", flags).GetValue(this) > 0;
 
             if (val == false)
             {
