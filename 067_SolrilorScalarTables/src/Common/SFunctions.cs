@@ -97,7 +97,13 @@ namespace Solrilor.ScalarTables.Common
 		Cursor_Difference_Position_FFT = 58,
 		FrqAtMax_FFT = 59,
 		UserSpecific = 60,
-		FormulaVariable = 61
+		FormulaVariable = 61,
+		// The columns 042 puts into table A beside a marker-plus display. No function of this
+		// version of the tables is described under these IDs, so such a column shows as an unknown
+		// function (FromId finds none: empty header, no value).
+		BestFitWithMarkerPlusAndStartLine0 = 62,
+		BestFitWithMarkerPlusAndStartLine100 = 63,
+		addition = 64
 	}
 	#endregion
 }
