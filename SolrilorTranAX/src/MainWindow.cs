@@ -60,7 +60,15 @@ namespace Solrilor.TranAX
             _skeleton.DockingManager = new DockingManager(this, VisualStyle.IDE);
 
             _saveLoad = new ExperimentHandleSaveLoad(this, _skeleton, this);
-            _skeleton.InitializeFormulaEditor(this);
+            try
+            {
+                _skeleton.InitializeFormulaEditor(this);
+            }
+            catch (TypeLoadException)
+            {
+                // The formula editor is built on WPF (AvalonEdit); where WPF is missing (Mono) the
+                // workspace runs without it.
+            }
             _skeleton.PropertyChanged += (s, e) => PropertyChanged?.Invoke(this, e);
 
             _controlPanel = new ControlPanel(false, this);
@@ -78,32 +86,32 @@ namespace Solrilor.TranAX
         {
             RibbonTab home = AddTab("Home");
             AddButtons(home, "Experiment",
-                "New experiment", () => ExperimentHandle.CreateNewExperiment(this),
-                "New experiment set", () => _saveLoad.NewExperimentSet(),
-                "Open experiment set", () => ExperimentHandle.LoadExperimentSet(this),
-                "Save experiment set", () => ExperimentHandle.SaveExperimentSet(),
-                "Save experiment set as", () => ExperimentHandle.SaveExperimentSetAs(),
-                "Save as template", () => ExperimentHandle.SaveExperimentSetAsTemplate(),
-                "Save with externals", () => ExperimentHandle.FinalizeExperimentSet(new ExperimentSettings { IncludeDataFolder = true, IncludeExpressionFolder = true, IncludeFormulas = true, IncludeSystemInfos = true }),
-                "Load layout", () => _saveLoad.LoadFileWithDialog(ExperimentEventOptions.SaveLayout),
-                "Save layout", () => _saveLoad.SaveWithDialog(ExperimentEventOptions.SaveLayout));
+                ("New experiment", () => ExperimentHandle.CreateNewExperiment(this)),
+                ("New experiment set", () => _saveLoad.NewExperimentSet()),
+                ("Open experiment set", () => ExperimentHandle.LoadExperimentSet(this)),
+                ("Save experiment set", () => ExperimentHandle.SaveExperimentSet()),
+                ("Save experiment set as", () => ExperimentHandle.SaveExperimentSetAs()),
+                ("Save as template", () => ExperimentHandle.SaveExperimentSetAsTemplate()),
+                ("Save with externals", () => ExperimentHandle.FinalizeExperimentSet(new ExperimentSettings { IncludeDataFolder = true, IncludeExpressionFolder = true, IncludeFormulas = true, IncludeSystemInfos = true })),
+                ("Load layout", () => _saveLoad.LoadFileWithDialog(ExperimentEventOptions.SaveLayout)),
+                ("Save layout", () => _saveLoad.SaveWithDialog(ExperimentEventOptions.SaveLayout)));
             AddButtons(home, "Pages",
-                "New page", () => _skeleton.AddNewDisplayPage(true, null),
-                "Waveform", () => _skeleton.AddNewWaveformPanel(),
-                "FFT", () => _skeleton.AddNewFFTWaveformDisplay(),
-                "Zoom", () => _skeleton.AddNewZoomWaveformDisplay(),
-                "XY", () => _skeleton.AddNewXYWaveformDisplay(),
-                "Marker", () => _skeleton.AddNewMarkerWaveformDisplay(),
-                "Scope", () => _skeleton.AddNewScopeDisplay(),
-                "Scalar table A", () => _skeleton.AddNewScalarFunctionTable_A(),
-                "Scalar table B", () => _skeleton.AddNewScalarFunctionTable_B(),
-                "Harmonics", () => _skeleton.AddNewHarmonicsTable(),
-                "Video", () => _skeleton.AddNewVideoWindow(),
-                "Documentation", () => _skeleton.AddNewDocumentationPaper(),
-                "Formula", () => _skeleton.AddNewFormulaPage("Formula", true),
-                "Rename page", () => _skeleton.EditPageTitle(),
-                "Rename display", () => _skeleton.EditTitle(),
-                "Close page", () => { if (_skeleton.ActiveTabPage != null) _skeleton.CloseTabPage(_skeleton.ActiveTabPage); });
+                ("New page", () => _skeleton.AddNewDisplayPage(true, null)),
+                ("Waveform", () => _skeleton.AddNewWaveformPanel()),
+                ("FFT", () => _skeleton.AddNewFFTWaveformDisplay()),
+                ("Zoom", () => _skeleton.AddNewZoomWaveformDisplay()),
+                ("XY", () => _skeleton.AddNewXYWaveformDisplay()),
+                ("Marker", () => _skeleton.AddNewMarkerWaveformDisplay()),
+                ("Scope", () => _skeleton.AddNewScopeDisplay()),
+                ("Scalar table A", () => _skeleton.AddNewScalarFunctionTable_A()),
+                ("Scalar table B", () => _skeleton.AddNewScalarFunctionTable_B()),
+                ("Harmonics", () => _skeleton.AddNewHarmonicsTable()),
+                ("Video", () => _skeleton.AddNewVideoWindow()),
+                ("Documentation", () => _skeleton.AddNewDocumentationPaper()),
+                ("Formula", () => _skeleton.AddNewFormulaPage("Formula", true)),
+                ("Rename page", () => _skeleton.EditPageTitle()),
+                ("Rename display", () => _skeleton.EditTitle()),
+                ("Close page", () => { if (_skeleton.ActiveTabPage != null) _skeleton.CloseTabPage(_skeleton.ActiveTabPage); }));
             _pluginTab = AddTab("Plug-ins");
         }
 
@@ -114,16 +122,15 @@ namespace Solrilor.TranAX
             return tab;
         }
 
-        /// <summary>Adds a panel to tab with one button per (text, action) pair.</summary>
-        private static void AddButtons(RibbonTab tab, string panelText, params object[] textsAndActions)
+        /// <summary>Adds a panel to tab with one button per (text, action).</summary>
+        private static void AddButtons(RibbonTab tab, string panelText, params (string Text, Action Action)[] buttons)
         {
             RibbonPanel panel = new RibbonPanel { Text = panelText };
             tab.Panels.Add(panel);
-            for (int i = 0; i < textsAndActions.Length; i += 2)
+            foreach (var b in buttons)
             {
-                RibbonButton button = new RibbonButton((string)textsAndActions[i]);
-                Action action = (Action)textsAndActions[i + 1];
-                button.Click += (s, e) => action();
+                RibbonButton button = new RibbonButton(b.Text);
+                button.Click += (s, e) => b.Action();
                 panel.Items.Add(button);
             }
         }

@@ -25,6 +25,8 @@ namespace Solrilor.TranAX
             tpcSys.SendTimeout = 60;
 
             MainForm = new MainWindow();
+            // The system posts its events through the window, which needs its handle for that.
+            IntPtr handle = MainForm.Handle;
             tpcSys.SynchronizingObject = MainForm;
             if (tpcSys.Urls.Count == 0)
             {
