@@ -38,9 +38,9 @@ namespace Solrilor.TranAX
                     }
                 };
             }
+            // The system posts its status through the window, so it ends before the window goes.
+            MainForm.FormClosed += (s, e) => tpcSys.Dispose();
             Application.Run(MainForm);
-
-            tpcSys.Dispose();
             TpcSystemHolder.TheTpcSystem = null;
         }
     }

@@ -21,18 +21,30 @@ namespace Solrilor.Tests
     /// </summary>
     public class MainProgramTests
     {
+        /// <summary>
+        /// The program lays out its workspace class before anything asks for the formula editor,
+        /// which Mono cannot load (WPF): once it has failed, classes with a field of its type fail
+        /// too. Other tests' function scans ask for it, so the workspace class is laid out first.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void LoadWorkspaceClass() =>
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Solrilor.Skeletons.TabbedSkeleton).TypeHandle);
+
         private static void WithMainWindow(string url, Action<MainWindow> test)
         {
             UiThread.Run(() =>
             {
                 TransPCSystem system = new TransPCSystem();
                 TpcSystemHolder.TheTpcSystem = system;
-                try
+                using (MainWindow window = new MainWindow())
                 {
-                    using (MainWindow window = new MainWindow())
+                    // MefCore's plug-in scan reads the entry assembly, which the test domain
+                    // lacks; the add-in test composes the program's catalogs itself.
+                    window.Skeleton.TaskLoadingPlugins = null;
+                    IntPtr handle = window.Handle;
+                    system.SynchronizingObject = window;
+                    try
                     {
-                        IntPtr handle = window.Handle;
-                        system.SynchronizingObject = window;
                         window.Show();
                         system.Urls.Add(url);
                         DateTime end = DateTime.Now.AddSeconds(20);
@@ -43,11 +55,12 @@ namespace Solrilor.Tests
                         }
                         test(window);
                     }
-                }
-                finally
-                {
-                    system.Dispose();
-                    TpcSystemHolder.TheTpcSystem = null;
+                    finally
+                    {
+                        // The system posts its status through the window until it is disposed.
+                        system.Dispose();
+                        TpcSystemHolder.TheTpcSystem = null;
+                    }
                 }
             });
         }
