@@ -150,10 +150,11 @@ namespace Solrilor.TranAX
             get { return _saveLoad; }
         }
 
-        protected override void OnFormClosed(FormClosedEventArgs e)
+        protected override void Dispose(bool disposing)
         {
-            _saveLoad.Dispose();
-            base.OnFormClosed(e);
+            if (disposing)
+                _saveLoad.Dispose();
+            base.Dispose(disposing);
         }
 
         #region ISaveLoadApplication

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Solrilor.AddIn;
+using Solrilor.Experiment;
 using Solrilor.TranAX;
 using Solrilor.TransPC.Devices;
 using Solrilor.TransPC.Devices.Api2;
@@ -62,6 +63,9 @@ namespace Solrilor.Tests
                         TpcSystemHolder.TheTpcSystem = null;
                     }
                 }
+                // What the window's experiment handling put into the experiment's statics.
+                ExperimentSet.CreateDefaultContent = null;
+                ExperimentHandle.OpenCustomExperimentDialog = null;
             });
         }
 
