@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
@@ -31,17 +32,28 @@ namespace Solrilor.Tests
         internal static void LoadWorkspaceClass() =>
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Solrilor.Skeletons.TabbedSkeleton).TypeHandle);
 
+        private class DesignTime : LicenseContext
+        {
+            public override LicenseUsageMode UsageMode => LicenseUsageMode.Designtime;
+        }
+
         private static void WithMainWindow(string url, Action<MainWindow> test)
         {
             UiThread.Run(() =>
             {
                 TransPCSystem system = new TransPCSystem();
                 TpcSystemHolder.TheTpcSystem = system;
-                using (MainWindow window = new MainWindow())
+                // The workspace starts MefCore's plug-in scan unless at design time; the scan reads
+                // the entry assembly, which the test domain lacks, and Mono raises Application.Idle,
+                // where the workspace takes the scan's result, on every thread with a message loop.
+                // The add-in test composes the program's catalogs itself.
+                LicenseContext context = LicenseManager.CurrentContext;
+                LicenseManager.CurrentContext = new DesignTime();
+                MainWindow created;
+                try { created = new MainWindow(); }
+                finally { LicenseManager.CurrentContext = context; }
+                using (MainWindow window = created)
                 {
-                    // MefCore's plug-in scan reads the entry assembly, which the test domain
-                    // lacks; the add-in test composes the program's catalogs itself.
-                    window.Skeleton.TaskLoadingPlugins = null;
                     IntPtr handle = window.Handle;
                     system.SynchronizingObject = window;
                     try
