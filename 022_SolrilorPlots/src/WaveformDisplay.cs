@@ -612,9 +612,6 @@ namespace Solrilor.Plots
         }
 
         /// <summary>
-        /// Removes all waveforms; dispose also releases their data sources.
-        /// </summary>
-        /// <summary>
         /// Image of the drawing as shown (a metafile for vector), a bitmap at dpi otherwise.
         /// </summary>
         public Image GetSnapshot(bool useVector, int dpi)
@@ -643,6 +640,9 @@ namespace Solrilor.Plots
                 PrintHelper.PrintCurrentWithoutDialog();
         }
 
+        /// <summary>
+        /// Removes all waveforms; dispose also releases their data sources.
+        /// </summary>
         public void RemoveAllWaveforms(bool dispose)
         {
             foreach (TpcWaveformBase wfm in GetWaveforms())
@@ -976,13 +976,16 @@ namespace Solrilor.Plots
         }
 
         /// <summary>
-        /// Shows a described view. Waveforms are added on their band and ruler; with
+        /// Shows a described view in place of the shown one (the File Viewer's empty view clears
+        /// the display through it). Waveforms are added on their band and ruler; with
         /// copyDisplayReferenceID the master is bound by the name the description holds.
         /// </summary>
         public void SetPageDescription(WaveformViewDescription desc, bool copyDisplayReferenceID, bool createWaveforms)
         {
             if (desc == null)
                 return;
+            if (createWaveforms)
+                RemoveAllWaveforms(true);
             _mainDrawing.SuspendFullScale();
             try
             {
