@@ -1,0 +1,47 @@
+using System;
+using System.Windows.Forms;
+using Solrilor.TransPC.Devices;
+using Solrilor.TransPC.Devices.Api2;
+using Solrilor.TransPC.Devices.UserInterface;
+
+namespace Solrilor.TranAX
+{
+    /// <summary>
+    /// Starts the main program: the recorder system first (TpcSystemHolder), then the main window.
+    /// </summary>
+    static class Program
+    {
+        public static MainWindow MainForm;
+
+        [STAThread]
+        private static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+
+            TransPCSystem tpcSys = new TransPCSystem();
+            TpcSystemHolder.TheTpcSystem = tpcSys;
+            tpcSys.ReceiveTimeout = 20;
+            tpcSys.SendTimeout = 60;
+
+            MainForm = new MainWindow();
+            // The system posts its events through the window, which needs its handle for that.
+            IntPtr handle = MainForm.Handle;
+            tpcSys.SynchronizingObject = MainForm;
+            if (tpcSys.Urls.Count == 0)
+            {
+                MainForm.Shown += (s, e) =>
+                {
+                    using (DeviceFinderDialog dlg = new DeviceFinderDialog())
+                    {
+                        dlg.ShowDialog(MainForm);
+                    }
+                };
+            }
+            // The system posts its status through the window, so it ends before the window goes.
+            MainForm.FormClosed += (s, e) => tpcSys.Dispose();
+            Application.Run(MainForm);
+            TpcSystemHolder.TheTpcSystem = null;
+        }
+    }
+}
