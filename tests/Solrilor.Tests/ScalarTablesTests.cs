@@ -90,6 +90,9 @@ namespace Solrilor.Tests
                 Pump(300);
                 Display.AddFile(file);
                 Pump(500);
+                // The file's data is read on a worker: drawn before the tables take it (or 15 s).
+                for (DateTime end = DateTime.Now.AddSeconds(15); Display.GetWaveforms().Any(w => w.DrawingParts == null) && DateTime.Now < end; Pump(50))
+                    Form.Refresh();
                 Display.MainDrawingBase.ShowCursors = true;
             }
 
