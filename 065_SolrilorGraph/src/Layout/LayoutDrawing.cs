@@ -269,8 +269,9 @@ namespace Solrilor.Graph.Layout
                     }
                 }
                 // This return still runs the finally block, so the message overlay is drawn even
-                // when the layout itself is off-screen.
-                if (!c.graphics.IsVisible(tRect))
+                // when the layout itself is off-screen. A printer page under Mono (libgdiplus)
+                // reports an empty visible clip, where everything counts as visible.
+                if (!c.graphics.VisibleClipBounds.IsEmpty && !c.graphics.IsVisible(tRect))
                     return;// don't draw anything
                 // using DrawingContext c, System.Drawing.RectangleF rect set the DrawingBounds
                 SetDrawingBounds(tRect, c);
