@@ -9,7 +9,7 @@ export PATH="$PWD/stubs/cmd:$PWD/stubs/regasm:$PATH"
 
 install_missing() {
     local need=()
-    for pkg in mono-complete xvfb xauth libgdiplus fonts-dejavu-core libhdf5-103-1 libmono-i18n4.0-all libmono-sqlite4.0-cil libsqlite3-0 libmono-zeroconf1.0-cil libhdf5-hl-100 libgtk-3-0 gcc libc6-dev lame python3; do
+    for pkg in mono-complete xvfb xauth libgdiplus fonts-dejavu-core libhdf5-103-1 libmono-i18n4.0-all libmono-sqlite4.0-cil libsqlite3-0 libmono-zeroconf1.0-cil libhdf5-hl-100 libgtk-3-0 gcc libc6-dev lame python3 cups printer-driver-cups-pdf; do
         dpkg -s "$pkg" >/dev/null 2>&1 || need+=("$pkg")
     done
     if [ ${#need[@]} -gt 0 ]; then
@@ -17,6 +17,15 @@ install_missing() {
         $sudo apt-get update
         DEBIAN_FRONTEND=noninteractive $sudo apt-get install -y "${need[@]}"
     fi
+}
+
+# Printing needs a queue: cupsd runs (a container has no init to start it) and the cups-pdf
+# printer "PDF" (writes ~/PDF/*.pdf) is the default.
+pdf_printer() {
+    local sudo=""; [ "$(id -u)" = 0 ] || sudo=sudo
+    lpstat -r 2>/dev/null | grep -q '^scheduler is running' || { $sudo cupsd; sleep 1; }
+    lpstat -v PDF >/dev/null 2>&1 || $sudo lpadmin -p PDF -E -v cups-pdf:/ -P /usr/share/ppd/cups-pdf/CUPS-PDF_opt.ppd
+    lpstat -d 2>/dev/null | grep -q ': PDF$' || $sudo lpadmin -d PDF
 }
 
 build() {
@@ -34,6 +43,7 @@ on_display() {
 case "$1" in
 test)
     install_missing
+    pdf_printer
     build
     runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
     set +e
@@ -50,6 +60,7 @@ run)
     name="$2"; shift 2
     exe="bin/$name.exe"; [ -f "$exe" ] || exe="bin/Solrilor.$name.exe"
     if [ ! -f "$exe" ]; then install_missing; build; fi
+    pdf_printer
     on_display mono "$exe" "$@"
     ;;
 *)

@@ -91,8 +91,31 @@ namespace Solrilor.Documentation
         {
         }
 
+        /// <summary>
+        /// One button per element a page takes; a click arms DesignPanel, and the next click on a
+        /// page places the element there.
+        /// </summary>
         private void InitializeToolbox()
         {
+            ToolStrip toolbox = new ToolStrip();
+            toolbox.Dock = DockStyle.Top;
+            toolbox.LayoutStyle = ToolStripLayoutStyle.Flow;
+            toolbox.Items.Add(ResDocPlugin.YTDisplay, null, tsbWaveformDisplay_Click);
+            toolbox.Items.Add(ResDocPlugin.FFTDisplay, null, tsbFFTWaveformDisplay_Click);
+            toolbox.Items.Add(ResDocPlugin.ZoomDisplay, null, tsbZoomDisplay_Click);
+            toolbox.Items.Add(ResDocPlugin.XYDisplay, null, tsbXYDisplay_Click);
+            toolbox.Items.Add(ResDocPlugin.MarkerDisplay, null, tsbMarkerDisplay_Click);
+            toolbox.Items.Add(ResDocPlugin.ScalarA, null, tsbScalarA_Click);
+            toolbox.Items.Add(ResDocPlugin.ScalarB, null, tsbScalarB_Click);
+            toolbox.Items.Add(ResDocPlugin.Harmonics, null, tsbHarmonic_Click);
+            toolbox.Items.Add(ResDocPlugin.Text, null, tsbTextElement_Click);
+            toolbox.Items.Add(ResDocPlugin.Image, null, btImage_Click);
+            toolbox.Items.Add(ResDocPlugin.Line, null, tsbLine_Click);
+            toolbox.Items.Add(ResDocPlugin.Rectangle, null, tsbRect_Click);
+            toolbox.Items.Add(ResDocPlugin.Template, null, tsbPageTemplate_Click);
+            toolbox.Items.Add(ResDocPlugin.RecordingLogs, null, btRecLogs_Click);
+            toolbox.Items.Add(ResDocPlugin.Attributes, null, btAttribute_Click);
+            Controls.Add(toolbox);
         }
 
         /// <summary>

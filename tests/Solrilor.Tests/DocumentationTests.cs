@@ -1,0 +1,205 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Solrilor.Documentation;
+using Solrilor.Documentation.Design;
+using Solrilor.Documentation.Elements;
+using Solrilor.Documentation.TransPCIntegration;
+using Solrilor.HdfFiles;
+using Solrilor.HdfFiles.FileStructure;
+using Solrilor.Plots;
+using Solrilor.ScalarTables.ScalarTableA;
+using Xunit;
+
+namespace Solrilor.Tests
+{
+    public class DocumentationTests
+    {
+        static void Pump(int ms)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(ms);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>A .tpc5 file with one 50 Hz sine of 1000 samples at 10 kHz.</summary>
+        static string WriteFile()
+        {
+            string path = Path.Combine(TestPaths.NewTempDirectory(), "sine.tpc5");
+            using (Tpc5FileWriteHandle handle = Tpc5FileManager.OpenFileForWrite(path, false))
+            {
+                handle.Tpc5File.AppendMeasurement();
+                IChannel ch = handle.Tpc5File.Measurements[0].AppendChannel();
+                ch.Name = "U";
+                ch.PhysicalUnit = "V";
+                IBlock b = ch.AppendBlock();
+                b.SampleRateHertz = 10000;
+                b.StartTime = new DateTime(2024, 1, 1);
+                b.AppendData(Enumerable.Range(0, 1000).Select(i => Math.Sin(2 * Math.PI * 50 * i / 10000.0)).ToArray(), 0, 1000);
+            }
+            return path;
+        }
+
+        /// <summary>
+        /// The designer program's main window, shown, with a YT display of a file, a table A, a
+        /// text with the page variables and an image placed on page 1 as the toolbox places them.
+        /// </summary>
+        static DesignDocumentationApp AppWithElements(string file)
+        {
+            var app = new DesignDocumentationApp();
+            app.Show();
+            Pump(300);
+            DesignPanel page = app.Documentation.PaperView.PaperControls[0].ContentPanel;
+            WaveformDisplay yt = page.AddDisplay(WaveformDisplay.WfmSlaveMode.Master, true);
+            yt.AddFile(file);
+            page.AddScalarTableA(true);
+            page.AddTextEditorElement(true).Text = "Page <%page%> of <%pages%>";
+            page.AddImageElement(true).CurrentImage = new Bitmap(40, 30);
+            foreach (var item in page.ResizableItems.Select((s, i) => new { s, i }))
+            {
+                item.s.SetPixelPosition(20, 20 + 120 * item.i);
+                item.s.Position.Width = 100;
+                item.s.Position.Height = 50;
+            }
+            Pump(500);
+            return app;
+        }
+
+        [Fact]
+        public void DesignerProgram_ShowsOneEmptyPageAndClosesFromItsMenu()
+        {
+            UiThread.Run(() =>
+            {
+                var app = new DesignDocumentationApp();
+                app.Show();
+                Pump(300);
+                Assert.Equal(1, app.Documentation.PaperView.NrOfPages);
+                Assert.True(app.Documentation.PaperView.IsPageEmpty(0));
+                Assert.IsType<ExternDisplayElements>(app.Documentation.PaperView.ExternDisplayElements);
+                var file = (ToolStripMenuItem)app.MainMenuStrip.Items[0];
+                file.DropDownItems.Cast<ToolStripItem>().Last().PerformClick();
+                Assert.True(app.IsDisposed);
+            });
+        }
+
+        [Fact]
+        public void Page_PlacesElementsSnapsThemToTheGridAndUndoesTheirPlacement()
+        {
+            string file = WriteFile();
+            UiThread.Run(() =>
+            {
+                using (var app = AppWithElements(file))
+                {
+                    PaperView paper = app.Documentation.PaperView;
+                    DesignPanel page = paper.PaperControls[0].ContentPanel;
+                    var kinds = page.ResizableItems.Select(s => s.ChildControl.GetType()).ToList();
+                    Assert.Equal(new[] { typeof(WaveformDisplay), typeof(ScalarFunctionTable_A), typeof(TextEditorElement), typeof(ImageElement) }, kinds);
+                    Assert.Single(((WaveformDisplay)page.ResizableItems[0].ChildControl).GetWaveforms());
+
+                    // Moved to pixel (53, 47): the place lands on the grid.
+                    var image = page.ResizableItems[3];
+                    image.SetPixelPosition(53, 47);
+                    float grid = paper.Snapping.GridWidth.Value;
+                    Assert.Equal(0, image.Position.X % grid, 3);
+                    Assert.Equal(0, image.Position.Y % grid, 3);
+                    Assert.Equal(paper.Snapping.FitPixelToUnitGrid(53), image.Position.X);
+
+                    // The text fills its page variables once the page is previewed.
+                    var text = (TextEditorElement)page.ResizableItems[2].ChildControl;
+                    app.Documentation.IsDesignMode = false;
+                    Assert.Equal("Page 1 of 1", text.Text.Trim());
+                    app.Documentation.IsDesignMode = true;
+                    Assert.Contains("<%page%>", text.Text);
+
+                    paper.CommandStack.Undo();
+                    Assert.Equal(3, page.ResizableItems.Count);
+                    paper.CommandStack.Redo();
+                    Assert.Equal(4, page.ResizableItems.Count);
+                    Assert.IsType<ImageElement>(page.ResizableItems[3].ChildControl);
+                }
+            });
+        }
+
+        [Fact]
+        public void Layout_SavedAndLoadedInAFreshStart_HasTheSamePagesAndElements()
+        {
+            string file = WriteFile();
+            string layout = Path.Combine(TestPaths.NewTempDirectory(), "doc.xml");
+            UiThread.Run(() =>
+            {
+                using (var app = AppWithElements(file))
+                {
+                    app.Documentation.PaperView.AddPage(true);
+                    app.Documentation.SaveLayout(layout);
+                }
+                using (var app = new DesignDocumentationApp())
+                {
+                    app.Show();
+                    Pump(300);
+                    app.Documentation.LoadLayout(layout);
+                    Pump(300);
+                    PaperView paper = app.Documentation.PaperView;
+                    Assert.Equal(2, paper.NrOfPages);
+                    DesignPanel page = paper.PaperControls[0].ContentPanel;
+                    Assert.Equal(new[] { typeof(WaveformDisplay), typeof(ScalarFunctionTable_A), typeof(TextEditorElement), typeof(ImageElement) },
+                        page.ResizableItems.Select(s => s.ChildControl.GetType()));
+                    Assert.Single(((WaveformDisplay)page.ResizableItems[0].ChildControl).GetWaveforms());
+                    Assert.Contains("<%page%>", ((TextEditorElement)page.ResizableItems[2].ChildControl).Text);
+                    Assert.Equal(new Size(40, 30), ((ImageElement)page.ResizableItems[3].ChildControl).CurrentImage.Size);
+                    Assert.Equal(page.ResizableItems[3].Position.Y, paper.Snapping.FitPixelToUnitGrid(380), 3);
+                    Assert.True(paper.IsPageEmpty(1));
+                }
+            });
+        }
+
+        [Fact]
+        public void Pages_PreviewPrintToThePdfQueueAndSnapshotToABitmap()
+        {
+            string file = WriteFile();
+            string bmp = Path.Combine(TestPaths.NewTempDirectory(), "doc.bmp");
+            string pdfDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
+            DateTime start = DateTime.Now;
+            UiThread.Run(() =>
+            {
+                using (var app = AppWithElements(file))
+                {
+                    PaperView paper = app.Documentation.PaperView;
+                    paper.AddPage(true);
+
+                    // Preview: every page is rendered.
+                    paper.Printer.ResetPrinter();
+                    var document = paper.Printer.PrintDocument;
+                    var controller = document.PrintController;
+                    var preview = new System.Drawing.Printing.PreviewPrintController();
+                    document.PrintController = preview;
+                    document.Print();
+                    document.PrintController = controller;
+                    Assert.Equal(2, preview.GetPreviewPageInfo().Length);
+
+                    // Printing goes to the default queue, the PDF printer.
+                    paper.Printer.ResetPrinter();
+                    Assert.Equal("PDF", paper.Printer.PrintDocument.PrinterSettings.PrinterName);
+                    app.Documentation.Print(false);
+
+                    Assert.Equal(bmp, paper.Snapshot(bmp, 96, false));
+                }
+            });
+            using (var image = Image.FromFile(bmp))
+                Assert.True(image.Width > 100 && image.Height > 100);
+            string pdf = null;
+            for (int i = 0; i < 150 && pdf == null; i++)
+            {
+                System.Threading.Thread.Sleep(200);
+                pdf = Directory.Exists(pdfDir) ? Directory.GetFiles(pdfDir, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start.AddSeconds(-1)) : null;
+            }
+            Assert.NotNull(pdf);
+            Assert.StartsWith("%PDF", File.ReadAllText(pdf).Substring(0, 4));
+        }
+    }
+}
