@@ -1166,11 +1166,13 @@ namespace Solrilor.Plots
         }
 
         /// <summary>
-        /// Draws the plot into rect of a page (a documentation paper, its print and snapshot).
+        /// Draws the plot into rect of a page (a documentation paper, its print and snapshot); rect
+        /// is in pixels where the graphics draws in pixels, else in its page units.
         /// </summary>
         public void DrawOn(Solrilor.Interfaces.Gdi.GdiDrawingContext context, RectangleF rect)
         {
-            _mainDrawing.PrintOn(new DrawingContext(context.Graphics, context.IsPrinting), rect, System.Drawing.Drawing2D.CoordinateSpace.Page);
+            var space = context.Graphics.PageUnit == GraphicsUnit.Pixel ? System.Drawing.Drawing2D.CoordinateSpace.Device : System.Drawing.Drawing2D.CoordinateSpace.Page;
+            _mainDrawing.PrintOn(new DrawingContext(context.Graphics, context.IsPrinting), rect, space);
         }
 
         public void RefreshImmediately()
