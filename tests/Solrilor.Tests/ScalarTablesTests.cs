@@ -108,45 +108,10 @@ namespace Solrilor.Tests
             }
         }
 
-        static Control _uiControl;
-
         /// <summary>
-        /// Runs the test body on a UI thread of its own that keeps its message loop (Mono's
-        /// WinForms context posts to the thread that created it first, so the test thread must
-        /// not become that thread).
+        /// Runs the test body on the test run's one UI thread (UiThread).
         /// </summary>
-        static void Ui(Action action)
-        {
-            lock (typeof(ScalarTablesTests))
-            {
-                if (_uiControl == null)
-                {
-                    var ready = new System.Threading.ManualResetEvent(false);
-                    var thread = new System.Threading.Thread(() =>
-                    {
-                        _uiControl = new Control();
-                        _uiControl.CreateControl();
-                        ready.Set();
-                        Application.Run();
-                    });
-                    thread.SetApartmentState(System.Threading.ApartmentState.STA);
-                    thread.IsBackground = true;
-                    thread.Start();
-                    ready.WaitOne();
-                }
-            }
-            Exception error = null;
-            var done = new System.Threading.ManualResetEvent(false);
-            _uiControl.BeginInvoke(new Action(() =>
-            {
-                try { action(); }
-                catch (Exception e) { error = e; }
-                finally { done.Set(); }
-            }));
-            Assert.True(done.WaitOne(TimeSpan.FromSeconds(120)), "The UI did not finish");
-            if (error != null)
-                throw new Exception(error.Message, error);
-        }
+        static void Ui(Action action) => UiThread.Run(action);
 
         /// <summary>
         /// Works off the UI messages and the idle work (the tables repaint on idle).
