@@ -474,7 +474,7 @@ namespace Solrilor.Documentation
                         {
                             // Without slaves, only displays in Regular mode are returned; every
                             // other mode counts as a slave here.
-                            if(display.Mode == WaveformDisplay.WfmSlaveMode.Regular) yield return display;
+                            if(display.Mode == WaveformDisplay.WfmSlaveMode.Normal) yield return display;
                         }
                     }
                 }

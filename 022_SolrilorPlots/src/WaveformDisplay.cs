@@ -48,19 +48,7 @@ namespace Solrilor.Plots
             ZoomTime = Zoom,
             HiSpeed = Zoom,
             Overlay = Zoom,
-            MarkerTime = Marker,
-            // as 015's documentation pages name the modes
-            Regular = Normal,
-            Master = Normal,
-            AmplitudeEnvelope = Normal,
-            SlaveFft = FFT,
-            AmplitudeFFT = FFT,
-            SlaveZoomed = Zoom,
-            TimeScaleZoom = Zoom,
-            SlaveXY = Marker,
-            TimeScalePeak = Marker,
-            StandAloneXY = XY,
-            AmplitudeVersusAmplitude = XY
+            MarkerTime = Marker
         }
 
         /// <summary>

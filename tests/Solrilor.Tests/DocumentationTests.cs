@@ -56,7 +56,7 @@ namespace Solrilor.Tests
             app.Show();
             Pump(300);
             DesignPanel page = app.Documentation.PaperView.PaperControls[0].ContentPanel;
-            WaveformDisplay yt = page.AddDisplay(WaveformDisplay.WfmSlaveMode.Master, true);
+            WaveformDisplay yt = page.AddDisplay(WaveformDisplay.WfmSlaveMode.Normal, true);
             yt.AddFile(file);
             page.AddScalarTableA(true);
             page.AddTextEditorElement(true).Text = "Page <%page%> of <%pages%>";

@@ -91,11 +91,11 @@ namespace Solrilor.Documentation.Commands
                 {
                     // The false argument is passed to every Add call here, alongside this
                     // command's own undo handling.
-                    case ElementType.YT: Element = designPanel.AddDisplay(WfmSlaveMode.AmplitudeEnvelope, false); break;
-                    case ElementType.FFT: Element = designPanel.AddDisplay(WfmSlaveMode.AmplitudeFFT, false); break;
-                    case ElementType.Zoom: Element = designPanel.AddDisplay(WfmSlaveMode.TimeScaleZoom, false); break;
-                    case ElementType.Marker: Element = designPanel.AddDisplay(WfmSlaveMode.TimeScalePeak, false); break;
-                    case ElementType.XY: Element = designPanel.AddDisplay(WfmSlaveMode.AmplitudeVersusAmplitude, false); break;
+                    case ElementType.YT: Element = designPanel.AddDisplay(WfmSlaveMode.Normal, false); break;
+                    case ElementType.FFT: Element = designPanel.AddDisplay(WfmSlaveMode.FFT, false); break;
+                    case ElementType.Zoom: Element = designPanel.AddDisplay(WfmSlaveMode.Zoom, false); break;
+                    case ElementType.Marker: Element = designPanel.AddDisplay(WfmSlaveMode.Marker, false); break;
+                    case ElementType.XY: Element = designPanel.AddDisplay(WfmSlaveMode.XY, false); break;
                     case ElementType.ScalarA: Element = designPanel.AddScalarTableA(false); break;
                     case ElementType.ScalarB: Element = designPanel.AddScalarTableB(false); break;
                     case ElementType.Harmonics: Element = designPanel.AddHarmonicTable(false); break;

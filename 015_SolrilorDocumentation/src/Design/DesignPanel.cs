@@ -1528,7 +1528,7 @@ namespace Solrilor.Documentation.Design
                             break;
                         case ElementType.FFT:
                             {
-                                AddDisplay(WaveformDisplay.WfmSlaveMode.SlaveFft);
+                                AddDisplay(WaveformDisplay.WfmSlaveMode.FFT);
                             }
                             break;
                         case ElementType.Harmonics:
@@ -1564,12 +1564,12 @@ namespace Solrilor.Documentation.Design
                             break;
                         case ElementType.Marker:
                             {
-                                AddDisplay(WaveformDisplay.WfmSlaveMode.SlaveXY);
+                                AddDisplay(WaveformDisplay.WfmSlaveMode.Marker);
                             }
                             break;
                         case ElementType.YT:
                             {
-                                AddDisplay(WaveformDisplay.WfmSlaveMode.Master);
+                                AddDisplay(WaveformDisplay.WfmSlaveMode.Normal);
                             }
                             break;
                         case ElementType.RecLog:
@@ -1644,12 +1644,12 @@ namespace Solrilor.Documentation.Design
                             break;
                         case ElementType.XY:
                             {
-                                AddDisplay(WaveformDisplay.WfmSlaveMode.StandAloneXY);
+                                AddDisplay(WaveformDisplay.WfmSlaveMode.XY);
                             }
                             break;
                         case ElementType.Zoom:
                             {
-                                AddDisplay(WaveformDisplay.WfmSlaveMode.SlaveZoomed);
+                                AddDisplay(WaveformDisplay.WfmSlaveMode.Zoom);
                             }
                             break;
                         case ElementType.VideoPlayer:
@@ -2193,19 +2193,19 @@ namespace Solrilor.Documentation.Design
 
                 switch (mode)
                 {
-                    case WaveformDisplay.WfmSlaveMode.Master:
+                    case WaveformDisplay.WfmSlaveMode.Normal:
                         type = ElementType.YT;
                         break;
-                    case WaveformDisplay.WfmSlaveMode.SlaveFft:
+                    case WaveformDisplay.WfmSlaveMode.FFT:
                         type = ElementType.FFT;
                         break;
-                    case WaveformDisplay.WfmSlaveMode.SlaveZoomed:
+                    case WaveformDisplay.WfmSlaveMode.Zoom:
                         type = ElementType.Zoom;
                         break;
-                    case WaveformDisplay.WfmSlaveMode.SlaveXY:
+                    case WaveformDisplay.WfmSlaveMode.Marker:
                         type = ElementType.Marker;
                         break;
-                    case WaveformDisplay.WfmSlaveMode.StandAloneXY:
+                    case WaveformDisplay.WfmSlaveMode.XY:
                         type = ElementType.XY;
                         break;
                     default:
