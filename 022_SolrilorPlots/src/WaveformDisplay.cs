@@ -52,20 +52,7 @@ namespace Solrilor.Plots
             // as 042's edition gating names the modes
             RawWaveform = Normal,
             BodePlot = XY,
-            CheckPoints = Marker,
-            // as 015's documentation pages name the modes
-            Regular = Normal,
-            Master = Normal,
-            AmplitudeEnvelope = Normal,
-            SlaveFft = FFT,
-            AmplitudeFFT = FFT,
-            SlaveZoomed = Zoom,
-            TimeScaleZoom = Zoom,
-            SlaveXY = Marker,
-            TimeScalePeak = Marker,
-            StandAloneXY = XY,
-            AmplitudeVersusAmplitude = XY
-            MarkerTime = Marker
+            CheckPoints = Marker
         }
 
         /// <summary>

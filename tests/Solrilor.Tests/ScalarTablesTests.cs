@@ -112,11 +112,6 @@ namespace Solrilor.Tests
         }
 
         /// <summary>
-        /// Runs the test body on the test run's one UI thread (UiThread).
-        /// </summary>
-        static void Ui(Action action) => UiThread.Run(action);
-
-        /// <summary>
         /// Works off the UI messages and the idle work (the tables repaint on idle).
         /// </summary>
         internal static void Pump(int milliseconds)

@@ -2,7 +2,7 @@ using Solrilor.AddIn.Layout;
 using Solrilor.Plots;
 using Solrilor.ScalarTables;
 using Solrilor.ScalarTables.ScalarTableA;
-// using Solrilor.Scope; (017 does not build yet: see README)
+using Solrilor.Scope;
 using Solrilor.TransPC.Devices;
 using Solrilor.VideoPlayer;
 using System.Xml.Serialization;
@@ -22,7 +22,7 @@ namespace Solrilor.Documentation.Layout
 		[XmlElement("ScalarFunctionTable_B", typeof(ScalarTables.ScalarTableB.SFTBPageDescription))]
 		[XmlElement("HarmonicsTable", typeof(HarmonicsPageDescription))]
 		[XmlElementWithInstanceType("VideoDisplay", typeof(VideoPageDescription), "AddVideoPlayer")]
-		// 017 does not build yet (README): [XmlElement("ScopeDisplay", typeof(ScopeDescription))]
+		[XmlElement("ScopeDisplay", typeof(ScopeDescription))]
 		[XmlElement("Text", typeof(string))]
 		[XmlElement("CustomControl", typeof(CustomControlDescription))]
 		public object Description;
