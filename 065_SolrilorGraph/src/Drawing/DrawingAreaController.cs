@@ -732,6 +732,9 @@ namespace Solrilor.Graph.Drawing
 				Rectangle boundsInClient = Rectangle.Round(MmToPixel(bounds));
 				// One extra pixel on each side makes up for rounding millimetres to whole pixels.
 				boundsInClient.Inflate(1, 1);
+				// Clipped to the client area as Windows clips it (libgdiplus refuses a region
+				// beyond its range).
+				boundsInClient.Intersect(control.ClientRectangle);
                 control.Invalidate(boundsInClient);
             }
         }
