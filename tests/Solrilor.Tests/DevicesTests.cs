@@ -144,6 +144,41 @@ namespace Solrilor.Tests
             new Log4NetHelper(path, "%level %message%newline", false).Write("board linked");
             Assert.Contains("INFO board linked", File.ReadAllText(path));
         }
+        [Fact]
+        public void Layout_PanelSavedAsXml_IsRebuiltFromIt()
+        {
+            UiThread.Run(() =>
+            {
+                var table = new System.Windows.Forms.TableLayoutPanel { Name = "table", ColumnCount = 2, RowCount = 1 };
+                table.Controls.Add(new System.Windows.Forms.Label { Name = "lbl", Text = "Range" }, 0, 0);
+                table.Controls.Add(new System.Windows.Forms.CheckBox { Name = "chk", Text = "Invert" }, 1, 0);
+                var panel = new System.Windows.Forms.GroupBox { Name = "root", Text = "Input" };
+                panel.Controls.Add(table);
+
+                string xml = Solrilor.Devices.Layout.WinFormsLayoutHelper.SerializeLayout(panel, c => c.Name == "chk" ? "Invert" : null);
+                Assert.Contains("<ParameterId>Invert</ParameterId>", xml);
+
+                var rebuilt = new System.Windows.Forms.GroupBox();
+                var readIds = new List<string>();
+                Solrilor.Devices.Layout.WinFormsLayoutHelper.DeserializeLayout(xml, rebuilt, new Solrilor.Devices.Layout.LayoutDeserializeSettings(
+                    (c, id) => readIds.Add(c.Name + "=" + id),
+                    (type, size, location, parent) =>
+                    {
+                        // As a host's factory does: the new control goes into its parent.
+                        var control = (System.Windows.Forms.Control)Activator.CreateInstance(type);
+                        parent.Controls.Add(control);
+                        return control;
+                    }));
+
+                Assert.Equal("Input", rebuilt.Text);
+                var newTable = Assert.IsType<System.Windows.Forms.TableLayoutPanel>(Assert.Single(rebuilt.Controls.Cast<System.Windows.Forms.Control>()));
+                var check = Assert.IsType<System.Windows.Forms.CheckBox>(newTable.Controls["chk"]);
+                Assert.Equal("Invert", check.Text);
+                Assert.Equal(1, newTable.GetColumn(check));
+                Assert.Equal("Range", newTable.Controls["lbl"].Text);
+                Assert.Contains("chk=Invert", readIds);
+            });
+        }
     }
 
     /// <summary>
