@@ -30,6 +30,23 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void Devices_HostConnectsRecorderThroughPlugin_SetsParameter_MeasuresAndReadsBlock()
+        {
+            string home = TestPaths.NewTempDirectory();
+            string output = TestPaths.RunProgram("DeviceHost.exe", "connect TpcAccess 127.0.0.1:10110 tbScopeSingleShot=1 tbSamplingFrequency=100000",
+                info => info.EnvironmentVariables["HOME"] = home).Replace("\r", "");
+
+            Assert.Contains("at 127.0.0.1:10110\n  board 0: inputs 0 1 2 3\n  board 1: inputs 0 1 2 3\n", output);
+            Assert.Contains("  board 1 tbSamplingFrequency: set True, reads 100000\n", output);
+            Assert.Contains("start: True\ntrigger: True\nstop: True\n", output);
+            // Input n of the recorder stand-in records a sine of (n + 1) * 0.5 V, read back from
+            // the device's local buffer file.
+            Assert.Contains("  board 0 input 0 block 0: 4096 samples at 100000 Hz, min -0.500 max 0.500\n", output);
+            Assert.Contains("  board 1 input 0 block 0: 4096 samples at 100000 Hz, min -2.500 max 2.500\n", output);
+            Assert.True(File.Exists(Path.Combine(home, "Solrilor", "Measurement_127.0.0.1:10110.tpc5")));
+        }
+
+        [Fact]
         public void Finder_InfosCompareByTheirEntries()
         {
             Assert.Equal(new ConnectionInfo("Sim", "7"), new ConnectionInfo("Sim", "7"));
