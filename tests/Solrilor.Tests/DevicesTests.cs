@@ -30,6 +30,23 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void Devices_HostConnectsRecorderThroughPlugin_SetsParameter_MeasuresAndReadsBlock()
+        {
+            string home = TestPaths.NewTempDirectory();
+            string output = TestPaths.RunProgram("DeviceHost.exe", "connect TpcAccess 127.0.0.1:10110 tbScopeSingleShot=1 tbSamplingFrequency=100000",
+                info => info.EnvironmentVariables["HOME"] = home).Replace("\r", "");
+
+            Assert.Contains("at 127.0.0.1:10110\n  board 0: inputs 0 1 2 3\n  board 1: inputs 0 1 2 3\n", output);
+            Assert.Contains("  board 1 tbSamplingFrequency: set True, reads 100000\n", output);
+            Assert.Contains("start: True\ntrigger: True\nstop: True\n", output);
+            // Input n of the recorder stand-in records a sine of (n + 1) * 0.5 V, read back from
+            // the device's local buffer file.
+            Assert.Contains("  board 0 input 0 block 0: 4096 samples at 100000 Hz, min -0.500 max 0.500\n", output);
+            Assert.Contains("  board 1 input 0 block 0: 4096 samples at 100000 Hz, min -2.500 max 2.500\n", output);
+            Assert.True(File.Exists(Path.Combine(home, "Solrilor", "Measurement_127.0.0.1:10110.tpc5")));
+        }
+
+        [Fact]
         public void Finder_InfosCompareByTheirEntries()
         {
             Assert.Equal(new ConnectionInfo("Sim", "7"), new ConnectionInfo("Sim", "7"));
@@ -143,6 +160,41 @@ namespace Solrilor.Tests
             string path = Path.Combine(TestPaths.NewTempDirectory(), "vhm.log");
             new Log4NetHelper(path, "%level %message%newline", false).Write("board linked");
             Assert.Contains("INFO board linked", File.ReadAllText(path));
+        }
+        [Fact]
+        public void Layout_PanelSavedAsXml_IsRebuiltFromIt()
+        {
+            UiThread.Run(() =>
+            {
+                var table = new System.Windows.Forms.TableLayoutPanel { Name = "table", ColumnCount = 2, RowCount = 1 };
+                table.Controls.Add(new System.Windows.Forms.Label { Name = "lbl", Text = "Range" }, 0, 0);
+                table.Controls.Add(new System.Windows.Forms.CheckBox { Name = "chk", Text = "Invert" }, 1, 0);
+                var panel = new System.Windows.Forms.GroupBox { Name = "root", Text = "Input" };
+                panel.Controls.Add(table);
+
+                string xml = Solrilor.Devices.Layout.WinFormsLayoutHelper.SerializeLayout(panel, c => c.Name == "chk" ? "Invert" : null);
+                Assert.Contains("<ParameterId>Invert</ParameterId>", xml);
+
+                var rebuilt = new System.Windows.Forms.GroupBox();
+                var readIds = new List<string>();
+                Solrilor.Devices.Layout.WinFormsLayoutHelper.DeserializeLayout(xml, rebuilt, new Solrilor.Devices.Layout.LayoutDeserializeSettings(
+                    (c, id) => readIds.Add(c.Name + "=" + id),
+                    (type, size, location, parent) =>
+                    {
+                        // As a host's factory does: the new control goes into its parent.
+                        var control = (System.Windows.Forms.Control)Activator.CreateInstance(type);
+                        parent.Controls.Add(control);
+                        return control;
+                    }));
+
+                Assert.Equal("Input", rebuilt.Text);
+                var newTable = Assert.IsType<System.Windows.Forms.TableLayoutPanel>(Assert.Single(rebuilt.Controls.Cast<System.Windows.Forms.Control>()));
+                var check = Assert.IsType<System.Windows.Forms.CheckBox>(newTable.Controls["chk"]);
+                Assert.Equal("Invert", check.Text);
+                Assert.Equal(1, newTable.GetColumn(check));
+                Assert.Equal("Range", newTable.Controls["lbl"].Text);
+                Assert.Contains("chk=Invert", readIds);
+            });
         }
     }
 
