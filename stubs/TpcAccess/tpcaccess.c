@@ -1501,15 +1501,18 @@ static int command(Recorder *r, int cmd)
         if (r->autoseqState == AS_RECSTART)
             r->autoseqState = AS_STOPPED;
         return E_NOERROR;
-    case CMD_TRIGGER:
+    case CMD_TRIGGER: {
+        /* One instant for all boards: they trigger together, at the same sample. */
+        double now = now_seconds();
         for (int i = 0; i < SIM_BOARDS; i++) {
             Board *b = &r->b[i];
             if (recording(b) && b->trig == TS_ARMED) {
                 b->swTrigger = 1;
-                b->swAt = (long long)((now_seconds() - r->t0) * b->fs);
+                b->swAt = (long long)((now - r->t0) * b->fs);
             }
         }
         return E_NOERROR;
+    }
     case CMD_ARM_EXT:
     case CMD_DISARM_EXT:
         r->extStart = cmd == CMD_ARM_EXT;

@@ -442,6 +442,10 @@ namespace Solrilor.TransPC.Devices.Api2
                     // Metadata of a block the device does not give yet (e.g. block 0 of an armed
                     // scope); it is asked for again with the next status.
                 }
+                // A new measurement is announced before its data goes public, so what is cleared
+                // for it (e.g. cached samples) is never data of the new measurement itself.
+                if (newMeasurement || newMeasScope)
+                    Raise(NewMeasurementStarted, new NewMeasurementStartedEventArgs());
                 newData = _monitor.MakeNewDataPublic();
 
                 bool wasActive = _status.IsRecordingActive;
@@ -454,8 +458,6 @@ namespace Solrilor.TransPC.Devices.Api2
                 stopped = wasActive && !_status.IsRecordingActive;
             }
 
-            if (newMeasurement || newMeasScope)
-                Raise(NewMeasurementStarted, new NewMeasurementStartedEventArgs());
             if (changes.HardwareChanged)
                 Raise(InstalledHardwareChanged, new InstalledHardwareChangedEventArgs(device));
             if (changes.ErrorStatusChanged)
