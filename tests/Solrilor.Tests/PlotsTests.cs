@@ -174,7 +174,7 @@ namespace Solrilor.Tests
             });
         }
 
-        [Fact(Skip = "039: in about 4 runs of 10 no recorded block reaches Input.RecordedBlocks while the recorder stand-in records (the display stays empty); passes otherwise")]
+        [Fact]
         public void LiveDisplay_DrawsTheRecorderInputWhileItRecords()
         {
             // The recorder stand-in as the program connects it; it records 4096 samples at 1 MHz
