@@ -161,12 +161,16 @@ namespace Solrilor.TransPC.Devices.Api2
             _input = input;
             _MetaDataList = metaDataList;
             // The block list only grows: inserts are mirrored and any other change type is
-            // ignored, so removals or clears on the metadata leave stale blocks here.
-            _MetaDataList.MetaData.SuspendableListChanged += MetaData_ListChanged;
-            if (_MetaDataList.MetaData.Count > 0)
+            // ignored, so removals or clears on the metadata leave stale blocks here. Copying
+            // and subscribing hold the list's lock, so no block added meanwhile is missed.
+            lock (_MetaDataList._lockObject)
             {
-                for (int i = 0; i < _MetaDataList.MetaData.Count; i++)
-                    _recordedBlocks.Add(new RecordedDataBlock(_input, i, _MetaDataList));
+                _MetaDataList.MetaData.SuspendableListChanged += MetaData_ListChanged;
+                if (_MetaDataList.MetaData.Count > 0)
+                {
+                    for (int i = 0; i < _MetaDataList.MetaData.Count; i++)
+                        _recordedBlocks.Add(new RecordedDataBlock(_input, i, _MetaDataList));
+                }
             }
         }
 

@@ -29,7 +29,7 @@ namespace Solrilor.TransPC.Devices.Api2.Internal
 
         private bool _HasNewData;
 
-        private readonly object _lockObject = new object();
+        internal readonly object _lockObject = new object();
 
         private ListWithEvents<TMetaData> _metaDataList = new ListWithEvents<TMetaData>();
 
