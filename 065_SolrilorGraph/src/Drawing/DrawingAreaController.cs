@@ -231,6 +231,10 @@ namespace Solrilor.Graph.Drawing
 			// from other changes.
 			_drawing.IsDrawing = true;
 
+			// libgdiplus keeps the clip of a partial repaint in pixels but applies it in the page
+			// unit the drawing sets (millimetres), which cut the left and top of a changed curve's
+			// cell. The drawing is drawn unclipped; only the invalidated area reaches the screen.
+			e.Graphics.ResetClip();
 			DrawingContext drawingContext = new DrawingContext(e.Graphics);
 			drawingContext.ZoomFactor = ZoomFactor;
 
