@@ -81,7 +81,7 @@ namespace Solrilor.Tests
         [Fact]
         public void Scope_AutoShowsTheLiveSignal_DraggedLevelGoesToTheRecorder_SingleWaitsForTheTrigger()
         {
-            UiThread.Run(() => WithScope("127.0.0.1:10091", (scope, system) =>
+            UiThread.Run(() => WithScope("127.0.0.1:10240", (scope, system) =>
             {
                 // One box per input (at most 8), each with its trace and trigger level.
                 Assert.Equal(8, scope.ChannelStrip.ChannelBoxes.Count);
@@ -114,6 +114,8 @@ namespace Solrilor.Tests
                 Assert.True(system.Status.IsRecordingActive);
                 Press(scope, "Man. Trig");
                 Until(() => !system.Status.IsRecordingActive, "the end of the triggered single shot");
+                // The single shot's record is shown.
+                Until(() => input.RecordedBlocks.Count == 1 && trace.DrawingParts != null && trace.DrawingParts.Count > 0, "the trace of the single shot");
             }));
         }
     
@@ -123,7 +125,7 @@ namespace Solrilor.Tests
         [Fact]
         public void ScopePage_SavedAndRestoredThroughXml_RestoredPageShowsTheLiveSignal()
         {
-            UiThread.Run(() => WithScope("127.0.0.1:10092", (scope, system) =>
+            UiThread.Run(() => WithScope("127.0.0.1:10241", (scope, system) =>
             {
                 scope.ChannelStrip.ChannelBoxes[1].NrOfDigitsF3 = 4;
                 scope.ReadoutGrid.AddDigitalReadout(1, 0).ScalarFunc = ScalarFunctionList.GetScalarFunction(SFuncID.Maximum);

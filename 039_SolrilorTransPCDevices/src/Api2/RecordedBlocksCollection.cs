@@ -175,10 +175,12 @@ namespace Solrilor.TransPC.Devices.Api2
             switch (e.ChangeType)
             {
                 case ChangeType.Inserted:
+                case ChangeType.AddItem:
                     _recordedBlocks.Add(new RecordedDataBlock(_input, ((ItemEventArgs<TMetaData>)e).Index, _MetaDataList));
                     break;
 
                 case ChangeType.InsertItemRange:
+                case ChangeType.AddItemRange:
                     ItemEventArgs<TMetaData> itemArgs = (ItemEventArgs<TMetaData>)e;
                     for (int i = 0; i < itemArgs.Items.Length; i++)
                     {
