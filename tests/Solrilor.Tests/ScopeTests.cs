@@ -98,6 +98,17 @@ namespace Solrilor.Tests
                 Until(() => trace.DrawingParts != null && trace.DrawingParts.Count > 0, "the drawn trace");
                 float[] xs = trace.DrawingParts.SelectMany(p => p.Points).Select(p => p.X).ToArray();
                 Assert.True(xs.Max() - xs.Min() > 0.9 * trace.InnerBounds.Width, "trace drawn " + xs.Min() + ".." + xs.Max() + " mm");
+                // A repaint of only the middle of the plot (as a changed curve asks for) draws the trace at its left edge too.
+                Control plot = scope.Display.PictureBox;
+                using (var image = new Bitmap(plot.Width, plot.Height))
+                using (Graphics g = Graphics.FromImage(image))
+                {
+                    var area = new Rectangle(plot.Width / 10, plot.Height / 10, plot.Width * 8 / 10, plot.Height * 8 / 10);
+                    g.SetClip(area);
+                    typeof(Control).GetMethod("OnPaint", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(plot, new object[] { new PaintEventArgs(g, area) });
+                    int x = area.X + 5;
+                    Assert.Contains(Enumerable.Range(area.Y, area.Height), y => image.GetPixel(x, y).ToArgb() == trace.Color.ToArgb());
+                }
 
                 // A trigger level let go after a drag is written to the input's trigger.
                 Input input = system.Devices[0].Boards[0].Inputs[0];
