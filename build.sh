@@ -9,7 +9,7 @@ export PATH="$PWD/stubs/cmd:$PWD/stubs/regasm:$PATH"
 
 install_missing() {
     local need=()
-    for pkg in mono-complete xvfb xauth libgdiplus fonts-dejavu-core libhdf5-103-1 libmono-i18n4.0-all libmono-sqlite4.0-cil libsqlite3-0 libmono-zeroconf1.0-cil libhdf5-hl-100 libgtk-3-0 gcc libc6-dev lame python3 cups printer-driver-cups-pdf; do
+    for pkg in mono-complete xvfb xauth libgdiplus fonts-dejavu-core libhdf5-103-1 libmono-i18n4.0-all libmono-sqlite4.0-cil libsqlite3-0 libmono-zeroconf1.0-cil libhdf5-hl-100 libgtk-3-0 gcc libc6-dev lame python3 cups printer-driver-cups-pdf poppler-utils; do
         dpkg -s "$pkg" >/dev/null 2>&1 || need+=("$pkg")
     done
     if [ ${#need[@]} -gt 0 ]; then

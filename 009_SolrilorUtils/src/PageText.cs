@@ -6,8 +6,8 @@ namespace Solrilor.Utils
     /// <summary>
     /// Text drawn and measured in the page unit of the graphics (e.g. millimetres). GDI+ does this
     /// itself. libgdiplus (Mono) takes text positions and layout rectangles, and returns measured
-    /// sizes, in device pixels whatever the page unit; there they are converted by the pixels per
-    /// page unit, so text lands where GDI+ puts it.
+    /// sizes, in device pixels (points on a printer) whatever the page unit; there they are
+    /// converted by the pixels per page unit, so text lands where GDI+ puts it.
     /// </summary>
     public static class PageText
     {
@@ -30,7 +30,22 @@ namespace Solrilor.Utils
                 case GraphicsUnit.Millimeter: perInch = 25.4f; break;
                 default: perInch = 96f; break;
             }
+            if (IsPostScript(g))
+                return new SizeF(72f / perInch, 72f / perInch);
             return new SizeF(g.DpiX / perInch, g.DpiY / perInch);
+        }
+
+        /// <summary>
+        /// A printer graphics of libgdiplus (PostScript) counts text in points (1/72 inch), not in
+        /// the printer dpi it reports; unlike a bitmap's, its unclipped visible bounds are empty.
+        /// </summary>
+        private static bool IsPostScript(Graphics g)
+        {
+            System.Drawing.Drawing2D.GraphicsState state = g.Save();
+            g.ResetClip();
+            bool empty = g.VisibleClipBounds.IsEmpty;
+            g.Restore(state);
+            return empty;
         }
 
         public static void DrawText(this Graphics g, string s, Font font, Brush brush, float x, float y)

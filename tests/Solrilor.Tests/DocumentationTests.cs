@@ -192,14 +192,26 @@ namespace Solrilor.Tests
             });
             using (var image = Image.FromFile(bmp))
                 Assert.True(image.Width > 100 && image.Height > 100);
+            // The printed page holds the texts: axis numbers of the YT display, the table's headers.
             string pdf = null;
             for (int i = 0; i < 150 && pdf == null; i++)
             {
                 System.Threading.Thread.Sleep(200);
-                pdf = Directory.Exists(pdfDir) ? Directory.GetFiles(pdfDir, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start.AddSeconds(-1)) : null;
+                pdf = Directory.Exists(pdfDir) ? Directory.GetFiles(pdfDir, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start.AddSeconds(-1)
+                    && new[] { "-100", "50", "A", "B" }.All(PdfWords(f).Contains)) : null;
             }
             Assert.NotNull(pdf);
             Assert.StartsWith("%PDF", File.ReadAllText(pdf).Substring(0, 4));
+        }
+
+        static string[] PdfWords(string pdf)
+        {
+            using (var p = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                string text = p.StandardOutput.ReadToEnd();
+                if (!p.WaitForExit(10000)) p.Kill();
+                return text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            }
         }
     }
 }
