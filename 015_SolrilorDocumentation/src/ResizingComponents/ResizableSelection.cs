@@ -898,11 +898,22 @@ namespace Solrilor.Documentation.ResizingComponents
         }
 
         /// <summary>
-        /// This stays empty on purpose. Painting a background here would hide the element that the
-        /// frame surrounds.
+        /// This paints no background on purpose. Painting a background here would hide the element
+        /// that the frame surrounds. Mono's X11 windows know no WS_EX_TRANSPARENT, so there the
+        /// frame hides the element anyway and draws it itself, as the page draws it for printing.
         /// </summary>
         protected override void OnPaintBackground(PaintEventArgs e)
         {
+            var drawing = _childControl as Solrilor.Interfaces.Gdi.IControlDrawing;
+            if (drawing != null && Type.GetType("Mono.Runtime") != null)
+            {
+                var bounds = new RectangleF(RectSize.PixelValueInt / 2, RectSize.PixelValueInt / 2, _childControl.Width, _childControl.Height);
+                using (var back = new SolidBrush(_childControl.BackColor))
+                {
+                    e.Graphics.FillRectangle(back, bounds);
+                }
+                drawing.DrawOn(new Solrilor.Interfaces.Gdi.GdiDrawingContext(e.Graphics), bounds);
+            }
         }
 
         /// <summary>
