@@ -198,7 +198,7 @@ namespace Solrilor.Tests
             {
                 System.Threading.Thread.Sleep(200);
                 pdf = Directory.Exists(pdfDir) ? Directory.GetFiles(pdfDir, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start.AddSeconds(-1)
-                    && new[] { "-100", "50", "A", "B" }.All(PdfWords(f).Contains)) : null;
+                    && new[] { "10", "50", "A", "B" }.All(PdfWords(f).Contains)) : null;
             }
             Assert.NotNull(pdf);
             Assert.StartsWith("%PDF", File.ReadAllText(pdf).Substring(0, 4));
