@@ -60,15 +60,7 @@ namespace Solrilor.TranAX
             _skeleton.DockingManager = new DockingManager(this, VisualStyle.IDE);
 
             _saveLoad = new ExperimentHandleSaveLoad(this, _skeleton, this);
-            try
-            {
-                _skeleton.InitializeFormulaEditor(this);
-            }
-            catch (TypeLoadException)
-            {
-                // The formula editor is built on WPF (AvalonEdit); where WPF is missing (Mono) the
-                // workspace runs without it.
-            }
+            _skeleton.InitializeFormulaEditor(this);
             _skeleton.PropertyChanged += (s, e) => PropertyChanged?.Invoke(this, e);
 
             _controlPanel = new ControlPanel(false, this);

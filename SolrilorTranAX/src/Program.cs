@@ -1,8 +1,11 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
+using Solrilor.Experiment;
 using Solrilor.TransPC.Devices;
 using Solrilor.TransPC.Devices.Api2;
 using Solrilor.TransPC.Devices.UserInterface;
+using Solrilor.Utils;
 
 namespace Solrilor.TranAX
 {
@@ -28,6 +31,11 @@ namespace Solrilor.TranAX
             // The system posts its events through the window, which needs its handle for that.
             IntPtr handle = MainForm.Handle;
             tpcSys.SynchronizingObject = MainForm;
+            // Pages and formulas belong to an experiment: the default one in the user's data folder.
+            string defaultExp = Path.Combine(ApplicationInfo.DataPath, ExperimentHandle.DirectoryDefaultExperiment, ExperimentHandle.DirectoryDefaultExperiment);
+            if (!File.Exists(defaultExp))
+                ExperimentHandle.CreateNewExperiment(defaultExp, Path.ChangeExtension(defaultExp, ExperimentHandle.FileExtensionZip), null);
+            ExperimentHandle.LoadExperiment(defaultExp, true, true, false);
             if (tpcSys.Urls.Count == 0)
             {
                 MainForm.Shown += (s, e) =>

@@ -23,15 +23,6 @@ namespace Solrilor.Tests
     /// </summary>
     public class MainProgramTests
     {
-        /// <summary>
-        /// The program lays out its workspace class before anything asks for the formula editor,
-        /// which Mono cannot load (WPF): once it has failed, classes with a field of its type fail
-        /// too. Other tests' function scans ask for it, so the workspace class is laid out first.
-        /// </summary>
-        [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void LoadWorkspaceClass() =>
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Solrilor.Skeletons.TabbedSkeleton).TypeHandle);
-
         private class DesignTime : LicenseContext
         {
             public override LicenseUsageMode UsageMode => LicenseUsageMode.Designtime;
@@ -94,6 +85,60 @@ namespace Solrilor.Tests
                 Assert.True(content.Visible);
                 Assert.True(window.Skeleton.DockingManager.Contents.FindUniqueName("MFCControl").Visible);
                 Assert.Equal("127.0.0.1:10070", TpcSystemHolder.TheTpcSystem.Devices.Single().Url);
+            });
+        }
+
+        /// <summary>Clicks the ribbon button with this text as a user does.</summary>
+        private static void Click(MainWindow window, string text)
+        {
+            RibbonItem button = window.Ribbon.Tabs.SelectMany(t => t.Panels).SelectMany(p => p.Items).Single(i => i.Text == text);
+            typeof(RibbonItem).GetMethod("PerformClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, null);
+            Application.DoEvents();
+        }
+
+        /// <summary>Answers the next text query (rename dialog) with text.</summary>
+        private static void AnswerQuery(string text)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var dialog = Application.OpenForms.OfType<Solrilor.Skeletons.UserInterface.QueryTextDialog>().FirstOrDefault();
+                if (dialog == null)
+                    return;
+                timer.Dispose();
+                dialog.TextString = text;
+                dialog.DialogResult = DialogResult.OK;
+            };
+            timer.Start();
+        }
+
+        [Fact]
+        public void Workspace_PagesAndDisplaysFromTheRibbon_RenamedAndClosed()
+        {
+            WithMainWindow("127.0.0.1:10072", window =>
+            {
+                // As Program.Main opens its default experiment; the video window first asks for a file.
+                string exp = Path.Combine(Path.GetTempPath(), "mainprogram-ws.exp", "ws.exp");
+                if (Directory.Exists(Path.GetDirectoryName(exp)))
+                    Directory.Delete(Path.GetDirectoryName(exp), true);
+                ExperimentHandle.CreateNewExperiment(exp, Path.ChangeExtension(exp, "zip"), null);
+                ExperimentHandle.LoadExperiment(exp, true, true, false);
+                var kinds = new[] { "Waveform", "FFT", "Zoom", "XY", "Marker", "Scope", "Scalar table A", "Scalar table B", "Harmonics", "Formula" };
+                foreach (string kind in kinds)
+                    Click(window, kind);
+                // The formula gets a page of its own.
+                var pages = window.Skeleton.GetTabPages();
+                Assert.Equal(new[] { "WaveformDisplay", "WaveformDisplay", "WaveformDisplay", "WaveformDisplay", "WaveformDisplay", "Scope",
+                    "ScalarFunctionTable_A", "ScalarFunctionTable_B", "HarmonicsTable", "SingleFormelEditor" },
+                    pages.SelectMany(p => ((Solrilor.Skeletons.DisplayPageTabbedGroups)p.Control).GetTabPages()).Select(p => p.Control.GetType().Name));
+                Assert.Equal(2, pages.Count);
+                var page = window.Skeleton.ActiveTabPage;
+
+                AnswerQuery("Renamed");
+                Click(window, "Rename page");
+                Assert.Equal("Renamed", page.Title);
+                Click(window, "Close page");
+                Assert.DoesNotContain(page, window.Skeleton.GetTabPages());
             });
         }
 
