@@ -65,12 +65,18 @@ namespace Solrilor.TranAX
 
             _controlPanel = new ControlPanel(false, this);
             _controlPanel.AssignTransPCSystem(TpcSystemHolder.TheTpcSystem);
-            _skeleton.CreateDockableWindow("ControlPanel", "Control panel", _controlPanel, null, DockLocation.Left);
+            _skeleton.CreateDockableWindow("controlPanel", "Control panel", _controlPanel, null, DockLocation.Left);
 
             _mfcControl = new MFCControl();
             _mfcControl.Manager.MpcExternals = this;
-            _skeleton.CreateDockableWindow("MFCControl", "Measurement flow control", _mfcControl, null, DockLocation.Bottom);
+            _skeleton.CreateDockableWindow("measurementFlowControl", "Measurement flow control", _mfcControl, null, DockLocation.Bottom);
 
+            // A layout without panel positions (a new experiment's) shows the control panel and the flow control.
+            _saveLoad.InitializeDefaultContentSize = () =>
+            {
+                _skeleton.DockingManager.ShowContent(_skeleton.DockingManager.Contents.FindUniqueName("controlPanel"));
+                _skeleton.DockingManager.ShowContent(_skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl"));
+            };
             CreateRibbon();
         }
 

@@ -80,10 +80,10 @@ namespace Solrilor.Tests
                 Assert.Equal(new[] { "Home", "Plug-ins" }, window.Ribbon.Tabs.Select(t => t.Text));
                 Assert.Equal(new[] { "Experiment", "Pages" }, window.Ribbon.Tabs[0].Panels.Select(p => p.Text));
                 Assert.True(window.Skeleton.Visible);
-                var content = window.Skeleton.DockingManager.Contents.FindUniqueName("ControlPanel");
+                var content = window.Skeleton.DockingManager.Contents.FindUniqueName("controlPanel");
                 Assert.Same(window.ControlPanel, content.Control);
                 Assert.True(content.Visible);
-                Assert.True(window.Skeleton.DockingManager.Contents.FindUniqueName("MFCControl").Visible);
+                Assert.True(window.Skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl").Visible);
                 Assert.Equal("127.0.0.1:10070", TpcSystemHolder.TheTpcSystem.Devices.Single().Url);
             });
         }

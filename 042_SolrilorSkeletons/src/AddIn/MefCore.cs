@@ -299,7 +299,7 @@ namespace Solrilor.Skeletons.AddIn
 
                 // The resolver is not detached if composition throws.
                 domain.AssemblyResolve -= currentDomain_AssemblyResolve;
-            });
+            }).ConfigureAwait(false); // TabbedSkeleton waits for this task on the UI thread.
 		}
 
         /// <summary>
