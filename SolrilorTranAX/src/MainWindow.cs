@@ -60,25 +60,23 @@ namespace Solrilor.TranAX
             _skeleton.DockingManager = new DockingManager(this, VisualStyle.IDE);
 
             _saveLoad = new ExperimentHandleSaveLoad(this, _skeleton, this);
-            try
-            {
-                _skeleton.InitializeFormulaEditor(this);
-            }
-            catch (TypeLoadException)
-            {
-                // The formula editor is built on WPF (AvalonEdit); where WPF is missing (Mono) the
-                // workspace runs without it.
-            }
+            _skeleton.InitializeFormulaEditor(this);
             _skeleton.PropertyChanged += (s, e) => PropertyChanged?.Invoke(this, e);
 
             _controlPanel = new ControlPanel(false, this);
             _controlPanel.AssignTransPCSystem(TpcSystemHolder.TheTpcSystem);
-            _skeleton.CreateDockableWindow("ControlPanel", "Control panel", _controlPanel, null, DockLocation.Left);
+            _skeleton.CreateDockableWindow("controlPanel", "Control panel", _controlPanel, null, DockLocation.Left);
 
             _mfcControl = new MFCControl();
             _mfcControl.Manager.MpcExternals = this;
-            _skeleton.CreateDockableWindow("MFCControl", "Measurement flow control", _mfcControl, null, DockLocation.Bottom);
+            _skeleton.CreateDockableWindow("measurementFlowControl", "Measurement flow control", _mfcControl, null, DockLocation.Bottom);
 
+            // A layout without panel positions (a new experiment's) shows the control panel and the flow control.
+            _saveLoad.InitializeDefaultContentSize = () =>
+            {
+                _skeleton.DockingManager.ShowContent(_skeleton.DockingManager.Contents.FindUniqueName("controlPanel"));
+                _skeleton.DockingManager.ShowContent(_skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl"));
+            };
             CreateRibbon();
         }
 
