@@ -130,6 +130,9 @@ namespace Solrilor.Tests
                 using (var fft = new Shown(WaveformDisplay.WfmSlaveMode.FFT))
                 {
                     master.Display.AddFile(WriteSineFile());
+                    // The file's data is read on a worker: drawn before the slaves take it (or 15 s).
+                    for (DateTime end = DateTime.Now.AddSeconds(15); master.Display.GetWaveforms().Any(w => w.DrawingParts == null) && DateTime.Now < end; Application.DoEvents())
+                        master.Form.Refresh();
                     zoom.Display.DependentWindow.SetWfmDisplayInstance(master.Display);
                     fft.Display.DependentWindow.SetWfmDisplayInstance(master.Display);
                     Assert.Same(master.Display, fft.Display.Master);
