@@ -34,7 +34,7 @@ namespace Solrilor.TranAX
     /// control panel of the recorders, the measurement flow control and a ribbon whose buttons call
     /// the workspace's and the experiment's commands.
     /// </summary>
-    public class MainWindow : Form, ISaveLoadApplication, IExternControlPanel, IMfcExternals
+    public partial class MainWindow : Form, ISaveLoadApplication, IExternControlPanel, IMfcExternals
     {
         private Ribbon _ribbon;
         private RibbonTab _pluginTab;
@@ -77,6 +77,7 @@ namespace Solrilor.TranAX
 
             _mfcControl = new MFCControl();
             _mfcControl.Manager.MpcExternals = this;
+            _mfcControl.ExternalAutoSequences = this;
             _skeleton.CreateDockableWindow("MFCControl", "Measurement flow control", _mfcControl, null, DockLocation.Bottom);
 
             CreateRibbon();
