@@ -132,6 +132,7 @@ namespace Solrilor.MeasurementFlowControl
             {
                 // Inserted, set, moved and replaced items get a handler each time, so a unit
                 // reported twice receives duplicate error events.
+                case ChangeType.ItemAdded:
                 case ChangeType.ItemInserted:
                 case ChangeType.ChangedItem:
                 case ChangeType.MoveLeft:
@@ -143,6 +144,7 @@ namespace Solrilor.MeasurementFlowControl
                     break;
                 case ChangeType.ItemRemoved:
                 case ChangeType.RemoveAll:
+                case ChangeType.ClearItems:
                 case ChangeType.RemoveItemRange:
                     foreach (var item in e.Items)
                     {

@@ -37,7 +37,7 @@ namespace Solrilor.Tests
             public override LicenseUsageMode UsageMode => LicenseUsageMode.Designtime;
         }
 
-        private static void WithMainWindow(string url, Action<MainWindow> test)
+        internal static void WithMainWindow(string url, Action<MainWindow> test)
         {
             UiThread.Run(() =>
             {

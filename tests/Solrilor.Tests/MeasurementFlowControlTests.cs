@@ -1,9 +1,16 @@
+using System;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Solrilor.MeasurementFlowControl;
+using Solrilor.FormulaEditor;
 using Solrilor.MeasurementFlowControl.AutoSequence;
+using Solrilor.MeasurementFlowControl.Logic;
 using Solrilor.MeasurementFlowControl.UserInterface;
 using Solrilor.MeasurementFlowControl.UserInterface.Constraints;
+using Solrilor.TpcAccess.Enumerations;
+using Solrilor.TranAX;
+using Solrilor.TransPC.Devices;
 using Solrilor.TransPC.Devices.Api2;
 using Xunit;
 
@@ -93,6 +100,115 @@ namespace Solrilor.Tests
             {
                 TransPCDevicesTests.Release(system);
             }
+        }
+
+        /// <summary>A formula step with the given lines.</summary>
+        private static AbstractSequence Formula(params string[] lines)
+        {
+            AbstractSequence formula = Step("formula");
+            ((FormulaAttachement)formula.GetParameter("formula").Value).Attachement = string.Join("\n", lines);
+            return formula;
+        }
+
+        /// <summary>A block step (if, repeat ...) with its children; an else goes to its root sequences.</summary>
+        private static AbstractSequence Block(AbstractSequence block, params AbstractSequence[] children)
+        {
+            foreach (AbstractSequence child in children)
+                block.Children.Add(child);
+            return block;
+        }
+
+        /// <summary>Short shots: blocks of 1000 samples at 1 MHz.</summary>
+        private static void ShortShots(TransPCSystem system)
+        {
+            foreach (Board board in system.Devices[0].Boards)
+            {
+                board.TimeBaseSettings.TimeBaseMode = TimeBaseMode.Blocks;
+                board.TimeBaseSettings.SamplingFrequency = 1e6;
+                board.TimeBaseSettings.BlkBlockLength = 1000;
+            }
+        }
+
+        /// <summary>
+        /// Runs the main window's flow as its MFC's start does (a session of the formula editor) and
+        /// pumps the window's messages until the flow has ended.
+        /// </summary>
+        private static void RunFlow(MFCControl mfc)
+        {
+            bool stopped = false;
+            mfc.Manager.CalculationStopped += (s, e) => stopped = true;
+            mfc.Manager.StartCalculation(null, false);
+            DateTime end = DateTime.Now.AddSeconds(30);
+            while (!stopped && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            Assert.True(stopped, "the flow ended");
+        }
+
+        [Fact]
+        public void RunFlow_RecordingFormulaIfElseRepeat_ShotsOnTheRecorder()
+        {
+            MainProgramTests.WithMainWindow("127.0.0.1:10230", window =>
+            {
+                var mfc = (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("MFCControl").Control;
+                TransPCSystem system = TpcSystemHolder.TheTpcSystem;
+                ShortShots(system);
+                var external = (IExternalAutoSequences)window;
+                // One shot; once it has ended (the formula asks the recorder) two more in a repeat,
+                // else the recording would be stopped.
+                AbstractSequence condition = Block(Step("if"), Block(Step("repeat"),
+                    external.GetStartRecording(TASRec.Empty), Step("waitonarmed"), Step("trigger"), external.GetWaitOnEOR(TASRec.Empty)));
+                condition.SetParameter("condition", "recording = 0");
+                condition.SetParameter("haselse", true);
+                condition.RootSequences.Add(Block(new ElseSequence(), Step("stoprecording")));
+                condition.Children[0].SetParameter("repeat", 2);
+                AbstractSequence delay = Step("delay");
+                delay.SetParameter("delay", 0.2);
+                foreach (AbstractSequence step in new[] { external.GetStartRecording(TASRec.Empty), Step("waitonarmed"), Step("trigger"),
+                    external.GetWaitOnEOR(TASRec.Empty), delay, Formula("recording = IsRecording()"), condition, Step("stoprecording") })
+                    mfc.Tasks[0].Sequences.Add(step);
+
+                RunFlow(mfc);
+                Assert.Equal(2, system.Status.MeasurementNumber);
+                Assert.False(system.IsRecording());
+            });
+        }
+
+        [Fact]
+        public void MfcFunctions_FromAFormulaStep_ReadAndStopTheRunningFlow()
+        {
+            MainProgramTests.WithMainWindow("127.0.0.1:10231", window =>
+            {
+                var mfc = (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("MFCControl").Control;
+                TransPCSystem system = TpcSystemHolder.TheTpcSystem;
+                ShortShots(system);
+                AbstractSequence forever = Block(Step("repeat"), Step("delay"));
+                forever.SetParameter("forever", true);
+                forever.Children[0].SetParameter("delay", 0.05);
+                mfc.Tasks[0].TaskName = "Loop";
+                mfc.Tasks[0].Sequences.Add(forever);
+
+                // The second task reads the running flow (the loop task's status first), records a
+                // shot when it saw the flow running, then
+                // stops the whole flow (the loop would run forever).
+                AbstractSequence delay = Step("delay");
+                delay.SetParameter("delay", 0.3);
+                AbstractSequence condition = Block(Step("if"), ((IExternalAutoSequences)window).GetStartRecording(TASRec.Empty),
+                    Step("waitonarmed"), Step("trigger"), ((IExternalAutoSequences)window).GetWaitOnEOR(TASRec.Empty));
+                condition.SetParameter("condition", "running = 1");
+                TaskUserControl control = mfc.AddTask();
+                control.TaskName = "Control";
+                foreach (AbstractSequence step in new[] { delay,
+                    Formula("status = mfcGetStatus(\"Loop\")", "running = mfcIsCalculating()"),
+                    condition, Formula("mfcStop(1, 0)") })
+                    control.Sequences.Add(step);
+
+                RunFlow(mfc);
+                Assert.Single(system.Devices[0].Boards[0].Inputs[0].RecordedBlocks);
+                Assert.False(mfc.Manager.IsCalculating);
+            });
         }
     }
 }
