@@ -34,7 +34,7 @@ namespace Solrilor.TranAX
     /// control panel of the recorders, the measurement flow control and a ribbon whose buttons call
     /// the workspace's and the experiment's commands.
     /// </summary>
-    public class MainWindow : Form, ISaveLoadApplication, IExternControlPanel, IMfcExternals
+    public partial class MainWindow : Form, ISaveLoadApplication, IExternControlPanel, IMfcExternals
     {
         private Ribbon _ribbon;
         private RibbonTab _pluginTab;
@@ -70,6 +70,8 @@ namespace Solrilor.TranAX
             _mfcControl = new MFCControl();
             _mfcControl.Manager.MpcExternals = this;
             _skeleton.CreateDockableWindow("measurementFlowControl", "Measurement flow control", _mfcControl, null, DockLocation.Bottom);
+            _mfcControl.ExternalAutoSequences = this;
+            _skeleton.CreateDockableWindow("MFCControl", "Measurement flow control", _mfcControl, null, DockLocation.Bottom);
 
             // A layout without panel positions (a new experiment's) shows the control panel and the flow control.
             _saveLoad.InitializeDefaultContentSize = () =>
