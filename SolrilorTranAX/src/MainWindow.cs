@@ -71,7 +71,6 @@ namespace Solrilor.TranAX
             _mfcControl.Manager.MpcExternals = this;
             _skeleton.CreateDockableWindow("measurementFlowControl", "Measurement flow control", _mfcControl, null, DockLocation.Bottom);
             _mfcControl.ExternalAutoSequences = this;
-            _skeleton.CreateDockableWindow("MFCControl", "Measurement flow control", _mfcControl, null, DockLocation.Bottom);
 
             // A layout without panel positions (a new experiment's) shows the control panel and the flow control.
             _saveLoad.InitializeDefaultContentSize = () =>
