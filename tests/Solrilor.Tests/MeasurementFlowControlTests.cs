@@ -152,7 +152,7 @@ namespace Solrilor.Tests
         {
             MainProgramTests.WithMainWindow("127.0.0.1:10230", window =>
             {
-                var mfc = (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("MFCControl").Control;
+                var mfc = (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl").Control;
                 TransPCSystem system = TpcSystemHolder.TheTpcSystem;
                 ShortShots(system);
                 var external = (IExternalAutoSequences)window;
@@ -181,7 +181,7 @@ namespace Solrilor.Tests
         {
             MainProgramTests.WithMainWindow("127.0.0.1:10231", window =>
             {
-                var mfc = (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("MFCControl").Control;
+                var mfc = (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl").Control;
                 TransPCSystem system = TpcSystemHolder.TheTpcSystem;
                 ShortShots(system);
                 AbstractSequence forever = Block(Step("repeat"), Step("delay"));
