@@ -19,8 +19,8 @@ namespace Solrilor.Tests
         public void InputColors_SavedToAndLoadedFromATemplate_ChooserOpens()
         {
             ColorPickerEngine engine = ColorPickerEngine.Instance;
-            // Inputs other tests coloured keep their items in the engine: back to the palette order.
-            engine.SetDefaultColors();
+            // The engine keeps the items of inputs other tests connected: this test starts without them.
+            engine.ColorItemArray.Clear();
             TransPCSystem system = TransPCDevicesTests.Connect("127.0.0.1:10041");
             string template = Path.Combine(TestPaths.NewTempDirectory(), "colors.ctf");
             try
