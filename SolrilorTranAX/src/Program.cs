@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
 using System.Windows.Forms;
 using Solrilor.Experiment;
 using Solrilor.TransPC.Devices;
@@ -17,7 +20,7 @@ namespace Solrilor.TranAX
         public static MainWindow MainForm;
 
         [STAThread]
-        private static void Main()
+        private static void Main(string[] args)
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
@@ -26,6 +29,10 @@ namespace Solrilor.TranAX
             TpcSystemHolder.TheTpcSystem = tpcSys;
             tpcSys.ReceiveTimeout = 20;
             tpcSys.SendTimeout = 60;
+
+            // Started with -server, the program takes remote calls (066's client, 029's example).
+            if (Array.IndexOf(args, "-server") >= 0)
+                RegisterRemoteService(12668);
 
             MainForm = new MainWindow();
             // The system posts its events through the window, which needs its handle for that.
@@ -50,6 +57,15 @@ namespace Solrilor.TranAX
             MainForm.FormClosed += (s, e) => tpcSys.Dispose();
             Application.Run(MainForm);
             TpcSystemHolder.TheTpcSystem = null;
+        }
+
+        /// <summary>
+        /// Hosts the remote service at tcp://localhost:port/TransAS.rem.
+        /// </summary>
+        public static void RegisterRemoteService(int port)
+        {
+            ChannelServices.RegisterChannel(new TcpChannel(port), false);
+            RemotingConfiguration.RegisterWellKnownServiceType(typeof(Tpc5FileSaverRemoteService), "TransAS.rem", WellKnownObjectMode.Singleton);
         }
     }
 }
