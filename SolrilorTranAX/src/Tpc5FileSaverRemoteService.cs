@@ -29,8 +29,21 @@ namespace Solrilor.TranAX
         public double GetParameter(int deviceIx, int boardAddress, int inputNumber, int parameter) =>
             GetInput(deviceIx, boardAddress, inputNumber)?.GetParameter((Parameter)parameter) ?? double.NaN;
 
-        public void SetParameter(int deviceIx, int boardAddress, int inputNumber, int parameter, double value) =>
-            GetInput(deviceIx, boardAddress, inputNumber).SetParameter((Parameter)parameter, value);
+        /// <summary>
+        /// A refused value comes back as Tpc5FileSaverRemoteServiceException (TransPCException
+        /// cannot cross the remote boundary).
+        /// </summary>
+        public void SetParameter(int deviceIx, int boardAddress, int inputNumber, int parameter, double value)
+        {
+            try
+            {
+                GetInput(deviceIx, boardAddress, inputNumber).SetParameter((Parameter)parameter, value);
+            }
+            catch (TransPCException exc)
+            {
+                throw new Tpc5FileSaverRemoteServiceException(exc);
+            }
+        }
 
         public void ExecuteSystemCommand(int command) =>
             TpcSystemHolder.TheTpcSystem.ExecuteSystemCommand((TPC_SystemCommand)command);
