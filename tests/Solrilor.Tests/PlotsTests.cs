@@ -70,6 +70,13 @@ namespace Solrilor.Tests
                 }
             }
 
+            /// <summary>Paints until every waveform's parts are built (its data is read on a worker), or 15 s.</summary>
+            public void WaitUntilDrawn()
+            {
+                for (DateTime end = DateTime.Now.AddSeconds(15); Display.GetWaveforms().Any(w => w.DrawingParts == null) && DateTime.Now < end; Application.DoEvents())
+                    Form.Refresh();
+            }
+
             public void Dispose()
             {
                 Form.Dispose();
@@ -91,8 +98,7 @@ namespace Solrilor.Tests
                     Assert.NotEqual(waveforms[0].Color, waveforms[1].Color);
                     // The channels were requested and drawn (the data is read on a worker: painted
                     // until its parts are built, or 15 s).
-                    for (DateTime end = DateTime.Now.AddSeconds(15); waveforms.Any(w => w.DrawingParts == null) && DateTime.Now < end; Application.DoEvents())
-                        shown.Form.Refresh();
+                    shown.WaitUntilDrawn();
                     Assert.All(waveforms, w => Assert.NotEmpty(w.DrawingParts));
                     // 0.05 s is the crest of the 5 Hz sine.
                     Assert.Equal(2.0, waveforms[1].GetYFromX(0.05)[0], 3);
@@ -131,8 +137,7 @@ namespace Solrilor.Tests
                 {
                     master.Display.AddFile(WriteSineFile());
                     // The file's data is read on a worker: drawn before the slaves take it (or 15 s).
-                    for (DateTime end = DateTime.Now.AddSeconds(15); master.Display.GetWaveforms().Any(w => w.DrawingParts == null) && DateTime.Now < end; Application.DoEvents())
-                        master.Form.Refresh();
+                    master.WaitUntilDrawn();
                     zoom.Display.DependentWindow.SetWfmDisplayInstance(master.Display);
                     fft.Display.DependentWindow.SetWfmDisplayInstance(master.Display);
                     Assert.Same(master.Display, fft.Display.Master);
