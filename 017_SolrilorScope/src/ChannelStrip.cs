@@ -229,6 +229,8 @@ namespace Solrilor.Scope
             }
             _plot.YBands.HorizontalBandAdded -= new EventHandler<HorizontalBandArgs>(YBands_HorizontalBandAdded);
             _plot.YBands.HorizontalBandRemoved -= new EventHandler<HorizontalBandArgs>(YBands_HorizontalBandRemoved);
+            TpcSystemHolder.DeviceConnected -= new EventHandler<ConfigurationChangedEventArgs>(TpcSystemHolder_DeviceConnected);
+            TpcSystemHolder.ErrorStatusChanged -= new EventHandler<ErrorStatusChangedEventArgs>(TpcSystemHolder_ErrorStatusChanged);
             base.Dispose(disposing);
         }
 
