@@ -170,5 +170,34 @@ namespace Solrilor.Tests
                 }
             });
         }
+
+        [Fact]
+        public void FormulaFunctions_SetAndGetTheActiveTabPage()
+        {
+            WithMainWindow("127.0.0.1:10075", window =>
+            {
+                Click(window, "Waveform");
+                Click(window, "Scalar table A");
+                var page = window.Skeleton.ActiveTabPage;
+                string waveform = ((Solrilor.Skeletons.DisplayPageTabbedGroups)page.Control).GetTabPages()[0].Title;
+                // The functions beside the program, loaded as after the plug-in scan.
+                var manager = window.FormulaEditorManager;
+                manager.TraceMath.LoadAllExternalFormulas();
+                var finished = new ManualResetEvent(false);
+                manager.CalculationFinished += (s, e) => finished.Set();
+                var editor = manager.CreateFormulaEditor();
+                editor.Text = "ok = SetActiveTabPage(\"" + waveform + "\")\r\nname = GetActiveTabPage()\r\nmissing = SetActiveTabPage(\"none\")";
+                Assert.Null(manager.StartCalculation(new Solrilor.FormulaEditor.FormulaContext(), editor));
+                // SetActiveTabPage switches on this (the UI) thread.
+                DateTime end = DateTime.Now.AddSeconds(30);
+                while (!finished.WaitOne(20) && DateTime.Now < end)
+                    Application.DoEvents();
+                var symbols = manager.FormulaCalculation.Context.GlobalScope.Symbols;
+                Assert.True(symbols["ok"].BoolValue);
+                Assert.Equal(page.Title + "|" + waveform, symbols["name"].StringValue);
+                Assert.False(symbols["missing"].BoolValue);
+            });
+        }
     }
 }
+
