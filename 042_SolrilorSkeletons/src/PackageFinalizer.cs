@@ -623,12 +623,12 @@ namespace Solrilor.Skeletons
             {
                 // Copies the experiment's data and expr subfolders into folders of the same name
                 // in the package.
-                _set.CopyFilesTo(experimentPath + @"\data", "data");
+                _set.CopyFilesTo(Path.Combine(experimentPath, "data"), "data");
             }
 
             if (includeExpressionFolder)
             {
-                _set.CopyFilesTo(experimentPath + @"\expr", "expr");
+                _set.CopyFilesTo(Path.Combine(experimentPath, "expr"), "expr");
             }
         }
 

@@ -142,6 +142,57 @@ namespace Solrilor.Tests
             });
         }
 
+        /// <summary>The display kinds on the workspace's pages, page by page.</summary>
+        private static string[] PageKinds(MainWindow window) => window.Skeleton.GetTabPages().Select(p =>
+            string.Join(",", ((Solrilor.Skeletons.DisplayPageTabbedGroups)p.Control).GetTabPages().Select(d => d.Control.GetType().Name))).ToArray();
+
+        private static string[] Entries(string zip)
+        {
+            using (var archive = System.IO.Compression.ZipFile.OpenRead(zip))
+                return archive.Entries.Select(e => e.FullName).ToArray();
+        }
+
+        [Fact]
+        public void Experiment_FromTemplateSavedAsSet_OpenedInAFreshStart_WithExternals()
+        {
+            string dir = TestPaths.NewTempDirectory();
+            string setFile = Path.Combine(dir, "Set.zip"), packageFile = Path.Combine(dir, "Package.zip");
+            string[] kinds = null;
+            WithMainWindow("127.0.0.1:10074", window =>
+            {
+                // The new experiment dialog's Empty template.
+                string template = Path.Combine(dir, "Empty.zip"), exp = Path.Combine(dir, "Run.exp", "Run.exp");
+                using (ExperimentSet set = ExperimentSet.OpenExperimentSet(template))
+                    set.CreateValidEmptyConfiguration();
+                ExperimentHandle.CreateNewExperiment(exp, Path.ChangeExtension(exp, "zip"), template);
+                ExperimentHandle.LoadExperiment(exp, true, true, false);
+                foreach (string kind in new[] { "Waveform", "Scalar table A", "Formula" })
+                    Click(window, kind);
+                kinds = PageKinds(window);
+
+                ViewerTests.AnswerFileDialog(setFile);
+                Click(window, "Save experiment set as");
+                // The program goes on in the set's own experiment folder (Set.exp beside it).
+                Assert.Equal(Path.Combine(dir, "Set.exp", "Set.zip"), ExperimentHandle.ExperimentSetFilepath);
+                File.WriteAllText(Path.Combine(ExperimentHandle.ExperimentPath, "data", "run1.tpc5"), "data");
+                ViewerTests.AnswerFileDialog(packageFile);
+                Click(window, "Save with externals");
+                ExperimentHandle.Reset();
+            });
+            // The set holds layout, flow, the recorder's settings, colours and the formula; the package the data.
+            Assert.Empty(new[] { "Set.lay", "Set.mfc", "Set.tps.xml", "Set.ctf" }.Except(Entries(setFile)));
+            Assert.Contains(Entries(setFile), e => e.EndsWith(".for"));
+            Assert.Contains("data/run1.tpc5", Entries(packageFile));
+            WithMainWindow("127.0.0.1:10074", window =>
+            {
+                ViewerTests.AnswerFileDialog(Path.Combine(dir, "Set.exp", "Set.zip"));
+                Click(window, "Open experiment set");
+                Assert.Equal(kinds, PageKinds(window));
+                Assert.Contains("ScalarFunctionTable_A", kinds[0]);
+                ExperimentHandle.Reset();
+            });
+        }
+
         /// <summary>Imports the add-ins the way 042's MefCore does.</summary>
         private class Importer
         {

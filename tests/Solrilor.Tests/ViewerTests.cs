@@ -112,7 +112,7 @@ namespace Solrilor.Tests
         }
 
         /// <summary>Types the path into Mono's file dialog and presses Open/Save.</summary>
-        static void AnswerFileDialog(string path) => When(f => f.GetType().Name == "DialogForm", f =>
+        internal static void AnswerFileDialog(string path) => When(f => f.GetType().Name == "DialogForm", f =>
         {
             object dialog = f.GetType().GetField("owner", Hidden).GetValue(f);
             ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Hidden).GetValue(dialog)).Text = path;
