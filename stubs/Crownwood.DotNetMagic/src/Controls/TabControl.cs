@@ -181,6 +181,9 @@ namespace Crownwood.DotNetMagic.Controls
         protected override void OnLayout(LayoutEventArgs levent)
         {
             base.OnLayout(levent);
+            // A strip scrolled while the control had no width yet shows all its tabs once they fit.
+            if (!Overflows)
+                _firstVisible = 0;
             TabPage page = SelectedTab;
             if (page != null)
                 page.DisplayControl.Bounds = DisplayRectangle;
