@@ -46,7 +46,7 @@ enum { L_BOARD, L_INPUT };
 enum {
     P_MODE = 1, P_SOURCE = 2, P_EXTDIV = 3, P_RATE = 4, P_EXTFREQ = 5, P_BLOCKLEN = 8, P_DELAY = 9,
     P_NBLOCKS = 10, P_SCOPELEN = 12, P_SCOPEDELAY = 13, P_AUTOTRIG = 14, P_SINGLESHOT = 15,
-    P_CNTLIMITON = 16, P_CNTLIMIT = 17, P_ECRPRE = 21, P_ECRPOST = 22, P_ECRBLOCKS = 23,
+    P_CNTLIMITON = 16, P_CNTLIMIT = 17, P_ECRPRE = 21, P_ECRPOST = 22, P_ECRBLOCKS = 23, P_BURST = 44,
     P_RECLEN = 55, P_TRIGEVENTS = 56, P_SAMPLELEN = 57,
     P_INMODE = 100, P_RANGE = 102, P_OFFSET = 103, P_INVERT = 108, P_PHYSF = 109, P_PHYSC = 110,
     P_TRIGMODE = 120, P_COMP0 = 121, P_LEVELA = 124, P_LEVELB = 125, P_RESETOVL = 134
@@ -101,6 +101,8 @@ static const ParamDef params[] = {
     { 31, L_BOARD, K_INT, 1000000, 16, MEM_PER_INPUT, NULL, 0 },      /* tbEcrDualMaxRecLength */
     { 32, L_BOARD, K_BOOL, 0, 0, 1, NULL, 0 },                        /* tbEcrDualEnableStopTrigger */
     { 33, L_BOARD, K_INT, 0, 0, MEM_PER_INPUT, NULL, 0 },             /* tbEcrDualStopTrailerSamples */
+    { 43, L_BOARD, K_BOOL, 0, 0, 1, NULL, 0 },                        /* modeQuasiPeak: only kept */
+    { P_BURST, L_BOARD, K_BOOL, 0, 0, 1, NULL, 0 },                   /* modeBurstMeasurement */
     { 50, L_BOARD, K_BOOL, 0, 0, 1, NULL, 0 },                        /* TrgGpsEnable */
     { 51, L_BOARD, K_BOOL, 0, 0, 1, NULL, 0 },                        /* GPSAlwaysActive */
     { 52, L_BOARD, K_BOOL, 0, 0, 1, NULL, 0 },                        /* HwUseEdgeInPps */
@@ -631,6 +633,12 @@ static int start_measurement(Recorder *r)
         if (!b->used)
             continue;
         b->mode = (int)b->snap[param_index(P_MODE)];
+        /* A burst measurement records one block as single-block mode does, triggered by the start. */
+        if (b->snap[param_index(P_BURST)] != 0) {
+            b->mode = M_SINGLE;
+            b->swTrigger = 1;
+            b->swAt = 0;
+        }
         double source = b->snap[param_index(P_SOURCE)];
         b->fs = source == 0 ? b->snap[param_index(P_RATE)]
               : b->snap[param_index(P_EXTFREQ)] / (source == 2 ? b->snap[param_index(P_EXTDIV)] : 1);

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -38,42 +39,48 @@ namespace Solrilor.Tests
         }
 
         /// <summary>
-        /// 029's script through 066's client against the service registered as TranAX -server does.
+        /// The service on tcp 12668 as TranAX -server registers it (Program.RegisterRemoteService),
+        /// once for the run; its channel is named apart from the client channel that another test's
+        /// call may have registered.
+        /// </summary>
+        static readonly Lazy<bool> Service = new Lazy<bool>(() =>
+        {
+            ChannelServices.RegisterChannel(new TcpChannel(new System.Collections.Hashtable { ["port"] = 12668, ["name"] = "server" }, null, null), false);
+            RemotingConfiguration.RegisterWellKnownServiceType(typeof(Tpc5FileSaverRemoteService), "TransAS.rem", WellKnownObjectMode.Singleton);
+            return true;
+        });
+
+        /// <summary>
+        /// 029's built script, run as a user runs it, against the service of the program.
         /// </summary>
         [Fact]
         public void ExampleScriptSetsParametersRecordsAndSavesTpc5()
         {
-            int port = FreePort();
-            // named apart from the client channel that another test's call may have registered
-            var channel = new TcpChannel(new System.Collections.Hashtable { ["port"] = port, ["name"] = "server" }, null, null);
-            ChannelServices.RegisterChannel(channel, false);
-            RemotingConfiguration.RegisterWellKnownServiceType(typeof(Tpc5FileSaverRemoteService), "TransAS.rem", WellKnownObjectMode.Singleton);
+            Assert.True(Service.Value);
             var system = new TransPCSystem();
             TpcSystemHolder.TheTpcSystem = system;
-            string path = Path.Combine(TestPaths.NewTempDirectory(), "data.tpc5");
+            string directory = TestPaths.NewTempDirectory();
+            // The service saves a relative file in the program's working folder: here the script's.
+            string workingDirectory = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = directory;
             try
             {
                 system.Urls.Add("127.0.0.1:10250");
-                var remoting = new TranAXRemoting();
-                remoting.SetHost("localhost:" + port);
-                remoting.SetParameter(0, 0, 0, 1, 0);
-                remoting.SetParameter(0, 0, 0, 4, 1000000);
-                // scope mode of the recorder stand-in: length, delay, auto trigger, single shot
-                remoting.SetParameter(0, 0, 0, 12, 1024);
-                remoting.SetParameter(0, 0, 0, 13, -20);
-                remoting.SetParameter(0, 0, 0, 14, 1);
-                remoting.SetParameter(0, 0, 0, 15, 1);
-                remoting.ExecuteSystemCommand(0);
-                remoting.WaitForEndOfRecording();
-                Assert.Equal(0, remoting.SaveTpc5File(path, "0A1-4"));
+                string exe = Path.Combine(TestPaths.BinDirectory, "Solrilor.Remoting.CSharpExample.exe");
+                using (Process script = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false, RedirectStandardError = true, WorkingDirectory = directory }))
+                {
+                    if (!script.WaitForExit(60000))
+                        script.Kill();
+                    Assert.Equal("", script.StandardError.ReadToEnd());
+                }
             }
             finally
             {
+                Environment.CurrentDirectory = workingDirectory;
                 system.Dispose();
                 TpcSystemHolder.TheTpcSystem = null;
-                ChannelServices.UnregisterChannel(channel);
             }
-            using (Tpc5FileReadHandle handle = Tpc5FileManager.OpenFileForRead(path, false))
+            using (Tpc5FileReadHandle handle = Tpc5FileManager.OpenFileForRead(Path.Combine(directory, "data.tpc5"), false))
             {
                 var channels = handle.Tpc5File.Measurements.Single().Channels;
                 Assert.Equal(new[] { "A1 (0.A1)", "A2 (0.A2)", "A3 (0.A3)", "A4 (0.A4)" }, channels.Select(c => c.ChannelName));
