@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Solrilor.DataSources;
+using Solrilor.GlobalRecordingLogs;
 using Solrilor.HdfFiles;
+using Solrilor.Plots;
 using Solrilor.TpcAccess.Enumerations;
 using Solrilor.TransPC.Devices;
 using Solrilor.TransPC.Devices.Api2;
@@ -78,13 +80,67 @@ namespace Solrilor.TranAX
             }
         }
 
+        /// <summary>
+        /// Loads the layout on the window's thread, as the autosequence step "Load layout" does; a
+        /// missing file gives one empty page with a waveform display (and false).
+        /// </summary>
+        public bool LoadLayoutFile(string fileName) =>
+            (bool)MainWindow.Current.Invoke(new Func<bool>(() => MainWindow.Current.SaveLoad.LoadLayout(fileName, false, true, null) != null));
+
+        /// <summary>
+        /// Adds the entry to the program's recording log (020), which the recorded data is saved with.
+        /// </summary>
+        public bool AddRecordingLogEntry(DateTime time, string text)
+        {
+            MainWindow.Current.Invoke(new Action(() =>
+            {
+                GlobalRecordingLogHolder.RecordingLogEntries.Add(new RecordingLogEntry(time, text));
+                GlobalRecordingLogHolder.RaiseLogChanged();
+            }));
+            return true;
+        }
+
+        /// <summary>
+        /// Reads the recorded block of the input as 033's data source does (physical unit, clipped
+        /// at the end of the block).
+        /// </summary>
+        public double[] GetData(int deviceNr, int boardNr, int inputNr, int blockNr, long startSample, int nrOfSamples)
+        {
+            RecordedDataBlock block = GetInput(deviceNr, boardNr, inputNr).RecordedBlocks[blockNr];
+            return block.GetData(startSample, (int)Math.Max(0, Math.Min(nrOfSamples, block.TMetaData.BlockLength - startSample)), DataType.PhysicalUnit);
+        }
+
+        /// <summary>
+        /// Runs on the window's thread with the waveform display of that title on the pages; a
+        /// display that does not exist gives none (cursor reads NaN, as 030's mock says).
+        /// </summary>
+        private static T OnDisplay<T>(string name, Func<WaveformDisplay, T> func, T none) =>
+            (T)MainWindow.Current.Invoke(new Func<T>(() =>
+            {
+                WaveformDisplay display = MainWindow.Current.Skeleton.GetWaveformDisplayByName(name);
+                return display == null ? none : func(display);
+            }));
+
+        private static double GetCursor(string name, bool cursorA) => OnDisplay(name, display =>
+        {
+            display.GetCrsPositions(out double crsA, out double crsB);
+            return cursorA ? crsA : crsB;
+        }, double.NaN);
+
+        public double GetCursorA(string WaveformDisplayName) => GetCursor(WaveformDisplayName, true);
+        public double GetCursorB(string WaveformDisplayName) => GetCursor(WaveformDisplayName, false);
+
+        public void SetCursorA(string WaveformDisplayName, double CursorPosition) =>
+            OnDisplay(WaveformDisplayName, display => { display.SetCursorA(CursorPosition); return true; }, false);
+
+        public void SetCursorB(string WaveformDisplayName, double CursorPosition) =>
+            OnDisplay(WaveformDisplayName, display => { display.SetCursorB(CursorPosition); return true; }, false);
+
         public long SaveTpc5File(string fileName, string channels, int blkMin, int blkMax, double timeMin, double timeMax) => throw new NotSupportedException();
         public long SaveTpc5File(string fileName, string channels, int blkMin, int blkMax, double timeMin, double timeMax, DataReductionType dataReductionType, int dataReductionFactor) => throw new NotSupportedException();
-        public bool AddRecordingLogEntry(DateTime time, string text) => throw new NotSupportedException();
         public bool AddRecordingLogAttribute(string name, string text) => throw new NotSupportedException();
         public IDictionary<string, string> GetRecordingLogAttributes(string filename) => throw new NotSupportedException();
         public bool GetUnsavedFilesWarningFlag() => throw new NotSupportedException();
-        public bool LoadLayoutFile(string fileName) => throw new NotSupportedException();
         public bool WriteLayoutFile(string fileName) => throw new NotSupportedException();
         public bool LoadSettingsFile(string fileName) => throw new NotSupportedException();
         public bool WriteSettingsFile(string fileName) => throw new NotSupportedException();
@@ -102,7 +158,6 @@ namespace Solrilor.TranAX
         public int GetRecordingState() => throw new NotSupportedException();
         public void SetRecordingSetting(int deviceNr, int boardNr, int inputNr, RecordingSetting setting, object value) => throw new NotSupportedException();
         public object GetRecordingSetting(int deviceNr, int boardNr, int inputNr, RecordingSetting setting) => throw new NotSupportedException();
-        public double[] GetData(int deviceNr, int boardNr, int inputNr, int blockNr, long startSample, int nrOfSamples) => throw new NotSupportedException();
         public double[] GetFileData(string filePath, int channelNr, int blockNr, long startSample, int nrOfSamples) => throw new NotSupportedException();
         public double GetLength(string filePath, int channelNr, int blockNr) => throw new NotSupportedException();
         public int GetNrOfBlocks(string filePath, int channelNr) => throw new NotSupportedException();
@@ -115,11 +170,7 @@ namespace Solrilor.TranAX
         public string GetScalarTableBString(string ScalarTable, string TraceName, int ScalarID, string Cursors) => throw new NotSupportedException();
         public double GetScalarTableBDouble(string ScalarTable, int ColumnIndex, int RowIndex) => throw new NotSupportedException();
         public string GetScalarTableBString(string ScalarTable, int ColumnIndex, int RowIndex) => throw new NotSupportedException();
-        public void SetCursorA(string WaveformDisplayName, double CursorPosition) => throw new NotSupportedException();
-        public void SetCursorB(string WaveformDisplayName, double CursorPosition) => throw new NotSupportedException();
         public void SetCursorC(string WaveformDisplayName, char CursorName, double CursorPosition) => throw new NotSupportedException();
-        public double GetCursorA(string WaveformDisplayName) => throw new NotSupportedException();
-        public double GetCursorB(string WaveformDisplayName) => throw new NotSupportedException();
         public double GetCursorC(string WaveformDisplayName, char CursorName) => throw new NotSupportedException();
         public int GetNrOfDevices() => throw new NotSupportedException();
         public int GetNrOfBoards(int deviceIx) => throw new NotSupportedException();

@@ -4,15 +4,22 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Solrilor.Remoting.VBExample;
+using Solrilor.TpcAccess.Enumerations;
 using Solrilor.HdfFiles;
 using Solrilor.TranAX;
 using Solrilor.TranAX.Remoting;
 using Solrilor.TransPC.Devices;
 using Solrilor.TransPC.Devices.Api2;
 using Xunit;
+using ZedGraph;
 
 namespace Solrilor.Tests
 {
@@ -85,6 +92,74 @@ namespace Solrilor.Tests
                 var channels = handle.Tpc5File.Measurements.Single().Channels;
                 Assert.Equal(new[] { "A1 (0.A1)", "A2 (0.A2)", "A3 (0.A3)", "A4 (0.A4)" }, channels.Select(c => c.ChannelName));
                 Assert.All(channels, c => Assert.Equal((1e6, 1024L), (c.Blocks.Single().SampleRateHertz, c.Blocks.Single().BlockLength)));
+            }
+        }
+
+        /// <summary>
+        /// 007 against the program's service, run as its own program (its Main in a domain of its
+        /// own, whose entry assembly gives the layout's folder): it loads its layout (missing beside
+        /// the exe: the empty page's "Waveform 1"), starts the recorder and plots A1 on its timer.
+        /// </summary>
+        [Fact]
+        public void ExampleFormStartsRecordingAndPlotsTheData()
+        {
+            Assert.True(Service.Value);
+            MainProgramTests.WithMainWindow("127.0.0.1:10076", window =>
+            {
+                // Auto in the control panel: the scope records without a signal edge.
+                TpcSystemHolder.TheTpcSystem.GetInput(0, 'A', 0).SetParameter(Parameter.tbScopeAutotrigger, 1);
+                AppDomain program = AppDomain.CreateDomain("007", null, new AppDomainSetup { ApplicationBase = TestPaths.BinDirectory });
+                Task run = Task.Factory.StartNew(() => program.ExecuteAssembly(Path.Combine(TestPaths.BinDirectory, "Solrilor.Remoting.VBExample.exe")), TaskCreationOptions.LongRunning);
+                // The form's calls wait for the service, whose work runs on this (the window's) thread.
+                Func<Func<bool>, bool> pumpUntil = done =>
+                {
+                    DateTime end = DateTime.Now.AddSeconds(30);
+                    while (!done() && DateTime.Now < end)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(20);
+                    }
+                    return done();
+                };
+                Assert.True(pumpUntil(() => { program.DoCallBack(Form1User.Look); return program.GetData("cursorA") != null; }));
+                Assert.NotEqual("NaN", program.GetData("cursorA"));
+                program.DoCallBack(Form1User.Start);
+                Assert.True(pumpUntil(() => { program.DoCallBack(Form1User.Look); return ((double[])program.GetData("y"))?.Length > 0; }));
+                var y = (double[])program.GetData("y");
+                program.DoCallBack(Form1User.Stop);
+                Assert.True(pumpUntil(() => run.IsCompleted));
+                AppDomain.Unload(program);
+                Assert.Equal(1024, y.Length);
+                Assert.InRange(y.Max() - y.Min(), 0.5, 2);
+                Assert.False(TpcSystemHolder.TheTpcSystem.IsRecording(1, 0, null));
+            });
+        }
+
+        /// <summary>
+        /// What a user of 007's window does and sees, run in its domain.
+        /// </summary>
+        private static class Form1User
+        {
+            private static Form1 Form => Application.OpenForms.OfType<Form1>().SingleOrDefault();
+
+            private static object Field(string name) => typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Form);
+
+            private static void Click(string handler) => Form.BeginInvoke(new Action(() =>
+                typeof(Form1).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Form, new object[] { null, EventArgs.Empty })));
+
+            public static void Look() => Form?.Invoke(new Action(() =>
+            {
+                IPointList points = ((CurveItem)Field("curve")).Points;
+                AppDomain.CurrentDomain.SetData("cursorA", ((TextBox)Field("_tbCursorA")).Text);
+                AppDomain.CurrentDomain.SetData("y", Enumerable.Range(0, points.Count).Select(i => points[i].Y).ToArray());
+            }));
+
+            public static void Start() => Click("btStartMeasurement_Click");
+
+            public static void Stop()
+            {
+                Click("btStopMeasurement_Click");
+                Click("btExit_Click");
             }
         }
     }
