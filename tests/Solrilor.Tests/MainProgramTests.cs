@@ -10,7 +10,10 @@ using System.Threading;
 using System.Windows.Forms;
 using Solrilor.AddIn;
 using Solrilor.Experiment;
+using Solrilor.FormulaEditor;
+using Solrilor.Plots;
 using Solrilor.TranAX;
+using Solrilor.TransPC.ControlPanel;
 using Solrilor.TransPC.Devices;
 using Solrilor.TransPC.Devices.Api2;
 using Xunit;
@@ -86,6 +89,73 @@ namespace Solrilor.Tests
                 Assert.True(window.Skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl").Visible);
                 Assert.Equal("127.0.0.1:10070", TpcSystemHolder.TheTpcSystem.Devices.Single().Url);
             });
+        }
+
+        [Fact]
+        public void Record_StartTriggerStopFromTheControlPanel_DisplayDrawsIt_FormulaSavesTpc5()
+        {
+            string path = Path.Combine(TestPaths.NewTempDirectory(), "rec.tpc5");
+            WithMainWindow("127.0.0.1:10073", window =>
+            {
+                // Pages and formulas live in an experiment, as Program.Main opens its default one.
+                string exp = Path.Combine(TestPaths.NewTempDirectory(), "rec.exp", "rec.exp");
+                ExperimentHandle.CreateNewExperiment(exp, Path.ChangeExtension(exp, "zip"), null);
+                ExperimentHandle.LoadExperiment(exp, true, true, false);
+                TransPCSystem system = TpcSystemHolder.TheTpcSystem;
+                Click(window, "Waveform");
+                var display = window.Skeleton.GetAllWaveformDisplays(false).Single();
+                var live = new TpcWaveform(0, 'A', 1);
+                display.MainDrawingBase.AddCurve(live, new System.Drawing.Point(0, 0), true, -1);
+
+                Func<string, Control> button = name => (Control)typeof(ControlPanel).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window.ControlPanel);
+                Action<Control> press = b => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(b, new object[] { EventArgs.Empty });
+                press(button("btStartMeasurement"));
+                Pump(() => system.Status.IsRecordingActive, "recording started");
+                press(button("btSoftwareTrigger"));
+                Pump(() => { window.Refresh(); return live.DrawingParts != null && live.DrawingParts.Count > 0; }, "recorded block drawn");
+                press(window.ControlPanel.StopButton);
+                Pump(() => !system.Status.IsRecordingActive, "recording stopped");
+                // Input A2 carries 2 kHz at 1 V: one period (500 samples at 1 MHz) holds its crest.
+                Assert.Equal(1.0, Enumerable.Range(0, 500).Max(i => live.GetYFromX(i * 1e-6)[0]), 2);
+                double[] recorded = system.Devices[0].Boards['A'].Inputs[1].RecordedBlocks.Last().GetData(DataType.Scaled);
+
+                // The program saves recorder inputs with the formula function SaveFile, run from the
+                // formula page's tab menu; its function packages (bin/) are loaded where the plug-in
+                // scan, skipped here, ends.
+                window.FormulaEditorManager.TraceMath.LoadAllExternalFormulas();
+                Click(window, "Formula");
+                var page = window.Skeleton.ActiveTabPage;
+                var groups = (Solrilor.Skeletons.DisplayPageTabbedGroups)page.Control;
+                var tab = groups.ActiveTabPage;
+                ((SingleFormelEditor)tab.Control).Text = "SaveFile(\"" + path + "\", \"0A1-4, 0B1-4\")";
+                var menu = new ContextMenuStrip();
+                var handler = (Delegate)typeof(Crownwood.DotNetMagic.Controls.TabbedGroups).GetField("PageContextMenu", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(groups);
+                handler.DynamicInvoke(groups, new Crownwood.DotNetMagic.Controls.TGContextMenuEventArgs(null, tab, menu));
+                menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == "Calculate current formula").PerformClick();
+                Pump(() => File.Exists(path) && !window.FormulaEditorManager.IsCalculating, "formula saved the file");
+
+                using (var handle = Solrilor.HdfFiles.Tpc5FileManager.OpenFileForRead(path, false))
+                {
+                    var channels = handle.Tpc5File.Measurements.Single().Channels;
+                    Assert.Equal(new[] { "A1", "A2", "A3", "A4", "B1", "B2", "B3", "B4" }, channels.Select(c => c.ChannelName.Split(' ')[0]));
+                    var block = channels[1].Blocks.Single();
+                    double[] saved = block.GetData(0, (int)block.BlockLength, Solrilor.HdfFiles.FileStructure.DataType_File.Volt);
+                    Assert.Equal(recorded.Length, saved.Length);
+                    Assert.InRange(recorded.Zip(saved, (r, f) => Math.Abs(r - f)).Max(), 0, 1e-6);
+                }
+            });
+        }
+
+        private static void Pump(Func<bool> until, string what)
+        {
+            DateTime end = DateTime.Now.AddSeconds(20);
+            while (!until())
+            {
+                if (DateTime.Now > end)
+                    throw new TimeoutException(what);
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
         }
 
         /// <summary>Clicks the ribbon button with this text as a user does.</summary>
