@@ -53,6 +53,8 @@ namespace Solrilor.TranAX
             ClientSize = new Size(1280, 800);
 
             _ribbon = new Ribbon { Dock = DockStyle.Top };
+            // The plug-in tab is there before the workspace, whose plug-in scan may end on any idle.
+            CreateRibbon();
             _skeleton = new TabbedSkeleton { Dock = DockStyle.Fill };
             _skeleton.SetExternElements(new DefaultExternDisplayElements(), new DefaultExternScalarElements());
             Controls.Add(_skeleton);
@@ -78,7 +80,6 @@ namespace Solrilor.TranAX
                 _skeleton.DockingManager.ShowContent(_skeleton.DockingManager.Contents.FindUniqueName("controlPanel"));
                 _skeleton.DockingManager.ShowContent(_skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl"));
             };
-            CreateRibbon();
         }
 
         private void CreateRibbon()
@@ -111,6 +112,12 @@ namespace Solrilor.TranAX
                 ("Rename page", () => _skeleton.EditPageTitle()),
                 ("Rename display", () => _skeleton.EditTitle()),
                 ("Close page", () => { if (_skeleton.ActiveTabPage != null) _skeleton.CloseTabPage(_skeleton.ActiveTabPage); }));
+            AddButtons(home, "Formula",
+                ("Function browser", () => _skeleton.FunctionBrowserCommand.Execute()),
+                ("Traces", () => _skeleton.TracesCommand.Execute()),
+                ("Results", () => _skeleton.ResultsCommand.Execute()),
+                ("Help", () => _skeleton.HelpCommand.Execute()),
+                ("Errors", () => _skeleton.ErrorsCommand.Execute()));
             _pluginTab = AddTab("Plug-ins");
         }
 

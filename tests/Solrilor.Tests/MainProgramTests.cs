@@ -81,7 +81,7 @@ namespace Solrilor.Tests
             WithMainWindow("127.0.0.1:10070", window =>
             {
                 Assert.Equal(new[] { "Home", "Plug-ins" }, window.Ribbon.Tabs.Select(t => t.Text));
-                Assert.Equal(new[] { "Experiment", "Pages" }, window.Ribbon.Tabs[0].Panels.Select(p => p.Text));
+                Assert.Equal(new[] { "Experiment", "Pages", "Formula" }, window.Ribbon.Tabs[0].Panels.Select(p => p.Text));
                 Assert.True(window.Skeleton.Visible);
                 var content = window.Skeleton.DockingManager.Contents.FindUniqueName("controlPanel");
                 Assert.Same(window.ControlPanel, content.Control);

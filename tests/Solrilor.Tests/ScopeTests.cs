@@ -125,6 +125,8 @@ namespace Solrilor.Tests
                 Assert.True(system.Status.IsRecordingActive);
                 Press(scope, "Man. Trig");
                 Until(() => !system.Status.IsRecordingActive, "the end of the triggered single shot");
+                // The single shot's record is shown.
+                Until(() => input.RecordedBlocks.Count >= 1 && trace.DrawingParts != null && trace.DrawingParts.Count > 0, "the trace of the single shot");
             }));
         }
     
