@@ -18,6 +18,7 @@ namespace ICSharpCode.AvalonEdit
         public TextEditor()
         {
             TextArea = new TextArea();
+            TextArea.Document.TextChanged += OnTextChanged;
         }
 
         public TextArea TextArea { get; }
@@ -25,7 +26,20 @@ namespace ICSharpCode.AvalonEdit
         public TextDocument Document
         {
             get { return TextArea.Document; }
-            set { TextArea.Document = value; }
+            set
+            {
+                TextArea.Document.TextChanged -= OnTextChanged;
+                TextArea.Document = value;
+                value.TextChanged += OnTextChanged;
+            }
+        }
+
+        /// <summary>Raised when the text of the document changed.</summary>
+        public event EventHandler TextChanged;
+
+        private void OnTextChanged(object sender, EventArgs e)
+        {
+            TextChanged?.Invoke(this, e);
         }
 
         public string Text
