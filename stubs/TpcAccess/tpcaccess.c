@@ -1732,12 +1732,20 @@ static int get_block(int deviceIndex, int boardAddress, int blockNumber, int mea
     return err;
 }
 
+/* The meta data of a block is given once it is recorded; a growing block's (continuous) at once. */
+static int finished_or_growing(const Board *b, const Block *k)
+{
+    return k->growing || k->start + k->length <= b->recorded;
+}
+
 int TPC_GetTMetaData(int deviceIndex, int boardAddress, int blockNumber, int measurementNumber, TPC_TMetaData *metaData, int size)
 {
     pthread_mutex_lock(&lock);
     Recorder *r = NULL;
     Board *b = NULL;
     int err = size < (int)sizeof(TPC_TMetaData) ? E_TRUNCATED : get_block(deviceIndex, boardAddress, blockNumber, measurementNumber, &r, &b);
+    if (!err && !finished_or_growing(b, &b->blocks[blockNumber]))
+        err = E_INVALID_OPERATION;
     if (!err)
         fill_tmeta(r, b, boardAddress, &b->blocks[blockNumber], metaData);
     pthread_mutex_unlock(&lock);
@@ -1752,7 +1760,7 @@ int TPC_GetAllTMetaData(int deviceIndex, int boardAddress, int firstBlock, int l
     int err = lastBlock < firstBlock ? E_INVALID_OPERATION
             : size < (lastBlock - firstBlock + 1) * (int)sizeof(TPC_TMetaData) ? E_TRUNCATED
             : get_block(deviceIndex, boardAddress, firstBlock, measurementNumber, &r, &b);
-    if (!err && lastBlock >= b->nblocks)
+    if (!err && (lastBlock >= b->nblocks || !finished_or_growing(b, &b->blocks[lastBlock])))
         err = E_INVALID_OPERATION;
     for (int i = firstBlock; !err && i <= lastBlock; i++)
         fill_tmeta(r, b, boardAddress, &b->blocks[i], &metaData[i - firstBlock]);
