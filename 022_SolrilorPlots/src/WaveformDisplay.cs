@@ -1318,6 +1318,9 @@ namespace Solrilor.Plots
                 if (_dependentWindow != null)
                     _dependentWindow.SetWfmDisplayInstance(null);
                 _controller.Dispose();
+                // A closed display's traces leave their (shared, cached) data sources.
+                foreach (TpcWaveformBase wfm in GetWaveforms())
+                    wfm.Dispose();
                 _drawingSurface.DisposeAllDrawingElements();
             }
             base.Dispose(disposing);
