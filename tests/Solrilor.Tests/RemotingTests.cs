@@ -4,14 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Solrilor.Remoting.VBExample;
 using Solrilor.TpcAccess.Enumerations;
 using Solrilor.HdfFiles;
 using Solrilor.TranAX;
@@ -19,7 +17,6 @@ using Solrilor.TranAX.Remoting;
 using Solrilor.TransPC.Devices;
 using Solrilor.TransPC.Devices.Api2;
 using Xunit;
-using ZedGraph;
 
 namespace Solrilor.Tests
 {
@@ -96,71 +93,58 @@ namespace Solrilor.Tests
         }
 
         /// <summary>
-        /// 007 against the program's service, run as its own program (its Main in a domain of its
-        /// own, whose entry assembly gives the layout's folder): it loads its layout (missing beside
-        /// the exe: the empty page's "Waveform 1"), starts the recorder and plots A1 on its timer.
+        /// 007's calls, in its form's order, through the COM client it uses (the form itself needs
+        /// its own program, whose second WinForms in this process corrupts the native heap): its
+        /// layout (missing beside the exe: the empty page's "Waveform 1"), the cursors, parameters
+        /// and start of its button, then the data its timer plots, and stop.
         /// </summary>
         [Fact]
-        public void ExampleFormStartsRecordingAndPlotsTheData()
+        public void ExampleFormsCallsStartTheRecordingAndReadItsData()
         {
             Assert.True(Service.Value);
             MainProgramTests.WithMainWindow("127.0.0.1:10076", window =>
             {
                 // Auto in the control panel: the scope records without a signal edge.
                 TpcSystemHolder.TheTpcSystem.GetInput(0, 'A', 0).SetParameter(Parameter.tbScopeAutotrigger, 1);
-                AppDomain program = AppDomain.CreateDomain("007", null, new AppDomainSetup { ApplicationBase = TestPaths.BinDirectory });
-                Task run = Task.Factory.StartNew(() => program.ExecuteAssembly(Path.Combine(TestPaths.BinDirectory, "Solrilor.Remoting.VBExample.exe")), TaskCreationOptions.LongRunning);
-                // The form's calls wait for the service, whose work runs on this (the window's) thread.
-                Func<Func<bool>, bool> pumpUntil = done =>
+                var remoting = new TransASRemotingCOM.TransASRemoting();
+                double cursorA = double.NaN;
+                double[] y = null;
+                // The service does its work on this (the window's) thread, so the calls run aside.
+                Task form = Task.Run(() =>
                 {
-                    DateTime end = DateTime.Now.AddSeconds(30);
-                    while (!done() && DateTime.Now < end)
+                    remoting.LoadLayoutFile(Path.Combine(TestPaths.BinDirectory, "default.lay"));
+                    cursorA = remoting.GetCursorA("Waveform 1");
+                    remoting.SetParameter(0, 0, 0, (int)TransASRemotingCOM.ParameterIndex.amplifierGain, 0d);
+                    remoting.SetParameter(0, 0, 0, (int)TransASRemotingCOM.ParameterIndex.sampleRate, 1e6);
+                    remoting.SetParameter(0, 0, 0, (int)TransASRemotingCOM.ParameterIndex.recordLength, 1024d);
+                    remoting.SetParameter(0, 0, 0, (int)TransASRemotingCOM.ParameterIndex.preTriggerLength, -20d);
+                    remoting.SetParameter(0, 0, 0, (int)TransASRemotingCOM.ParameterIndex.modeQuasiPeak, 1d);
+                    remoting.SetParameter(0, 0, 0, (int)TransASRemotingCOM.ParameterIndex.modeBurstMeasurement, 0d);
+                    remoting.ExecuteSystemCommand(TransASRemotingCOM.SystemCommands.acSenStart);
+                    DateTime end = DateTime.Now.AddSeconds(20);
+                    while ((y == null || y.Length == 0) && DateTime.Now < end)
                     {
-                        Application.DoEvents();
-                        Thread.Sleep(20);
+                        y = remoting.GetDataArray(0, 0, 0, 0, 0, 1024);
+                        Thread.Sleep(100);
                     }
-                    return done();
-                };
-                Assert.True(pumpUntil(() => { program.DoCallBack(Form1User.Look); return program.GetData("cursorA") != null; }));
-                Assert.NotEqual("NaN", program.GetData("cursorA"));
-                program.DoCallBack(Form1User.Start);
-                Assert.True(pumpUntil(() => { program.DoCallBack(Form1User.Look); return ((double[])program.GetData("y"))?.Length > 0; }));
-                var y = (double[])program.GetData("y");
-                program.DoCallBack(Form1User.Stop);
-                Assert.True(pumpUntil(() => run.IsCompleted));
-                AppDomain.Unload(program);
+                    remoting.ExecuteSystemCommand(TransASRemotingCOM.SystemCommands.acSenEnd);
+                });
+                DateTime limit = DateTime.Now.AddSeconds(40);
+                while (!form.IsCompleted && DateTime.Now < limit)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+                Assert.True(form.IsCompleted);
+                form.Wait();
+                Assert.False(double.IsNaN(cursorA));
                 Assert.Equal(1024, y.Length);
                 Assert.InRange(y.Max() - y.Min(), 0.5, 2);
+                DateTime stop = DateTime.Now.AddSeconds(10);
+                while (TpcSystemHolder.TheTpcSystem.IsRecording(1, 0, null) && DateTime.Now < stop)
+                    Application.DoEvents();
                 Assert.False(TpcSystemHolder.TheTpcSystem.IsRecording(1, 0, null));
             });
-        }
-
-        /// <summary>
-        /// What a user of 007's window does and sees, run in its domain.
-        /// </summary>
-        private static class Form1User
-        {
-            private static Form1 Form => Application.OpenForms.OfType<Form1>().SingleOrDefault();
-
-            private static object Field(string name) => typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Form);
-
-            private static void Click(string handler) => Form.BeginInvoke(new Action(() =>
-                typeof(Form1).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Form, new object[] { null, EventArgs.Empty })));
-
-            public static void Look() => Form?.Invoke(new Action(() =>
-            {
-                IPointList points = ((CurveItem)Field("curve")).Points;
-                AppDomain.CurrentDomain.SetData("cursorA", ((TextBox)Field("_tbCursorA")).Text);
-                AppDomain.CurrentDomain.SetData("y", Enumerable.Range(0, points.Count).Select(i => points[i].Y).ToArray());
-            }));
-
-            public static void Start() => Click("btStartMeasurement_Click");
-
-            public static void Stop()
-            {
-                Click("btStopMeasurement_Click");
-                Click("btExit_Click");
-            }
         }
     }
 }
