@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Solrilor.Controls;
 using Solrilor.DataSources;
@@ -1131,7 +1132,7 @@ namespace Solrilor.Plots
                     e.Effect = DragDropEffects.None;
                 return;
             }
-            if (e.Data.GetDataPresent(typeof(DraggedTrace)) || e.Data.GetDataPresent(DataFormats.FileDrop))
+            if (e.Data.GetDataPresent(typeof(DraggedTrace)) || e.Data.GetDataPresent(DataFormats.FileDrop) || e.Data.GetDataPresent(typeof(List<string>)))
                 e.Effect = DragDropEffects.Copy;
         }
 
@@ -1154,6 +1155,22 @@ namespace Solrilor.Plots
                 TpcWaveformBase wfm = CreateWaveformFor(trace.TraceReference);
                 if (wfm != null)
                     _mainDrawing.AddCurve(wfm, _mainDrawing.YBands.GetIndexAtPos(e.PointMM), true, -1);
+            }
+            else if (e.Data.GetDataPresent(typeof(List<string>)))
+            {
+                // Recorder inputs dragged from the control panel, named device, board, input ("0A2").
+                foreach (string name in (List<string>)e.Data.GetData(typeof(List<string>)))
+                {
+                    Match m = Regex.Match(name, @"^(\d+)([A-Z])(\d+)$");
+                    if (!m.Success)
+                        continue;
+                    int device = int.Parse(m.Groups[1].Value), input = int.Parse(m.Groups[3].Value) - 1;
+                    char board = m.Groups[2].Value[0];
+                    TpcWaveformBase wfm = _mode == WfmSlaveMode.FFT ? new TpcFftWaveform(device, board, input)
+                        : _mode == WfmSlaveMode.XY || _mode == WfmSlaveMode.XYLissajous ? (TpcWaveformBase)new TpcXYWaveform(device, board, input)
+                        : new TpcWaveform(device, board, input);
+                    _mainDrawing.AddCurve(wfm, _mainDrawing.YBands.GetIndexAtPos(e.PointMM), true, -1);
+                }
             }
             else if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {

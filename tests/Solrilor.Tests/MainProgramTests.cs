@@ -104,8 +104,12 @@ namespace Solrilor.Tests
                 TransPCSystem system = TpcSystemHolder.TheTpcSystem;
                 Click(window, "Waveform");
                 var display = window.Skeleton.GetAllWaveformDisplays(false).Single();
-                var live = new TpcWaveform(0, 'A', 1);
-                display.MainDrawingBase.AddCurve(live, new System.Drawing.Point(0, 0), true, -1);
+                // Input A2 dropped from the control panel (its drag data names it "0A2").
+                var drag = new DataObject();
+                drag.SetData(typeof(List<string>), new List<string> { "0A2" });
+                typeof(Solrilor.Plots.WaveformDisplay).GetMethod("Controller_DragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(display,
+                    new object[] { null, new Solrilor.Graph.Drawing.DragDropEventArgs(new DragEventArgs(drag, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy), null, new System.Drawing.PointF(10, 10)) });
+                var live = (TpcWaveform)display.GetWaveforms().Single();
 
                 Func<string, Control> button = name => (Control)typeof(ControlPanel).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window.ControlPanel);
                 Action<Control> press = b => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(b, new object[] { EventArgs.Empty });
