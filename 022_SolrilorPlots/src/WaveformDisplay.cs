@@ -690,12 +690,12 @@ namespace Solrilor.Plots
             switch (_mode)
             {
                 case WfmSlaveMode.FFT:
-                    return desc.IsFile ? (TpcWaveformBase)new TpcFftFileWaveform(desc.FilePath, desc.MeasurementIndex, desc.ChannelIndex)
-                        : new TpcFftWaveform(desc.DeviceIndex, desc.BoardAddr, desc.Input);
+                    return desc.IsFile ? new TpcFftFileWaveform(desc.FilePath, desc.MeasurementIndex, desc.ChannelIndex)
+                        : CreateInputWaveform(desc.DeviceIndex, desc.BoardAddr, desc.Input);
                 case WfmSlaveMode.XY:
                 case WfmSlaveMode.XYLissajous:
-                    return desc.IsFile ? (TpcWaveformBase)new TpcXYFileWaveform(desc.FilePath, desc.MeasurementIndex, desc.ChannelIndex)
-                        : new TpcXYWaveform(desc.DeviceIndex, desc.BoardAddr, desc.Input);
+                    return desc.IsFile ? new TpcXYFileWaveform(desc.FilePath, desc.MeasurementIndex, desc.ChannelIndex)
+                        : CreateInputWaveform(desc.DeviceIndex, desc.BoardAddr, desc.Input);
                 default:
                     if (trace is TpcYTWaveformBase)
                         return ((TpcYTWaveformBase)trace).Clone();
@@ -704,6 +704,23 @@ namespace Solrilor.Plots
                     if (trace is TpcXYWaveformBase)
                         return ((TpcXYWaveformBase)trace).Clone();
                     return null;
+            }
+        }
+
+        /// <summary>
+        /// The trace of a recorder input as this display shows it (spectrum, XY or time signal).
+        /// </summary>
+        private TpcWaveformBase CreateInputWaveform(int device, char board, int input)
+        {
+            switch (_mode)
+            {
+                case WfmSlaveMode.FFT:
+                    return new TpcFftWaveform(device, board, input);
+                case WfmSlaveMode.XY:
+                case WfmSlaveMode.XYLissajous:
+                    return new TpcXYWaveform(device, board, input);
+                default:
+                    return new TpcWaveform(device, board, input);
             }
         }
 
@@ -1164,11 +1181,7 @@ namespace Solrilor.Plots
                     Match m = Regex.Match(name, @"^(\d+)([A-Z])(\d+)$");
                     if (!m.Success)
                         continue;
-                    int device = int.Parse(m.Groups[1].Value), input = int.Parse(m.Groups[3].Value) - 1;
-                    char board = m.Groups[2].Value[0];
-                    TpcWaveformBase wfm = _mode == WfmSlaveMode.FFT ? new TpcFftWaveform(device, board, input)
-                        : _mode == WfmSlaveMode.XY || _mode == WfmSlaveMode.XYLissajous ? (TpcWaveformBase)new TpcXYWaveform(device, board, input)
-                        : new TpcWaveform(device, board, input);
+                    TpcWaveformBase wfm = CreateInputWaveform(int.Parse(m.Groups[1].Value), m.Groups[2].Value[0], int.Parse(m.Groups[3].Value) - 1);
                     _mainDrawing.AddCurve(wfm, _mainDrawing.YBands.GetIndexAtPos(e.PointMM), true, -1);
                 }
             }
