@@ -168,7 +168,7 @@ namespace Solrilor.Plots
             _mainDrawing.NumberOfCursorsChanged += (s, e) => { if (NumberOfCursorsChanged != null) NumberOfCursorsChanged(this, EventArgs.Empty); };
             _mainDrawing.WaveformAdded += (s, e) => { if (WaveformsAdded != null) WaveformsAdded(this, new WaveformEventArgs(this, e.DrawingElement as TpcWaveformBase)); };
             _mainDrawing.WaveformRemoved += (s, e) => { if (WaveformsDeleted != null) WaveformsDeleted(this, new WaveformEventArgs(this, e.DrawingElement as TpcWaveformBase)); };
-            _mainDrawing.WaveformDataChanged += (s, e) => { if (!_xScaled) _mainDrawing.FullScaleX(); if (WaveformDataChanged != null) WaveformDataChanged(this, EventArgs.Empty); };
+            _mainDrawing.WaveformDataChanged += (s, e) => { if (!_xScaled) ScaleXToFirstData(); if (WaveformDataChanged != null) WaveformDataChanged(this, EventArgs.Empty); };
             _mainDrawing.RulersLeftRemoving += (s, e) => RaiseRulerChanged();
             _mainDrawing.RulersRightRemoving += (s, e) => RaiseRulerChanged();
             if (MainDrawing != null)
@@ -705,6 +705,18 @@ namespace Solrilor.Plots
                         return ((TpcXYWaveformBase)trace).Clone();
                     return null;
             }
+        }
+
+        /// <summary>
+        /// Scales the x axis to the traces' data on the display's own thread: a live trace's data
+        /// arrives on the recorder's status thread.
+        /// </summary>
+        private void ScaleXToFirstData()
+        {
+            if (InvokeRequired)
+                BeginInvoke(new Action(ScaleXToFirstData));
+            else if (!_xScaled)
+                _mainDrawing.FullScaleX();
         }
 
         /// <summary>
