@@ -1,7 +1,6 @@
 // Stand-in for WPF's ElementHost (WindowsFormsIntegration; WPF does not exist under Mono): a
 // Windows Forms panel that keeps its WPF child; the child is not drawn. A child with text and a
 // TextChanged event (AvalonEdit's editor) is shown and edited in a Windows Forms text box.
-using System.Drawing;
 using System.Reflection;
 
 namespace System.Windows.Forms.Integration
@@ -23,7 +22,7 @@ namespace System.Windows.Forms.Integration
                 EventInfo changed = value?.GetType().GetEvent("TextChanged");
                 if (text == null || changed == null)
                     return;
-                TextBox box = new TextBox { Multiline = true, AcceptsTab = true, WordWrap = false, Dock = DockStyle.Fill, Font = new Font(FontFamily.GenericMonospace, 10f) };
+                TextBox box = new TextBox { Multiline = true, AcceptsTab = true, WordWrap = false, Dock = DockStyle.Fill };
                 box.Text = (string)text.GetValue(value);
                 bool syncing = false;
                 box.TextChanged += (s, e) =>
