@@ -159,7 +159,12 @@ namespace Solrilor.TranAX
         protected override void Dispose(bool disposing)
         {
             if (disposing)
+            {
                 _saveLoad.Dispose();
+                // Docked windows that are hidden have no parent here; the panel leaves the system's events.
+                _controlPanel.Dispose();
+                _mfcControl.Dispose();
+            }
             base.Dispose(disposing);
         }
 
