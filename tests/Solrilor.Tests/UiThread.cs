@@ -16,8 +16,17 @@ namespace Solrilor.Tests
     {
         private static Control _uiControl;
 
+        /// <summary>
+        /// Only under the test runner (its test domain has no entry assembly): the main program's
+        /// plug-in scan loads every assembly in bin/, this one too, and a second message loop there
+        /// kept the program from ending.
+        /// </summary>
         [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void Start() => Run(() => { });
+        internal static void Start()
+        {
+            if (System.Reflection.Assembly.GetEntryAssembly() == null)
+                Run(() => { });
+        }
 
         public static void Run(Action action)
         {
