@@ -359,7 +359,7 @@ namespace Crownwood.DotNetMagic.Controls
             return leaf;
         }
 
-        /// <summary>Takes node out of the control: its pages leave their tab controls (not disposed).</summary>
+        /// <summary>Takes node out of the control: its tab controls are disposed with the controls of the pages still on them.</summary>
         internal void Detach(TabGroupBase node)
         {
             if (node.IsSequence)
@@ -374,6 +374,10 @@ namespace Crownwood.DotNetMagic.Controls
             TabControl tabControl = leaf.TabControl;
             if (tabControl == null)
                 return;
+            var pageControls = new List<Control>();
+            foreach (TabPage page in tabControl.TabPages)
+                if (page.Control != null)
+                    pageControls.Add(page.Control);
             _detaching = true;
             try
             {
@@ -389,10 +393,15 @@ namespace Crownwood.DotNetMagic.Controls
             // and is disposed once that click is done.
             tabControl.Capture = false;
             tabControl.Parent?.Controls.Remove(tabControl);
-            if (IsHandleCreated)
-                BeginInvoke((MethodInvoker)tabControl.Dispose);
-            else
+            MethodInvoker dispose = () =>
+            {
                 tabControl.Dispose();
+                pageControls.ForEach(c => c.Dispose());
+            };
+            if (IsHandleCreated)
+                BeginInvoke(dispose);
+            else
+                dispose();
             if (_activeLeaf == leaf)
                 _activeLeaf = null;
             if (_prominentLeaf == leaf)
