@@ -6,6 +6,7 @@ using System.IO;
 using System.Windows.Forms;
 using Crownwood.DotNetMagic.Common;
 using Crownwood.DotNetMagic.Docking;
+using TGCloseRequestEventArgs = Crownwood.DotNetMagic.Controls.TGCloseRequestEventArgs;
 using Solrilor.AddIn.Host;
 using Solrilor.DataSources;
 using Solrilor.Experiment;
@@ -111,7 +112,7 @@ namespace Solrilor.TranAX
                 ("Formula", () => _skeleton.AddNewFormulaPage("Formula", true)),
                 ("Rename page", () => _skeleton.EditPageTitle()),
                 ("Rename display", () => _skeleton.EditTitle()),
-                ("Close page", () => { if (_skeleton.ActiveTabPage != null) _skeleton.CloseTabPage(_skeleton.ActiveTabPage); }));
+                ("Close page", () => { if (_skeleton.ActiveTabPage != null) _skeleton.AskIfUserWantsToCloseTab(new TGCloseRequestEventArgs(_skeleton.ActiveLeaf.TabControl, _skeleton.ActiveTabPage, false)); }));
             AddButtons(home, "Formula",
                 ("Function browser", () => _skeleton.FunctionBrowserCommand.Execute()),
                 ("Traces", () => _skeleton.TracesCommand.Execute()),

@@ -170,17 +170,22 @@ namespace Solrilor.Tests
             Application.DoEvents();
         }
 
-        /// <summary>Answers the next text query (rename dialog) with text.</summary>
+        /// <summary>Answers the next text query (rename dialog) with text, or with null the next message box with Yes.</summary>
         private static void AnswerQuery(string text)
         {
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                var dialog = Application.OpenForms.OfType<Solrilor.Skeletons.UserInterface.QueryTextDialog>().FirstOrDefault();
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => text == null ? f.GetType().Name == "MessageBoxForm" : f is Solrilor.Skeletons.UserInterface.QueryTextDialog);
                 if (dialog == null)
                     return;
                 timer.Dispose();
-                dialog.TextString = text;
+                if (text == null)
+                {
+                    dialog.DialogResult = DialogResult.Yes;
+                    return;
+                }
+                ((Solrilor.Skeletons.UserInterface.QueryTextDialog)dialog).TextString = text;
                 dialog.DialogResult = DialogResult.OK;
             };
             timer.Start();
@@ -211,8 +216,10 @@ namespace Solrilor.Tests
                 AnswerQuery("Renamed");
                 Click(window, "Rename page");
                 Assert.Equal("Renamed", page.Title);
+                AnswerQuery(null);
                 Click(window, "Close page");
                 Assert.DoesNotContain(page, window.Skeleton.GetTabPages());
+                Assert.True(page.IsDisposed);
             });
         }
 
