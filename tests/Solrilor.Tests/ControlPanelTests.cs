@@ -37,7 +37,7 @@ namespace Solrilor.Tests
             ControlsTests.Ui(action);
         }
 
-        private static void Pump(Func<bool> until, string what)
+        internal static void Pump(Func<bool> until, string what)
         {
             DateTime end = DateTime.Now.AddSeconds(20);
             while (!until())

@@ -114,11 +114,11 @@ namespace Solrilor.Tests
                 Func<string, Control> button = name => (Control)typeof(ControlPanel).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window.ControlPanel);
                 Action<Control> press = b => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(b, new object[] { EventArgs.Empty });
                 press(button("btStartMeasurement"));
-                Pump(() => system.Status.IsRecordingActive, "recording started");
+                ControlPanelTests.Pump(() => system.Status.IsRecordingActive, "recording started");
                 press(button("btSoftwareTrigger"));
-                Pump(() => { window.Refresh(); return live.DrawingParts != null && live.DrawingParts.Count > 0; }, "recorded block drawn");
+                ControlPanelTests.Pump(() => { window.Refresh(); return live.DrawingParts != null && live.DrawingParts.Count > 0; }, "recorded block drawn");
                 press(window.ControlPanel.StopButton);
-                Pump(() => !system.Status.IsRecordingActive, "recording stopped");
+                ControlPanelTests.Pump(() => !system.Status.IsRecordingActive, "recording stopped");
                 // Input A2 carries 2 kHz at 1 V: one period (500 samples at 1 MHz) holds its crest.
                 Assert.Equal(1.0, Enumerable.Range(0, 500).Max(i => live.GetYFromX(i * 1e-6)[0]), 2);
                 double[] recorded = system.Devices[0].Boards['A'].Inputs[1].RecordedBlocks.Last().GetData(DataType.Scaled);
@@ -136,7 +136,7 @@ namespace Solrilor.Tests
                 var handler = (Delegate)typeof(Crownwood.DotNetMagic.Controls.TabbedGroups).GetField("PageContextMenu", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(groups);
                 handler.DynamicInvoke(groups, new Crownwood.DotNetMagic.Controls.TGContextMenuEventArgs(null, tab, menu));
                 menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == "Calculate current formula").PerformClick();
-                Pump(() => File.Exists(path) && !window.FormulaEditorManager.IsCalculating, "formula saved the file");
+                ControlPanelTests.Pump(() => File.Exists(path) && !window.FormulaEditorManager.IsCalculating, "formula saved the file");
 
                 using (var handle = Solrilor.HdfFiles.Tpc5FileManager.OpenFileForRead(path, false))
                 {
@@ -148,18 +148,6 @@ namespace Solrilor.Tests
                     Assert.InRange(recorded.Zip(saved, (r, f) => Math.Abs(r - f)).Max(), 0, 1e-6);
                 }
             });
-        }
-
-        private static void Pump(Func<bool> until, string what)
-        {
-            DateTime end = DateTime.Now.AddSeconds(20);
-            while (!until())
-            {
-                if (DateTime.Now > end)
-                    throw new TimeoutException(what);
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
         }
 
         /// <summary>Clicks the ribbon button with this text as a user does.</summary>
