@@ -50,10 +50,13 @@ test)
     rm -rf "$XDG_CONFIG_HOME"; mkdir -p "$XDG_CONFIG_HOME"
     runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
     set +e
-    on_display mono "$runner" bin/Solrilor.Tests.dll -noshadow -parallel none -verbose | tee bin/xunit.log
+    # The test domain is not unloaded after the last test: Mono finalizes all its objects then, and
+    # freeing a font there has aborted in libgdiplus (a double free), once with Mono's crash
+    # reporter hanging instead of ending the run.
+    MONO_NO_UNLOAD=1 on_display mono "$runner" bin/Solrilor.Tests.dll -noshadow -parallel none -verbose | tee bin/xunit.log
     set -e
-    # Counted from the per-test lines: Mono may fail while unloading the test domain after the
-    # last test (a finalizer of a WinForms control), and then xunit prints no summary.
+    # Counted from the per-test lines, in case Mono still fails after the last test and xunit
+    # prints no summary.
     finished=$(grep -c '\[FINISHED\]' bin/xunit.log || true)
     failed=$(grep -c '\[FAIL\]' bin/xunit.log || true)
     echo "$((finished - failed)) passed, $failed failed"

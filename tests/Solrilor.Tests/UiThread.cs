@@ -18,8 +18,8 @@ namespace Solrilor.Tests
 
         /// <summary>
         /// Only under the test runner (its test domain has no entry assembly): the main program's
-        /// plug-in scan loads every assembly in bin/, this one too, and a second message loop there
-        /// kept the program from ending.
+        /// plug-in scan loads every assembly in bin/, this one too, and must not get a second
+        /// message loop from it.
         /// </summary>
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Start()
