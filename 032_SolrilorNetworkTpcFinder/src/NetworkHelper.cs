@@ -138,7 +138,8 @@ namespace Solrilor.NetworkTpcFinder {
 
 		/// <summary>
 		/// Sends LISTEN, queries each broadcast address, then sends LISTEN again before closing.
-		/// Any exception ends the search and returns whatever was collected so far, sorted or not.
+		/// An address that cannot be sent to is skipped; any other exception ends the search and
+		/// returns whatever was collected so far, sorted or not.
 		/// </summary>
 		public static IList<DeviceInformation> SearchAllDevices(int clientPort, int[] serverPorts) {
 			ListWithEvents<DeviceInformation> result = new ListWithEvents<DeviceInformation>();		
@@ -215,7 +216,15 @@ namespace Solrilor.NetworkTpcFinder {
 				IPAddress ipAddress = IPAddress.Parse(address);
 				IPEndPoint ipEndPoint = new IPEndPoint(ipAddress, serverPort);
 				byte[] sendCommandBytes = Encoding.ASCII.GetBytes(_commandGET);
-				client.Send(sendCommandBytes, sendCommandBytes.Length, ipEndPoint);
+				try
+				{
+					client.Send(sendCommandBytes, sendCommandBytes.Length, ipEndPoint);
+				}
+				catch (SocketException)
+				{
+					// An address this host cannot send to (e.g. no route) is skipped, not the search.
+					continue;
+				}
 
 				IPEndPoint ipReceiveEndPoint = new IPEndPoint(IPAddress.Any, serverPort);
 				bool receiveOperationIsRunning = true;
@@ -417,7 +426,14 @@ namespace Solrilor.NetworkTpcFinder {
 					IPAddress ipBroadcastAddress = IPAddress.Parse(broadcastAddress);
 					IPEndPoint ipEndPoint = new IPEndPoint(ipBroadcastAddress, serverPort);
 					byte[] sendCommandBytes = Encoding.ASCII.GetBytes(_commandLISTEN);
-					client.Send(sendCommandBytes,sendCommandBytes.Length,ipEndPoint);
+					try
+					{
+						client.Send(sendCommandBytes,sendCommandBytes.Length,ipEndPoint);
+					}
+					catch (SocketException)
+					{
+						// ignored: an address this host cannot send to (e.g. no route) has no devices to wake
+					}
 				}
 			}
 			// Lets wait a bit to give any device a chance to wake up from sleep modus

@@ -223,8 +223,9 @@ namespace Solrilor.Tests
             try
             {
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
+                // An address the search's socket cannot send to (as the limited broadcast on Linux) is skipped.
                 File.WriteAllText(Path.Combine(Solrilor.Utils.ApplicationInfo.ApplicationDataPath, FinderEnvironment.SettingFile),
-                    "<TpcFinderSetting><SearchAddress><string>127.0.0.1</string></SearchAddress></TpcFinderSetting>");
+                    "<TpcFinderSetting><SearchAddress><string>::1</string><string>127.0.0.1</string></SearchAddress></TpcFinderSetting>");
                 Setting.LoadSetting();
                 OnUiThread(() =>
                 {
