@@ -157,6 +157,15 @@ namespace Solrilor.TranAX
             get { return _saveLoad; }
         }
 
+        /// <summary>
+        /// Connects the recorders of the last run, read with the device finder's settings (TpcFinder.xml).
+        /// </summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            _controlPanel.ConnectToDeviceFromSettings(new List<string>());
+            base.OnLoad(e);
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing)

@@ -43,18 +43,19 @@ namespace Solrilor.TranAX
             if (!File.Exists(defaultExp))
                 ExperimentHandle.CreateNewExperiment(defaultExp, Path.ChangeExtension(defaultExp, ExperimentHandle.FileExtensionZip), null);
             ExperimentHandle.LoadExperiment(defaultExp, true, true, false);
-            if (tpcSys.Urls.Count == 0)
+            // The window connects the recorders of the last run as it loads; without any, the finder is offered.
+            MainForm.Shown += (s, e) =>
             {
-                MainForm.Shown += (s, e) =>
+                if (tpcSys.Urls.Count > 0)
+                    return;
+                using (DeviceFinderDialog dlg = new DeviceFinderDialog())
                 {
-                    using (DeviceFinderDialog dlg = new DeviceFinderDialog())
-                    {
-                        dlg.ShowDialog(MainForm);
-                    }
-                };
-            }
-            // The system posts its status through the window, so it ends before the window goes.
-            MainForm.FormClosed += (s, e) => tpcSys.Dispose();
+                    dlg.ShowDialog(MainForm);
+                }
+            };
+            // The system posts its status through the window, so it ends before the window goes, but after
+            // the control panel, which stores the connected recorders for the next start.
+            MainForm.ControlPanel.Disposed += (s, e) => tpcSys.Dispose();
             Application.Run(MainForm);
             TpcSystemHolder.TheTpcSystem = null;
         }

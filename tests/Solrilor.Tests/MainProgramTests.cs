@@ -22,7 +22,7 @@ namespace Solrilor.Tests
 {
     /// <summary>
     /// The main program (TranAX): its window as Program.Main makes it, with the recorder system in
-    /// TpcSystemHolder and a simulated recorder connected by URL, as from the device finder.
+    /// TpcSystemHolder and a simulated recorder, stored by the last run, that the window connects.
     /// </summary>
     public class MainProgramTests
     {
@@ -31,8 +31,13 @@ namespace Solrilor.Tests
             public override LicenseUsageMode UsageMode => LicenseUsageMode.Designtime;
         }
 
+        /// <summary>The device finder's settings (TpcFinder.xml); the search asks loopback only.</summary>
+        private static string FinderSettings => Path.Combine(Solrilor.Utils.ApplicationInfo.ApplicationDataPath, Solrilor.NetworkTpcFinder.FinderEnvironment.SettingFile);
+
         internal static void WithMainWindow(string url, Action<MainWindow> test)
         {
+            File.WriteAllText(FinderSettings, "<TpcFinderSetting><IpName><IPNamePair><DeviceAddress>" + url + "</DeviceAddress></IPNamePair></IpName>"
+                + "<SearchAddress><string>127.0.0.1</string></SearchAddress></TpcFinderSetting>");
             UiThread.Run(() =>
             {
                 TransPCSystem system = new TransPCSystem();
@@ -53,7 +58,6 @@ namespace Solrilor.Tests
                     try
                     {
                         window.Show();
-                        system.Urls.Add(url);
                         DateTime end = DateTime.Now.AddSeconds(20);
                         while (system.Devices.Count == 0 && DateTime.Now < end)
                         {
@@ -88,6 +92,8 @@ namespace Solrilor.Tests
                 Assert.True(content.Visible);
                 Assert.True(window.Skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl").Visible);
                 Assert.Equal("127.0.0.1:10070", TpcSystemHolder.TheTpcSystem.Devices.Single().Url);
+                // Written back as it connected, with the settings read.
+                Assert.Contains("<string>127.0.0.1</string>", File.ReadAllText(FinderSettings));
             });
         }
 
