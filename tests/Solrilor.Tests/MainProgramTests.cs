@@ -110,11 +110,18 @@ namespace Solrilor.Tests
                 TransPCSystem system = TpcSystemHolder.TheTpcSystem;
                 Click(window, "Waveform");
                 var display = window.Skeleton.GetAllWaveformDisplays(false).Single();
-                // Input A2 dropped from the control panel (its drag data names it "0A2").
-                var drag = new DataObject();
-                drag.SetData(typeof(List<string>), new List<string> { "0A2" });
-                typeof(Solrilor.Plots.WaveformDisplay).GetMethod("Controller_DragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(display,
-                    new object[] { null, new Solrilor.Graph.Drawing.DragDropEventArgs(new DragEventArgs(drag, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy), null, new System.Drawing.PointF(10, 10)) });
+                // Input A2 dragged from the control panel onto the display: pressed on its row and moved,
+                // dropped where the pointer is at the display's first answer (Mono's drag runs on X events).
+                var list = window.ControlPanel.ChannelList;
+                var row = list.Nodes.OfType<Solrilor.Controls.Table.Nodes.Group>().Single(n => n.GetType().Name == "DeviceNode").Children[1].Bounds;
+                Action<string, int> mouse = (name, dx) => typeof(Control).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list.Table, new object[] { new MouseEventArgs(MouseButtons.Left, 1,
+                    (int)row.X + 60 + dx + list.Table.AutoScrollPosition.X, (int)(row.Y + row.Height / 2) + list.Table.AutoScrollPosition.Y, 0) });
+                Cursor.Position = display.PointToScreen(new System.Drawing.Point(display.Width / 2, display.Height / 2));
+                QueryContinueDragEventHandler drop = null;
+                drop = (s, e) => { e.Action = DragAction.Drop; list.Table.QueryContinueDrag -= drop; };
+                list.Table.QueryContinueDrag += drop;
+                mouse("OnMouseDown", 0);
+                mouse("OnMouseMove", 20);
                 var live = (TpcWaveform)display.GetWaveforms().Single();
 
                 Func<string, Control> button = name => (Control)typeof(ControlPanel).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window.ControlPanel);

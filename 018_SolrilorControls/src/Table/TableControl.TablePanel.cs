@@ -542,7 +542,8 @@ namespace Solrilor.Controls.Table
             private void StartDrag()
             {
                 DragDropDataEventArgs args = _owner.RaiseCollectDragDropData();
-                DataObject data = args.Handled ? new DataObject(args.Data) : new DataObject();
+                // A handler's DataObject is dragged itself: Mono's DataObject(object) keeps a data object as one item.
+                DataObject data = args.Data as DataObject ?? (args.Handled ? new DataObject(args.Data) : new DataObject());
                 data.SetData(DragFormat, new List<Node>(args.SelectedNodes));
                 DragDropEffects effects = args.Effects != DragDropEffects.None ? args.Effects : DragDropEffects.Copy | DragDropEffects.Move;
                 DoDragDrop(data, effects);
