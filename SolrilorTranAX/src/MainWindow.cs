@@ -81,6 +81,8 @@ namespace Solrilor.TranAX
                 _skeleton.DockingManager.ShowContent(_skeleton.DockingManager.Contents.FindUniqueName("controlPanel"));
                 _skeleton.DockingManager.ShowContent(_skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl"));
             };
+            // So does a layout load's reset of all panels (it hides them), whatever is loaded after it: a missing file loads nothing.
+            _skeleton.AllContentPositionsReseted += (s, e) => _saveLoad.InitializeDefaultContentSize();
         }
 
         private void CreateRibbon()

@@ -137,6 +137,8 @@ namespace Solrilor.Tests
                 }
                 Assert.True(form.IsCompleted);
                 form.Wait();
+                // The layout load hid the docked panels; with no file it shows them again.
+                Assert.All(new[] { "controlPanel", "measurementFlowControl" }, n => Assert.True(window.Skeleton.DockingManager.Contents.FindUniqueName(n).Visible));
                 Assert.False(double.IsNaN(cursorA));
                 Assert.Equal(1024, y.Length);
                 Assert.InRange(y.Max() - y.Min(), 0.5, 2);
