@@ -88,7 +88,8 @@ namespace Solrilor.TranAX
         private void CreateRibbon()
         {
             RibbonTab home = AddTab("Home");
-            AddButtons(home, "Experiment",
+            (string Text, Action Action)[] experiment =
+            {
                 ("New experiment", () => ExperimentHandle.CreateNewExperiment(this)),
                 ("New experiment set", () => _saveLoad.NewExperimentSet()),
                 ("Open experiment set", () => ExperimentHandle.LoadExperimentSet(this)),
@@ -97,7 +98,13 @@ namespace Solrilor.TranAX
                 ("Save as template", () => ExperimentHandle.SaveExperimentSetAsTemplate()),
                 ("Save with externals", () => ExperimentHandle.FinalizeExperimentSet(new ExperimentSettings { IncludeDataFolder = true, IncludeExpressionFolder = true, IncludeFormulas = true, IncludeSystemInfos = true })),
                 ("Load layout", () => _saveLoad.LoadFileWithDialog(ExperimentEventOptions.SaveLayout)),
-                ("Save layout", () => _saveLoad.SaveWithDialog(ExperimentEventOptions.SaveLayout)));
+                ("Save layout", () => _saveLoad.SaveWithDialog(ExperimentEventOptions.SaveLayout)),
+            };
+            AddButtons(home, "Experiment", experiment);
+            // The File button: the experiment commands and Exit (the experiment keeps no list of recent sets).
+            AddItems(_ribbon.OrbDropDown.MenuItems, experiment);
+            _ribbon.OrbDropDown.MenuItems.Add(new RibbonSeparator());
+            AddItems(_ribbon.OrbDropDown.MenuItems, ("Exit", Close));
             AddButtons(home, "Pages",
                 ("New page", () => _skeleton.AddNewDisplayPage(true, null)),
                 ("Waveform", () => _skeleton.AddNewWaveformPanel()),
@@ -136,11 +143,17 @@ namespace Solrilor.TranAX
         {
             RibbonPanel panel = new RibbonPanel { Text = panelText };
             tab.Panels.Add(panel);
+            AddItems(panel.Items, buttons);
+        }
+
+        /// <summary>Adds one button per (text, action) to items.</summary>
+        private static void AddItems(RibbonItemCollection items, params (string Text, Action Action)[] buttons)
+        {
             foreach (var b in buttons)
             {
                 RibbonButton button = new RibbonButton(b.Text);
                 button.Click += (s, e) => b.Action();
-                panel.Items.Add(button);
+                items.Add(button);
             }
         }
 

@@ -92,6 +92,21 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void FileButton_OffersTheExperimentCommands_ExitClosesTheWindow()
+        {
+            WithMainWindow("127.0.0.1:10079", window =>
+            {
+                var file = window.Ribbon.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).OfType<System.Windows.Forms.Button>().Single(b => b.Text == "File");
+                typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(file, new object[] { EventArgs.Empty });
+                var items = window.Ribbon.OrbDropDown.Items.OfType<ToolStripMenuItem>().ToList();
+                Assert.Equal(window.Ribbon.Tabs[0].Panels[0].Items.Select(i => i.Text).Concat(new[] { "Exit" }), items.Select(i => i.Text));
+                items.Last().PerformClick();
+                Application.DoEvents();
+                Assert.True(window.IsDisposed);
+            });
+        }
+
+        [Fact]
         public void Record_StartTriggerStopFromTheControlPanel_DisplayDrawsIt_FormulaSavesTpc5()
         {
             string path = Path.Combine(TestPaths.NewTempDirectory(), "rec.tpc5");
