@@ -47,8 +47,20 @@ namespace Solrilor.TranAX
             }
         }
 
-        public void ExecuteSystemCommand(int command) =>
-            TpcSystemHolder.TheTpcSystem.ExecuteSystemCommand((TPC_SystemCommand)command);
+        /// <summary>
+        /// A refused command comes back as Tpc5FileSaverRemoteServiceException, as in SetParameter.
+        /// </summary>
+        public void ExecuteSystemCommand(int command)
+        {
+            try
+            {
+                TpcSystemHolder.TheTpcSystem.ExecuteSystemCommand((TPC_SystemCommand)command);
+            }
+            catch (TransPCException exc)
+            {
+                throw new Tpc5FileSaverRemoteServiceException(exc);
+            }
+        }
 
         public void WaitForEndOfRecording()
         {

@@ -93,6 +93,27 @@ namespace Solrilor.Tests
         }
 
         /// <summary>
+        /// A system command the recorder refuses reaches the client as the service's exception.
+        /// </summary>
+        [Fact]
+        public void RefusedSystemCommand_ReachesTheClientAsTheServiceException()
+        {
+            Assert.True(Service.Value);
+            TpcSystemHolder.TheTpcSystem = new TransPCSystem();
+            try
+            {
+                TpcSystemHolder.TheTpcSystem.Urls.Add("127.0.0.1:10251");
+                ControlPanelTests.Pump(() => TpcSystemHolder.TheTpcSystem.Devices.Count == 1, "recorder connected");
+                Assert.Throws<Tpc5FileSaverIfc.Tpc5FileSaverRemoteServiceException>(() => new TranAXRemoting().ExecuteSystemCommand(99));
+            }
+            finally
+            {
+                TpcSystemHolder.TheTpcSystem.Dispose();
+                TpcSystemHolder.TheTpcSystem = null;
+            }
+        }
+
+        /// <summary>
         /// 007's calls, in its form's order, through the COM client it uses (the form itself needs
         /// its own program, whose second WinForms in this process corrupts the native heap): its
         /// layout (missing beside the exe: the empty page's "Waveform 1"), the cursors, parameters
