@@ -1161,13 +1161,15 @@ namespace Solrilor.Plots
                     e.Effect = DragDropEffects.None;
                 return;
             }
-            if (e.Data.GetDataPresent(typeof(DraggedTrace)) || e.Data.GetDataPresent(DataFormats.FileDrop) || e.Data.GetDataPresent(typeof(List<string>)))
+            if (e.Data.GetDataPresent(typeof(DraggedTrace)) || e.Data.GetDataPresent(DataFormats.FileDrop) || e.Data.GetDataPresent(typeof(List<string>))
+                || e.Data.GetDataPresent(typeof(List<Tpc5FileDescription>)))
                 e.Effect = DragDropEffects.Copy;
         }
 
         /// <summary>
         /// A dragged trace goes onto the ruler under the pointer (as FFT or XY trace in those
-        /// displays); dropped .tpc5 files are shown with all their channels.
+        /// displays), as do traces of the formula editor; dropped .tpc5 files are shown with all
+        /// their channels.
         /// </summary>
         private void Controller_DragDrop(object sender, DragDropEventArgs e)
         {
@@ -1196,6 +1198,12 @@ namespace Solrilor.Plots
                     TpcWaveformBase wfm = CreateInputWaveform(int.Parse(m.Groups[1].Value), m.Groups[2].Value[0], int.Parse(m.Groups[3].Value) - 1);
                     _mainDrawing.AddCurve(wfm, _mainDrawing.YBands.GetIndexAtPos(e.PointMM), true, -1);
                 }
+            }
+            else if (e.Data.GetDataPresent(typeof(List<Tpc5FileDescription>)))
+            {
+                // Traces dragged from the formula editor's trace list (their files' channels).
+                foreach (Tpc5FileDescription description in (List<Tpc5FileDescription>)e.Data.GetData(typeof(List<Tpc5FileDescription>)))
+                    AppendFileDescriptionWaveforms(description, _mainDrawing.YBands.GetIndexAtPos(e.PointMM), true, true, null, -1);
             }
             else if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {

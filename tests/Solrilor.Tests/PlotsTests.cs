@@ -182,6 +182,32 @@ namespace Solrilor.Tests
             });
         }
 
+        /// <summary>
+        /// The formula editor's Traces window drags its file traces as a list of file descriptions.
+        /// </summary>
+        [Fact]
+        public void YtDisplay_ShowsATraceDraggedFromTheFormulaTraces()
+        {
+            UiThread.Run(() =>
+            {
+                using (var shown = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
+                {
+                    PictureBox box = shown.Display.PictureBox;
+                    Point p = box.PointToScreen(new Point(box.Width / 2, box.Height / 2));
+                    var files = new System.Collections.Generic.List<Solrilor.DataSources.Tpc5FileDescription> { new Solrilor.DataSources.Tpc5FileDescription(WriteSineFile(), 0, 1) };
+                    var drag = new DragEventArgs(new DataObject(files), 0, p.X, p.Y, DragDropEffects.Copy, DragDropEffects.None);
+                    typeof(Control).GetMethod("OnDragOver", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { drag });
+                    Assert.Equal(DragDropEffects.Copy, drag.Effect);
+                    typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { drag });
+                    var waveform = shown.Display.GetWaveforms().Single();
+                    for (DateTime end = DateTime.Now.AddSeconds(15); (waveform.DrawingParts == null || waveform.DrawingParts.Count == 0) && DateTime.Now < end; Application.DoEvents())
+                        shown.Form.Refresh();
+                    // Channel 2 of the file: the crest of its sine of amplitude 2.
+                    Assert.Equal(2.0, waveform.GetYFromX(0.05)[0], 3);
+                }
+            });
+        }
+
         [Fact]
         public void LiveDisplay_DrawsTheRecorderInputWhileItRecords()
         {
