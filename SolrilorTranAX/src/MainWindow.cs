@@ -81,12 +81,15 @@ namespace Solrilor.TranAX
                 _skeleton.DockingManager.ShowContent(_skeleton.DockingManager.Contents.FindUniqueName("controlPanel"));
                 _skeleton.DockingManager.ShowContent(_skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl"));
             };
+            // So does a layout load's reset of all panels (it hides them), whatever is loaded after it: a missing file loads nothing.
+            _skeleton.AllContentPositionsReseted += (s, e) => _saveLoad.InitializeDefaultContentSize();
         }
 
         private void CreateRibbon()
         {
             RibbonTab home = AddTab("Home");
-            AddButtons(home, "Experiment",
+            (string Text, Action Action)[] experiment =
+            {
                 ("New experiment", () => ExperimentHandle.CreateNewExperiment(this)),
                 ("New experiment set", () => _saveLoad.NewExperimentSet()),
                 ("Open experiment set", () => ExperimentHandle.LoadExperimentSet(this)),
@@ -95,7 +98,13 @@ namespace Solrilor.TranAX
                 ("Save as template", () => ExperimentHandle.SaveExperimentSetAsTemplate()),
                 ("Save with externals", () => ExperimentHandle.FinalizeExperimentSet(new ExperimentSettings { IncludeDataFolder = true, IncludeExpressionFolder = true, IncludeFormulas = true, IncludeSystemInfos = true })),
                 ("Load layout", () => _saveLoad.LoadFileWithDialog(ExperimentEventOptions.SaveLayout)),
-                ("Save layout", () => _saveLoad.SaveWithDialog(ExperimentEventOptions.SaveLayout)));
+                ("Save layout", () => _saveLoad.SaveWithDialog(ExperimentEventOptions.SaveLayout)),
+            };
+            AddButtons(home, "Experiment", experiment);
+            // The File button: the experiment commands and Exit (the experiment keeps no list of recent sets).
+            AddItems(_ribbon.OrbDropDown.MenuItems, experiment);
+            _ribbon.OrbDropDown.MenuItems.Add(new RibbonSeparator());
+            AddItems(_ribbon.OrbDropDown.MenuItems, ("Exit", Close));
             AddButtons(home, "Pages",
                 ("New page", () => _skeleton.AddNewDisplayPage(true, null)),
                 ("Waveform", () => _skeleton.AddNewWaveformPanel()),
@@ -134,11 +143,17 @@ namespace Solrilor.TranAX
         {
             RibbonPanel panel = new RibbonPanel { Text = panelText };
             tab.Panels.Add(panel);
+            AddItems(panel.Items, buttons);
+        }
+
+        /// <summary>Adds one button per (text, action) to items.</summary>
+        private static void AddItems(RibbonItemCollection items, params (string Text, Action Action)[] buttons)
+        {
             foreach (var b in buttons)
             {
                 RibbonButton button = new RibbonButton(b.Text);
                 button.Click += (s, e) => b.Action();
-                panel.Items.Add(button);
+                items.Add(button);
             }
         }
 
