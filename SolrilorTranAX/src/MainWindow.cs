@@ -16,6 +16,7 @@ using Solrilor.HdfFiles;
 using Solrilor.Interfaces.Application;
 using Solrilor.MeasurementFlowControl;
 using Solrilor.MeasurementFlowControl.UserInterface;
+using Solrilor.MeasurementFlowControl.ViewModel;
 using Solrilor.Plots;
 using Solrilor.Plots.UserInterface;
 using Solrilor.ScalarTables;
@@ -74,6 +75,11 @@ namespace Solrilor.TranAX
             _mfcControl.Manager.MpcExternals = this;
             _skeleton.CreateDockableWindow("measurementFlowControl", "Measurement flow control", _mfcControl, null, DockLocation.Bottom);
             _mfcControl.ExternalAutoSequences = this;
+            _mfcControl.ViewModel = new MFCViewModel(_mfcControl.Manager);
+            AddCommandButtons(_ribbon.Tabs[0], "Measurement flow",
+                ("Start", _mfcControl.ViewModel.StartCalculationCommand),
+                ("Debug", _mfcControl.ViewModel.StartDebuggingCommand),
+                ("Stop", _mfcControl.ViewModel.StopCalculationCommand));
 
             // A layout without panel positions (a new experiment's) shows the control panel and the flow control.
             _saveLoad.InitializeDefaultContentSize = () =>
@@ -138,6 +144,21 @@ namespace Solrilor.TranAX
             {
                 RibbonButton button = new RibbonButton(b.Text);
                 button.Click += (s, e) => b.Action();
+                panel.Items.Add(button);
+            }
+        }
+
+        /// <summary>Adds a panel to tab with one button per (text, command), enabled while its command can execute.</summary>
+        private static void AddCommandButtons(RibbonTab tab, string panelText, params (string Text, ICommand Command)[] buttons)
+        {
+            RibbonPanel panel = new RibbonPanel { Text = panelText };
+            tab.Panels.Add(panel);
+            foreach (var b in buttons)
+            {
+                RibbonButton button = new RibbonButton(b.Text) { Enabled = b.Command.CanExecute };
+                // Mono's bindings do not read a property again on INotifyPropertyChanged.
+                ((INotifyPropertyChanged)b.Command).PropertyChanged += (s, e) => button.Enabled = b.Command.CanExecute;
+                button.Click += (s, e) => b.Command.Execute();
                 panel.Items.Add(button);
             }
         }

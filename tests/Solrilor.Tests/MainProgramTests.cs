@@ -81,7 +81,7 @@ namespace Solrilor.Tests
             WithMainWindow("127.0.0.1:10070", window =>
             {
                 Assert.Equal(new[] { "Home", "Plug-ins" }, window.Ribbon.Tabs.Select(t => t.Text));
-                Assert.Equal(new[] { "Experiment", "Pages", "Formula" }, window.Ribbon.Tabs[0].Panels.Select(p => p.Text));
+                Assert.Equal(new[] { "Experiment", "Pages", "Formula", "Measurement flow" }, window.Ribbon.Tabs[0].Panels.Select(p => p.Text));
                 Assert.True(window.Skeleton.Visible);
                 var content = window.Skeleton.DockingManager.Contents.FindUniqueName("controlPanel");
                 Assert.Same(window.ControlPanel, content.Control);
@@ -151,7 +151,7 @@ namespace Solrilor.Tests
         }
 
         /// <summary>Clicks the ribbon button with this text as a user does.</summary>
-        private static void Click(MainWindow window, string text)
+        internal static void Click(MainWindow window, string text)
         {
             RibbonItem button = window.Ribbon.Tabs.SelectMany(t => t.Panels).SelectMany(p => p.Items).Single(i => i.Text == text);
             typeof(RibbonItem).GetMethod("PerformClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, null);

@@ -130,14 +130,14 @@ namespace Solrilor.Tests
         }
 
         /// <summary>
-        /// Runs the main window's flow as its MFC's start does (a session of the formula editor) and
+        /// Runs the main window's flow from the ribbon's Start (a session of the formula editor) and
         /// pumps the window's messages until the flow has ended.
         /// </summary>
-        private static void RunFlow(MFCControl mfc)
+        private static void RunFlow(MainWindow window, MFCControl mfc)
         {
             bool stopped = false;
             mfc.Manager.CalculationStopped += (s, e) => stopped = true;
-            mfc.Manager.StartCalculation(null, false);
+            MainProgramTests.Click(window, "Start");
             DateTime end = DateTime.Now.AddSeconds(30);
             while (!stopped && DateTime.Now < end)
             {
@@ -145,6 +145,34 @@ namespace Solrilor.Tests
                 Thread.Sleep(10);
             }
             Assert.True(stopped, "the flow ended");
+        }
+
+        /// <summary>The ribbon button of the main window with this text.</summary>
+        private static RibbonItem Item(MainWindow window, string text)
+        {
+            return window.Ribbon.Tabs.SelectMany(t => t.Panels).SelectMany(p => p.Items).Single(i => i.Text == text);
+        }
+
+        [Fact]
+        public void Ribbon_StartRunsTheFlow_StopEndsIt()
+        {
+            MainProgramTests.WithMainWindow("127.0.0.1:10232", window =>
+            {
+                var mfc = (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl").Control;
+                AbstractSequence forever = Block(Step("repeat"), Step("delay"));
+                forever.SetParameter("forever", true);
+                forever.Children[0].SetParameter("delay", 0.05);
+                mfc.Tasks[0].Sequences.Add(forever);
+                bool stopped = false;
+                mfc.Manager.CalculationStopped += (s, e) => stopped = true;
+
+                MainProgramTests.Click(window, "Start");
+                ControlPanelTests.Pump(() => mfc.Manager.IsCalculating && Item(window, "Stop").Enabled, "flow running, Stop enabled");
+                Assert.False(Item(window, "Start").Enabled || Item(window, "Debug").Enabled);
+                MainProgramTests.Click(window, "Stop");
+                ControlPanelTests.Pump(() => stopped, "flow stopped");
+                Assert.True(Item(window, "Start").Enabled);
+            });
         }
 
         [Fact]
@@ -170,7 +198,7 @@ namespace Solrilor.Tests
                     external.GetWaitOnEOR(TASRec.Empty), delay, Formula("recording = IsRecording()"), condition, Step("stoprecording") })
                     mfc.Tasks[0].Sequences.Add(step);
 
-                RunFlow(mfc);
+                RunFlow(window, mfc);
                 Assert.Equal(2, system.Status.MeasurementNumber);
                 Assert.False(system.IsRecording());
             });
@@ -205,7 +233,7 @@ namespace Solrilor.Tests
                     condition, Formula("mfcStop(1, 0)") })
                     control.Sequences.Add(step);
 
-                RunFlow(mfc);
+                RunFlow(window, mfc);
                 Assert.Single(system.Devices[0].Boards[0].Inputs[0].RecordedBlocks);
                 Assert.False(mfc.Manager.IsCalculating);
             });

@@ -1,12 +1,14 @@
 using System;
+using System.ComponentModel;
 
 namespace Solrilor.Utils.Command
 {
     /// <summary>
     /// A command that runs a delegate, e.g. a button of a view model. It cannot be undone and does
-    /// not merge.
+    /// not merge. CanExecuteChanged raises PropertyChanged for CanExecute, so that a control bound
+    /// to it (e.g. a button's Enabled) reads it again.
     /// </summary>
-    public class RelayCommand : AbstractCommand
+    public class RelayCommand : AbstractCommand, INotifyPropertyChanged
     {
         private Action _execute;
         private Func<bool> _canExecute;
@@ -37,8 +39,11 @@ namespace Solrilor.Utils.Command
             _canExecute = canExecute;
         }
 
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public override void CanExecuteChanged()
         {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CanExecute)));
         }
 
         /// <summary>
