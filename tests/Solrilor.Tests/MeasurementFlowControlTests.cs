@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Solrilor.MeasurementFlowControl;
@@ -8,6 +11,7 @@ using Solrilor.MeasurementFlowControl.AutoSequence;
 using Solrilor.MeasurementFlowControl.Logic;
 using Solrilor.MeasurementFlowControl.UserInterface;
 using Solrilor.MeasurementFlowControl.UserInterface.Constraints;
+using Solrilor.Controls.Containers;
 using Solrilor.TpcAccess.Enumerations;
 using Solrilor.TranAX;
 using Solrilor.TransPC.Devices;
@@ -153,6 +157,24 @@ namespace Solrilor.Tests
             return window.Ribbon.Tabs.SelectMany(t => t.Panels).SelectMany(p => p.Items).Single(i => i.Text == text);
         }
 
+        /// <summary>Double-clicks the step in its task's editor as a user does; returns the popup that edits it.</summary>
+        private static SlidingWindow Edit(TaskUserControl task, AbstractSequence step)
+        {
+            var editor = task.Task.Controls[0].Controls.OfType<SequenceControl>().Single();
+            editor.Refresh();
+            RectangleF bounds = step.BoundsOfText;
+            var at = new Point((int)(bounds.X + bounds.Width / 2) + editor.AutoScrollPosition.X, (int)(bounds.Y + bounds.Height / 2) + editor.AutoScrollPosition.Y);
+            typeof(Control).GetMethod("OnMouseDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(editor, new object[] { new MouseEventArgs(MouseButtons.Left, 2, at.X, at.Y, 0) });
+            editor.Refresh();
+            Application.DoEvents();
+            return Application.OpenForms.OfType<SlidingWindow>().Single(w => w.Visible);
+        }
+
+        private static IEnumerable<Control> Descendants(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+
         [Fact]
         public void Ribbon_StartRunsTheFlow_StopEndsIt()
         {
@@ -172,6 +194,26 @@ namespace Solrilor.Tests
                 MainProgramTests.Click(window, "Stop");
                 ControlPanelTests.Pump(() => stopped, "flow stopped");
                 Assert.True(Item(window, "Start").Enabled);
+            });
+        }
+
+        [Fact]
+        public void FormulaStep_EditedInItsPopup_RunsItsFormula()
+        {
+            MainProgramTests.WithMainWindow("127.0.0.1:10233", window =>
+            {
+                var mfc = (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl").Control;
+                AbstractSequence formula = Step("formula");
+                mfc.Tasks[0].Sequences.Add(formula);
+
+                SlidingWindow popup = Edit(mfc.Tasks[0], formula);
+                Descendants(popup).OfType<SingleFormelEditor>().Single().Text = "mfcresult = 5*3";
+                // The popup's close bar ends the editing.
+                typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(popup, new object[] { new MouseEventArgs(MouseButtons.Left, 1, popup.ClientSize.Width - 8, 8, 0) });
+
+                RunFlow(window, mfc);
+                var results = Descendants(window.FormulaEditorManager.ResultBrowser).OfType<ResultDataGridView>().Single(v => v.Id == "Formula");
+                Assert.Equal(15.0, results.CalculationContext.ScalarValues().Single(v => v.Name == "mfcresult").IpValue.DoubleValue);
             });
         }
 

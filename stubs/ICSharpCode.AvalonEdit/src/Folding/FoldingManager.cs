@@ -58,9 +58,12 @@ namespace ICSharpCode.AvalonEdit.Folding
 
         public IEnumerable<FoldingSection> AllFoldings => _foldings;
 
+        /// <summary>Creates the manager of textArea and registers it as its text view's FoldingManager service.</summary>
         public static FoldingManager Install(TextArea textArea)
         {
-            return new FoldingManager(textArea.Document);
+            var manager = new FoldingManager(textArea.Document);
+            textArea.TextView.Services.AddService(typeof(FoldingManager), manager);
+            return manager;
         }
 
         public static void Uninstall(FoldingManager manager)
