@@ -218,6 +218,20 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void StepValue_EditedInItsPopup_EditorShownWhole()
+        {
+            MainProgramTests.WithMainWindow("127.0.0.1:10234", window =>
+            {
+                var mfc = (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl").Control;
+                AbstractSequence delay = Step("delay");
+                mfc.Tasks[0].Sequences.Add(delay);
+
+                var number = Descendants(Edit(mfc.Tasks[0], delay)).OfType<NumberConstraintControl>().Single();
+                Assert.InRange(number.Bottom, 0, number.Parent.ClientSize.Height);
+            });
+        }
+
+        [Fact]
         public void RunFlow_RecordingFormulaIfElseRepeat_ShotsOnTheRecorder()
         {
             MainProgramTests.WithMainWindow("127.0.0.1:10230", window =>

@@ -56,6 +56,16 @@ namespace Solrilor.Controls.Containers
             }
         }
 
+        /// <summary>
+        /// The size of the content: callers size the window to what they add, and the close bar,
+        /// the status bar and the border lie around it (the window's Bounds include them).
+        /// </summary>
+        public new Size Size
+        {
+            get { return base.Size - Padding.Size; }
+            set { base.Size = value + Padding.Size; }
+        }
+
         private Rectangle CloseButtonBounds
         {
             get { return new Rectangle(ClientSize.Width - CloseBarHeight, 0, CloseBarHeight, CloseBarHeight); }
