@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Solrilor.MeasurementFlowControl;
@@ -8,6 +11,7 @@ using Solrilor.MeasurementFlowControl.AutoSequence;
 using Solrilor.MeasurementFlowControl.Logic;
 using Solrilor.MeasurementFlowControl.UserInterface;
 using Solrilor.MeasurementFlowControl.UserInterface.Constraints;
+using Solrilor.Controls.Containers;
 using Solrilor.TpcAccess.Enumerations;
 using Solrilor.TranAX;
 using Solrilor.TransPC.Devices;
@@ -130,14 +134,14 @@ namespace Solrilor.Tests
         }
 
         /// <summary>
-        /// Runs the main window's flow as its MFC's start does (a session of the formula editor) and
+        /// Runs the main window's flow from the ribbon's Start (a session of the formula editor) and
         /// pumps the window's messages until the flow has ended.
         /// </summary>
-        private static void RunFlow(MFCControl mfc)
+        private static void RunFlow(MainWindow window, MFCControl mfc)
         {
             bool stopped = false;
             mfc.Manager.CalculationStopped += (s, e) => stopped = true;
-            mfc.Manager.StartCalculation(null, false);
+            MainProgramTests.Click(window, "Start");
             DateTime end = DateTime.Now.AddSeconds(30);
             while (!stopped && DateTime.Now < end)
             {
@@ -145,6 +149,86 @@ namespace Solrilor.Tests
                 Thread.Sleep(10);
             }
             Assert.True(stopped, "the flow ended");
+        }
+
+        /// <summary>The ribbon button of the main window with this text.</summary>
+        private static RibbonItem Item(MainWindow window, string text)
+        {
+            return window.Ribbon.Tabs.SelectMany(t => t.Panels).SelectMany(p => p.Items).Single(i => i.Text == text);
+        }
+
+        /// <summary>Double-clicks the step in its task's editor as a user does; returns the popup that edits it.</summary>
+        private static SlidingWindow Edit(TaskUserControl task, AbstractSequence step)
+        {
+            var editor = task.Task.Controls[0].Controls.OfType<SequenceControl>().Single();
+            editor.Refresh();
+            RectangleF bounds = step.BoundsOfText;
+            var at = new Point((int)(bounds.X + bounds.Width / 2) + editor.AutoScrollPosition.X, (int)(bounds.Y + bounds.Height / 2) + editor.AutoScrollPosition.Y);
+            typeof(Control).GetMethod("OnMouseDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(editor, new object[] { new MouseEventArgs(MouseButtons.Left, 2, at.X, at.Y, 0) });
+            editor.Refresh();
+            Application.DoEvents();
+            return Application.OpenForms.OfType<SlidingWindow>().Single(w => w.Visible);
+        }
+
+        private static IEnumerable<Control> Descendants(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+
+        [Fact]
+        public void Ribbon_StartRunsTheFlow_StopEndsIt()
+        {
+            MainProgramTests.WithMainWindow("127.0.0.1:10232", window =>
+            {
+                var mfc = (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl").Control;
+                AbstractSequence forever = Block(Step("repeat"), Step("delay"));
+                forever.SetParameter("forever", true);
+                forever.Children[0].SetParameter("delay", 0.05);
+                mfc.Tasks[0].Sequences.Add(forever);
+                bool stopped = false;
+                mfc.Manager.CalculationStopped += (s, e) => stopped = true;
+
+                MainProgramTests.Click(window, "Start");
+                ControlPanelTests.Pump(() => mfc.Manager.IsCalculating && Item(window, "Stop").Enabled, "flow running, Stop enabled");
+                Assert.False(Item(window, "Start").Enabled || Item(window, "Debug").Enabled);
+                MainProgramTests.Click(window, "Stop");
+                ControlPanelTests.Pump(() => stopped, "flow stopped");
+                Assert.True(Item(window, "Start").Enabled);
+            });
+        }
+
+        [Fact]
+        public void FormulaStep_EditedInItsPopup_RunsItsFormula()
+        {
+            MainProgramTests.WithMainWindow("127.0.0.1:10233", window =>
+            {
+                var mfc = (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl").Control;
+                AbstractSequence formula = Step("formula");
+                mfc.Tasks[0].Sequences.Add(formula);
+
+                SlidingWindow popup = Edit(mfc.Tasks[0], formula);
+                Descendants(popup).OfType<SingleFormelEditor>().Single().Text = "mfcresult = 5*3";
+                // The popup's close bar ends the editing.
+                typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(popup, new object[] { new MouseEventArgs(MouseButtons.Left, 1, popup.ClientSize.Width - 8, 8, 0) });
+
+                RunFlow(window, mfc);
+                var results = Descendants(window.FormulaEditorManager.ResultBrowser).OfType<ResultDataGridView>().Single(v => v.Id == "Formula");
+                Assert.Equal(15.0, results.CalculationContext.ScalarValues().Single(v => v.Name == "mfcresult").IpValue.DoubleValue);
+            });
+        }
+
+        [Fact]
+        public void StepValue_EditedInItsPopup_EditorShownWhole()
+        {
+            MainProgramTests.WithMainWindow("127.0.0.1:10234", window =>
+            {
+                var mfc = (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl").Control;
+                AbstractSequence delay = Step("delay");
+                mfc.Tasks[0].Sequences.Add(delay);
+
+                var number = Descendants(Edit(mfc.Tasks[0], delay)).OfType<NumberConstraintControl>().Single();
+                Assert.InRange(number.Bottom, 0, number.Parent.ClientSize.Height);
+            });
         }
 
         [Fact]
@@ -170,7 +254,7 @@ namespace Solrilor.Tests
                     external.GetWaitOnEOR(TASRec.Empty), delay, Formula("recording = IsRecording()"), condition, Step("stoprecording") })
                     mfc.Tasks[0].Sequences.Add(step);
 
-                RunFlow(mfc);
+                RunFlow(window, mfc);
                 Assert.Equal(2, system.Status.MeasurementNumber);
                 Assert.False(system.IsRecording());
             });
@@ -205,7 +289,7 @@ namespace Solrilor.Tests
                     condition, Formula("mfcStop(1, 0)") })
                     control.Sequences.Add(step);
 
-                RunFlow(mfc);
+                RunFlow(window, mfc);
                 Assert.Single(system.Devices[0].Boards[0].Inputs[0].RecordedBlocks);
                 Assert.False(mfc.Manager.IsCalculating);
             });
