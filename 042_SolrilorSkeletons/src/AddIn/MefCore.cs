@@ -210,7 +210,8 @@ namespace Solrilor.Skeletons.AddIn
                     // e.g. "issolrilorplugin", and a general "isplugin".
                     string pluginInstalledKey = string.Format("is{0}plugin", ApplicationInfo.AssemblyProduct.ToLower());
                     string pluginGeneralInstalledKey = "isplugin";
-                    string[] keyNames = key.GetSubKeyNames();
+                    // No uninstall key (Mono's registry has none) means no installed plugins.
+                    string[] keyNames = key != null ? key.GetSubKeyNames() : new string[0];
                     foreach (string keyName in keyNames)
                     {
                         // Only uninstall entries whose key name ends in "_is1" are looked at.
