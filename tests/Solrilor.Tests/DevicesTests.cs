@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
 using Solrilor.Devices.Finder;
 using Solrilor.NetworkTpcFinder;
 using Solrilor.Utils.Network;
@@ -22,11 +21,24 @@ namespace Solrilor.Tests
         [Fact]
         public void Finder_HostLoadsFinderPluginsFromItsFolder_AndPrintsTheDeviceTree()
         {
-            string output = TestPaths.RunProgram("DeviceHost.exe", "");
+            // The stand-in plug-in's finder searches loopback only (TpcFinder.xml in the host's
+            // settings folder), where the responder answers for the recorder 127.0.0.1:10111.
+            string configHome = TestPaths.NewTempDirectory();
+            string settings = Directory.CreateDirectory(Path.Combine(configHome, "Solrilor", "Solrilor")).FullName;
+            File.WriteAllText(Path.Combine(settings, FinderEnvironment.SettingFile),
+                "<TpcFinderSetting><SearchAddress><string>127.0.0.1</string></SearchAddress></TpcFinderSetting>");
+            Process responder = Process.Start(new ProcessStartInfo(Path.Combine(TestPaths.BinDirectory, "tpcaccess-responder"), "10111") { UseShellExecute = false });
+            try
+            {
+                string output = TestPaths.RunProgram("DeviceHost.exe", "", info => info.EnvironmentVariables["XDG_CONFIG_HOME"] = configHome);
 
-            Assert.Contains(typeof(TwoRecorderFinder).FullName, output);
-            Assert.Contains("  Sim 7 at sim://7\n    board 0: inputs 0 1\n    board 1: inputs 0\n", output.Replace("\r", ""));
-            Assert.Contains("  Sim 8 at sim://8\n    board 0: inputs 0 1\n    board 1: inputs 0\n", output.Replace("\r", ""));
+                Assert.Matches(@"TpcDevicePlugin\.TpcAccessFinder\n  TpcAccess \d+ at 127\.0\.0\.1:10111\n    board 0: inputs 0 1 2 3\n    board 1: inputs 0 1 2 3\n", output.Replace("\r", ""));
+            }
+            finally
+            {
+                responder.Kill();
+                responder.WaitForExit();
+            }
         }
 
         [Fact]
@@ -53,7 +65,7 @@ namespace Solrilor.Tests
             Assert.NotEqual(new ConnectionInfo("Sim", "7"), new ConnectionInfo("Sim", "8"));
             Assert.NotEqual(new ConnectionInfo("Sim", "7"), new ConnectionInfo("Other", "7"));
             // Boards and inputs lie outside the entries, so they do not count.
-            Assert.Equal(new DeviceInfo("sim://7", "7", TwoRecorderFinder.Boards()), new DeviceInfo("sim://7", "7", new List<BoardInfo>()));
+            Assert.Equal(new DeviceInfo("sim://7", "7", new List<BoardInfo> { new BoardInfo(0, new List<InputInfo> { new InputInfo(0) }) }), new DeviceInfo("sim://7", "7", new List<BoardInfo>()));
             Assert.Equal("7", new ConnectionInfo("Sim", "7").DeviceId);
         }
 
@@ -196,34 +208,5 @@ namespace Solrilor.Tests
                 Assert.Contains("chk=Invert", readIds);
             });
         }
-    }
-
-    /// <summary>
-    /// A device plug-in's finder, as a host ships it beside itself: two devices with two boards.
-    /// </summary>
-    public class TwoRecorderFinder : IDeviceFinder
-    {
-        private readonly List<ConnectionInfo> _connections = new List<ConnectionInfo>();
-
-        public ReadOnlyCollection<ConnectionInfo> Connections => new ReadOnlyCollection<ConnectionInfo>(_connections);
-
-        public static List<BoardInfo> Boards() => new List<BoardInfo>
-        {
-            new BoardInfo(0, new List<InputInfo> { new InputInfo(0), new InputInfo(1) }),
-            new BoardInfo(1, new List<InputInfo> { new InputInfo(0) }),
-        };
-
-        public Task<SearchResults> Search()
-        {
-            return Task.Run(() =>
-            {
-                _connections.Clear();
-                _connections.Add(new ConnectionInfo("Sim", "7"));
-                _connections.Add(new ConnectionInfo("Sim", "8"));
-                return new SearchResults(_connections);
-            });
-        }
-
-        public DeviceInfo GetDeviceInfo(ConnectionInfo info) => new DeviceInfo("sim://" + info.DeviceId, info.DeviceId, Boards());
     }
 }
