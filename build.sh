@@ -53,7 +53,8 @@ test)
     # The test domain is not unloaded after the last test: Mono finalizes all its objects then, and
     # freeing a font there has aborted in libgdiplus (a double free), once with Mono's crash
     # reporter hanging instead of ending the run.
-    MONO_NO_UNLOAD=1 on_display mono "$runner" bin/Solrilor.Tests.dll -noshadow -parallel none -verbose | tee bin/xunit.log
+    # The tests are built into tests/bin/ (the programs scan bin/ for plug-ins) and use the parts in bin/.
+    MONO_PATH="$PWD/bin" MONO_NO_UNLOAD=1 on_display mono "$runner" tests/bin/Solrilor.Tests.dll -noshadow -parallel none -verbose | tee bin/xunit.log
     set -e
     # Counted from the per-test lines, in case Mono still fails after the last test and xunit
     # prints no summary.

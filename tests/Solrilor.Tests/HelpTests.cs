@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -14,8 +15,13 @@ namespace Solrilor.Tests
         [Fact]
         public void ShippedHelp_LoadsInUiLanguage_FindsEntriesByTheirCallersKeys_RendersScalarPage()
         {
-            // Reads Help/help.sqlite3 beside the program (bin/), as the scalar function dialog and the formula editor do.
-            var content = new SqliteHelpContent();
+            // Reads Help/help.sqlite3 beside the program (bin/), as the scalar function dialog and the formula editor do
+            // (the test domain has no entry assembly, so the path is taken from the working folder).
+            string folder = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = TestPaths.BinDirectory;
+            SqliteHelpContent content;
+            try { content = new SqliteHelpContent(); }
+            finally { Environment.CurrentDirectory = folder; }
             Assert.Equal("en", content.GetCultureExtension());
 
             // The scalar dialog looks entries up by the SFuncID name.

@@ -1,16 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.ComponentModel.Composition;
-using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using Solrilor.AddIn;
 using Solrilor.Experiment;
 using Solrilor.FormulaEditor;
+using Solrilor.NetworkTpcFinder;
 using Solrilor.Plots;
 using Solrilor.TranAX;
 using Solrilor.TransPC.ControlPanel;
@@ -40,7 +38,7 @@ namespace Solrilor.Tests
                 // The workspace starts MefCore's plug-in scan unless at design time; the scan reads
                 // the entry assembly, which the test domain lacks, and Mono raises Application.Idle,
                 // where the workspace takes the scan's result, on every thread with a message loop.
-                // The add-in test composes the program's catalogs itself.
+                // The add-in test runs the program itself, where the scan finds its entry assembly.
                 LicenseContext context = LicenseManager.CurrentContext;
                 LicenseManager.CurrentContext = new DesignTime();
                 MainWindow created;
@@ -262,33 +260,65 @@ namespace Solrilor.Tests
             });
         }
 
-        /// <summary>Imports the add-ins the way 042's MefCore does.</summary>
-        private class Importer
-        {
-            [ImportMany]
-            public List<Lazy<IAddIn, IAddInMetaData>> ControlList = null;
-        }
+        /// <summary>
+        /// The main program as a user starts it (Main of bin/TranAX.exe, in a domain of its own,
+        /// whose entry assembly it becomes): its plug-in scan (042 MefCore) runs without error and
+        /// puts SGA2 of bin/Plugins/TranAX into the Plug-ins tab.
+        /// </summary>
+        /// <summary>The domain the add-in test runs the program in (UiThread starts no loop there).</summary>
+        internal const string ProgramDomain = "TranAX";
 
         [Fact]
         public void AddIn_SGA2FromThePluginFolder_ButtonInThePluginTab()
         {
-            WithMainWindow("127.0.0.1:10071", window =>
+            // The device finder the program opens at its start searches loopback only: TpcFinder.xml,
+            // read before the start, when the domain's settings folder is XDG_CONFIG_HOME itself.
+            string configHome = TestPaths.NewTempDirectory();
+            File.WriteAllText(Path.Combine(configHome, FinderEnvironment.SettingFile),
+                "<TpcFinderSetting><SearchAddress><string>127.0.0.1</string></SearchAddress></TpcFinderSetting>");
+            string oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            string oldDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", configHome);
+            try
             {
-                // MefCore's catalogs: the program's own (its IHost export) and bin/Plugins/TranAX.
-                var catalog = new AggregateCatalog(new AssemblyCatalog(typeof(MainWindow).Assembly),
-                    new DirectoryCatalog(Path.Combine(TestPaths.BinDirectory, "Plugins", "TranAX"), "*.exe"));
-                using (var container = new CompositionContainer(catalog))
-                {
-                    var importer = new Importer();
-                    container.ComposeParts(importer);
-                    var sga2 = importer.ControlList.Single();
-                    Assert.Contains("TranAX", sga2.Metadata.ProductName.Split(',').Select(p => p.Trim()));
-                    sga2.Value.LoadAddIn();
+                AppDomain domain = AppDomain.CreateDomain(ProgramDomain, null, AppDomain.CurrentDomain.SetupInformation);
+                domain.DoCallBack(Setting.LoadSetting);
+                var program = new Thread(() => domain.ExecuteAssembly(Path.Combine(TestPaths.BinDirectory, "TranAX.exe"))) { IsBackground = true };
+                program.Start();
+                domain.DoCallBack(ReadThePluginTab);
+                Assert.Equal("SGA2 Configuration", domain.GetData("buttons"));
+                // The scan's trace in the program's log: no part of it failed.
+                string log = File.ReadAllText(Directory.GetFiles(Path.Combine(configHome, "TranAX"), "TranAX-*.log").Single());
+                Assert.Contains("Load AddIn 'Solrilor.SGA2.AddIn'", log);
+                Assert.DoesNotContain("Error during loading plugin", log);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldDataHome);
+            }
+        }
 
-                    var panel = window.PluginTab.Panels.Single();
-                    Assert.Equal("SGA2 Configuration", panel.Items.Single().Text);
-                }
-            });
+        /// <summary>
+        /// In the program's domain: once its window has taken the scan's add-ins, notes the buttons of
+        /// the Plug-ins tab and ends the program.
+        /// </summary>
+        private static void ReadThePluginTab()
+        {
+            MainWindow window = null;
+            for (int i = 0; i < 3000 && window == null; i++)
+            {
+                Thread.Sleep(20);
+                window = Application.OpenForms.OfType<MainWindow>().FirstOrDefault(w => w.IsHandleCreated && w.Skeleton.TaskLoadingPlugins == null);
+            }
+            window.Invoke(new Action(() =>
+            {
+                AppDomain.CurrentDomain.SetData("buttons", string.Join(",", window.PluginTab.Panels.SelectMany(p => p.Items).Select(b => b.Text)));
+                // Closes the window (and the device finder over it, if open). Mono's loop of Main
+                // goes on without forms, so the program's thread is not waited for.
+                Application.Exit();
+            }));
         }
 
         [Fact]

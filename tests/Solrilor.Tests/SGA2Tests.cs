@@ -9,6 +9,8 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Solrilor.AddIn;
+using Solrilor.AddIn.Host;
+using Solrilor.AddIn.Layout;
 using Solrilor.SGA2;
 using Solrilor.SGA2.Xml;
 using Solrilor.Utils;
@@ -22,6 +24,32 @@ namespace Solrilor.Tests
         {
             [ImportMany]
             public List<Lazy<IAddIn, IAddInMetaData>> ControlList = null;
+        }
+
+        /// <summary>
+        /// The main program's side: exported as IHost only by implementing it ([InheritedExport]).
+        /// </summary>
+        public class TestHost : IHost
+        {
+            public readonly List<string> Windows = new List<string>();
+            private readonly RibbonTab _tab = new RibbonTab();
+            private readonly RibbonPanel _panel = new RibbonPanel();
+
+            public T GetService<T>() => default(T);
+            public Ribbon Ribbon => null;
+            public RibbonTab PluginTab => _tab;
+            public RibbonPanel PluginPanel => _panel;
+            public CustomControlDescription GetCustomDescription(Type addIn, Type control) =>
+                new CustomControlDescription(addIn.GUID.ToString(), control.GUID.ToString(), addIn.Assembly.Location);
+            public void CreateTabPage(string title, Control control, CustomControlDescription desc) { }
+            public Form CreateWindow(string title, Control control, bool modal, CustomControlDescription desc) => null;
+            public void CreateDockableWindow(string title, Control control, CustomControlDescription desc) { }
+            public IDockableWindow CreateDockableWindow(string title, Control control, CustomControlDescription desc, DockLocation dockLocation) => null;
+            public void CreateSingleDockableWindow(string title, Control control, CustomControlDescription desc) =>
+                Windows.Add(title + "|" + desc.UniqueNameAddIn + "|" + desc.UniqueNameControl);
+            public IDockableWindow CreateSingleDockableWindow(string title, Control control, CustomControlDescription desc, DockLocation dockLocation) => null;
+            public void SetArgument(string argument) { }
+            public string Language => "en";
         }
 
         static T Field<T>(object owner, string name) =>
@@ -75,8 +103,8 @@ namespace Solrilor.Tests
         [Fact]
         public void AddIn_FoundByMef_ConnectsDemoDevice_SetsBridgeAndGain_SavesAndLoadsSgaFileAndLayout() => WithConfigHome(() =>
         {
-            // MefCore's catalogs: the add-in among bin/*.exe, the host's IHost export (AddInTests.TestHost).
-            var catalog = new AggregateCatalog(new DirectoryCatalog(TestPaths.BinDirectory, "Solrilor.SGA2.exe"), new DirectoryCatalog(TestPaths.BinDirectory, "Solrilor.Tests.dll"));
+            // MefCore's catalogs: the add-in among bin/*.exe, the host's IHost export (TestHost).
+            var catalog = new AggregateCatalog(new DirectoryCatalog(TestPaths.BinDirectory, "Solrilor.SGA2.exe"), new TypeCatalog(typeof(TestHost)));
             using (var container = new CompositionContainer(catalog))
             {
                 var importer = new Importer();
@@ -85,7 +113,7 @@ namespace Solrilor.Tests
                 Assert.Equal("SGA2", found.Metadata.Name);
                 found.Value.LoadAddIn();
 
-                var host = (AddInTests.TestHost)((Solrilor.SGA2.AddIn)found.Value).Host;
+                var host = (TestHost)((Solrilor.SGA2.AddIn)found.Value).Host;
                 var button = (RibbonButton)host.PluginPanel.Items.Single();
                 typeof(RibbonItem).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button, new object[] { EventArgs.Empty });
                 string formUid = typeof(Form1).GUID.ToString();

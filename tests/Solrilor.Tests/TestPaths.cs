@@ -5,12 +5,12 @@ using System.IO;
 namespace Solrilor.Tests
 {
     /// <summary>
-    /// Where the installed programs are (bin/, beside the test assembly), a fresh temp folder, and
-    /// a program started the way a user starts it.
+    /// Where the installed programs are (bin/, where the parts are loaded from), a fresh temp
+    /// folder, and a program started the way a user starts it.
     /// </summary>
     internal static class TestPaths
     {
-        public static string BinDirectory => Path.GetDirectoryName(typeof(TestPaths).Assembly.Location);
+        public static string BinDirectory => Path.GetDirectoryName(typeof(Solrilor.Utils.ApplicationInfo).Assembly.Location);
 
         public static string NewTempDirectory()
         {

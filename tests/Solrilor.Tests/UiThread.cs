@@ -17,14 +17,13 @@ namespace Solrilor.Tests
         private static Control _uiControl;
 
         /// <summary>
-        /// Only under the test runner (its test domain has no entry assembly): the main program's
-        /// plug-in scan loads every assembly in bin/, this one too, and must not get a second
-        /// message loop from it.
+        /// Not in the domain where the add-in test runs the main program: the program has its own
+        /// message loop there and must not get a second one from this assembly.
         /// </summary>
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Start()
         {
-            if (System.Reflection.Assembly.GetEntryAssembly() == null)
+            if (AppDomain.CurrentDomain.FriendlyName != MainProgramTests.ProgramDomain)
                 Run(() => { });
         }
 
