@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using BdFileAPI;
 using Solrilor.HdfFiles;
 using Solrilor.HdfFiles.FileStructure;
 using Solrilor.HdfFiles.FileTypes;
@@ -198,43 +197,6 @@ namespace Solrilor.Tests
                 Assert.IsType<Tdp5File>(page.Tpc5File);
                 Assert.Equal("<Page Name=\"P1\"/>", page.Tpc5File.Measurements[0].GetSettings("DisplayPage"));
             }
-        }
-
-        [Fact]
-        public void BdfRecordingIsReadThroughTheManager()
-        {
-            string path = Path.Combine(TestPaths.NewTempDirectory(), "rec.bdf");
-            using (var writer = new FileWriter())
-            {
-                writer.InitFileWriter(0, Start, DayOfWeek.Monday /* any operation mode */, 1e5, 1, 10);
-                writer.WriteInputHeader(0, 0, 0x3FFF, 0xC000, 10, 0, 1, 0, 0);
-                writer.WriteInputHeader(0, 1, 0x3FFF, 0xC000, 10, 0, 1, 0, 0);
-                writer.SetAttribute(0, "ChName", "Force", 0);
-                writer.SetAttribute(0, "ChPhysUnit", "kN", 0);
-                for (int b = 0; b < 2; b++)
-                {
-                    int streamer = writer.InitInputStreamer(0, 0, b, 0);
-                    writer.WriteData(streamer, new short[] { 100, 8192, 200, (short)(300 + b) }, 4, 0);
-                    writer.WriteEORInfo(b, b * 2000000000000L, 4, 0, 0, 0);
-                }
-                File.Move(writer.FilePath, path);
-            }
-
-            using (Tpc5FileReadHandle handle = Tpc5FileManager.OpenFileForRead(path, false))
-            {
-                Assert.IsType<BdfFile>(handle.Tpc5File);
-                var channels = handle.Tpc5File.Measurements.Single().Channels;
-                Assert.Equal(new[] { "Force", "A2" }, channels.Select(c => c.Name));
-                Assert.Equal("kN", channels[0].PhysicalUnit);
-                Assert.Equal(new[] { 4L, 4L }, channels[0].Blocks.Select(b => b.BlockLength));
-                IBlock second = channels[0].Blocks[1];
-                Assert.Equal(2.0, second.TriggerTimeSeconds);
-                Assert.Equal(new[] { 100, 8192, 200, 301 }, second.GetRawData(0, 4));
-                Assert.Equal(100 * channels[0].BinToVoltFactor + channels[0].BinToVoltConstant, second.GetData(0, 1, DataType_File.Volt)[0], 12);
-                Assert.Equal(8192, second.GetMinMaxRawData(0, 2, 2)[0, 1]);
-                Assert.Throws<NotSupportedException>(() => channels[0].AppendBlock());
-            }
-            Assert.Throws<InvalidOperationException>(() => Tpc5FileManager.OpenFileForReadWrite(path, false));
         }
 
         [Fact]

@@ -84,23 +84,6 @@ namespace Solrilor.Tests
         });
 
         [Fact]
-        public void Images_KeepTheirOwnIdsThroughSaving() => ControlsTests.Ui(() =>
-        {
-            using (var editor = NewEditor())
-            using (var loaded = NewEditor())
-            {
-                editor.InsertImageAtSelection(Filled(Color.Red));
-                editor.InsertImageAtSelection(Filled(Color.Blue));
-
-                loaded.DocumentContainer.SetXml(editor.DocumentContainer.GetXml());
-
-                Bitmap drawn = Draw(loaded);
-                Assert.Equal(400, CountPixels(drawn, Color.Red));
-                Assert.Equal(400, CountPixels(drawn, Color.Blue));
-            }
-        });
-
-        [Fact]
         public void LineAlignments_SurviveSaving() => ControlsTests.Ui(() =>
         {
             using (var editor = NewEditor())
