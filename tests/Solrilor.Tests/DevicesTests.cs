@@ -32,7 +32,8 @@ namespace Solrilor.Tests
             {
                 string output = TestPaths.RunProgram("DeviceHost.exe", "", info => info.EnvironmentVariables["XDG_CONFIG_HOME"] = configHome);
 
-                Assert.Matches(@"TpcDevicePlugin\.TpcAccessFinder\n  TpcAccess \d+ at 127\.0\.0\.1:10111\n    board 0: inputs 0 1 2 3\n    board 1: inputs 0 1 2 3\n", output.Replace("\r", ""));
+                // The only finder in bin/: no test class among the plug-ins.
+                Assert.Matches(@"\ASolrilor\.Stubs\.TpcDevicePlugin\.TpcAccessFinder\n  TpcAccess \d+ at 127\.0\.0\.1:10111\n    board 0: inputs 0 1 2 3\n    board 1: inputs 0 1 2 3\n\z", output.Replace("\r", ""));
             }
             finally
             {
