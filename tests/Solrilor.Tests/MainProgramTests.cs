@@ -288,14 +288,14 @@ namespace Solrilor.Tests
             });
         }
 
+        /// <summary>The domain the add-in test runs the program in (UiThread starts no loop there).</summary>
+        internal const string ProgramDomain = "TranAX";
+
         /// <summary>
         /// The main program as a user starts it (Main of bin/TranAX.exe, in a domain of its own,
         /// whose entry assembly it becomes): its plug-in scan (042 MefCore) runs without error and
         /// puts SGA2 of bin/Plugins/TranAX into the Plug-ins tab.
         /// </summary>
-        /// <summary>The domain the add-in test runs the program in (UiThread starts no loop there).</summary>
-        internal const string ProgramDomain = "TranAX";
-
         [Fact]
         public void AddIn_SGA2FromThePluginFolder_ButtonInThePluginTab()
         {
