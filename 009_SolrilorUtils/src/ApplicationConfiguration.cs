@@ -131,13 +131,14 @@ namespace Solrilor.Utils
         }
 
         /// <summary>
-        /// Reports a failed write as false instead of throwing.
+        /// Reports a failed write as false instead of throwing. The whole section is written, as
+        /// Mono's default mode writes back only the properties changed in this run.
         /// </summary>
         public static bool Save()
         {
             try
             {
-                _config.Save();
+                _config.Save(ConfigurationSaveMode.Full);
                 return true;
             }
             catch (Exception)

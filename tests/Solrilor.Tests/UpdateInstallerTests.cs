@@ -52,18 +52,20 @@ namespace Solrilor.Tests
             const string config = @"<?xml version=""1.0"" encoding=""utf-8""?>
 <configuration>
   <configSections><section name=""applicationSettings"" type=""Solrilor.Utils.ApplicationSettingsSection, Solrilor.Utils"" /></configSections>
-  <applicationSettings><updateServer url=""URL"" /></applicationSettings>
+  <applicationSettings><website url=""SITE"" /><updateServer url=""URL"" /></applicationSettings>
 </configuration>";
             string oldExe = Path.Combine(TestPaths.NewTempDirectory(), "App.exe"), newExe = Path.Combine(TestPaths.NewTempDirectory(), "App.exe");
             foreach (string exe in new[] { oldExe, newExe })
                 File.WriteAllBytes(exe, new byte[0]);
-            File.WriteAllText(oldExe + ".config", config.Replace("URL", "http://127.0.0.1:9191/"));
-            File.WriteAllText(newExe + ".config", config.Replace("URL", "http://127.0.0.1:8085/"));
+            File.WriteAllText(oldExe + ".config", config.Replace("URL", "http://127.0.0.1:9191/").Replace("SITE", "http://old.test"));
+            File.WriteAllText(newExe + ".config", config.Replace("URL", "http://127.0.0.1:8085/").Replace("SITE", "http://new.test"));
 
             TestPaths.RunProgram(Exe, "readConfig=" + oldExe);
             TestPaths.RunProgram(Exe, "updateConfig=" + newExe);
 
             Assert.Contains("http://127.0.0.1:9191/", File.ReadAllText(newExe + ".config"));
+            // The website is not carried over (Override(false)): New keeps its own.
+            Assert.Contains("http://new.test", File.ReadAllText(newExe + ".config"));
             Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), "UpdateInstaller_ReadConfig.xml")));
         }
 
