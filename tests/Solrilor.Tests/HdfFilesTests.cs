@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using BdFileAPI;
 using Solrilor.HdfFiles;
@@ -333,21 +335,35 @@ namespace Solrilor.Tests
         }
 
         [Fact]
-        public void ViewerShowsTheTreeOfATpc5File()
+        public void ViewerStartShowsTheTreeOfATpc5File()
         {
             string path = WriteTwoChannelFile(TestPaths.NewTempDirectory());
-            using (var viewer = new HdfViewer())
+            // As `HdfViewer two.tpc5` starts it.
+            MethodInfo main = Assembly.LoadFrom(Path.Combine(TestPaths.BinDirectory, "HdfViewer.exe"))
+                .GetType("Solrilor.HdfFiles.Viewer.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+            var thread = new Thread(() => main.Invoke(null, new object[] { new[] { path } }));
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            HdfViewer viewer = null;
+            for (int i = 0; i < 100 && viewer == null; i++)
             {
-                viewer.SetFile(path);
-                viewer.Show();
-                Application.DoEvents();
-                Assert.Equal("HDF Viewer - " + path, viewer.Text);
+                Thread.Sleep(100);
+                viewer = Application.OpenForms.OfType<HdfViewer>().FirstOrDefault(f => f.Visible);
+            }
+            Assert.NotNull(viewer);
+            object[] shown = (object[])viewer.Invoke((Func<object[]>)(() =>
+            {
                 var split = (SplitContainer)viewer.Controls[0];
                 var tree = (ListView)split.Panel1.Controls[0];
-                // file, its measurement and the measurement's channels are expanded
-                Assert.Equal(new[] { "two.tpc5", "M1", "A1", "B1" }, Enumerable.Range(0, tree.VirtualListSize).Select(i => tree.Items[i].Text));
-                Assert.IsType<Tpc5File>(((PropertyGrid)split.Panel2.Controls[0]).SelectedObject);
-            }
+                return new object[] { viewer.Text, Enumerable.Range(0, tree.VirtualListSize).Select(i => tree.Items[i].Text).ToArray(),
+                    ((PropertyGrid)split.Panel2.Controls[0]).SelectedObject };
+            }));
+            viewer.Invoke((Action)viewer.Close);
+            Assert.True(thread.Join(10000));
+            Assert.Equal("HDF Viewer - " + path, shown[0]);
+            // file, its measurement and the measurement's channels are expanded
+            Assert.Equal(new[] { "two.tpc5", "M1", "A1", "B1" }, shown[1]);
+            Assert.IsType<Tpc5File>(shown[2]);
         }
 
         class Tolerance : System.Collections.Generic.IEqualityComparer<double>
