@@ -421,6 +421,16 @@ namespace Solrilor.SyroRen
                 AddFileToRecentExperimentFileList(arr[i]);
             _metroStartupPage.UpdateRecentItems();
 
+            // With online update on and an update server configured, the start page tells of a
+            // newer version of this product, asked for as the update installer asks for itself.
+            ApplicationSettingsSection config = ApplicationConfiguration.Config;
+            if (config.OnlineUpdate && !string.IsNullOrEmpty(config.UpdateServerUrl) &&
+                UpdateHelper.CheckForUpdate(config.UpdateServerUrl, Program.ExeName, ApplicationHelper.Is64BitProcess(), UpdateType.none, config.DevelopmentType,
+                    AssemblyReader.FromEntryAssembly().AssemblyFileVersion, out _, out _, out _, out _, out Version newVersion))
+            {
+                _metroStartupPage.UpdateInfoText(string.Format("Version {0} is available", newVersion));
+            }
+
             this.SetWaveformDisplayRibbonTab(Display);
             // The startup page shows unless the last view is to be loaded. A failed load shows it
             // again.

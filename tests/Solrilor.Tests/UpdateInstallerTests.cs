@@ -16,7 +16,7 @@ namespace Solrilor.Tests
     {
         const string Exe = "Solrilor.UpdateInstaller.exe";
 
-        static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

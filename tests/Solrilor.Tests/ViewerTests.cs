@@ -10,6 +10,7 @@ using NAudio.Wave;
 using Solrilor.HdfFiles;
 using Solrilor.HdfFiles.FileStructure;
 using Solrilor.Plots;
+using Solrilor.Stubs.UpdateServer;
 using Solrilor.SyroRen;
 using Solrilor.Utils;
 using Xunit;
@@ -285,6 +286,20 @@ namespace Solrilor.Tests
             Find<Button>(viewer, "Open view").PerformClick();
             Assert.False(viewer.ShowStartupPage);
             Assert.Equal(2, viewer.Display.GetWaveforms().Count);
+        });
+
+        [Fact]
+        public void StartPageTellsOfANewerVersionOnTheUpdateServer() => Run(dir =>
+        {
+            File.WriteAllText(Path.Combine(dir, "FileViewer.json"), "{\"Version\":\"99.0.0.0\",\"Notes\":\"\",\"File\":\"Setup.exe\"}");
+            using (var server = new UpdateServerHost(UpdateInstallerTests.FreePort(), dir))
+            {
+                server.Start();
+                ApplicationConfiguration.Config.OnlineUpdate = true;
+                ApplicationConfiguration.Config.UpdateServerUrl = server.BaseUrl;
+                WaveformViewer viewer = Start();
+                Assert.Equal("Version 99.0.0.0 is available", Named<Control>(viewer, "mlUpdateAvailable").Text);
+            }
         });
 
         [Fact]
