@@ -931,7 +931,7 @@ namespace Solrilor.Plots
             foreach (TpcWaveformBase wfm in GetWaveforms())
             {
                 WaveformDescription wd = wfm.GetDescription();
-                desc.Waveforms.Add(wd);
+                desc.WaveformList.Add(wd);
                 desc.TracesVisibility.Add(wfm.Visible);
                 desc.TracesLineWidth.Add(wfm.LineWidth);
                 desc.TracesLinePrintingThickness.Add(wfm.LineWidthPrinting);
@@ -1011,7 +1011,7 @@ namespace Solrilor.Plots
             try
             {
                 int bands = 1;
-                foreach (WaveformDescription wd in desc.Waveforms)
+                foreach (WaveformDescription wd in desc.WaveformList)
                     bands = Math.Max(bands, wd.YPos + 1);
                 foreach (YAxisDescription yd in desc.YAxisDesc)
                     bands = Math.Max(bands, yd.YPos + 1);
@@ -1026,7 +1026,7 @@ namespace Solrilor.Plots
 
                 if (createWaveforms)
                 {
-                    foreach (WaveformDescription wd in desc.Waveforms)
+                    foreach (WaveformDescription wd in desc.WaveformList)
                     {
                         TpcWaveformBase wfm = CreateWaveform(wd);
                         if (wfm == null)

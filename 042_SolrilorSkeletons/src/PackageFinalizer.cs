@@ -207,6 +207,22 @@ namespace Solrilor.Skeletons
         /// <param name="desc">The description</param>
         private void Finalize(ExperimentSet set, WaveformDescription desc)
         {
+            if (desc == null) return;
+
+            if (desc.IsFile)
+            {
+                // The file goes into the package's data folder (SaveJobs); the layout names it
+                // there, where SetZipFilepath finds it when the package is opened.
+                _filepaths[desc.FilePath] = desc.RelativeFilePath;
+                desc.FilePath = desc.RelativeFilePath;
+            }
+
+            Finalize(set, desc.XRefCurve);
+
+            foreach (WaveformDescription wdesc in desc.Children)
+            {
+                Finalize(set, wdesc);
+            }
         }
 
         /// <summary>
@@ -323,9 +339,17 @@ namespace Solrilor.Skeletons
 
             if (desc.IsFile)
             {
-                // Only file-based waveforms are pointed at the package file; the X reference curve
-                // and children are handled even when this one is not a file.
-                desc.FilePath = set.Filepath;
+                // Only file-based waveforms are pointed at their file of the package, unpacked
+                // beside the package's other unpacked files in the temp folder; the X reference
+                // curve and children are handled even when this one is not a file.
+                string filepath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(set.Filepath), desc.RelativeFilePath);
+                byte[] data = set.ZipContainer.ReadByteArray(desc.RelativeFilePath);
+                if (data != null)
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(filepath));
+                    File.WriteAllBytes(filepath, data);
+                }
+                desc.FilePath = filepath;
             }
 
             SetZipFilepath(set, desc.XRefCurve);
@@ -637,6 +661,10 @@ namespace Solrilor.Skeletons
         /// </summary>
         public void SaveJobs()
         {
+            foreach (string filepath in _filepaths.Keys)
+            {
+                _set.CopyFileToDataFolder(filepath);
+            }
         }
 
     }

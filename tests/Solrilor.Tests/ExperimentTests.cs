@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using Solrilor.Experiment;
 using Xunit;
 
@@ -51,6 +52,34 @@ namespace Solrilor.Tests
                 ExperimentSet.CreateDefaultContent = null;
                 ExperimentHandle.Reset();
             }
+        }
+
+        [Fact]
+        public void SaveWithExternals_TakesTheFileTracesOfAWaveformPage_ReopenedFromThePackage()
+        {
+            string dir = TestPaths.NewTempDirectory();
+            string trace = HdfFilesTests.WriteTwoChannelFile(dir), package = Path.Combine(dir, "Package.zip");
+            MainProgramTests.WithMainWindow("127.0.0.1:10078", window =>
+            {
+                string exp = Path.Combine(dir, "Run.exp", "Run.exp");
+                ExperimentHandle.CreateNewExperiment(exp, Path.ChangeExtension(exp, "zip"), null);
+                ExperimentHandle.LoadExperiment(exp, true, true, false);
+                MainProgramTests.Click(window, "Waveform");
+                // The file dropped on the display.
+                window.Skeleton.GetAllWaveformDisplays(false).Single().AddFile(trace);
+                ViewerTests.AnswerFileDialog(package);
+                MainProgramTests.Click(window, "Save with externals");
+                File.Delete(trace);
+
+                ViewerTests.AnswerFileDialog(package);
+                MainProgramTests.Click(window, "Open experiment set");
+                var files = window.Skeleton.GetAllWaveformDisplays(true).Single().GetWaveforms().Select(w => w.GetDescription().FilePath).ToList();
+                Assert.Equal(2, files.Count);
+                Assert.All(files, f => Assert.True(f.EndsWith("two.tpc5") && File.Exists(f)));
+                ExperimentHandle.Reset();
+            });
+            using (var archive = System.IO.Compression.ZipFile.OpenRead(package))
+                Assert.Contains("data/two.tpc5", archive.Entries.Select(e => e.FullName));
         }
 
         [Fact]

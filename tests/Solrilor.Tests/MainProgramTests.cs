@@ -151,7 +151,7 @@ namespace Solrilor.Tests
         }
 
         /// <summary>Clicks the ribbon button with this text as a user does.</summary>
-        private static void Click(MainWindow window, string text)
+        internal static void Click(MainWindow window, string text)
         {
             RibbonItem button = window.Ribbon.Tabs.SelectMany(t => t.Panels).SelectMany(p => p.Items).Single(i => i.Text == text);
             typeof(RibbonItem).GetMethod("PerformClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, null);
