@@ -29,7 +29,7 @@ namespace Solrilor.FormulaEditor
         private int pos;                  // Aktuelle Parse-Stelle innerhalb von <txt>
         /// <summary>
         /// 1-based line counter. It goes up on each '\n' read left to right and down on each '\n'
-        /// read right to left.
+        /// read right to left; ChangePosition takes back the count of a '\n' it un-reads.
         /// </summary>
         private int line;
         readonly string txt;  // Eingabestring
@@ -818,6 +818,9 @@ namespace Solrilor.FormulaEditor
         /// </summary>
         void ChangePosition()
         {
+            // The '\n' un-read here is counted again when it is read next.
+            if (pos >= 0 && pos < txt.Length && txt[pos] == '\n')
+                line += (!RightToLeft) ? -1 : 1;
             pos = (!RightToLeft) ? pos - 1 : pos;
             _ChangeFlag = ((!RightToLeft)) ? false : true;
         }

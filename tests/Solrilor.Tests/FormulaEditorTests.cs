@@ -243,5 +243,26 @@ namespace Solrilor.Tests
             Assert.Equal(42.0, manager.FormulaCalculation.Context.GlobalScope.Symbols["y"].DoubleValue);
             UiThread.Run(() => manager.Dispose());
         }
+
+        [Fact]
+        public void Manager_ErrorInAFormulaTypedInTheEditor_NamesItsLine()
+        {
+            // Mono's text box ends its lines with "\n" alone; a number before the line end counted it twice.
+            FormulaEditorManager manager = null;
+            var failed = new ManualResetEvent(false);
+            InterpreterError error = null;
+            UiThread.Run(() =>
+            {
+                manager = new FormulaEditorManager(SynchronizationContext.Current, null, null, null);
+                manager.CalculationErrorHappened += (s, e) => { error = e; failed.Set(); };
+                manager.TraceMath.LoadAllExternalFormulas();
+                SingleFormelEditor editor = manager.CreateFormulaEditor();
+                editor.Text = Lines("a = 1", "b = 2", "c = a +");
+                manager.StartCalculation(new FormulaContext(), editor);
+            });
+            Assert.True(failed.WaitOne(30000));
+            Assert.Equal(3, error.LineNr);
+            UiThread.Run(() => manager.Dispose());
+        }
     }
 }
