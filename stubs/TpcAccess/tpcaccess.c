@@ -61,8 +61,6 @@ static const int couplings[] = { 0, 1, 2, 3, 4 };
 static const int zeroToThree[] = { 0, 1, 2, 3 };
 static const int trigTypes[] = { 0x00, 0x02, 0x04, 0x06, 0x10, 0x12, 0x14, 0x16, 0x20, 0x22, 0x24, 0x26,
                                  0x30, 0x32, 0x34, 0x36, 0x40, 0x80 };
-static const double rates[] = { 10, 20, 50, 100, 200, 500, 1e3, 2e3, 5e3, 10e3, 20e3, 50e3, 100e3, 200e3,
-                                500e3, 1e6, 2e6, 5e6, 10e6, 20e6 };
 static const double ranges[] = { 0.1, 0.2, 0.5, 1, 2, 5, 10, 20, 50 };
 #define COUNT(a) ((int)(sizeof(a) / sizeof((a)[0])))
 #define ENUMS(a) a, COUNT(a)
@@ -183,11 +181,10 @@ static int check_value(const ParamDef *p, double v, double *out)
         if (v != 0 && v != 1)
             return E_INVALID_OPERATION;
         break;
-    case K_RATE: /* the next rate at or above the one asked for */
+    case K_RATE: /* the next rate at or above the one asked for that divides the clock (max) by a whole number */
         if (v <= 0 || v > p->max)
             return E_INVALID_OPERATION;
-        for (int i = 0; i < COUNT(rates); i++)
-            if (rates[i] >= v * (1 - 1e-12)) { v = rates[i]; break; }
+        v = p->max / floor(p->max / v * (1 + 1e-12));
         break;
     case K_RANGE: /* the next input range at or above the one asked for */
         if (v <= 0 || v > p->max)
@@ -1177,13 +1174,18 @@ int TPC_SetParameter(int deviceIndex, int boardAddress, int inputNumber, int par
         if (accepted != 0)
             in->overloadMeas = 0;
     } else if (!err) {
+        /* Only a new value changes the settings (the control panel writes back what it shows). */
+        int changed = *param_slot(b, in, index, 0) != accepted;
         *param_slot(b, in, index, 0) = accepted;
         /* The boards of one cluster share their time base: a board parameter goes to all of them. */
         if (params[index].level == L_BOARD && r->clusters[b - r->b] > 0)
             for (int i = 0; i < SIM_BOARDS; i++)
-                if (r->clusters[i] == r->clusters[b - r->b])
+                if (r->clusters[i] == r->clusters[b - r->b]) {
+                    changed |= r->b[i].prm[index] != accepted;
                     r->b[i].prm[index] = accepted;
-        r->settingsCounter++;
+                }
+        if (changed)
+            r->settingsCounter++;
     }
     pthread_mutex_unlock(&lock);
     return err;

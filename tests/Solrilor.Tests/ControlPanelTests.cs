@@ -188,6 +188,30 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void TimeBase_SampleRateSteppedDown_BlockLengthTypedThenEnter_ReachTheRecorder()
+        {
+            Ui(() => WithPanel("127.0.0.1:10063", false, (panel, system) =>
+            {
+                ClickRow(panel.ChannelList, DeviceRows(panel).Single());
+                MainTab mainTab = Field<MainTab>(panel, "mainTab1");
+                Input input = system.Devices[0].Boards['A'].Inputs[0];
+                // Typed, a moment passes (the panel refreshes what changed meanwhile), then Enter.
+                TextBox blockLength = Field<TextBox>(Field<UpDownEdit>(mainTab, "udeBlockSize"), "_textBox");
+                blockLength.Text = "8 kS";
+                DateTime typed = DateTime.Now;
+                Pump(() => DateTime.Now > typed.AddMilliseconds(500), "a moment");
+                Call(blockLength, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                Assert.Equal(8192, input.GetParameter(Parameter.tbScopeBlockLength));
+
+                // One step down from 1 MHz: the next slower rate of the 20 MHz clock, divided by 21.
+                FrequencyControl sampleRate = Field<FrequencyControl>(mainTab, "fcSampleRate");
+                UpDownEdit rate = (UpDownEdit)sampleRate.GetType().GetProperty("UpDownEdit", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(sampleRate);
+                Field<Button>(rate, "_btDown").PerformClick();
+                Assert.Equal(20e6 / 21, input.GetParameter(Parameter.tbSamplingFrequency));
+            }));
+        }
+
+        [Fact]
         public void StartTriggerStop_FromTheButtons_PanelFollowsTheRecordingStatus()
         {
             Ui(() => WithPanel("127.0.0.1:10061", false, (panel, system) =>

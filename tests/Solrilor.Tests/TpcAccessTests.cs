@@ -100,8 +100,9 @@ namespace Solrilor.Tests
                 // An input range belongs to its input, the time base to the whole board.
                 Assert.Equal(ErrorCode.NOERROR, Set(device, 0, 2, Parameter.RangeVolt, 5));
                 Assert.Equal((5.0, 10.0), (Get(device, 0, 2, Parameter.RangeVolt), Get(device, 0, 3, Parameter.RangeVolt)));
+                // Rates are the 20 MHz clock divided by a whole number, the next one at or above.
                 Assert.Equal(ErrorCode.NOERROR, Set(device, 0, 0, Parameter.tbSamplingFrequency, 300e3));
-                Assert.Equal(500e3, Get(device, 0, 3, Parameter.Frequency));
+                Assert.Equal(20e6 / 66, Get(device, 0, 3, Parameter.Frequency));
 
                 Assert.Equal(ErrorCode.InvalidOperation, Set(device, 0, 2, Parameter.RangeVolt, 100));
                 Assert.Equal(ErrorCode.InvalidOperation, Set(device, 0, 0, Parameter.tbTimeBaseMode, 5));

@@ -101,8 +101,8 @@ namespace Solrilor.Tests
                 input.TriggerSettings.TriggerMode = TriggerMode.AbsolutLevelA;
                 input.TriggerSettings.LevelA = 25;
 
-                // The recorder takes the next rate it has.
-                Assert.Equal((TimeBaseMode.Blocks, 500e3), (board.TimeBaseSettings.TimeBaseMode, board.TimeBaseSettings.SamplingFrequency));
+                // The recorder takes the next rate it has (its 20 MHz clock divided by a whole number).
+                Assert.Equal((TimeBaseMode.Blocks, 20e6 / 66), (board.TimeBaseSettings.TimeBaseMode, board.TimeBaseSettings.SamplingFrequency));
                 Assert.Equal((5.0, TriggerMode.AbsolutLevelA, 25.0), (input.AmplifierSettings.RangeVolt, input.TriggerSettings.TriggerMode, input.TriggerSettings.LevelA));
                 Assert.Equal(10.0, board.Inputs[3].AmplifierSettings.RangeVolt);
 
