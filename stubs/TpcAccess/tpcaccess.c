@@ -112,7 +112,7 @@ static const ParamDef params[] = {
     { P_INMODE, L_INPUT, K_ENUM, 1, 0, 0, ENUMS(inputModes) },
     { 101, L_INPUT, K_ENUM, 4, 0, 0, ENUMS(couplings) },              /* InputCoupling */
     { P_RANGE, L_INPUT, K_RANGE, 10, 0, 50, NULL, 0 },
-    { P_OFFSET, L_INPUT, K_NUM, 0, -100, 100, NULL, 0 },
+    { P_OFFSET, L_INPUT, K_NUM, 50, -100, 100, NULL, 0 },
     { 104, L_INPUT, K_NUM, 4, 0, 20, NULL, 0 },                       /* IcpCurrent (mA) */
     { 105, L_INPUT, K_ENUM, 0, 0, 0, ENUMS(zeroToThree) },            /* FilterMode */
     { 106, L_INPUT, K_NUM, 1e6, 1, 10e6, NULL, 0 },                   /* FilterFreq */
@@ -390,12 +390,13 @@ static double signal_at(const Board *b, int board, int input, long long k)
     return ((int)b->in[input].snap[param_index(P_INVERT)] & 1) ? -v : v;
 }
 
-/* The input window (center +- range) of the measurement's settings. */
+/* The input window of the measurement's settings: range is its span, offset the percentage of it below
+ * zero (range 10 V, offset 20 %: -2 .. 8 V), as the control panel shows it. */
 static void window(const Input *in, double *low, double *span)
 {
     double range = in->snap[param_index(P_RANGE)];
-    *low = in->snap[param_index(P_OFFSET)] / 100 * range - range;
-    *span = 2 * range;
+    *low = -in->snap[param_index(P_OFFSET)] / 100 * range;
+    *span = range;
 }
 
 static int to_raw(const Input *in, double v)

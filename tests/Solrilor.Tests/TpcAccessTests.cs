@@ -139,7 +139,7 @@ namespace Solrilor.Tests
                     Set(device, board, 0, Parameter.tbBlockLength, 2000);
                     Set(device, board, 0, Parameter.tbTriggerDelay, -25);
                 }
-                Set(device, 1, 2, Parameter.RangeVolt, 5);
+                Set(device, 1, 2, Parameter.RangeVolt, 20);
                 NativeMethods.TPC_SetStatusCallbackSystem(system, callback, IntPtr.Zero);
 
                 Assert.Equal(ErrorCode.NOERROR, NativeMethods.TPC_ExecuteSystemCommandSystem(system, TPC_SystemCommand.StartMeasurement));
@@ -153,7 +153,7 @@ namespace Solrilor.Tests
 
                 int measurement = Status(device).measurementNumber;
                 // Input n (board * 4 + input) carries (n + 1) kHz at (n + 1) * 0.5 V.
-                foreach (var (board, input, frequency, amplitude, range) in new[] { (0, 1, 2000.0, 1.0, 10.0), (1, 2, 7000.0, 3.5, 5.0) })
+                foreach (var (board, input, frequency, amplitude, range) in new[] { (0, 1, 2000.0, 1.0, 10.0), (1, 2, 7000.0, 3.5, 20.0) })
                 {
                     var time = new TPC_TMetaData();
                     Assert.Equal(ErrorCode.NOERROR, NativeMethods.TPC_GetTMetaData(device, board, 0, measurement, ref time, Marshal.SizeOf(typeof(TPC_TMetaData))));
@@ -161,7 +161,7 @@ namespace Solrilor.Tests
                     var amplitudeMeta = new TPC_YMetaData();
                     Assert.Equal(ErrorCode.NOERROR, NativeMethods.TPC_GetYMetaData(device, board, input, measurement, ref amplitudeMeta, Marshal.SizeOf(typeof(TPC_YMetaData))));
                     double lsb = amplitudeMeta.binToVoltFactor;
-                    Assert.Equal(2 * range / 65535, lsb, 12);
+                    Assert.Equal(range / 65535, lsb, 12);
 
                     var data = new double[2000];
                     GCHandle handle = GCHandle.Alloc(data, GCHandleType.Pinned);

@@ -141,7 +141,9 @@ namespace Solrilor.Tests
                     board.TimeBaseSettings.BlkBlockLength = 2000;
                     board.TimeBaseSettings.BlkTriggerDelay = -25;
                 }
-                device.Boards['B'].Inputs[2].AmplifierSettings.RangeVolt = 5;
+                // As the control panel reads them: range 20 V with 25 % of it below zero is -5 .. 15 V.
+                device.Boards['B'].Inputs[2].AmplifierSettings.RangeVolt = 20;
+                device.Boards['B'].Inputs[2].AmplifierSettings.OffsetPercent = 25;
 
                 system.StartMeasurement();
                 Assert.True(armed.Wait(5000));
@@ -158,7 +160,8 @@ namespace Solrilor.Tests
                     TMetaData time = block.TMetaData;
                     Assert.Equal((2000L, 500L, 1e6), (time.BlockLength, time.TriggerSample, time.SampleRateHertz));
                     double lsb = block.YMetaData.BinToVoltFactor;
-                    Assert.Equal(2 * input.PreviousAmplifierSettings.RangeVolt / 65535, lsb, 12);
+                    AmplifierSettings settings = input.PreviousAmplifierSettings;
+                    Assert.Equal((settings.RangeVolt / 65535, -settings.OffsetPercent / 100 * settings.RangeVolt), (lsb, block.YMetaData.BinToVoltConstant));
 
                     double[] data = block.GetData(DataType.Scaled);
                     Assert.Equal(2000, data.Length);
