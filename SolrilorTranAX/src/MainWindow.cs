@@ -57,7 +57,7 @@ namespace Solrilor.TranAX
             // The plug-in tab is there before the workspace, whose plug-in scan may end on any idle.
             CreateRibbon();
             _skeleton = new TabbedSkeleton { Dock = DockStyle.Fill };
-            _skeleton.SetExternElements(new DefaultExternDisplayElements(), new DefaultExternScalarElements());
+            _skeleton.SetExternElements(new ExternDisplayElements(_skeleton), new DefaultExternScalarElements());
             Controls.Add(_skeleton);
             Controls.Add(_ribbon);
             _skeleton.DockingManager = new DockingManager(this, VisualStyle.IDE);

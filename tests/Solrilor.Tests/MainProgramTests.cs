@@ -292,6 +292,39 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void LinkedDisplays_FFTAndTableAOfWaveform1_FormulaAddsItsTrace()
+        {
+            WithMainWindow("127.0.0.1:10076", window =>
+            {
+                // Formula results land in the experiment's folder, as in Program.Main's default experiment.
+                string exp = Path.Combine(TestPaths.NewTempDirectory(), "link.exp", "link.exp");
+                ExperimentHandle.CreateNewExperiment(exp, Path.ChangeExtension(exp, "zip"), null);
+                ExperimentHandle.LoadExperiment(exp, true, true, false);
+                Click(window, "Waveform");
+                var waveform = window.Skeleton.GetAllWaveformDisplays(false).Single();
+                waveform.AddFile(ScalarTablesTests.WriteFile(1000, 1000, ScalarTablesTests.Channel("Ch1", "V", ScalarTablesTests.Sine)));
+                Click(window, "Scalar table A");
+                Click(window, "FFT");
+                var table = window.Skeleton.GetAllScalarFunctionTables_A(false).Single();
+                Assert.Same(waveform, window.Skeleton.GetAllWaveformDisplays(WaveformDisplay.WfmSlaveMode.FFT).Single().Master);
+                Assert.Same(waveform, table.WfmDisplayInstance);
+                // The table's first column is the trace's value at cursor A: the 5 Hz sine's crest at 0.05 s.
+                waveform.SetCursorA(0.05);
+                ControlPanelTests.Pump(() => { Application.RaiseIdle(EventArgs.Empty); return Math.Abs(table.GetScalarValueDouble(1, 0) - 1) < 1e-3; }, "table value");
+
+                var manager = window.FormulaEditorManager;
+                manager.TraceMath.LoadAllExternalFormulas();
+                var finished = new ManualResetEvent(false);
+                manager.CalculationFinished += (s, e) => finished.Set();
+                var editor = manager.CreateFormulaEditor();
+                editor.Text = "a = Sinus(1, 0, 1000, 100000, 0.01)\r\nAddWaveform(\"Waveform 1\", 0, 0, 0, a)";
+                Assert.Null(manager.StartCalculation(new Solrilor.FormulaEditor.FormulaContext(), editor));
+                ControlPanelTests.Pump(() => finished.WaitOne(0), "formula calculated");
+                Assert.Contains(waveform.GetWaveforms(), w => w.LegendText.StartsWith("a "));
+            });
+        }
+
+        [Fact]
         public void FormulaFunctions_SetAndGetTheActiveTabPage()
         {
             WithMainWindow("127.0.0.1:10075", window =>

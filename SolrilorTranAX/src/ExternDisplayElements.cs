@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Solrilor.Plots;
+using Solrilor.Skeletons;
+
+namespace Solrilor.TranAX
+{
+    /// <summary>
+    /// The displays and tables of the workspace for its pages and the formula functions: linked
+    /// displays and tables and the display functions find them by the skeleton's lookups; the other
+    /// settings are the defaults.
+    /// </summary>
+    public class ExternDisplayElements : DefaultExternDisplayElements, IExternDisplayElements
+    {
+        private readonly TabbedSkeleton _skeleton;
+
+        public ExternDisplayElements(TabbedSkeleton skeleton)
+        {
+            _skeleton = skeleton;
+        }
+
+        event EventHandler<WfmDisplayChangedEventArgs> IExternDisplayElements.WfmDisplayRenamed
+        {
+            add { _skeleton.WfmDisplayRenamed += value; }
+            remove { _skeleton.WfmDisplayRenamed -= value; }
+        }
+
+        event EventHandler<WfmDisplayChangedEventArgs> IExternDisplayElements.WfmDisplayDeleted
+        {
+            add { _skeleton.WfmDisplayDeleted += value; }
+            remove { _skeleton.WfmDisplayDeleted -= value; }
+        }
+
+        /// <summary>
+        /// The displays of these modes on the page of control.
+        /// </summary>
+        IEnumerable<WaveformDisplay> IExternDisplayElements.GetWaveformDisplays(WaveformDisplay.WfmSlaveMode[] modes, Control control)
+        {
+            return _skeleton.GetWaveformDisplaysFromTab(modes, control);
+        }
+
+        WaveformDisplay IExternDisplayElements.GetWaveformDisplayByName(string name)
+        {
+            return _skeleton.GetWaveformDisplayByName(name);
+        }
+
+        IEnumerable<IGenericScalarTable> IExternDisplayElements.ScalarTables
+        {
+            get { return _skeleton.GetScalarTables(); }
+        }
+
+        IGenericScalarTable IExternDisplayElements.GetScalarTableByName(string name)
+        {
+            return _skeleton.GetScalarTablesOrHarmonicTableByName(name);
+        }
+    }
+}
