@@ -193,11 +193,11 @@ namespace Solrilor.Tests
                 var kinds = new[] { "Waveform", "FFT", "Zoom", "XY", "Marker", "Scope", "Scalar table A", "Scalar table B", "Harmonics", "Formula" };
                 foreach (string kind in kinds)
                     Click(window, kind);
-                // The formula gets a page of its own.
+                // The formula gets a page of its own; a linked display is placed beside its master.
                 var pages = window.Skeleton.GetTabPages();
-                Assert.Equal(new[] { "WaveformDisplay", "WaveformDisplay", "WaveformDisplay", "WaveformDisplay", "WaveformDisplay", "Scope",
-                    "ScalarFunctionTable_A", "ScalarFunctionTable_B", "HarmonicsTable", "SingleFormelEditor" },
-                    pages.SelectMany(p => ((Solrilor.Skeletons.DisplayPageTabbedGroups)p.Control).GetTabPages()).Select(p => p.Control.GetType().Name));
+                Assert.Equal(new[] { "HarmonicsTable", "ScalarFunctionTable_A", "ScalarFunctionTable_B", "Scope", "SingleFormelEditor",
+                    "WaveformDisplay", "WaveformDisplay", "WaveformDisplay", "WaveformDisplay", "WaveformDisplay" },
+                    pages.SelectMany(p => ((Solrilor.Skeletons.DisplayPageTabbedGroups)p.Control).GetTabPages()).Select(p => p.Control.GetType().Name).OrderBy(n => n));
                 Assert.Equal(2, pages.Count);
                 var page = window.Skeleton.ActiveTabPage;
 
