@@ -270,7 +270,7 @@ namespace Solrilor.Tests
         }
 
         [Fact]
-        public void AddIn_SGA2FromThePluginFolder_ButtonInThePluginTab()
+        public void AddIn_SGA2FromThePluginFolder_ButtonInThePluginTabDocksIt()
         {
             WithMainWindow("127.0.0.1:10071", window =>
             {
@@ -287,6 +287,11 @@ namespace Solrilor.Tests
 
                     var panel = window.PluginTab.Panels.Single();
                     Assert.Equal("SGA2 Configuration", panel.Items.Single().Text);
+                    // The button docks the add-in's form in the workspace.
+                    Click(window, "SGA2 Configuration");
+                    var content = window.Skeleton.DockingManager.Contents.Single(c => c.Title == "SGA2 Configuration");
+                    Assert.True(content.Control.Visible);
+                    Assert.Same(window, content.Control.TopLevelControl);
                 }
             });
         }

@@ -231,10 +231,7 @@ namespace Crownwood.DotNetMagic.Docking
                 WindowState = content.IsFloatingMaximized ? FormWindowState.Maximized : FormWindowState.Normal,
             };
             if (content.Control != null)
-            {
-                content.Control.Dock = DockStyle.Fill;
-                form.Controls.Add(content.Control);
-            }
+                AddContentControl(form, content.Control);
             form.FormClosing += (s, e) =>
             {
                 // Closing the window hides the content; the manager disposes the window then.
@@ -247,6 +244,23 @@ namespace Crownwood.DotNetMagic.Docking
             form.ResizeEnd += (s, e) => content.FloatingSize = form.Size;
             form.Show(_container.FindForm() ?? _container as Form);
             return form;
+        }
+
+        /// <summary>
+        /// Fills host with a content's control; a form (an add-in's window) becomes a child window
+        /// without its border.
+        /// </summary>
+        private static void AddContentControl(Control host, Control control)
+        {
+            control.Dock = DockStyle.Fill;
+            var form = control as Form;
+            if (form != null)
+            {
+                form.TopLevel = false;
+                form.FormBorderStyle = FormBorderStyle.None;
+                form.Visible = true;
+            }
+            host.Controls.Add(control);
         }
 
         internal void BringToFront(Content content)
@@ -311,10 +325,7 @@ namespace Crownwood.DotNetMagic.Docking
                 bar.Controls.Add(Caption);
                 bar.Controls.Add(hide);
                 if (content.Control != null)
-                {
-                    content.Control.Dock = DockStyle.Fill;
-                    Controls.Add(content.Control);
-                }
+                    AddContentControl(this, content.Control);
                 Controls.Add(bar);
             }
 
