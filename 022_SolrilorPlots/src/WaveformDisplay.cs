@@ -310,15 +310,14 @@ namespace Solrilor.Plots
             get { return _masterDependentWindowControl; }
         }
 
+        /// <summary>
+        /// The name its host knows the display by (the main program: its page's title); setting it
+        /// does not raise SetTitle, by which the host is asked to edit the title.
+        /// </summary>
         public string Title
         {
             get { return _title; }
-            set
-            {
-                _title = value;
-                if (SetTitle != null)
-                    SetTitle(this, EventArgs.Empty);
-            }
+            set { _title = value; }
         }
 
         /// <summary>

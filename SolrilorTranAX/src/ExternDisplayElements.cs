@@ -18,6 +18,16 @@ namespace Solrilor.TranAX
         public ExternDisplayElements(TabbedSkeleton skeleton)
         {
             _skeleton = skeleton;
+            // A display is known by its page's title: linked displays list it and find it by that name.
+            _skeleton.WfmDisplayCreated += (s, e) => TitleFromPage(e.WfmDisplay);
+            _skeleton.WfmDisplayRenamed += (s, e) => TitleFromPage(e.WfmDisplay);
+        }
+
+        private void TitleFromPage(WaveformDisplay display)
+        {
+            var page = _skeleton.GetTabPage(display);
+            if (page != null)
+                display.Title = page.Title;
         }
 
         event EventHandler<WfmDisplayChangedEventArgs> IExternDisplayElements.WfmDisplayRenamed

@@ -311,7 +311,9 @@ namespace Solrilor.Tests
                 Click(window, "Scalar table A");
                 Click(window, "FFT");
                 var table = window.Skeleton.GetAllScalarFunctionTables_A(false).Single();
-                Assert.Same(waveform, window.Skeleton.GetAllWaveformDisplays(WaveformDisplay.WfmSlaveMode.FFT).Single().Master);
+                var fft = window.Skeleton.GetAllWaveformDisplays(WaveformDisplay.WfmSlaveMode.FFT).Single();
+                Assert.Same(waveform, fft.Master);
+                Assert.Equal("Waveform 1", fft.DependentWindow.WindowName);
                 Assert.Same(waveform, table.WfmDisplayInstance);
                 // The table's first column is the trace's value at cursor A: the 5 Hz sine's crest at 0.05 s.
                 waveform.SetCursorA(0.05);
