@@ -219,11 +219,11 @@ namespace Solrilor.Tests
                 var kinds = new[] { "Waveform", "FFT", "Zoom", "XY", "Marker", "Scope", "Scalar table A", "Scalar table B", "Harmonics", "Formula" };
                 foreach (string kind in kinds)
                     Click(window, kind);
-                // The formula gets a page of its own.
+                // The formula gets a page of its own; a linked display is placed beside its master.
                 var pages = window.Skeleton.GetTabPages();
-                Assert.Equal(new[] { "WaveformDisplay", "WaveformDisplay", "WaveformDisplay", "WaveformDisplay", "WaveformDisplay", "Scope",
-                    "ScalarFunctionTable_A", "ScalarFunctionTable_B", "HarmonicsTable", "SingleFormelEditor" },
-                    pages.SelectMany(p => ((Solrilor.Skeletons.DisplayPageTabbedGroups)p.Control).GetTabPages()).Select(p => p.Control.GetType().Name));
+                Assert.Equal(new[] { "HarmonicsTable", "ScalarFunctionTable_A", "ScalarFunctionTable_B", "Scope", "SingleFormelEditor",
+                    "WaveformDisplay", "WaveformDisplay", "WaveformDisplay", "WaveformDisplay", "WaveformDisplay" },
+                    pages.SelectMany(p => ((Solrilor.Skeletons.DisplayPageTabbedGroups)p.Control).GetTabPages()).Select(p => p.Control.GetType().Name).OrderBy(n => n));
                 Assert.Equal(2, pages.Count);
                 var page = window.Skeleton.ActiveTabPage;
 
@@ -294,10 +294,10 @@ namespace Solrilor.Tests
         /// <summary>
         /// The main program as a user starts it (Main of bin/TranAX.exe, in a domain of its own,
         /// whose entry assembly it becomes): its plug-in scan (042 MefCore) runs without error and
-        /// puts SGA2 of bin/Plugins/TranAX into the Plug-ins tab.
+        /// puts SGA2 of bin/Plugins/TranAX into the Plug-ins tab, whose button docks it.
         /// </summary>
         [Fact]
-        public void AddIn_SGA2FromThePluginFolder_ButtonInThePluginTab()
+        public void AddIn_SGA2FromThePluginFolder_ButtonInThePluginTabDocksIt()
         {
             // The device finder the program opens at its start searches loopback only: TpcFinder.xml,
             // read before the start, when the domain's settings folder is XDG_CONFIG_HOME itself.
@@ -316,6 +316,7 @@ namespace Solrilor.Tests
                 program.Start();
                 domain.DoCallBack(ReadThePluginTab);
                 Assert.Equal("SGA2 Configuration", domain.GetData("buttons"));
+                Assert.Equal(true, domain.GetData("docked"));
                 // The scan's trace in the program's log: no part of it failed.
                 string log = File.ReadAllText(Directory.GetFiles(Path.Combine(configHome, "TranAX"), "TranAX-*.log").Single());
                 Assert.Contains("Load AddIn 'Solrilor.SGA2.AddIn'", log);
@@ -330,7 +331,7 @@ namespace Solrilor.Tests
 
         /// <summary>
         /// In the program's domain: once its window has taken the scan's add-ins, notes the buttons of
-        /// the Plug-ins tab and ends the program.
+        /// the Plug-ins tab, presses SGA2's and notes whether its form docked, and ends the program.
         /// </summary>
         private static void ReadThePluginTab()
         {
@@ -343,10 +344,49 @@ namespace Solrilor.Tests
             window.Invoke(new Action(() =>
             {
                 AppDomain.CurrentDomain.SetData("buttons", string.Join(",", window.PluginTab.Panels.SelectMany(p => p.Items).Select(b => b.Text)));
+                // The button docks the add-in's form in the workspace.
+                Click(window, "SGA2 Configuration");
+                var content = window.Skeleton.DockingManager.Contents.Single(c => c.Title == "SGA2 Configuration");
+                AppDomain.CurrentDomain.SetData("docked", content.Control.Visible && content.Control.TopLevelControl == window);
                 // Closes the window (and the device finder over it, if open). Mono's loop of Main
                 // goes on without forms, so the program's thread is not waited for.
                 Application.Exit();
             }));
+        }
+
+        [Fact]
+        public void LinkedDisplays_FFTAndTableAOfWaveform1_FormulaAddsItsTrace()
+        {
+            WithMainWindow("127.0.0.1:10076", window =>
+            {
+                // Formula results land in the experiment's folder, as in Program.Main's default experiment.
+                string exp = Path.Combine(TestPaths.NewTempDirectory(), "link.exp", "link.exp");
+                ExperimentHandle.CreateNewExperiment(exp, Path.ChangeExtension(exp, "zip"), null);
+                ExperimentHandle.LoadExperiment(exp, true, true, false);
+                Click(window, "Waveform");
+                var waveform = window.Skeleton.GetAllWaveformDisplays(false).Single();
+                waveform.AddFile(ScalarTablesTests.WriteFile(1000, 1000, ScalarTablesTests.Channel("Ch1", "V", ScalarTablesTests.Sine)));
+                Click(window, "Scalar table A");
+                Click(window, "FFT");
+                var table = window.Skeleton.GetAllScalarFunctionTables_A(false).Single();
+                var fft = window.Skeleton.GetAllWaveformDisplays(WaveformDisplay.WfmSlaveMode.FFT).Single();
+                Assert.Same(waveform, fft.Master);
+                Assert.Equal("Waveform 1", fft.DependentWindow.WindowName);
+                Assert.Same(waveform, table.WfmDisplayInstance);
+                // The table's first column is the trace's value at cursor A: the 5 Hz sine's crest at 0.05 s.
+                waveform.SetCursorA(0.05);
+                ControlPanelTests.Pump(() => { Application.RaiseIdle(EventArgs.Empty); return Math.Abs(table.GetScalarValueDouble(1, 0) - 1) < 1e-3; }, "table value");
+
+                var manager = window.FormulaEditorManager;
+                manager.TraceMath.LoadAllExternalFormulas();
+                var finished = new ManualResetEvent(false);
+                manager.CalculationFinished += (s, e) => finished.Set();
+                var editor = manager.CreateFormulaEditor();
+                editor.Text = "a = Sinus(1, 0, 1000, 100000, 0.01)\r\nAddWaveform(\"Waveform 1\", 0, 0, 0, a)";
+                Assert.Null(manager.StartCalculation(new Solrilor.FormulaEditor.FormulaContext(), editor));
+                ControlPanelTests.Pump(() => finished.WaitOne(0), "formula calculated");
+                Assert.Contains(waveform.GetWaveforms(), w => w.LegendText.StartsWith("a "));
+            });
         }
 
         [Fact]
