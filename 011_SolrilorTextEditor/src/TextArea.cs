@@ -804,6 +804,15 @@ namespace Solrilor.TextEditor
             return base.IsInputKey(keyData);
         }
 
+        /// <summary>
+        /// Every character is text for the editor, so none is taken as a mnemonic of the form's
+        /// menu (Mono's menus take mnemonics without Alt: an "f" would open a "&amp;File" menu).
+        /// </summary>
+        protected override bool IsInputChar(char charCode)
+        {
+            return true;
+        }
+
         private bool IsControlCharacter(char character)
         {
             // Tab is let through as text even though char.IsControl counts it as a control

@@ -3,10 +3,12 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Solrilor.Documentation;
 using Solrilor.Documentation.Design;
 using Solrilor.Documentation.Elements;
+using Solrilor.Documentation.ResizingComponents;
 using Solrilor.Documentation.TransPCIntegration;
 using Solrilor.HdfFiles;
 using Solrilor.HdfFiles.FileStructure;
@@ -122,6 +124,52 @@ namespace Solrilor.Tests
                     paper.CommandStack.Redo();
                     Assert.Equal(4, page.ResizableItems.Count);
                     Assert.IsType<ImageElement>(page.ResizableItems[3].ChildControl);
+                }
+            });
+        }
+
+        const int WM_LBUTTONDOWN = 0x201, WM_LBUTTONUP = 0x202, WM_LBUTTONDBLCLK = 0x203, WM_CHAR = 0x102;
+        static readonly MethodInfo WndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        /// <summary>Mouse messages in the middle of an element, to its frame's window, as Mono delivers them.</summary>
+        static void ClickMiddle(ResizableSelection frame, params int[] messages)
+        {
+            foreach (int msg in messages)
+                WndProc.Invoke(frame, new object[] { Message.Create(frame.Handle, msg, (IntPtr)(msg == WM_LBUTTONUP ? 0 : 1), (IntPtr)((frame.Height / 2 << 16) | frame.Width / 2)) });
+        }
+
+        [Fact]
+        public void Elements_TakeTheClicksOnTheirBody_TheTextIsTypedIntoAndTheImageAsksForItsPicture()
+        {
+            string file = WriteFile();
+            UiThread.Run(() =>
+            {
+                using (var app = AppWithElements(file))
+                {
+                    DesignPanel page = app.Documentation.PaperView.PaperControls[0].ContentPanel;
+                    var text = (TextEditorElement)page.ResizableItems[2].ChildControl;
+                    int length = text.Text.Length;
+                    ClickMiddle(page.ResizableItems[2], WM_LBUTTONDOWN, WM_LBUTTONUP);
+                    Assert.True(text.TextArea.Focused);
+                    // A typed "f" is text, not the mnemonic of the File menu.
+                    Message f = Message.Create(text.TextArea.Handle, WM_CHAR, (IntPtr)'f', IntPtr.Zero);
+                    if (text.TextArea.PreProcessControlMessage(ref f) != PreProcessControlState.MessageProcessed)
+                        WndProc.Invoke(text.TextArea, new object[] { f });
+                    Assert.Equal(length + 1, text.Text.Length);
+
+                    // A double click on the image opens the file dialog for its picture.
+                    string dialog = null;
+                    using (var timer = new Timer { Interval = 200 })
+                    {
+                        timer.Tick += (s, e) =>
+                        {
+                            Form open = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.Modal);
+                            if (open != null) { dialog = open.GetType().Name; open.Close(); }
+                        };
+                        timer.Start();
+                        ClickMiddle(page.ResizableItems[3], WM_LBUTTONDOWN, WM_LBUTTONUP, WM_LBUTTONDBLCLK, WM_LBUTTONUP);
+                    }
+                    Assert.NotNull(dialog);
                 }
             });
         }

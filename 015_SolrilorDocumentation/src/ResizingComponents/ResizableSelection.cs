@@ -18,6 +18,13 @@ namespace Solrilor.Documentation.ResizingComponents
         public delegate bool LimitPositionToBounds();
         const int WM_NCHITTEST = 0x84;
         const int HTTRANSPARENT = (-1);
+        const int WM_MOUSEMOVE = 0x200;
+        const int WM_MBUTTONDBLCLK = 0x209;
+        /// <summary>
+        /// Mono's X11 windows know neither WS_EX_TRANSPARENT nor HTTRANSPARENT, so there the frame
+        /// draws its element and passes it the input itself.
+        /// </summary>
+        private static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
         private readonly Solrilor.Utils.GDI.DIP inflateSize = (DIP)6;
         private readonly Solrilor.Utils.GDI.DIP RectSize = (DIP)6;
         private readonly Solrilor.Utils.GDI.DIP MovingSize = (DIP)15;
@@ -134,6 +141,8 @@ namespace Solrilor.Documentation.ResizingComponents
                 {
                     _childControl.SizeChanged -= new EventHandler(_childControl_SizeChanged);
                     _childControl.LocationChanged -= new EventHandler(_childControl_LocationChanged);
+                    _childControl.Enter -= new EventHandler(_childControl_Enter);
+                    _childControl.Leave -= new EventHandler(_childControl_Leave);
 
                     // Dropping the rectangle makes SetChildPosition build a new one from the next
                     // child's bounds.
@@ -149,6 +158,8 @@ namespace Solrilor.Documentation.ResizingComponents
 
                     _childControl.SizeChanged += new EventHandler(_childControl_SizeChanged);
                     _childControl.LocationChanged += new EventHandler(_childControl_LocationChanged);
+                    _childControl.Enter += new EventHandler(_childControl_Enter);
+                    _childControl.Leave += new EventHandler(_childControl_Leave);
                     Visible = true;
                     SetResizableWindowSize();
                     SetResizableWindowLocation();
@@ -221,6 +232,26 @@ namespace Solrilor.Documentation.ResizingComponents
         void _childControl_SizeChanged(object sender, EventArgs e)
         {
             SetResizableWindowSize();
+        }
+
+        /// <summary>
+        /// Under Mono the frame hides the element, so an element that takes the focus (a text being
+        /// typed into) comes in front of its frame until it loses the focus again.
+        /// </summary>
+        void _childControl_Enter(object sender, EventArgs e)
+        {
+            if (IsMono)
+            {
+                _childControl.BringToFront();
+            }
+        }
+
+        void _childControl_Leave(object sender, EventArgs e)
+        {
+            if (IsMono)
+            {
+                BringToFront();
+            }
         }
 
         /// <summary>
@@ -868,22 +899,8 @@ namespace Solrilor.Documentation.ResizingComponents
                 //convert the lParam coordinates relative to the top-left of the this window,
                 var p = new Point(m.LParam.ToInt32());
                 p = this.PointToClient(p);
-            
-                bool isEventOnChild = false;
-                isEventOnChild |= TopLeft.Contains(p);
-                isEventOnChild |= CenterTop.Contains(p);
-                isEventOnChild |= TopRight.Contains(p);
-                isEventOnChild |= MiddleLeft.Contains(p);
-                isEventOnChild |= MiddleRight.Contains(p);
-                isEventOnChild |= BottomLeft.Contains(p);
-                isEventOnChild |= CenterBottom.Contains(p);
-                isEventOnChild |= BottomRight.Contains(p);
-                // The move grip and close button are tested here as well. Without these checks
-                // they would be click-through like the rest of the frame.
-                isEventOnChild |= MovingRect.Contains(p);
-                isEventOnChild |= ClosingRect.Contains(p);
 
-                if (!isEventOnChild)
+                if (!IsOnFrame(p))
                 {
                     //Assign the m.Result to transparemt "wall" window to another window that is on the one on the back.
                     m.Result = (IntPtr)HTTRANSPARENT;
@@ -894,7 +911,49 @@ namespace Solrilor.Documentation.ResizingComponents
                 base.WndProc(ref m);
                 return;
             }
+            // Mono ignores HTTRANSPARENT and gives the frame every click, so there the frame hands
+            // the mouse input on the element's body to the element's control under the point.
+            Control target = _childControl;
+            if (m.Msg >= WM_MOUSEMOVE && m.Msg <= WM_MBUTTONDBLCLK && target != null && IsMono
+                && !IsOnFrame(new Point(m.LParam.ToInt32())))
+            {
+                Point p = target.PointToClient(PointToScreen(new Point(m.LParam.ToInt32())));
+                if (target.ClientRectangle.Contains(p))
+                {
+                    for (Control inner = target.GetChildAtPoint(p); inner != null; inner = target.GetChildAtPoint(p))
+                    {
+                        p = inner.PointToClient(target.PointToScreen(p));
+                        target = inner;
+                    }
+                    // Mono's ReflectMessage hands the message to the control's WndProc as it is.
+                    Message message = Message.Create(target.Handle, m.Msg, m.WParam, (IntPtr)((p.Y << 16) | p.X));
+                    ReflectMessage(target.Handle, ref message);
+                    return;
+                }
+            }
             base.WndProc(ref m);
+        }
+
+        /// <summary>
+        /// A point on a handle, the move grip or the close button belongs to the frame; every other
+        /// point lies on the element's body.
+        /// </summary>
+        private bool IsOnFrame(Point p)
+        {
+            bool isEventOnChild = false;
+            isEventOnChild |= TopLeft.Contains(p);
+            isEventOnChild |= CenterTop.Contains(p);
+            isEventOnChild |= TopRight.Contains(p);
+            isEventOnChild |= MiddleLeft.Contains(p);
+            isEventOnChild |= MiddleRight.Contains(p);
+            isEventOnChild |= BottomLeft.Contains(p);
+            isEventOnChild |= CenterBottom.Contains(p);
+            isEventOnChild |= BottomRight.Contains(p);
+            // The move grip and close button are tested here as well. Without these checks
+            // they would be click-through like the rest of the frame.
+            isEventOnChild |= MovingRect.Contains(p);
+            isEventOnChild |= ClosingRect.Contains(p);
+            return isEventOnChild;
         }
 
         /// <summary>
@@ -905,7 +964,7 @@ namespace Solrilor.Documentation.ResizingComponents
         protected override void OnPaintBackground(PaintEventArgs e)
         {
             var drawing = _childControl as Solrilor.Interfaces.Gdi.IControlDrawing;
-            if (drawing != null && Type.GetType("Mono.Runtime") != null)
+            if (drawing != null && IsMono)
             {
                 var bounds = new RectangleF(RectSize.PixelValueInt / 2, RectSize.PixelValueInt / 2, _childControl.Width, _childControl.Height);
                 using (var back = new SolidBrush(_childControl.BackColor))
