@@ -588,8 +588,8 @@ namespace Solrilor.TextEditor
             GraphicsState gState = g.Save();
             
             // Screen drawing works in pixels; any other page unit, such as a printer graphics, is
-            // laid out in points.
-            Unit unit = g.PageUnit == GraphicsUnit.Pixel ? Unit.Pixel : Unit.Point;
+            // laid out in millimetres, the page unit the documentation pages print in.
+            Unit unit = g.PageUnit == GraphicsUnit.Pixel ? Unit.Pixel : Unit.Millimeter;
 
             // Printing uses the zoom of the print context and ignores the on-screen zoom.
             var zoomFactor = ctx.IsPrinting ? ctx.ZoomFactor : ZoomFactor;

@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Text;
+using Solrilor.Utils;
 
 namespace Solrilor.TextEditor
 {
@@ -83,7 +84,8 @@ namespace Solrilor.TextEditor
             SetTabWidth(g, font);
             g.TextRenderingHint = _hint;
 
-            g.DrawString(text, font, foreColor, x, y, _format);
+            // DrawText places the text in the page unit of g also under libgdiplus (Mono).
+            g.DrawText(text, font, foreColor, x, y, _format);
 
             g.Restore(state);
         }

@@ -219,6 +219,10 @@ namespace Solrilor.Tests
                 {
                     PaperView paper = app.Documentation.PaperView;
                     paper.AddPage(true);
+                    // The text in two lines, 10 mm high: both lines print.
+                    var text = paper.PaperControls[0].ContentPanel.ResizableItems[2];
+                    text.Position.Height = 10;
+                    ((TextEditorElement)text.ChildControl).Text = "Page <%page%>\nof <%pages%>";
 
                     // Preview: every page is rendered.
                     paper.Printer.ResetPrinter();
@@ -240,13 +244,14 @@ namespace Solrilor.Tests
             });
             using (var image = Image.FromFile(bmp))
                 Assert.True(image.Width > 100 && image.Height > 100);
-            // The printed page holds the texts: axis numbers of the YT display, the table's headers.
+            // The printed page holds the texts: axis numbers of the YT display, the table's headers,
+            // the text element's lines with their page variables filled in.
             string pdf = null;
             for (int i = 0; i < 150 && pdf == null; i++)
             {
                 System.Threading.Thread.Sleep(200);
                 pdf = Directory.Exists(pdfDir) ? Directory.GetFiles(pdfDir, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start.AddSeconds(-1)
-                    && new[] { "10", "50", "A", "B" }.All(PdfWords(f).Contains)) : null;
+                    && new[] { "10", "50", "A", "B" }.All(PdfWords(f).Contains) && string.Join(" ", PdfWords(f)).Contains("Page 1 of 2")) : null;
             }
             Assert.NotNull(pdf);
             Assert.StartsWith("%PDF", File.ReadAllText(pdf).Substring(0, 4));

@@ -966,6 +966,8 @@ namespace Solrilor.Documentation.ResizingComponents
             var drawing = _childControl as Solrilor.Interfaces.Gdi.IControlDrawing;
             if (drawing != null && IsMono)
             {
+                // The elements lay out in pixels only on a pixel page unit, as the page paints.
+                e.Graphics.PageUnit = GraphicsUnit.Pixel;
                 var bounds = new RectangleF(RectSize.PixelValueInt / 2, RectSize.PixelValueInt / 2, _childControl.Width, _childControl.Height);
                 using (var back = new SolidBrush(_childControl.BackColor))
                 {
