@@ -82,10 +82,17 @@ namespace Solrilor.Utils
                 return;
             }
             // libgdiplus draws nothing into a layout rectangle under a page unit, so the text is
-            // drawn from the rectangle's corner, clipped to it (one line, no wrapping).
+            // drawn from the point the format aligns it to (the corner, a centre or a far edge of
+            // the rectangle), clipped to it (one line, no wrapping).
+            PointF point = layout.Location;
+            if (format != null)
+            {
+                point.X += layout.Width * (int)format.Alignment / 2f;
+                point.Y += layout.Height * (int)format.LineAlignment / 2f;
+            }
             System.Drawing.Drawing2D.GraphicsState state = g.Save();
             g.SetClip(layout, System.Drawing.Drawing2D.CombineMode.Intersect);
-            DrawText(g, s, font, brush, layout.Location, format);
+            DrawText(g, s, font, brush, point, format);
             g.Restore(state);
         }
 

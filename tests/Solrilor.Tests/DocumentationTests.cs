@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Solrilor.Documentation;
 using Solrilor.Documentation.Design;
@@ -244,26 +247,30 @@ namespace Solrilor.Tests
             });
             using (var image = Image.FromFile(bmp))
                 Assert.True(image.Width > 100 && image.Height > 100);
-            // The printed page holds the texts: axis numbers of the YT display, the table's headers,
-            // the text element's lines with their page variables filled in.
+            // The printed page holds the texts: axis numbers of the YT display, the table's headers
+            // whole, the text element's lines with their page variables filled in.
             string pdf = null;
             for (int i = 0; i < 150 && pdf == null; i++)
             {
                 System.Threading.Thread.Sleep(200);
                 pdf = Directory.Exists(pdfDir) ? Directory.GetFiles(pdfDir, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start.AddSeconds(-1)
-                    && new[] { "10", "50", "A", "B" }.All(PdfWords(f).Contains) && string.Join(" ", PdfWords(f)).Contains("Page 1 of 2")) : null;
+                    && new[] { "10", "50", "Trace", "A", "B", "B-A" }.All(PdfWords(f).Select(w => w.Key).Contains) && string.Join(" ", PdfWords(f).Select(w => w.Key)).Contains("Page 1 of 2")) : null;
             }
             Assert.NotNull(pdf);
             Assert.StartsWith("%PDF", File.ReadAllText(pdf).Substring(0, 4));
+            // The table's header lies in its cell: "Trace" right of the text's left edge, where the table starts too.
+            Assert.True(PdfWords(pdf).First(w => w.Key == "Trace").Value > PdfWords(pdf).First(w => w.Key == "Page").Value);
         }
 
-        static string[] PdfWords(string pdf)
+        /// <summary>The words of the PDF in their order, each with its left edge.</summary>
+        static KeyValuePair<string, double>[] PdfWords(string pdf)
         {
-            using (var p = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }))
+            using (var p = Process.Start(new ProcessStartInfo("pdftotext", "-bbox \"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }))
             {
                 string text = p.StandardOutput.ReadToEnd();
                 if (!p.WaitForExit(10000)) p.Kill();
-                return text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                return Regex.Matches(text, "<word xMin=\"([0-9.]+)\"[^>]*>([^<]*)</word>").Cast<Match>()
+                    .Select(m => new KeyValuePair<string, double>(m.Groups[2].Value, double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture))).ToArray();
             }
         }
     }

@@ -2000,7 +2000,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 		public void DrawOn(GdiDrawingContext context, RectangleF rect)
 		{
 			var g = context.Graphics;
-			var pageUnit = g.PageUnit == GraphicsUnit.Pixel ? Unit.Pixel : Unit.Point;
+			var pageUnit = g.PageUnit == GraphicsUnit.Pixel ? Unit.Pixel : Unit.Millimeter;
 			try
 			{
 				var state = g.Save();
