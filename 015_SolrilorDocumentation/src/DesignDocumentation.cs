@@ -164,9 +164,12 @@ namespace Solrilor.Documentation
 
       // Get a new PrintDocument instance so the old printDocument won't be diposed after printing it.
       // The PrintDocument is diposed after printing so the garbage collector has to free the data in order to save memory.
-      paperView1.Printer.ResetPrinter();
+      // Mono's preview also leaves its preview controller on the document it renders, which the printer's own one must not keep.
+      var previewPrinter = new PrinterWrapper(paperView1);
+      previewPrinter.PrintDocument.PrinterSettings = paperView1.Printer.PrintDocument.PrinterSettings;
+      previewPrinter.PrintDocument.DefaultPageSettings = paperView1.Printer.PrintDocument.DefaultPageSettings;
 
-      printPreviewDialog.Document = paperView1.Printer.PrintDocument;
+      printPreviewDialog.Document = previewPrinter.PrintDocument;
 
       printPreviewDialog.Show();
     }

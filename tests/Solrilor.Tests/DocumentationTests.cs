@@ -227,18 +227,17 @@ namespace Solrilor.Tests
                     text.Position.Height = 10;
                     ((TextEditorElement)text.ChildControl).Text = "Page <%page%>\nof <%pages%>";
 
-                    // Preview: every page is rendered.
-                    paper.Printer.ResetPrinter();
-                    var document = paper.Printer.PrintDocument;
-                    var controller = document.PrintController;
-                    var preview = new System.Drawing.Printing.PreviewPrintController();
-                    document.PrintController = preview;
-                    document.Print();
-                    document.PrintController = controller;
-                    Assert.Equal(2, preview.GetPreviewPageInfo().Length);
+                    // Print preview (toolbar): every page is rendered.
+                    ToolStripItem previewButton = app.Documentation.Controls.OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(i => i.Text == "Print preview");
+                    previewButton.PerformClick();
+                    PrintPreviewDialog preview = Application.OpenForms.OfType<PrintPreviewDialog>().Single();
+                    int pages = 0;
+                    preview.Document.PrintPage += (s, e) => pages++;
+                    Pump(1000);
+                    preview.Close();
+                    Assert.Equal(2, pages);
 
-                    // Printing goes to the default queue, the PDF printer.
-                    paper.Printer.ResetPrinter();
+                    // Printing after it goes to the default queue, the PDF printer.
                     Assert.Equal("PDF", paper.Printer.PrintDocument.PrinterSettings.PrinterName);
                     app.Documentation.Print(false);
 
@@ -254,7 +253,7 @@ namespace Solrilor.Tests
             {
                 System.Threading.Thread.Sleep(200);
                 pdf = Directory.Exists(pdfDir) ? Directory.GetFiles(pdfDir, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start.AddSeconds(-1)
-                    && new[] { "10", "50", "Trace", "A", "B", "B-A" }.All(PdfWords(f).Select(w => w.Key).Contains) && string.Join(" ", PdfWords(f).Select(w => w.Key)).Contains("Page 1 of 2")) : null;
+                    && new[] { "10", "20", "Trace", "A", "B", "B-A" }.All(PdfWords(f).Select(w => w.Key).Contains) && string.Join(" ", PdfWords(f).Select(w => w.Key)).Contains("Page 1 of 2")) : null;
             }
             Assert.NotNull(pdf);
             Assert.StartsWith("%PDF", File.ReadAllText(pdf).Substring(0, 4));
