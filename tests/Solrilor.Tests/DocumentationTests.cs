@@ -1,12 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Solrilor.Documentation;
 using Solrilor.Documentation.Design;
 using Solrilor.Documentation.Elements;
+using Solrilor.Documentation.ResizingComponents;
 using Solrilor.Documentation.TransPCIntegration;
 using Solrilor.HdfFiles;
 using Solrilor.HdfFiles.FileStructure;
@@ -126,6 +131,52 @@ namespace Solrilor.Tests
             });
         }
 
+        const int WM_LBUTTONDOWN = 0x201, WM_LBUTTONUP = 0x202, WM_LBUTTONDBLCLK = 0x203, WM_CHAR = 0x102;
+        static readonly MethodInfo WndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        /// <summary>Mouse messages in the middle of an element, to its frame's window, as Mono delivers them.</summary>
+        static void ClickMiddle(ResizableSelection frame, params int[] messages)
+        {
+            foreach (int msg in messages)
+                WndProc.Invoke(frame, new object[] { Message.Create(frame.Handle, msg, (IntPtr)(msg == WM_LBUTTONUP ? 0 : 1), (IntPtr)((frame.Height / 2 << 16) | frame.Width / 2)) });
+        }
+
+        [Fact]
+        public void Elements_TakeTheClicksOnTheirBody_TheTextIsTypedIntoAndTheImageAsksForItsPicture()
+        {
+            string file = WriteFile();
+            UiThread.Run(() =>
+            {
+                using (var app = AppWithElements(file))
+                {
+                    DesignPanel page = app.Documentation.PaperView.PaperControls[0].ContentPanel;
+                    var text = (TextEditorElement)page.ResizableItems[2].ChildControl;
+                    int length = text.Text.Length;
+                    ClickMiddle(page.ResizableItems[2], WM_LBUTTONDOWN, WM_LBUTTONUP);
+                    Assert.True(text.TextArea.Focused);
+                    // A typed "f" is text, not the mnemonic of the File menu.
+                    Message f = Message.Create(text.TextArea.Handle, WM_CHAR, (IntPtr)'f', IntPtr.Zero);
+                    if (text.TextArea.PreProcessControlMessage(ref f) != PreProcessControlState.MessageProcessed)
+                        WndProc.Invoke(text.TextArea, new object[] { f });
+                    Assert.Equal(length + 1, text.Text.Length);
+
+                    // A double click on the image opens the file dialog for its picture.
+                    string dialog = null;
+                    using (var timer = new Timer { Interval = 200 })
+                    {
+                        timer.Tick += (s, e) =>
+                        {
+                            Form open = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.Modal);
+                            if (open != null) { dialog = open.GetType().Name; open.Close(); }
+                        };
+                        timer.Start();
+                        ClickMiddle(page.ResizableItems[3], WM_LBUTTONDOWN, WM_LBUTTONUP, WM_LBUTTONDBLCLK, WM_LBUTTONUP);
+                    }
+                    Assert.NotNull(dialog);
+                }
+            });
+        }
+
         [Fact]
         public void Layout_SavedAndLoadedInAFreshStart_HasTheSamePagesAndElements()
         {
@@ -171,19 +222,22 @@ namespace Solrilor.Tests
                 {
                     PaperView paper = app.Documentation.PaperView;
                     paper.AddPage(true);
+                    // The text in two lines, 10 mm high: both lines print.
+                    var text = paper.PaperControls[0].ContentPanel.ResizableItems[2];
+                    text.Position.Height = 10;
+                    ((TextEditorElement)text.ChildControl).Text = "Page <%page%>\nof <%pages%>";
 
-                    // Preview: every page is rendered.
-                    paper.Printer.ResetPrinter();
-                    var document = paper.Printer.PrintDocument;
-                    var controller = document.PrintController;
-                    var preview = new System.Drawing.Printing.PreviewPrintController();
-                    document.PrintController = preview;
-                    document.Print();
-                    document.PrintController = controller;
-                    Assert.Equal(2, preview.GetPreviewPageInfo().Length);
+                    // Print preview (toolbar): every page is rendered.
+                    ToolStripItem previewButton = app.Documentation.Controls.OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(i => i.Text == "Print preview");
+                    previewButton.PerformClick();
+                    PrintPreviewDialog preview = Application.OpenForms.OfType<PrintPreviewDialog>().Single();
+                    int pages = 0;
+                    preview.Document.PrintPage += (s, e) => pages++;
+                    Pump(1000);
+                    preview.Close();
+                    Assert.Equal(2, pages);
 
-                    // Printing goes to the default queue, the PDF printer.
-                    paper.Printer.ResetPrinter();
+                    // Printing after it goes to the default queue, the PDF printer.
                     Assert.Equal("PDF", paper.Printer.PrintDocument.PrinterSettings.PrinterName);
                     app.Documentation.Print(false);
 
@@ -192,25 +246,30 @@ namespace Solrilor.Tests
             });
             using (var image = Image.FromFile(bmp))
                 Assert.True(image.Width > 100 && image.Height > 100);
-            // The printed page holds the texts: axis numbers of the YT display, the table's headers.
+            // The printed page holds the texts: axis numbers of the YT display, the table's headers
+            // whole, the text element's lines with their page variables filled in.
             string pdf = null;
             for (int i = 0; i < 150 && pdf == null; i++)
             {
                 System.Threading.Thread.Sleep(200);
                 pdf = Directory.Exists(pdfDir) ? Directory.GetFiles(pdfDir, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start.AddSeconds(-1)
-                    && new[] { "10", "50", "A", "B" }.All(PdfWords(f).Contains)) : null;
+                    && new[] { "10", "20", "Trace", "A", "B", "B-A" }.All(PdfWords(f).Select(w => w.Key).Contains) && string.Join(" ", PdfWords(f).Select(w => w.Key)).Contains("Page 1 of 2")) : null;
             }
             Assert.NotNull(pdf);
             Assert.StartsWith("%PDF", File.ReadAllText(pdf).Substring(0, 4));
+            // The table's header lies in its cell: "Trace" right of the text's left edge, where the table starts too.
+            Assert.True(PdfWords(pdf).First(w => w.Key == "Trace").Value > PdfWords(pdf).First(w => w.Key == "Page").Value);
         }
 
-        static string[] PdfWords(string pdf)
+        /// <summary>The words of the PDF in their order, each with its left edge.</summary>
+        static KeyValuePair<string, double>[] PdfWords(string pdf)
         {
-            using (var p = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }))
+            using (var p = Process.Start(new ProcessStartInfo("pdftotext", "-bbox \"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }))
             {
                 string text = p.StandardOutput.ReadToEnd();
                 if (!p.WaitForExit(10000)) p.Kill();
-                return text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                return Regex.Matches(text, "<word xMin=\"([0-9.]+)\"[^>]*>([^<]*)</word>").Cast<Match>()
+                    .Select(m => new KeyValuePair<string, double>(m.Groups[2].Value, double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture))).ToArray();
             }
         }
     }
