@@ -216,7 +216,8 @@ namespace Solrilor.Tests
                     Directory.Delete(Path.GetDirectoryName(exp), true);
                 ExperimentHandle.CreateNewExperiment(exp, Path.ChangeExtension(exp, "zip"), null);
                 ExperimentHandle.LoadExperiment(exp, true, true, false);
-                var kinds = new[] { "Waveform", "FFT", "Zoom", "XY", "Marker", "Scope", "Scalar table A", "Scalar table B", "Harmonics", "Formula" };
+                // The spectrum first: it makes the first page itself.
+                var kinds = new[] { "FFT", "Waveform", "Zoom", "XY", "Marker", "Scope", "Scalar table A", "Scalar table B", "Harmonics", "Formula" };
                 foreach (string kind in kinds)
                     Click(window, kind);
                 // The formula gets a page of its own.

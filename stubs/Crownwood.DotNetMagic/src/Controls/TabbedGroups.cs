@@ -514,7 +514,10 @@ namespace Crownwood.DotNetMagic.Controls
                 sequence.Children.Add(before ? target : leaf);
             }
 
+            // A source left empty is taken out by the Compact below, once the page stands in the new leaf.
+            _detaching = true;
             source.TabPages.Remove(page);
+            _detaching = false;
             page.Selected = true;
             leaf.TabPages.Add(page);
             _activeLeaf = leaf;
