@@ -396,7 +396,7 @@ namespace Solrilor.ScalarTables
         public void DrawOn(GdiDrawingContext context, RectangleF rect)
         {
             System.Drawing.Graphics gfx = context.Graphics;
-            Solrilor.Utils.GDI.Unit pageUnit = gfx.PageUnit == GraphicsUnit.Pixel ? Unit.Pixel : Unit.Inch;
+            Solrilor.Utils.GDI.Unit pageUnit = gfx.PageUnit == GraphicsUnit.Pixel ? Unit.Pixel : Unit.Millimeter;
 
             GraphicsState backup = gfx.Save();
             try

@@ -16,7 +16,9 @@ using Solrilor.Documentation.TransPCIntegration;
 using Solrilor.HdfFiles;
 using Solrilor.HdfFiles.FileStructure;
 using Solrilor.Plots;
+using Solrilor.ScalarTables.Common;
 using Solrilor.ScalarTables.ScalarTableA;
+using Solrilor.ScalarTables.ScalarTableB;
 using Xunit;
 
 namespace Solrilor.Tests
@@ -226,6 +228,22 @@ namespace Solrilor.Tests
                     var text = paper.PaperControls[0].ContentPanel.ResizableItems[2];
                     text.Position.Height = 10;
                     ((TextEditorElement)text.ChildControl).Text = "Page <%page%>\nof <%pages%>";
+                    // Beside them table B, with a text cell "Operator: Smith", and the harmonics table.
+                    DesignPanel page = paper.PaperControls[0].ContentPanel;
+                    ScalarFunctionTable_B tableB = page.AddScalarTableB(true);
+                    CellData cell = CellData.GetDefaultCellData();
+                    cell.Function = ScalarFunctionList.GetScalarFunction(SFuncID.Text);
+                    cell.Function.Parameters[0].Value = "Operator";
+                    cell.Function.Parameters[1].Value = "Smith";
+                    tableB.TableCellData.Add(cell);
+                    tableB.UpdateValues();
+                    page.AddHarmonicTable(true);
+                    foreach (var item in page.ResizableItems.Skip(4).Select((s, i) => new { s, i }))
+                    {
+                        item.s.SetPixelPosition(500, 20 + 240 * item.i);
+                        item.s.Position.Width = 100;
+                        item.s.Position.Height = 50;
+                    }
 
                     // Print preview (toolbar): every page is rendered.
                     ToolStripItem previewButton = app.Documentation.Controls.OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(i => i.Text == "Print preview");
@@ -246,19 +264,21 @@ namespace Solrilor.Tests
             });
             using (var image = Image.FromFile(bmp))
                 Assert.True(image.Width > 100 && image.Height > 100);
-            // The printed page holds the texts: axis numbers of the YT display, the table's headers
-            // whole, the text element's lines with their page variables filled in.
+            // The printed page holds the texts: axis numbers of the YT display, the tables' headers
+            // whole, table B's text cell, the text element's lines with their page variables filled in.
             string pdf = null;
             for (int i = 0; i < 150 && pdf == null; i++)
             {
                 System.Threading.Thread.Sleep(200);
                 pdf = Directory.Exists(pdfDir) ? Directory.GetFiles(pdfDir, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start.AddSeconds(-1)
-                    && new[] { "10", "20", "Trace", "A", "B", "B-A" }.All(PdfWords(f).Select(w => w.Key).Contains) && string.Join(" ", PdfWords(f).Select(w => w.Key)).Contains("Page 1 of 2")) : null;
+                    && new[] { "10", "20", "Trace", "A", "B", "B-A", "Operator", "Smith", "Nr.", "Peak" }.All(PdfWords(f).Select(w => w.Key).Contains) && string.Join(" ", PdfWords(f).Select(w => w.Key)).Contains("Page 1 of 2")) : null;
             }
             Assert.NotNull(pdf);
             Assert.StartsWith("%PDF", File.ReadAllText(pdf).Substring(0, 4));
             // The table's header lies in its cell: "Trace" right of the text's left edge, where the table starts too.
             Assert.True(PdfWords(pdf).First(w => w.Key == "Trace").Value > PdfWords(pdf).First(w => w.Key == "Page").Value);
+            // The harmonics table at its size: "Peak" lies two columns (over 30 mm) right of "Nr.".
+            Assert.True(PdfWords(pdf).First(w => w.Key == "Peak").Value > PdfWords(pdf).First(w => w.Key == "Nr.").Value + 85);
         }
 
         /// <summary>The words of the PDF in their order, each with its left edge.</summary>

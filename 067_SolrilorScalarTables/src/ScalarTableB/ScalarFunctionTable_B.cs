@@ -1682,13 +1682,13 @@ namespace Solrilor.ScalarTables.ScalarTableB
 
         /// <summary>
         /// Draws with the same geometry as the on-screen grid. Cell sizes are converted from screen
-        /// pixels into the target unit (pixels or DIP) so printed and vector output matches the
+        /// pixels into the target unit (pixels or millimetres) so printed and vector output matches the
         /// screen. The graphics state is restored in finally.
         /// </summary>
         public void DrawOn(GdiDrawingContext context, RectangleF rect)
         {
             Graphics g = context.Graphics;
-            Unit PixelsOrDIP = (g.PageUnit == GraphicsUnit.Pixel) ? Unit.PIXELS : Unit.DIP;
+            Unit PixelsOrDIP = (g.PageUnit == GraphicsUnit.Pixel) ? Unit.PIXELS : Unit.Millimeter;
             var saveState = g.Save();
 
             try
