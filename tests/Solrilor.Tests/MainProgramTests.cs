@@ -382,10 +382,13 @@ namespace Solrilor.Tests
                 var finished = new ManualResetEvent(false);
                 manager.CalculationFinished += (s, e) => finished.Set();
                 var editor = manager.CreateFormulaEditor();
-                editor.Text = "a = Sinus(1, 0, 1000, 100000, 0.01)\r\nAddWaveform(\"Waveform 1\", 0, 0, 0, a)";
+                editor.Text = "a = Sinus(1, 1000, 0, 100000, 1000)\r\nAddWaveform(\"Waveform 1\", 0, 0, 0, a)";
                 Assert.Null(manager.StartCalculation(new Solrilor.FormulaEditor.FormulaContext(), editor));
                 ControlPanelTests.Pump(() => finished.WaitOne(0), "formula calculated");
-                Assert.Contains(waveform.GetWaveforms(), w => w.LegendText.StartsWith("a "));
+                // Sinus takes frequency, phase and a sample count (035's order): 1000 samples of 1 kHz at 100 kHz,
+                // whose crest at a quarter period is read back from the file the formula wrote.
+                var trace = waveform.GetWaveforms().Single(w => w.LegendText.StartsWith("a "));
+                Assert.Equal(1.0, trace.GetYFromX(0.00025).Single(), 3);
             });
         }
 

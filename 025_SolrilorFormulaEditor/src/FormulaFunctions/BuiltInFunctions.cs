@@ -86,7 +86,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
 
             // Signal generation and trace editing
             F("GENSIN", T, Fn.GenSin, "GenSin(length, frequency)", generate, FormulaEditor.GeneratesASineWave, "NN");
-            F("SINUS", T, Fn.Sinus, "Sinus(amplitude, offset, frequency, sampleRate, duration)", generate, FormulaEditor.GeneratesASineWave, "NNNNN", "NNNT");
+            F("SINUS", T, Fn.Sinus, "Sinus(amplitude, frequency, phase, sampleRate, duration)", generate, FormulaEditor.GeneratesASineWave, "NNNNN", "NNNT");
             F("RECTANGLE", T, Fn.Rectangle, "Rectangle(amplitude, period, dutyCycle, sampleRate, duration [, impedance])", generate, "Generates a rectangle signal", "NNNNN", "NNNNNN");
             F("TRIANGLE", T, Fn.Triangle, "Triangle(amplitude, offset, period, sampleRate, duration)", generate, "Generates a triangle signal", "NNNNN");
             F("NOISE", T, Fn.Noise, "Noise(amplitude, sampleRate, duration)", generate, FormulaEditor.GeneratesANoiseSignal, "NNN", "NT");
