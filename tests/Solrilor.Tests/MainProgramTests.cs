@@ -176,11 +176,16 @@ namespace Solrilor.Tests
             });
         }
 
+        /// <summary>The ribbon button of the main window with this text.</summary>
+        internal static RibbonItem Item(MainWindow window, string text)
+        {
+            return window.Ribbon.Tabs.SelectMany(t => t.Panels).SelectMany(p => p.Items).Single(i => i.Text == text);
+        }
+
         /// <summary>Clicks the ribbon button with this text as a user does.</summary>
         internal static void Click(MainWindow window, string text)
         {
-            RibbonItem button = window.Ribbon.Tabs.SelectMany(t => t.Panels).SelectMany(p => p.Items).Single(i => i.Text == text);
-            typeof(RibbonItem).GetMethod("PerformClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, null);
+            typeof(RibbonItem).GetMethod("PerformClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Item(window, text), null);
             Application.DoEvents();
         }
 

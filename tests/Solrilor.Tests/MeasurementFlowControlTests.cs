@@ -151,10 +151,10 @@ namespace Solrilor.Tests
             Assert.True(stopped, "the flow ended");
         }
 
-        /// <summary>The ribbon button of the main window with this text.</summary>
-        private static RibbonItem Item(MainWindow window, string text)
+        /// <summary>The flow control docked in the main window.</summary>
+        private static MFCControl FlowControl(MainWindow window)
         {
-            return window.Ribbon.Tabs.SelectMany(t => t.Panels).SelectMany(p => p.Items).Single(i => i.Text == text);
+            return (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl").Control;
         }
 
         /// <summary>Double-clicks the step in its task's editor as a user does; returns the popup that edits it.</summary>
@@ -180,7 +180,7 @@ namespace Solrilor.Tests
         {
             MainProgramTests.WithMainWindow("127.0.0.1:10232", window =>
             {
-                var mfc = (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl").Control;
+                var mfc = FlowControl(window);
                 AbstractSequence forever = Block(Step("repeat"), Step("delay"));
                 forever.SetParameter("forever", true);
                 forever.Children[0].SetParameter("delay", 0.05);
@@ -189,11 +189,11 @@ namespace Solrilor.Tests
                 mfc.Manager.CalculationStopped += (s, e) => stopped = true;
 
                 MainProgramTests.Click(window, "Start");
-                ControlPanelTests.Pump(() => mfc.Manager.IsCalculating && Item(window, "Stop").Enabled, "flow running, Stop enabled");
-                Assert.False(Item(window, "Start").Enabled || Item(window, "Debug").Enabled);
+                ControlPanelTests.Pump(() => mfc.Manager.IsCalculating && MainProgramTests.Item(window, "Stop").Enabled, "flow running, Stop enabled");
+                Assert.False(MainProgramTests.Item(window, "Start").Enabled || MainProgramTests.Item(window, "Debug").Enabled);
                 MainProgramTests.Click(window, "Stop");
                 ControlPanelTests.Pump(() => stopped, "flow stopped");
-                Assert.True(Item(window, "Start").Enabled);
+                Assert.True(MainProgramTests.Item(window, "Start").Enabled);
             });
         }
 
@@ -202,7 +202,7 @@ namespace Solrilor.Tests
         {
             MainProgramTests.WithMainWindow("127.0.0.1:10233", window =>
             {
-                var mfc = (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl").Control;
+                var mfc = FlowControl(window);
                 AbstractSequence formula = Step("formula");
                 mfc.Tasks[0].Sequences.Add(formula);
 
@@ -222,7 +222,7 @@ namespace Solrilor.Tests
         {
             MainProgramTests.WithMainWindow("127.0.0.1:10234", window =>
             {
-                var mfc = (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl").Control;
+                var mfc = FlowControl(window);
                 AbstractSequence delay = Step("delay");
                 mfc.Tasks[0].Sequences.Add(delay);
 
@@ -236,7 +236,7 @@ namespace Solrilor.Tests
         {
             MainProgramTests.WithMainWindow("127.0.0.1:10230", window =>
             {
-                var mfc = (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl").Control;
+                var mfc = FlowControl(window);
                 TransPCSystem system = TpcSystemHolder.TheTpcSystem;
                 ShortShots(system);
                 var external = (IExternalAutoSequences)window;
@@ -265,7 +265,7 @@ namespace Solrilor.Tests
         {
             MainProgramTests.WithMainWindow("127.0.0.1:10231", window =>
             {
-                var mfc = (MFCControl)window.Skeleton.DockingManager.Contents.FindUniqueName("measurementFlowControl").Control;
+                var mfc = FlowControl(window);
                 TransPCSystem system = TpcSystemHolder.TheTpcSystem;
                 ShortShots(system);
                 AbstractSequence forever = Block(Step("repeat"), Step("delay"));
