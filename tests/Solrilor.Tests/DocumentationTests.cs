@@ -271,14 +271,21 @@ namespace Solrilor.Tests
             {
                 System.Threading.Thread.Sleep(200);
                 pdf = Directory.Exists(pdfDir) ? Directory.GetFiles(pdfDir, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start.AddSeconds(-1)
-                    && new[] { "10", "20", "Trace", "A", "B", "B-A", "Operator", "Smith", "Nr.", "Peak" }.All(PdfWords(f).Select(w => w.Key).Contains) && string.Join(" ", PdfWords(f).Select(w => w.Key)).Contains("Page 1 of 2")) : null;
+                    && Printed(PdfWords(f).Select(w => w.Key).ToArray())) : null;
             }
             Assert.NotNull(pdf);
             Assert.StartsWith("%PDF", File.ReadAllText(pdf).Substring(0, 4));
             // The table's header lies in its cell: "Trace" right of the text's left edge, where the table starts too.
-            Assert.True(PdfWords(pdf).First(w => w.Key == "Trace").Value > PdfWords(pdf).First(w => w.Key == "Page").Value);
+            var words = PdfWords(pdf);
+            Assert.True(words.First(w => w.Key == "Trace").Value > words.First(w => w.Key == "Page").Value);
             // The harmonics table at its size: "Peak" lies two columns (over 30 mm) right of "Nr.".
-            Assert.True(PdfWords(pdf).First(w => w.Key == "Peak").Value > PdfWords(pdf).First(w => w.Key == "Nr.").Value + 85);
+            Assert.True(words.First(w => w.Key == "Peak").Value > words.First(w => w.Key == "Nr.").Value + 85);
+        }
+
+        /// <summary>The page's texts are all among the words of a PDF.</summary>
+        static bool Printed(string[] words)
+        {
+            return new[] { "10", "20", "Trace", "A", "B", "B-A", "Operator", "Smith", "Nr.", "Peak" }.All(words.Contains) && string.Join(" ", words).Contains("Page 1 of 2");
         }
 
         /// <summary>The words of the PDF in their order, each with its left edge.</summary>
