@@ -340,7 +340,7 @@ namespace Solrilor.Skeletons
             if (desc.IsFile)
             {
                 // Only file-based waveforms are pointed at their file of the package, unpacked
-                // beside the package's other unpacked files in the temp folder; the X reference
+                // into a folder named after the package in the temp folder; the X reference
                 // curve and children are handled even when this one is not a file.
                 string filepath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(set.Filepath), desc.RelativeFilePath);
                 byte[] data = set.ZipContainer.ReadByteArray(desc.RelativeFilePath);
