@@ -11,10 +11,13 @@ namespace Solrilor.DataSources
     public static class GlobalBlockConf
     {
         /// <summary>
-        /// Key of a recorder input, e.g. "0A1".
+        /// Key of a recorder input, e.g. "0A1"; null while the input is not connected (a curve
+        /// restored before its recorder asks again).
         /// </summary>
         public static string Key(Input input)
         {
+            if (input == null)
+                return null;
             return string.Format("{0}{1}{2}", input.Device.DeviceIndex, input.Board.BoardAddress, input.InputIndex + 1);
         }
 

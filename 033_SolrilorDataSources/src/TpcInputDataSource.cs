@@ -55,6 +55,7 @@ namespace Solrilor.DataSources
         {
             TpcSystemHolder.TpcSystemChanged += TpcSystemHolder_HardwareChanged;
             TpcSystemHolder.InstalledHardwareChanged += TpcSystemHolder_HardwareChanged;
+            TpcSystemHolder.DeviceConnected += TpcSystemHolder_HardwareChanged;
         }
 
         #region Properties
@@ -228,6 +229,7 @@ namespace Solrilor.DataSources
                 SetInput(null);
                 TpcSystemHolder.TpcSystemChanged -= TpcSystemHolder_HardwareChanged;
                 TpcSystemHolder.InstalledHardwareChanged -= TpcSystemHolder_HardwareChanged;
+                TpcSystemHolder.DeviceConnected -= TpcSystemHolder_HardwareChanged;
             }
             base.Dispose(disposing);
         }

@@ -215,6 +215,8 @@ namespace Solrilor.Tests
             // again and again (auto trigger) until stopped.
             var system = new Solrilor.TransPC.Devices.Api2.TransPCSystem();
             Solrilor.TransPC.Devices.TpcSystemHolder.TheTpcSystem = system;
+            // Made before the recorder is connected, as the experiment's pages are at the program's start.
+            var live = new TpcWaveform(0, 'A', 1);
             system.Urls.Add("127.0.0.1:10010");
             try
             {
@@ -230,7 +232,6 @@ namespace Solrilor.Tests
                 {
                     using (var shown = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
                     {
-                        var live = new TpcWaveform(0, 'A', 1);
                         shown.Display.MainDrawingBase.AddCurve(live, new Point(0, 0), true, -1);
                         system.StartMeasurement();
                         for (DateTime end = DateTime.Now.AddSeconds(15); (live.DrawingParts == null || live.DrawingParts.Count == 0) && DateTime.Now < end; Application.DoEvents())
