@@ -139,9 +139,11 @@ namespace Solrilor.Plots
 
             if (DataSource is TpcFFTDataSource)
             {
-                // When the waveform reads directly from an FFT source, Board is set to 90 instead
-                // of being derived from a board letter.
-                connol.Board = 90;
+                // The input the FFT source transforms, so that the trace is made anew from it.
+                var fftSource = (TpcFFTDataSource)DataSource;
+                connol.DeviceIndex = fftSource.DeviceAddress;
+                connol.Board = fftSource.BoardAddress - 'A';
+                connol.Input = fftSource.InputAddress;
                 connol.WaveformType = WaveformType.FFT;
                 connol.ShowMarker = false;
             }

@@ -926,6 +926,7 @@ namespace Solrilor.Plots
         public WaveformViewDescription GetPageDescription()
         {
             WaveformViewDescription desc = new WaveformViewDescription();
+            desc.DisplayMode = (int)_mode;
             List<HorizontalBand> bands = _mainDrawing.GetHorizontalBands();
             foreach (TpcWaveformBase wfm in GetWaveforms())
             {

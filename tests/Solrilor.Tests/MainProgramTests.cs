@@ -245,7 +245,7 @@ namespace Solrilor.Tests
 
         /// <summary>The display kinds on the workspace's pages, page by page.</summary>
         private static string[] PageKinds(MainWindow window) => window.Skeleton.GetTabPages().Select(p =>
-            string.Join(",", ((Solrilor.Skeletons.DisplayPageTabbedGroups)p.Control).GetTabPages().Select(d => d.Control.GetType().Name))).ToArray();
+            string.Join(",", ((Solrilor.Skeletons.DisplayPageTabbedGroups)p.Control).GetTabPages().Select(d => d.Control is WaveformDisplay w ? w.Mode.ToString() : d.Control.GetType().Name))).ToArray();
 
         private static string[] Entries(string zip)
         {
@@ -267,9 +267,12 @@ namespace Solrilor.Tests
                     set.CreateValidEmptyConfiguration();
                 ExperimentHandle.CreateNewExperiment(exp, Path.ChangeExtension(exp, "zip"), template);
                 ExperimentHandle.LoadExperiment(exp, true, true, false);
-                foreach (string kind in new[] { "Waveform", "Scalar table A", "Formula" })
+                foreach (string kind in new[] { "Waveform", "FFT", "Scalar table A", "Formula" })
                     Click(window, kind);
                 kinds = PageKinds(window);
+                // The spectrum of the recorder's input A1, as dropped from the control panel.
+                window.Skeleton.GetAllWaveformDisplays(WaveformDisplay.WfmSlaveMode.FFT).Single().MainDrawingBase
+                    .AddCurve(new TpcFftWaveform(0, 'A', 0), new System.Drawing.Point(0, 0), true, -1);
 
                 ViewerTests.AnswerFileDialog(setFile);
                 Click(window, "Save experiment set as");
@@ -290,6 +293,11 @@ namespace Solrilor.Tests
                 Click(window, "Open experiment set");
                 Assert.Equal(kinds, PageKinds(window));
                 Assert.Contains("ScalarFunctionTable_A", kinds[0]);
+                // The FFT display comes back in its mode, linked to the waveform display, with the spectrum of input A1.
+                var fft = window.Skeleton.GetAllWaveformDisplays(WaveformDisplay.WfmSlaveMode.FFT).Single();
+                Assert.Same(window.Skeleton.GetAllWaveformDisplays(WaveformDisplay.WfmSlaveMode.Normal).Single(), fft.Master);
+                Assert.Same(TpcSystemHolder.TheTpcSystem.GetInput(0, 'A', 0),
+                    ((Solrilor.DataSources.TpcInputDataSource)fft.GetWaveforms().Single().DataSource.FirstLinkedDataSource).Input);
                 ExperimentHandle.Reset();
             });
         }
