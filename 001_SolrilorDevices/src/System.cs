@@ -202,15 +202,15 @@ namespace Solrilor.Devices
         private void Device_DeviceStatusChanged(object sender, DeviceEventArgs e)
         {
             // A newer start time or measurement number from any device updates the shared status.
-            // StartTime is copied only when an external measurement object exists and does not use
-            // external measurement. With no object set, only the number is taken.
+            // StartTime is copied unless an external measurement object is set and uses external
+            // measurement.
             var s = e.Device.Status;
 
             // nicht SetProperty , da bei Refire Event kein Update gesendet werden soll 
             if (this.Status.StartTime < s.StartTime || this.Status.MeasurementNumber < s.MeasurementNumber)
             {
                 this.Status.MeasurementNumber = s.MeasurementNumber;
-                if (this._externalContainer.ExternalMeasurement != null && !this._externalContainer.ExternalMeasurement.UseExternalMeasurement)
+                if (this._externalContainer.ExternalMeasurement == null || !this._externalContainer.ExternalMeasurement.UseExternalMeasurement)
                 {
                     this.Status.StartTime = s.StartTime;
                 }
