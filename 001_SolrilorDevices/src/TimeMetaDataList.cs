@@ -15,6 +15,8 @@ namespace Solrilor.Devices
         /// UpdateNewData changes MetaData only while it holds this lock.
         /// </summary>
         public readonly object _lockMetaData = new object();
+        // Board, input and block of each entry in MetaData, at the same position.
+        private readonly List<Tuple<int, int, int>> _metaDataKeys = new List<Tuple<int, int, int>>();
         #endregion
 
         #region properties
@@ -53,6 +55,7 @@ namespace Solrilor.Devices
                 if (inputDifferences.Count == 0)
                 {
                     this.MetaData.Clear();
+                    _metaDataKeys.Clear();
 
                     //Add the complete data 
                     for (int boardIndex = 0; boardIndex < status.Boards.Count; boardIndex++)
@@ -69,6 +72,7 @@ namespace Solrilor.Devices
                                 if (tmd != null)
                                 {
                                     this.MetaData.Add(tmd);
+                                    _metaDataKeys.Add(Tuple.Create(boardIndex, inputIndex, blockIndex));
                                 }
                             }
                         }
@@ -102,16 +106,9 @@ namespace Solrilor.Devices
                             {
                                 if (measurementSettings.Mode == MeasurementMode.Scope)
                                 {
-                                    if (MetaData.Count > 0)
-                                    {
-                                        // Scope and Continuous replace the first entry instead of
-                                        // growing the list.
-                                        MetaData[0] = tmd;
-                                    }
-                                    else
-                                    {
-                                        MetaData.Add(tmd);
-                                    }
+                                    // Scope replaces the entry of this input instead of
+                                    // growing the list; Continuous replaces the first entry.
+                                    SetMetaData(Tuple.Create(diff.BoardIndex, diff.InputIndex, blockIndex), tmd);
                                     
                                 }
                                 else if (measurementSettings.Mode == MeasurementMode.Continuous)
@@ -123,24 +120,19 @@ namespace Solrilor.Devices
                                     if (MetaData.Count > 0)
                                     {
                                         MetaData[0] = tmd;
+                                        _metaDataKeys[0] = Tuple.Create(diff.BoardIndex, diff.InputIndex, blockIndex);
                                     }
                                     else
                                     {
                                         MetaData.Add(tmd);
+                                        _metaDataKeys.Add(Tuple.Create(diff.BoardIndex, diff.InputIndex, blockIndex));
                                     }
                                 }
                                 else
                                 {
-                                    // Other modes use BlockNr as the list index: with 3 entries,
-                                    // BlockNr 2 replaces index 2 and BlockNr 3 is appended.
-                                    if (CollectionHelper.WithinRange(this.MetaData, tmd.BlockNr))
-                                    {
-                                        this.MetaData[tmd.BlockNr] = tmd;
-                                    }
-                                    else
-                                    {
-                                        this.MetaData.Add(tmd);
-                                    }
+                                    // Other modes replace the entry of this board, input and block;
+                                    // a block not yet in the list is appended.
+                                    SetMetaData(Tuple.Create(diff.BoardIndex, diff.InputIndex, blockIndex), tmd);
                                 }
                             }
                         }
@@ -150,6 +142,20 @@ namespace Solrilor.Devices
             // Raised outside the lock after every call, even when no entry changed.
             if (NewDataAvailable != null)
                 NewDataAvailable(this, EventArgs.Empty);
+        }
+
+        private void SetMetaData(Tuple<int, int, int> key, TimeMetaData tmd)
+        {
+            int index = _metaDataKeys.IndexOf(key);
+            if (index >= 0)
+            {
+                MetaData[index] = tmd;
+            }
+            else
+            {
+                MetaData.Add(tmd);
+                _metaDataKeys.Add(key);
+            }
         }
 
         public void Dispose()
