@@ -20,16 +20,14 @@ namespace Solrilor.Devices.Layout
         public int Minor { get; set; }
 
         /// <summary>
-        /// Two versions are equal when their combined numbers match, so 1.4 and 2.0 both give 8 and
-        /// compare equal.
+        /// Two versions are equal when both their major and minor numbers match.
         /// </summary>
         public override bool Equals(object obj)
         {
             if (obj is LayoutVersion)
             {
-                var hashCode1 = GetHashCode(this);
-                var hashCode2 = GetHashCode((LayoutVersion)obj);
-                return hashCode1 == hashCode2;
+                var other = (LayoutVersion)obj;
+                return Major == other.Major && Minor == other.Minor;
             }
             return false;
         }
@@ -43,20 +41,18 @@ namespace Solrilor.Devices.Layout
         }
 
         /// <summary>
-        /// Both operands are dereferenced, so comparing a null version throws.
+        /// Two null versions are equal; a null version never equals a non-null one.
         /// </summary>
         public static bool operator ==(LayoutVersion version1, LayoutVersion version2)
         {
-            var hashCode1 = GetHashCode(version1);
-            var hashCode2 = GetHashCode(version2);
-            return hashCode1 == hashCode2;
+            if (ReferenceEquals(version1, null))
+                return ReferenceEquals(version2, null);
+            return version1.Equals(version2);
         }
 
         public static bool operator !=(LayoutVersion version1, LayoutVersion version2)
         {
-            var hashCode1 = GetHashCode(version1);
-            var hashCode2 = GetHashCode(version2);
-            return hashCode1 != hashCode2;
+            return !(version1 == version2);
         }
     }
 
