@@ -249,7 +249,13 @@ namespace Solrilor.Devices.Layout
             {
                 // The root description is expected to be a tab control, because the new control is
                 // one.
+                _suspendedControls.Clear();
                 PropagateLayoutInfo(layoutContainer.Control, tabCtrl, settings);
+                foreach (var control in _suspendedControls)
+                {
+                    control.ResumeLayout();
+                }
+                _suspendedControls.Clear();
             }
             ((WinFormsControl)tabCtrl).Dock = System.Windows.Forms.DockStyle.Fill;
 
@@ -357,6 +363,10 @@ namespace Solrilor.Devices.Layout
                 {
                     var childControl = CreateControlFromLayout(item.InnerControl, exTableLayoutPanel, settings);
                     PropagateLayoutInfo(item.InnerControl, childControl, settings);
+                    if (childControl == null)
+                    {
+                        continue;
+                    }
                     // The cell is set after the child is filled; the factory is expected to have
                     // added it to the table.
                     exTableLayoutPanel.SetColumn(childControl, item.Column);
