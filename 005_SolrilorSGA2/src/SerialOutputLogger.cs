@@ -60,6 +60,7 @@ namespace Solrilor.SGA2
                 }
                 else
                 {
+                    if (_sb == null) _sb = new StringBuilder();
                     _sb.Append(message);
                 }
             }
