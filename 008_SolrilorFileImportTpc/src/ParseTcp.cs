@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -14,12 +15,13 @@ namespace Solrilor.FileImport.Tpc
         }
 
         /// <summary>
-        /// Parses only the curve header; the stream and reader stay open after return.
+        /// Parses only the curve header; the stream and reader are closed before return.
         /// </summary>
         public void Parse(string FilePath)
         {
-            _fs = new FileStream(FilePath, FileMode.Open);
-            _reader = new BinaryReader(_fs); 
+            using (_fs = new FileStream(FilePath, FileMode.Open))
+            using (_reader = new BinaryReader(_fs))
+            {
          
             // Skips bytes 0 to 35 and returns byte 36; then 27 more bytes are skipped, so the
             // curve header starts at offset 64.
@@ -28,6 +30,7 @@ namespace Solrilor.FileImport.Tpc
             DiscardBytes(27);
 
             CurveHeader header = ReadCurveHeader();
+            }
         }
 
         private void DiscardBytes(int count)
@@ -76,16 +79,16 @@ namespace Solrilor.FileImport.Tpc
             int day = (int)_reader.ReadByte();
             int month = (int)_reader.ReadByte();
             int year = (int)_reader.ReadByte();
-            // Year is a single byte, so DateTime.Parse sees the stored value as is and may
-            // interpret a small year by its own rules.
+            // Year is a single byte; a value below 100 is expanded to four digits by the
+            // invariant calendar.
             string endOfRecDate = year.ToString() + "/" + month.ToString() + "/" + day.ToString();
             int hour = (int)_reader.ReadByte();
             int min = (int)_reader.ReadByte();
             int sec = (int)_reader.ReadByte();
             endOfRecDate = endOfRecDate + " " + hour.ToString() + ":" + min.ToString() + ":" + sec.ToString();
-            // Parse uses the current culture and throws FormatException on an invalid combination
+            // The constructor ignores the current culture and throws on an invalid combination
             // such as month 0.
-            header.EndOfRecordDateTime = DateTime.Parse(endOfRecDate);
+            header.EndOfRecordDateTime = new DateTime(CultureInfo.InvariantCulture.Calendar.ToFourDigitYear(year), month, day, hour, min, sec);
             
             header.StartAddress = _reader.ReadInt32();
             header.EndAddress = _reader.ReadInt32();
@@ -128,9 +131,8 @@ namespace Solrilor.FileImport.Tpc
         }
 
         /// <summary>
-        /// The first byte holds the length; characters are taken from index 1 up to but excluding
-        /// that length, so one less than the stated count is read, and the count may exceed the
-        /// buffer and throw.
+        /// The first byte holds the length; characters are taken from index 1 up to and including
+        /// that length, and reading stops at the end of the buffer.
         /// </summary>
         private string ReadPascalString(byte[] data)
         {
@@ -140,7 +142,7 @@ namespace Solrilor.FileImport.Tpc
                 int num = (int)data[0];
                 // Each byte maps directly to a char, so values above 127 become Latin-1
                 // characters, not ASCII.
-                for (int i = 1; i < num; i++)
+                for (int i = 1; i <= num && i < data.Length; i++)
                 {
                     text += ((char)data[i]).ToString();
                 }
