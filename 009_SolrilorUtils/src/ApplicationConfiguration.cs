@@ -26,7 +26,7 @@ namespace Solrilor.Utils
         {
             try
             {
-                _config = ConfigurationManager.OpenMachineConfiguration();
+                _config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
                 _appConfig = (ApplicationSettingsSection)ConfigurationManager.GetSection("applicationSettings");
                 if (_appConfig != null)
                 {
