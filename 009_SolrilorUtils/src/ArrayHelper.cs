@@ -92,7 +92,7 @@ namespace Solrilor.Utils
             // A skip of zero or less returns the same source instance, not a copy. Writes to the
             // result then change the source.
             if (skip <= 0) return source;
-            var arr = new T[source.Length / skip];
+            var arr = new T[(int)(((long)source.Length + skip - 1) / skip)];
             for(int i = 0; i < arr.Length; i++)
             {
                 arr[i] = source[i * skip];
@@ -856,8 +856,8 @@ namespace Solrilor.Utils
         }
 
         /// <summary>
-        /// For Complex elements the magnitude is a double, while the result array was created with
-        /// Complex elements.
+        /// For Complex elements the magnitude is a double, stored as a Complex with zero imaginary
+        /// part because the result array was created with Complex elements.
         /// </summary>
         public static Array Abs(Array array)
         {
@@ -873,7 +873,7 @@ namespace Solrilor.Utils
                 else if (resultType == typeof(string))
                     newValue = null;
                 else if (resultType == typeof(Numerics.Complex))
-                    newValue = Numerics.Complex.Abs((Numerics.Complex)val);
+                    newValue = (Numerics.Complex)Numerics.Complex.Abs((Numerics.Complex)val);
                 else throw new NotImplementedException("Abs is not supported for this type of array");
                 result.SetValue(newValue, indices);
                 return val;
