@@ -43,11 +43,13 @@ namespace Solrilor.Utils
                     uint numSymbols = r.ReadUInt32();
                     UInt16 optHeaderSize = r.ReadUInt16();
                     UInt16 characteristics = r.ReadUInt16();
+                    long optHeaderStart = fStream.Position;
+                    UInt16 optMagic = r.ReadUInt16();
 
-                    // The data directories begin 0x60 bytes into the optional header, which
+                    // The data directories begin 0x60 bytes (0x70 for PE32+) into the optional header, which
                     // follows the 20-byte COFF header just read. A position above 65535 makes
                     // ToUInt16 throw, which also yields false.
-                    netHeader = System.Convert.ToUInt16(System.Convert.ToUInt16(fStream.Position) + 0x60);
+                    netHeader = System.Convert.ToUInt16(System.Convert.ToUInt16(optHeaderStart) + (optMagic == 0x20b ? 0x70 : 0x60));
                     fStream.Position = netHeader;
 
                     for (int i = 0; i < 15; i++)
