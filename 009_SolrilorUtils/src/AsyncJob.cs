@@ -122,7 +122,7 @@ namespace Solrilor.Utils
 
         /// <summary>
         /// Occurs on calling thread when work is completed normally or not.
-        /// Also if work method raises exception (will be raised after this event).
+        /// Also if work method raises exception (the exception is not rethrown).
         /// </summary>
         public event EventHandler JobCompleted;
 
@@ -173,12 +173,18 @@ namespace Solrilor.Utils
 			{
 				completed = abortableBlockExecuter.Execute(new AbortableCodeBlock(JobProc));
 			}
+			catch (Exception)
+			{
+				completed = true;
+			}
 			finally
 			{
 				Thread.CurrentThread.Priority = originalThreadPriority;
 			}
 
-            lock (lockObject)
+            object syncRoot = lockObject;
+            if (syncRoot == null) return;
+            lock (syncRoot)
             {
                 // Dispose has already cleared running, so no events are raised for a disposed job.
                 if (!running) return;
