@@ -47,14 +47,14 @@ namespace Solrilor.Utils.Collections
 
         public static void CopyFrom<TKey, TValue>(this Dictionary<TKey, TValue> target, Dictionary<TKey, TValue> source, int startIndex, int count)
         {
-            // The keys are copied into the array starting at position startIndex, not read from
-            // source starting at that position. For example, count 3 with startIndex 0 takes the
-            // first three keys. A nonzero startIndex leaves the first slots at default(TKey) and
-            // only fits when the source holds no more than count - startIndex keys.
-            TKey[] realKeys = new TKey[count];
-            source.Keys.CopyTo(realKeys, startIndex);
+            // All keys are copied into the array, then the keys read from source starting at
+            // position startIndex are added. For example, count 3 with startIndex 0 takes the
+            // first three keys. A range past the end of the source throws part way through,
+            // leaving the entries added so far in place.
+            TKey[] realKeys = new TKey[source.Count];
+            source.Keys.CopyTo(realKeys, 0);
 
-            for (int i = 0; i < realKeys.Length; i++)
+            for (int i = startIndex; i < startIndex + count; i++)
             {
                 target.Add(realKeys[i], source[realKeys[i]]);
             }
