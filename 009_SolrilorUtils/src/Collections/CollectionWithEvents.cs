@@ -20,8 +20,8 @@ namespace Solrilor.Utils.Collections
 			var ev = ListChanged;
 			if (ev != null)
 			{
-				// A null item selects the multi-item form of the event data.
-				if (item != null)
+				// A null items array selects the single-item form of the event data.
+				if (items == null)
 				{
 					ev.Invoke(this, new ListChangedEventArgs<T>(this, item, index, type));
 				}
