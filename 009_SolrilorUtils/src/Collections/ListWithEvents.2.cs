@@ -401,10 +401,9 @@ namespace Solrilor.Utils.Collections
 				}
 			}
 
-			if (MustBeSameType == true && Count > 0)
+			if (MustBeSameType == true && Count > 0 && item != null)
 			{
-				// Throws on a null item when MustBeSameType is on and the list has items, because
-				// GetType is called on null.
+				// A null item has no type to compare, so it skips this check.
 				var added = item.GetType();
 
 				var taste = this[0];
@@ -468,7 +467,7 @@ namespace Solrilor.Utils.Collections
 					}
 
 					// Items of another type are dropped one by one, unlike duplicates.
-					if (added.GetType() == tasteType)
+					if (added == null || added.GetType() == tasteType)
 					{
 						tmpList.Add(added);
 					}
@@ -745,9 +744,8 @@ namespace Solrilor.Utils.Collections
 			step = Math.Abs(step);
 			var item = _internalList[index];
 
-			// The result is ignored, so the move can't be cancelled, and the event fires even when
-			// the move is then skipped.
-			RaiseListBeforeChangedEvent(item, new[] { item }, index, 1, ChangeType.MoveLeft);
+			// A cancel stops the move, and the event fires even when the move is then skipped.
+			if (RaiseListBeforeChangedEvent(item, new[] { item }, index, 1, ChangeType.MoveLeft)) return;
 
 			var targetIndex = index - (step);
 
@@ -771,14 +769,13 @@ namespace Solrilor.Utils.Collections
 			step = Math.Abs(step);
 			var item = _internalList[index];
 
-			RaiseListBeforeChangedEvent(item, new[] { item }, index, 1, ChangeType.MoveRight);
+			if (RaiseListBeforeChangedEvent(item, new[] { item }, index, 1, ChangeType.MoveRight)) return;
 
 			var targetIndex = index + (step);
 			var maxIndex = _internalList.Count;
 
-			// Only a target exactly equal to Count is skipped; a target further out makes Insert
-			// throw after the item was already removed.
-			if (maxIndex == targetIndex) return;
+			// A target at or beyond Count is skipped, as Insert could not place the item there.
+			if (targetIndex >= maxIndex) return;
 
 			_internalList.RemoveAt(index);
 			_internalList.Insert(index + (step), item);
