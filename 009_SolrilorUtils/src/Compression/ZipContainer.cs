@@ -303,23 +303,33 @@ namespace Solrilor.Utils.Compression
         /// <param name="filepath">New filepath</param>
         public void RenameZip(string filepath)
         {
-            // The archive must be closed before the file can be moved, but the lock stream is kept
-            // open at this point.
+            // The archive and the lock stream must be closed before the file can be moved.
             lock (LockObj)
             {
+                byte[] data = null;
                 if (_archive != null)
+                {
                     _archive.Dispose();
+                    _archive = null;
+                    data = _writeStream.ToArray();
+                    _writeStream.Dispose();
+                    _writeStream = null;
+                }
+                if (_lockStream != null)
+                {
+                    _lockStream.Dispose();
+                    _lockStream = null;
+                }
 
                 var oldFilepath = Filepath;
-                // When the rename fails the old filepath stays, yet the renamed event is still
-                // raised with both paths equal.
+                // When the rename fails the old filepath stays and no renamed event is raised.
                 if (FileHelper.Rename(oldFilepath, filepath))
                 {
                     Filepath = filepath;
+                    RaiseZipfileRenamedEvent(oldFilepath, Filepath);
                 }
-                RaiseZipfileRenamedEvent(oldFilepath, Filepath);
-                // Reopen rereads from the lock stream, so changes not yet saved are dropped.
-                Reopen(false);
+                // Reopen uses the bytes of the closed archive, so changes not yet saved are kept.
+                Reopen(false, data);
                 return;
             }
         }
@@ -567,15 +577,22 @@ namespace Solrilor.Utils.Compression
 
                 var filename = Path.GetFileName(filepath);
 
-                if (String.IsNullOrEmpty(zipPath))
-                {
-                    _archive.CreateEntryFromFile(filepath, filename);
-                    return;
-                }
                 // Path.Combine uses backslashes on Windows, so the name is normalised to the
                 // forward slashes used in zip names.
-                var zipFullname = Path.Combine(zipPath, filename);
+                var zipFullname = String.IsNullOrEmpty(zipPath) ? filename : Path.Combine(zipPath, filename);
                 zipFullname = ChangeBackslashToForwardslash(zipFullname);
+
+                var existing = FindEntry(zipFullname);
+                if (existing != null)
+                {
+                    using (var source = new FileStream(filepath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                    using (var destination = existing.Open())
+                    {
+                        destination.SetLength(0);
+                        source.CopyTo(destination);
+                    }
+                    return;
+                }
 
                 _archive.CreateEntryFromFile(filepath, zipFullname);
             }
@@ -585,13 +602,14 @@ namespace Solrilor.Utils.Compression
         {
             lock (LockObj)
             {
-                // An entry with the same name is reused, so the copied data is written over the
-                // start of the existing content.
+                // An entry with the same name is reused, so the copied data replaces the existing
+                // content.
                 var newEntry = CreateOrOpenEntry(entry.FullName);
                 using (var stream = entry.Open())
                 {
                     using (var newStream = newEntry.Open())
                     {
+                        newStream.SetLength(0);
                         stream.CopyTo(newStream);
                     }
                 }
@@ -610,6 +628,7 @@ namespace Solrilor.Utils.Compression
                     return;
 
                 DisposeContentFiles();
+                _zipContentFiles.SuspendableListChanged += _zipContentFiles_ListChanged;
 
                 // Entries are deleted from the end so the live entry list can be walked while it
                 // shrinks.
@@ -758,6 +777,7 @@ namespace Solrilor.Utils.Compression
                     stream.CopyTo(streamHandle);
                 }
 
+                streamHandle.Position = 0;
                 return Image.FromStream(streamHandle);
             }
         }
@@ -813,12 +833,13 @@ namespace Solrilor.Utils.Compression
                 if (!EntryExists(zipFullname))
                 {
                     // A new entry is created only when none exists; an existing entry is
-                    // overwritten from its start without being truncated first.
+                    // truncated before it is overwritten.
                     _archive.CreateEntry(zipFullname);
                 }
 
                 using (Stream stream = OpenStream(zipFullname))
                 {
+                    stream.SetLength(0);
                     image.Save(stream, encoder, encoderParams);
                 }
             }
@@ -1061,7 +1082,7 @@ namespace Solrilor.Utils.Compression
                     var file = (FileInfo)item;
 
                     var dirname = Path.GetDirectoryName(file.FullName);
-                    var newZipPath = Path.Combine(zipPath, dirname.Replace(path, ""));
+                    var newZipPath = Path.Combine(zipPath, dirname.Replace(path, "").TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
                     CopyFileTo(file.FullName, newZipPath);
                 }
             }
@@ -1123,6 +1144,7 @@ namespace Solrilor.Utils.Compression
                         {
                             using (Stream destination = entry.Open())
                             {
+                                destination.SetLength(0);
                                 source.CopyTo(destination);
                             }
                         }
