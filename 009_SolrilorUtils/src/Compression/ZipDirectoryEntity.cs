@@ -38,7 +38,7 @@ namespace Solrilor.Utils.Compression
 
         public bool IsRoot
         {
-            get { return string.IsNullOrEmpty(Path); }
+            get { return _entry == null; }
         }
 
 		public void UpdateEntry(ZipArchiveEntry entry)
