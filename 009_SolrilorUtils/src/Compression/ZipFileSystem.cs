@@ -54,7 +54,9 @@ namespace Solrilor.Utils.Compression
 				{
 					// A new entry is attached under the entity of its parent directory. If that
 					// parent is not in the tree, the entry is not added.
-					var path = Path.GetDirectoryName(e.FileName);
+					var trimmedName = e.FileName.TrimEnd('/');
+					var separatorIndex = trimmedName.LastIndexOf('/');
+					var path = separatorIndex < 0 ? "" : trimmedName.Substring(0, separatorIndex);
 					entity = Root.FindEntity(path);
 
 					if (entity != null)
@@ -157,7 +159,7 @@ namespace Solrilor.Utils.Compression
         }
 
         /// <summary>
-        /// Children are the pool entries whose name includes the parent path and has exactly one
+        /// Children are the pool entries whose name starts with the parent path and has exactly one
         /// more segment. For example, with parent "a/b/" (2 segments), "a/b/c.txt" (3) qualifies,
         /// while "a/b/c/d.txt" (4) waits for the "a/b/c/" level.
         /// </summary>
@@ -167,7 +169,7 @@ namespace Solrilor.Utils.Compression
 
             var foundEntities = entities.FindAll(entry =>
                                       {
-                                          if (entry.FullName.Contains(entity.Path))
+                                          if (entry.FullName.StartsWith(entity.Path, StringComparison.Ordinal))
                                           {
                                               if (entry.FullName.Split(new string[] { DirectorySeparator }, StringSplitOptions.RemoveEmptyEntries).Length == entitySplitted.Length + 1)
                                               {
