@@ -144,10 +144,11 @@ namespace Solrilor.Utils
                     cki = _wrapper.ReadKey(ref exit);
                     key = cki.KeyChar;
 
-                    // While a progress bar runs, every key is swallowed. continue jumps to the
-                    // loop test, so an Enter pressed here still ends the read.
+                    // While a progress bar runs, every key is swallowed. The key is cleared before
+                    // continue, so an Enter pressed here does not end the read.
                     if (_isProgressRunning)
                     {
+                        key = '\0';
                         if (_canCancelProgress && cki.Modifiers == ConsoleModifiers.Control && cki.Key == ConsoleKey.C)
                         {
                             this.StopProgressBar();
