@@ -215,6 +215,15 @@ namespace Solrilor.Utils
                 var tmpCursorPos = cursorPosition + this.LockCursorPosition;
                 GetLeftTopFromCursorPos(tmpCursorPos, out left, out top);
                 top = _nrOfLinesWritten + top;
+                if (top >= Console.BufferHeight)
+                {
+                    // Scrolls the buffer so the row exists, and shifts the committed rows up with it.
+                    int overflow = top - Console.BufferHeight + 1;
+                    Console.SetCursorPosition(0, Console.BufferHeight - 1);
+                    Console.Write(new string('\n', overflow));
+                    _nrOfLinesWritten = _nrOfLinesWritten - overflow;
+                    top = top - overflow;
+                }
 
                 if (Console.CursorTop != top || Console.CursorLeft != left)
                 {
