@@ -190,7 +190,7 @@ namespace Solrilor.Utils
             // name is kept (with this system's separator). Example: root C:\a\b, current
             // C:\a\b\c, target D:\t gives D:\t\b\c.
             // With copyOnlySrcChildren the root itself is stripped, giving D:\t\c.
-            string dir = sourcePath.Replace(destDir + Path.DirectorySeparatorChar, "");            
+            string dir = sourcePath.Substring(destDir.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);            
             dir = Path.Combine(destPath, dir);
 
             // Creates any missing parent folders and does nothing if the folder already exists.

@@ -33,17 +33,17 @@ namespace Solrilor.Utils
         {
             var directory = new DirectoryInfo(sourcePath);
 
-            CopyDirectory(directory, sourcePath, destPath);
+            CopyDirectory(directory, directory.FullName, destPath);
         }
 
         private static void CopyDirectory(DirectoryInfo directory, string sourcePath, string destPath)
         {
-            Directory.CreateDirectory(directory.FullName.Replace(sourcePath, destPath));
+            Directory.CreateDirectory(Path.Combine(destPath, directory.FullName.Substring(sourcePath.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)));
 
             foreach (var file in directory.GetFiles())
             {
                 var sourceFileName = file.FullName;
-                var destFileName = sourceFileName.Replace(sourcePath, destPath);
+                var destFileName = Path.Combine(destPath, sourceFileName.Substring(sourcePath.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
 
                 File.Copy(sourceFileName, destFileName, true);
             }
