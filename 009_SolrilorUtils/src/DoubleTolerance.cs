@@ -19,14 +19,24 @@ namespace Solrilor.Utils
             Number = number;
             // określ tolerancje dla wartości liczbowych            
             string numString = number.ToString(CultureInfo.InvariantCulture);
+            int exponent = 0;
+            int ePos = numString.IndexOf('E');
+            if (ePos >= 0)
+            {
+                exponent = int.Parse(numString.Substring(ePos + 1), NumberStyles.Integer, CultureInfo.InvariantCulture);
+                numString = numString.Substring(0, ePos);
+            }
+            int decimals = -exponent;
             // Tolerance is one unit in the last printed decimal place. Example: 2.5 prints as
             // "2.5", one digit, so 0.1. A whole number such as 3 gets tolerance 1.
             if (numString.Contains('.'))
             {
                 string[] numSplit = numString.Split('.');
-                // potęga wynosi: 10^-liczbaCyfrPoPrzecinku
-                Tolerance = Math.Pow(10, -(numSplit[1].Length));
+                decimals += numSplit[1].Length;
             }
+            if (decimals > 0)
+                // potęga wynosi: 10^-liczbaCyfrPoPrzecinku
+                Tolerance = Math.Pow(10, -decimals);
             else
                 Tolerance = 1;
 
