@@ -92,9 +92,18 @@ namespace Solrilor.Utils
         /// </summary>
         public static void DrawRoundedRectangle(this Graphics gfx, RectangleF Bounds, int CornerRadius, Pen DrawPen, Brush FillBrush)
         {
-            // The caller's pen is changed here and keeps the round caps after the call.
+            // A changeable caller's pen is changed here and keeps the round caps after the call.
+            Pen ownedPen = null;
             if (DrawPen != null)
-                DrawPen.StartCap = DrawPen.EndCap = LineCap.Round;
+            {
+                try { DrawPen.StartCap = DrawPen.EndCap = LineCap.Round; }
+                catch (ArgumentException)
+                {
+                    // Stock pens cannot be changed, so a copy is drawn with instead.
+                    ownedPen = DrawPen = (Pen)DrawPen.Clone();
+                    ownedPen.StartCap = ownedPen.EndCap = LineCap.Round;
+                }
+            }
 
             GraphicsPath path = new GraphicsPath();
             path.AddArc(Bounds.X, Bounds.Y, CornerRadius, CornerRadius, 180, 90);
@@ -107,6 +116,8 @@ namespace Solrilor.Utils
                 gfx.FillPath(FillBrush, path);
             if (DrawPen != null)
                 gfx.DrawPath(DrawPen, path);
+            if (ownedPen != null)
+                ownedPen.Dispose();
         }
 
         /// <summary>
