@@ -220,13 +220,13 @@ namespace Solrilor.Utils
     {
         /// <summary>
         /// The result is the position among visible items only, matching the indexer. It returns -1
-        /// when there is no visible match, and also when a stored item is null.
+        /// when there is no visible match.
         /// </summary>
         public int IndexOf(T item)
         {
             try
             {
-                VisibleItem<T> tmp = _items.Where(p => p.Item.Equals(item) && p.Visible).ToArray()[0];
+                VisibleItem<T> tmp = _items.Where(p => object.Equals(p.Item, item) && p.Visible).ToArray()[0];
                 int idx = -1;
                 for (int i = 0; i < _items.Count; i++)
                 {
@@ -248,9 +248,9 @@ namespace Solrilor.Utils
 
         public void RemoveAt(int index)
         {
-            // This index counts hidden items as well, unlike the indexer, and the item is removed
+            // This index counts visible items only, like the indexer, and the item is removed
             // for good.
-            _items.RemoveAt(index);
+            _items.Remove(_items.Where(p => p.Visible).ElementAt(index));
         }
 
         public T this[int index]
@@ -293,7 +293,7 @@ namespace Solrilor.Utils
         public void SetVisibility(T item, bool visible)
         {
             // Only the first matching item changes, whether it was hidden or visible.
-            VisibleItem<T> vItem = _items.Find(obj => obj.Item.Equals(item));
+            VisibleItem<T> vItem = _items.Find(obj => object.Equals(obj.Item, item));
             if (vItem != null)
                 vItem.Visible = visible;
         }
@@ -318,14 +318,14 @@ namespace Solrilor.Utils
         public bool Contains(T item)
         {
             // Hidden items count as contained.
-            return _items.Find(obj => obj.Item.Equals(item)) != null;
+            return _items.Find(obj => object.Equals(obj.Item, item)) != null;
         }
 
         public void CopyTo(T[] array, int startIndex)
         {
-            // Visible items are written from array index 0 in list order. Copying stops once the
+            // Visible items are written from array index startIndex in list order. Copying stops once the
             // array is full, so any further visible items are dropped.
-            int c = 0;
+            int c = startIndex;
             for (int i = 0; i < _items.Count; i++)
             {
                 if (_items[i].Visible)
@@ -361,7 +361,7 @@ namespace Solrilor.Utils
         {
             // This matches hidden items too. When nothing matches, vItem is null, Remove(null)
             // finds nothing and false is returned.
-            VisibleItem<T> vItem = _items.Find(obj => obj.Item.Equals(item));
+            VisibleItem<T> vItem = _items.Find(obj => object.Equals(obj.Item, item));
             return _items.Remove(vItem);
         }
 
