@@ -412,12 +412,12 @@ namespace Solrilor.Utils.GDI
 
         public static DIPPoint FromPixels(PointF point)
         {
-            return new DIPPoint(DIP.FromPixels(point.X), DIP.FromPixels(point.Y));
+            return new DIPPoint(DIP.FromPixels(point.X).DIPValue, DIP.FromPixels(point.Y).DIPValue);
         }
 
         public static DIPPoint FromPixels(Point point)
         {
-            return new DIPPoint(DIP.FromPixels(point.X), DIP.FromPixels(point.Y));
+            return new DIPPoint(DIP.FromPixels(point.X).DIPValue, DIP.FromPixels(point.Y).DIPValue);
         }
 
         public static Point ToPixels(DIPPoint point)
@@ -500,14 +500,14 @@ namespace Solrilor.Utils.GDI
 
         public static DIPRectangle FromPixels(RectangleF rectangle)
         {
-            return new DIPRectangle(DIP.FromPixels(rectangle.X), DIP.FromPixels(rectangle.Y),
-                DIP.FromPixels(rectangle.Width), DIP.FromPixels(rectangle.Height));
+            return new DIPRectangle(DIP.FromPixels(rectangle.X).DIPValue, DIP.FromPixels(rectangle.Y).DIPValue,
+                DIP.FromPixels(rectangle.Width).DIPValue, DIP.FromPixels(rectangle.Height).DIPValue);
         }
 
         public static DIPRectangle FromPixels(Rectangle rectangle)
         {
-            return new DIPRectangle(DIP.FromPixels(rectangle.X), DIP.FromPixels(rectangle.Y),
-                DIP.FromPixels(rectangle.Width), DIP.FromPixels(rectangle.Height));
+            return new DIPRectangle(DIP.FromPixels(rectangle.X).DIPValue, DIP.FromPixels(rectangle.Y).DIPValue,
+                DIP.FromPixels(rectangle.Width).DIPValue, DIP.FromPixels(rectangle.Height).DIPValue);
         }
 
         public static Rectangle ToPixels(DIPRectangle rectangle)
@@ -567,12 +567,12 @@ namespace Solrilor.Utils.GDI
 
         public static DIPSize FromPixels(SizeF size)
         {
-            return new DIPSize(DIP.FromPixels(size.Width), DIP.FromPixels(size.Height));
+            return new DIPSize(DIP.FromPixels(size.Width).DIPValue, DIP.FromPixels(size.Height).DIPValue);
         }
 
         public static DIPSize FromPixels(Size size)
         {
-            return new DIPSize(DIP.FromPixels(size.Width), DIP.FromPixels(size.Height));
+            return new DIPSize(DIP.FromPixels(size.Width).DIPValue, DIP.FromPixels(size.Height).DIPValue);
         }
 
         public static Size ToPixels(DIPSize size)
