@@ -52,7 +52,7 @@ namespace Solrilor.Utils.GDI
 
         public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
         {
-            return destinationType == typeof (UnitPoint);
+            return destinationType == typeof (string);
         }
 
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value,
