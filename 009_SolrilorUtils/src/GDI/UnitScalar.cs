@@ -76,6 +76,7 @@ namespace Solrilor.Utils.GDI
         public void ConvertItself(float dpi, Unit destUnit)
         {
             var result = Convert(dpi, destUnit);
+            Unit = destUnit;
             Value = result;
         }
 
@@ -102,6 +103,11 @@ namespace Solrilor.Utils.GDI
             }
             else if (sourceUnit == Unit.Inches && destinationUnit == Unit.Millimeters)
                 scalar *= 25.4f;
+            else if (sourceUnit == Unit.Inches && destinationUnit == Unit.DeviceUnit)
+            {
+                scalar = scalar*25.4f;
+                scalar = GraphicsHelper.MMtoPixel(destinationDpi, scalar);
+            }
             else if (sourceUnit == Unit.DeviceUnit && destinationUnit == Unit.Millimeters)
                 scalar = GraphicsHelper.PixeltoMM(destinationDpi, scalar);
             else if (sourceUnit == Unit.DeviceUnit && destinationUnit == Unit.Inches)
