@@ -120,12 +120,15 @@ namespace Solrilor.Utils
         
 
         /// <summary>
-        /// The image loaded from the file is passed on. For a metafile it is disposed inside, and
-        /// for a raster image it is not.
+        /// The image loaded from the file is passed on and disposed once the resized copy has
+        /// been made.
         /// </summary>
         public static Image ResizeImage(System.String filepath, int width, int height)
         {
-            return ResizeImage(Image.FromFile(filepath), width, height);
+            using (Image image = Image.FromFile(filepath))
+            {
+                return ResizeImage(image, width, height);
+            }
         }
 
         /// <summary>
@@ -215,16 +218,13 @@ namespace Solrilor.Utils
         }
 
         /// <summary>
-        /// Goes through an EMF save and reload to get an enhanced metafile handle, then reads the
+        /// Takes the enhanced metafile handle of a copy of the image, then reads the
         /// raw EMF bits. It returns null if reading the bits fails.
         /// </summary>
         public static byte[] SerializeMetafile(Metafile image)
         {
-            //Create a memory buffer and an image object with it
-            MemoryStream stream = new MemoryStream();
-            image.Save(stream, ImageFormat.Emf);
-            // The reloaded copy supplies the handle, so the caller's image keeps its own handle.
-            Metafile metafile = (Metafile)Image.FromStream(stream);
+            // A cloned copy supplies the handle, so the caller's image keeps its own handle.
+            Metafile metafile = (Metafile)image.Clone();
 
             //Get the windows handle for this image
             int emfToSave = metafile.GetHenhmetafile().ToInt32();
@@ -238,7 +238,7 @@ namespace Solrilor.Utils
             //Call again to get the data this time
             if (ImageHelper.GetEnhMetaFileBits(emfToSave, bufferSize, buffer) <= 0)
             {
-                // On this path the handle and the reloaded metafile are not released.
+                // On this path the handle and the cloned metafile are not released.
                 return null;
             }
 
@@ -365,9 +365,14 @@ namespace Solrilor.Utils
         {
             OpenClipboard(IntPtr.Zero);
             IntPtr ptr = GetClipboardData(14);
-            // The file name is fixed, so each call overwrites the previous file in copyPath.
+            // The fixed file name is reused when possible; if that file is locked, a unique name is used.
             string finalPath = System.IO.Path.Combine(copyPath, imageName + ".emf");
             IntPtr emfCopy = CopyEnhMetaFile(ptr, finalPath);
+            if (emfCopy == IntPtr.Zero)
+            {
+                finalPath = System.IO.Path.Combine(copyPath, imageName + Guid.NewGuid().ToString("N") + ".emf");
+                emfCopy = CopyEnhMetaFile(ptr, finalPath);
+            }
             CloseClipboard();
             DeleteEnhMetaFile(emfCopy);
             return finalPath;
@@ -504,7 +509,8 @@ namespace Solrilor.Utils
             if (iData.GetDataPresent(System.Windows.DataFormats.Bitmap))
             {
                 // The true argument allows automatic conversion to the requested format.
-                retval = (System.Drawing.Image)iData.GetData(System.Windows.DataFormats.Bitmap, true);
+                object data = iData.GetData(System.Windows.DataFormats.Bitmap, true);
+                retval = data as System.Drawing.Image ?? ToWinFormsBitmap((BitmapSource)data);
             }
             else if (iData.GetDataPresent(System.Windows.DataFormats.EnhancedMetafile))
             {
