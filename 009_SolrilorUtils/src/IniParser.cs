@@ -148,7 +148,7 @@ namespace Solrilor.Utils
             /// <param name="section"></param>
             public void MergeAndClearSubSection(Section section)
             {
-                IniParser.MergeSection(section, this.Subsections);
+                IniParser.MergeSection(section, this.Subsections, this);
             }
 
             /// <summary>
@@ -412,27 +412,30 @@ namespace Solrilor.Utils
 
         /// <summary>
         /// Sections are matched by name, ignoring case, at this level only. Elements overwrite
-        /// existing keys, and subsections merge recursively. An unmatched section object is added
-        /// as-is, not copied.
+        /// existing keys, and subsections merge recursively. An unmatched section is added as a
+        /// new section under the list's owner, holding the merged data.
         /// </summary>
         public static void MergeSection(Section section, List<Section> sectionList)
+        {
+            MergeSection(section, sectionList, sectionList.Count > 0 ? sectionList[0].Parent : null);
+        }
+
+        private static void MergeSection(Section section, List<Section> sectionList, Section parent)
         {
             Section foundSection = FindSectionName(section.SectionName, sectionList);
             if (foundSection == null)
             {
-                sectionList.Add(section);
+                foundSection = new Section(parent, section.SectionName);
+                sectionList.Add(foundSection);
             }
-            else
+            foreach (string key in section.Elements.Keys)
             {
-                foreach (string key in section.Elements.Keys)
-                {
-                    foundSection.AddElement(key, section.Elements[key]);
-                }
+                foundSection.AddElement(key, section.Elements[key]);
+            }
 
-                foreach (Section s in section.Subsections)
-                {
-                    MergeSection(s, foundSection.Subsections);
-                }
+            foreach (Section s in section.Subsections)
+            {
+                MergeSection(s, foundSection.Subsections, foundSection);
             }
         }
 
