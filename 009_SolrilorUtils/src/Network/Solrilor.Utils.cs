@@ -124,11 +124,18 @@ namespace Solrilor.Utils.Network
         public void Dispose()
         {
             // Stopping the listener makes the blocked accept call throw, which ends the accept
-            // loop; already connected clients are neither closed nor removed here.
+            // loop; already connected clients are closed here and each client's task removes it.
             if (_isRunning)
             {
                 _server.Stop();
                 _isRunning = false;
+                lock (_lockObj)
+                {
+                    foreach (TcpClient client in _clients.Keys)
+                    {
+                        client.Close();
+                    }
+                }
             }
         }
 
@@ -212,6 +219,12 @@ namespace Solrilor.Utils.Network
                                             // Polling with a short sleep keeps the loop from
                                             // spinning on a core while no data is waiting, at the
                                             // cost of up to about 10 ms extra latency per message.
+                                            // A readable socket with no data means the peer closed
+                                            // the connection.
+                                            if (client.Client.Poll(0, SelectMode.SelectRead) && client.Client.Available == 0)
+                                            {
+                                                throw new SocketException((int)SocketError.ConnectionReset);
+                                            }
                                             Thread.Sleep(10);
                                         }
                                     }
@@ -685,12 +698,45 @@ namespace Solrilor.Utils.Collections
             {
                 return false;
             }
-            // Equality compares only hash codes, so two different dictionaries whose hashes
-            // collide are treated as equal; entries in IgnoreProperties are left out of both
-            // sides.
+            // Equality compares hash codes first and then the entries themselves; entries in
+            // IgnoreProperties are left out of both sides.
             int hash = GetHashCode();
             int otherHash = other.GetHashCode();
-            return hash == otherHash;
+            if (hash != otherHash)
+            {
+                return false;
+            }
+            var otherDictionary = other as EquatableDictionary<TClass>;
+            return otherDictionary is null
+                || (EntriesContained(this, otherDictionary) && EntriesContained(otherDictionary, this));
+        }
+
+        private static bool EntriesContained(EquatableDictionary<TClass> source, EquatableDictionary<TClass> target)
+        {
+            foreach (var pair in source)
+            {
+                if (pair.Value == null || source.IgnoreProperties.Contains(pair.Key))
+                {
+                    continue;
+                }
+                if (target.IgnoreProperties.Contains(pair.Key)
+                    || !target.TryGetValue(pair.Key, out object targetValue)
+                    || !ValuesEqual(pair.Value, targetValue))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        private static bool ValuesEqual(object first, object second)
+        {
+            if (first is Array && second is Array && first.GetType() == second.GetType())
+            {
+                dynamic comparer = Activator.CreateInstance(typeof(ArrayEqualityComparer<>).MakeGenericType(first.GetType().GetElementType()));
+                return comparer.Equals((dynamic)first, (dynamic)second);
+            }
+            return object.Equals(first, second);
         }
 
         public override bool Equals(object other)
@@ -711,15 +757,14 @@ namespace Solrilor.Utils.Collections
         /// <returns>The generated hash code.</returns>
         /// <remarks>
         /// This method iterates over all the keys and values in the dictionary, calculating the hash code based on a predefined formula.
-        /// It combines the hash codes of the values, multiplied by a prime number (3), and adds them to the current hash code.
+        /// It adds the hash codes of the values to the current hash code, so the order of the entries does not matter.
         /// If a value is an array, it uses an ArrayEqualityComparer to generate the hash code and then combines it with the current hash code.
         /// The hash code returned is intended to provide a consistent algorithm for comparing objects of this type.
         /// </remarks>
         public override int GetHashCode()
         {
-            // The result depends on the order keys are enumerated; for example values with hashes
-            // 2 then 5 give 2*3+5 = 11, while 5 then 2 give 17, so equal contents added in a
-            // different order can hash differently.
+            // The value hashes are summed, so equal contents added in a different order hash the
+            // same.
             int hash = 0;
             foreach (var key in this.Keys)
             {
@@ -740,13 +785,13 @@ namespace Solrilor.Utils.Collections
                             // known then.
                             dynamic comparer = Activator.CreateInstance(comparerType.MakeGenericType(value.GetType().GetElementType()));
                             // Dinamikus hívás a GetHashCode-hoz
-                            hash = (hash * 3) + comparer.GetHashCode((dynamic)value);
+                            hash = hash + comparer.GetHashCode((dynamic)value);
                         }
                         else
                         {
                             // Overflow wraps silently because the code runs unchecked by default,
                             // which is harmless for a hash.
-                            hash = (hash * 3) + value.GetHashCode();
+                            hash = hash + value.GetHashCode();
                         }
                     }
                 }
