@@ -37,7 +37,7 @@ namespace Solrilor.Utils.Network
         /// TcpClient.Connected reflects the state as of the last socket operation, not a live
         /// check.
         /// </summary>
-        public bool IsConnected { get { return _client.Connected; } }
+        public bool IsConnected { get { return _client != null && _client.Connected; } }
 
         public string PingMessage { get; set; }
         public int PingTimeMs {
@@ -100,7 +100,7 @@ namespace Solrilor.Utils.Network
         {
             var success = true;
 
-            if (_client == null || !_client.Connected)
+            if (_client == null || !_client.Connected || !_connected)
             {
                 Dispose();
                 success = Open(false);
@@ -209,6 +209,7 @@ namespace Solrilor.Utils.Network
             {
                 _pingTimer.Interval = PingTimeMs;
                 _pingTimer.AutoReset = false;
+                _pingTimer.Elapsed -= _timer_Elapsed;
                 _pingTimer.Elapsed += _timer_Elapsed;
                 if(enableTimer)
                     _pingTimer.Enabled = _enableTimer;
