@@ -35,9 +35,15 @@ namespace Solrilor.Utils.Network
             if (stream == null)
                 return;
 
-            // Polls every 100 ms with no upper limit until data arrives.
+            // Polls every 100 ms until data arrives, giving up after the stream's ReadTimeout when one is set.
+            int waited = 0;
             while (!stream.DataAvailable)
+            {
+                if (stream.ReadTimeout != System.Threading.Timeout.Infinite && waited >= stream.ReadTimeout)
+                    return;
                 System.Threading.Thread.Sleep(100);
+                waited += 100;
+            }
 
             List<byte> data = new List<byte>();
             // Reads until nothing more is buffered, so one message split across packets may be
