@@ -61,10 +61,10 @@ namespace Solrilor.Utils
 
 		public static void SerializeObject<T>(String filepath, T toSerialize, Encoding encoding)
 		{
-			// File.WriteAllText writes its own encoding, so the encoding here only shapes the
-			// in-memory string, not necessarily the file bytes.
+			// The file is written with the same encoding that the XML declaration names; UTF-8
+			// without a byte order mark.
 			String xmlAsString = SerializeObject(toSerialize, encoding);
-			File.WriteAllText(filepath, xmlAsString);
+			File.WriteAllText(filepath, xmlAsString, encoding == null || encoding is UTF8Encoding ? new UTF8Encoding(false) : encoding);
 		}
 
 		public static String SerializeObjectUTF8<T>(this T toSerialize)
@@ -159,15 +159,15 @@ namespace Solrilor.Utils
 
 			try
 			{
-				Stream fs = new FileStream(filepath, FileMode.Open, FileAccess.Read);
-				XmlSerializer xmlSerializer = GetXmlSerializer<T>(extraTypes, null);
-				XmlReaderExt reader = new XmlReaderExt(fs, extraTypes, null);
-
-				Object retObject = xmlSerializer.Deserialize(reader);
-
-				reader.Dispose();
-				fs.Dispose();
-				return (T)retObject;
+				using (Stream fs = new FileStream(filepath, FileMode.Open, FileAccess.Read))
+				{
+					XmlSerializer xmlSerializer = GetXmlSerializer<T>(extraTypes, null);
+					using (XmlReaderExt reader = new XmlReaderExt(fs, extraTypes, null))
+					{
+						Object retObject = xmlSerializer.Deserialize(reader);
+						return (T)retObject;
+					}
+				}
 			}
 			catch (Exception)
 			{
@@ -236,8 +236,12 @@ namespace Solrilor.Utils
 		{
 			lock (_lockObj)
 			{
-				// The key holds only T and extraTypes, so a later call with other overrides gets
-				// the serializer cached for the first call's overrides.
+				// The key holds only T and extraTypes, so serializers built with overrides are
+				// not taken from or put into the cache.
+				if (overrides != null)
+				{
+					return new XmlSerializer(typeof (T), overrides, extraTypes, null, null);
+				}
 				String key = GenerateKey(typeof (T), extraTypes);
 				XmlSerializer cachedXmlSerializer;
 				if (_cachedSerializer.ContainsKey(key))
