@@ -188,7 +188,7 @@ namespace Solrilor.Utils.Plugin
 
                         if (pluginInnerPlugin == null)
                         {
-                            pluginInnerPlugin = new Plugin<TPluginIfc>(pluginInnerFilename, appDomainInner);
+                            pluginInnerPlugin = new Plugin<TPluginIfc>(pluginInnerFilename, zipInnerFullname, appDomainInner);
                             if (_plugins.ContainsKey(appDomainInner))
                             {
                                 _plugins[appDomainInner].Add(pluginInnerPlugin);
@@ -205,7 +205,7 @@ namespace Solrilor.Utils.Plugin
                     {
                         // In unload mode a fresh plugin is always created, because the domain is
                         // discarded afterwards.
-                        pluginInnerPlugin = new Plugin<TPluginIfc>(pluginInnerFilename, appDomainInner);
+                        pluginInnerPlugin = new Plugin<TPluginIfc>(pluginInnerFilename, zipInnerFullname, appDomainInner);
                     }
 
                     var retData = new List<object>();
@@ -230,6 +230,16 @@ namespace Solrilor.Utils.Plugin
             {
                 // Any failure, including one thrown by domainCall, yields null rather than an
                 // empty list.
+                if (unloadAfterPeek)
+                {
+                    try
+                    {
+                        AppDomain.Unload(appDomain);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
                 return null;
             }
         }
@@ -253,12 +263,13 @@ namespace Solrilor.Utils.Plugin
 
         #region Instance methods
         /// <summary>
-        /// Unloads the whole domain the assembly was loaded into, then clears the references so
-        /// HasInstances becomes false.
+        /// Unloads the whole domain the assembly was loaded into, unless that is the current domain,
+        /// then clears the references so HasInstances becomes false.
         /// </summary>
         public void Unload()
         {
-            AppDomain.Unload(_loadedAssembly.AppDomain);
+            if (_loadedAssembly.AppDomain != AppDomain.CurrentDomain)
+                AppDomain.Unload(_loadedAssembly.AppDomain);
             _instance = null;
             _filename = null;
             _instanceList.Clear();
