@@ -66,10 +66,10 @@ namespace Solrilor.Utils
         {
             StringBuilder sb = new StringBuilder();
 
-            // With matchExactly the anchors bind only to the first and last alternative, since "|"
-            // has the lowest precedence.
+            // With matchExactly the alternatives are grouped, so the anchors apply to every
+            // alternative.
             if (matchExactly)
-                sb.Append("^");
+                sb.Append("^(?:");
 
             for (int i = 0; i < patterns.Length; i++)
             {
@@ -80,7 +80,7 @@ namespace Solrilor.Utils
             }
 
             if (matchExactly)
-                sb.Append("$");
+                sb.Append(")$");
 
             return new Regex(sb.ToString(), RegexOptions.ExplicitCapture | RegexOptions.IgnoreCase | RegexOptions.IgnorePatternWhitespace);
         }
