@@ -57,7 +57,17 @@ namespace Solrilor.Plugin.Utils
 				// we have to test for already loaded files with the same filename
 				// because we don't want to send the crazy assembly reflection objects
 				// back to our main AppDomain
-				var moduleCheck = dnlib.DotNet.ModuleDefMD.Load(assemblyFileName, (dnlib.DotNet.ModuleCreationOptions) null);
+				byte[] zipBytes = null;
+				if (!String.IsNullOrEmpty(zipName))
+				{
+					using (ZipContainer zipCheck = ZipContainerManager.OpenZipForRead(assemblyFileName))
+					{
+						zipBytes = zipCheck.ReadByteArray(zipName);
+					}
+				}
+				var moduleCheck = zipBytes != null
+					? dnlib.DotNet.ModuleDefMD.Load(zipBytes, (dnlib.DotNet.ModuleCreationOptions) null)
+					: dnlib.DotNet.ModuleDefMD.Load(assemblyFileName, (dnlib.DotNet.ModuleCreationOptions) null);
 				var moduleAssembly = moduleCheck.Assembly;
 				string moduleFullName = moduleAssembly.FullName;
 				lock (loadedFiles)
@@ -185,6 +195,20 @@ namespace Solrilor.Plugin.Utils
 			// is necessary for loading modular plugins
 			static Assembly Resolve(object sender, ResolveEventArgs args)
 			{
+				List<AssemblyReferenceResolver> resolvers;
+				lock (assemblyResolver)
+				{
+					resolvers = new List<AssemblyReferenceResolver>(assemblyResolver.Values);
+				}
+				foreach (AssemblyReferenceResolver resolver in resolvers)
+				{
+					Assembly resolved = resolver.TryResolve(args);
+					if (resolved != null)
+					{
+						return resolved;
+					}
+				}
+
 				List<string> searchPaths = GetLookupPaths();
 
 				string assemblyName = args.Name.Split(new char[]{','})[0]+".dll";
