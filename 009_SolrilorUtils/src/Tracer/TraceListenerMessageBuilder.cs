@@ -146,9 +146,9 @@ namespace Solrilor.Utils.Tracer
             if ((this.Filter == null) ||
                 this.Filter.ShouldTrace(eventCache, source, eventType, id, format, args, null, null))
             {
-                // A null or empty args array still goes through String.Format, so braces in the
-                // format must be escaped.
-                WriteMessage(eventCache, source, eventType, String.Format(CultureInfo.InvariantCulture, format, args)); 
+                // A null args array writes the format as it is; an empty one still goes through
+                // String.Format, so braces in the format must be escaped.
+                WriteMessage(eventCache, source, eventType, (args == null) ? format : String.Format(CultureInfo.InvariantCulture, format, args)); 
             }
         }
 
