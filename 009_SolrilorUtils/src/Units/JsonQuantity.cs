@@ -30,7 +30,7 @@ namespace Solrilor.Utils.Units
         public JsonQuantity(double value, QuantityInfo info)
         {
             Value = value;
-            Info = (JsonQuantityInfo)info;
+            Info = info == null ? null : (JsonQuantityInfo)info;
         }
 
         public double Value { get; set; }
