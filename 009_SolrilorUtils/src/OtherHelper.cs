@@ -665,6 +665,14 @@ namespace Solrilor.Utils
 			int found = 0;
 			foreach (PhysicalUnitPrefix prefix in this._prefixes)
 			{
+				if (prefix.Symbol.Equals(unit))
+				{
+					number = n * prefix.Scale;
+					return true;
+				}
+			}
+			foreach (PhysicalUnitPrefix prefix in this._prefixes)
+			{
 				// Units may be abbreviated to any unique prefix of a symbol; e.g. "m" in Time
 				// matches both "ms" and "min", so it is refused.
 				if (prefix.Symbol.StartsWith(unit))

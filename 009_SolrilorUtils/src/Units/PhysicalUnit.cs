@@ -666,6 +666,15 @@ namespace Solrilor.Utils.Units
             int count = 0;
             foreach (var prefix in _prefixes)
             {
+                if (prefix.Symbol.Equals(unit))
+                {
+                    number = doubleNumber * prefix.Scale;
+                    return true;
+                }
+            }
+
+            foreach (var prefix in _prefixes)
+            {
                 if (prefix.Symbol.StartsWith(unit))
                 {
                     count++;
