@@ -289,12 +289,12 @@ namespace Solrilor.Utils.Units
         }
 
         /// <summary>
-        /// Compares hashes, so the value and the exact info must match: 1000 m is not Equals to 1
+        /// Compares the value and the info, so both must match exactly: 1000 m is not Equals to 1
         /// km, although == compares base values and returns true.
         /// </summary>
         public bool Equals(Quantity other)
         {
-            return GetHashCode() == other.GetHashCode();
+            return Value.Equals(other.Value) && object.Equals(QuantityInfo, other.QuantityInfo);
         }
 
         public override int GetHashCode()
@@ -336,7 +336,7 @@ namespace Solrilor.Utils.Units
 
         public Quantity Abs()
         {
-            return new Quantity(Math.Abs(Value), QuantityInfo);
+            return QuantityInfo == null ? new Quantity { Value = Math.Abs(Value) } : new Quantity(Math.Abs(Value), QuantityInfo);
         }
 
         public static readonly Quantity Empty = new Quantity(0, QuantityName.None, "");
@@ -399,6 +399,11 @@ namespace Solrilor.Utils.Units
 
             var baseVal1 = val1.BaseValue;
             var baseVal2 = val2.BaseValue;
+            if (string.IsNullOrEmpty(val1.Unit))
+            {
+                return new Quantity(baseVal1 - baseVal2, val1.QuantityName, "");
+            }
+
             var qty = new Quantity(baseVal1 - baseVal2, val1.QuantityName, val1.BaseUnit);
             if (!qty.TryConvert(val1.Unit, out var result))
             {
@@ -417,6 +422,11 @@ namespace Solrilor.Utils.Units
 
             var baseVal1 = val1.BaseValue;
             var baseVal2 = val2.BaseValue;
+            if (string.IsNullOrEmpty(val1.Unit))
+            {
+                return new Quantity(baseVal1 + baseVal2, val1.QuantityName, "");
+            }
+
             var qty = new Quantity(baseVal1 + baseVal2, val1.QuantityName, val1.BaseUnit);
             if (!qty.TryConvert(val1.Unit, out var result))
             {
@@ -439,6 +449,11 @@ namespace Solrilor.Utils.Units
 
             var baseVal1 = val1.BaseValue;
             var baseVal2 = val2.BaseValue;
+            if (string.IsNullOrEmpty(val1.Unit))
+            {
+                return new Quantity(baseVal1 * baseVal2, val1.QuantityName, "");
+            }
+
             var qty = new Quantity(baseVal1 * baseVal2, val1.QuantityName, val1.BaseUnit);
             if (!qty.TryConvert(val1.Unit, out var result))
             {
