@@ -4,7 +4,7 @@ namespace Solrilor.Utils.Units
 {
     /// <summary>
     /// A value type, so the setters change only the copy being used. Equals and == follow different
-    /// rules: Equals compares hash codes of the raw fields, while == compares values in base units.
+    /// rules: Equals compares the raw fields, while == compares values in base units.
     /// </summary>
     public struct QuantityPoint : IEquatable<QuantityPoint>
     {
@@ -166,7 +166,7 @@ namespace Solrilor.Utils.Units
                     // Scaling from the old prefix: 2 km with Constant 0 gives 2000 base units.
                     var baseY = Y * oldPrefix.Scale + oldPrefix.Constant;
                     // Calculate the range to new
-                    quantity = new QuantityPoint((baseX) / newPrefix.Scale - oldPrefix.Constant, (baseY) / newPrefix.Scale - oldPrefix.Constant, QuantityName, newPrefix.Symbol);
+                    quantity = new QuantityPoint((baseX - newPrefix.Constant) / newPrefix.Scale, (baseY - newPrefix.Constant) / newPrefix.Scale, QuantityName, newPrefix.Symbol);
                     return true;
                 }
                 return false;
@@ -192,15 +192,15 @@ namespace Solrilor.Utils.Units
         }
 
         /// <summary>
-        /// Equal hash codes are taken as equality, so different points whose hashes collide are
-        /// reported as equal.
+        /// Compares the raw fields X, Y and QuantityInfo.
         /// </summary>
         public bool Equals(QuantityPoint other)
         {
             var thisHashCode = GetHashCode();
             var otherHashCode = other.GetHashCode();
 
-            return thisHashCode == otherHashCode;
+            return thisHashCode == otherHashCode && X.Equals(other.X) && Y.Equals(other.Y)
+                && object.Equals(QuantityInfo, other.QuantityInfo);
         }
 
         public override int GetHashCode()
