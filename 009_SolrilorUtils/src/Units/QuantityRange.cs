@@ -3,7 +3,7 @@ using System;
 namespace Solrilor.Utils.Units
 {
     /// <summary>
-    /// A value type with the same split as QuantityPoint: Equals compares hash codes of the raw
+    /// A value type with the same split as QuantityPoint: Equals compares the raw
     /// fields, while == compares Start and End converted to base units.
     /// </summary>
     public struct QuantityRange : IEquatable<QuantityRange>
@@ -161,7 +161,7 @@ namespace Solrilor.Utils.Units
                     // scale. For example 1 to 3 ms gives 0.001 to 0.003 s.
                     var baseEnd = End * oldPrefix.Scale + oldPrefix.Constant;
                     // Calculate the range to new
-                    range = new QuantityRange((baseStart) / newPrefix.Scale - oldPrefix.Constant, (baseEnd) / newPrefix.Scale - oldPrefix.Constant, QuantityName, newPrefix.Symbol);
+                    range = new QuantityRange((baseStart - newPrefix.Constant) / newPrefix.Scale, (baseEnd - newPrefix.Constant) / newPrefix.Scale, QuantityName, newPrefix.Symbol);
                     return true;
                 }
                 return false;
@@ -197,14 +197,11 @@ namespace Solrilor.Utils.Units
         }
 
         /// <summary>
-        /// Equal hash codes count as equal, so two ranges whose hashes collide compare equal.
+        /// Compares the raw fields Start, End and QuantityInfo.
         /// </summary>
         public bool Equals(QuantityRange other)
         {
-            var thisHashCode = GetHashCode();
-            var otherHashCode = other.GetHashCode();
-
-            return thisHashCode == otherHashCode;
+            return Start.Equals(other.Start) && End.Equals(other.End) && object.Equals(QuantityInfo, other.QuantityInfo);
         }
 
         public override int GetHashCode()
