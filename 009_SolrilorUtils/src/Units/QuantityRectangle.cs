@@ -126,11 +126,11 @@ namespace Solrilor.Utils.Units
                     var baseX = X * oldPrefix.Scale + oldPrefix.Constant;
                     var baseY = Y * oldPrefix.Scale + oldPrefix.Constant;
                     // Calculate the range to base and save to buffer
-                    var baseWidth = Width * oldPrefix.Scale + oldPrefix.Constant;
-                    var baseHeight = Height * oldPrefix.Scale + oldPrefix.Constant;
+                    var baseWidth = Width * oldPrefix.Scale;
+                    var baseHeight = Height * oldPrefix.Scale;
                     // Calculate the range to new
-                    quantity = new QuantityRectangle((baseX) / newPrefix.Scale - oldPrefix.Constant, (baseY) / newPrefix.Scale - oldPrefix.Constant,
-                        (baseWidth) / newPrefix.Scale - oldPrefix.Constant, (baseHeight) / newPrefix.Scale - oldPrefix.Constant,
+                    quantity = new QuantityRectangle((baseX - newPrefix.Constant) / newPrefix.Scale, (baseY - newPrefix.Constant) / newPrefix.Scale,
+                        (baseWidth) / newPrefix.Scale, (baseHeight) / newPrefix.Scale,
                         QuantityName, newPrefix.Symbol);
                     return true;
                 }
