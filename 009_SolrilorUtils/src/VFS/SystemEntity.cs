@@ -78,9 +78,9 @@ namespace Solrilor.Utils.VFS
                 searchPath += this.FileSystem.DirectorySeparator;
 
             // Directory paths from DirectoryInfo.FullName usually have no trailing separator,
-            // while the search path for a directory gets one added above, so a directory may only
-            // match when its path already ends with the separator.
-            if (this.Path.Equals(searchPath, StringComparison.OrdinalIgnoreCase))
+            // while the search path for a directory gets one added above, so trailing separators
+            // are ignored when the paths are compared.
+            if (PathEquals(this.Path, searchPath))
                 return this;
             else if (!ComparePathParts(searchPath, this.Path))
                 return null;
@@ -113,7 +113,7 @@ namespace Solrilor.Utils.VFS
         /// <returns>IFileSystemEntity if entity is found or null if is not.</returns>
         private ISystemEntity FindEntity(string searchPath, ISystemEntity entity)
         {
-            if (entity.Path.Equals(searchPath, StringComparison.OrdinalIgnoreCase))
+            if (PathEquals(entity.Path, searchPath))
                 return entity;
             else if (!ComparePathParts(searchPath, entity.Path))
                 return null;
@@ -132,6 +132,12 @@ namespace Solrilor.Utils.VFS
             }
 
             return null;
+        }
+
+        private bool PathEquals(string path, string searchPath)
+        {
+            char[] separator = this.FileSystem.DirectorySeparator.ToCharArray();
+            return path.TrimEnd(separator).Equals(searchPath.TrimEnd(separator), StringComparison.OrdinalIgnoreCase);
         }
 
         private bool ComparePathParts(string searchPath, string path)
