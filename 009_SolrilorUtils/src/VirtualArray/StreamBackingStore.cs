@@ -77,7 +77,10 @@ namespace Solrilor.Utils.VirtualArray
 		{
 			// the provided stream could be bigger than requested length
 			if (itemCount < length)
+			{
 				stream.SetLength(length * itemSize);
+				itemCount = length;
+			}
 			// Length is taken as requested even when the stream is longer, so extra items in the
 			// stream are hidden.
 			this.length = length;

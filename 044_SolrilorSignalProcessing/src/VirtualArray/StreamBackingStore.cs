@@ -36,8 +36,8 @@ namespace Solrilor.SignalProcessing.VirtualArray
 		readonly int maxItemsPerTransfer; // Max number of elements per call to Stream.Read/Write
 
 		/// <summary>
-		/// Logical length in items. It may exceed itemCount when a new store is created with a
-		/// given length, and it grows on writes past the end.
+		/// Logical length in items. It may be less than itemCount when a new store is created with
+		/// a given length shorter than the stream, and it grows on writes past the end.
 		/// </summary>
 		long length;
 
@@ -92,6 +92,7 @@ namespace Solrilor.SignalProcessing.VirtualArray
 				// The stream is extended only, never shortened, so an existing longer file keeps
 				// its extra bytes.
 				stream.SetLength(length * itemSize);
+				itemCount = length;
 			}
 			this.length = length;
 		}
