@@ -106,7 +106,7 @@ namespace Solrilor.Utils.VirtualArray
 				// Uses a single in-memory block of exactly the requested length when the size fits
 				// in an int and the manager grants it; otherwise the data goes straight to a
 				// temporary stream.
-				if (requestedSize < int.MaxValue && tsm.RequestMemory((int)requestedSize, 0))
+				if (requestedLength > 0 && requestedSize < int.MaxValue && tsm.RequestMemory((int)requestedSize, 0))
 				{
 					this.blockSize = (int)requestedLength;
 					this.memBuffers = new List<T[]>(1);
