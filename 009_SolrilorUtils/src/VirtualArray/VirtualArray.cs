@@ -209,10 +209,10 @@ namespace Solrilor.Utils.VirtualArray
 		public VirtualArray<T> AsReadOnly()
 		{
 			if (IsReadOnly) return this;
-			// Passes internal lowerBound for both arguments, so externToIntern becomes 0 in the
-			// result even if this instance had an offset. The read-only view therefore exposes
-			// internal indices.
-			return CreateSliceCore(lowerBound, length, lowerBound, true);
+			// Passes the internal lowerBound and the external LowerBound, so the result keeps this
+			// instance's offset. The read-only view therefore exposes the same external
+			// indices.
+			return CreateSliceCore(lowerBound, length, LowerBound, true);
 		}
 
 		/// <summary>

@@ -454,7 +454,7 @@ namespace Solrilor.SignalProcessing.VirtualArray {
             if (IsReadOnly)
                 return this;
             else
-                return CreateSliceCore(lowerBound, length, lowerBound, true);
+                return CreateSliceCore(lowerBound, length, LowerBound, true);
         }
 
         /// <summary>
