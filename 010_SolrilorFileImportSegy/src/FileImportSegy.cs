@@ -111,7 +111,7 @@ namespace Solrilor.FileImport.Segy
             base.GetSettings(dict);
 
             // Stored as the enum name so SetSettings can parse it back with Enum.Parse.
-            dict["Endianness"] = ((CustomFileImportControl)this.control).Endianness.ToString();
+            dict["Endianness"] = this.Endianness.ToString();
         }
 
         public override void SetSettings(IDictionary<string, string> dict)
@@ -282,6 +282,8 @@ namespace Solrilor.FileImport.Segy
                         }
                     }
                 }
+
+                segy.Dispose();
             }
             catch (Exception ex)
             {
