@@ -396,8 +396,8 @@ namespace Solrilor.TextEditor
                 _visualShiftPosOffset,
                 this.Document,
                 out visShiftPosLine);
-            // The anchor's line turns the stored anchor back into a document offset.
-            int shiftPosOff = visShiftPosLine.GetOffset(_visualShiftPosOffset);
+            // The stored anchor is already a document offset.
+            int shiftPosOff = _visualShiftPosOffset;
 
             int newOffset = visPrevLine.GetOffset(visCol);
             // The selection always runs from the smaller of anchor and new caret offset, with the
@@ -432,7 +432,7 @@ namespace Solrilor.TextEditor
                 _visualShiftPosOffset,
                 this.Document,
                 out visShiftPosLine);
-            int shiftPosOff = visShiftPosLine.GetOffset(_visualShiftPosOffset);
+            int shiftPosOff = _visualShiftPosOffset;
 
             int newOffset = visPrevLine.GetOffset(visCol);
             int finalOffset = shiftPosOff < newOffset ? shiftPosOff : newOffset;
