@@ -62,6 +62,8 @@ namespace Solrilor.TextEditor
                         float oldHeight = (float)node.ValuesBefore["Height"];
                         _totalHeight -= oldHeight;
                         _totalHeight += node.Height;
+                        for (DimensionNode n = node.Next; n != null; n = n.Next)
+                            n.Top += node.Height - oldHeight;
                         break;
                     }
             }
@@ -113,8 +115,9 @@ namespace Solrilor.TextEditor
                         if(next != null)
                         {
                             next.Previous = previous;
-                            // Moves the following node up by the removed line's height.
-                            next.Top -= args.Item.Height;
+                            // Moves the following nodes up by the removed line's height.
+                            for (DimensionNode n = next; n != null; n = n.Next)
+                                n.Top -= args.Item.Height;
                         }
                         _totalHeight -= args.Item.Height;
                         break;
@@ -162,6 +165,8 @@ namespace Solrilor.TextEditor
             node.PropertyChanged += node_PropertyChanged;
 
             _nodes.Insert(index, node);
+            for (DimensionNode n = node.Next; n != null; n = n.Next)
+                n.Top += node.Height;
         }
 
         private void GetPreviousAndNextNode(int index, out DimensionNode previous, out DimensionNode next)
