@@ -59,9 +59,9 @@ namespace Solrilor.TextEditor.Elements
                             if (context.Container != null && attributes.Count() > 0)
                             {
                                 var xAttr = attributes.ElementAt(0);
-                                // int.Parse throws if the id is not numeric.
-                                int id = int.Parse(xAttr.Value);
-                                var foundItem = context.Container.Medias.Find(item => item.Id == id);
+                                // A non-numeric id finds no media.
+                                int id;
+                                var foundItem = int.TryParse(xAttr.Value, out id) ? context.Container.Medias.Find(item => item.Id == id) : null;
                                 if (foundItem != null)
                                 {
                                     imageMedia = (ImageMedia)foundItem;
