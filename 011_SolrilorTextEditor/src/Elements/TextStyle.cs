@@ -91,6 +91,7 @@ namespace Solrilor.TextEditor.Elements
                 // Assigned directly rather than through the Font setter, so the previous font is
                 // dropped without being disposed.
                 _font = null;
+                _size = SizeF.Empty;
                 RaiseTextStyleChangedEvent();
             }
         }
@@ -119,6 +120,7 @@ namespace Solrilor.TextEditor.Elements
                     _font.Dispose();
                 }
                 _font = value;
+                _size = SizeF.Empty;
             }
         }
 
@@ -264,8 +266,8 @@ namespace Solrilor.TextEditor.Elements
         {
             get 
             {
-                // Measured once and then kept; the size, family and style setters do not clear
-                // _size, so Height keeps the first measured value after the font changes.
+                // Measured once and then kept; the size, family and style setters clear _size, so
+                // Height is measured again after the font changes.
                 if (_size == SizeF.Empty)
                 {
                     // A separate font is created and disposed here so measuring does not force
