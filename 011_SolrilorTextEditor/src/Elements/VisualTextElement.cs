@@ -66,8 +66,7 @@ namespace Solrilor.TextEditor.Elements
 
         private TextStyle _textStyle;
         /// <summary>
-        /// -1 marks an unmeasured width. Split changes the lengths without resetting it, so a width
-        /// measured before a split is kept.
+        /// -1 marks an unmeasured width. Split resets it because the lengths change.
         /// </summary>
         private float _width = -1;
 
@@ -143,9 +142,9 @@ namespace Solrilor.TextEditor.Elements
         public override PointF GetVisualPositionFromVisualColumn(int visualColumn)
         {
             int l = this.Line.Offset + RelativeTextOffset;
-            // Counts characters from the element start; a column at or before the element start is
-            // used as a length as it stands.
-            int len = visualColumn - this.VisualColumn > 0 ? visualColumn - this.VisualColumn : visualColumn;
+            // Counts characters from the element start; a column at or before the element start
+            // gives zero characters.
+            int len = visualColumn - this.VisualColumn > 0 ? visualColumn - this.VisualColumn : 0;
             string t = this.VisualLine.Document.GetText(l, len);
             SizeF textSize = MeasureText(t, this.TextStyle);
             PointF position = new PointF(this.Left + textSize.Width, this.VisualLine.Top);
@@ -156,7 +155,7 @@ namespace Solrilor.TextEditor.Elements
         public override float GetVisualHeightFromVisualColumn(int visualColumn)
         {
             int l = this.Line.Offset + RelativeTextOffset;
-            int len = visualColumn - this.VisualColumn > 0 ? visualColumn - this.VisualColumn : visualColumn;
+            int len = visualColumn - this.VisualColumn > 0 ? visualColumn - this.VisualColumn : 0;
             // With zero characters the height of the first character is measured instead, so an
             // empty prefix still gives a line height.
             if (len == 0) len = 1;
@@ -266,6 +265,7 @@ namespace Solrilor.TextEditor.Elements
             // column 10, offset 3, split at column 12 makes the first part 2 long and starts the
             // second at offset 5.
             this.SplitHelper(this, newSecondPart, splitVisualColumn, len + this.RelativeTextOffset);
+            this._width = -1;
             // Inserted right after this element so the line's order of elements stays by column.
             elements.Insert(elementIndex + 1, newSecondPart);
         }
@@ -279,7 +279,7 @@ namespace Solrilor.TextEditor.Elements
         /// <returns></returns>
         protected virtual VisualTextElement CreateInstance(int length)
         {
-            return new VisualTextElement(VisualLine, length, 0);
+            return new VisualTextElement(VisualLine, length, 0, this.TextStyle);
         }
 
         /// <summary>
