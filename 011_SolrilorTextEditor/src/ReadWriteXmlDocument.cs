@@ -364,7 +364,7 @@ namespace Solrilor.TextEditor
 							TextStyle currentStyle = ReadTextStyle(node);
 							currentTextStyle = currentStyle;
 
-							string txt = WebUtility.HtmlDecode(node.InnerText);
+							string txt = node.InnerText;
 
 							sb.Append(txt);
 
@@ -444,6 +444,7 @@ namespace Solrilor.TextEditor
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 			finally
 			{
