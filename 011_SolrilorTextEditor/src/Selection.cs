@@ -131,10 +131,10 @@ namespace Solrilor.TextEditor
 		{
 			_textArea.Document.BeginUpdate();
 			_textArea.Document.Replace(Offset, Length, text.ToString());
-			// Only moves the caret by one position, whatever the length of the inserted text.
+			// With nothing selected the anchor has already moved past the inserted text; a replaced
+			// selection leaves it at the start, so the caret is moved past the inserted text.
 			if (Length > 0)
-				Offset += 1;
-			Length = 0;
+				SetOffsetAndLength(Offset + text.Length, 0);
 			_textArea.Document.EndUpdate();
 		}
 
