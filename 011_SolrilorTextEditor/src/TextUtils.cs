@@ -108,7 +108,7 @@ namespace Solrilor.TextEditor
         private static void SetTabWidth(Graphics g, Font font)
         {
             string tab = "    ";
-            var size = g.MeasureString(tab, font, int.MaxValue, StringFormat.GenericTypographic);
+            var size = g.MeasureString(tab, font, int.MaxValue, _format);
             _format.SetTabStops(0, new float[] { size.Width });
         }
     }
