@@ -510,6 +510,8 @@ namespace Solrilor.TextEditor
         public void GenerateElements(ElementContext context, List<IGenerator> generators)
         {
             Elements.Clear();
+            VisualLength = 0;
+            _height = 0;
             int pos = _documentLine.Offset;
             int length = _documentLine.Length;
             int lineEndOffset = _documentLine.EndOffset;
@@ -629,6 +631,7 @@ namespace Solrilor.TextEditor
                 return;
             }
 
+            _height = 0;
             int visualStart = visualColumn;
             int visualEnd = visualStart + visualLength;
 
@@ -638,7 +641,7 @@ namespace Solrilor.TextEditor
                 var visStart = item.VisualColumn;
                 var visEnd = item.VisualColumn + item.VisualLength;
 
-                if (visualStart <= visStart || visualEnd <= visEnd)
+                if (visStart < visualEnd && visualStart < visEnd)
                 {
                     return true;
                 }
@@ -653,15 +656,28 @@ namespace Solrilor.TextEditor
                 VisualDocumentElement ele2 = null;
                 if (splittingElements.Count > 1)
                 {
-                    ele2 = splittingElements[1];
+                    ele2 = splittingElements[splittingElements.Count - 1];
                 }
 
                 if(ele2 != null)
                 {
                     var l2 = TryToSplit(ele2, visualStart, visualEnd);
                     int index = Elements.IndexOf(ele1);
-                    Elements.Remove(ele1);
-                    if (l1.Count > 1)
+                    for (int i = 1; i < splittingElements.Count; ++i)
+                    {
+                        Elements.Remove(splittingElements[i]);
+                    }
+                    if (l1 == null)
+                    {
+                        if (ele1 is VisualTextElement)
+                            ((VisualTextElement)ele1).TextStyle = style;
+                        index++;
+                    }
+                    else
+                    {
+                        Elements.Remove(ele1);
+                    }
+                    if (l1 != null && l1.Count > 1)
                     {
                         Elements.Insert(index, l1[0]);
                         index++;
@@ -669,7 +685,7 @@ namespace Solrilor.TextEditor
 
                     List<VisualDocumentElement> mergeElements = new List<VisualDocumentElement>();
 
-                    if(l1.Count > 1)
+                    if(l1 != null && l1.Count > 1)
                     {
                         mergeElements.Add(l1[1]);
                     }
@@ -679,16 +695,21 @@ namespace Solrilor.TextEditor
                         mergeElements.Add(splittingElements[i]);
                     }
 
-                    if(l2.Count > 0)
+                    if (l2 == null)
+                    {
+                        mergeElements.Add(ele2);
+                    }
+                    else if(l2.Count > 0)
                     {
                         mergeElements.Add(l2[0]);
                     }
 
                     VisualDocumentElement ele3 = MergeElements(mergeElements);
+                    ((VisualTextElement)ele3).TextStyle = style;
                     Elements.Insert(index, ele3);
                     index++;
 
-                    if (l2.Count > 1)
+                    if (l2 != null && l2.Count > 1)
                     {
                         Elements.Insert(index, l2[1]);
                     }
@@ -705,6 +726,7 @@ namespace Solrilor.TextEditor
                 {
                     int index = Elements.IndexOf(ele1);
                     Elements.Remove(ele1);
+                    ((VisualTextElement)l1[ele1.VisualColumn < visualStart ? 1 : 0]).TextStyle = style;
                     Elements.Insert(index, l1[0]);
                     index++;
                     Elements.Insert(index, l1[1]);
@@ -788,6 +810,22 @@ namespace Solrilor.TextEditor
                     {
                         resultList.Add(e3);
                     }
+                }
+                else
+                {
+                    throw new ArgumentException("This element can not be splitted");
+                }
+            }
+            else if (visualEnd < element.VisualColumnEnd)
+            {
+                if (element is VisualTextElement)
+                {
+                    var e1 = new VisualTextElement(this, visualEnd - element.VisualColumn, element.VisualColumn);
+                    var e2 = new VisualTextElement(this, element.VisualColumnEnd - visualEnd, visualEnd);
+
+                    resultList = new List<VisualDocumentElement>();
+                    resultList.Add(e1);
+                    resultList.Add(e2);
                 }
                 else
                 {
