@@ -125,6 +125,7 @@ namespace Solrilor.TextEditor
         {
             // Setting InnerText escapes the text, so tags typed in the text are stored as text.
             _textNode.InnerText = _document.Text;
+            _formatNode.RemoveAll();
             // пишем  
             int i = 0;
             while (i < _textStyleList.Count)
