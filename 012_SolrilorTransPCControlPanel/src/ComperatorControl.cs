@@ -271,7 +271,7 @@ namespace Solrilor.TransPC.ControlPanel
         }
       }
 
-      if (comparatorMode != CompMode.NoTrigger)
+      if (comparatorMode.HasValue && comparatorMode != CompMode.NoTrigger)
       {
         // The UI is refreshed under the suppression counter, so the edits triggered here do not
         // raise LevelsChangedByUser for values that came from the caller.
