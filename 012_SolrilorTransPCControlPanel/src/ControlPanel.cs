@@ -468,7 +468,10 @@ namespace Solrilor.TransPC.ControlPanel
                         {
                             BoardNode boardNode = (BoardNode) cluster.Children.Find(item => ((BoardNode) item).Board.Equals(board));
                             if (boardNode != null)
+                            {
+                                _boards.Remove(boardNode);
                                 cluster.Children.Remove(boardNode);
+                            }
                         }
                     }
                     continue;
