@@ -176,7 +176,7 @@ namespace Solrilor.TransPC.ControlPanel
             newValue = long.MaxValue;
         }
         else if (newValue > long.MinValue + step)
-          newValue = step * (newValue / step - 1);
+          newValue = step * (newValue / step - (newValue > 0 && newValue % step != 0 ? 0 : 1));
         else
           newValue = long.MinValue;
         Value = newValue;
@@ -254,7 +254,7 @@ namespace Solrilor.TransPC.ControlPanel
         else
         {
           // lineare Schrittweite
-          long x = Math.Max(Math.Abs(minValueChoose), Math.Abs(maxValueChoose));
+          long x = Math.Max(Math.Abs(Math.Max(minValueChoose, -long.MaxValue)), Math.Abs(maxValueChoose));
           // Step is about a tenth of the larger bound magnitude, rounded to 1, 2 or 5 times a
           // power of ten; e.g. bounds 0..430 give 43, which rounds to 50.
           long step = (long)AuxMath.RoundGeometric(Math.Max(x / 10, 1), 1.0, 2.0, 5.0, 10.0);
