@@ -455,6 +455,7 @@ namespace Solrilor.TransPC.ControlPanel
         e.samplingFrequency = this.samplingFrequency;
         e.editValue = value;
         e.editUnit = this.EditUnit;
+        e.oneHundredPercentSamples = this.oneHundredPercentSamples ?? MaxSamples;
         ValueChanging(this, e);
         // A handler may replace the value; the replaced value is taken without clipping again.
         value = e.editValue; // the corrected value by eventhandler
@@ -561,8 +562,8 @@ namespace Solrilor.TransPC.ControlPanel
             case DurationEditUnit.Time:
               return value;
             case DurationEditUnit.Percent:
-              // Time-to-percent always uses MaxTime and ignores OneHundredPercentSamples.
-              return (100.0 * value) / MaxTime;
+              // Time-to-percent goes through samples, so it uses the same 100% reference.
+              return (100.0 * value * samplingFrequency) / (oneHundredPercentSamples ?? MaxSamples);
             default:
               throw new NotSupportedException("Unit not implemented");
           }
@@ -572,7 +573,7 @@ namespace Solrilor.TransPC.ControlPanel
             case DurationEditUnit.Samples:
               return value * (oneHundredPercentSamples ?? MaxSamples) / 100.0;
             case DurationEditUnit.Time:
-              return value * MaxTime / 100.0;
+              return value * (oneHundredPercentSamples ?? MaxSamples) / 100.0 / samplingFrequency;
             case DurationEditUnit.Percent:
               return value;
             default:
@@ -793,19 +794,19 @@ namespace Solrilor.TransPC.ControlPanel
     internal double samplingFrequency;
     internal double editValue;
     internal DurationEditUnit editUnit;
+    internal double oneHundredPercentSamples;
 
     public double Samples
     {
-      // Converts with the frequency alone: any unit that is not samples is treated as time, so
-      // percent values come out wrong here.
-      get { return editUnit == DurationEditUnit.Samples ? editValue : editValue * samplingFrequency; }
-      set { editValue = editUnit == DurationEditUnit.Samples ? value : value / samplingFrequency; }
+      // Converts with the frequency for time and with the 100% sample count for percent.
+      get { return editUnit == DurationEditUnit.Samples ? editValue : editUnit == DurationEditUnit.Percent ? editValue * oneHundredPercentSamples / 100.0 : editValue * samplingFrequency; }
+      set { editValue = editUnit == DurationEditUnit.Samples ? value : editUnit == DurationEditUnit.Percent ? value * 100.0 / oneHundredPercentSamples : value / samplingFrequency; }
     }
 
     public double Duration
     {
-      get { return editUnit == DurationEditUnit.Time ? editValue : editValue / samplingFrequency; }
-      set { editValue = editUnit == DurationEditUnit.Time ? value : value * samplingFrequency; }
+      get { return editUnit == DurationEditUnit.Time ? editValue : editUnit == DurationEditUnit.Percent ? editValue * oneHundredPercentSamples / 100.0 / samplingFrequency : editValue / samplingFrequency; }
+      set { editValue = editUnit == DurationEditUnit.Time ? value : editUnit == DurationEditUnit.Percent ? value * samplingFrequency * 100.0 / oneHundredPercentSamples : value * samplingFrequency; }
     }
   }
 }
