@@ -247,14 +247,15 @@ namespace Solrilor.TransPC.ControlPanel
       SetRowsToGrid();
       List<Board> boards = system.GetAllBoards();
       bool showTemperature = false;
-      // The loop index is used as both board index and temperature index, so only boards whose
-      // position has an entry in BoardTemp are checked.
+      // The board's position within its device selects its entry in BoardTemp, so only boards
+      // whose position has an entry there are checked.
       for(int i = 0; i < boards.Count; i++)
       {
         TemperatureStatus ts = boards[i]?.Device?.Status?.TemperatureStatus;
-        if(ts != null && ts.BoardTemp.WithinRange(i))
+        int index = ts != null ? boards[i].Device.Boards.IndexOf(boards[i]) : -1;
+        if(ts != null && index >= 0 && ts.BoardTemp.WithinRange(index))
         {
-          int chipTemp = ts.BoardTemp[i];
+          int chipTemp = ts.BoardTemp[index];
           // A temperature of 0 means none was reported; the column is shown only if at least one
           // board reports a positive value.
           showTemperature |= (chipTemp > 0);
@@ -336,12 +337,9 @@ namespace Solrilor.TransPC.ControlPanel
         // The cache entry is added even when no website was found, so a device without a website
         // stays with the button disabled and is not probed again.
         _cachedList.Add(device.Info.Url, lxiDevice);
-        // Without a website nothing is changed here, so the label and button keep their previous
-        // state.
-        if(hasWebSite)
-        {
-          SelectDevice(device);
-        }
+        // Without a website the label shows the device and the button is disabled.
+        SelectDevice(device);
+        btWebsite.Enabled = hasWebSite;
       }
       catch(Exception)
       {
