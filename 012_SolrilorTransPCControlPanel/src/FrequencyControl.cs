@@ -131,10 +131,10 @@ namespace Solrilor.TransPC.ControlPanel
 
         protected override void OnValueChanging(ref double value, bool byUser)
         {
-            // The cap is compared against the raw value in the current edit unit, so in period or
-            // divisor units it limits that number, not the frequency.
-            if (value > _maxFrequency)
-                value = _maxFrequency;
+            // The cap is compared as a frequency, so in period or divisor units the value is
+            // converted before the comparison and the capped frequency converted back.
+            if (value > 0 && ConvertValue(EditUnit, FrequencyEditUnit.Frequency, value) > _maxFrequency)
+                value = ConvertValue(FrequencyEditUnit.Frequency, EditUnit, _maxFrequency);
 
             if (ClockMode)
             {
