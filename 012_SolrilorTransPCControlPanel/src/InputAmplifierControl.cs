@@ -774,9 +774,10 @@ namespace Solrilor.TransPC.ControlPanel
       str = str.Replace("%", "");
       str = str.Trim();
       double parsedOffset;
-      // Parsed with the current culture to match OffsetToString; the percent sign and spaces are
-      // removed first.
-      bool result = Double.TryParse(str, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture, out parsedOffset);
+      // Parsed with the current culture to match OffsetToString, then with the invariant culture
+      // for the preset entries; the percent sign and spaces are removed first.
+      bool result = Double.TryParse(str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out parsedOffset)
+        || Double.TryParse(str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out parsedOffset);
       if (result)
       {
         return parsedOffset;
