@@ -81,11 +81,13 @@ namespace Solrilor.TransPC.ControlPanel
 
         private void cbGenerateTrigger_CheckedChanged(object sender, EventArgs e)
         {
+            if (ignoreChangeEvents > 0) return;
             SetTriggerConfig(cbGenerateTrigger);
         }
 
         private void cbReceiveTrigger_CheckedChanged(object sender, EventArgs e)
         {
+            if (ignoreChangeEvents > 0) return;
             SetTriggerConfig(cbReceiveTrigger);
         }
 
@@ -131,8 +133,8 @@ namespace Solrilor.TransPC.ControlPanel
                     int lanTriggerConfig = (int)Inputs[0].GetParameter(TpcAccess.Enumerations.Parameter.P_LanTriggerConfig);
                     if (lanTriggerConfig != value)
                     {
-                        // Changing Checked here raises CheckedChanged, which re-enters
-                        // SetTriggerConfig with the corrected state.
+                        // Changing Checked here does not write to the device again; the boxes
+                        // only show the state the device kept.
                         SetCheckboxes(lanTriggerConfig);
                     }
                 }
@@ -158,15 +160,18 @@ namespace Solrilor.TransPC.ControlPanel
             {
                 // On any failure both boxes are cleared and disabled. SetValuesOfComponents
                 // enables them again on the next reload.
+                ignoreChangeEvents++;
                 cbGenerateTrigger.Checked = false;
                 cbGenerateTrigger.Enabled = false;
                 cbReceiveTrigger.Checked = false;
                 cbReceiveTrigger.Enabled = false;
+                ignoreChangeEvents--;
             }
         }
 
         void SetCheckboxes(int lxiMsgConfig)
         {
+            ignoreChangeEvents++;
             switch (lxiMsgConfig)
             {
                 case (int)LanTriggerConfigLevel.None:
@@ -198,6 +203,7 @@ namespace Solrilor.TransPC.ControlPanel
                 default:
                     break;
             }
+            ignoreChangeEvents--;
         }
 
         void SetValuesOfComponents()
@@ -231,12 +237,12 @@ namespace Solrilor.TransPC.ControlPanel
 
         /// <summary>
         /// The parameter is a double compared against the enum's int values, and any unknown value
-        /// is shown as None. Setting Checked raises CheckedChanged, which writes the configuration
-        /// back.
+        /// is shown as None. Setting Checked here does not write the configuration back.
         /// </summary>
         void SetCheckboxValues(Input input)
         {
             double lxiMsgConfig = input.GetParameter(TpcAccess.Enumerations.Parameter.P_LanTriggerConfig);
+            ignoreChangeEvents++;
             if (lxiMsgConfig == (int)LanTriggerConfigLevel.Source)
             {
                 cbGenerateTrigger.Checked = true;
@@ -257,6 +263,7 @@ namespace Solrilor.TransPC.ControlPanel
                 cbGenerateTrigger.Checked = false;
                 cbReceiveTrigger.Checked = false;
             }
+            ignoreChangeEvents--;
         }
     }
 }
