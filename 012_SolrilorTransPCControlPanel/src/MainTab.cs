@@ -416,7 +416,7 @@ namespace Solrilor.TransPC.ControlPanel
 			if ( ignoreChangeEvents > 0 )
 				return;
 			// These indices must match the item order in cbOperationMode: three fixed modes, then
-			// "ECR Single Ch" and "ECR Multi Ch" appended in SetValuesToControls.
+			// "ECR Multi Ch" and "ECR Single Ch" appended in SetValuesToControls.
 			switch ( this.cbOperationMode.SelectedIndex )
 			{
 				case 0:
@@ -1291,7 +1291,7 @@ namespace Solrilor.TransPC.ControlPanel
 				{
 					// Add the ECR modes specifically to the end, because the selected index is kept.
 					if ( cbOperationMode.Items.Count < 5 )
-						cbOperationMode.Items.AddRange( new object[] { "ECR Single Ch", "ECR Multi Ch" } );
+						cbOperationMode.Items.AddRange( new object[] { "ECR Multi Ch", "ECR Single Ch" } );
 				}
 				else
 				{
