@@ -305,7 +305,11 @@ namespace Solrilor.TransPC.ControlPanel
         private void ReloadValues()
         {
             if (!this.AllMarkerAndDevicesOk)
+            {
+                _triggerMode = null;
+                _comparatorMode = null;
                 DisableControls();
+            }
             else
             {
                 try
@@ -326,6 +330,8 @@ namespace Solrilor.TransPC.ControlPanel
                 }
                 catch (Exception)
                 {
+                    _triggerMode = null;
+                    _comparatorMode = null;
                     this.DisableControls();
                 }
             }
@@ -511,7 +517,7 @@ namespace Solrilor.TransPC.ControlPanel
                 Input inp = markerInput.Input;
                 int actualValue = (int)inp.GetParameter(Parameter.PulseWidthControlL);
                 if (value == 1)
-                    actualValue = markerInput.MarkerMask;
+                    actualValue |= markerInput.MarkerMask;
                 else
                     actualValue &= ~markerInput.MarkerMask;
                 inp.SetParameter(Parameter.PulseWidthControlL, actualValue);
