@@ -113,7 +113,7 @@ namespace Solrilor.TransPC.ControlPanel
             // button-down, so a simple click still selects that single row.
             if (nWParam == 0 &&
               MouseDownOnIndex == IndexFromPoint(p) &&
-              !bMouseDownOutsideSelection)
+              bMouseDownOnSelection)
             {
               // MouseDown auf einer selektierten Zeile der
               // MultiSelectListBox gefolgt von DragDrop erlauben sowie keine
