@@ -299,9 +299,10 @@ namespace Solrilor.TransPC.ControlPanel.Nodes
             {
                 using (Font f = new Font("Microsoft Sans Serif", 8))
                 {
-                    SizeF txtSize = g.MeasureString(Text, f);
+                    string errorText = String.Format("{0} : Could not connect to device", Text);
+                    SizeF txtSize = g.MeasureString(errorText, f);
                     AssociatedColumns.Columns[index].Width = Solrilor.Utils.GDI.DIP.FromPixels(txtSize.Width + 10f);
-                    Solrilor.Utils.DrawingHelper.RenderText(g, String.Format("{0} : Could not connect to device", Text), f, Brushes.Red, cellBounds, ContentAlignment);
+                    Solrilor.Utils.DrawingHelper.RenderText(g, errorText, f, Brushes.Red, cellBounds, ContentAlignment);
                 }
             }
         }

@@ -414,10 +414,11 @@ namespace Solrilor.TransPC.ControlPanel.Nodes
             {
                 using (var font = new Font("Microsoft Sans Serif", 8.0f))
                 {
-                    var size = g.MeasureString(Text, font);
+                    string errorText = string.Format("{0} :" + ResTpcControls.CouldNotConnectDevice, Text);
+                    var size = g.MeasureString(errorText, font);
                     // Changing the rowHeight would change the size of the children we do not want to.
                     AssociatedColumns.Columns[index].Width = GDI.DIP.FromPixels(size.Width + 10);
-                    DrawingHelper.RenderText(g, string.Format("{0} :" + ResTpcControls.CouldNotConnectDevice, Text), font, Brushes.Red, cellBounds, ContentAlignment);
+                    DrawingHelper.RenderText(g, errorText, font, Brushes.Red, cellBounds, ContentAlignment);
                 }
             }
         }
