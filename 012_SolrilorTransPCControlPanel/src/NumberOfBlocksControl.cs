@@ -83,7 +83,7 @@ namespace Solrilor.TransPC.ControlPanel
 			}
 			else
 			{
-				this.maxNrOfBlocks = (long)ControlPanel.GetParameterValue(timebaseParameters, "BlkNumberOfBlocks");
+				this.maxNrOfBlocks = (long)ControlPanel.GetParameterValue(timebaseParameters, "EcrMaximumNumberOfBlocks");
 			}
 			this.SetValuesToControls();
 		}
