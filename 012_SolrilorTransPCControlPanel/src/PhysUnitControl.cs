@@ -127,7 +127,9 @@ namespace Solrilor.TransPC.ControlPanel
 
                 // Without range and offset only the zero point is known. At 0 V the physical value
                 // equals the constant, whatever the factor, and the upper point stays unknown.
-                physA = voltA = constant ?? 0;
+                voltA = 0;
+
+                physA = constant ?? 0;
 
                 physB = voltB = null;
 
