@@ -71,15 +71,15 @@ namespace Solrilor.Experiment
 
         private void treeView1_AfterSelect(object sender, TreeViewEventArgs e)
         {
-            CheckSelectedPath(customTreeView1.GetSelectedPath());
             SetSelectedNode(e.Node);
+            CheckSelectedPath(customTreeView1.GetSelectedPath());
             LoadListViewNode(e.Node);
         }
 
         private void customTreeView1_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
         {
-            CheckSelectedPath(customTreeView1.GetSelectedPath());
             SetSelectedNode(e.Node);
+            CheckSelectedPath(customTreeView1.GetSelectedPath());
             LoadListViewNode(e.Node);
         }
 
@@ -447,7 +447,8 @@ namespace Solrilor.Experiment
             if (string.Compare(ext, ".exp", true) != 0)
                 return false;
 
-            string parent = customTreeView1.GetSelectedPath();
+            CustomDirectoryNode selectedDir = _SelectedNode as CustomDirectoryNode;
+            string parent = selectedDir != null ? selectedDir.DirectoryInfo.FullName : customTreeView1.GetSelectedPath();
             this.expPath = Path.Combine(parent, name);
             if (Directory.Exists(this.expPath))
                 return false;
