@@ -324,7 +324,7 @@ namespace Solrilor.Experiment
         private void tvDirectory_BeforeSelect(object sender, TreeViewCancelEventArgs e)
         {
             string path = customTreeView1.GetSelectedPath();
-            if (ExperimentUtils.IsExperiment(path))
+            if (mode == ExperimentFormMode.Open && ExperimentUtils.IsExperiment(path))
             {
                 SaveExpDescr();
             }
@@ -449,6 +449,8 @@ namespace Solrilor.Experiment
 
             CustomDirectoryNode selectedDir = _SelectedNode as CustomDirectoryNode;
             string parent = selectedDir != null ? selectedDir.DirectoryInfo.FullName : customTreeView1.GetSelectedPath();
+            if (!ExperimentUtils.IsNonExperiment(parent))
+                return false;
             this.expPath = Path.Combine(parent, name);
             if (Directory.Exists(this.expPath))
                 return false;

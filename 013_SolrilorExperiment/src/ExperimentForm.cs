@@ -192,7 +192,7 @@ namespace Solrilor.Experiment
       // The old node is still selected here, so description edits are saved to the experiment
       // being left.
       string path = tvDirectory.GetSelectedPath();
-      if (ExperimentUtils.IsExperiment(path))
+      if (mode == ExperimentFormMode.Open && ExperimentUtils.IsExperiment(path))
         SaveExpDescr();
     }
 
@@ -290,7 +290,7 @@ namespace Solrilor.Experiment
 
     private void textBoxName_TextChanged(object sender, EventArgs e)
     {
-      btOK.Enabled = CheckExpName();
+      btOK.Enabled = ExperimentUtils.IsNonExperiment(tvDirectory.GetSelectedPath()) && CheckExpName();
     }
 
     /// <summary>
