@@ -1399,7 +1399,7 @@ namespace Solrilor.Experiment
                         ExperimentSet.Settings.LocalizableDescriptions.AddRange(descriptions);
                     }
 
-                    result = true;
+                    result = expFilename.Equals(CurrentExperimentFile, StringComparison.OrdinalIgnoreCase);
                 }
             }
             catch (Exception)
@@ -1528,8 +1528,9 @@ namespace Solrilor.Experiment
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception err)
             {
+                Solrilor.Utils.Win32.Dialog.MsgBox.Show(err.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
         }
         /// <summary>
@@ -1809,7 +1810,7 @@ namespace Solrilor.Experiment
                     ExperimentFile expFile = ReadExperimentFile(filepath);
                     if (expFile != null)
                     {
-                        string expSetFile = expFile.ExperimentSetFile;
+                        string expSetFile = string.IsNullOrEmpty(expFile.ExperimentSetFile) ? Path.GetFileNameWithoutExtension(filepath) + FileExtensionZip_Dot : expFile.ExperimentSetFile;
 
                         // A relative set path in the .exp file is resolved against the .exp file's
                         // own folder, not against the current working directory.
