@@ -17,8 +17,8 @@ namespace Solrilor.Documentation.Commands
     {
         #region fields
         /// <summary>
-        /// The list is never cleared, so running Execute again without an Undo adds more entries on
-        /// top of the old ones.
+        /// The list is cleared at the start of each Execute, so running Execute again replaces the
+        /// old entries.
         /// </summary>
         private List<DesignPageDescription> _list = new List<DesignPageDescription>();
         private PaperView _paperView;
@@ -47,6 +47,7 @@ namespace Solrilor.Documentation.Commands
             PaperControl paperControl = null;
 
             DesignPageDescription pageDesc = null;
+            _list.Clear();
             switch (_type)
             {
                 case DeletionType.Single:
