@@ -30,7 +30,7 @@ namespace Solrilor.Documentation.Commands
             {
                 // A null element, for example after its control was disposed, is looked up again
                 // from another command in the history that has the same identifier.
-                if (_element == null)
+                if (_element == null && Stack != null)
                 {
                     // find the command with this identifier
                     ICommand command = FindCommand();
