@@ -1073,8 +1073,9 @@ namespace Solrilor.Documentation.Design
                                 serializer.Serialize(writer, pageDesc);
                             }
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            Solrilor.Utils.Win32.Dialog.MsgBox.Show(ex.Message, ResDocPlugin.Warning, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
                     }
                 }
@@ -2011,7 +2012,7 @@ namespace Solrilor.Documentation.Design
                     if (resizableSelection != null)
                     {
                         _selection.ActiveElement = resizableSelection;
-                        break;
+                        return;
                     }
                 }
 
@@ -2041,10 +2042,10 @@ namespace Solrilor.Documentation.Design
                     return (item.ChildControl != null && item.ChildControl.Equals(e.Control));
                 });
 
-            UnregisterControlEvents(r.ChildControl);
-
             if (r != null)
             {
+                UnregisterControlEvents(r.ChildControl);
+
                 // The flag is set just before a child is moved into another container, either the
                 // popup holder or a different design panel. In that case the child must survive
                 // removal from this panel: only its wrapper is torn down here, and the flag is
