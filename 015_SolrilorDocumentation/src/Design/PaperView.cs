@@ -35,6 +35,7 @@ namespace Solrilor.Documentation.Design
 		/// CheckUpdate walks this list on every application idle.
 		/// </summary>
 		private static List<IUpdateControl> _updateControls = new List<IUpdateControl>();
+		private static EventHandler _idleHandler;
 		/// <summary>
 		/// Static, so setting SpaceBetweenPages on one view changes the gap for every view.
 		/// </summary>
@@ -58,9 +59,10 @@ namespace Solrilor.Documentation.Design
 			// The update list is static and shared by every view, so the idle handler is hooked
 			// only when the first instance is created; that single handler then refreshes every
 			// registered control.
-			if (UpdateControls.Count == 0)
+			if (UpdateControls.Count == 0 && _idleHandler == null)
 			{
-				Application.Idle += new EventHandler(Application_Idle);
+				_idleHandler = new EventHandler(Application_Idle);
+				Application.Idle += _idleHandler;
 			}
 			UpdateControls.Add(this);
 
@@ -426,7 +428,7 @@ namespace Solrilor.Documentation.Design
 		/// Exceptions are swallowed so one failing refresh cannot break the idle loop for all other
 		/// views.
 		/// </summary>
-		private void Application_Idle(object sender, EventArgs e)
+		private static void Application_Idle(object sender, EventArgs e)
 		{
             try
             {
@@ -497,6 +499,11 @@ namespace Solrilor.Documentation.Design
 				this.Click -= new EventHandler(PaperView_Click);
 				this.MouseWheel -= new MouseEventHandler(PaperView_MouseWheel);
 				UpdateControls.Remove(this);
+				if (UpdateControls.Count == 0 && _idleHandler != null)
+				{
+					Application.Idle -= _idleHandler;
+					_idleHandler = null;
+				}
 				_commandStack.Dispose();
 				_commandStack = null;
 			}
