@@ -262,8 +262,8 @@ namespace Solrilor.Documentation.Design
         {
             get
             {
-                // Truncates instead of rounding, so 9.9 px becomes 9. Gives 0 (and a divide by
-                // zero in pixel snapping) if the zoomed grid is under one pixel.
+                // Truncates instead of rounding, so 9.9 px becomes 9. Gives 0 if the zoomed grid
+                // is under one pixel.
                 _roundedGridPixel = (int)(_gridWidth.Convert(GridDPI, Unit.Pixel));
                 return _roundedGridPixel;
             }
@@ -296,9 +296,9 @@ namespace Solrilor.Documentation.Design
         {
             if (!this.EnableGrid)
             {
-                // With the grid off, the value is still cut to a whole number, unlike the
-                // pixel-based methods.
-                return (int)value;
+                // With the grid off, the value is only converted to the grid unit, without
+                // snapping.
+                return UnitScalar.ConvertToUnit(value, dpi, unit, this.GridWidth.Unit);
             }
 
             value = UnitScalar.ConvertToUnit(value, dpi, unit, this.GridWidth.Unit);
@@ -311,7 +311,7 @@ namespace Solrilor.Documentation.Design
         {
             if (!this.EnableGrid)
             {
-                return (int)value;
+                return value;
             }
 
             return (float)Math.Round((value / this.GridWidth.Value)) * GridWidth.Value;
@@ -337,7 +337,7 @@ namespace Solrilor.Documentation.Design
         {
             if (!this.EnableGrid)
             {
-                return pixels;
+                return GridWidth.Value / GridPixels * pixels;
             }            
             
             float converted = GridWidth.Value / GridPixels * pixels;
@@ -367,7 +367,7 @@ namespace Solrilor.Documentation.Design
                 return pixelValue;
             }
 
-            Int32 gridPixel = RoundedGridPixel;
+            Int32 gridPixel = Math.Max(1, RoundedGridPixel);
             // Snaps to the nearest multiple of the rounded grid. Example: a 9 px grid turns 14 px
             // into 18 px.
             return (Int32)(Math.Round((double)pixelValue / gridPixel) * gridPixel);
