@@ -179,9 +179,9 @@ namespace Solrilor.Documentation
                     _selection.SelectionLocationChanged -= new EventHandler(_selection_SelectionLocationChanged);
                     _selection.SelectionSizeChanged -= new EventHandler(_selection_SelectionSizeChanged);
                     // The panel owns the outgoing view: replacing or clearing PaperView disposes
-                    // the old one. Assigning the same instance again would dispose the view before
-                    // storing it again.
-                    _paperView.Dispose();
+                    // the old one. Assigning the same instance again keeps it undisposed.
+                    if (!ReferenceEquals(_paperView, value))
+                        _paperView.Dispose();
                     _paperView = null;
                 }
 
@@ -282,10 +282,10 @@ namespace Solrilor.Documentation
                 else if (selectionBox.ChildControl is WaveformDisplay)
                 {
                     WaveformDisplay wfd = (WaveformDisplay)selectionBox.ChildControl;
-                    // GetWaveformDisplayInfo is dereferenced directly here; UpdatePropertyGrid
+                    // GetWaveformDisplayInfo may return null here; UpdatePropertyGrid
                     // checks the same call for null.
                     WaveformDisplayInfo info = _infoContainer.GetWaveformDisplayInfo(wfd);
-                    if (info.SplitTime)
+                    if (info != null && info.SplitTime)
                     {
                         PaperView.RefreshPapers();
                     }
@@ -451,8 +451,8 @@ namespace Solrilor.Documentation
             {
                 AbstractShape shape = (AbstractShape)element;
 
-                // GetShapeWrapper picks the subclass on first selection, while switching between
-                // two shapes builds a plain ShapePropertyWrapper. A shape that is neither a line
+                // GetShapeWrapper picks the subclass on first selection and when switching between
+                // two shapes. A shape that is neither a line
                 // nor a rectangle gives a null grid object.
                 if (pgElement.SelectedObject == null || !(pgElement.SelectedObject is ShapePropertyWrapper))
                 {
@@ -463,7 +463,7 @@ namespace Solrilor.Documentation
                     ShapePropertyWrapper sel = (ShapePropertyWrapper)pgElement.SelectedObject;
                     if (!sel.Shape.Equals(shape))
                     {
-                        pgElement.SelectedObject = new ShapePropertyWrapper(shape);
+                        pgElement.SelectedObject = GetShapeWrapper(shape);
                     }
                 }
             }
