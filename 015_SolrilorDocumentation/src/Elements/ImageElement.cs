@@ -151,7 +151,12 @@ namespace Solrilor.Documentation.Elements
                 {
                     // Load errors are swallowed, so an unreadable file shows no error and no new
                     // image.
-                    _currentImage = System.Drawing.Image.FromFile(_currentFilepath);
+                    Image loadedImage = System.Drawing.Image.FromFile(_currentFilepath);
+                    if (_currentImage != null)
+                    {
+                        _currentImage.Dispose();
+                    }
+                    _currentImage = loadedImage;
                 }
                 catch (Exception)
                 {
