@@ -194,8 +194,8 @@ namespace Solrilor.Documentation.Elements
 		}
 
         /// <summary>
-        /// When printing, values are filled in only for this draw, and the template is put back
-        /// afterwards even if drawing throws.
+        /// When printing, values are filled in for this draw, and in design mode the template is
+        /// put back afterwards even if drawing throws.
         /// </summary>
         public override void DrawOn(GdiDrawingContext context, RectangleF rect)
         {
@@ -210,7 +210,7 @@ namespace Solrilor.Documentation.Elements
             }
             finally
             {
-                if (context.IsPrinting)
+                if (context.IsPrinting && _designPanel.PaperView.IsDesign)
                 {
                     ResetDocumentText();
                 }
