@@ -188,8 +188,9 @@ namespace Solrilor.Documentation.PropertyWrappers
 			{
 				// Moving corner 0 alone would skew the rectangle, so the other three corners are
 				// rebuilt from the old size read before the move.
+				UnitSize size = Size;
 				_rectShape.Points[0] = value;
-				SetLocation(Size);
+				SetLocation(size);
 				_rectShape.Refresh();
 			}
 		}
