@@ -540,22 +540,23 @@ namespace Solrilor.Documentation.ResizingComponents
                 {
                     var y = _origRect.Y - dy;
                     var width = _origRect.Width - dx;
-                    var height = _origRect.Bottom - _position.Y;
+                    var height = _origRect.Bottom - y;
 
                     if (DesignPanel != null)
                     {
                         if (y < 0)
                         {
                             y = 0;
+                            height = _origRect.Bottom;
                         }
 
                         if (_position.X + width > paperMarginLocationAndSize.Right)
                         {
                             width = paperMarginLocationAndSize.Right - _position.X;
                         }
-                        if (_position.Y + height > paperMarginLocationAndSize.Bottom)
+                        if (y + height > paperMarginLocationAndSize.Bottom)
                         {
-                            height = paperMarginLocationAndSize.Bottom - _position.Y;
+                            height = paperMarginLocationAndSize.Bottom - y;
                         }
                     }
 
@@ -567,7 +568,7 @@ namespace Solrilor.Documentation.ResizingComponents
                 if (_isSizingBottomLeft)
                 {
                     var x = _origRect.X - dx;
-                    var width = _origRect.Right - _position.X;
+                    var width = _origRect.Right - x;
                     var height = _origRect.Height - dy;
 
                     if (DesignPanel != null)
@@ -575,6 +576,7 @@ namespace Solrilor.Documentation.ResizingComponents
                         if (x < 0)
                         {
                             x = 0;
+                            width = _origRect.Right;
                         }
 
                         if (_position.Right - width < 0)
@@ -629,13 +631,14 @@ namespace Solrilor.Documentation.ResizingComponents
                 if (_isSizingMiddleLeft)
                 {
                     var x = _origRect.X - dx;
-                    var width = _origRect.Right - _position.X;
+                    var width = _origRect.Right - x;
 
                     if (DesignPanel != null)
                     {
                         if (x < 0)
                         {
                             x = 0;
+                            width = _origRect.Right;
                         }
                         if (_position.Right - width < 0)
                         {
