@@ -94,13 +94,14 @@ namespace Solrilor.Documentation.ResizingComponents
 
         /// <summary>
         /// Adds an entry when missing, so callers always get the same instance for a control.
-        /// Entries made here have Control left unset.
+        /// Entries made here have Control set to the given control.
         /// </summary>
         public static ExtensionProperties GetExtensionProperties(this Control control)
         {
             if (_dic.ContainsKey(control) == false)
             {
                 ExtensionProperties extProp = new ExtensionProperties();
+                extProp.Control = control;
                 _dic.Add(control, extProp);
             }
             return _dic[control];
@@ -189,7 +190,7 @@ namespace Solrilor.Documentation.ResizingComponents
 
         private void Control_MouseClick(object sender, MouseEventArgs e)  
         {
-            IsActiveControl = true;
+            this.Control.SetActiveControl(true);
             
         }
 
