@@ -51,6 +51,7 @@ namespace Solrilor.VirtualSystem.Interfaces
             Filepath = filepath;
             Pattern = pattern;
             AppendToFile = append;
+            _fileAppender.ActivateOptions();
         }
         #endregion
 
