@@ -622,6 +622,8 @@ namespace Solrilor.Scope
         {
             this.Click -= ChannelBox_Click;
             ColorItem.ColorChanged -= InputItem_ColorChanged;
+            _plot.WaveformAdded -= plot_WaveformAdded;
+            _plot.WaveformRemoved -= plot_WaveformRemoved;
 
             foreach (TpcYTWaveformBase ytWaveform in YtWaveformList)
             {
