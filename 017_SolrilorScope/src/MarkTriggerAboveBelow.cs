@@ -300,9 +300,12 @@ namespace Solrilor.Scope
             _SelectedAbove = false;
             // Commits the dragged values and clears the moving flags, returning the element to its
             // idle state.
-            _CurrentLevel.SetTriggerLevel(_CurrentLevel.TriggerLevelValue, _CurrentLevel.TriggerLevelValue2);
-            _CurrentLevel.IsMovingTrigger = false;
-            _CurrentLevel.IsMovingTrigger2 = false;
+            if (_CurrentLevel != null)
+            {
+                _CurrentLevel.SetTriggerLevel(_CurrentLevel.TriggerLevelValue, _CurrentLevel.TriggerLevelValue2);
+                _CurrentLevel.IsMovingTrigger = false;
+                _CurrentLevel.IsMovingTrigger2 = false;
+            }
             _CurrentLevel = null;
             _IsPressed = false;
             _CurrentPos = float.NaN;
