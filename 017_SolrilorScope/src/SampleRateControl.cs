@@ -154,7 +154,7 @@ namespace Solrilor.Scope
                 else
                 {
                     // A null selection throws on item.Blocksize inside SetBasicBlocksize; the
-                    // catch below swallows it, so the panel stays open but OkClicked is still
+                    // catch below swallows it, so the panel stays open and OkClicked is not
                     // raised.
                     SetBasicBlocksize(this.cbBlockSize.SelectedItem as BlocksizeItem);
                 }
@@ -166,13 +166,12 @@ namespace Solrilor.Scope
                 _timebaseInfo.Frequency = this.Frequency;
                 _timebaseInfo.BlockSize = this.BlockSize;
                 ((LayoutDrawing)_panel.DrawingSurface).RemoveDrawingFromTop(_panel);
+                // Raised only when the settings have been applied.
+                RaiseOkClickedEvent();
             }
             catch (Exception)
             {
             }
-            // Raised even when sending to the device failed, so callers cannot rely on the
-            // settings having been applied.
-            RaiseOkClickedEvent();
         }
 
         private void btCancel_Click(object sender, EventArgs e)
@@ -241,6 +240,7 @@ namespace Solrilor.Scope
                 }
                 catch (TransPCException)
                 {
+                    SetSamplerate();
                 }
             }
         }
@@ -272,6 +272,7 @@ namespace Solrilor.Scope
                 }
                 catch (TransPCException)
                 {
+                    SetBlocksize();
                 }
             }
         }
