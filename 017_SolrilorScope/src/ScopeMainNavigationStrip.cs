@@ -537,12 +537,12 @@ namespace Solrilor.Scope
             _timeWindowControl.Edit.Items.Clear();
             _timeWindowControl.Edit.Items.AddRange(timeWindowItems.ToArray());
             var period = 1 / timeBaseSettings.SamplingFrequency;
-            double tw = blockSize * period;
-            // An exact double comparison may find no item. In that case us is null and the
-            // ToString call throws.
+            double tw = blockSize / timeBaseSettings.SamplingFrequency;
+            // An exact double comparison may find no item. In that case no item is selected and
+            // the editor shows the time itself.
             var us =  GetTimeWindowItem(tw);
             _timeWindowControl.Edit.SelectedItem = us;
-            _timeWindowControl.Edit.Text = us.ToString();
+            _timeWindowControl.Edit.Text = us != null ? us.ToString() : new TimeWindowItem(tw).ToString();
         }
         /// <summary>
         /// extrapolate view time so that it fits blocksize again
@@ -569,10 +569,10 @@ namespace Solrilor.Scope
             var period = 1 / this._samplingFrequency;
             // The current block length at the current rate must equal one item exactly for the
             // selection to succeed.
-            double tw = timeBaseSettings.BlkBlockLength * period;
+            double tw = timeBaseSettings.BlkBlockLength / this._samplingFrequency;
             var us = GetTimeWindowItem(tw);
             _timeWindowControl.Edit.SelectedItem =us;
-            _timeWindowControl.Edit.Text = us.ToString();
+            _timeWindowControl.Edit.Text = us != null ? us.ToString() : new TimeWindowItem(tw).ToString();
         }
 
         /// <summary>
