@@ -48,8 +48,8 @@ namespace Solrilor.Scope
             UpdateSize();
 
             //align Dialog to parent
-            if (xPos + this.Width > parent.Location.X + parent.Width) {
-                xPos = parent.Location.X + parent.Width - this.Width;
+            if (xPos + this.Width > parent.ClientSize.Width) {
+                xPos = parent.ClientSize.Width - this.Width;
             }
 
             this.Location = new Point(xPos, yPos);

@@ -67,8 +67,8 @@ namespace Solrilor.Scope
 
             // If the dialog would run past the parent's right edge, it is shifted left so its
             // right edge lines up with that edge.
-            if (xPos + Width > parent.Location.X + parent.Width)
-                xPos = parent.Location.X + parent.Width - Width;
+            if (xPos + Width > parent.ClientSize.Width)
+                xPos = parent.ClientSize.Width - Width;
 
             Location = new System.Drawing.Point(xPos, yPos);
             this._parent = parent;
