@@ -339,7 +339,8 @@ namespace Solrilor.Scope
                 if (TriggerLevelValue != Level)
                     TriggerLevelValue = Level;
 
-                // Level2 is assigned without gain and offset scaling, unlike Level.
+                // Level2 is scaled with gain and offset the same way as Level.
+                Level2 = Level2 * Rangescaler + Offsetscaler;
                 if (EnableWindowTrigger && TriggerLevelValue2 != Level2)
                     TriggerLevelValue2 = Level2;
 
