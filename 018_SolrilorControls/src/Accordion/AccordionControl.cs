@@ -49,6 +49,7 @@ namespace Solrilor.Controls.Accordion
         {
             TableLayout.ColumnStyles.Clear();
             TableLayout.RowStyles.Clear();
+            TableLayout.Controls.Clear();
 
             switch (Direction)
             {
