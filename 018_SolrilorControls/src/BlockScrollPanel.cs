@@ -256,7 +256,8 @@ namespace Solrilor.Controls
 				if (item.IsSelected)
                     sb.AppendLine(item.ToTabSeparatedString());
 			}
-			Clipboard.SetText(sb.ToString());
+			if (sb.Length > 0)
+				Clipboard.SetText(sb.ToString());
 		}
 
 		/// <summary>
