@@ -295,6 +295,7 @@ namespace Solrilor.Controls
             if (image == null && this.Image != null)
             {
                 image = this.Image;
+                dpi = this.ImageDpi;
             }
             if (image == null)
             {
@@ -303,7 +304,9 @@ namespace Solrilor.Controls
             // The image's own size is converted from device-independent units at the found DPI
             // into pixels for this screen.
             var s = DIP.ToPixels(image.Width, image.Height, dpi);
+            var source = image;
             image = image.ResizeImage(s.Width, s.Height);
+            var resized = image;
 
             if (!this.Enabled)
             {
@@ -313,10 +316,14 @@ namespace Solrilor.Controls
             // DrawImageUnscaled is used because the image has already been resized to the pixel
             // size.
             g.DrawImageUnscaled(image, bounds);
-            // Only the disabled copy is disposed here; the resized image is not.
+            // The disabled copy and the resized image are disposed here.
             if (!this.Enabled)
             {
                 image.Dispose();
+            }
+            if (!ReferenceEquals(resized, source))
+            {
+                resized.Dispose();
             }
         }
     }
