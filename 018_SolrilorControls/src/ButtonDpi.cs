@@ -148,24 +148,27 @@ namespace Solrilor.Controls
             if(image == null && this.Image != null)
             {
                 image = this.Image;
+                dpi = this.ImageDpi;
             }
             if (image != null)
             {
                 // The image size is treated as device-independent and converted into pixels at
                 // that DPI before drawing.
                 var s = DIP.ToPixels(image.Width, image.Height, dpi);
-                image = image.ResizeImage(s.Width, s.Height);
+                var resized = image.ResizeImage(s.Width, s.Height);
+                image = resized;
                 if (!this.Enabled)
                 {
                     image = image.CreateDisabledImage();
                 }
                 var bounds = this.ClientRectangle.ToFloat().AlignBounds(new RectangleF(0, 0, s.Width, s.Height), System.Drawing.ContentAlignment.MiddleCenter);
                 g.DrawImageUnscaled(image, bounds);
-                // Only the disabled copy made above is disposed.
+                // The resized and disabled copies made above are disposed.
                 if (!this.Enabled)
                 {
                     image.Dispose();
                 }
+                resized.Dispose();
             }
         }
     }
