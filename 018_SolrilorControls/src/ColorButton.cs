@@ -14,8 +14,9 @@ namespace Solrilor.Controls
     {
         public ColorButton()
         {
-            // Every instance subscribes to the shared form's event with the same static handler,
-            // so one colour change runs the handler once per instance ever created.
+            // Every instance shares the same static handler; it is removed before being added,
+            // so one colour change runs the handler only once.
+            _colorForm.ColorPlate.SelectedColorChanged -= new EventHandler(ColorPlate_SelectedColorChanged);
             _colorForm.ColorPlate.SelectedColorChanged += new EventHandler(ColorPlate_SelectedColorChanged);
 
             this.MouseDown += new MouseEventHandler(ColorButton_MouseDown);
