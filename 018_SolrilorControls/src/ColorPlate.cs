@@ -124,6 +124,9 @@ namespace Solrilor.Controls
                 if (_selectedColor.CompareArgb(value))
                     return;
                 _selectedColor = value;
+                if (_selectedColorIndex < 0 || _selectedColorIndex >= _colorBoxBounds.Count
+                    || !_colorBoxBounds[_selectedColorIndex].Color.CompareArgb(value))
+                    _selectedColorIndex = _colorBoxBounds.FindIndex(b => b.Color.CompareArgb(value));
                 this.Refresh();
                 RaiseSelectedColorChangedEvent();
             }
@@ -198,6 +201,7 @@ namespace Solrilor.Controls
                 var box = _colorBoxBounds[i];
                 if (box.Bounds.Contains(e.Location))
                 {
+                    IsOverButton = false;
                     OverIndex = i;
                     return;
                 }
@@ -301,7 +305,7 @@ namespace Solrilor.Controls
         #region private members
         /// <summary>
         /// Keeps the box colours in step with Colors; changes past the last box are ignored, and
-        /// adding items maps to no case here, so it only repaints.
+        /// any other change, such as adding items, copies the box colours from Colors again.
         /// </summary>
         private void Colors_ListChanged(object sender, ListChangedEventArgs<Color> e)
         {
@@ -321,6 +325,10 @@ namespace Solrilor.Controls
                 case ChangeType.Reset:
                     foreach (var c in _colorBoxBounds)
                         c.Color = Color.Empty;
+                    break;
+                default:
+                    for (int i = 0; i < _colorBoxBounds.Count; i++)
+                        _colorBoxBounds[i].Color = i < _colors.Count ? _colors[i] : Color.Empty;
                     break;
             }
             Refresh();
