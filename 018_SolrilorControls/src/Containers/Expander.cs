@@ -140,8 +140,8 @@ namespace Solrilor.Controls.Containers
 			}
 			set
 			{
-				ConfigureTable();				
 				Content.AutoSizeOnlyHorizontally = value;
+				ConfigureTable();
 				DoLayout();
 
 			}
@@ -162,8 +162,8 @@ namespace Solrilor.Controls.Containers
 			}
 			set
 			{
-				ConfigureTable();				
 				Content.AutoSizeOnlyVertically = value;
+				ConfigureTable();
 				DoLayout();
 			}
 		}		
@@ -195,12 +195,9 @@ namespace Solrilor.Controls.Containers
 				if (_isExpanded == value)
 					return;
 
-				_isExpanded = value;
-				// The table styles are switched before Expand or Collapse runs its layout, so that
+				// Expand or Collapse switches the table styles before its layout runs, so that
 				// pass already sees the new state.
-				ConfigureTable();
-				
-				if (_isExpanded)
+				if (value)
 					Expand();
 				else
 					Collapse();
@@ -277,6 +274,7 @@ namespace Solrilor.Controls.Containers
 			set
 			{
 				_headerFont = value;
+				Header.Font = _headerFont;
 				Header.Refresh();
 			}
 		}
@@ -413,6 +411,7 @@ namespace Solrilor.Controls.Containers
 		/// <param name="specified">  </param>
 		protected override void ScaleControl(SizeF factor, BoundsSpecified specified)
 		{
+			base.ScaleControl(factor, specified);
 			switch (this.Direction)
 			{
 				case ExpanderDirection.Top:
@@ -839,6 +838,7 @@ namespace Solrilor.Controls.Containers
 			}
 			
 			_isExpanded = true;
+			ConfigureTable();
 
 			Content.Visible = true;
 			
@@ -891,8 +891,13 @@ namespace Solrilor.Controls.Containers
 		/// </summary>
 		void Collapse()
 		{
+			// In the designer only the flag and the table change; the content stays inline.
 			if (DesignMode)
+			{
+				_isExpanded = false;
+				ConfigureTable();
 				return;
+			}
 			
 			if (StateChanging != null)
 			{
@@ -908,6 +913,7 @@ namespace Solrilor.Controls.Containers
 			_cachedHeight = Height;
 
 			_isExpanded = false;
+			ConfigureTable();
 
 			Content.Visible = false;
 			
