@@ -59,13 +59,13 @@ namespace Solrilor.Controls.Containers
 						return SelectionRules.None;
 					// Width is derived from the content, so only the top and bottom edges can be
 					// dragged. A Fill dock leaves nothing to move or size.
-					return SelectionRules.Moveable | SelectionRules.Locked | SelectionRules.TopSizeable | SelectionRules.BottomSizeable;
+					return SelectionRules.Moveable | SelectionRules.TopSizeable | SelectionRules.BottomSizeable;
 				}
 				if (_expander.AutoSizeOnlyVertically)
 				{
 					if (_expander.Dock == DockStyle.Fill)
 						return SelectionRules.None;
-					return SelectionRules.Moveable | SelectionRules.Locked | SelectionRules.LeftSizeable | SelectionRules.RightSizeable;
+					return SelectionRules.Moveable | SelectionRules.LeftSizeable | SelectionRules.RightSizeable;
 				}
 				if (_expander.Dock == DockStyle.Fill)
 					return SelectionRules.None;
