@@ -96,7 +96,7 @@ namespace Solrilor.Controls.Containers
         /// </summary>
         protected override void OnMouseDown(MouseEventArgs e)
         {
-            if (e.Button == MouseButtons.Left && _mouseOverResizer)
+            if (e.Button == MouseButtons.Left && _mouseOverResizer && CloseContainer.EnableResizing)
             {
                 _resizeContainer = true;
                 _currentResizePt = PointToScreen(e.Location);
@@ -146,7 +146,7 @@ namespace Solrilor.Controls.Containers
             }
             else
             {
-                if (ResizeRect.Contains(e.Location))
+                if (CloseContainer.EnableResizing && ResizeRect.Contains(e.Location))
                 {
                     _mouseOverResizer = true;
                     if (CloseContainer.ResizeOnlyHorizontally)
