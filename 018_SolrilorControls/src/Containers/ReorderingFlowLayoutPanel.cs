@@ -259,9 +259,9 @@ namespace Solrilor.Controls.Containers {
                 return;
             }
 
-            // CanDrag is looked up for the sender itself, so for a nested child no entry is found
-            // and dragging falls back to allowed.
-            var reorderingItem = _providedPropertyToControls.Find(item => item.Control.Equals(currentControl));
+            // CanDrag is looked up for the item under the press point, so nested children follow
+            // their item; with no entry, dragging falls back to allowed.
+            var reorderingItem = _providedPropertyToControls.Find(item => item.Control.Equals(_sourceControl));
 
             var canDrag = true;
 
