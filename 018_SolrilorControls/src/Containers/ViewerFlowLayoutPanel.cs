@@ -227,7 +227,7 @@ namespace Solrilor.Controls.Containers
 				if(c.Visible)
 					list.Add(c);
 			}
-			for(int i = 1; i < list.Count; i++)
+			for(int i = 1; _enableSeparators && i < list.Count; i++)
 			{
 				Rectangle r1 = list[i - 1].Bounds;
 				Rectangle r2 = list[i].Bounds;
