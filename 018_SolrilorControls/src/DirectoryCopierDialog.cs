@@ -53,6 +53,13 @@ namespace Solrilor.Controls
 
         private void backgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(this, e.Error.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                this.DialogResult = DialogResult.Abort;
+                this.Close();
+                return;
+            }
             // Forces the display to 100% on completion, whatever percentage was last reported.
             UpdatePercentage(100);
             // The one-second timer keeps the finished state visible before the form closes itself.
