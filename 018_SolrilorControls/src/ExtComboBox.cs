@@ -161,7 +161,7 @@ namespace Solrilor.Controls
                 // control does not shrink to nothing.
                 if (width == 0 && _lastWidth > 0)
                 {
-                    width = _lastWidth;
+                    width = _lastWidth - (int)Math.Ceiling(g.MeasureString("I", this.Font).Width);
                 }
 
                 if (width == 0)
