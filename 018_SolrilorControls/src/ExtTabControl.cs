@@ -100,7 +100,7 @@ namespace Solrilor.Controls
         {
             if (AutoSizeOnlyVertically)
             {
-                return new Size(proposedSize.Height, this.Width);
+                return new Size(this.Width, proposedSize.Height);
             }
             return base.GetPreferredSize(proposedSize);
         }
