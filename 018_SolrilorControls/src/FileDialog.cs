@@ -87,6 +87,7 @@ namespace Solrilor.Controls
 
 		public System.IO.Stream OpenFile()
 		{
+			dlg.FileName=filename;
 			return dlg.OpenFile();
 		}
 
@@ -332,6 +333,7 @@ namespace Solrilor.Controls
 
 		public System.IO.Stream OpenFile()
 		{
+			dlg.FileName=filename;
 			return dlg.OpenFile();
 		}
 
