@@ -79,7 +79,9 @@ namespace Solrilor.Controls
                 else if(textSegment is DescritpionObject)
                 {
                     DescritpionObject description = (DescritpionObject)textSegment;
-                    SizeF tempsize = g.MeasureString(description.Name, new Font(description.Font, description.Size, description.Style));
+                    Font descriptionFont = new Font(description.Font, description.Size, description.Style);
+                    SizeF tempsize = g.MeasureString(description.Name, descriptionFont);
+                    descriptionFont.Dispose();
                     if (stringsize.Width < tempsize.Width)
                     {
                         stringsize.Width = tempsize.Width;
@@ -87,6 +89,7 @@ namespace Solrilor.Controls
                     stringsize.Height += tempsize.Height;
                 }
             }
+            g.Dispose();
             return stringsize;
             
         }
@@ -115,28 +118,34 @@ namespace Solrilor.Controls
             SizeF stringSize = MeasureText(_text);
 
             int i = 0;
+            float rowY = this.Height / 2 - ((int)stringSize.Height / 2);
             foreach (object textSegment in _text)
             {
                 if (textSegment is string)
                 {
                     String normalString = (String) textSegment;
-                    // Plain strings do not advance the row counter, so every plain string is drawn
-                    // at the top of the text block.
-                    int y = this.Height / 2 - ((int)stringSize.Height / 2);
+                    // Each plain string is drawn at the current row and advances it by its own
+                    // height.
+                    int y = (int)rowY;
                     e.Graphics.DrawString(normalString, Font, Brushes.Black, new PointF((_image.Size.Width) + 15, y));
+                    rowY += g.MeasureString(normalString, Font).Height;
                 } 
                 else if(textSegment is DescritpionObject)
                 {
                     DescritpionObject tempDescription = (DescritpionObject)textSegment;
-                    int y = this.Height / 2 - ((int)stringSize.Height / 2);
-                    SizeF tempsize = g.MeasureString(tempDescription.Name, new Font(tempDescription.Font, tempDescription.Size, tempDescription.Style));
-                    // The row offset uses the current segment's own height times its index. This
-                    // matches the measured stack only when the styled lines share a height.
-                    int ty = i * (int)tempsize.Height + y;
-                    e.Graphics.DrawString(tempDescription.Name, new Font(tempDescription.Font, tempDescription.Size, tempDescription.Style), Brushes.Black, new PointF((_image.Size.Width) + 15, ty));
+                    int y = (int)rowY;
+                    Font tempFont = new Font(tempDescription.Font, tempDescription.Size, tempDescription.Style);
+                    SizeF tempsize = g.MeasureString(tempDescription.Name, tempFont);
+                    // The row offset is the sum of the heights of the segments drawn before this
+                    // one, matching the measured stack.
+                    int ty = y;
+                    e.Graphics.DrawString(tempDescription.Name, tempFont, Brushes.Black, new PointF((_image.Size.Width) + 15, ty));
+                    tempFont.Dispose();
+                    rowY += tempsize.Height;
                     i++;
                 }
             }
+            g.Dispose();
         }
         protected override void Dispose(bool disposing)
         {
