@@ -86,12 +86,17 @@ namespace Solrilor.Controls
 			// or not it found an image.
 			var img = this.ImageCollection.FindNearestDpiImage(out imageDpi);
 			if (img == null && this.Image != null)
+			{
 				img = this.Image;
+				imageDpi = this.ImageDpi;
+			}
 
 			if (img != null)
 			{
 				var imgSize = DIP.ToPixels(img.Width, img.Height, imageDpi);
+				var sourceImg = img;
 				img = ImageHelper.ResizeImage(img, imgSize.Width, imgSize.Height);
+				var resizedImg = img;
 
 				if (!this.Enabled)
 					img = ImageHelper.CreateDisabledImage(img);
@@ -105,9 +110,11 @@ namespace Solrilor.Controls
 
 				DrawingHelper.DrawImageUnscaled(g, img, alignedPosition);
 
-				// The greyed copy was made only for this paint, so it is released once drawn.
+				// The greyed and resized copies were made only for this paint, so they are released once drawn.
 				if (!this.Enabled)
 					img.Dispose();
+				if (resizedImg != sourceImg)
+					resizedImg.Dispose();
 			}
 		}
 
