@@ -214,8 +214,8 @@ namespace Solrilor.Controls
             }
             else
             {
-                ListBoxItem ListBoxItem = (ListBoxItem)item;
-                SizeF size = e.Graphics.MeasureString(ListBoxItem.ToString(), this.Font);
+                ListBoxItem ListBoxItem = item as ListBoxItem;
+                SizeF size = e.Graphics.MeasureString(item.ToString(), this.Font);
                 finalWidth = (int)Math.Ceiling(size.Width);
                 int height = this.Font.FontFamily.GetCellDescent(this.Font.Style);
                 int addHeight = (int)Math.Ceiling(this.Font.Size * height / this.Font.FontFamily.GetEmHeight(FontStyle.Regular));
