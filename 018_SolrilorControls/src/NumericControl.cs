@@ -152,7 +152,7 @@ namespace Solrilor.Controls
             }
             else
             {
-                textBox1.Text = Value.ToString();
+                textBox1.Text = Value.ToString(System.Globalization.CultureInfo.CreateSpecificCulture("de-CH"));
             }
             
         }
