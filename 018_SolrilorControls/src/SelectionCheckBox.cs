@@ -126,7 +126,7 @@ namespace Solrilor.Controls
 		{
 			if (e.KeyCode == Keys.Enter)
 			{
-				OnKeyPress(e1);
+				OnKeyPress(new KeyPressEventArgs((char)13));
 			}
 			base.OnKeyUp(e);
 		}
