@@ -375,7 +375,7 @@ namespace Solrilor.Controls.Table
         {
             if (TableControl == null || !IsMainColumn) return;
 
-            if (TableControl.MainAssociatedColumns != null)
+            if (TableControl.MainAssociatedColumns != null && !ReferenceEquals(TableControl.MainAssociatedColumns, this))
             {
                 TableControl.MainAssociatedColumns._isMainColumn = false;
             }
