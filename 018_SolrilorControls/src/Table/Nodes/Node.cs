@@ -830,6 +830,8 @@ namespace Solrilor.Controls.Table.Nodes
                 UserControl = null;
             }
             DisposeEvents();
+            if (_associatedColumns != null)
+                _associatedColumns.ColumnVisibilityChanged -= _associatedColumns_ColumnVisibilityChanged;
             Control = null;
             BindableModelValue = null;
         }
