@@ -81,6 +81,7 @@ namespace Solrilor.Controls
                 ItemText = StringHelper.TruncateString(ItemText, font, rect.Width - DIP.ToPixels(5));
                 size = e.Graphics.MeasureString(ItemText, font);
             }
+            using (font)
             using (Pen borderPen = new Pen(Color.FromArgb(200, Color.Black)))
             using (SolidBrush textBrush = new SolidBrush(Color.FromArgb(200, Color.Black)))
             {
