@@ -144,13 +144,14 @@ namespace TreeViewMS
 
 		/// <summary>
 		/// The old list is emptied in place before it is replaced. A caller holding it sees it
-		/// empty, and passing the current list back leaves no selection.
+		/// empty, unless the current list itself is passed back, which keeps it.
 		/// </summary>
 		public ArrayList SelectedNodes {
 			get { return m_coll; }
 			set { 
 				removePaintFromNodes();
-				m_coll.Clear(); 
+				if(m_coll != value)
+					m_coll.Clear(); 
 				m_coll = value;
 				paintSelectedNodes();
 			}
@@ -272,10 +273,10 @@ namespace TreeViewMS
 					//We want to extend a contiguous selection downwards from the
 					//node of the first selection
 					Queue q = new Queue();
-					TreeNode n1 = m_firstNode;
+					TreeNode n1 = m_firstNode != null ? m_firstNode : e.Node;
 					TreeNode n2 = e.Node;
 					//check to see if the first node is a child of the second node and draw that
-					bool parent = isParent(m_firstNode, e.Node);
+					bool parent = isParent(n1, n2);
 					if(!parent)
 					{
 						//or if the second node is a child of the first node and draw that
