@@ -81,7 +81,7 @@ namespace Solrilor.Plots
          {
             // Any index outside the formula list, including -1, selects "None". The index
             // addresses _formulaLines, so it must match the order the formulas were placed in.
-            if (value >= 0 && value < _list.Count)
+            if (_list != null && value >= 0 && value < _list.Count)
             {
                _activeFormula = value;
                _formulaLines[_activeFormula].IsActiveFormula = true; 
@@ -103,6 +103,14 @@ namespace Solrilor.Plots
 
       private void btOK_Click(object sender, EventArgs e)
       {            
+         foreach (FormulaLine errLine in _formulaLines)
+         {
+            if (errLine.Error)
+            {
+               MsgBox.Show(ResUIPlot.FormulaError, "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+               return;
+            }
+         }
          if (_list == null)
          {
             _list = new List<string>();
