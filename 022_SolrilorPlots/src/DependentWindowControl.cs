@@ -265,7 +265,11 @@ namespace Solrilor.Plots
                 _externDisplayElements.WfmDisplayRenamed -= WaveformDisplayRenamed;
                 _externDisplayElements.WfmDisplayDeleted -= WaveformDisplayDeleted;
             }
-            if (_WaveformDisplayInstance != null) _WaveformDisplayInstance.MasterDependentWindowControl.Remove(this);
+            if (_WaveformDisplayInstance != null)
+            {
+                _WaveformDisplayInstance.MasterDependentWindowControl.Remove(this);
+                _WaveformDisplayInstance.RulerChanged -= wfmDisplay_RulerChanged;
+            }
         }
 
         /// <summary>
