@@ -107,10 +107,10 @@ namespace Solrilor.Plots
         {
             int[] ret = new int[YMin.Length];
 
-            // The masked bit is shifted right by BitMask-1. This lands the bit at position 0 only
-            // for masks 1 and 2: mask 1 shifts by 0 and mask 2 shifts by 1.
+            // The masked bit is reduced to 0 or 1, so it lands at position 0 for any single-bit
+            // mask.
             for (int i = 0; i < ret.Length; ++i)
-                ret[i] = (YMin[i] & BitMask) >> (BitMask - 1);
+                ret[i] = ((YMin[i] & BitMask) != 0) ? 1 : 0;
 
             return ret;
         }
@@ -124,7 +124,7 @@ namespace Solrilor.Plots
             int[] ret = new int[YMax.Length];
 
             for (int i = 0; i < ret.Length; ++i)
-                ret[i] = (YMax[i] & BitMask) >> (BitMask - 1);
+                ret[i] = ((YMax[i] & BitMask) != 0) ? 1 : 0;
 
             return ret;
         }
