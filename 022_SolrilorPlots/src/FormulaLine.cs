@@ -88,7 +88,10 @@ namespace Solrilor.Plots
                 }
             }
             catch (Exception )
-            { _error = false; }
+            {
+                _error = true;
+                errorProvider1.SetError(tbFormula, "Syntax error");
+            }
         }
 
         #region additional methods
