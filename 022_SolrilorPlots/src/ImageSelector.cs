@@ -230,9 +230,9 @@ namespace Solrilor.Plots
 		
 		private void RatioWidth()
 		{
-			// Recomputes only while the flag is clear, then sets it. It is cleared only by
-			// RatioHeight or by turning the link off.
-			if (this.RatioLink && !this._ratioChanged)
+			// Recomputes only while the flag is clear, then sets it. Otherwise it clears the
+			// flag, as RatioHeight does.
+			if (this.RatioLink)
 			{
 				if (!this._ratioChanged)
                 {
