@@ -28,20 +28,27 @@ namespace Solrilor.Plots
     }
 
     /// <summary>
-    /// An exception in any inner command is swallowed, and the commands after it are skipped, so a
-    /// partial execution can go unnoticed.
+    /// An exception in any inner command undoes the commands already run, in reverse order, and
+    /// is passed on to the caller.
     /// </summary>
     public override void Execute()
     {
+      int done = 0;
       try
       {
         for (int i = 0; i < Commands.Count; i++)
         {
           Commands[i].Execute();
+          done = i + 1;
         }
       }
       catch (Exception)
       {
+        for (int j = done - 1; j >= 0; j--)
+        {
+          Commands[j].Undo();
+        }
+        throw;
       }
     }
 
