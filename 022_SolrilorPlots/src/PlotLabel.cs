@@ -558,7 +558,8 @@ namespace Solrilor.Plots
                     TimeMetaData timemd1 = this.AttachedWaveform.DataSource.TryGetTimeMetaData(0);
                     TimeMetaData timemd2 = this.AttachedWaveform.DataSource.TryGetTimeMetaData(1);
 
-                    isECRData = (timemd1.SampleRateHertz != timemd2.SampleRateHertz);
+                    isECRData = timemd1 != null && timemd2 != null &&
+                                (timemd1.SampleRateHertz != timemd2.SampleRateHertz);
                 }
 
                 return isECRData;

@@ -917,7 +917,7 @@ namespace Solrilor.Plots
                 var tmd1 = dataSource.TryGetTimeMetaData(1);
                 // A channel counts as dual mode when block 1 has a different sample rate from
                 // block 0; a single block is never dual.
-                if (tmd1.SampleRateHertz != tmd0.SampleRateHertz)
+                if (tmd1 != null && tmd1.SampleRateHertz != tmd0.SampleRateHertz)
                 {
                     return true;
                 }

@@ -1280,7 +1280,8 @@ namespace Solrilor.Plots
             {
                 var thisBlockMeta = DataSource.TryGetTimeMetaData(0);
                 var nextBlockMeta = DataSource.TryGetTimeMetaData(1);
-                this._IsECRMode = thisBlockMeta.SampleRateHertz != nextBlockMeta.SampleRateHertz;
+                this._IsECRMode = thisBlockMeta != null && nextBlockMeta != null &&
+                                  thisBlockMeta.SampleRateHertz != nextBlockMeta.SampleRateHertz;
             }
 
 			NrVisibleBlocks = visibleBlocks.Count;

@@ -1262,7 +1262,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 			if (firstTimeMetaData != null && dataSource.NrOfBlocks>1)
 			{
 				var secondTimeMetaData = dataSource.TryGetTimeMetaData(1);
-				if (secondTimeMetaData.SampleRateHertz != firstTimeMetaData.SampleRateHertz) return true;
+				if (secondTimeMetaData != null && secondTimeMetaData.SampleRateHertz != firstTimeMetaData.SampleRateHertz) return true;
 			}
 			return false;
 		}
