@@ -16,7 +16,7 @@ namespace Solrilor.Plots
         public override void Execute()
         {
             // A label outside a HorizontalBand leaves _band null, so Execute does nothing and a
-            // later Undo would dereference null.
+            // later Undo does nothing either.
             _band = _label.Container as HorizontalBand;
             if (_band == null)
             {
@@ -31,6 +31,10 @@ namespace Solrilor.Plots
         {
             // The cursor's waveform link is restored before the cursor is re-added, then handlers
             // are reattached to the re-added label.
+            if (_band == null)
+            {
+                return;
+            }
             _label.AttachedCursor.AttachedWaveform = _attachedWaveform;
             _band.Add(_label.AttachedCursor);
             _band.Add(_label);
