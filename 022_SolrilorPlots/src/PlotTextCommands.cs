@@ -54,12 +54,12 @@ namespace Solrilor.Plots
 		{
 			// The old values are captured at execution time so Undo restores exactly what was
 			// replaced.
-			_oldText = _txt.Text;
+			_oldText = _txt.ReplaceText;
       _oldFormat = _txt.NumberFormat;
       _oldNrOfDigits = _txt.NumberOfDigits;
       _oldShowUnit = _txt.ShowUnit;
 			
-      // The new text is written through ReplaceText, but the old text is read from Text; Undo
+      // The new text is written through ReplaceText, and the old text is read from ReplaceText; Undo
       // writes it back through ReplaceText as well.
       _txt.ReplaceText = _newText;
       _txt.NumberFormat = _newFormat;
