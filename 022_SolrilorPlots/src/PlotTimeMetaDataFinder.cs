@@ -197,6 +197,7 @@ namespace Solrilor.Plots
         public TimeMetaData NextBlock()
         {
             TimeMetaData result = null;
+            bool currentAtEnd = false;
             // Suppresses the axis-change handlers while stepping, so that a view change caused
             // during the step cannot clear the block that is being set. It is decremented in
             // finally, so the count stays balanced even when an exception is swallowed.
@@ -226,12 +227,14 @@ namespace Solrilor.Plots
                         if (wfm.Equals(this.CurrentWaveform))
                         {
                             // On the waveform that holds the current block, the step is by index,
-                            // not by time search. At the last block it stays on the same index, so
-                            // NextBlock cannot run past NrOfBlocks - 1.
+                            // not by time search. At the last block it offers no candidate, so
+                            // NextBlock cannot run past NrOfBlocks - 1 and later blocks of other
+                            // waveforms can still be reached.
                             nr = CurrentBlockNr + 1;
                             if (nr >= wfm.DataSource.NrOfBlocks)
                             {
-                                nr = CurrentBlockNr;
+                                currentAtEnd = true;
+                                continue;
                             }
                         }
                         else
@@ -310,8 +313,16 @@ namespace Solrilor.Plots
 
 
                     // When no waveform yields metadata, this sets the current block to null and
-                    // -1. The next call then seeds again from the view centre.
-                    SetCurrentBlock(foundWfm, blockNr, foundTimeMetaData);
+                    // -1. The next call then seeds again from the view centre. If the current
+                    // block was the last of its waveform, it is kept instead.
+                    if (foundWfm == null && currentAtEnd)
+                    {
+                        result = CurrentTimeMetaData;
+                    }
+                    else
+                    {
+                        SetCurrentBlock(foundWfm, blockNr, foundTimeMetaData);
+                    }
                 }
 
             }
@@ -330,6 +341,7 @@ namespace Solrilor.Plots
         {
             _ignoreAxisChanged++;
             TimeMetaData result = null;
+            bool currentAtStart = false;
             try
             {
                 EvaluateCurrentTimeMetaData();
@@ -350,12 +362,14 @@ namespace Solrilor.Plots
                         int nr;
                         if (wfm.Equals(this.CurrentWaveform))
                         {
-                            // At block 0 the index is held at 0, so stepping back on the current
-                            // waveform never yields a negative index.
+                            // At block 0 the current waveform offers no candidate, so stepping
+                            // back never yields a negative index and earlier blocks of other
+                            // waveforms can still be reached.
                             nr = CurrentBlockNr - 1;
                             if (nr < 0)
                             {
-                                nr = 0;
+                                currentAtStart = true;
+                                continue;
                             }
                         }
                         else
@@ -419,7 +433,14 @@ namespace Solrilor.Plots
 
 
 
-                    SetCurrentBlock(foundWfm, blockNr, foundTimeMetaData);
+                    if (foundWfm == null && currentAtStart)
+                    {
+                        result = CurrentTimeMetaData;
+                    }
+                    else
+                    {
+                        SetCurrentBlock(foundWfm, blockNr, foundTimeMetaData);
+                    }
                 }
 
             }
