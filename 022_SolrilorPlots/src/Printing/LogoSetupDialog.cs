@@ -204,6 +204,7 @@ namespace Solrilor.Plots.Printing
                     "Picture (*.bmp)|*.bmp" , "Picture (*.jpg)|*.jpg" , "Picture (*.gif)|*.gif" , "Picture (*.png)|*.png" );
                 d.FilterIndex = filterIndex;
                 FileHelper.ShowDialog(d, "logoSetupDialog", ExperimentHandle.ExperimentPath);
+                if (string.IsNullOrEmpty(d.FileName)) return;
 
                 // Load errors are swallowed here; the earlier logo has already been cleared by
                 // then.
