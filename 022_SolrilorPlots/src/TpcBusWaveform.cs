@@ -252,10 +252,12 @@ namespace Solrilor.Plots
         public override TpcWaveformBase Clone()
         {
             var clone = new TpcBusWaveform();
+            clone.DigitalWaveforms.SuspendableListChanged -= new EventHandler<ListChangedEventArgs<TpcDigitalWaveform>>(clone.DigitalWaveforms_ListChanged);
             foreach (var t in DigitalWaveforms)
             {
                 clone.DigitalWaveforms.Add((TpcDigitalWaveform)t.Clone());
             }
+            clone.DigitalWaveforms.SuspendableListChanged += new EventHandler<ListChangedEventArgs<TpcDigitalWaveform>>(clone.DigitalWaveforms_ListChanged);
             return clone;
         }
 
