@@ -71,14 +71,15 @@ namespace Solrilor.Plots
                 // value is looked up again on each access.
                 if (string.IsNullOrEmpty(_cachedName))
                 {
-                    if (DataSource is TpcInputDataSource)
+                    var innerDs = Solrilor.DataSources.WaveformDataSource.GetFirstDataSource(DataSource);
+                    if (innerDs is TpcInputDataSource)
                     {
-                        var input = ((TpcInputDataSource)DataSource).Input;
+                        var input = ((TpcInputDataSource)innerDs).Input;
                         _cachedName = input.GetAttribute("MrkName" + MarkerIndex);
                     }
-                    else if (DataSource is Tpc5FileDataSource)
+                    else if (innerDs is Tpc5FileDataSource)
                     {
-                        var fileDs = (Tpc5FileDataSource)DataSource;
+                        var fileDs = (Tpc5FileDataSource)innerDs;
                         _cachedName = String.Format("{0} - M{1}", fileDs.ChannelName, MarkerMask < 0 ? 1 : MarkerIndex);
                     }
                     else
@@ -202,24 +203,25 @@ namespace Solrilor.Plots
         }
 
         /// <summary>
-        /// Any source that is not a device input is treated as a file source. The board letter is
-        /// stored as an offset from 'A', for example 'C' as 2.
+        /// A trace with neither a device input nor a file behind it keeps the source fields unset.
+        /// The board letter is stored as an offset from 'A', for example 'C' as 2.
         /// </summary>
         public override WaveformDescription GetDescription()
         {
             var desc = base.GetDescription();
             desc.MarkerMask = MarkerMask;
             desc.ShowMarker = true; 
-            if (DataSource is TpcInputDataSource)
+            var innerDs = Solrilor.DataSources.WaveformDataSource.GetFirstDataSource(DataSource);
+            if (innerDs is TpcInputDataSource)
             {
-                var dsa = (TpcInputDataSource)DataSource;
+                var dsa = (TpcInputDataSource)innerDs;
                 desc.DeviceIndex = dsa.DeviceIndex;
                 desc.Board = dsa.BoardAddress - (int)'A';
                 desc.Input = dsa.InputNumber;
             }
-            else 
+            else if (innerDs is Tpc5FileDataSource)
             {
-                var fileDs = (Tpc5FileDataSource)DataSource;
+                var fileDs = (Tpc5FileDataSource)innerDs;
                 desc.FilePath = fileDs.FilePath;
                 desc.MeasurementIndex = fileDs.MeasurementIndex;
                 desc.ChannelIndex = fileDs.ChannelIndex;
@@ -265,14 +267,15 @@ namespace Solrilor.Plots
         /// </summary>
         public override TpcWaveformBase Clone()
         {
-            if (DataSource is TpcInputDataSource)
+            var innerDs = Solrilor.DataSources.WaveformDataSource.GetFirstDataSource(DataSource);
+            if (innerDs is TpcInputDataSource)
             {
-                var dsa = (TpcInputDataSource)DataSource;
+                var dsa = (TpcInputDataSource)innerDs;
                 return new TpcDigitalWaveform(dsa.DeviceIndex, dsa.BoardAddress, dsa.InputNumber, MarkerMask);
             }
-            else if (DataSource is Tpc5FileDataSource)
+            else if (innerDs is Tpc5FileDataSource)
             {
-                var fileDs = (Tpc5FileDataSource)DataSource;
+                var fileDs = (Tpc5FileDataSource)innerDs;
                 return new TpcDigitalWaveform(fileDs.FilePath, fileDs.MeasurementIndex, fileDs.ChannelIndex, MarkerMask);
             }
             return null;
