@@ -64,7 +64,7 @@ namespace Solrilor.Plots
                 fftDataSourceClone.SetLinkedDataDrain(averagingDataSourceClone);
 
                 //set "our" propererties
-                var waveClone = new TpcFftWaveform(averagingDataSourceClone);
+                var waveClone = new TpcFftWaveform(inputSourceClone);
                 var connol = GetDescription();
                 waveClone.SetProperties(connol);
                 return waveClone;
