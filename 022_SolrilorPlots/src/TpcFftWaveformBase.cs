@@ -1027,11 +1027,12 @@ namespace Solrilor.Plots
                 // calculations happen on the data set 
                 BinarySearchResult searchResult;
                 int index = CollectionHelper.BinarySearch(data.XData, x, out searchResult);
-                // An x past the last value is clamped to the last index.
-                if (index == data.YData.Length)
+                // An x at or past the last value gives the last value.
+                if (index >= data.YData.Length - 1)
                 {
-                    // the coordinate is located somewhere after the last value
-                    index -= 1;
+                    // the coordinate is located at or somewhere after the last value
+                    yVals.Add(data.YData[data.YData.Length - 1]);
+                    continue;
                 }
                 if (index < 0)
                 {
