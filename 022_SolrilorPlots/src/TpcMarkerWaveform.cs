@@ -137,14 +137,14 @@ namespace Solrilor.Plots
         /// </summary>
         public override bool ShouldShowBlock(int blockNr)
         {            
-            var src = (TpcInputDataSource)DataSource;
+            var src = DataSource as TpcInputDataSource;
             if (src == null || src.Input == null)
                 return base.ShouldShowBlock(blockNr);
             return GlobalBlockConf.GetShowBlockForKey(Key, blockNr);
         }
         protected override void CheckVisibleBlocks(List<int> visibleBlks)
         {
-            var src = (TpcInputDataSource)DataSource;
+            var src = DataSource as TpcInputDataSource;
             if (src == null || src.Input == null)
             {
                 base.CheckVisibleBlocks(visibleBlks);

@@ -152,7 +152,7 @@ namespace Solrilor.Plots
 
         public override bool ShouldShowBlock(int blockNr)
         {
-            var src = (TpcInputDataSource)DataSource;
+            var src = DataSource as TpcInputDataSource;
             if (src == null || src.Input == null)
                 return base.ShouldShowBlock(blockNr);
             return GlobalBlockConf.GetShowBlockForKey(InputKey, blockNr);
@@ -160,7 +160,7 @@ namespace Solrilor.Plots
 
         protected override void CheckVisibleBlocks(List<int> visibleBlks)
         {
-            var src = (TpcInputDataSource)DataSource;
+            var src = DataSource as TpcInputDataSource;
             if (src == null || src.Input == null)
             {
                 base.CheckVisibleBlocks(visibleBlks);
