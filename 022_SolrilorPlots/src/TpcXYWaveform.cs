@@ -93,14 +93,14 @@ namespace Solrilor.Plots
                 }
                 else
                 {
-                    // When no inverse-FFT source is found, the clone is built with a null data
-                    // source and the description is still copied. This path does not copy the X
-                    // data source.
+                    // When no inverse-FFT source is found, the clone is built on an uninitialized
+                    // placeholder source carrying the description, and the description is still
+                    // copied. This path does not copy the X data source.
                     WaveformDescription description = this.GetDescription();
                     TpcInputDataSource stubDataSource = new TpcInputDataSource();
                     stubDataSource.IsInitialized = false;
                     stubDataSource.Description = description;
-                    TpcXYWaveform displayWave = new TpcXYWaveform(fftDataSource);
+                    TpcXYWaveform displayWave = new TpcXYWaveform(stubDataSource);
                     WaveformDescription ddescription = this.GetDescription();
                     displayWave.SetProperties(ddescription);
                     return displayWave;
