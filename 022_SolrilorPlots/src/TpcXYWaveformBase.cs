@@ -605,8 +605,8 @@ namespace Solrilor.Plots
 
         double[] Interpolate(double[] data, double t0a, double dta, double t0b, double dtb, int len)
         {
-            var fn = dta / dtb;
-            var offs = (t0a - t0b) / dtb;
+            var fn = dtb / dta;
+            var offs = (t0b - t0a) / dta;
             var y = new double[len];
             for (int i = 0; i < len; i++)
             {
@@ -631,6 +631,8 @@ namespace Solrilor.Plots
             // Maps each output index i on the x time base onto a fractional y sample index.
             // Example: dtb 1 ms, dta 0.5 ms, t0b 2 ms after t0a gives fn 2 and offs 4, so i = 3
             // reads y sample 10.
+            if (mask == 0)
+                mask = ~0;
             double fn = dtb / dta;
             double offs = (t0b - t0a) / dta;
             double[] y = new double[len];
