@@ -1067,8 +1067,8 @@ namespace Solrilor.Plots
                 ClearDrawingParts();
         }
         /// <summary>
-        /// Handles one completed request by rebuilding the data set from that request alone, under
-        /// the lock.
+        /// Handles one completed request by rebuilding the data set from all pending requests,
+        /// under the lock.
         /// </summary>
         private void CreateDrawingData(DataRequest request)
         {
@@ -1080,7 +1080,13 @@ namespace Solrilor.Plots
                 {
                     _dataSet = new List<AbstractTimeData>();
                     DigitalData = new List<AbstractTimeData>();
-                    PrepareDataForDrawing(request, true);
+                    foreach (var req in lastSource.Requests)
+                    {
+                        PrepareDataForDrawing(req, false);
+                    }
+                    RequestInfo info = request.UserData as RequestInfo;
+                    if (info == null || !info.IsRighmostSample)
+                        ClearDrawingParts();
                 }
             }
         }
