@@ -219,6 +219,10 @@ namespace Solrilor.Plots
             // processes it, and the order stays as it was.
             if (pointedColor is TpcBusWaveform)
             {
+                _pressed = -1;
+                _pointed = -1;
+                _dragOperation = false;
+                this.RedrawImmediately();
                 args.Handeld = true;
                 return;
             }
