@@ -549,7 +549,7 @@ namespace Solrilor.Plots
                     {
                         if(visibleEntries[i] is TpcWaveform)
                         {
-                            (visibleEntries[i] as TpcWaveform).ShowOverloadStatus = _ShowOverload;
+                            (visibleEntries[i] as TpcWaveform).ShowOverloadStatus = ShowOverload;
 
                             if(_ResetOverload == true)
                                 (visibleEntries[i] as TpcWaveform).ResetOverload();
