@@ -34,6 +34,11 @@ namespace Solrilor.Plots
                 // constructor.
                 a.MarkerPlusMode = true;
             }
+            foreach (TransAsAxisBase b in band.YAxes)
+            {
+                double[] Yrange = DigitalDataUtils.GetYAxisRange(4);
+                b.SetDomain(Yrange[1], Yrange[0]);
+            }
             return band;
         }
     }
