@@ -87,8 +87,10 @@ namespace Solrilor.Plots
 
             set
             {
-                // The handler is added on every set and never removed here, so assigning the same
-                // curve twice subscribes twice and the label is recomputed twice per change.
+                // The handler is moved from the previous curve's data source to the new one, so
+                // only the current reference curve is followed.
+                if (xAxis.XRef != null && xAxis.XRef.DataSource != null)
+                    xAxis.XRef.DataSource.DataChanged -= DataSource_OnDataChanged;
                 xAxis.XRef = value;
                 if (xAxis.XRef != null)
                     xAxis.XRef.DataSource.DataChanged += DataSource_OnDataChanged;
@@ -117,6 +119,8 @@ namespace Solrilor.Plots
 
         public void DisposeXYRef()
         {
+            if (xAxis.XRef != null && xAxis.XRef.DataSource != null)
+                xAxis.XRef.DataSource.DataChanged -= DataSource_OnDataChanged;
             xAxis.XRef = null;
         }
 
