@@ -898,9 +898,9 @@ namespace Solrilor.Plots
                                 {
                                     // In this case Blockstart will be exact a block change and not between
                                     // samples.  This realtion always has to be between samples.
-                                    diff = meta.StartTime.Ticks
+                                    diff = (meta.StartTime.Ticks
                                         - t0.Value.Ticks
-                                        - min / 0.0000001;
+                                        - min / 0.0000001) * 0.0000001;
                                 }
                                 else
                                 {
@@ -1090,9 +1090,9 @@ namespace Solrilor.Plots
                                 {
                                     // In this case Blockstart will be exact a block change and not between
                                     // samples.  This realtion always has to be between samples.
-                                    diff = meta.StartTime.Ticks
+                                    diff = (meta.StartTime.Ticks
                                         - t0.Value.Ticks
-                                        - min / 0.0000001;
+                                        - min / 0.0000001) * 0.0000001;
                                 }
                                 else
                                 {
