@@ -21,11 +21,11 @@ namespace Solrilor.Plots
         public TpcWaveformBase XRef
         {
             get { return xRef; }
-            // The axis owns its reference waveform: replacing it disposes the old one, even if the
+            // The axis owns its reference waveform: replacing it disposes the old one, unless the
             // same instance is set again.
             set
             {
-                if (xRef != null)
+                if (xRef != null && !ReferenceEquals(xRef, value))
                 {
                     xRef.Dispose();
                 }
