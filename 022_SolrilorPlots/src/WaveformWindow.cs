@@ -19,9 +19,9 @@ namespace Solrilor.Plots {
 
         public TpcWaveformBase SelectedWaveform {
             get {
-                // Reads the current selection, so an item must be selected before this is read.
+                // Reads the current selection; returns null when no item is selected.
                 WaveformItem wfmItem = listBox1.SelectedItem as WaveformItem;
-                return wfmItem.Waveform;
+                return wfmItem == null ? null : wfmItem.Waveform;
             }
             set {
                 // Selects the first entry whose waveform Equals value; with no match the selection
