@@ -38,7 +38,7 @@ namespace Solrilor.Plots {
                     foreach (TpcWaveformBase wfm in otherView.GetWaveforms()) {
                         bool found = true;
                         foreach (CurveItem ci in cbTraces.Items)
-                            if (ci.DataSource.Name_BI.Equals(wfm.LastLinkedDataSource.Name_BI))
+                            if (ci.DataSource != null && ci.DataSource.Name_BI.Equals(wfm.LastLinkedDataSource.Name_BI))
                                 found = false;
                         if (found)
                             if (wfm.LastLinkedDataSource.IsValid)
@@ -48,11 +48,12 @@ namespace Solrilor.Plots {
             }
 
             // Makes sure the current x reference appears as a named entry even if no view lists
-            // it; the default item is left out of the comparison.
+            // it; the default item is left out of the comparison. A reference without a data
+            // source adds no entry.
             TransAsXYAxis xAxis = (TransAsXYAxis)_display.MainDrawingBase.GetXAxis();
-            bool b = true;
+            bool b = xAxis.XRef.LastLinkedDataSource != null;
             foreach(CurveItem ci in cbTraces.Items)
-                if(!ci.IsDefaultItem && ci.DataSource.Name_BI.Equals(xAxis.XRef.LastLinkedDataSource.Name_BI))
+                if(b && !ci.IsDefaultItem && ci.DataSource.Name_BI.Equals(xAxis.XRef.LastLinkedDataSource.Name_BI))
                     b = false;
             if (b)
                 cbTraces.Items.Add(new CurveItem(xAxis.XRef.LastLinkedDataSource));
