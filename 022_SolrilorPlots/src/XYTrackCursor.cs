@@ -71,7 +71,7 @@ namespace Solrilor.Plots
         /// <summary>
         /// Keeps a position inside the waveform's time window. NaN is replaced by the window start,
         /// or else the end, if the master has data there. Positions outside are moved to the time
-        /// of the whole sample at or below the window edge. Anything still outside, NaN included,
+        /// of the whole sample at or after the window start, or at or below the window end. Anything still outside, NaN included,
         /// becomes NaN. If no window is available the position is passed on unchanged; without an
         /// XY waveform it is NaN.
         /// </summary>
@@ -95,7 +95,7 @@ namespace Solrilor.Plots
                     if (position < timeStart)
                     {
                         double sample = xyWaveform.GetSampleFromMaster(xyWaveform.DataSource, blockNr, timeStart);
-                        position = xyWaveform.GetTimeFromMaster(xyWaveform.DataSource, blockNr, Math.Floor(sample));
+                        position = xyWaveform.GetTimeFromMaster(xyWaveform.DataSource, blockNr, Math.Ceiling(sample));
                     }
 
                     if (position > timeEnd)
