@@ -206,7 +206,7 @@ namespace Solrilor.Plots
             if (!cellBounds.HasValue)
                 return;
 
-            RectangleF totalBounds = BorderBounds;
+            RectangleF totalBounds = InnerBounds;
             int horizontalCount = horizontalBand.Count;
             // Even split. With 3 bands and a height of 90, the edges are 30, 60 and then 90 for
             // every remaining slot.
@@ -217,7 +217,7 @@ namespace Solrilor.Plots
                 YPosLay[i] = (i + 1) * yDist;
 
             // Set the remaining to 1.0
-            for (int i = horizontalCount - 1; i < YPosLay.Length; i++)
+            for (int i = Math.Max(horizontalCount - 1, 0); i < YPosLay.Length; i++)
                 YPosLay[i] = totalBounds.Height;
 
             // Stores the even split as fractions so later resizes keep it.
