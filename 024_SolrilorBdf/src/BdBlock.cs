@@ -45,10 +45,9 @@ namespace Solrilor.Bdf
             get
             {
                 BlockInfo bi;
-                // The reader is always queried with 0 as its first argument, while writes use
-                // Channel.Cluster.ClusterNumber; values read back here therefore come from that
-                // index.
-                _writer.Reader.GetBlockInfo(0, Channel.InputIndex, BlockNumber, out bi);
+                // The reader is queried with Channel.Cluster.ClusterNumber, the same index that
+                // writes use.
+                _writer.Reader.GetBlockInfo(Channel.Cluster.ClusterNumber, Channel.InputIndex, BlockNumber, out bi);
                 return bi.TriggerSample;
             }
         }
@@ -62,7 +61,7 @@ namespace Solrilor.Bdf
             get
             {
                 BlockInfo bi;
-                _writer.Reader.GetBlockInfo(0, Channel.InputIndex, BlockNumber, out bi);
+                _writer.Reader.GetBlockInfo(Channel.Cluster.ClusterNumber, Channel.InputIndex, BlockNumber, out bi);
                 return bi.TriggerTimeSeconds;
             }
             set { _triggerTimeSeconds = value; }
@@ -76,7 +75,7 @@ namespace Solrilor.Bdf
             get
             {
                 BlockInfo bi;
-                _writer.Reader.GetBlockInfo(0, Channel.InputIndex, BlockNumber, out bi);
+                _writer.Reader.GetBlockInfo(Channel.Cluster.ClusterNumber, Channel.InputIndex, BlockNumber, out bi);
                 return bi.SampleRateHertz;
             }
         }
@@ -89,7 +88,7 @@ namespace Solrilor.Bdf
             get
             {
                 BlockInfo bi;
-                _writer.Reader.GetBlockInfo(0, Channel.InputIndex, BlockNumber, out bi);
+                _writer.Reader.GetBlockInfo(Channel.Cluster.ClusterNumber, Channel.InputIndex, BlockNumber, out bi);
                 return bi.BlockLength;
             }
         }
@@ -137,9 +136,9 @@ namespace Solrilor.Bdf
 
             // factor is an int, but range is a double, so this is floating-point division.
             var scaleFactor = factor / range;
-            // The absolute value makes the offset term always add, whatever the sign of the
-            // offset.
-            var b = Math.Abs(scaleFactor * offset) + a;
+            // The offset term is subtracted so that it cancels the offset contained in a,
+            // whatever the sign of the offset.
+            var b = -(scaleFactor * offset) + a;
 
             var index = 0;
             var intData = new short[data.Length];

@@ -83,7 +83,7 @@ namespace Solrilor.Bdf
                 // The cached info is read from the reader, not taken from the voltToPhysical
                 // values given to the constructor, so it can only return what the file already
                 // holds.
-                if (_inputInfo == null) _writer.Reader.GetInputInfo(0, InputIndex, ref _inputInfo);
+                if (_inputInfo == null) _writer.Reader.GetInputInfo(Cluster.ClusterNumber, InputIndex, ref _inputInfo);
                 // ReSharper disable once PossibleNullReferenceException
                 return _inputInfo.BinToVoltConstant;
             }
@@ -96,7 +96,7 @@ namespace Solrilor.Bdf
         {
             get
             {
-                if (_inputInfo == null) _writer.Reader.GetInputInfo(0, InputIndex, ref _inputInfo);
+                if (_inputInfo == null) _writer.Reader.GetInputInfo(Cluster.ClusterNumber, InputIndex, ref _inputInfo);
                 // ReSharper disable once PossibleNullReferenceException
                 return _inputInfo.BinToVoltFactor;
             }
@@ -114,9 +114,9 @@ namespace Solrilor.Bdf
         {
             get
             {
-                // Attributes are read at index 0 but written with the cluster number; the name is
-                // stored under the "ChName" key.
-                _writer.Reader.GetAttribute(0, InputIndex, "ChName", out string result);
+                // Attributes are read and written with the cluster number; the name is stored
+                // under the "ChName" key.
+                _writer.Reader.GetAttribute(Cluster.ClusterNumber, InputIndex, "ChName", out string result);
                 return result;
             }
             set
@@ -135,7 +135,7 @@ namespace Solrilor.Bdf
         {
             get
             {
-                _writer.Reader.GetAttribute(0, InputIndex, "ChPhysUnit", out string result);
+                _writer.Reader.GetAttribute(Cluster.ClusterNumber, InputIndex, "ChPhysUnit", out string result);
                 return result;
             }
             set
