@@ -486,6 +486,31 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void ColorPlate_PicksTheSwatchShownAndNotMoreColours()
+        {
+            Ui(() =>
+            {
+                // The drop-down of the colour buttons fills its plate with named colours.
+                using (ColorPlateForm form = new ColorPlateForm())
+                {
+                    ColorPlate plate = form.ColorPlate;
+                    int moreColours = 0;
+                    plate.MoreColorsClicked += (s, e) => moreColours++;
+                    object box = Field<System.Collections.IList>(plate, "_colorBoxBounds")[0];
+                    RectangleF swatch = (RectangleF)box.GetType().GetProperty("Bounds").GetValue(box);
+                    RectangleF button = Field<RectangleF>(plate, "_buttonBounds");
+                    Func<RectangleF, MouseEventArgs> at = r => new MouseEventArgs(MouseButtons.Left, 1, (int)(r.X + r.Width / 2), (int)(r.Y + r.Height / 2), 0);
+                    // From the "more colours" button straight onto the first swatch, then a click.
+                    Call(plate, "OnMouseMove", at(button));
+                    Call(plate, "OnMouseMove", at(swatch));
+                    Call(plate, "OnMouseClick", at(swatch));
+                    Assert.Equal(Color.AliceBlue.ToArgb(), plate.SelectedColor.ToArgb());
+                    Assert.Equal(0, moreColours);
+                }
+            });
+        }
+
+        [Fact]
         public void Containers_GridRowsOverlayAndViewerModes()
         {
             Ui(() =>
