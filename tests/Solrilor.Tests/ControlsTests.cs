@@ -511,6 +511,31 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void NumericControl_TakesItsOwnNumberBackUnderACommaCulture()
+        {
+            Ui(() =>
+            {
+                // The number field of the formula editor's pause dialog, on a German system.
+                System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try
+                {
+                    using (NumericControl number = new NumericControl())
+                    {
+                        number.Value = 1.5;
+                        Call(Field<TextBox>(number, "textBox1"), "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                        Assert.True(number.IsValidNumber);
+                        Assert.Equal(1.5, number.Value);
+                    }
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
+            });
+        }
+
+        [Fact]
         public void Containers_GridRowsOverlayAndViewerModes()
         {
             Ui(() =>
