@@ -206,6 +206,33 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void ZipPackage_CopiedEntryReplacesLongerOne_RenameKeepsUnsavedEntries()
+        {
+            string dir = TestPaths.NewTempDirectory();
+            string source = Path.Combine(dir, "source.zip"), zip = Path.Combine(dir, "set.zip"), renamed = Path.Combine(dir, "renamed.zip");
+            using (ZipContainer container = ZipContainerManager.OpenZipForWrite(source, true))
+            {
+                container.CreateTextFile("calc.for", "b=2", false);
+                container.Save();
+            }
+            using (ZipContainer container = ZipContainerManager.OpenZipForWrite(zip, true))
+            {
+                container.CreateTextFile("calc.for", "a=1+2+3+4", false);
+                container.Save();
+                using (ZipContainer from = ZipContainerManager.OpenZipForRead(source))
+                    ZipHelper.CopyFrom(from, container, ".for");
+                container.CreateTextFile("notes.txt", "unsaved", false);
+                container.RenameZip(renamed);
+                container.Save();
+            }
+            using (ZipContainer container = ZipContainerManager.OpenZipForRead(renamed))
+            {
+                Assert.Equal("b=2", container.ReadTextFile("calc.for"));
+                Assert.Equal("unsaved", container.ReadTextFile("notes.txt"));
+            }
+        }
+
+        [Fact]
         public void VirtualArray_DiskBackedStorageWithDataReduction()
         {
             var manager = new TemporaryStorageManager();
