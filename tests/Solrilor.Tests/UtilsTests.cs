@@ -458,6 +458,13 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void ArrayHelper_AbsOfComplexArrayGivesTheMagnitudes()
+        {
+            var result = (System.Numerics.Complex[])ArrayHelper.Abs(new[] { new System.Numerics.Complex(3, 4), new System.Numerics.Complex(0, -2) });
+            Assert.Equal(new System.Numerics.Complex[] { 5, 2 }, result);
+        }
+
+        [Fact]
         public void CubicSpline_IsNaturalAndPassesThroughThePoints()
         {
             double[] points = { 0, 0, 1, 1, 3, 0 };
