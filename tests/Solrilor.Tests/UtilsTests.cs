@@ -465,6 +465,14 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void ListWithEvents_MoveToRightPastTheEndKeepsTheItem()
+        {
+            var list = new ListWithEvents<string> { "a", "b", "c" };
+            list.MoveToRight(1, 3);
+            Assert.Equal(new[] { "a", "b", "c" }, list);
+        }
+
+        [Fact]
         public void CubicSpline_IsNaturalAndPassesThroughThePoints()
         {
             double[] points = { 0, 0, 1, 1, 3, 0 };
