@@ -100,5 +100,26 @@ namespace Solrilor.Tests
                 Assert.Equal(editor.Text, loaded.Text);
             }
         });
+
+        [Fact]
+        public void PastedAndTypedText_SurvivesSaving() => ControlsTests.Ui(() =>
+        {
+            using (var editor = NewEditor())
+            using (var loaded = NewEditor())
+            {
+                Type(editor, "a  X");
+                editor.Selection.SetOffsetAndLength(2, 0);
+                Type(editor, "&lt;");
+                // Insert over the selection is what Paste does with the clipboard text.
+                editor.Selection.SetOffsetAndLength(7, 1);
+                editor.Selection.Insert("bc");
+                Type(editor, "!");
+                Assert.Equal("a &lt; bc!", editor.Text);
+
+                loaded.DocumentContainer.SetXml(editor.DocumentContainer.GetXml());
+
+                Assert.Equal(editor.Text, loaded.Text);
+            }
+        });
     }
 }
