@@ -113,6 +113,16 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void Waveform_OfAWritableSliceStartsAtItsFirstSample()
+        {
+            var slice = new Samples(new double[] { 0, 1, 2, 3, 4, 5 }).Slice(2, 3);
+
+            var waveform = new Waveform(slice, Axis);
+
+            Assert.Equal(new double[] { 2, 3, 4 }, new[] { waveform[0], waveform[1], waveform[2] });
+        }
+
+        [Fact]
         public void FindLevelCrossing_RejectsADirectionOtherThanOneWithTheResourceText()
         {
             var data = new Samples(new double[] { 0, 1, 0, 1 });
