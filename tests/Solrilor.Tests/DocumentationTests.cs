@@ -133,6 +133,50 @@ namespace Solrilor.Tests
             });
         }
 
+        [Fact]
+        public void Text_OnAPaintedPreviewPage_ShowsItsValues()
+        {
+            string file = WriteFile();
+            UiThread.Run(() =>
+            {
+                using (var app = AppWithElements(file))
+                {
+                    DesignPanel page = app.Documentation.PaperView.PaperControls[0].ContentPanel;
+                    var text = (TextEditorElement)page.ResizableItems[2].ChildControl;
+
+                    // The previewed page is painted: the text keeps its values, and design mode
+                    // brings the tags back.
+                    app.Documentation.IsDesignMode = false;
+                    page.Refresh();
+                    Pump(300);
+                    Assert.Equal("Page 1 of 1", text.Text.Trim());
+                    app.Documentation.IsDesignMode = true;
+                    Assert.Contains("<%page%>", text.Text);
+                }
+            });
+        }
+
+        [Fact]
+        public void Pages_AllDeletedUndoneRedoneAndUndoneAgain_ComeBackOnce()
+        {
+            UiThread.Run(() =>
+            {
+                using (var app = new DesignDocumentationApp())
+                {
+                    app.Show();
+                    Pump(300);
+                    PaperView paper = app.Documentation.PaperView;
+                    paper.AddPage(false);
+                    paper.RemoveAllPages(true);
+                    paper.CommandStack.Undo();
+                    paper.CommandStack.Redo();
+                    Assert.Equal(0, paper.NrOfPages);
+                    paper.CommandStack.Undo();
+                    Assert.Equal(2, paper.NrOfPages);
+                }
+            });
+        }
+
         const int WM_LBUTTONDOWN = 0x201, WM_LBUTTONUP = 0x202, WM_LBUTTONDBLCLK = 0x203, WM_CHAR = 0x102;
         static readonly MethodInfo WndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
 
