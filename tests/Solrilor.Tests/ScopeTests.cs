@@ -129,6 +129,20 @@ namespace Solrilor.Tests
                 Until(() => input.RecordedBlocks.Count >= 1 && trace.DrawingParts != null && trace.DrawingParts.Count > 0, "the trace of the single shot");
             }));
         }
+
+        [Fact]
+        public void TriggerLevel_InWindowMode_ReadsBothLevelsBackAsTheyWereSet()
+        {
+            UiThread.Run(() => WithScope("127.0.0.1:10242", (scope, system) =>
+            {
+                Input input = system.Devices[0].Boards[0].Inputs[0];
+                input.TriggerSettings.ComparatorMode = ComparatorMode.WindowIn;
+                TriggerLevel level = scope.Display.MainDrawingBase.GetObjectsOfType<TriggerLevel>().First(t => t.InputSource.Input == input);
+                level.SetTriggerLevel(60, 55);
+                // The recorder's configuration change reads both thresholds back in display units.
+                Until(() => Math.Abs(level.TriggerLevelValue - 60) < 1e-6 && Math.Abs(level.TriggerLevelValue2 - 55) < 1e-6, "the window levels read back");
+            }));
+        }
     
         /// <summary>
         /// The page as 042 saves it in the layout file (XML) and opens it again.
