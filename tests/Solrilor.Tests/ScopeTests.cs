@@ -143,6 +143,19 @@ namespace Solrilor.Tests
                 Until(() => Math.Abs(level.TriggerLevelValue - 60) < 1e-6 && Math.Abs(level.TriggerLevelValue2 - 55) < 1e-6, "the window levels read back");
             }));
         }
+
+        [Fact]
+        public void TimeWindow_ForABlockLengthOffTheList_ShowsItsTime()
+        {
+            UiThread.Run(() => WithScope("127.0.0.1:10243", (scope, system) =>
+            {
+                TimeBaseSettings timeBase = system.Devices[0].Boards[0].TimeBaseSettings;
+                var edit = scope.Drawing.GetObjectsOfType<ScopeMainNavigationStrip>().Single().TimeWindowControl.Edit;
+                timeBase.BlkBlockLength = 5000;
+                string time = new TimeWindowItem(5000 / timeBase.SamplingFrequency).ToString();
+                Until(() => edit.Text == time, "the time window " + time);
+            }));
+        }
     
         /// <summary>
         /// The page as 042 saves it in the layout file (XML) and opens it again.
