@@ -348,5 +348,28 @@ namespace Solrilor.Tests
             }));
             Assert.Contains("<HasRealDifferentialInputs>true</HasRealDifferentialInputs>", File.ReadAllText(file));
         }
+
+        [Fact]
+        public void Offset_PresetPickedOnACommaDecimalCulture_ReachesTheRecorder()
+        {
+            Ui(() => WithPanel("127.0.0.1:10068", false, (panel, system) =>
+            {
+                ClickRow(panel.ChannelList, DeviceRows(panel).Single());
+                UpDownEdit offset = Field<UpDownEdit>(Field<InputAmplifierControl>(panel, "inputAmplifierControl1"), "upDownEditOffset");
+                System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try
+                {
+                    // The preset entries are written with a dot, e.g. "20.0 %".
+                    offset.SelectedIndex = offset.Items.IndexOf("20.0 %");
+                    Call(Field<TextBox>(offset, "_textBox"), "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
+                Assert.Equal(20.0, system.Devices[0].Boards['B'].Inputs[3].AmplifierSettings.OffsetPercent);
+            }));
+        }
     }
 }
