@@ -371,5 +371,20 @@ namespace Solrilor.Tests
                 Assert.Equal(20.0, system.Devices[0].Boards['B'].Inputs[3].AmplifierSettings.OffsetPercent);
             }));
         }
+
+        [Fact]
+        public void OperationMode_EcrSingleChannelPicked_RecorderGetsTheSingleChannelMode()
+        {
+            Ui(() => WithPanel("127.0.0.1:10069", false, (panel, system) =>
+            {
+                ClickRow(panel.ChannelList, DeviceRows(panel).Single());
+                TimeBaseSettings timeBase = system.Devices[0].Boards['A'].TimeBaseSettings;
+                timeBase.TimeBaseMode = TimeBaseMode.Ecr;
+                ComboBox mode = Field<ComboBox>(Field<MainTab>(panel, "mainTab1"), "cbOperationMode");
+                Pump(() => mode.Items.Count == 5, "the ECR entries in the operation mode list");
+                mode.SelectedIndex = mode.Items.IndexOf("ECR Single Ch");
+                Assert.Equal(TimeBaseMode.EcrSingleChAffine, timeBase.TimeBaseMode);
+            }));
+        }
     }
 }
