@@ -118,6 +118,40 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void OlderExperimentFileWithoutSetPath_OpensTheDefaultArchive()
+        {
+            string folder = Path.Combine(TestPaths.NewTempDirectory(), "Old.exp");
+            string experimentFile = Path.Combine(folder, "Old.exp"), setFile = Path.Combine(folder, "Old.zip");
+            using (var host = new Host())
+            {
+                ExperimentHandle.CreateNewExperiment(experimentFile, setFile, null);
+                ExperimentHandle.Reset();
+                File.WriteAllText(experimentFile, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(experimentFile), "<ExperimentSetFile>.*</ExperimentSetFile>", ""));
+                bool errorShown = false;
+                UiThread.Run(() =>
+                {
+                    // A failed load shows its error in a message box, closed here.
+                    var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                    timer.Tick += (s, e) =>
+                    {
+                        var box = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
+                        if (box != null)
+                        {
+                            errorShown = true;
+                            box.Close();
+                        }
+                    };
+                    timer.Start();
+                    ExperimentHandle.LoadExperiment(experimentFile, true, true, false);
+                    timer.Dispose();
+                });
+                Assert.False(errorShown);
+                Assert.Equal(setFile, ExperimentHandle.ExperimentSetFilepath);
+                ExperimentHandle.Reset();
+            }
+        }
+
+        [Fact]
         public void ProtectedSet_KeepsItsContents_UnlessProtectionIsIgnored()
         {
             string setFile = Path.Combine(TestPaths.NewTempDirectory(), "Protected.zip");
