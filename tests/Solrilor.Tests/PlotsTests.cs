@@ -174,6 +174,10 @@ namespace Solrilor.Tests
                     int peak = Array.IndexOf(amplitude.YData, amplitude.YData.Max());
                     Assert.Equal(5.0, amplitude.XData[peak], 9);
                     Assert.Equal(1.0, amplitude.YData[peak], 3);
+                    // A cursor at the last frequency, or past it, reads the last value.
+                    int last = amplitude.XData.Length - 1;
+                    Assert.Equal(amplitude.YData[last], spectrum.GetYFromX(amplitude.XData[last])[0], 9);
+                    Assert.Equal(amplitude.YData[last], spectrum.GetYFromX(amplitude.XData[last] + 1)[0], 9);
 
                     zoom.Display.DependentWindow.SetWfmDisplayInstance(null);
                     Assert.Null(zoom.Display.Master);
@@ -286,6 +290,50 @@ namespace Solrilor.Tests
                     Assert.Equal(0.7, shown.Display.MainDrawingBase.XAxisDomainValueHolder.Value.Last, 9);
                 }
             });
+        }
+
+        [Fact]
+        public void DigitalTrace_OfAFileIsSavedAndCopiedAloneAndWithItsBus()
+        {
+            UiThread.Run(() =>
+            {
+                string file = WriteSineFile();
+                using (var shown = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
+                {
+                    var line = new TpcDigitalWaveform(file, 0, 1, 4);
+                    var bus = new TpcBusWaveform();
+                    shown.Display.MainDrawingBase.AddCurve(line, new Point(0, 0), true, -1);
+                    shown.Display.MainDrawingBase.AddCurve(bus, new Point(0, 0), true, -1);
+                    line.AssignedBusWaveform = bus;
+
+                    // Saving the page describes the line by its file channel.
+                    var saved = shown.Display.GetPageDescription().WaveformList.Single(d => d.MarkerMask == 4);
+                    Assert.Equal(file, saved.FilePath);
+                    Assert.Equal(1, saved.ChannelIndex);
+
+                    // Copies (as for a trace dragged to another display) keep the channel and the bit.
+                    var copy = (TpcDigitalWaveform)line.Clone();
+                    Assert.Equal(4, copy.MarkerMask);
+                    Assert.Equal(file, copy.GetDescription().FilePath);
+                    var busCopy = (TpcBusWaveform)bus.Clone();
+                    Assert.Equal(file, busCopy.DigitalWaveforms.Single().GetDescription().FilePath);
+                }
+            });
+        }
+
+        [Fact]
+        public void DigitalEnvelope_GivesTheBusValueOfEachMarkerBit()
+        {
+            // Packed raw words 0, 4, 8 and 12 carry marker bits 4 and 8 (the bus's lines 1 and 2).
+            int[] raw = { 0, 4, 8, 12 };
+            double[] x = { 0, 1, 2, 3 };
+            var lines = new System.Collections.Generic.List<Solrilor.Graph.Drawing.AbstractCurveData>
+            {
+                new DigitalEnvelopeData(x, raw, raw, 4),
+                new DigitalEnvelopeData(x, raw, raw, 8),
+            };
+            var bus = (BusTimeData)DigitalDataUtils.AnalyzeSignals(lines, false);
+            Assert.Equal(new[] { 0, 1, 2, 3 }, bus.YData);
         }
 
         [Fact]
