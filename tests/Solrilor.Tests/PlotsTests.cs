@@ -337,6 +337,46 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void NextBlock_GoesOnToALaterBlockOfAnotherChannel()
+        {
+            // Channel 1 has one block triggered at 0 s, channel 2 a second one at 10 s.
+            string path = Path.Combine(TestPaths.NewTempDirectory(), "blocks.tpc5");
+            using (Tpc5FileWriteHandle handle = Tpc5FileManager.OpenFileForWrite(path, false))
+            {
+                handle.Tpc5File.AppendMeasurement();
+                IMeasurement m = handle.Tpc5File.Measurements[0];
+                for (int c = 0; c < 2; c++)
+                {
+                    IChannel ch = m.AppendChannel();
+                    ch.Name = "Ch" + (c + 1);
+                    ch.PhysicalUnit = "V";
+                    for (int k = 0; k <= c; k++)
+                    {
+                        IBlock b = ch.AppendBlock();
+                        b.SampleRateHertz = 1000;
+                        b.StartTime = new DateTime(2024, 1, 1, 12, 0, 0);
+                        b.TriggerTimeSeconds = 10 * k;
+                        b.AppendData(new double[100], 0, 100);
+                    }
+                    ch.RangeMin = -1;
+                    ch.RangeMax = 1;
+                }
+            }
+            UiThread.Run(() =>
+            {
+                using (var shown = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
+                {
+                    shown.Display.AddFile(path);
+                    shown.WaitUntilDrawn();
+                    TransASPlot plot = shown.Display.MainDrawing;
+                    plot.scaleX(-0.5, 0.5);
+                    plot.JumpTimeWindow(true);
+                    Assert.Equal(10.0, plot.TimeWindowIndicator.XPos1.Value, 6);
+                }
+            });
+        }
+
+        [Fact]
         public void Printing_PutsTheRecordingLogOnACoverPageBeforeThePlot()
         {
             UiThread.Run(() =>
