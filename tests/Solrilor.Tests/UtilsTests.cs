@@ -700,5 +700,21 @@ namespace Solrilor.Tests
             ApplicationHelper.CallBatch("/no/such/program", "", false, -1, false, false, out process, out error);
             Assert.True(error);
         }
+
+        [Fact]
+        public void DirectoryHelper_CopyDirectoryFromAPathWithDotDotCopiesIntoTheDestination()
+        {
+            string root = TestPaths.NewTempDirectory();
+            Directory.CreateDirectory(Path.Combine(root, "data", "sub"));
+            File.WriteAllText(Path.Combine(root, "data", "a.txt"), "A");
+            File.WriteAllText(Path.Combine(root, "data", "sub", "b.txt"), "B");
+            string target = Path.Combine(root, "copy");
+
+            // As a configured copy source such as "<app folder>/../data" arrives.
+            DirectoryHelper.CopyDirectory(Path.Combine(root, "x", "..", "data"), target);
+
+            Assert.Equal("A", File.ReadAllText(Path.Combine(target, "a.txt")));
+            Assert.Equal("B", File.ReadAllText(Path.Combine(target, "sub", "b.txt")));
+        }
     }
 }
