@@ -81,11 +81,9 @@ namespace Solrilor.FileImport.Tpc
             int year = (int)_reader.ReadByte();
             // Year is a single byte; a value below 100 is expanded to four digits by the
             // invariant calendar.
-            string endOfRecDate = year.ToString() + "/" + month.ToString() + "/" + day.ToString();
             int hour = (int)_reader.ReadByte();
             int min = (int)_reader.ReadByte();
             int sec = (int)_reader.ReadByte();
-            endOfRecDate = endOfRecDate + " " + hour.ToString() + ":" + min.ToString() + ":" + sec.ToString();
             // The constructor ignores the current culture and throws on an invalid combination
             // such as month 0.
             header.EndOfRecordDateTime = new DateTime(CultureInfo.InvariantCulture.Calendar.ToFourDigitYear(year), month, day, hour, min, sec);

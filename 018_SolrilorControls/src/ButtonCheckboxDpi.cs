@@ -304,9 +304,8 @@ namespace Solrilor.Controls
             // The image's own size is converted from device-independent units at the found DPI
             // into pixels for this screen.
             var s = DIP.ToPixels(image.Width, image.Height, dpi);
-            var source = image;
-            image = image.ResizeImage(s.Width, s.Height);
-            var resized = image;
+            var resized = image.ResizeImage(s.Width, s.Height);
+            image = resized;
 
             if (!this.Enabled)
             {
@@ -321,10 +320,7 @@ namespace Solrilor.Controls
             {
                 image.Dispose();
             }
-            if (!ReferenceEquals(resized, source))
-            {
-                resized.Dispose();
-            }
+            resized.Dispose();
         }
     }
 }

@@ -117,7 +117,6 @@ namespace Solrilor.Controls
             Graphics g = this.CreateGraphics();
             SizeF stringSize = MeasureText(_text);
 
-            int i = 0;
             float rowY = this.Height / 2 - ((int)stringSize.Height / 2);
             foreach (object textSegment in _text)
             {
@@ -133,16 +132,13 @@ namespace Solrilor.Controls
                 else if(textSegment is DescritpionObject)
                 {
                     DescritpionObject tempDescription = (DescritpionObject)textSegment;
-                    int y = (int)rowY;
                     Font tempFont = new Font(tempDescription.Font, tempDescription.Size, tempDescription.Style);
                     SizeF tempsize = g.MeasureString(tempDescription.Name, tempFont);
                     // The row offset is the sum of the heights of the segments drawn before this
                     // one, matching the measured stack.
-                    int ty = y;
-                    e.Graphics.DrawString(tempDescription.Name, tempFont, Brushes.Black, new PointF((_image.Size.Width) + 15, ty));
+                    e.Graphics.DrawString(tempDescription.Name, tempFont, Brushes.Black, new PointF((_image.Size.Width) + 15, (int)rowY));
                     tempFont.Dispose();
                     rowY += tempsize.Height;
-                    i++;
                 }
             }
             g.Dispose();

@@ -94,9 +94,8 @@ namespace Solrilor.Controls
 			if (img != null)
 			{
 				var imgSize = DIP.ToPixels(img.Width, img.Height, imageDpi);
-				var sourceImg = img;
-				img = ImageHelper.ResizeImage(img, imgSize.Width, imgSize.Height);
-				var resizedImg = img;
+				var resizedImg = ImageHelper.ResizeImage(img, imgSize.Width, imgSize.Height);
+				img = resizedImg;
 
 				if (!this.Enabled)
 					img = ImageHelper.CreateDisabledImage(img);
@@ -113,8 +112,7 @@ namespace Solrilor.Controls
 				// The greyed and resized copies were made only for this paint, so they are released once drawn.
 				if (!this.Enabled)
 					img.Dispose();
-				if (resizedImg != sourceImg)
-					resizedImg.Dispose();
+				resizedImg.Dispose();
 			}
 		}
 

@@ -30,14 +30,11 @@ namespace Solrilor.Plots
             var band = base.CreateHorizontalBand();
             foreach (TransAsAxis a in band.YAxes)
             {
-                // Bands created later also get marker mode, not only those present in the
-                // constructor.
+                // Bands created later also get marker mode and the four-level range, not only
+                // those present in the constructor.
                 a.MarkerPlusMode = true;
-            }
-            foreach (TransAsAxisBase b in band.YAxes)
-            {
                 double[] Yrange = DigitalDataUtils.GetYAxisRange(4);
-                b.SetDomain(Yrange[1], Yrange[0]);
+                a.SetDomain(Yrange[1], Yrange[0]);
             }
             return band;
         }
