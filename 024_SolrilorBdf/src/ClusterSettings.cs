@@ -39,33 +39,27 @@ namespace Solrilor.Bdf
         public int TimebaseDivisor { get; set; }
 
         /// <summary>
-        /// Hashes other and itself and compares them for equality
+        /// Compares the mode, sample rate and timebase divisor of other and itself for equality
         /// </summary>
         /// <param name="other">The other cluster settings to compare with</param>
         /// <returns></returns>
         public bool Equals(ClusterSettings other)
         {
             if (ReferenceEquals(other, null)) return false;
-            // Equality compares hash codes only, so two settings whose hashes collide count as
-            // equal.
-            var thisHash = GetHashCode();
-            var otherHash = other.GetHashCode();
-            return thisHash == otherHash;
+            // Equality compares each value, so settings whose hashes collide are still told apart.
+            return Mode == other.Mode
+                && SampleRateHertz.Equals(other.SampleRateHertz)
+                && TimebaseDivisor == other.TimebaseDivisor;
         }
 
         /// <summary>
-        /// Hashes the cluster and the other object and compares the resulting hashes.
+        /// Compares the other object, if it is a cluster settings, value by value with itself.
         /// </summary>
-        /// <param name="obj">The other object to hash and compare</param>
+        /// <param name="obj">The other object to compare</param>
         /// <returns></returns>
         public override bool Equals(object obj)
         {
-            if (ReferenceEquals(obj, null)) return false;
-            var thisHash = GetHashCode();
-            // The argument's type is never checked, so any object whose hash happens to match
-            // counts as equal.
-            var otherHash = obj.GetHashCode();
-            return thisHash == otherHash;
+            return Equals(obj as ClusterSettings);
         }
 
         ///<summary>
