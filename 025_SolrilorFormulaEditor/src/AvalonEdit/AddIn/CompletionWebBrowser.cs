@@ -73,7 +73,7 @@ namespace Solrilor.FormulaEditor.AvalonEdit.AddIn
         void completionList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ICompletionData item = this.completionList.SelectedItem;
-            if (item == null) return;
+            if (item == null || tooltip == null) return;
             object description = item.Description;
 
            if (description != null)
@@ -274,7 +274,7 @@ namespace Solrilor.FormulaEditor.AvalonEdit.AddIn
         }
         #endregion
         /// <summary>
-        /// Hides the tooltip together with the popup, since it is a separate window that would
+        /// Closes the tooltip together with the popup, since it is a separate window that would
         /// otherwise stay open.
         /// </summary>
         protected override void OnClosed(EventArgs e)
@@ -283,7 +283,7 @@ namespace Solrilor.FormulaEditor.AvalonEdit.AddIn
             if (this.tooltip != null)
             {
 
-                this.tooltip.Hide();
+                this.tooltip.Close();
                 this.tooltip = null;
             }
 
