@@ -159,13 +159,15 @@ namespace Solrilor.FormulaEditor {
 
                 // Load or create calculation manager
                 FormulaCalculation calcManager = null;
-                // _calcManagers is a plain Dictionary that several tasks can read and write at
-                // once, and one manager is reused for every run of the same file.
-                if(_calcManagers.ContainsKey(filepath)) {
-                    calcManager = _calcManagers[filepath];
-                } else {
-                    calcManager = new FormulaCalculation(filepath, _syncContext, new TaskWorker(), TraceMath, _externFormula, _externDisplay);
-                    _calcManagers.Add(filepath, calcManager);
+                // _calcManagers is a plain Dictionary, so tasks only read and write it under its
+                // lock, and one manager is reused for every run of the same file.
+                lock(_calcManagers) {
+                    if(_calcManagers.ContainsKey(filepath)) {
+                        calcManager = _calcManagers[filepath];
+                    } else {
+                        calcManager = new FormulaCalculation(filepath, _syncContext, new TaskWorker(), TraceMath, _externFormula, _externDisplay);
+                        _calcManagers.Add(filepath, calcManager);
+                    }
                 }
 
                 // Load formula attachement and store in file string
@@ -236,12 +238,14 @@ namespace Solrilor.FormulaEditor {
                 _formulaEditorManager.FormulaCalculation.ErrorHappened -= FormulaCalculation_ErrorHappened;
 
                 // Disposes every cached per-file calculation manager before the cache is cleared.
-                foreach(string formulaPath in _calcManagers.Keys) {
-                    FormulaCalculation calcman = _calcManagers[formulaPath];
-                    calcman.CalculationFinished -= calcManager_CalculationFinished;
-                    calcman.Dispose();
+                lock(_calcManagers) {
+                    foreach(string formulaPath in _calcManagers.Keys) {
+                        FormulaCalculation calcman = _calcManagers[formulaPath];
+                        calcman.CalculationFinished -= calcManager_CalculationFinished;
+                        calcman.Dispose();
+                    }
+                    _calcManagers.Clear();
                 }
-                _calcManagers.Clear();
             }
         }
     }
