@@ -594,10 +594,10 @@ namespace Solrilor.FormulaEditor
                             foreach (var singleEditor in _manager.FormulaEditors)
                             {
                                 AvalonEdit.AddIn.DebugMargin debugMargin = GetDebugMargin(singleEditor.Editor);
-                                // This return leaves the whole callback: editors after the first
-                                // one without a DebugMargin add no breakpoints.
+                                // An editor without a DebugMargin is skipped; the following
+                                // editors still add their breakpoints.
                                 if (debugMargin == null)
-                                    return;
+                                    continue;
 
                                 var bpList = debugMargin.BreakpointList;
                                 foreach (var item in bpList)
@@ -720,7 +720,9 @@ namespace Solrilor.FormulaEditor
 
             // Only direct FormulaCalculation items are searched, so a calculation inside a
             // SessionCalculationUnit is passed on as null here.
-            CurrentDebuggingEditor.UpdateDebugProcess(calculation, e.LineNr);
+            var debuggingEditor = CurrentDebuggingEditor;
+            if (debuggingEditor != null)
+                debuggingEditor.UpdateDebugProcess(calculation, e.LineNr);
             RaiseDebugNextStepEvent(e);
         }
 
@@ -732,7 +734,9 @@ namespace Solrilor.FormulaEditor
                         ((FormulaCalculation)item).Context.Equals(context)) as FormulaCalculation;
 
             // Calculation des übergebenen Formelkontexts suchen
-            CurrentDebuggingEditor.UpdateDebugProcess(calculation, e.LineNr);
+            var debuggingEditor = CurrentDebuggingEditor;
+            if (debuggingEditor != null)
+                debuggingEditor.UpdateDebugProcess(calculation, e.LineNr);
             // A step over is reported as DebugStepOver from the step-out event.
             RaiseDebugStepOverEvent(e);
         }
@@ -783,7 +787,7 @@ namespace Solrilor.FormulaEditor
         {
             if(this._manager.ResultBrowser.InvokeRequired)
             {
-                _manager.ResultBrowser.Invoke(new Action<object, CalculationSessionEventArgs>(_calculationSession_SessionStarting), new object[] { sender, e });
+                _manager.ResultBrowser.Invoke(new Action<object, CalculationSessionEventArgs>(_calculationSession_BeforeSessionStarting), new object[] { sender, e });
             }
         }
 
