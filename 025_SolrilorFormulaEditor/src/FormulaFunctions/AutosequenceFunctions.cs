@@ -135,7 +135,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
         inputPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
 
         // Only number and string values get a control, so list can hold fewer entries than values;
-        // the copy-back loop indexes both with the same i.
+        // the copy-back loop skips the same values to keep both in step.
         for (int i = 0; i < values.Count; i++)
         {
           inputPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
@@ -280,9 +280,12 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
             _numberFormatting = formatCtrl.NumberFormat;
             _nrOfDigits = formatCtrl.NumberOfDigits;
           }
+          int j = 0;
           for (int i = 0; i < values.Count; i++)
           {
-            IFormulaControl ctrl = list[i];
+            if (!values[i].IsNumber && !values[i].IsString)
+              continue;
+            IFormulaControl ctrl = list[j++];
             values[i].Value = ctrl.Value;
           }
         }), null);
