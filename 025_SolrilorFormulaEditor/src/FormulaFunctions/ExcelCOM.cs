@@ -389,11 +389,8 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
             {
                 Microsoft.Office.Interop.Excel.Shape sh = ws.Shapes.Item(i);
                 
-                foreach (string s in list)
-                {
-                    if (!s.Equals(sh.Name))
-                        return sh;
-                }
+                if (!list.Contains(sh.Name))
+                    return sh;
             }
             
             return null;
@@ -412,8 +409,9 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
 
         /// <summary>
         /// The application entry decides: if no application has keyOrig, nothing is renamed. The
-        /// new keys are added as given, not lower-cased. If a workbook or sheet is missing for
-        /// keyOrig, its default pair is removed as a no-op and a pair with a null value is added.
+        /// new keys are added as given, not lower-cased. If a workbook is missing for keyOrig, no
+        /// workbook pair is added. If a sheet is missing for keyOrig, its default pair is removed
+        /// as a no-op and a pair with a null value is added.
         /// </summary>
         public static void RenameExcelKeys(string keyOrig, string keyNew)
         {
@@ -441,7 +439,8 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
                 Microsoft.Office.Interop.Excel.Workbook wbval = wb.Value;
                 
                 Workbooklist.Remove(wb);
-                Workbooklist.Add(new KeyValuePair<string, Microsoft.Office.Interop.Excel.Workbook>(keyNew, wbval));
+                if (!string.IsNullOrEmpty(wb.Key))
+                    Workbooklist.Add(new KeyValuePair<string, Microsoft.Office.Interop.Excel.Workbook>(keyNew, wbval));
                 
                 KeyValuePair<string, Microsoft.Office.Interop.Excel.Worksheet> sh = SelectedWorksheet.Find(
                     delegate(KeyValuePair<string, Microsoft.Office.Interop.Excel.Worksheet> item)
