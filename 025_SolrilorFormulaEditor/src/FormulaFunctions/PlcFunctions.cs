@@ -4,6 +4,7 @@ using Solrilor.FormulaInterface;
 using System;
 using Solrilor.Utils;
 using System.Threading;
+using System.Globalization;
 
 namespace Solrilor.FormulaEditor.FormulaFunctions
 {
@@ -202,17 +203,21 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
         public IpValue AnalogRead(IIpContext ctx, string AssignmentVar, IpValue[] args)
         {
             string connectionAddr = args[0].StringValue;
-            if (args.Length == 2)
+            var ctrl = GetConnectionController(ctx, connectionAddr);
+            lock (ctrl.Mutex)
             {
-                SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 3);
-            }
-            else
-            {
-                SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 3, args[2].IntValue.ToString());
-            }
+                if (args.Length == 2)
+                {
+                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 3);
+                }
+                else
+                {
+                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 3, args[2].IntValue.ToString());
+                }
 
 
-            return new IpValue(ReadStatus(ctx, connectionAddr));
+                return new IpValue(ReadStatus(ctx, connectionAddr));
+            }
         }
 
         /// <summary>
@@ -221,21 +226,25 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
         public IpValue AnalogWrite(IIpContext ctx, string AssignmentVar, IpValue[] args)
         {
             string connectionAddr = args[0].StringValue;
-            switch (args.Length)
+            var ctrl = GetConnectionController(ctx, connectionAddr);
+            lock (ctrl.Mutex)
             {
-                case 3:
-                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 2, args[2].IntValue.ToString());
-                    break;
-                case 4:
-                    // DoubleValue.ToString follows the current culture, so 1.5 may go out as
-                    // "1,5".
-                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 2, args[2].IntValue.ToString(), args[3].DoubleValue.ToString());
-                    break;
-                case 5:
-                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 2, args[2].IntValue.ToString(), args[3].DoubleValue.ToString(), args[4].DoubleValue.ToString());
-                    break;
+                switch (args.Length)
+                {
+                    case 3:
+                        SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 2, args[2].IntValue.ToString());
+                        break;
+                    case 4:
+                        // DoubleValue is formatted with the invariant culture, so 1.5 goes out as
+                        // "1.5".
+                        SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 2, args[2].IntValue.ToString(), args[3].DoubleValue.ToString(CultureInfo.InvariantCulture));
+                        break;
+                    case 5:
+                        SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 2, args[2].IntValue.ToString(), args[3].DoubleValue.ToString(CultureInfo.InvariantCulture), args[4].DoubleValue.ToString(CultureInfo.InvariantCulture));
+                        break;
+                }
+                return new IpValue(ReadStatus(ctx, connectionAddr));
             }
-            return new IpValue(ReadStatus(ctx, connectionAddr));
         }
 
         /// <summary>
@@ -244,29 +253,36 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
         public IpValue DigitalRead(IIpContext ctx, string AssignmentVar, IpValue[] args)
         {
             string connectionAddr = args[0].StringValue;
-            if (args.Length == 2)
+            var ctrl = GetConnectionController(ctx, connectionAddr);
+            lock (ctrl.Mutex)
             {
-                SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 1);
+                if (args.Length == 2)
+                {
+                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 1);
+                }
+                else
+                {
+                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 1, args[2].IntValue.ToString());
+                }
+                return new IpValue(ReadStatus(ctx, connectionAddr));
             }
-            else
-            {
-                SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 1, args[2].IntValue.ToString());
-            }
-            return new IpValue(ReadStatus(ctx, connectionAddr));
         }
         public IpValue DigitalWrite(IIpContext ctx, string AssignmentVar, IpValue[] args)
         {
             string connectionAddr = args[0].StringValue;
-            if (args.Length == 3)
+            var ctrl = GetConnectionController(ctx, connectionAddr);
+            lock (ctrl.Mutex)
             {
-                SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 0, args[2].IntValue.ToString());
+                if (args.Length == 3)
+                {
+                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 0, args[2].IntValue.ToString());
+                }
+                else
+                {
+                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 0, args[2].IntValue.ToString(), args[3].DoubleValue.ToString(CultureInfo.InvariantCulture));
+                }
+                return new IpValue(ReadStatus(ctx, connectionAddr));
             }
-            else
-            {
-                SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 0, args[2].IntValue.ToString(), args[3].DoubleValue.ToString());
-            }
-            return new IpValue(ReadStatus(ctx, connectionAddr));
-
         }
         public IpValue Low(IIpContext ctx, string AssignmentVar, IpValue[] args)
         {
@@ -283,15 +299,19 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
         public IpValue TemperatureRead(IIpContext ctx, string AssignmentVar, IpValue[] args)
         {
             string connectionAddr = args[0].StringValue;
-            if (args.Length == 2)
+            var ctrl = GetConnectionController(ctx, connectionAddr);
+            lock (ctrl.Mutex)
             {
-                SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 4);
+                if (args.Length == 2)
+                {
+                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 4);
+                }
+                else
+                {
+                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 4, args[2].IntValue.ToString());
+                }
+                return new IpValue(ReadStatus(ctx, connectionAddr));
             }
-            else
-            {
-                SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 4, args[2].IntValue.ToString());
-            }
-            return new IpValue(ReadStatus(ctx, connectionAddr));
         }
         /// <summary>
         /// Sends the message text unchanged. With collect, a failing Write is not caught and
