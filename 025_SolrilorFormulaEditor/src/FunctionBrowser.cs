@@ -22,6 +22,32 @@ namespace Solrilor.FormulaEditor
     private IContentHelper _helper;
     private HelpControl _helpControl;
 
+    private static readonly Dictionary<ListBoxWithGroups, List<Action>> _channelDetach = new Dictionary<ListBoxWithGroups, List<Action>>();
+
+    private static void RegisterChannelDetach(ListBoxWithGroups group, Action detach)
+    {
+      List<Action> actions;
+      if (!_channelDetach.TryGetValue(group, out actions))
+      {
+        actions = new List<Action>();
+        _channelDetach.Add(group, actions);
+      }
+      actions.Add(detach);
+    }
+
+    private static void DetachChannelItems(ListBoxWithGroups group)
+    {
+      List<Action> actions;
+      if (_channelDetach.TryGetValue(group, out actions))
+      {
+        _channelDetach.Remove(group);
+        foreach (Action detach in actions)
+        {
+          detach();
+        }
+      }
+    }
+
     public FunctionBrowser(FormulaEditorManager manager, HelpControl helpControl)
     {
       InitializeComponent();
@@ -168,6 +194,7 @@ namespace Solrilor.FormulaEditor
         dataSourceManager.OnNewDataSource -= instance_OnNewDataSource;
         dataSourceManager.OnDataSourceRemoved -= instance_OnDataSourceRemoved;
 
+        DetachChannelItems(listBoxWithGroups1);
       }
       // Designer-created components are released only on an explicit dispose.
       if (disposing && (components != null))
@@ -210,6 +237,7 @@ namespace Solrilor.FormulaEditor
       listBoxWithGroups1.SuspendLayout();
       try
       {
+        DetachChannelItems(listBoxWithGroups1);
         listBoxWithGroups1.Items.Clear();
 
         ListBoxGroup listBoxGroup = null;
@@ -301,11 +329,11 @@ namespace Solrilor.FormulaEditor
         // live read.
         _ChAttribute = ChAttribute;
         // Without a list there is nothing to repaint, so the data event is only subscribed when a
-        // list is given; the subscription is never removed, so the input keeps this item alive
-        // after a rebuild.
+        // list is given; the subscription is removed when the list is rebuilt or disposed.
         if (group != null)
         {
           this.input.NewDataAvailable += input_NewDataAvailable;
+          RegisterChannelDetach(group, () => this.input.NewDataAvailable -= input_NewDataAvailable);
         }
       }
 
