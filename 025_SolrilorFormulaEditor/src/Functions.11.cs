@@ -467,7 +467,7 @@ namespace Solrilor.FormulaEditor
 
                         // block_offset counts samples already taken from this trace and restarts
                         // at 0 for every trace.
-                        b.AppendData(block, (int)block_offset, block.Length);
+                        b.AppendData(block, 0, block.Length);
                         block_offset += currentLength;
                         length -= currentLength;
                     }
