@@ -72,7 +72,7 @@ namespace Solrilor.FormulaEditor
                 if (args[0].Type == TDataType.dtArray && args[0].IsDoubleArray)
                     return new IpValue(Solrilor.SignalProcessing.SignalMath.Signal.ApplyFunction(args[0].DoubleArray, Solrilor.Mathematic.Formulas.ATan));
                 if (args[0].Type == TDataType.dtArray && args[0].IsMultidimensionalArray)
-                    return new IpValue(Solrilor.Utils.ArrayHelper.Exponential(args[0].Array));
+                    return new IpValue(Solrilor.Utils.ArrayHelper.ATan(args[0].Array));
 
 
             }
