@@ -121,8 +121,9 @@ namespace Solrilor.FormulaEditor
                         break;
 
                     // A null yield tells the consumer that no new block is ready yet; the block
-                    // count is not refreshed inside this inner loop, so it only grows on the next
-                    // outer pass.
+                    // count is refreshed before each such yield, so newly recorded blocks are
+                    // delivered from this inner loop.
+                    nrOfBlocksAvailable = TpcSystemHolder.TheTpcSystem.GetNumberOfAvailableBlocks(deviceNr, boardAddress, inputNr);
                     yield return null;
                 }
 
@@ -529,11 +530,11 @@ namespace Solrilor.FormulaEditor
                 var lastIndex = wfm.Samples.Length - 1;
                 var checkOnceMore = true;
                 bool isRecording;
-                // The loop keeps going while recording, or afterwards until the index reaches the
+                // The loop keeps going while recording, or afterwards until the index moves past the
                 // last sample; IsRecording grants one extra hardware check after recording first
                 // reads as stopped, so the final samples written after the stop are still
                 // collected.
-                while ((isRecording = IsRecording(ctx.Worker, ref checkOnceMore)) || (index < wfm.Samples.Length-1))
+                while ((isRecording = IsRecording(ctx.Worker, ref checkOnceMore)) || (index <= wfm.Samples.Length-1))
                 {
                     lastIndex = wfm.Samples.Length - 1;
                     var length1 = lastIndex-index+1;
