@@ -189,10 +189,10 @@ namespace Solrilor.FormulaEditor
                     double omega = Omega(frequency, samplingFrequency);
                     for (int i = 0; i < order; i++)
                     {
-                        // Sinc here is sin(x)/x, so its argument is i * omega / PI. For example,
+                        // Sinc here is sin(x)/x, so its argument is i * omega. For example,
                         // frequency 100 and samplingFrequency 1000 give omega of about 0.628, and
                         // tap 0 equals omega / PI = 0.2.
-                        double sincOmega = i * omega / Math.PI;
+                        double sincOmega = i * omega;
                         dataOut[i] = omega / Math.PI * Sinc(sincOmega);
                     }
                     return dataOut;
@@ -210,8 +210,8 @@ namespace Solrilor.FormulaEditor
                     double omega = Omega(frequency, samplingFrequency);
                     for (int i = 0; i < order; i++)
                     {
-                        double sincOmega = i * omega / Math.PI;
-                        dataOut[i] = -omega / Math.PI * Sinc(sincOmega);
+                        double sincOmega = i * omega;
+                        dataOut[i] = (i == 0 ? 1.0 : 0.0) - omega / Math.PI * Sinc(sincOmega);
                     }
                     return dataOut;
                 }
@@ -230,8 +230,8 @@ namespace Solrilor.FormulaEditor
 
                     for (int i = 0; i < order; i++)
                     {
-                        double sincOmegaLower = i * omegaLow / Math.PI;
-                        double sincOmegaUpper = i * omegaHigh / Math.PI;
+                        double sincOmegaLower = i * omegaLow;
+                        double sincOmegaUpper = i * omegaHigh;
                         // The band response is the difference of two lowpass kernels, with
                         // cut-offs at frequency + bandwith and at frequency.
                         dataOut[i] = omegaHigh / Math.PI * Sinc(sincOmegaUpper) - omegaLow / Math.PI * Sinc(sincOmegaLower);
@@ -438,7 +438,7 @@ namespace Solrilor.FormulaEditor
                     // minimum width that is zero-padded. For example, 5.9 with "B8" gives
                     // "00000101". An n that cannot be parsed leaves the width at 0, meaning no
                     // padding.
-                    if (format.StartsWith("B", StringComparison.OrdinalIgnoreCase))
+                    if (format != null && format.StartsWith("B", StringComparison.OrdinalIgnoreCase))
                     {
                         int x = (int)value;
                         // Negative values give the 32-bit two's complement form.
@@ -450,7 +450,7 @@ namespace Solrilor.FormulaEditor
                         }
                         return ret.PadLeft(minSize, '0');
                     }
-                    else if (format.StartsWith("X", StringComparison.OrdinalIgnoreCase))
+                    else if (format != null && format.StartsWith("X", StringComparison.OrdinalIgnoreCase))
                     {
                         // The hex path also truncates to int and passes the whole format, for
                         // example "X4", to int.ToString.
