@@ -74,6 +74,8 @@ namespace Solrilor.FormulaEditor
                 (reader as Tpc5SoundFileReader).Dispose();
             if (reader is Mp3FileReader)
                 (reader as Mp3FileReader).Close();
+            if (reader is WaveFileReader)
+                (reader as WaveFileReader).Dispose();
         }
 
         #endregion
