@@ -64,9 +64,9 @@ namespace Solrilor.FormulaEditor
                 // Raw temperatures are divided by 1000. For example, 45500 becomes 45.5.
                 statusStruct.Add("cpuTemperature", status.TemperatureStatus.CPUTemp / 1000.0);
 
-                // The array is sized by the number of boards across the whole system, and each
-                // slot i is read from this device's BoardTemp[i].
-                int boards = tpcSystem.GetAllBoards().Count;
+                // The array is sized by this device's boards, and each slot i is read from this
+                // device's BoardTemp[i].
+                int boards = device.Boards.Count;
                 double[] boardTemps = new double[boards];
                 for (int i = 0; i < boardTemps.Length; ++i)
                 {
@@ -217,9 +217,8 @@ namespace Solrilor.FormulaEditor
                 }
                 else
                 {
-                    // String.Remove with only a start removes everything from startIndex to the
-                    // end, not a single character.
-                    valList.StringValue = valList.StringValue.Remove(startIndex);
+                    // A single character is removed at startIndex, as in the list branch.
+                    valList.StringValue = valList.StringValue.Remove(startIndex, 1);
                 }
                 return new IpValue(valList.StringValue);
             }
