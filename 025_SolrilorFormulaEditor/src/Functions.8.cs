@@ -347,9 +347,10 @@ namespace Solrilor.FormulaEditor
 				signal = signal.ResampleLinearInterpolateAll(timeVar.WaveformValue);
 			}			
 			
-			// The axis is moved so that it starts at tFirst added to the current start. With
-			// tFirst = 0.5 and T0 = 0, the first sample sits at 0.5.
-			signal.XAxis = signal.XAxis.ShiftByTime(signal.XAxis.T0 + tFirst);
+			// Without a reference trace, the axis is moved so that it starts at tFirst added to the
+			// current start. With tFirst = 0.5 and T0 = 0, the first sample sits at 0.5.
+			if (!timeVar.IsTrace)
+				signal.XAxis = signal.XAxis.ShiftByTime(signal.XAxis.T0 + tFirst);
 			Formulas.SetTrigger(signal, 0);
 			
             return new IpValue(signal);
