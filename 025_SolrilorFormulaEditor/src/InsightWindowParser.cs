@@ -93,6 +93,7 @@ namespace Solrilor.FormulaEditor
 
         private TokenGroupIdentification _identification;
         private MergedTokens _concatenatedParameter;
+        private bool _parameterHeldByGroup;
         /// <summary>
         /// Holds only parentheses that do not open a tracked call, so their closing parenthesis is
         /// not taken as the end of the call.
@@ -137,6 +138,7 @@ namespace Solrilor.FormulaEditor
 
             _identification = null;
             _concatenatedParameter = null;
+            _parameterHeldByGroup = false;
         }
 
         /// <summary>
@@ -272,6 +274,7 @@ namespace Solrilor.FormulaEditor
                             if (_identification.ParentGroup != null)
                             {
                                 _identification = _identification.ParentGroup;
+                                _parameterHeldByGroup = true;
                             }
                             else
                             {
@@ -283,12 +286,20 @@ namespace Solrilor.FormulaEditor
                         }
                         else if (Token.Type == TTokenType.syComma)
                         {
-                            AddToParameterList();
+                            if (_concatenatedParameter != null || !_parameterHeldByGroup)
+                            {
+                                AddToParameterList();
+                            }
+                            _parameterHeldByGroup = false;
                             Identification.CurrentParameterIndex++;
                             Identification.CurrentComma = (TToken)Token.Clone();
                         }
                         else if ((TokenGroupIdentChild = ParseFunctionName(txt, lineNr)) != null)
                         {
+                            if (_concatenatedParameter != null)
+                            {
+                                AddToParameterList();
+                            }
                             _identification.ParameterList.Add(TokenGroupIdentChild);
                             TokenGroupIdentChild.ParentGroup = _identification;
                             _identification = TokenGroupIdentChild;
@@ -314,13 +325,14 @@ namespace Solrilor.FormulaEditor
 
         /// <summary>
         /// The current buffer is stored as is, which is null if no token was collected since the
-        /// parse began.
+        /// last parameter was stored.
         /// </summary>
         private void AddToParameterList()
         {
             MergedTokens mergedTokens = _concatenatedParameter;
             Identification.ParameterList.Add(mergedTokens);
-            _concatenatedParameter = new MergedTokens();
+            _concatenatedParameter = null;
+            _parameterHeldByGroup = false;
         }
 
         /// <summary>Holt sich den Funktionsnamen:
