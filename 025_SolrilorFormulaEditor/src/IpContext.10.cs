@@ -105,9 +105,21 @@ namespace Solrilor.FormulaEditor
 
             var fftTimeMeta = dsAvg.GetTimeMetaData(0);
             // The FFT is built from the raw arrays at indices 0 and 1 together with the sample
-            // rate of slot 0. These reads are not null-checked, unlike the time-averaging path.
+            // rate of slot 0. Missing arrays are handled like a missing source.
             var firstValues = dsAvg.GetDataArray(0, Solrilor.TransPC.Devices.Api2.DataType.Raw);
             var secondValues = dsAvg.GetDataArray(1, Solrilor.TransPC.Devices.Api2.DataType.Raw);
+            if (firstValues == null || secondValues == null)
+            {
+                if (FormulaEnvironment.IgnoreDataAvailability)
+                    return double.NaN;
+
+                if (node != null)
+                {
+                    throw new Parser.EEvalError(FormulaEditor.NoDataAvailable, node.LineNr, node.NodeStart, node.NodeLength, node.SourcePath);
+                }
+
+                throw new InvalidOperationException(FormulaEditor.NoDataAvailable);
+            }
             WaveformFFT fft = new WaveformFFT(firstValues, -1, secondValues, fftTimeMeta.SampleRateHertz);
 
             return fft;
@@ -234,17 +246,22 @@ namespace Solrilor.FormulaEditor
 
                 //Switch scope
                 CurrentScope = localsymboltable;
-                //Evaluate function
-                EvaluateBlock(node.Block, false);
+                IpValue result;
+                try
+                {
+                    //Evaluate function
+                    EvaluateBlock(node.Block, false);
 
-                // The return value is whatever the function left in the local symbol that has the
-                // function's own name. If the body never assigns it, the result is null.
-                IpValue result = CurrentScope.ResolveSymbol(node.Name);
-
-                CurrentScope.Dispose();
-                // The outer scope is restored only after the body completes normally. An exception
-                // inside EvaluateBlock leaves CurrentScope pointing at the disposed local scope.
-                CurrentScope = localsymboltable.EnclosingScope;
+                    // The return value is whatever the function left in the local symbol that has the
+                    // function's own name. If the body never assigns it, the result is null.
+                    result = CurrentScope.ResolveSymbol(node.Name);
+                }
+                finally
+                {
+                    CurrentScope.Dispose();
+                    // The outer scope is restored whether the body completes normally or throws.
+                    CurrentScope = localsymboltable.EnclosingScope;
+                }
 
                 if (result != null)
                 {
