@@ -426,8 +426,8 @@ namespace Solrilor.FormulaEditor
 							result.Type = Solrilor.FormulaInterface.TDataType.dtTraceSpecFile;
 
 						}
-						result.MetaData.ChannelInfo = spec.MetaData as ChannelInfo;
-						result.MetaData.ChannelInfoFile = spec.MetaData as ChannelInfoFile;
+						result.MetaData.ChannelInfo = spec.MetaData.Contains("ChannelInfo") ? spec.MetaData.ChannelInfo : null;
+						result.MetaData.ChannelInfoFile = spec.MetaData.Contains("ChannelInfoFile") ? spec.MetaData.ChannelInfoFile : null;
 					}
 					break;
 				case Solrilor.FormulaInterface.TDataType.dtTraceSpecFile:
