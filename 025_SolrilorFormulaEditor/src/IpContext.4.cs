@@ -265,10 +265,13 @@ namespace Solrilor.FormulaEditor
 					IsParallel = true;
 
 					var exceptions = new System.Collections.Concurrent.ConcurrentBag<Exception>();
-					// Parallel.For excludes its upper bound, so the +1 keeps the right limit in
-					// the range. For example, 1 to 5 runs i = 1..5. The start and the limit are
-					// read once here and are not re-resolved during the loop.
-					System.Threading.Tasks.Parallel.For(leftValue.IntValue, rightLimit.IntValue + 1, (i) =>
+					// The iteration count includes the right limit, so 1 to 5 runs i = 1..5.
+					// The start, the step and the limit are read once here and are not
+					// re-resolved during the loop.
+					double start = leftValue.IntValue;
+					double stepValue = step.DoubleValue;
+					long count = stepValue == 0.0 ? 0L : (long)Math.Floor((rightLimit.IntValue - start) / stepValue) + 1;
+					System.Threading.Tasks.Parallel.For(0L, Math.Max(count, 0L), (i) =>
 					{
 						Exception ex = null;
 						// CurrentScope is a single shared field, so each worker builds its scope
@@ -282,7 +285,7 @@ namespace Solrilor.FormulaEditor
 							CurrentScope = parallelScope;
 
 							var tmpValue = leftValue.Clone();
-							tmpValue.Value = (double)i;
+							tmpValue.Value = start + i * stepValue;
 							CurrentScope.DefineSymbol(leftValue.Name, tmpValue, false);
 						}
 						try
