@@ -569,8 +569,7 @@ namespace Solrilor.FormulaEditor
             catch (Exception e)
             {
                 // Only abort, cancel and out-of-memory exceptions are rethrown, after the handle
-                // is disposed. Any other exception is swallowed, and the partly written file is
-                // still moved or kept, and true is returned.
+                // is disposed. Any other exception disposes the handle and false is returned.
                 if (e is Solrilor.Utils.AbortException || e is System.OperationCanceledException || e is System.OutOfMemoryException)
                 {
                     
@@ -586,6 +585,9 @@ namespace Solrilor.FormulaEditor
 
                     throw e;
                 }
+
+                file.Dispose();
+                return false;
             }
 
             if (!UseMemory)
