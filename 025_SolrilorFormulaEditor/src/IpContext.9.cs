@@ -621,7 +621,7 @@ namespace Solrilor.FormulaEditor
 
             int blockStartNr = 0;
             // The start block is chosen in order: an explicit block, then the identifier resolved
-            // in the current scope only, otherwise 0.
+            // in the current scope and then the global scope, otherwise 0.
             if (channelInfo.Block != null)
             {
                 blockStartNr = channelInfo.Block.Value;
@@ -630,6 +630,24 @@ namespace Solrilor.FormulaEditor
             else if (!string.IsNullOrEmpty(channelInfo.Identifier))
             {
                 IpValue block = CurrentScope.ResolveSymbol(channelInfo.Identifier);
+                if (block == null)
+                {
+                    block = GlobalScope.ResolveSymbol(channelInfo.Identifier);
+                }
+
+                if (block == null)
+                {
+                    if (n != null)
+                    {
+                        throw new EEvalError(FormulaEditor.UndefinedName, n.LineNr, n.NodeStart, n.NodeLength, n.SourcePath);
+                    }
+
+                    else
+                    {
+                        throw new ArgumentException(FormulaEditor.UndefinedName);
+                    }
+                }
+
                 // The identifier's value is truncated to int.
                 blockStartNr = (int)block.DoubleValue;
             }
