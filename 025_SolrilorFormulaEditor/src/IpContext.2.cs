@@ -551,9 +551,9 @@ namespace Solrilor.FormulaEditor
 
 		private bool RuntimeVersionIsEqualOrGreater(int major, int minor)
 		{
-			// Major and minor are compared separately, so version 3.0 fails a check for 2.1
-			// because its minor 0 is less than 1.
-			return RuntimeVersion.Major >= major && RuntimeVersion.Minor >= minor;
+			// Major is compared first and minor only when the majors are equal, so version 3.0
+			// passes a check for 2.1.
+			return RuntimeVersion.Major > major || (RuntimeVersion.Major == major && RuntimeVersion.Minor >= minor);
 		}
 
 		private IpValue PrepareForExpressionOperator(TIpTreeNode node, string var)

@@ -526,10 +526,9 @@ namespace Solrilor.FormulaEditor {
 
 
 
-            // The first calculation stored under an id stays in the dictionary; later runs with
-            // the same id create a new calculation that is not stored.
-            if (!_calculations.ContainsKey(id))
-                _calculations.Add(id, calc);
+            // The latest calculation started under an id replaces the earlier entry in the
+            // dictionary.
+            _calculations[id] = calc;
 
             var runtimeVersion = FormulaUtils.ParseRuntimeVersion(strAttach.RuntimeVersion);
 
@@ -773,9 +772,9 @@ namespace Solrilor.FormulaEditor {
         }
 
         public bool IsRuntimeVersionOrGreater(int major, int minor) {
-            // Compares major and minor separately, each against its own bound: with major 2 and
-            // minor 5 requested, runtime 3.0 gives false because 0 < 5, and 2.7 gives true.
-            return RuntimeVersion.Major >= major && RuntimeVersion.Minor >= minor;
+            // Compares major first and minor only when the majors are equal: with major 2 and
+            // minor 5 requested, runtime 3.0 and 2.7 give true.
+            return RuntimeVersion.Major > major || (RuntimeVersion.Major == major && RuntimeVersion.Minor >= minor);
         }
 
         #region Runtime-Version handling
