@@ -545,7 +545,7 @@ namespace Solrilor.FormulaEditor
             else if (Token.Type == TTokenType.syNumber)
             {
                 constValue = 0.0;
-                if (!Double.TryParse(Token.ToString(), out constValue))
+                if (!Double.TryParse(Token.ToString(), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out constValue))
                 {
                     StxError();
                 }
@@ -594,7 +594,7 @@ namespace Solrilor.FormulaEditor
                     else if (Token.Type == TTokenType.syNumber)
                     {
                         // A fractional index is truncated toward zero, for example 2.7 becomes 2.
-                        arrayIndex = (Int32) Double.Parse(Token.Text);
+                        arrayIndex = (Int32) Double.Parse(Token.Text, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     lenght = tPeriod.End - funcCurrentStart;
                 }
@@ -675,7 +675,7 @@ namespace Solrilor.FormulaEditor
             {
                 s = "1";
             }
-            if (!Double.TryParse(s, out cmplValue))
+            if (!Double.TryParse(s, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out cmplValue))
             {
                 Error(SyntaxErrors.ErrUndefinedName, s, Token);
             }
