@@ -40,6 +40,8 @@ namespace Solrilor.FormulaEditor.Parsers
         public List<TIpBlockTreeNode> Parse(string text)
         {
             Scanner = new Scanner(text, 0, 0);
+            _regions.Clear();
+            _others.Clear();
             for (int i = 0; i < LookaheadBuffer.Length; i++)
             {
                 NextSymbol();
