@@ -50,6 +50,10 @@ namespace Solrilor.FormulaEditor.Parsers
                 // Remove latter
                 int offset = line.DocumentLine.Offset + removeEnd;
                 document.Remove(offset, line.DocumentLine.EndOffset - offset);
+                if (removeStart > removeEnd)
+                {
+                    removeStart = removeEnd;
+                }
             }
 
             if (TrimStart)
