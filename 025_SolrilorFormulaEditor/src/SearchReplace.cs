@@ -57,6 +57,8 @@ namespace Solrilor.FormulaEditor
         void btReplace_Click(object sender, System.EventArgs e)
         {
             // Replace does nothing without a current match; the next match is searched either way.
+            if (_currentReference != null)
+                _searchOffset = _currentReference.StartOffset + tbReplace.Text.Length;
             ReplaceWord(_currentReference);
             _currentReference = null;
             SearchWord();
