@@ -339,7 +339,7 @@ namespace Solrilor.FormulaEditor
         public static string ReplaceFilename(string filename)
         {
             string filepath = ExperimentHandle.ExperimentPath + "\\";
-            filepath = Regex.Replace(filepath, "\\\\", @"\\", RegexOptions.IgnoreCase);
+            filepath = Regex.Escape(filepath);
             filename = Regex.Replace(filename, filepath, "", RegexOptions.IgnoreCase);
             return filename;
         }
