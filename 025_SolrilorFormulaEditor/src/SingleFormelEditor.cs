@@ -503,7 +503,7 @@ namespace Solrilor.FormulaEditor
         /// <summary>
         /// Switches the archive entry this editor is bound to. Event handlers move from the old
         /// entry to the new one. With loadingFormula the entry's content is deserialized and loaded
-        /// into the editor, and load errors are swallowed.
+        /// into the editor. A load error is shown and the previous entry is bound again.
         /// </summary>
         private void SetZipContent(ZipContentFile<string> value, bool loadingFormula)
         {
@@ -512,6 +512,7 @@ namespace Solrilor.FormulaEditor
             if ((_contentFile != null) && _contentFile.Equals(value))
                 return;
 
+            ZipContentFile<string> previousContentFile = _contentFile;
             RemoveEvents(_contentFile);
             _contentFile = value;
             AddEvents(_contentFile);
@@ -538,8 +539,12 @@ namespace Solrilor.FormulaEditor
                         _zipFullnameProvisional = null;
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    RemoveEvents(_contentFile);
+                    _contentFile = previousContentFile;
+                    AddEvents(_contentFile);
+                    MsgBox.Show(ex.Message, "", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
                 }
             }
 
@@ -1048,6 +1053,7 @@ namespace Solrilor.FormulaEditor
             else
             {
                 System.Windows.Point clickPoint = e.GetPosition(Editor);
+                _lastViewPos = Editor.GetPositionFromPoint(clickPoint);
 
                 tsmiUndo.Enabled = Editor.TextArea.Document.UndoStack.CanUndo;
                 tsmiRedo.Enabled = Editor.TextArea.Document.UndoStack.CanRedo;
@@ -3259,8 +3265,8 @@ namespace Solrilor.FormulaEditor
 
         /// <summary>
         /// Writes the formula as XML to a file, creating the folder if needed. FileMode.Create
-        /// truncates an existing file. Access-denied errors are shown to the user and other errors
-        /// are ignored. A syntax check is queued afterwards in every case.
+        /// truncates an existing file. Errors are shown to the user. A syntax check is queued
+        /// afterwards in every case.
         /// </summary>
         public void SaveFileXml(string filePath, bool saveAs, string text, double fontSize, List<FoldingInfo> foldings, bool isFunction, List<AttachedDataInfo> attachedDataInfo, List<byte[]> rawData, List<int> breakpoints, string encryptedPassword, string encryptedDeveloperPassword)
         {
@@ -3294,8 +3300,9 @@ namespace Solrilor.FormulaEditor
             {
                 MsgBox.Show(ex.Message, "", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MsgBox.Show(ex.Message, "", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
             }
             finally
             {
@@ -3433,6 +3440,8 @@ namespace Solrilor.FormulaEditor
 
             // Segments are rebuilt from offsets saved with the text. This works only because
             // editor.Text was restored first, and FileIndex must fall within AttachedFileData.
+            AttachedDataInfos.Clear();
+            TextEditorUtils.UpdateAttachedDataRenderer(editor, AttachedDataInfos);
             if (attachement.AttachedDataInfos != null)
             {
                 foreach (AttachedDataInfo info in attachement.AttachedDataInfos)
@@ -3446,6 +3455,13 @@ namespace Solrilor.FormulaEditor
             }
 
             DebugMargin editorDebugMargin = GetDebugMargin(editor);
+            if (editorDebugMargin != null)
+            {
+                foreach (int oldBreakpoint in Breakpoints)
+                {
+                    editorDebugMargin.RemoveBreakpoint(oldBreakpoint);
+                }
+            }
             if (editorDebugMargin != null && attachement.Breakpoints != null)
             {
                 foreach (int breakpoint in attachement.Breakpoints)
