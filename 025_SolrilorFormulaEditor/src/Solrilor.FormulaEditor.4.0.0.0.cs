@@ -216,7 +216,7 @@ namespace Solrilor.FormulaEditor
         string RenderConstNode(TIpConstTreeNode node, bool isStatement, ref TDataType dataType)
         {
             dataType = CombineDataType(dataType, TDataType.dtNumber);
-            return "new IpValue(" + node.Value.ToString() + ")";
+            return "new IpValue(" + Convert.ToString(node.Value, System.Globalization.CultureInfo.InvariantCulture) + ")";
         }
 
         string RenderVariableNode(TIpVarTreeNode node, bool isStatement, ref TDataType dataType)
@@ -341,7 +341,7 @@ namespace Solrilor.FormulaEditor
             this.CurrentScope.DefineSymbol(elementVar, new LightIpValue(elementVar, TDataType.dtVariant));
 
             stTemplate.Add("type", "dynamic");
-            stTemplate.Add("item", node.Element.Name);
+            stTemplate.Add("item", elementVar);
             stTemplate.Add("enumerable", Render(node.Enumerable, assignmentVar, true));
             string code = RenderBlock(node);
             stTemplate.Add("code", code);
@@ -856,7 +856,7 @@ namespace Solrilor.FormulaEditor
                 sb.Append(node.BlockNr);
             }
             sb.Append(",");
-            sb.Append(node.MarkerNode);
+            sb.Append(Render(node.MarkerNode, assignmentVar, isStatement));
             sb.Append(")");
             return sb.ToString();
         }
@@ -1114,6 +1114,12 @@ namespace Solrilor.FormulaEditor
                     }
                 }
                 sb.Append(")");
+                if (!isStatement)
+                {
+                    StringBuilder scopeSb = new StringBuilder();
+                    RemoveCodeScope(scopeSb);
+                    sb.Insert(0, scopeSb.ToString());
+                }
             }
             else
             {
