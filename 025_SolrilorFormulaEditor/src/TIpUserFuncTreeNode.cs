@@ -28,8 +28,8 @@ namespace Solrilor.FormulaEditor
             : base(SourcePath, token)
         {
             this.name = name;
-            // This constructor fills only the injected values, so args stays null and Args or
-            // NArgs without a method will throw.
+            // This constructor fills only the injected values, so args starts out empty.
+            this.args = new List<TIpTreeNode>();
             this.InjectedArgs = (args == null) ? new List<IpValue>() : new List<IpValue>(args);
             _method = method;
         }
