@@ -274,9 +274,9 @@ namespace Solrilor.FormulaEditor
                     // contributes exactly 1 to the range.
                     if (record.Parameters.Contains("|"))
                     {
-                        if (minArgs == -1 || count < minArgs)
+                        if (minArgs == -1 || 1 < minArgs)
                             minArgs = 1;
-                        if (maxArgs == -1 || count > maxArgs)
+                        if (maxArgs == -1 || 1 > maxArgs)
                             maxArgs = 1;
                         continue;
                     }
@@ -336,9 +336,9 @@ namespace Solrilor.FormulaEditor
                     // both are stripped and only the fixed part is compared first; for "NN*" the
                     // fixed part is "N" and the repeated type is 'N'.
                     parameter = parameter.Remove(parameter.Length - 2, 2);
-                    // Substring throws ArgumentOutOfRangeException when args is shorter than the
-                    // fixed part of the signature.
-                    currentArgs = args.Substring(0, parameter.Length);
+                    // When args is shorter than the fixed part of the signature, the lengths
+                    // differ below and this overload does not match.
+                    currentArgs = args.Substring(0, Math.Min(parameter.Length, args.Length));
                 }
 
                 if (parameter.Length != currentArgs.Length)
