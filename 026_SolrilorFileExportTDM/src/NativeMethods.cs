@@ -323,6 +323,12 @@ namespace Solrilor.FileExport.TDM {
       );
 
       /// <summary>
+      /// Same export, returning the library-owned text pointer without taking ownership of it.
+      /// </summary>
+      [DllImport(dllName, EntryPoint = "DDC_GetLibraryErrorDescription")]
+      public static extern IntPtr DDC_GetLibraryErrorDescriptionPtr(Int32 errorCode);
+
+      /// <summary>
       /// Releases memory that was allocated by the native library.
       /// </summary>
       [DllImport(dllName)]
@@ -434,7 +440,7 @@ namespace Solrilor.FileExport.TDM {
     /// </summary>
     private void CheckError( DDCError err ) {
       if (err != DDCError.DDC_NoError) {
-        throw new Exception(err.ToString() + "\n" + NativeMethods.DDC_GetLibraryErrorDescription((int)err));
+        throw new Exception(err.ToString() + "\n" + Marshal.PtrToStringAnsi(NativeMethods.DDC_GetLibraryErrorDescriptionPtr((int)err)));
       }
     }
   }

@@ -274,19 +274,19 @@ int DDC_CloseFile(void *fileHandle)
     return DDC_NoError;
 }
 
-/* The caller (the P/Invoke marshaller) frees the returned text. */
-char *DDC_GetLibraryErrorDescription(int errorCode)
+/* The text belongs to the library; the caller must not free it. */
+const char *DDC_GetLibraryErrorDescription(int errorCode)
 {
     switch (errorCode) {
-    case DDC_OutOfMemory: return strdup("Out of memory or disk space.");
-    case DDC_InvalidArgument: return strdup("An argument is invalid.");
-    case DDC_InvalidDataType: return strdup("The data type is not supported.");
-    case DDC_InvalidFileHandle: return strdup("The file handle is invalid.");
-    case DDC_InvalidChannelGroupHandle: return strdup("The channel group handle is invalid.");
-    case DDC_InvalidChannelHandle: return strdup("The channel handle is invalid.");
-    case DDC_FileAlreadyExists: return strdup("The file already exists.");
-    case DDC_CouldNotSaveFile: return strdup("The file could not be saved.");
-    case DDC_DuplicateChannelName: return strdup("A channel of this name already exists in the group.");
-    default: return strdup("Unknown error.");
+    case DDC_OutOfMemory: return "Out of memory or disk space.";
+    case DDC_InvalidArgument: return "An argument is invalid.";
+    case DDC_InvalidDataType: return "The data type is not supported.";
+    case DDC_InvalidFileHandle: return "The file handle is invalid.";
+    case DDC_InvalidChannelGroupHandle: return "The channel group handle is invalid.";
+    case DDC_InvalidChannelHandle: return "The channel handle is invalid.";
+    case DDC_FileAlreadyExists: return "The file already exists.";
+    case DDC_CouldNotSaveFile: return "The file could not be saved.";
+    case DDC_DuplicateChannelName: return "A channel of this name already exists in the group.";
+    default: return "Unknown error.";
     }
 }
