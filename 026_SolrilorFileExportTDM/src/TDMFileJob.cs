@@ -93,9 +93,10 @@ namespace Solrilor.FileExport.TDM
 		private void WriteTDMFilePart(string filename, string headerName, List<IChannel> channels, int blkIndex, long sampleOffset, long length)
 		{
 			this.saveJob.ShowProgress(filename, 0);
+			TDMFile tdmFile = null;
 			try
 			{
-				TDMFile tdmFile = new TDMFile(filename, blkIndex);
+				tdmFile = new TDMFile(filename, blkIndex);
 				for (int i = 0; i < channels.Count; i++)
 				{
 					IChannel channel = channels[i];
@@ -151,6 +152,10 @@ namespace Solrilor.FileExport.TDM
 			{
 				try
 				{
+					if (tdmFile != null)
+					{
+						tdmFile.Close();
+					}
 					File.Delete(filename);
 				}
 				catch (Exception)
