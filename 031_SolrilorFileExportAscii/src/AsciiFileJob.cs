@@ -386,7 +386,7 @@ namespace Solrilor.FileExport.Ascii
                                             else
                                             {
                                                 lineBuilder.Append(separator);
-                                                lineBuilder.Append(dataBuffers[j][i]);
+                                                lineBuilder.Append(ConvertToEngineering6(dataBuffers[j][i], decimalPoint));
                                             }
                                             if (showmarkerselection)
                                             {
@@ -570,9 +570,12 @@ namespace Solrilor.FileExport.Ascii
                             break;
                         }
                 }
-                header[0] += sep;
-                header[1] += sep;
-                header[2] += sep;
+                if (convType != ConversionType.Marker || showmarkerselection)
+                {
+                    header[0] += sep;
+                    header[1] += sep;
+                    header[2] += sep;
+                }
             }
             w.Write(string.Join(System.Environment.NewLine, header));
         }
