@@ -201,7 +201,7 @@ namespace Solrilor.NetworkTpcFinder
         public override int GetHashCode()
         {
             // A null address hashes to 0.
-            int hashCode = DeviceAddress != null ? DeviceAddress.GetHashCode() : 0;
+            int hashCode = DeviceAddress != null ? DeviceAddress.ToLower().GetHashCode() : 0;
 
             return hashCode;
         }
