@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml.Serialization;
 using Solrilor.Experiment;
 using Solrilor.HdfFiles.FileStructure;
@@ -119,7 +120,8 @@ namespace Solrilor.DataSources
 						{
 							using (var tpc5FileInfo = new Tpc5FileInfo( path ))
 							{
-								if (tpc5FileInfo.NrOfChannels > 0 && tpc5FileDescription.Channel >= 0 && tpc5FileDescription.Channel < tpc5FileInfo.NrOfChannels)
+								if (tpc5FileInfo.NrOfChannels > 0 && tpc5FileDescription.Channel >= 0 && tpc5FileDescription.Channel < tpc5FileInfo.NrOfChannels
+									&& tpc5FileDescription.MeasurementNumber < tpc5FileInfo.Measurements.Count())
 								{
 									IChannel channel = tpc5FileInfo.Measurements[ tpc5FileDescription.MeasurementNumber ].Channels[ tpc5FileDescription.Channel ];
 
