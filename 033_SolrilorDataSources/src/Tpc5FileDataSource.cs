@@ -457,7 +457,7 @@ namespace Solrilor.DataSources
             // a time that lies exactly on a sample from being lost to floating point error.
             // Example: 1000 Hz, block starting at 0 s, TStart 0.0105 and TEnd 0.020 give samples
             // 11 to 20.
-            startSample = (long)Math.Ceiling(((TStart - blockStartTime) / timeDelta) + 1e-10);
+            startSample = (long)Math.Ceiling(((TStart - blockStartTime) / timeDelta) - 1e-10);
             endSample = (long)Math.Floor(((TEnd - blockStartTime) / timeDelta) + 1e-10);
             shiftLength = GetShiftSamples(block);
         }
@@ -523,29 +523,32 @@ namespace Solrilor.DataSources
             }
 
             if (FixBlockNr != -1) blockNumber = FixBlockNr;
-            Solrilor.HdfFiles.FileStructure.IBlock blockPtr = Channel.Blocks[blockNumber];
-
-            if (IsSlice)
+            lock (Solrilor.HdfFiles.Tpc5FileManager.LockObject)
             {
-                long startSample;
-                long endSample;
-                this.GetSliceStartEndSample(blockPtr, out startSample, out endSample);
-                start += startSample;
-            }
+                Solrilor.HdfFiles.FileStructure.IBlock blockPtr = Channel.Blocks[blockNumber];
 
-            // Clips the read at the end of the block. A start past the end yields a zero-length
-            // read, not an exception. The start check is made after the slice offset is added.
-            if (start + length - 1 >= blockPtr.BlockLength)
-            {
-                length = blockPtr.BlockLength - start;
-                if (length < 0)
+                if (IsSlice)
                 {
-                    length = 0;
+                    long startSample;
+                    long endSample;
+                    this.GetSliceStartEndSample(blockPtr, out startSample, out endSample);
+                    start += startSample;
                 }
-            }
 
-            // Lengths above Int32.MaxValue do not fit this cast.
-            return blockPtr.GetRawData(start, (Int32)length);
+                // Clips the read at the end of the block. A start past the end yields a zero-length
+                // read, not an exception. The start check is made after the slice offset is added.
+                if (start + length - 1 >= blockPtr.BlockLength)
+                {
+                    length = blockPtr.BlockLength - start;
+                    if (length < 0)
+                    {
+                        length = 0;
+                    }
+                }
+
+                // Lengths above Int32.MaxValue do not fit this cast.
+                return blockPtr.GetRawData(start, (Int32)length);
+            }
         }
 
         public override double[] GetData(int blockNumber, long start, long length)
