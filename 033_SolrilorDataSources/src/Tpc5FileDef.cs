@@ -58,5 +58,21 @@ namespace Solrilor.DataSources
 	    {
             return def != null && _FilePath == def.FilePath && _MeasurementIndex == def.MeasurementIndex && _ChannelIndex == def.ChannelIndex;
 	    }
+
+	    public override bool Equals(object obj)
+	    {
+            return Equals(obj as Tpc5FileDef);
+	    }
+
+	    public override int GetHashCode()
+	    {
+            unchecked
+            {
+                int hash = _FilePath == null ? 0 : _FilePath.GetHashCode();
+                hash = hash * 31 + _MeasurementIndex;
+                hash = hash * 31 + _ChannelIndex;
+                return hash;
+            }
+	    }
 	}
 }
