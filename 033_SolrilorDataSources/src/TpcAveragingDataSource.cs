@@ -247,8 +247,8 @@ namespace Solrilor.DataSources
         }
 
         /// <summary>
-        /// Only sources linked to an input can be cloned; otherwise null. The clone shares the same
-        /// averaged array, not a copy.
+        /// Only sources linked to an input can be cloned; otherwise null. The clone gets its own
+        /// copy of the averaged array.
         /// </summary>
         public override WaveformDataSource Clone()
         {
@@ -261,7 +261,7 @@ namespace Solrilor.DataSources
             TpcAveragingDataSource senseInput = (TpcAveragingDataSource)(TpcDataSourceManager.Instance.CreateDataSource(
                 TpcDataSourceManager.Instance.GetDataSourceType(this), ls.DeviceIndex, ls.BoardAddress, ls.InputNumber, MathType, this.MainGuiSyncCtx));
 
-            senseInput.YData = YData;
+            senseInput.YData = YData == null ? null : (double[])YData.Clone();
             senseInput.StartAveraging = StartAveraging;
             senseInput.StartAutoRequests = StartAutoRequests;
             senseInput.MaxAveragingRuns = MaxAveragingRuns;
@@ -611,8 +611,8 @@ namespace Solrilor.DataSources
                         }
                         else
                         { // build envelop
-                            // Integer division; fewer samples than min/max pairs gives 0 here.
-                            int SkipSamples = (int)(request.NumberOfSamples / request.NumberOfMinMaxPairs);
+                            // Integer division; fewer samples than min/max pairs gives 0, so at least 1 is used.
+                            int SkipSamples = Math.Max(1, (int)(request.NumberOfSamples / request.NumberOfMinMaxPairs));
                             AveragingEnvelopeDataMinMax ag = GetEnvelope(request.StartSample, request.NumberOfSamples, this._YAvrgMemorySource, SkipSamples);
 
                             // For spectra, min and max are each scaled and converted to dB the
