@@ -338,6 +338,7 @@ namespace Solrilor.DataSources
                 foreach (WaveformDataSource DataSource in _dataSourceList)
                 {
                     DataSources.Add(DataSource);
+                    DataSource.DataChanged -= LastDataSource_DataChanged;
                 }
                 _dataSourceList.Clear();
                 RaiseOnAllDataSourcesRemovedEvent(DataSources);
