@@ -95,7 +95,7 @@ namespace Solrilor.DataSources
 		{
 			// Returns a snapshot copied under the lock, so callers can enumerate it while
 			// SetRequests replaces the list.
-			get { lock (_lockData) { return new ReadOnlyCollection<DataRequest>(_requests); } }
+			get { lock (_lockData) { return new ReadOnlyCollection<DataRequest>(_requests.ToArray()); } }
 		}
 
 		public override String UniqueDataSourceID
@@ -408,11 +408,15 @@ namespace Solrilor.DataSources
 				chanBlock.StartTime = blockInfo.StartTime;
 				chanBlock.TriggerSample = blockInfo.TriggerSample;
 				chanBlock.TriggerTimeSeconds = blockInfo.TriggerTimeSeconds;
-				long offset = 0;
+				long offset = start;
 				long toReadCount = len;
 				int BUFFERSIZE = 1024 * 1024;
 				long samplesWritten = 0;
 				bool firstTime = true;
+				// Interpolation starts from the origin (0, 0), so the first segment runs from
+				// x = 0 up to the first point.
+				double xNew = 0;
+				double yNew = 0;
 				while (toReadCount > 0)
 				{
 					// Reads at most 1M points per pass; 1,048,576 is within int range, so the cast
@@ -424,10 +428,6 @@ namespace Solrilor.DataSources
 
 					// Now  recalculate XY data to be corresponding to data sampled at a fixed sample rate
 					List<double> converted = new List<double>();
-					// Interpolation starts from the origin (0, 0), so the first segment runs from
-					// x = 0 up to the first point.
-					double xNew = 0;
-					double yNew = 0;
 					for (int i = 0; i < xyData.Count; ++i)
 					{
 						Point pt = xyData[i];
@@ -479,9 +479,9 @@ namespace Solrilor.DataSources
 						samplesWritten = 1;
 						chanBlock.AppendData(fourMB, 0, fourMB.Length);
 					}
-					// The extra call after each chunk advances the offset and remaining count by
-					// one more point, so each later chunk begins one point further on.
-					Progress(context, samplesWritten, watch, ref offset, ref toReadCount);
+					// The extra call after each chunk only reports progress and checks for
+					// cancellation; it does not advance the offset or remaining count.
+					Progress(context, 0, watch, ref offset, ref toReadCount);
 				}
 			}
 		}
