@@ -544,9 +544,9 @@ namespace Solrilor.DataSources
 
                         if (data != null)
                         {
-                            // The dB reversal is tied to block 0 and to TpcFFTDataSource instances
+                            // The dB reversal applies to every block of TpcFFTDataSource instances
                             // only.
-                            if ((this is TpcFFTDataSource) && (blkNr == 0))
+                            if (this is TpcFFTDataSource)
                             {
                                 // When the FFT isn't averaged, we must convert the dB data
                                 // in each block back to peak amplitude data.  Shifting back
@@ -697,7 +697,7 @@ namespace Solrilor.DataSources
         {
             _LinkedDataDrain = DataSourceDrain;
             DataSourceDrain.SetLinkedDataSource(this);
-            SetIndex(DataSourceDrain, ref _index);
+            SetIndex(DataSourceDrain, ref DataSourceDrain._index);
             TpcDataSourceManager.Instance.StrippingDataSources();
         }
 
@@ -706,7 +706,7 @@ namespace Solrilor.DataSources
             if (DataSource.LinkedDataSource != null)
             {
                 index++;
-                SetIndex(DataSource.LinkedDataSource, ref _index);
+                SetIndex(DataSource.LinkedDataSource, ref index);
             }
         }
 
