@@ -352,6 +352,9 @@ namespace Solrilor.DataSources
             if (!waveformDescription.IsFile)
                 return false;
 
+            if (!this.IsFile)
+                return false;
+
             if (!object.Equals(this.RelativeFilePath, waveformDescription.RelativeFilePath))
                 return false;
 
