@@ -73,7 +73,7 @@ namespace Solrilor.Mathematic
                     double octSum = sum[i];
                     tmpSum += Math.Pow(10, 0.1 * octSum);
                     tmpSum = 10.0 * Math.Log10(tmpSum);
-                    fullOctaveSum[idx1] = tmpSum;
+                    fullOctaveSum[idx1] = octSum == double.MinValue ? double.MinValue : tmpSum;
                     idx1++;
                     tmpSum = 0.0;
                 }
