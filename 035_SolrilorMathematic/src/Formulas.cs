@@ -1649,7 +1649,7 @@ namespace Solrilor.Mathematic
 
             foreach (T[] arrayOfType in arrays)
             {
-                SignalProcessing.SignalMath.Signal.Join(new SignalProcessing.VirtualArray.VirtualArray<T>[] { mergedVA, arrayOfType });
+                mergedVA = SignalProcessing.SignalMath.Signal.Join(new SignalProcessing.VirtualArray.VirtualArray<T>[] { mergedVA, arrayOfType });
             }
 
             return mergedVA.ToArray();
