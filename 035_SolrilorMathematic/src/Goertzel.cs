@@ -68,9 +68,9 @@ namespace Solrilor.Mathematic
 
 		public double[] GetMagnitudes()
 		{
-			// The loop stops before _end, so the sample at _end is never fed in, although
-			// _blockSize counts it.
-			for (long index = _start; index < _end; index++)
+			// The loop runs through _end inclusive, so every sample counted by _blockSize
+			// is fed in.
+			for (long index = _start; index <= _end; index++)
 			{
 				double sample = _data[index];
 				for (int i = 0; i < _numFreqs; i++)
@@ -94,7 +94,7 @@ namespace Solrilor.Mathematic
 
 		public GoertzelResult[] GetMagnitudesAndPhases()
 		{
-			for (long index = _start; index < _end; index++)
+			for (long index = _start; index <= _end; index++)
 			{
 				double sample = _data[index];
 				for (int i = 0; i < _numFreqs; i++)
