@@ -291,9 +291,9 @@ namespace Solrilor.Mathematic
 		{
 			VirtualArray<double> wv = trace.Samples;
 			double sumSqr = trace.SumSquared;
-			// Subtracts the product of the first and last sample from the sum of squares before
-			// scaling by Dt.
-			return (sumSqr - wv[wv.LowerBound] * wv[wv.UpperBound]) * trace.Dt;
+			// Subtracts half the square of the first and of the last sample from the sum of
+			// squares before scaling by Dt.
+			return (sumSqr - 0.5 * wv[wv.LowerBound] * wv[wv.LowerBound] - 0.5 * wv[wv.UpperBound] * wv[wv.UpperBound]) * trace.Dt;
 		}
 
 		public static ScalarFunctionResult Frequency(ScalarTraceData trace)
@@ -868,8 +868,9 @@ namespace Solrilor.Mathematic
 			{
 				PeriodInfo prInfo1 = dIn1.PeriodInfo;
 				PeriodInfo prInfo2 = dIn2.PeriodInfo;
-				// Unlike the periodic variant, the PeriodInfo of both traces is used here with no
-				// null or zero-period check.
+				// The PeriodInfo of both traces is used here.
+				if (prInfo1 == null || prInfo1.NumberOfPeriods <= 0 || prInfo2 == null || prInfo2.NumberOfPeriods <= 0)
+					return new ScalarFunctionResult(new ScalarFunctionError(Resource.NoPeriods));
 				double sampleFreq1 = 1.0 / ((prInfo1.EndOfLastPeriod - prInfo1.StartOfFirstPeriod) / prInfo1.NumberOfPeriods * dIn1.Dt);
 				double sampleFreq2 = 1.0 / ((prInfo2.EndOfLastPeriod - prInfo2.StartOfFirstPeriod) / prInfo2.NumberOfPeriods * dIn2.Dt);
 
@@ -907,6 +908,10 @@ namespace Solrilor.Mathematic
 				return new ScalarFunctionResult(new ScalarFunctionError(Resource.WrongData));
 
 			PeriodInfo prInfo2 = dIn2.PeriodInfo;
+			if (prInfo2 == null || prInfo2.NumberOfPeriods <= 0)
+			{
+				return new ScalarFunctionResult(new ScalarFunctionError(Resource.NoPeriods));
+			}
 			
 			double sampleFreq1 = 1.0 / ((prInfo1.EndOfLastPeriod - prInfo1.StartOfFirstPeriod) / prInfo1.NumberOfPeriods * dIn1.Dt);
 			double sampleFreq2 = 1.0 / ((prInfo2.EndOfLastPeriod - prInfo2.StartOfFirstPeriod) / prInfo2.NumberOfPeriods * dIn2.Dt);
