@@ -405,11 +405,11 @@ namespace Solrilor.Mathematic
         }
         public double YValueStart
         {
-            get { return GetYValue(TStart); }
+            get { return GetYValue(Samples.LowerBound); }
         }
         public double YValueEnd
         {
-            get { return GetYValue(TEnd); }
+            get { return GetYValue(Samples.UpperBound); }
         }
         public virtual VirtualArray<double> Samples
         {
