@@ -108,9 +108,9 @@ namespace Solrilor.ExcelOpenXML
         /// <returns></returns>
         public Cell GetCell(int row, int column)
         {
-            // With ColumnWidth 3, row 1 and column 2 give index 5. Any index outside the list
+            // With RowWidth 4, row 1 and column 2 give index 9. Any index outside the list
             // returns null instead of throwing.
-            int idx = row * ColumnWidth + column;
+            int idx = column * RowWidth + row;
             if (idx < 0 || idx >= _cells.Count)
             {
                 return null;
