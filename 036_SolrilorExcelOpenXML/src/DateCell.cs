@@ -1,6 +1,7 @@
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Spreadsheet;
 using System;
+using System.Globalization;
 
 namespace Solrilor.ExcelOpenXML
 {
@@ -8,7 +9,7 @@ namespace Solrilor.ExcelOpenXML
     {
         public DateCell(string cellReference, DateTime dateTime)
         {
-            DataType = CellValues.Date;
+            DataType = CellValues.Number;
             CellReference = cellReference;
 
             // change date format to be able to add it
@@ -16,7 +17,7 @@ namespace Solrilor.ExcelOpenXML
 
             // An OLE Automation date keeps the day in the integer part and the time as a fraction,
             // so noon adds 0.5.
-            CellValue = new CellValue { Text = dateTime.ToOADate().ToString() };
+            CellValue = new CellValue { Text = dateTime.ToOADate().ToString(CultureInfo.InvariantCulture) };
         }
     }
 }
