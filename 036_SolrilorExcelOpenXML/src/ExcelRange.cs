@@ -75,6 +75,8 @@ namespace Solrilor.ExcelOpenXML {
                 // the range is one cell.
                 if (!String.IsNullOrEmpty(col2)) {
                     this._ref2 = new ExcelReference(col2.ToUpper() + row2);
+                } else {
+                    this._ref2 = null;
                 }
 
                 string type = this._match.Groups["type"].Value;
