@@ -7,7 +7,7 @@ using System.Linq;
 namespace Solrilor.ExcelOpenXML
 {
     /// <summary>
-    /// Keeps cells sorted by ExcelReference.CompareTo, column text first and then row, and tracks
+    /// Keeps cells sorted by ExcelReference.CompareTo, column first and then row, and tracks
     /// the rectangle spanned by the first and last of them.
     /// </summary>
     public class CellRangeCollection

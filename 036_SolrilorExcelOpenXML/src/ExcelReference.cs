@@ -78,9 +78,9 @@ namespace Solrilor.ExcelOpenXML {
 
         public int CompareTo(ExcelReference other)
         {
-            // Column text is compared first, and rows are compared numerically only within the
+            // Column index is compared first, and rows are compared numerically only within the
             // same column.
-            int colCmp = this.Column.CompareTo(other.Column);
+            int colCmp = this.ColumnIndex.CompareTo(other.ColumnIndex);
             if (colCmp == 0)
             {
                 if (this.Row < other.Row)
