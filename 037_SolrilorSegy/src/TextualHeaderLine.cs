@@ -44,14 +44,14 @@ namespace Solrilor.Segy
         #region Methods
 
         /// <summary>
-        /// The prefix "Cnn " takes 4 characters, so text is cut to 77 and the line padded to 80. A
+        /// The prefix "Cnn " takes 4 characters, so text is cut to 76 and the line padded to 80. A
         /// LineNr of 100 or more gives a longer prefix and a line over 80.
         /// </summary>
         public string RenderLine()
         {
             string text = Text;
-            if (text.Length > 77)
-                text = text.Substring(0, 77);
+            if (text.Length > 76)
+                text = text.Substring(0, 76);
             text = string.Format("C{0:00} ", LineNr) + text;
 
             StringBuilder sb = new StringBuilder(text);
