@@ -705,9 +705,9 @@ namespace Solrilor.TransPC.Devices.Api2
 				_newBoardList = null;
 				foreach (Board board in _boards)
 				{
-					// Unlike SetStatusInfo, this path does not check _CurrentStatus.Boards for
-					// null.
-					if (board.BoardIndex < _CurrentStatus.Boards.Length)
+					// As in SetStatusInfo, boards without a status entry keep their previous
+					// recording status.
+					if (_CurrentStatus.Boards != null && board.BoardIndex < _CurrentStatus.Boards.Length)
 					{
 						board.SetRecordingStatus(_CurrentStatus.Boards[board.BoardIndex]);
 					}
