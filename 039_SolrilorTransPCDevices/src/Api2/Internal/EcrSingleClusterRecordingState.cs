@@ -212,17 +212,25 @@ namespace Solrilor.TransPC.Devices.Api2.Internal
                     foreach (var md in job.Result)
                     {
                         // ECR single-channel blocks go to the input given by the board address and
-                        // input number, and to the inputs associated with it. _associations must
-                        // already hold that input, or the lookup throws.
+                        // input number, and to the inputs associated with it. Inputs without a
+                        // collection, or whose associations are not yet built, are skipped.
                         if (md.IsEcrSingleChannel)
                         {
                             Input i = System.Devices[devIdx].Boards[ServiceConnector.BoardIndexToChar(md.EcrBoardAddress)].Inputs[md.EcrInputNumber];
                         
-                            _inputMetaData[i].Add(md);
+                            MetaDataList inputList;
+                            if (_inputMetaData.TryGetValue(i, out inputList))
+                                inputList.Add(md);
 
-                            foreach (Input associated in _associations[i])
+                            IList<Input> associatedInputs;
+                            if (_associations.TryGetValue(i, out associatedInputs))
                             {
-                                _inputMetaData[associated].Add(md);
+                                foreach (Input associated in associatedInputs)
+                                {
+                                    MetaDataList associatedList;
+                                    if (_inputMetaData.TryGetValue(associated, out associatedList))
+                                        associatedList.Add(md);
+                                }
                             }
                             
                             changed = true;
@@ -260,8 +268,7 @@ namespace Solrilor.TransPC.Devices.Api2.Internal
                         RaiseNewBlockEvent();
                 }
             }
-
-            if (changed)
+            else if (changed)
                 RaiseNewBlockEvent();
 
             return changed;
