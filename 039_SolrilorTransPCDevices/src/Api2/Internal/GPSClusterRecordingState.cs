@@ -330,14 +330,26 @@ namespace Solrilor.TransPC.Devices.Api2.Internal
                                 {
                                     // The block's metadata names its own board and input, so it
                                     // goes to that input and to every input associated with it,
-                                    // rather than to all inputs on the device. This needs the
-                                    // associations to be populated first, or the dictionary
-                                    // lookups throw.
+                                    // rather than to all inputs on the device. Inputs without a
+                                    // collection, or whose associations are not yet built, are
+                                    // skipped.
                                     Input inp = this.System.Devices[devIdx].Boards[Connectors.ServiceConnector.BoardIndexToChar(m.EcrBoardAddress)].Inputs[m.EcrInputNumber];
-                                    this._inputMetaData[inp].Add(m);
-                                    foreach (Input signalInp in this._associations[inp])
+                                    MetaDataList ownList;
+                                    if (this._inputMetaData.TryGetValue(inp, out ownList))
                                     {
-                                        this._inputMetaData[signalInp].Add(m);
+                                        ownList.Add(m);
+                                    }
+                                    IList<Input> assocInps;
+                                    if (this._associations.TryGetValue(inp, out assocInps))
+                                    {
+                                        foreach (Input signalInp in assocInps)
+                                        {
+                                            MetaDataList signalList;
+                                            if (this._inputMetaData.TryGetValue(signalInp, out signalList))
+                                            {
+                                                signalList.Add(m);
+                                            }
+                                        }
                                     }
 
                                     continue;
