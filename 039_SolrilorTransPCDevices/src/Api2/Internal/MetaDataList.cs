@@ -328,7 +328,10 @@ namespace Solrilor.TransPC.Devices.Api2.Internal
         {
             lock (this._lockObject)
             {
-                this._metaDataList.CopyTo(array, arrayIndex);
+                for (int i = 0; i < this._sortedCount; i++)
+                {
+                    array[arrayIndex + i] = this._metaDataList[i];
+                }
             }
         }
 
