@@ -226,8 +226,7 @@ namespace Solrilor.TransPC.Devices.Api2.Internal
                         RaiseNewBlockEvent();
                 }
             }
-
-            if (changed)
+            else if (changed)
                 RaiseNewBlockEvent();
 
             return changed;
