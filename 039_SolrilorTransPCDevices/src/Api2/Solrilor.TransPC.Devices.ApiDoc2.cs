@@ -713,7 +713,26 @@ namespace Solrilor.TransPC.Devices.Api2
             if (obj is TemperatureStatus)
             {
                 TemperatureStatus other = (TemperatureStatus)obj;
-                return GetHashCode() == other.GetHashCode();
+                if (CPUTemp != other.CPUTemp || Res1Temp != other.Res1Temp || Res2Temp != other.Res2Temp)
+                {
+                    return false;
+                }
+                if (BoardTemp == null || other.BoardTemp == null)
+                {
+                    return BoardTemp == other.BoardTemp;
+                }
+                if (BoardTemp.Length != other.BoardTemp.Length)
+                {
+                    return false;
+                }
+                for (int i = 0; i < BoardTemp.Length; i++)
+                {
+                    if (BoardTemp[i] != other.BoardTemp[i])
+                    {
+                        return false;
+                    }
+                }
+                return true;
             }
             return false;
         }
