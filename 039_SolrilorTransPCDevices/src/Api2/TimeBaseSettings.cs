@@ -703,14 +703,17 @@ namespace Solrilor.TransPC.Devices.Api2
         }
 
         /// <summary>
-        /// Called from event handlers without taking _syncRoot, so a clear can run while
+        /// Called from event handlers; takes _syncRoot so a clear cannot run while
         /// GetParameter is filling a dictionary on another thread.
         /// </summary>
         private void ClearCaches()
         {
-            _currentCachedParameters.Clear();
-            _previousCachedParameters.Clear();
-            _cachedTimeBaseMode = null;
+            lock (_syncRoot)
+            {
+                _currentCachedParameters.Clear();
+                _previousCachedParameters.Clear();
+                _cachedTimeBaseMode = null;
+            }
         }
 
         private void SetParameter(Parameter parameter, double value)
