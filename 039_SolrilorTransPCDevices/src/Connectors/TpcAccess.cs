@@ -861,8 +861,8 @@ namespace Solrilor.TransPC.Devices.Connectors
 			try
 			{
 				IntPtr ptr = handle.AddrOfPinnedObject();
-				const uint aux1C = 0;
-				const uint aux2C = 0;
+				uint aux1C = aux1;
+				uint aux2C = aux2;
 				ReadDevice(deviceIx, boardAddress, type, (uint)size, ptr, aux1C, aux2C);
 				data = (T)handle.Target;
 			}
