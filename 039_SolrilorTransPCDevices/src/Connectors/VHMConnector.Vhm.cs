@@ -901,6 +901,7 @@ namespace Solrilor.TransPC.Devices.Connectors
                 Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeviceStatus status = _access.GetDeviceStatus(deviceIx);
                 int internalIndex = deviceIx % 4096; 
                 VhmInternalDevice internalDevice = this._devices[internalIndex];
+                internalDevice.Boards.Clear();
 
                 for (int i = 0; i < status.Boards.Count; i++) {
                     Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmBoardStatus boardStatus = status.Boards[i];
