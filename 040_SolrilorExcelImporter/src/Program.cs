@@ -190,8 +190,9 @@ namespace Solrilor.ExcelImporter
 					}
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				excelApp.StatusBar = "Import of " + filepath + " failed: " + ex.Message;
 			}
 		}
 

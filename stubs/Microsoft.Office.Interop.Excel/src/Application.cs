@@ -35,6 +35,9 @@ namespace Microsoft.Office.Interop.Excel
 
         public bool DisplayAlerts { get; set; } = true;
 
+        /// <summary>The text of the status bar (Excel's: a string, or false for its own text).</summary>
+        public object StatusBar { get; set; }
+
         public bool Visible
         {
             get { return _visible; }
