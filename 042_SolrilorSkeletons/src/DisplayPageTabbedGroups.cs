@@ -163,8 +163,11 @@ namespace Solrilor.Skeletons
                     if (page.Control is ICustomerLayout)
                     {
                         var customLayout=(ICustomerLayout)page.Control;
-                        customDesc.XmlLayout = customLayout.GetXmlLayout(filepath,saveAs);
-                        viewInfo.Description = customDesc;
+                        if (customDesc != null)
+                        {
+                            customDesc.XmlLayout = customLayout.GetXmlLayout(filepath,saveAs);
+                            viewInfo.Description = customDesc;
+                        }
                     }
                     else if(getTabDescriptionDelegate != null)
                     {
