@@ -1224,10 +1224,10 @@ namespace Solrilor.Skeletons
                             // The layout is loaded before the autosequence because LoadAutoSeq
                             // reads ExternalAutosequenceEnabled from the returned layout. If
                             // LoadLayout returns null, for example on an empty or unreadable
-                            // layout, the next line throws.
+                            // layout, the external autosequence is treated as disabled.
                             layoutFile = LoadLayout(set.Layout, true, true, finalizer);
 
-                            _appHandle.LoadAutoSeq(set.AutoSequence, true, layoutFile.LayoutInfo.ExternalAutosequenceEnabled);
+                            _appHandle.LoadAutoSeq(set.AutoSequence, true, layoutFile != null && layoutFile.LayoutInfo != null && layoutFile.LayoutInfo.ExternalAutosequenceEnabled);
                             // A converted file gets its first formula opened in a page of its own.
                             // Keys.First() is safe here only because of the Count > 0 check.
                             if (e.IsConvertedFile && set.Formulas.Keys.Count > 0)
