@@ -423,7 +423,7 @@ namespace Solrilor.Skeletons
         {
             // Without forceInclude a formula already in the set is skipped, so a file used by
             // several formulas is read and walked once.
-            if (forceInclude || !_set.Formulas.ContainsKey(formulaFileKey))
+            if (forceInclude || !_set.Formulas.ContainsKey(GetFormulaKey(formulaFileKey)))
             {
                 string fileText = "";
                 FormulaAttachement attachement;
@@ -478,14 +478,15 @@ namespace Solrilor.Skeletons
                         string key = Path.GetFileName(zipFileName2);
 
                         // The nested file is walked with forceInclude false; if its name is
-                        // already a key, the Add below throws on the duplicate.
+                        // already a key, the entry stored there is kept.
                         Include(parentPath + "|" + zipFileName2, false);
 
                         // Falls back to the full entry name when it has no file name part.
                         if (string.IsNullOrEmpty(key))
                             key = zipFileName2;
 
-                        _set.Formulas.Add(key, ObjectHelper.SerializeObject(att, Encoding.UTF8));
+                        if (!_set.Formulas.ContainsKey(key))
+                            _set.Formulas.Add(key, ObjectHelper.SerializeObject(att, Encoding.UTF8));
                     }
                     else
                     {
@@ -498,10 +499,27 @@ namespace Solrilor.Skeletons
                         if (string.IsNullOrEmpty(key))
                             key = parentPath;
 
-                        _set.Formulas.Add(key, ObjectHelper.SerializeObject(att, Encoding.UTF8));
+                        if (!_set.Formulas.ContainsKey(key))
+                            _set.Formulas.Add(key, ObjectHelper.SerializeObject(att, Encoding.UTF8));
                     }
                 });
+
+                _set.Formulas[_set.Formulas.ContainsKey(formulaFileKey) ? formulaFileKey : GetFormulaKey(formulaFileKey)] = ObjectHelper.SerializeObject(attachement, Encoding.UTF8);
             }
+        }
+
+        /// <summary>
+        /// Returns the bare file name under which a formula file key is stored.
+        /// </summary>
+        private static string GetFormulaKey(string formulaFileKey)
+        {
+            string zipFullname;
+            string zipFileName;
+            if (ZipHelper.ExtractZipPathFromString(formulaFileKey, out zipFullname, out zipFileName))
+            {
+                return Path.GetFileName(zipFileName);
+            }
+            return Path.GetFileName(formulaFileKey);
         }
 
         /// <summary>
