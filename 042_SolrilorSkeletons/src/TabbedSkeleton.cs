@@ -403,7 +403,7 @@ namespace Solrilor.Skeletons
         #region constructor
 
         public TabbedSkeleton(IExternDisplayElements externDisplayElements, IExternScalarTableElements externScalarTableElements)
-            : base()
+            : this()
         {
             SetExternElements(externDisplayElements, externScalarTableElements);
         }
@@ -490,9 +490,10 @@ namespace Solrilor.Skeletons
 
                     foreach (System.Lazy<IAddIn, IAddInMetaData> control in _mefCore.ControlList)
                     {
-                        string typeName = (control.Value != null) ? control.Value.GetType().FullName : "NoClassName";
+                        string typeName = "NoClassName";
                         try
                         {
+                            typeName = (control.Value != null) ? control.Value.GetType().FullName : "NoClassName";
                             _mefCore.Tracer.Trace(System.Diagnostics.TraceEventType.Information, "Try to load '" + typeName + "'");
                             IAddInMetaData metaData = control.Metadata;
                             AssemblyReader assemblyReader = AssemblyReader.FromEntryAssembly();
@@ -1100,6 +1101,8 @@ namespace Solrilor.Skeletons
                     this.AddNewDisplayPage(false, null);
 
                     DesignDocumentation doc = AddNewDocumentationPaper();
+                    if (doc == null)
+                        return;
                     doc.PaperView.NrOfPages = 1;
                     PaperView view = doc.PaperView;
                     PaperControl control1 = view.PaperControls[0];
@@ -1125,6 +1128,8 @@ namespace Solrilor.Skeletons
                 Control control = innerPage.Control;
 
                 DesignDocumentation doc = AddNewDocumentationPaper();
+                if (doc == null)
+                    return;
                 DesignPageDescription page1 = new DesignPageDescription();
 
                 float xPos;
