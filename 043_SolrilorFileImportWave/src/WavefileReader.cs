@@ -78,7 +78,7 @@ namespace Solrilor.FileImport.Wave
             int bytesRead = _stream.Read(data, 0, _description.BlockAlign);
             _BytesRead += bytesRead;
 
-            if(bytesRead != -1)
+            if(bytesRead > 0)
             {
                 _SamplesRead++;
                 return new WavefileSample(_description, data);
