@@ -25,7 +25,7 @@ namespace Solrilor.FileImport.Wave
         {
             int bytesPerSample = _description.BitsPerSample / 8;
             int numberOfChannels = _description.NumberOfChannels;
-            byte[] temp = new byte[bytesPerSample];
+            byte[] temp = new byte[Math.Max(bytesPerSample, 2)];
 
             if (position == SpeakerPosition.Front_Left)
             {
