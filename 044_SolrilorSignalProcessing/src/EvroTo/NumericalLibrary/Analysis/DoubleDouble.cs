@@ -2234,7 +2234,7 @@ public		struct DoubleDouble : IFormattable, IComparable<DoubleDouble>, IEquatabl
 			for (int i = 0; i < digits; ++i) {
 				// The digits are written with the culture's NativeDigits, so nativeDigits must
 				// hold ten entries for '0'..'9'.
-				sb.Append(nativeDigits[mantissa[i] - '0']);
+				sb.Append(nativeDigits[i < mantissa.Length ? mantissa[i] - '0' : 0]);
 				if (i == isAt) {
 					sb.Append(formatInfo.NumberDecimalSeparator);
 				}
