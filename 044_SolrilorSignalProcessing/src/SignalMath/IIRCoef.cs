@@ -326,11 +326,11 @@ namespace Solrilor.SignalProcessing.SignalMath
             static readonly int[] besselIx = new int[] { 0, 1, 2, 4, 6, 9, 12, 16, 20, 25 };
 
             /// <summary>
-            /// besselIx[order] is where that order's sections start in besselC. Order 3 starts at 2
-            /// and reads (0.756, 0) and (0.9996, 0.4772). Only orders 0 to 9 have an entry, and
+            /// besselIx[order - 1] is where that order's sections start in besselC. Order 3 starts at 2
+            /// and reads (0.756, 0) and (0.9996, 0.4772). Only orders 1 to 10 have an entry, and
             /// index must stay below (order + 1) / 2.
             /// </summary>
-            public static APT Bessel(int order, int index) => besselC[besselIx[order] + index];
+            public static APT Bessel(int order, int index) => besselC[besselIx[order - 1] + index];
             #endregion
 
             #region Butter
