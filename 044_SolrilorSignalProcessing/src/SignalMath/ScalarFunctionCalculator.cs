@@ -95,6 +95,12 @@ namespace Solrilor.SignalProcessing.SignalMath
         {
             var pi = ScanPeriods(level, hysteresis);
 
+            // With no periods both positions are NaN, so an empty slice is returned.
+            if (double.IsNaN(pi.StartOfFirstPeriod) || double.IsNaN(pi.EndOfLastPeriod))
+            {
+                return Signal.Slice(Signal.LowerBound, 0);
+            }
+
             // The start is rounded to a sample and the end is moved by the same shift, which keeps
             // the slice length at the period span. Example: start 10.4 and end 30.9 give offset
             // -0.4, end round(30.5)=30 (banker's rounding), slice 10..30.
@@ -102,8 +108,6 @@ namespace Solrilor.SignalProcessing.SignalMath
             var offset = start - pi.StartOfFirstPeriod;
             var end = (long)Math.Round(pi.EndOfLastPeriod + offset);
 
-            // With no periods both positions are NaN, and the cast of a NaN value gives an
-            // undefined long.
             return Signal.Slice(start, end - start + 1);
         }
 
