@@ -36,12 +36,12 @@ namespace Solrilor.SignalProcessing.SignalMath
                 // extended-precision accumulation.
                 DoubleDouble[] bCoeffTemp = new DoubleDouble[bCoeff.Length];
                 for (long i = bCoeff.LowerBound; i <= bCoeff.UpperBound; ++i)
-                    bCoeffTemp[i] = (DoubleDouble)bCoeff[i];
+                    bCoeffTemp[i - bCoeff.LowerBound] = (DoubleDouble)bCoeff[i];
                 _bCoeff = new VirtualArray<DoubleDouble>(bCoeffTemp);
 
                 DoubleDouble[] aCoeffTemp = new DoubleDouble[aCoeff.Length];
                 for (long i = aCoeff.LowerBound; i <= aCoeff.UpperBound; ++i)
-                    aCoeffTemp[i] = (DoubleDouble)aCoeff[i];
+                    aCoeffTemp[i - aCoeff.LowerBound] = (DoubleDouble)aCoeff[i];
                 _aCoeff = new VirtualArray<DoubleDouble>(aCoeffTemp);
 
                 _signal = signal;
