@@ -14,8 +14,8 @@ namespace Solrilor.SignalProcessing.SignalMath
         /// <returns>Derivative of the signal</returns>
         public static VirtualArray<double> Differentiate2Point(VirtualArray<double> x, double scale)
         {
-            // The first output is 0; every other output is scale times the sample minus its
-            // predecessor.
+            // The first output is scale times the difference of samples 1 and 0; every other
+            // output is scale times the sample minus its predecessor.
             var d = new Diff2Pt(x, scale);
             return new VirtualArray<double>(d);
         }
@@ -121,9 +121,9 @@ namespace Solrilor.SignalProcessing.SignalMath
             }
             else
             {
-                // Without borders the output is four samples shorter, yet it is placed only one
-                // sample after the input's lower bound.
-                return new VirtualArray<double>(new Diff5Pt(x, scale), x.LowerBound + 1);
+                // Without borders the output is four samples shorter and starts two samples
+                // after the input's lower bound.
+                return new VirtualArray<double>(new Diff5Pt(x, scale), x.LowerBound + 2);
             }
         }
 
@@ -193,9 +193,11 @@ namespace Solrilor.SignalProcessing.SignalMath
                 // Runs backwards, so every difference still reads the unmodified predecessor.
                 for (int i = count - 1; i >= 1; --i)
                     buffer[i] = scale * (buffer[i] - buffer[i - 1]);
-                // Index 0 keeps the raw sample from CopyTo and is not replaced by a difference.
+                // Index 0 takes the difference of samples 1 and 0, as in the single-sample path.
                 if (index > 0)
                     buffer[0] = scale * (operand[index] - operand[index - 1]);
+                else
+                    buffer[0] = scale * (operand[1] - operand[0]);
             }
 
             public override void Dispose()
