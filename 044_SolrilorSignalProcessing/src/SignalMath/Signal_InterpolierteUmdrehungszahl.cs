@@ -107,8 +107,11 @@ namespace Solrilor.SignalProcessing.SignalMath
                         level = baseLine;
                     else
                         level = (info.Min + info.Max) / 2.0;
-                    // The hysteresis is always derived here, even when a baseLine was given.
-                    hyst = (info.Max - info.Min) / 10.0;
+                    // The hysteresis is derived here only when none was given.
+                    if (!double.IsNaN(hysteresis))
+                        hyst = hysteresis;
+                    else
+                        hyst = (info.Max - info.Min) / 10.0;
                 }
                 rotNr = false;
                 this.h = h;
