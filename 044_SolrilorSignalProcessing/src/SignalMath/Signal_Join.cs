@@ -141,9 +141,9 @@ namespace Solrilor.SignalProcessing.SignalMath
 
             // Range lies completely outside of the signal
             if (index1 < signal.LowerBound)
-                return new VirtualArray<T>(new Constant<T>(index1 - index0 + 1, valueLeft));
+                return new VirtualArray<T>(new Constant<T>(index1 - index0 + 1, valueLeft), index0);
             if (index0 > signal.UpperBound)
-                return new VirtualArray<T>(new Constant<T>(index1 - index0 + 1, valueRight));
+                return new VirtualArray<T>(new Constant<T>(index1 - index0 + 1, valueRight), index0);
 
             // Clips the range to the signal and pads the rest; for example, signal 0 to 9 with
             // range -2 to 11 gives a slice of 0 to 9 with 2 padded samples on each side.
