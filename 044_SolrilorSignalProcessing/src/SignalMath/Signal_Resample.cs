@@ -53,7 +53,7 @@ namespace Solrilor.SignalProcessing.SignalMath
                 : base(16384)
             {
                 this.operand = operand.AsZeroBased();
-                this.startIndex = startIndex;
+                this.startIndex = startIndex - operand.LowerBound;
                 this.step = step;
                 this.length = length;
                 this.padLeft = padLeft;
@@ -74,7 +74,7 @@ namespace Solrilor.SignalProcessing.SignalMath
             {
                 double offset = startIndex + index * step;
                 // Truncation equals floor only for a non-negative offset.
-                long startInOpSld = (long)offset; // startInOpSld is an integer >= 0 for sure
+                long startInOpSld = (long)Math.Floor(offset); // startInOpSld is offset rounded down
                 offset -= startInOpSld; // fractional part of offset remains
 
                 long lower = operand.LowerBound;
@@ -98,7 +98,7 @@ namespace Solrilor.SignalProcessing.SignalMath
                     }
                     if (j >= upper)
                     {
-                        buffer[i] = (n < 0.000000000001) ? operand[upper] : padRight;
+                        buffer[i] = (j == upper && n < 0.000000000001) ? operand[upper] : padRight;
                         continue;
                     }
 
