@@ -1496,10 +1496,10 @@ namespace Solrilor.SignalProcessing.Solrilor
                 {
                     signalIndex = _signalStartIndex;
                     remainingLength = data.Length;
-                    // The start index is subtracted from the length. For example, with LowerBound
+                    // The offset of the start index from LowerBound is subtracted from the length. For example, with LowerBound
                     // 0, Length 100 and a start index of 30, 70 samples remain to scan.
                     if (data.LowerBound != _signalStartIndex)
-                        remainingLength -= signalIndex;
+                        remainingLength -= signalIndex - data.LowerBound;
                     lastCrossing = double.NegativeInfinity;
 
                     double currentValue;
