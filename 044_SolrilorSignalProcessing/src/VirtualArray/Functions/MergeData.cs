@@ -98,27 +98,20 @@ namespace Solrilor.SignalProcessing.VirtualArray.Functions
                     buffer[i] = virtualArray[index + i - _startRange];
                     // The running min and max widen as samples are read, so marks generated later
                     // reflect the values seen so far.
-                    if (_min.CompareTo(buffer[i]) == 1)
+                    if (_min.CompareTo(buffer[i]) > 0)
                         _min = buffer[i];
-                    if (_max.CompareTo(buffer[i]) == -1)
+                    if (_max.CompareTo(buffer[i]) < 0)
                         _max = buffer[i];                    
                 }
                 else{
-                    if(_insertMark &&_generateMark != null)
-                        {
-                            // The last argument tells the generator which of the two mark samples
-                            // it is building, 0 for the first and 1 for the second.
-                            var mark1 = _generateMark(_min, _max, 0);
-                            buffer[i] = mark1;
-                            i++;
-                            var mark2 = _generateMark(_min, _max, 1);
-                            buffer[i] = mark2;
-                            i++;
-                        }
-                    
-                    // After the marks, the index points at the first sample of the next array.
+                    // The two mark slots lie right before the next array, so a block may start or
+                    // end between them. The last argument tells the generator which of the two
+                    // mark samples it is building, 0 for the first and 1 for the second.
                     virtualArray = Search(index + i, _virtualArrays, out _startRange, out _endRange);
-                    buffer[i] = virtualArray[index + i - _startRange];
+                    if (index + i < _startRange)
+                        buffer[i] = _generateMark != null ? _generateMark(_min, _max, (int)(index + i - _startRange + 2)) : default(T);
+                    else
+                        buffer[i] = virtualArray[index + i - _startRange];
                 }
             }
         }
