@@ -290,7 +290,10 @@ namespace Solrilor.SignalProcessing.Waveform
         {
             // The coerced references replace x and y here, so the result takes its axis from the
             // coerced x.
-            CoerceXAxis(ref x, ref y);
+            if (!CoerceXAxis(ref x, ref y))
+            {
+                throw new ArgumentException("Time ranges of the blocks do not overlap");
+            }
             return new Block(x, SignalMath.ApplyFunction(x.Samples, y.Samples, f));
         }
 
