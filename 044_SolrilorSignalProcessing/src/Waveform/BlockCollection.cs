@@ -239,9 +239,16 @@ namespace Solrilor.SignalProcessing.Waveform
                 throw new InvalidOperationException();
             }
 
-            // Removing does not renumber the blocks that follow, so their Index may no longer
-            // match their position.
-            return this._blocks.Remove(item);
+            // Blocks after the removed one move down by one, so their Index is renumbered to stay
+            // equal to their list position.
+            var index = this._blocks.IndexOf(item);
+            if (index < 0)
+            {
+                return false;
+            }
+
+            this.RemoveAt(index);
+            return true;
         }
 
         public void Remove(object value)
@@ -251,7 +258,7 @@ namespace Solrilor.SignalProcessing.Waveform
                 throw new InvalidOperationException();
             }
 
-            this._blocks.Remove((Block) value);
+            this.Remove((Block) value);
         }
 
         public void RemoveAt(int index)
@@ -262,6 +269,10 @@ namespace Solrilor.SignalProcessing.Waveform
             }
 
             this._blocks.RemoveAt(index);
+            for (var i = index; i < this._blocks.Count; ++i)
+            {
+                this._blocks[i].Index = i;
+            }
         }
 
         IEnumerator IEnumerable.GetEnumerator()
