@@ -383,7 +383,7 @@ namespace Solrilor.SignalProcessing.Waveform
             }
 
             // Achtung: xAxis.T0 muss un den StartInex erhöht werden. Bei Slices sind die Samples immer bei 0 beginnend
-            return new Block(samples, new XAxis(this.XAxis.T0 + startIndex * this.XAxis.Dt, this.XAxis.Dt, this.XAxis.TrigSample + startIndex, this.XAxis.Unit, this.XAxis.AbsTime));
+            return new Block(samples, new XAxis(this.XAxis.T0 + startIndex * this.XAxis.Dt, this.XAxis.Dt, this.XAxis.TrigSample - startIndex, this.XAxis.Unit, this.XAxis.AbsTime));
 
         }
 
@@ -408,7 +408,7 @@ namespace Solrilor.SignalProcessing.Waveform
             samples = SignalMath.PadOrSlice(this.Samples, startIndex, startIndex + length - 1, yPadLeft, yPadRight);
 
             // Achtung: xAxis.T0 muss un den StartInex erhöht werden. Bei Slices sind die Samples immer bei 0 beginnend
-            return new Block(samples, new XAxis(this.XAxis.T0 + startIndex * this.XAxis.Dt, this.XAxis.Dt, this.XAxis.TrigSample + startIndex, this.XAxis.Unit, this.XAxis.AbsTime));
+            return new Block(samples, new XAxis(this.XAxis.T0 + startIndex * this.XAxis.Dt, this.XAxis.Dt, this.XAxis.TrigSample - startIndex, this.XAxis.Unit, this.XAxis.AbsTime));
         }
         #endregion
 

@@ -359,7 +359,7 @@ namespace Solrilor.SignalProcessing.Waveform
 			Waveform result = new Waveform(sampsSlice, new XAxis(
 				_xAxis.T0 + (startIndex * _xAxis.Dt),
 				_xAxis.Dt,
-				_xAxis.TrigSample + startIndex,
+				_xAxis.TrigSample - startIndex,
 				_xAxis.Unit,
 				_xAxis.AbsTime),
 				_yUnit);
@@ -377,7 +377,7 @@ namespace Solrilor.SignalProcessing.Waveform
 			XAxis xAxisSlice = new XAxis(
 				_xAxis.T0 + (startIndex * _xAxis.Dt),
 				_xAxis.Dt,
-				_xAxis.TrigSample + startIndex,
+				_xAxis.TrigSample - startIndex,
 				_xAxis.Unit,
 				_xAxis.AbsTime);
 
