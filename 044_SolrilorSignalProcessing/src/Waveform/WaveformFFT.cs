@@ -128,9 +128,10 @@ namespace Solrilor.SignalProcessing.Waveform
 
         public WaveformFFT Copy()
         {
-            // The copy shares the same amplitude and phase arrays. It keeps YUnit and metadata,
-            // but AmplitudeScaling and IsDBScaled fall back to their defaults.
-            var waveformFFT = new WaveformFFT(Amplitude, IndexOfMaxAmplitude, Phase, Frequency, YUnit);
+            // The copy shares the same amplitude and phase arrays. It keeps YUnit, metadata,
+            // AmplitudeScaling and IsDBScaled.
+            var waveformFFT = new WaveformFFT(Amplitude, IndexOfMaxAmplitude, Phase, Frequency, AmplitudeScaling, IsDBScaled);
+            waveformFFT.YUnit = YUnit;
             waveformFFT.MetaData = MetaData;
             return waveformFFT;
         }
@@ -168,7 +169,9 @@ namespace Solrilor.SignalProcessing.Waveform
 
         public static WaveformFFT operator -(double a, WaveformFFT b)
         {
-            var subtractionWaveform = new WaveformFFT(Signal.Subtract(a, b.Amplitude), b.IndexOfMaxAmplitude, b.Phase, b.Frequency);
+            var resultAmplitude = Signal.Subtract(a, b.Amplitude);
+            long maxIndex = Scalar.GetMinMaxAndSumInfo(resultAmplitude).IndexOfMax;
+            var subtractionWaveform = new WaveformFFT(resultAmplitude, (int)maxIndex, b.Phase, b.Frequency);
             return subtractionWaveform;
         }
 
@@ -214,9 +217,11 @@ namespace Solrilor.SignalProcessing.Waveform
 
         public static WaveformFFT operator /(double a, WaveformFFT b)
         {
-            // Dividing a scalar by the amplitudes inverts their ordering, yet the old peak index
-            // is still passed through unchanged.
-            var divisionWaveform = new WaveformFFT(Signal.Divide(a, b.Amplitude), b.IndexOfMaxAmplitude, b.Phase, b.Frequency);
+            // Dividing a scalar by the amplitudes inverts their ordering, so the peak index
+            // is recomputed from the result.
+            var resultAmplitude = Signal.Divide(a, b.Amplitude);
+            long maxIndex = Scalar.GetMinMaxAndSumInfo(resultAmplitude).IndexOfMax;
+            var divisionWaveform = new WaveformFFT(resultAmplitude, (int)maxIndex, b.Phase, b.Frequency);
             return divisionWaveform;
         }
 
