@@ -180,6 +180,7 @@ namespace GalsaVex
         public IOResult Read(byte[] buff)
         {
             IOResult result = IOResult.GENERIC_ERROR;
+            GCHandle pin = new GCHandle();
             // The lock serializes Read, Write and the struct variants, because they all share the
             // one event handle and fh.
             lock (my_locker)
@@ -204,6 +205,7 @@ namespace GalsaVex
                         bool rc;
                         // A synchronous true return is only full success when every requested byte
                         // moved; a short transfer is reported separately.
+                        pin = GCHandle.Alloc(buff, GCHandleType.Pinned);
                         rc = Win32IO.ReadFile(fh, buff, buff.Length, out transerred, ref o);
                         if (rc)
                         {
@@ -282,6 +284,7 @@ namespace GalsaVex
                                         case 258 /* WAIT_TIMEOUT */:
                                             // UF, ERROR
                                             Win32IO.CancelIo(fh);
+                                            Win32IO.GetOverlappedResult(fh, ref o, out transerred, true /* wait? */);
                                             // TIMED_OUT is kept separate from GENERIC_ERROR
                                             // because the reader thread retries on timeout and
                                             // treats other results as errors.
@@ -290,6 +293,7 @@ namespace GalsaVex
                                         default:
                                             // UF, ERROR
                                             Win32IO.CancelIo(fh);
+                                            Win32IO.GetOverlappedResult(fh, ref o, out transerred, true /* wait? */);
                                             result = IOResult.GENERIC_ERROR;
                                             break;
                                     }
@@ -311,6 +315,13 @@ namespace GalsaVex
                     Debug.WriteLine("Exception thrown in Win32File.Read()");
                     result = IOResult.GENERIC_ERROR;
                 }
+                finally
+                {
+                    if (pin.IsAllocated)
+                    {
+                        pin.Free();
+                    }
+                }
                 return result;
             }
         }
@@ -323,6 +334,7 @@ namespace GalsaVex
         public IOResult Write(byte[] buff)
         {
             IOResult result = IOResult.GENERIC_ERROR;
+            GCHandle pin = new GCHandle();
             lock (my_locker)
             {
                 try
@@ -345,6 +357,7 @@ namespace GalsaVex
                         bool rc;
                         // Same completion rules as Read: synchronous success, device gone, or
                         // pending with a bounded wait and a cancel on failure.
+                        pin = GCHandle.Alloc(buff, GCHandleType.Pinned);
                         rc = Win32IO.WriteFile(fh, buff, buff.Length, out transerred, ref o);
                         if (rc)
                         {
@@ -411,11 +424,13 @@ namespace GalsaVex
                                         case 258 /* WAIT_TIMEOUT */:
                                             // UF, ERROR
                                             Win32IO.CancelIo(fh);
+                                            Win32IO.GetOverlappedResult(fh, ref o, out transerred, true /* wait? */);
                                             result = IOResult.TIMED_OUT;
                                             break;
                                         default:
                                             // UF, ERROR
                                             Win32IO.CancelIo(fh);
+                                            Win32IO.GetOverlappedResult(fh, ref o, out transerred, true /* wait? */);
                                             result = IOResult.GENERIC_ERROR;
                                             break;
                                     }
@@ -436,6 +451,13 @@ namespace GalsaVex
                     // as GENERIC_ERROR.
                     Debug.WriteLine("Exception thrown in Win32File.Write()");
                     result = IOResult.GENERIC_ERROR;
+                }
+                finally
+                {
+                    if (pin.IsAllocated)
+                    {
+                        pin.Free();
+                    }
                 }
                 return result;
             }
@@ -585,11 +607,13 @@ namespace GalsaVex
                                         case 258 /* WAIT_TIMEOUT */:
                                             // UF, ERROR
                                             Win32IO.CancelIo(fh);
+                                            Win32IO.GetOverlappedResult(fh, ref o, out transerred, true /* wait? */);
                                             result = IOResult.TIMED_OUT;
                                             break;
                                         default:
                                             // UF, ERROR
                                             Win32IO.CancelIo(fh);
+                                            Win32IO.GetOverlappedResult(fh, ref o, out transerred, true /* wait? */);
                                             result = IOResult.GENERIC_ERROR;
                                             break;
                                     }
@@ -711,6 +735,7 @@ namespace GalsaVex
                                         case 258 /* WAIT_TIMEOUT */:
                                             // UF, ERROR
                                             Win32IO.CancelIo(fh);
+                                            Win32IO.GetOverlappedResult(fh, ref o, out transerred, true /* wait? */);
                                             // A cancelled write may already have sent part of the
                                             // struct; TIMED_OUT does not say how much reached the
                                             // device.
@@ -719,6 +744,7 @@ namespace GalsaVex
                                         default:
                                             // UF, ERROR
                                             Win32IO.CancelIo(fh);
+                                            Win32IO.GetOverlappedResult(fh, ref o, out transerred, true /* wait? */);
                                             result = IOResult.GENERIC_ERROR;
                                             break;
                                     }
