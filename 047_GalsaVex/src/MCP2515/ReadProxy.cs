@@ -55,7 +55,7 @@ namespace MCP2515
                 lock (rx_data)
                 {
                     // A timeout stays in this loop and retries, so the step only returns once data
-                    // arrives or a hard error occurs.
+                    // arrives, a hard error occurs, or the owner signals pause or stop.
                     DoTheRead(rx_data);
                     if (result_flag == IOResult.SUCCESS)
                     {
@@ -64,6 +64,16 @@ namespace MCP2515
                     else if (result_flag == IOResult.TIMED_OUT)
                     {
                         // No celebration, no disgust, depend on this behavior for now.
+                        if (stop_event_.WaitOne(0))
+                        {
+                            stop_event_.Set();
+                            return WhatNextAction.Continue;
+                        }
+                        if (pause_event_.WaitOne(0))
+                        {
+                            pause_event_.Set();
+                            return WhatNextAction.Continue;
+                        }
                         continue;
                     }
                     else if (result_flag == IOResult.DEVICE_NOT_CONNECTED)
