@@ -111,11 +111,12 @@ namespace Solrilor.Help.Database
                     }
                 }
 
-                // The quick tip table is created without a GroupName column, so GetQuickTip leaves
-                // Group unset for rows from these tables.
+                // Older quick tip tables may lack a GroupName column, so GetQuickTip leaves
+                // Group unset for rows from those tables.
                 columns = new SqlColumnDictionary();
                 columns.Add(new SqlColumn("ID", true));
                 columns.Add("Name", typeof(string));
+                columns.Add("GroupName", typeof(string));
                 columns.Add("ApplicationName", typeof(string));
                 columns.Add("Description", typeof(string));
                 columns.Add("Keywords", typeof(string));
@@ -213,7 +214,7 @@ namespace Solrilor.Help.Database
 
                     foreach (IStorageRow row in rowSpan.Rows)
                     {
-                        string groupName = row.Data["GroupName"].StringValue;
+                        string groupName = row.Data["GroupName"].StringValue ?? string.Empty;
                         string scalarName = row.Data["Name"].StringValue;
                         ScalarfunctionDescription scalarFunDesc = GetScalarFunction(row, language);
                         ScalarGroup group = null;
