@@ -133,7 +133,7 @@ namespace Solrilor.Help
                 syntax = CodeToHtml(syntax);
 
                 var codeExample = function.CodeExample;
-                codeExample = CodeToHtml(codeExample);
+                codeExample = string.IsNullOrEmpty(codeExample) ? "" : CodeToHtml(codeExample);
                 // Line breaks are dropped because the example is placed inside a pre block, which
                 // keeps its own line breaks.
                 codeExample = codeExample.Replace("<br>", "");
