@@ -16,6 +16,8 @@ namespace Solrilor.FileImport.Classes
 		long _endSample;
 		List<int> _blockRawData = new List<int>();
 		List<double> _blockData = new List<double>();
+		long _nextDataPosition;
+		long _nextRawDataPosition;
 		readonly Channel _channel;
 		TimeMetaData _timeMetaData;
 
@@ -108,22 +110,30 @@ namespace Solrilor.FileImport.Classes
 
 		public int[] GetNextDataRaw(int count)
 		{
-			return _blockRawData.ToArray();
+			int[] data = GetNextDataRaw((int)_nextRawDataPosition, count);
+			_nextRawDataPosition += data.Length;
+			return data;
 		}
 
 		public int[] GetNextDataRaw(int index, int count)
 		{
-			return _blockRawData.ToArray();
+			int start = Math.Min(Math.Max(index, 0), _blockRawData.Count);
+			int length = Math.Min(Math.Max(count, 0), _blockRawData.Count - start);
+			return _blockRawData.GetRange(start, length).ToArray();
 		}
 
 		public double[] GetNextData(int count)
 		{
-			return _blockData.ToArray();
+			double[] data = GetNextData(_nextDataPosition, count);
+			_nextDataPosition += data.Length;
+			return data;
 		}
 
 		public double[] GetNextData(long index, int count)
 		{
-			return _blockData.ToArray();
+			int start = (int)Math.Min(Math.Max(index, 0), _blockData.Count);
+			int length = Math.Min(Math.Max(count, 0), _blockData.Count - start);
+			return _blockData.GetRange(start, length).ToArray();
 		}
 
 		public void AddRawData(int[] values)
