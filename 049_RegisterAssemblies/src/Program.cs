@@ -42,8 +42,9 @@ namespace RegisterAssemblies
             {
                 if (!callProcessParallel)
                 {
+                    string output = sqlUpdate.StandardOutput.ReadToEnd();
                     sqlUpdate.WaitForExit();
-                    return sqlUpdate.StandardOutput.ReadToEnd();
+                    return output;
                 }
             }
 

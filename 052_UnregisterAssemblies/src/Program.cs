@@ -62,10 +62,11 @@ namespace UnregisterAssemblies {
                 // whether or not the command exited within timeout_ms.
                 process.WaitForExit(timeout_ms);                        // Let the current thread wait timeout_ms ms
             } else if (! callProcessParallel) {                         // Default
-                process.WaitForExit();                                  // Let the current thread wait till the executed command exits
                 // This read is only valid when RedirectStandardOutput is true, so this branch
                 // expects useShellExecute to be false.
-                return process.StandardOutput.ReadToEnd();              // return string of DOS output
+                string output = process.StandardOutput.ReadToEnd();     // read string of DOS output
+                process.WaitForExit();                                  // Let the current thread wait till the executed command exits
+                return output;                                          // return string of DOS output
             }
 
             // Reached when the command runs in parallel or under a timeout. The process is still
