@@ -38,7 +38,7 @@ namespace Solrilor.FileImport.Ascii
 
         /// <summary>
         /// The file is opened three times: once to vote on the separator, once to vote on the
-        /// decimal mark, and once by the parser itself.
+        /// decimal mark (twice when it has ten lines or fewer), and once by the parser itself.
         /// </summary>
         public override void ImportData(string importFile, List<ImportChannelDescription> channels, IWorker worker)
         {
@@ -69,9 +69,14 @@ namespace Solrilor.FileImport.Ascii
             lineCount = 0;
             line = "";
 
-            // Lines 1 to 10 are skipped so the decimal-mark vote uses lines 11 to 15. This keeps
-            // header text such as units from being counted.
+            // When the file is longer than ten lines, lines 1 to 10 are skipped so the decimal-mark
+            // vote uses lines 11 to 15. This keeps header text such as units from being counted.
             DiscardLines(10, file);
+            if (file.EndOfStream)
+            {
+                file.Close();
+                file = File.OpenText(importFile);
+            }
 
             while (((line = file.ReadLine()) != null) && lineCount < 5)
             {
