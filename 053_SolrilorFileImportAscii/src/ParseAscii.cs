@@ -391,10 +391,10 @@ namespace Solrilor.FileImport.Ascii
                     if (line.Split(separator)[1].Split('.').Length > 1)
                     {
                         //use subsecond data for exact float calculation
-                        DateTime time = DateTime.Parse(line.Split(separator)[1].Split('.')[0]);
+                        DateTime time = DateTime.Parse(TriggertimeDateTimeString, CultureInfo.InvariantCulture);
                         TimeSpan difference = time.Subtract(_Starttime);
 
-                        _TriggerTimeRelativ = Double.Parse("0."+line.Split(separator)[1].Split('.')[1].Split(' ')[0]);
+                        _TriggerTimeRelativ = Double.Parse("0."+line.Split(separator)[1].Split('.')[1].Split(' ')[0], CultureInfo.InvariantCulture);
                         // Only hours, minutes and seconds of the difference are used, so whole
                         // days are not included.
                         _TriggerTimeRelativ += difference.Hours * 3600 + difference.Minutes * 60 + difference.Seconds;
@@ -620,7 +620,7 @@ namespace Solrilor.FileImport.Ascii
                         int value = tryRawVal.Value;
 
                         //Increment Transi blocklenth, because of last dataline
-                        if (isTransAS2ASD)
+                        if (isTransAS2ASD && k == 1)
                             _BlockLength++;
 
                         values[k - 1] = value;
@@ -630,7 +630,7 @@ namespace Solrilor.FileImport.Ascii
                         double value = tryScaledVal.Value;
 
                         //Increment Transi blocklenth, because of last dataline
-                        if (isTransAS2ASD)
+                        if (isTransAS2ASD && k == 1)
                             _BlockLength++;
 
                         values[k - 1] = value;
