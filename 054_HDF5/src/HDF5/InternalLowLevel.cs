@@ -69,10 +69,11 @@ namespace HDF5 {
 		public bool DontThrowCloseExceptions;
 
 		/// <summary>
-		/// isReadonly is not stored, so IsReadonly always stays false here.
+		/// isReadonly is stored in IsReadonly.
 		/// </summary>
 		public FileContext(bool isReadonly) {
 			SharedObjects = new Dictionary<UniqueObjectId, Object>();
+			IsReadonly = isReadonly;
 			this.TotalObjects = 0;
 			DontThrowCloseExceptions = false;
 		} // FileContext
