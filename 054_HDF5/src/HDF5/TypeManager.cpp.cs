@@ -423,15 +423,17 @@ namespace HDF5
         {
             TypeManager temp = null;
 
-            // The dictionary is not locked, so concurrent first requests may build and store
-            // separate managers.
-            if (map.TryGetValue(type, out temp)) return temp;
+            // The dictionary is locked, so concurrent first requests share a single manager.
+            lock (map)
+            {
+                if (map.TryGetValue(type, out temp)) return temp;
 
-            temp = Create(ctx, type);
+                temp = Create(ctx, type);
 
-            map[type] = temp;
+                map[type] = temp;
 
-            return temp;
+                return temp;
+            }
         }
     }
 }
