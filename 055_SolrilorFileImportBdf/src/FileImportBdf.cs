@@ -117,7 +117,7 @@ namespace Solrilor.FileImport.Bdf
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception) when (worker.IsCancellationRequested)
             {
             }
         }
