@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 using System.Runtime.InteropServices;
 using System.Collections.ObjectModel;
+using System.Globalization;
 
 namespace Solrilor.Krenz
 {
@@ -113,14 +114,14 @@ namespace Solrilor.Krenz
 
                         string binToPhysicalFactorData = channelData[2].Trim();
                         double binToPhysicalFactor;
-                        // A failed TryParse leaves the value 0. Parsing uses the current culture,
-                        // while the writer formats with de-CH.
-                        double.TryParse(binToPhysicalFactorData, out binToPhysicalFactor);
+                        // A failed TryParse leaves the value 0. Parsing uses de-CH, the culture
+                        // the writer formats with.
+                        double.TryParse(binToPhysicalFactorData, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.GetCultureInfo("de-CH"), out binToPhysicalFactor);
                         channel.BinToPhysicalFactor = binToPhysicalFactor;
 
                         string binToPhysicalConstantData = channelData[3].Trim();
                         double binToPhysicalConstant;
-                        double.TryParse(binToPhysicalConstantData, out binToPhysicalConstant);
+                        double.TryParse(binToPhysicalConstantData, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.GetCultureInfo("de-CH"), out binToPhysicalConstant);
                         channel.BinToPhysicalConstant = binToPhysicalConstant;
 
                         string unit = channelData[4].Trim();
@@ -242,8 +243,8 @@ namespace Solrilor.Krenz
 
                     long remaining = block.BlockLength - offset;
                     // Returns at most one chunk of 1<<20 samples per call. Larger requests must be
-                    // split by the caller. The length argument is not used.
-                    int numSamples = (int) Math.Min(remaining, chunkSize);
+                    // split by the caller. No more than length samples are returned.
+                    int numSamples = (int) Math.Min(Math.Min(remaining, length), chunkSize);
                     byte[] bytes = binaryReader.ReadBytes(numSamples * DataTypeSize);
 
                     remaining -= numSamples;
