@@ -199,10 +199,9 @@ namespace Solrilor.Krenz
         {
             if (value < 0)
             {
-                // Math.Abs(short.MinValue) throws OverflowException, so -32768, which is raw 0
-                // after the shift, makes Write fail.
-                value = Math.Abs(value);
-                value = (Int16)(~value + 1);
+                // Negation wraps, so -32768, which is raw 0 after the shift, stays -32768.
+                value = unchecked((Int16)(-value));
+                value = unchecked((Int16)(~value + 1));
             }
             return (BitConverter.GetBytes(value));
         }
