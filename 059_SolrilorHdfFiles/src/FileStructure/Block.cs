@@ -278,8 +278,10 @@ namespace Solrilor.HdfFiles.FileStructure
                 {
                     _blockDefinitions = value;
                     HDF5.Dataset blockDefSet;
-                    // The dataset is created only once, sized to the serialized length of the
-                    // first list. Later assignments reuse the existing dataset at that size.
+                    // The dataset is created on each assignment, sized to the serialized length
+                    // of the current list.
+                    if (_hdfGroup.Datasets.ContainsKey("blockDefinitions"))
+                        _hdfGroup.Datasets.Remove("blockDefinitions");
                     if (!_hdfGroup.Datasets.ContainsKey("blockDefinitions"))
                     {
                         MemoryStream ms = new MemoryStream();
@@ -580,6 +582,10 @@ namespace Solrilor.HdfFiles.FileStructure
                 if (_channel.RangeMax < max)
                     _channel.RangeMax = max;
 
+                if (nextBlock)
+                {
+                    _data.ClearForNextBlock(_currentLength);
+                }
                 _data.AppendData(data, offset, count, false, nextBlock, nrOfDefinitionBlocks, binaryBlock);
                 // A count of 0 or less leaves the length unchanged.
                 if (count > 0)
@@ -836,8 +842,8 @@ namespace Solrilor.HdfFiles.FileStructure
                 }
             }
 
-            // The names are sorted as strings, and the last one is taken as the level to check.
-            potentialLast.Sort();
+            // The names are sorted by their numeric divisor, and the last one is taken as the level to check.
+            potentialLast.Sort((a, b) => ulong.Parse(a).CompareTo(ulong.Parse(b)));
 
             string checkName = "data@" + potentialLast[potentialLast.Count - 1];
             ulong length = _data.hdfGroup.Datasets[checkName].Dataspace.Dimension[0];
