@@ -89,6 +89,7 @@ namespace Solrilor.HdfFiles.FileStructure {
             // The name comes from the template. displayName is not used, and the Name setter
             // writes the attribute at once.
             Name = templateChannel.Name;
+            _blocks = new SubItems<IBlock>();
             _analogMask = templateChannel.AnalogMask;
             _markerMask = templateChannel.MarkerMask;
             Init(true, true);
@@ -101,6 +102,7 @@ namespace Solrilor.HdfFiles.FileStructure {
 			_measurement = measurement;
 			_hdfGroup = hdfGroup;
 			_name = displayName;
+			_blocks = new SubItems<IBlock>();
 			_analogMask = analogMask;
 			_markerMask = markerMask;
 			Init(true, true);
