@@ -23,7 +23,7 @@ namespace Solrilor.HdfFiles.FileStructure
 
     /// <summary>
     /// Only the file info is set here, so _file stays null and every member that goes through M0
-    /// throws NullReferenceException.
+    /// acts as if there is no stored measurement.
     /// </summary>
     public FlattenMeasurement(Tpc5FileInfo file, ReadOnlyCollection<IChannel> channels)
     {
@@ -35,7 +35,7 @@ namespace Solrilor.HdfFiles.FileStructure
     {
       get
       {
-        if (_file.MeasurementsUnflattened.Count == 0)
+        if (_file == null || _file.MeasurementsUnflattened.Count == 0)
           return null;
         return _file.MeasurementsUnflattened[0];
       }
