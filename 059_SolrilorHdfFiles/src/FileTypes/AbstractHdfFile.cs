@@ -184,7 +184,7 @@ namespace Solrilor.HdfFiles.FileTypes {
 
                     // Runs even when the rename failed, so the object always holds a freshly
                     // opened handle and measurement list afterwards.
-                    HdfFile = new HDF5.File(FilePath, FileMode, FileAccess);
+                    HdfFile = new HDF5.File(FilePath, (FileMode == FileMode.Create || FileMode == FileMode.CreateNew || FileMode == FileMode.Truncate) ? FileMode.Open : FileMode, FileAccess);
                     MeasurementItems = Init(HdfFile, true, true);
                 }
             }
