@@ -103,7 +103,7 @@ namespace Solrilor.HdfFiles.FileTypes
                             // Interleaving: sample i of channel c goes to frame slot i *
                             // channelCount + c. Example: 3 channels, i = 2, c = 1 gives slot 7.
                             int index = i > 0 ? i * channelCount +  channelInt : channelInt;
-                            FillData(buffer, (float)dataVoltage, index * readPosition);
+                            FillData(buffer, (float)dataVoltage, offset + index * readPosition);
                         }
                     }
                     else
@@ -112,7 +112,7 @@ namespace Solrilor.HdfFiles.FileTypes
                         for (int i = 0; i < data.Length; i++)
                         {
                             int index = i > 0 ? i * channelCount + channelInt : channelInt;
-                            FillData(buffer, (float)data[i], index * readPosition);
+                            FillData(buffer, (float)data[i], offset + index * readPosition);
                         }
                     }
                 }
