@@ -163,13 +163,17 @@ namespace Solrilor.HdfFiles.FileTypes
             }
 
             /// <summary>
-            /// Reads the first stored measurement on each access, so every member that uses it
-            /// needs at least one stored measurement.
+            /// Reads the first stored measurement on each access; a file without one gets it
+            /// appended first.
             /// </summary>
             private IMeasurement M0
             {
                 get
                 {
+                    if (_Tpc5PageFile.MeasurementsUnflattened.Count == 0)
+                    {
+                        return _Tpc5PageFile.AppendMeasurement();
+                    }
                     return _Tpc5PageFile.MeasurementsUnflattened[0];
                 }
             }

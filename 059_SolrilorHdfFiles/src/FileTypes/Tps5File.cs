@@ -414,6 +414,10 @@ namespace Solrilor.HdfFiles.FileTypes
       {
         get
         {
+          if (file.MeasurementsUnflattened.Count == 0)
+          {
+            return file.AppendMeasurement();
+          }
           return file.MeasurementsUnflattened[0];
         }
       }
