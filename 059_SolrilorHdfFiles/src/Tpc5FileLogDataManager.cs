@@ -180,6 +180,10 @@ namespace Solrilor.HdfFiles
 
                 // The six shared settings strings are read only from the first measurement, not
                 // per measurement.
+                if (tpc5File.Measurements.Count == 0)
+                {
+                    return result;
+                }
                 IMeasurement measu = tpc5File.Measurements[0];
                 String[] s;
                 try
