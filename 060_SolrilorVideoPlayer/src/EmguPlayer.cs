@@ -238,11 +238,11 @@ namespace Solrilor.VideoPlayer {
 
         public void Dispose() {
             if (_videoCapture != null) {
-                // Disposing the cached frame comes before cancelling the task, while the capture
+                // Cancelling the task comes before disposing the cached frame, while the capture
                 // handle still exists.
+                CancelProcessFrames();
                 CurrentFrame = null;
 
-                CancelProcessFrames();
                 _videoCapture.Dispose();
                 _videoCapture = null;
 
@@ -387,6 +387,10 @@ namespace Solrilor.VideoPlayer {
                 _videoCapture.SetCaptureProperty(CapProp.PosFrames, prevFrameIndex);
                 CurrentFrame = _videoCapture.QueryFrame();
 
+                if (State == VideoState.EOF) {
+                    State = VideoState.Paused;
+                }
+
                 RaiseFrameChangedEvent(CurrentFrame);
             }
 
@@ -406,12 +410,14 @@ namespace Solrilor.VideoPlayer {
                 return;
             }
 
+            CancelProcessFrames();
+
             // Rewind the video before play if it's complete 
             if (State == VideoState.EOF) {
                 JumpToFrame(StartFrameIndex);
             }
 
-            // Every call creates a fresh task and token source without stopping an earlier task.
+            // Every call creates a fresh task and token source after stopping an earlier task.
             _cancelTokenSrc = new CancellationTokenSource();
             _videoTask = new Task(ProcessFrames, _cancelTokenSrc.Token);
 
