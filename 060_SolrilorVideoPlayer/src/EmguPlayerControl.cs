@@ -262,7 +262,8 @@ namespace Solrilor.VideoPlayer
 				Controls.Add(lbNotAvailable);
 			}
 
-			EnableOrDisableControls();
+			if (_player != null)
+				EnableOrDisableControls();
 		}
 
 		#region private methods
@@ -1220,7 +1221,7 @@ namespace Solrilor.VideoPlayer
 		{
 			// The cursors are positions on the waveform axis. Subtracting the video marker start
 			// turns them into event time from the start of the video. Cursors given in either
-			// order produce min <= max, and both values are clamped to [0, VideoDuration].
+			// order produce min <= max, and both values are clamped to [0, EventDuration].
 			double a = _master.MainDrawingBase.CrsA - _master.MainDrawing.VideoMarker.XPos1.Value;
 			double b = _master.MainDrawingBase.CrsB - _master.MainDrawing.VideoMarker.XPos1.Value;
 
@@ -1229,13 +1230,13 @@ namespace Solrilor.VideoPlayer
 
 			if (minTime < 0)
 				minTime = 0;
-			if (minTime > VideoDuration)
-				minTime = VideoDuration;
+			if (minTime > EventDuration)
+				minTime = EventDuration;
 
 			if (maxTime < 0)
 				maxTime = 0;
-			if (maxTime > VideoDuration)
-				maxTime = VideoDuration;
+			if (maxTime > EventDuration)
+				maxTime = EventDuration;
 		}
 
 		#endregion GUI Methods
