@@ -176,7 +176,7 @@ namespace Solrilor.DigitalAnalogReadouts.Layout
             List<DrawingElement> _list = _grid.GetElements(row, column);
             foreach (DrawingElement item in _list)
             {
-                AbstractReadout.Remove(readout);
+                AbstractReadout.Remove((AbstractReadout)item);
                 item.RemoveItself();
             }
             this.row = row;
