@@ -192,9 +192,8 @@ namespace Solrilor.MeasurementFlowControl
         public bool VisibleForDragDrop
         {
             get { return _visibleForDragDrop; }
-            // The setter ignores its argument and always stores false. Once this property has been
-            // assigned, it stays false.
-            set { _visibleForDragDrop = false; }
+            // The setter stores the assigned value, so the property can be switched either way.
+            set { _visibleForDragDrop = value; }
         }
 
         public ContentAlignment TextAlignment { get; set; }
