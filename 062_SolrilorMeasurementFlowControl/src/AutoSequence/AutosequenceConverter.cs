@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 
 using Solrilor.Utils;
@@ -61,6 +62,7 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
             // pops back, so nesting follows Repeat/Next pairs.
             Stack<ListWithEvents<AbstractSequence>> hierachy = new Stack<ListWithEvents<AbstractSequence>>();
             ListWithEvents<AbstractSequence> currentSequence = new ListWithEvents<AbstractSequence>();
+            ListWithEvents<AbstractSequence> rootSequence = currentSequence;
             try
             {
                 for (int i = 0; i < newSeq.Count; i++)
@@ -126,9 +128,9 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
                         case TAutoSeqCmd.AutoSequenceDelay:
                             {
                                 var seq = new DelaySequence();
-                                // Reparses the raw text with the current culture rather than using
+                                // Reparses the raw text with the invariant culture rather than using
                                 // the already parsed argument.
-                                var time = Double.Parse(rec.Par);
+                                var time = Double.Parse(rec.Par, CultureInfo.InvariantCulture);
                                 seq.SetParameter("delay", time);
                                 currentSequence.Add(seq);
                             }
@@ -197,10 +199,9 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
                         case TAutoSeqCmd.AutoSequenceRepeat:
                             {
                                 var seq = new RepeatSequence();
-                                // Exact, case-sensitive comparison, although the grammar accepted
-                                // FOREVER in any case; a lower-case form falls through to
-                                // Int32.Parse and throws.
-                                if (rec.Par == "FOREVER")
+                                // Case-insensitive comparison, since the grammar accepts
+                                // FOREVER in any case.
+                                if (String.Equals(rec.Par, "FOREVER", StringComparison.OrdinalIgnoreCase))
                                 {
                                     seq.SetParameter("forever", true);
                                 }
@@ -279,9 +280,9 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
             catch (Exception)
             {
             }
-            // After an exception or an unbalanced Repeat, this is the innermost list reached, not
-            // the top level, and everything converted after the failure is dropped.
-            return currentSequence;
+            // The top-level list is returned; after an exception, everything converted after the
+            // failure is dropped.
+            return rootSequence;
         }
 
         public string GetTpcServerFormat()
