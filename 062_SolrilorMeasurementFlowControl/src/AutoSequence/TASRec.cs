@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 using Solrilor.Mathematic;
 
@@ -318,7 +319,7 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
         {
             // Digits-only matches should always parse; an int that overflows int.Parse throws
             // OverflowException, which is not caught here.
-            try { return double.Parse(c); }
+            try { return double.Parse(c, CultureInfo.InvariantCulture); }
             catch (FormatException) { return 0; }
         }
 
