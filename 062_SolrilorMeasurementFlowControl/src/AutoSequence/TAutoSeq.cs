@@ -162,8 +162,8 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
 
 		public override int GetHashCode()
 		{
-			// The hash is per list instance, not per content.
-			return a.GetHashCode();
+			// The hash depends only on the number of commands, so equal programs hash alike.
+			return a.Count;
 		}
 
 		public bool Equals(TAutoSeq other)
