@@ -144,8 +144,8 @@ namespace Solrilor.MeasurementFlowControl
             // baseline.
             _processingMeasurementNumber = -1;
             int currentMeasurementNumber;
-            // The loop always counts blocks, whatever IntervalType the task is set to.
-            IntervalType intervalType = IntervalType.Blocks;
+            // The loop counts in the unit given by the task's IntervalType.
+            IntervalType intervalType = IntervalType;
             do
             {
                 long maxIntervalValue = GetMaxIntervalValue(intervalType, out currentMeasurementNumber);
