@@ -138,7 +138,8 @@ namespace Solrilor.MeasurementFlowControl
 
                 lock (_lockObject)
                 {
-                    hasTaskFinished = _waitOnTasks[eventId];
+                    // A missing entry means the event fired and another waiter consumed it.
+                    _waitOnTasks.TryGetValue(eventId, out hasTaskFinished);
                 }
 
                 ctx.CheckForCancellation();
