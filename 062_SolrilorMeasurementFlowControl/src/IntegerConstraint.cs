@@ -45,15 +45,16 @@ namespace Solrilor.MeasurementFlowControl
         {
             // versuche value in int zu konvertieren.
             Match m = _regex.Match(value);
-            return m.Success;
+            int parsed;
+            return m.Success && Int32.TryParse(value, out parsed);
         }
 
         public override bool Validate(string value, bool isOptional, out object result)
         {
             if (Validate(value, isOptional))
             {
-                // The regex does not bound the length, so a digit string beyond the Int32 range
-                // passes Validate and makes Parse throw OverflowException here.
+                // Validate rejects digit strings beyond the Int32 range, so Parse does not
+                // throw OverflowException here.
                 result = Int32.Parse(value);
                 return true;
             }
