@@ -218,7 +218,11 @@ namespace Solrilor.MeasurementFlowControl
         public void Dispose()
         {
             // Handlers are removed before Clear, so clearing the list raises no events here and
-            // the units keep their error handlers.
+            // the units' error handlers are detached explicitly first.
+            foreach (var item in this.FormulaCalculations)
+            {
+                item.ErrorHappened -= new EventHandler<InterpreterError>(this.Calc_ErrorHappened);
+            }
             this.FormulaCalculations.ListChanged -= new EventHandler<ListChangedEventArgs<ICalculationUnit>>(FormulaCalculations_ListChanged);
             this._sequenceManager.StartingCalculation -= new EventHandler(_sequenceManager_StartingCalculation);
             this._sequenceManager.CalculationStopped -= new EventHandler<SequenceStoppedEventArgs>(_sequenceManager_CalculationStopped);
