@@ -459,13 +459,13 @@ namespace Solrilor.MeasurementFlowControl
                     if (Rule == TaskRule.Remote)
                     {
                         RemoteMfcText = Resource.WaitForRemoteSequence;
+                        // Subscribed before the remote run is started so an early status change
+                        // is not lost; the handler sets _remtoteMfcStopped, which ends the wait
+                        // loop below along with cancellation.
+                        TpcSystemHolder.ExternalASStatusChanged += TpcSystemHolder_ExternalASStatusChanged;
                         var started = StartRemoteMfc();
                         if (started)
                         {
-                            // Subscribed only after the remote run was started; the handler sets
-                            // _remtoteMfcStopped, which ends the wait loop below along with
-                            // cancellation.
-                            TpcSystemHolder.ExternalASStatusChanged += TpcSystemHolder_ExternalASStatusChanged;
                             while (!_worker.IsCancellationRequested && !_remtoteMfcStopped)
                                 System.Threading.Thread.Sleep(10);
                             // Unsubscribed on both exits of the loop so later status changes no
@@ -475,6 +475,7 @@ namespace Solrilor.MeasurementFlowControl
                         }
                         else
                         {
+                            TpcSystemHolder.ExternalASStatusChanged -= TpcSystemHolder_ExternalASStatusChanged;
                             RemoteMfcText = Resource.MeasurementFlowCouldNotStart;
                         }
                     }
