@@ -331,6 +331,7 @@ namespace Solrilor.MeasurementFlowControl
             if (IsCancellationRequested)
             {
                 _worker.ThrowIfCancellationRequested();
+                throw new OperationCanceledException();
             }
         }
 
@@ -430,6 +431,7 @@ namespace Solrilor.MeasurementFlowControl
                 throw new ArgumentException("This lock variable is not available");
 
             var locker = GlobalContext.GetLockVariable(variable);
+            bool lockTaken = false;
 
             try
             {
@@ -437,6 +439,7 @@ namespace Solrilor.MeasurementFlowControl
                 // The wait is cancellable, so a stop request does not leave the task blocked on a
                 // lock held by another task.
                 locker.Wait(Worker.TokenSource.Token);
+                lockTaken = true;
 
                 foreach (var activity in sequence.Children)
                 {
@@ -456,9 +459,9 @@ namespace Solrilor.MeasurementFlowControl
             }
             finally
             {
-                // Releases only when the count is not already 1, which keeps a lock whose wait was
-                // cancelled from being released above its maximum.
-                if (locker.CurrentCount != 1)
+                // Releases only when this task acquired the lock, so a lock whose wait was
+                // cancelled is not released on behalf of another task.
+                if (lockTaken)
                     locker.Release();
             }
         }
