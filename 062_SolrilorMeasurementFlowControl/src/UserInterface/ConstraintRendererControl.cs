@@ -203,7 +203,8 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
 
         void constraintControl_ValueChanged(object sender, EventArgs e)
         {
-            this.ValidateAllConstraints();
+            if (_sequence != null)
+                this.ValidateAllConstraints();
         }
 
         private PictureBox GetPictureBox(bool valid)
@@ -240,9 +241,9 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
                     var arg = Sequence.Parameters[key];
                     Constraint constraint = arg.Constraint;
 
-                    // The parameter index doubles as the table row and the _renderedControls
-                    // index; this only lines up while every parameter before it was rendered.
-                    if (paramCount < _renderedControls.Count)
+                    // The count of rendered parameters before this one doubles as the table row
+                    // and the _renderedControls index.
+                    if (arg.RenderArgument && paramCount < _renderedControls.Count)
                     {
                         Tuple<string, Constraint> renderedItem = _renderedControls[paramCount];
 
@@ -261,7 +262,8 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
                             }
                         }
                     }
-                    paramCount++;
+                    if (arg.RenderArgument)
+                        paramCount++;
                 }
             }
             else
