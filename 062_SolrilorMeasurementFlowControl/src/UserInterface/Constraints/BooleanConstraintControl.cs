@@ -36,6 +36,11 @@ namespace Solrilor.MeasurementFlowControl.UserInterface.Constraints
             }
         }
 
+        private void cbBoolean_CheckedChanged(object sender, System.EventArgs e)
+        {
+            RaiseValueChangedEvent();
+        }
+
         private System.ComponentModel.IContainer components = null;
 
         protected override void Dispose(bool disposing)
@@ -77,6 +82,7 @@ namespace Solrilor.MeasurementFlowControl.UserInterface.Constraints
             this.cbBoolean.TabIndex = 0;
             this.cbBoolean.Text = "checkBox1";
             this.cbBoolean.UseVisualStyleBackColor = true;
+            this.cbBoolean.CheckedChanged += new System.EventHandler(this.cbBoolean_CheckedChanged);
             // 
             // BooleanConstraintControl
             // 
