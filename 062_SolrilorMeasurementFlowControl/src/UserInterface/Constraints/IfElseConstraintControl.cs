@@ -33,8 +33,14 @@ namespace Solrilor.MeasurementFlowControl.UserInterface.Constraints
             set
             {
                 base.Value = value;
-                // Blocks are added, not replaced, so setting this more than once appends to the
-                // existing list.
+                // Existing blocks are removed first, so the panel shows only the new data.
+                while (rflpStatements.Controls.Count > 0)
+                {
+                    IfStatementBlock oldBlock = (IfStatementBlock)rflpStatements.Controls[0];
+                    oldBlock.CloseContainer.Close -= CloseContainer_Close;
+                    rflpStatements.Controls.Remove(oldBlock);
+                    oldBlock.Dispose();
+                }
                 SetBlocks((IfElseData)value);
             }
         }
