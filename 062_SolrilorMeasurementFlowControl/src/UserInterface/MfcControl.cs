@@ -622,7 +622,7 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
             var closeContainer = GroupManager.Active;
 
             // Is the close button of the selected task enabled?
-            if (closeContainer.EnableCloseButton)
+            if (closeContainer != null && closeContainer.EnableCloseButton)
             {
                 // Show the message box.
                 var result = MsgBox.Show(Resource.RemoveSelectedTask, "", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
@@ -652,6 +652,11 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
                 var closeContainer = GroupManager.Active;
 
                 // Get the task from the active close container.
+                if (closeContainer == null)
+                {
+                    return;
+                }
+
                 var task = closeContainer.Content.Controls[0] as TaskUserControl;
 
                 // Clear all the sequences from the task.
@@ -668,6 +673,11 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
             var closeContainer = GroupManager.Active;
 
             // Get the task from the active close container.
+            if (closeContainer == null)
+            {
+                return;
+            }
+
             var task = closeContainer.Content.Controls[0] as TaskUserControl;
             task.Task.RemoveSelectedSequence();
         }
