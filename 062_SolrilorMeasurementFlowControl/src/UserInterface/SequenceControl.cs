@@ -432,7 +432,7 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
 
         protected override void OnKeyDown(KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Delete && this.CurrentSelectedSequence != null)
+            if (!ReadOnly && !this.IsCalculating && e.KeyCode == Keys.Delete && this.CurrentSelectedSequence != null)
             {
                 this.RemoveSequences(this.CurrentSelectedSequences);
             }
@@ -447,7 +447,7 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
                 clipboard.CopyToClipboard();
             }
 
-            if (Control.ModifierKeys == Keys.Control && e.KeyCode == Keys.X && this.CurrentSelectedSequences.Count > 0)
+            if (!ReadOnly && !this.IsCalculating && Control.ModifierKeys == Keys.Control && e.KeyCode == Keys.X && this.CurrentSelectedSequences.Count > 0)
             {
                 // The XML is taken before removal because removing changes the selection.
                 List<XmlSequence> xmlSequences = XmlHelper.GetXmlSequences(this.CurrentSelectedSequences);
@@ -457,7 +457,7 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
                 clipboard.CopyToClipboard();
             }
 
-            if (Control.ModifierKeys == Keys.Control && e.KeyCode == Keys.V && ClipboardHelper.Contains<XmlSequenceList>())
+            if (!ReadOnly && !this.IsCalculating && Control.ModifierKeys == Keys.Control && e.KeyCode == Keys.V && ClipboardHelper.Contains<XmlSequenceList>())
             {
                 XmlSequenceList list = ClipboardHelper.Get<XmlSequenceList>();
                 List<AbstractSequence> sequences = this.SequenceTask.GetSequencesFromXml(list.XmlSequences);
@@ -486,12 +486,12 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
                 this.Repaint();
             }
 
-            if (Control.ModifierKeys == Keys.Control && e.KeyCode == Keys.Z)
+            if (!ReadOnly && !this.IsCalculating && Control.ModifierKeys == Keys.Control && e.KeyCode == Keys.Z)
             {
                 this.Undo();
             }
 
-            if (Control.ModifierKeys == Keys.Control && e.KeyCode == Keys.Y)
+            if (!ReadOnly && !this.IsCalculating && Control.ModifierKeys == Keys.Control && e.KeyCode == Keys.Y)
             {
                 this.Redo();
             }
@@ -715,7 +715,7 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
                     }
                   
                     // A click on the edit button toggles the editor. A second click on the same
-                    // item only clears the editing marker and does not call FinishEditing.
+                    // item closes the editor through FinishEditing.
                     if (hitInfo.HitSequence.BoundsOfEditButton.Contains(_mouseDownPoint))
                     {
                         _sequenceMouseOver = null;
@@ -728,6 +728,7 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
                         else
                         {
                             _sequenceIsEditing = null;
+                            this.FinishEditing(hitInfo.HitSequence);
                         }
                     }
                 }
@@ -751,7 +752,7 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
             {
                 // A drag starts only after the mouse has moved more than 5 px on either axis, so
                 // plain clicks are not turned into drags. DoDragDrop blocks until the drop ends.
-                if (Math.Abs(this._mouseDownPoint.X - e.X) > 5 || Math.Abs(this._mouseDownPoint.Y - e.Y) > 5)
+                if (Math.Abs(this._mouseDownPoint.X - this.PointShifted(e.Location).X) > 5 || Math.Abs(this._mouseDownPoint.Y - this.PointShifted(e.Location).Y) > 5)
                 {
                     List<AbstractSequence> sequences = new List<AbstractSequence>();
                     sequences.Add(_draggableSource);
