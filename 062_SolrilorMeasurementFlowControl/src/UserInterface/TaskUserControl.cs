@@ -115,11 +115,13 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
                     return;
                 }
 
-                // EnableControls runs while ReadOnly still holds the old value; its ReadOnly check
-                // would skip the update once the new value is stored, so the order matters.
+                // EnableControls runs both before and after the new value is stored; its ReadOnly
+                // check lets only the call made while ReadOnly is false take effect.
                 EnableControls(!value);
 
                 Task.ReadOnly = value;
+
+                EnableControls(!value);
             }
         }
 
