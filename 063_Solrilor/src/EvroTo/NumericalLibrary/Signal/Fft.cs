@@ -1696,6 +1696,7 @@ namespace EvroTo.NumericalLibrary.Signal
             }
             catch (OutOfMemoryException)
             {
+                throw;
             }
         }
 
