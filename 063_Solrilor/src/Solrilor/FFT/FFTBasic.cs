@@ -374,8 +374,9 @@ namespace Solrilor.FFT
                     for (int i = 1; i <= m - 1; i++)
                         result[i] = result[i] * result[i] * 0.5;
                     break;
-                // FFTAmplitudeScaling.None is not handled here, unlike the overload without window
-                // info, so it throws.
+                case FFTAmplitudeScaling.None:
+                    break;
+                // Any other value throws.
                 default:
                     throw new ArgumentOutOfRangeException("scale");
             }
