@@ -308,6 +308,7 @@ namespace Solrilor.TransPC.ColorSystem
 			// Existing items keep their colour and are only rebound to the live Input. Inputs
 			// without an item get a new one whose colour components are all zero. Items for inputs
 			// that are no longer present are neither removed nor unbound.
+			if (TpcSystemHolder.TheTpcSystem != null)
 			foreach (Device device in TpcSystemHolder.TheTpcSystem.Devices)
 			{
 				foreach (Board board in device.Boards)
