@@ -381,11 +381,11 @@ namespace Solrilor.TransPC.ColorSystem.UserInterface {
 
             int devCount = 0;
             // This count depends on the checkbox state, not on the ShowHardwareChannels argument.
-            // With "show all" checked, the count comes from the connected devices and may exceed
+            // With "show all" checked, the count comes from the connected devices, capped at
             // the eight group boxes made in InitializeColorComponents. Unchecked, all eight boxes
             // are shown.
             if (cbShowAllChannels.Checked) {
-                devCount = TpcSystemHolder.TheTpcSystem.Devices.Count;
+                devCount = Math.Min(TpcSystemHolder.TheTpcSystem.Devices.Count, _groupBoxList.Count);
             } else {
                 devCount = 8;
             }
