@@ -1132,7 +1132,7 @@ namespace Solrilor.Graph.Drawing
         List<List<string>> GetLabelLines(DrawingContext c, Font font, float maxWidth, out float borderWidth, out SizeF txtRectSize)
         {
             borderWidth = 0.5f;
-            IList<string> channels = Labels;            
+            IList<string> channels = Labels ?? new List<string>();            
             List<List<string>> lines = arrangeChannelLabels(channels, font, maxWidth, borderWidth, c, out txtRectSize);
             return lines;                       
         }
@@ -1144,6 +1144,12 @@ namespace Solrilor.Graph.Drawing
                 float borderWidth = 0.5f;                
                 IList<string> channels = Labels;
                 List<Color> colors = LabelTextColors;
+                if (reversedLabels && colors != null)
+                {
+                    // A copy is reversed once, so the caller's list keeps its order.
+                    colors = new List<Color>(colors);
+                    colors.Reverse();
+                }
                 
                 int i = 0;
                 int count = 0;
@@ -1160,10 +1166,6 @@ namespace Solrilor.Graph.Drawing
                     if (reversedLabels)
                     {
                         line.Reverse();
-                        // The shared colour list is reversed in place once per line, so with
-                        // several lines the colour order flips back and forth, and the caller's
-                        // list is changed as well.
-                        colors.Reverse();
                     }
                     foreach (string s1 in line)
                     {                        
