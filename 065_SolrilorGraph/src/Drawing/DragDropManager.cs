@@ -127,12 +127,9 @@ namespace Solrilor.Graph.Drawing
             if ( _element == null )
                 return;
 
-            if (_element.Layout == null)
-                return;
-
             // The element of the dragged element's layout decides whether the drop at x and y is
             // accepted.
-            if (_element.Layout.DrawingElement.CheckDragDrop(x, y, _element))
+            if (_element.Layout != null && _element.Layout.DrawingElement.CheckDragDrop(x, y, _element))
             {
                 DoDragDrop(x, y);
             }
