@@ -316,10 +316,12 @@ namespace Solrilor.Graph.Drawing
 
 				if (drawingElement != null)
 				{
-					if (drawingElement.VisibleArea != null)
-						point_mm = new PointF(point_mm.X + drawingElement.VisibleArea.Value.X, point_mm.Y + drawingElement.VisibleArea.Value.Y);
+					PointF point_element = point_mm;
 
-					bool trackingStarted = drawingElement.MouseDown(e, point_mm, true, MouseState.Clicked);
+					if (drawingElement.VisibleArea != null)
+						point_element = new PointF(point_mm.X + drawingElement.VisibleArea.Value.X, point_mm.Y + drawingElement.VisibleArea.Value.Y);
+
+					bool trackingStarted = drawingElement.MouseDown(e, point_element, true, MouseState.Clicked);
 					if (trackingStarted)
 						_trackingDrawingElement = drawingElement;
 				}
