@@ -33,9 +33,9 @@ namespace Solrilor.Graph.Drawing
             get { return _image; }
             set
             {
-                // The previous image is disposed even when the same instance is assigned again,
-                // which leaves the field pointing at a disposed image.
-                if (_image != null)
+                // The previous image is disposed unless the same instance is assigned again,
+                // so the field never points at a disposed image.
+                if (_image != null && _image != value)
                     _image.Dispose();
 
                 _image = value;
