@@ -104,10 +104,11 @@ namespace Solrilor.Graph.Drawing
             get { return ((StringContent)this.Content).Font; }
             set
             {
-                // The old font is disposed before the new one is set, so a caller must not pass in
-                // the font it just read.
+                // The label keeps its own copy of the given font, so the old one can be disposed
+                // before the copy is set.
+                Font copy = value == null ? null : (Font)value.Clone();
                 this.DisposeFont();
-                ((StringContent)this.Content).Font = value;
+                ((StringContent)this.Content).Font = copy;
                 NeedsRedraw();
             }
         }
