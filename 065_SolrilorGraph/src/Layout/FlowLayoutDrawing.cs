@@ -128,8 +128,8 @@ namespace Solrilor.Graph.Layout
 
                                 float fXWrappos = edel.CellBounds.Right + tel.Width;
 
-                                tel.XPos = fXWrappos > this.CellBounds.Right ? this.CellBounds.Left : edel.CellBounds.Right;
-                                tel.YPos = fXWrappos > this.CellBounds.Right ? edel.CellBounds.Bottom : edel.CellBounds.Top;
+                                tel.XPos = (fXWrappos > this.CellBounds.Right ? this.CellBounds.Left : edel.CellBounds.Right) - this.CellBounds.Left;
+                                tel.YPos = (fXWrappos > this.CellBounds.Right ? edel.CellBounds.Bottom : edel.CellBounds.Top) - this.CellBounds.Top;
 
                             }
                             else
@@ -144,8 +144,8 @@ namespace Solrilor.Graph.Layout
                         }
                         break;
                     case FlowDirection.RightToLeft:
-                        edel.XPos = this.CellBounds.Right - edel.Width;
-                        edel.YPos = this.CellBounds.Top;
+                        edel.XPos = this.CellBounds.Width - edel.Width;
+                        edel.YPos = 0;
                         this.RecalculateLayout(c, edel);
                         for (int i = lnk + 1; i < ElementList.Count; i++)
                         {
@@ -157,14 +157,14 @@ namespace Solrilor.Graph.Layout
                                 float fXWrappos = edel.CellBounds.Left - tel.Width;
 
 
-                                tel.XPos = fXWrappos < this.CellBounds.Left ? this.CellBounds.Right : edel.CellBounds.Left - tel.Width;
-                                tel.YPos = fXWrappos < this.CellBounds.Left ? edel.CellBounds.Bottom : edel.CellBounds.Top;
+                                tel.XPos = (fXWrappos < this.CellBounds.Left ? this.CellBounds.Right - tel.Width : edel.CellBounds.Left - tel.Width) - this.CellBounds.Left;
+                                tel.YPos = (fXWrappos < this.CellBounds.Left ? edel.CellBounds.Bottom : edel.CellBounds.Top) - this.CellBounds.Top;
 
                             }
                             else
                             { 
-                            tel.XPos = edel.CellBounds.Left - tel.Width;
-                            tel.YPos = edel.CellBounds.Top;
+                            tel.XPos = edel.CellBounds.Left - tel.Width - this.CellBounds.Left;
+                            tel.YPos = edel.CellBounds.Top - this.CellBounds.Top;
                             }
                             edel = tel;
                             this.RecalculateLayout(c, edel);
@@ -188,7 +188,7 @@ namespace Solrilor.Graph.Layout
                         break;
                     case FlowDirection.BottomUp:
                         edel.XPos = 0;
-                        edel.YPos = this.CellBounds.Bottom - edel.Height;
+                        edel.YPos = this.CellBounds.Height - edel.Height;
                         this.RecalculateLayout(c, edel);
                         for (int i = lnk + 1; i < ElementList.Count; i++)
                         {
