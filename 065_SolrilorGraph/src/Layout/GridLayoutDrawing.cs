@@ -858,11 +858,11 @@ namespace Solrilor.Graph.Layout
             if (gridElement != null)
             {
                 float height = 0f;
-                // Unlike RecalculateLayout, this does not cut off spans at the grid edge, so a
-                // span past the last row throws.
+                // Like RecalculateLayout, this cuts off spans at the grid edge, so a span past
+                // the last row is ignored.
                 for (int i = gridElement.Row; i < gridElement.Row + gridElement.RowSpan; i++)
                 {
-                    height += Rows[i].ActualHeight;
+                    if (i < Rows.Count) height += Rows[i].ActualHeight;
                 }
                 return height;
             }
@@ -878,7 +878,7 @@ namespace Solrilor.Graph.Layout
                 float width = 0f;
                 for (int i = gridElement.Column; i < gridElement.Column + gridElement.ColumnSpan; i++)
                 {
-                    width += Columns[i].ActualWidth;
+                    if (i < Columns.Count) width += Columns[i].ActualWidth;
                 }
                 return width;
             }
