@@ -182,7 +182,7 @@ namespace Solrilor.Graph.Printing
                         _drawingElement.Printername = printDialog.PrinterSettings.PrinterName;
                         // The chosen printer is stored before the page settings are applied from
                         // the element.
-                        SetPrinterSettings(_printDocument.PrinterSettings.DefaultPageSettings);
+                        SetPrinterSettings(_printDocument.DefaultPageSettings);
                         _printDocument.Print();
                     }
 
