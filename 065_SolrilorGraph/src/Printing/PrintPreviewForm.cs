@@ -35,6 +35,8 @@ namespace Solrilor.Graph.Printing
 		public PrintPreviewForm(PrintHelper helper, Solrilor.Graph.Drawing.DrawingElement element)
 		{
 			InitializeComponent();
+			pageNavigator.BindingSource = new BindingSource(components);
+			pageNavigator.BindingSource.PositionChanged += new EventHandler(OnPageChanged);
 			PrintHelper = helper;
             DrawingElement = element;
             // The control is created in InitializeComponent, so the wheel handler can only be
