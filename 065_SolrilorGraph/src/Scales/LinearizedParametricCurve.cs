@@ -310,7 +310,7 @@ namespace Solrilor.Graph.Scales
 
 				double dist = PointDist(curve(parameter), nodes[segment].point);
 
-				if(Math.Abs(rem - dist) < 0.001)
+				if(Math.Abs(rem - dist) < 0.001 || parameter == leftParam || parameter == rightParam)
 					return parameter;
 
 				if(dist < rem)
