@@ -408,25 +408,31 @@ namespace Solrilor.Graph.Scales.NumberInterpretations
 
 				if (p.Symbol.Equals("min"))
 				{
-					if (delta < 15) return 6; // 6 s
-					if (delta < 30) return 15; // 15 s
-					if (delta < 60) return 30; // 30 s
-					return p.Scale;
+					if (delta <= 6) return 6; // 6 s
+					if (delta <= 15) return 15; // 15 s
+					if (delta <= 30) return 30; // 30 s
+					double step = p.Scale;
+					while (step < delta) step *= 2;
+					return step;
 				}
 				if (p.Symbol.Equals("h"))
 				{
-					if (delta < 15 * 60) return 60 * 6; // 6 min
-					if (delta < 30 * 60) return 15 * 60; // 15 min
-					if (delta < 60 * 60) return 30 * 60; // 30 min
-					return p.Scale;
+					if (delta <= 6 * 60) return 60 * 6; // 6 min
+					if (delta <= 15 * 60) return 15 * 60; // 15 min
+					if (delta <= 30 * 60) return 30 * 60; // 30 min
+					double step = p.Scale;
+					while (step < delta) step *= 2;
+					return step;
 				}
 				if (p.Symbol.Equals("day"))
 				{
 					// 24 * 6 * 60 = 8640 s, i.e. 2.4 h.
-					if (delta < 6 * 60 * 60) return 24 * 6 * 60; // 2.4 h
-					if (delta < 12 * 60 * 60) return 6 * 60 * 60; // 6 h
-					if (delta < 24 * 60 * 60) return 12 * 60 * 60; // 12 h
-					return p.Scale;
+					if (delta <= 24 * 6 * 60) return 24 * 6 * 60; // 2.4 h
+					if (delta <= 6 * 60 * 60) return 6 * 60 * 60; // 6 h
+					if (delta <= 12 * 60 * 60) return 12 * 60 * 60; // 12 h
+					double step = p.Scale;
+					while (step < delta) step *= 2;
+					return step;
 				}
 
 				return p.Scale;
