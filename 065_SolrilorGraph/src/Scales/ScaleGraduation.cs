@@ -109,7 +109,16 @@ namespace Solrilor.Graph.Scales
 
 		public static ScaleGraduation CreateOctaveLines(bool skipBandFrequencies, bool showTerzMiddleFrequencies, bool showOctaveMiddleFrequencies)
 		{
-			return CreateTerzLines(skipBandFrequencies, showTerzMiddleFrequencies, showOctaveMiddleFrequencies);
+			ScaleGraduation graduation = new ScaleGraduation();
+
+			for(int k = 0; k < OctaveLimitsNormed.Length; k++)
+			{
+				graduation.Add(new GraduationLine(OctaveLimitsNormed[k], 0, 0));
+				if(showOctaveMiddleFrequencies && k < OctaveMiddleFrequencies.Length)
+					graduation.Add(new GraduationLine(OctaveMiddleFrequencies[k], 0, 2));
+			}
+
+			return graduation;
 		}
 
 		public void AddGraduationLines(double xMin, double xMax, double h0, int[] subDivisors)
