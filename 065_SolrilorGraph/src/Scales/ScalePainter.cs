@@ -47,10 +47,10 @@ namespace Solrilor.Graph.Scales
 			double xDist = p2.X - p1.X;
 			double yDist = p2.Y - p1.Y;
 			double pathLen_px = Math.Sqrt(xDist * xDist + yDist * yDist);
-			// pathOffset_px divides by the coefficient where it might be expected to multiply, so
-			// it equals -First*pathCoef_px only when the coefficient is 1.
+			// pathOffset_px equals -First*pathCoef_px, so the start of the domain maps to the
+			// start of the path.
 			double pathCoef_px = pathLen_px / (mapping.DomainA.Last - mapping.DomainA.First);
-			double pathOffset_px = -mapping.DomainA.First / pathCoef_px;
+			double pathOffset_px = -mapping.DomainA.First * pathCoef_px;
 			PointF tangent = new PointF((float)(xDist / pathLen_px), (float)(yDist / pathLen_px));
 
 			foreach(GraduationLine tick in graduation)
@@ -86,6 +86,12 @@ namespace Solrilor.Graph.Scales
 
 				if(!AuxMath.AreFinite(pos.X, pos.Y, tangent.X, tangent.Y))
 					continue;
+
+				if(ticksLeft)
+				{
+					tangent.X = -tangent.X;
+					tangent.Y = -tangent.Y;
+				}
 
 				marks.Add(new Mark(tick, pos, tangent));
 			}
@@ -145,7 +151,7 @@ namespace Solrilor.Graph.Scales
 				double yDist = p2.Y - p1.Y;
 				double pathLen_px = Math.Sqrt(xDist * xDist + yDist * yDist);
 				double pathCoef_px = pathLen_px / (mapping.DomainA.Last - mapping.DomainA.First);
-				double pathOffset_px = -mapping.DomainA.First / pathCoef_px;
+				double pathOffset_px = -mapping.DomainA.First * pathCoef_px;
 
 
 				PointF tangent = new PointF((float)(xDist / pathLen_px), (float)(yDist / pathLen_px));
