@@ -264,5 +264,26 @@ namespace Solrilor.Tests
             Assert.Equal(3, error.LineNr);
             UiThread.Run(() => manager.Dispose());
         }
+
+        [Fact]
+        public void CreateSignal_OnAReferenceTraceStartingLater_SharesItsTimeAxis()
+        {
+            var results = RunOk(Lines(
+                "reference = CreateSignal(1, 1000, 0.5, 1, 0.6, 1)",
+                "signal = CreateSignal(1, reference, 0, 2, 0.1, 2)",
+                "t0 = TBegin(reference)",
+                "t1 = TBegin(signal)"));
+            Assert.Equal(0.5, results["t0"].DoubleValue, 9);
+            Assert.Equal(0.5, results["t1"].DoubleValue, 9);
+        }
+
+        [Fact]
+        public void RemoveListValue_OnATextAtAnIndex_RemovesOneCharacter()
+        {
+            var results = RunOk(Lines(
+                "t = \"abcdef\"",
+                "s = RemoveListValue(t, 2)"));
+            Assert.Equal("abdef", results["s"].StringValue);
+        }
     }
 }
