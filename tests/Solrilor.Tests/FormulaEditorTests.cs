@@ -52,6 +52,24 @@ namespace Solrilor.Tests
         private static string Lines(params string[] lines) => string.Join("\n", lines);
 
         [Fact]
+        public void Formula_DecimalLiterals_KeepTheirValueUnderACommaCulture()
+        {
+            // The parser takes the program's display culture (Parse0); a German one writes 1,5.
+            System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var results = RunOk(Lines("x = 1.5 * 2", "c = 2.5i"));
+                Assert.Equal(3.0, results["x"].DoubleValue);
+                Assert.Equal(2.5, results["c"].ComplexNumber.Imaginary);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void Formula_WithVariablesLoopsIfElseAndUserFunctions_Runs_ErrorsGiveLineAndPosition()
         {
             var results = RunOk(Lines(
