@@ -70,6 +70,33 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void Manager_EditorOpensASecondFormula_BreakpointsOfTheFirstAreGone()
+        {
+            string dir = TestPaths.NewTempDirectory();
+            string first = Path.Combine(dir, "first.for"), second = Path.Combine(dir, "second.for");
+            var serializer = new XmlSerializer(typeof(FormulaAttachement));
+            using (var stream = File.Create(first))
+                serializer.Serialize(stream, new FormulaAttachement { Attachement = Lines("a = 1", "b = 2", "c = 3"), Breakpoints = new List<int> { 1 }, RuntimeVersion = "2.0" });
+            using (var stream = File.Create(second))
+                serializer.Serialize(stream, new FormulaAttachement { Attachement = Lines("x = 1", "y = 2", "z = 3"), RuntimeVersion = "2.0" });
+            // A breakpoint on the first line keeps its anchor when the editor's text is replaced.
+            FormulaEditorManager manager = null;
+            List<int> afterFirst = null, afterSecond = null;
+            UiThread.Run(() =>
+            {
+                manager = new FormulaEditorManager(SynchronizationContext.Current, null, null, null);
+                SingleFormelEditor editor = manager.CreateFormulaEditor();
+                editor.LoadFormula(first, false);
+                afterFirst = editor.Breakpoints;
+                editor.LoadFormula(second, false);
+                afterSecond = editor.Breakpoints;
+            });
+            Assert.Equal(new[] { 1 }, afterFirst);
+            Assert.Empty(afterSecond);
+            UiThread.Run(() => manager.Dispose());
+        }
+
+        [Fact]
         public void Formula_WithVariablesLoopsIfElseAndUserFunctions_Runs_ErrorsGiveLineAndPosition()
         {
             var results = RunOk(Lines(
