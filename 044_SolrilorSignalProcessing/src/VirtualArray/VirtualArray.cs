@@ -100,11 +100,11 @@ namespace Solrilor.SignalProcessing.VirtualArray {
 
             this.readOnly = readOnly;
 
-            // Only the DataSource is taken from a wrapped VirtualArray; its window offsets are not
-            // carried over. Callers must therefore pass data-source coordinates that already
-            // include that window.
+            // Only the DataSource is taken from a wrapped VirtualArray; its window offset is added
+            // to dataLowerBound, so the new view covers the same items as the wrapped one.
             if (dataSource is VirtualArray<T>) {
                 // Don't stack this type
+                dataLowerBound += ((VirtualArray<T>)dataSource).DataIndexMin;
                 dataSource = ((VirtualArray<T>)dataSource).DataSource;
             }
 
