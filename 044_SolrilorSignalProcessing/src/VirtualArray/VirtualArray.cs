@@ -911,6 +911,7 @@ namespace Solrilor.SignalProcessing.VirtualArray {
         /// <param name="resultCallback">The callback is used for each result serialized by the main thread.</param>
         private void ParallelBufferedForEachCore(BufferAccess bufferAccess, long startIndex, long count, BufferedForEachCallbackResult<T> process, ResultCallback resultCallback) {
             var lastIndex = startIndex + count - 1;
+            var resultLock = new object();
 
             // GetBuffers yields buffers sequentially from the source; Parallel.ForEach then runs
             // the callbacks on them concurrently. Callbacks must not rely on order or share state
@@ -926,9 +927,10 @@ namespace Solrilor.SignalProcessing.VirtualArray {
 
                     var args = new BufferedForEachArgs<T>(buffer.BufferArray, first2, last2, buffer.StartIndex);
                     var result =  process(args);
-                    // resultCallback runs on the worker thread of each block, not serialized by
-                    // this method, so it must tolerate concurrent calls.
-                    resultCallback(result);
+                    // resultCallback runs on the worker thread of each block, but calls are
+                    // serialized by this method, so they never overlap.
+                    lock (resultLock)
+                        resultCallback(result);
                     if (bufferAccess != BufferAccess.ReadOnly)
                         buffer.Modified = true;
                 } finally {
