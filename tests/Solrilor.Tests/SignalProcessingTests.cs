@@ -122,6 +122,17 @@ namespace Solrilor.Tests
             Assert.Equal(new double[] { 2, 3, 4 }, new[] { waveform[0], waveform[1], waveform[2] });
         }
 
+        [Theory]
+        [InlineData(4)]
+        [InlineData(10)]
+        public void BesselLowPass_HalvesThePowerAtTheCutoffFrequency(int order)
+        {
+            var atCutoff = Waveform.Sine(Axis, 10000, 2, 500, 0);
+
+            // A sine of amplitude 2 has an RMS of sqrt(2); at the cutoff it keeps 1/sqrt(2) of that.
+            Assert.InRange(SettledRms(atCutoff.LowPass(FilterCharacteristic.Bessel, 0.1, order, 500)), 0.97, 1.03);
+        }
+
         [Fact]
         public void FindLevelCrossing_RejectsADirectionOtherThanOneWithTheResourceText()
         {
