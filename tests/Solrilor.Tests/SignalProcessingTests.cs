@@ -134,6 +134,19 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void Merge_WithMarksAcrossABlockEndGivesTheMarksAndThenTheNextSamples()
+        {
+            // The first mark is the last item of the first cached block of 32768 items.
+            var first = new Samples(Enumerable.Repeat(1.0, 32767).ToArray());
+            var second = new Samples(new double[] { 2, 3, 4 });
+
+            var merged = Signal.Merge(new System.Collections.Generic.List<Samples> { first, second }, true);
+
+            Assert.Equal(32772, merged.Length);
+            Assert.Equal(new double[] { 1, -1, 1, 2, 3, 4 }, merged.Slice(32766, 6).ToArray());
+        }
+
+        [Fact]
         public void FindLevelCrossing_RejectsADirectionOtherThanOneWithTheResourceText()
         {
             var data = new Samples(new double[] { 0, 1, 0, 1 });
