@@ -147,6 +147,18 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void WaveformSliceSamples_KeepsTheTriggerOnItsSample()
+        {
+            var waveform = new Waveform(new Samples(Enumerable.Range(0, 10).Select(i => (double)i).ToArray()), new XAxis(0, 0.1, 5, "s"));
+
+            var slice = waveform.SliceSamples(2, 7);
+
+            // Sample 5 (the trigger) is sample 3 of the slice, so the trigger time stays 0.5 s.
+            Assert.Equal(5, slice[(long)slice.XAxis.TrigSample]);
+            Assert.Equal(0.5, slice.XAxis.TrigTime, 12);
+        }
+
+        [Fact]
         public void FindLevelCrossing_RejectsADirectionOtherThanOneWithTheResourceText()
         {
             var data = new Samples(new double[] { 0, 1, 0, 1 });
