@@ -106,6 +106,35 @@ namespace Solrilor.Tests
             }
         }
 
+        [Fact]
+        public void LegacyAutosequence_RepeatForeverInLowerCaseWithoutNext_AllStepsConverted()
+        {
+            var task = new SequenceTask("Remote");
+            // The grammar takes FOREVER in any case; a Repeat that runs to the end of the program has no Next.
+            new AutosequenceConverter(task, null).Load("Trigger\r\nRepeat forever\r\nTrigger\r\nAutocalibration\r\n");
+            Assert.Equal(new[] { "trigger", "repeat" }, task.Sequences.Select(s => s.Id));
+            Assert.True(task.Sequences[1].GetParameter("forever").BoolValue);
+            Assert.Equal(new[] { "trigger", "autocalibration" }, task.Sequences[1].Children.Select(s => s.Id));
+        }
+
+        [Fact]
+        public void LegacyAutosequence_DelayOnACommaCulture_KeepsItsSeconds()
+        {
+            System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var task = new SequenceTask("Remote");
+                new AutosequenceConverter(task, null).Load("Delay 0.5\r\nTrigger\r\n");
+                Assert.Equal(new[] { "delay", "trigger" }, task.Sequences.Select(s => s.Id));
+                Assert.Equal(0.5, task.Sequences[0].GetParameter("delay").DoubleValue);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         /// <summary>A formula step with the given lines.</summary>
         private static AbstractSequence Formula(params string[] lines)
         {
