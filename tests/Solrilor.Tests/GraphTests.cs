@@ -249,6 +249,15 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void AxisLabels_MinuteAxisStepsAreNotDenserThanTheLabelSpacing()
+        {
+            // Ten minutes on 100 mm with labels at least 100/60 mm apart: a step below 10 s
+            // would put labels closer than that.
+            var minutes = new TimeSpanInterpreter { PhysUnit = PhysicalUnit.Time };
+            Assert.Equal(15, minutes.GetMajorDivision(new LinearMapping(0, 100, 0, 600), 100 / 60.0));
+        }
+
+        [Fact]
         public void Layouts_GridAndFlowPlaceElementsAndButtonExpanderAndControlReactInTheDrawing()
         {
             var root = new GraphDrawing();
