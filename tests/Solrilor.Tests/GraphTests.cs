@@ -258,6 +258,21 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void Plot2D_DrawsTheCustomLabelOfTheLeftAxis()
+        {
+            var plot = new Plot2D("p", 0, 10, "t", -1, 1, "U");
+            plot.YAxis.EnableChannelNames = false;
+            using (Bitmap blank = plot.CreateBitmap(600, 400))
+            {
+                plot.YAxis.CustomLabel = "volts";
+                using (Bitmap labelled = plot.CreateBitmap(600, 400))
+                {
+                    Assert.NotEqual(0, Enumerable.Range(0, 600 * 400).Count(i => blank.GetPixel(i % 600, i / 600) != labelled.GetPixel(i % 600, i / 600)));
+                }
+            }
+        }
+
+        [Fact]
         public void Layouts_GridAndFlowPlaceElementsAndButtonExpanderAndControlReactInTheDrawing()
         {
             var root = new GraphDrawing();
