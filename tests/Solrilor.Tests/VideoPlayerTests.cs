@@ -160,6 +160,29 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void Player_PlaysOnFromTheFrameSteppedBackToAtTheEnd()
+        {
+            UiThread.Run(() =>
+            {
+                using (var page = new Page())
+                {
+                    EmguPlayerControl player = page.AddPlayer(Clip(10));
+                    // Played to the end, then one frame back.
+                    Assert.True(player.ProcessKeys(Keys.End));
+                    player.PlayVideo();
+                    Pump(300);
+                    player.PreviousFrame();
+                    Assert.Equal(18, player.FramePosition);
+
+                    // Play goes on to the last frame and stops there, instead of starting over.
+                    player.PlayVideo();
+                    Pump(800);
+                    Assert.Equal(19, player.FramePosition);
+                }
+            });
+        }
+
+        [Fact]
         public void Player_KeepsInStepWithTheDisplaysPlayMarkerOriginAndCursors()
         {
             UiThread.Run(() =>
