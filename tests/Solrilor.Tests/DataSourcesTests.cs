@@ -342,6 +342,50 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void FileChannelSliceStartingOnASampleKeepsThatSample()
+        {
+            string path = HdfFilesTests.WriteTwoChannelFile(TestPaths.NewTempDirectory());
+            using (var source = new Tpc5FileDataSource(path, 0, 1, false, false))
+            {
+                // block 1: 2 kHz, sample 0 at 0.5 s; 0.5105 s is sample 21 itself
+                source.TStart = 0.5105;
+                source.TEnd = 0.520;
+                Assert.Equal(20, source.GetTimeMetaData(1).BlockLength);
+                Assert.Equal(Math.Sin(21 * 0.1) + 1, source.GetData(1, 0, 1)[0], 9);
+            }
+        }
+
+        [Fact]
+        public void PointSeriesLongerThanOneReadChunkSavesEverySampleOnce()
+        {
+            // points (x, x) at 1 s steps, a few more than the 1M points read at once
+            int count = 1024 * 1024 + 5;
+            var points = new MemoryPointDataSource("mem.long") { Unit = "V" };
+            points.MemorySource.AddRange(Enumerable.Range(1, count).Select(i => new System.Windows.Point(i, i)));
+            string path = Path.Combine(TestPaths.NewTempDirectory(), "long.tpc5");
+            var opened = new List<IDisposable>();
+            // no recorder connected: the points' own rate of 1 Hz is used
+            var system = new TransPCSystem();
+            TpcSystemHolder.TheTpcSystem = system;
+            try
+            {
+                using (var memory = new TpcPointDataSource(points))
+                    HdfHelper.SaveFilesTPC5(new List<DataSourceJob> { HdfHelper.PrepareDataSourceJob(memory, opened) }, path, null, false, HdfFormatVersion.SingleDataset, null, null, null);
+            }
+            finally
+            {
+                TpcSystemHolder.TheTpcSystem = null;
+                system.Dispose();
+            }
+            using (var file = new Tpc5FileDataSource(path, 0, 0, false, false))
+            {
+                Assert.Equal((long)count, file.GetTimeMetaData(0).BlockLength);
+                double[] saved = file.GetData(0, 0, count);
+                Assert.Equal(Enumerable.Range(0, count).Select(i => (double)i), saved);
+            }
+        }
+
+        [Fact]
         public void SaveSelectionTakesTheBlocksAndSamplesCheckBlockGives()
         {
             string path = HdfFilesTests.WriteTwoChannelFile(TestPaths.NewTempDirectory());
