@@ -83,6 +83,25 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void SetWithAnEmptyLayout_OpensInTheProgram()
+        {
+            string dir = TestPaths.NewTempDirectory();
+            string setFile = Path.Combine(dir, "NoLayout.zip");
+            MainProgramTests.WithMainWindow("127.0.0.1:10081", window =>
+            {
+                using (ExperimentSet set = ExperimentSet.OpenExperimentSet(setFile))
+                {
+                    set.CreateValidEmptyConfiguration();
+                    set.Layout = "";
+                    set.Save();
+                }
+                Assert.True(ExperimentHandle.LoadExperimentSet(setFile, false));
+                Assert.Equal(Path.Combine(dir, "NoLayout.exp", "NoLayout.zip"), ExperimentHandle.ExperimentSetFilepath);
+                ExperimentHandle.Reset();
+            });
+        }
+
+        [Fact]
         public void NewExperiment_SavedAsSet_OpenedAgain()
         {
             string folder = Path.Combine(TestPaths.NewTempDirectory(), "Run1.exp");
