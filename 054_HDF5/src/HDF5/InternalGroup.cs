@@ -43,7 +43,7 @@ namespace HDF5
         public bool CloseAttribute(string name)
         {
             Attribute tmp = null;
-            foreach (var itm in this.attributes.Values)
+            foreach (var itm in this.Attributes.Values)
             {
                 if (itm.Name != null && itm.Name.Equals(name))
                 {
@@ -53,7 +53,7 @@ namespace HDF5
             }
             if (tmp != null)
             {
-                this.attributes.RemoveFromDictionary(name);
+                this.Attributes.RemoveFromDictionary(name);
                 tmp.Close();
                 GC.KeepAlive(this);
                 return true;
@@ -130,8 +130,8 @@ namespace HDF5
             this.Id = id;
             this.Uid = uid;
             this.groups = new InternalGroupDictionary(this.ctx, this);
-            // Attributes start as null here, so the attribute members of this group are unusable
-            // until something assigns this field.
+            // Attributes start as null here; the Attributes property lists them from the file on
+            // first use.
             this.attributes = null;
             this.datasets = new InternalDatasetDictionary(this.ctx, this);
             // A null stack skips enumerating the contents. A non-null stack carries the chain of
