@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -210,6 +211,45 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void KrenzMeasurementDownToRawZeroIsImportedOnACommaDecimalCulture()
+        {
+            string basePath = Path.Combine(TestPaths.NewTempDirectory(), "low");
+            var channel = new KrenzChannel { Name = "Pressure", PhysicalUnit = "bar", BinToVoltFactor = 0.001, BinToVoltConstant = -32.768, VoltToPhysicalFactor = 2, VoltToPhysicalConstant = 0.5 };
+            int next = 0;
+            channel.Blocks.Add(new KrenzBlock
+            {
+                StartTime = Start, BlockLength = 10, ReducedBlockLength = 10, ReducedSampleRateHertz = 1000,
+                GetNextDataRaw = count => Enumerable.Range(0, count).Select(_ => next++ * 1000).ToArray(),
+            });
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                new KrenzFileWriter().Write(basePath, "header", new List<KrenzChannel> { channel }, 0, 0, 10);
+
+                ImportAndCheck(basePath + ".IXC", m => Assert.Equal(Enumerable.Range(0, 10).Select(i => (i * 1000 * 0.001 - 32.768) * 2 + 0.5),
+                    Values(m.Channels.Single()), new ToleranceComparer(1e-4)));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void AsciiFileOfAFewLinesIsImported()
+        {
+            string path = Path.Combine(TestPaths.NewTempDirectory(), "short.asd");
+            File.WriteAllLines(path, new[]
+            {
+                "Starttime\t01.03.2024 12:30:15", "Samplerate\t1000 Hz", "Blocklength\t2", "Channel\tPressure", "\t", "s\tbar",
+                "0.000\t1.5", "0.001\t2.5",
+            });
+
+            ImportAndCheck(path, m => Assert.Equal(new[] { 1.5, 2.5 }, Values(m.Channels.Single())));
+        }
+
+        [Fact]
         public void BdfRecordingIsImportedWithRawDataAndItsBlocks()
         {
             string path = Path.Combine(TestPaths.NewTempDirectory(), "rec.bdf");
@@ -299,6 +339,7 @@ namespace Solrilor.Tests
         [InlineData(".wav", null)]
         [InlineData(".sgy", null)]
         [InlineData(".tpc", null)]
+        [InlineData(".bdf", null)]
         public void FileOfAnotherFormatGivesThePluginsError(string extension, string message)
         {
             string path = Path.Combine(TestPaths.NewTempDirectory(), "foreign" + extension);
