@@ -287,6 +287,49 @@ namespace Solrilor.Tests
         });
 
         [Fact]
+        public void MarkerExportHeaderHasNoColumnForAChannelLeftUnchosen() => OnUiThread(() =>
+        {
+            string source = Path.Combine(TestPaths.NewTempDirectory(), "markers.tpc5");
+            using (Tpc5FileWriteHandle handle = Tpc5FileManager.OpenFileForWrite(source, false))
+            {
+                handle.Tpc5File.AppendMeasurement();
+                foreach (string name in new[] { "M1", "M2" })
+                {
+                    IChannel raw = handle.Tpc5File.Measurements[0].AppendRawChannel(0xFFFC, 0x3);
+                    raw.Name = name;
+                    HdfFiles.FileStructure.IBlock block = raw.AppendBlock();
+                    block.SampleRateHertz = 1000;
+                    block.StartTime = new DateTime(2024, 3, 1, 12, 30, 15);
+                    block.AppendRawData(Enumerable.Range(0, 8).Select(i => i << 2 | i % 4).ToArray(), 0, 8);
+                }
+            }
+            string dir = TestPaths.NewTempDirectory();
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MarkerSelection");
+                if (dialog == null || !dialog.Visible)
+                    return;
+                timer.Stop();
+                foreach (CheckBox box in dialog.Controls.OfType<CheckBox>())
+                    box.Checked = box.Text == "M2";
+                ((Button)dialog.Controls.Find("OkButtonClick", false).Single()).PerformClick();
+            };
+            timer.Start();
+            using (var m1 = new Tpc5FileDataSource(source, 0, 0))
+            using (var m2 = new Tpc5FileDataSource(source, 0, 1))
+            {
+                Assert.True(ExportFunctions.Save(Path.Combine(dir, "mk.asd"), new[] { "Conversion", "Marker" }, null, new List<WaveformDataSource> { m1, m2 }, null, null, null));
+            }
+            timer.Dispose();
+
+            string[] lines = File.ReadAllLines(Directory.GetFiles(dir).Single());
+            // the header columns line up with the data: time, then bit 0 and bit 1 of M2
+            Assert.Equal("Channel\tM2\tM2\t", lines[6]);
+            Assert.Equal("0.003\t1\t1", lines[14]);
+        });
+
+        [Fact]
         public void RecorderInputsOfAChannelSpecAreExportedWithTheirHardwareNames()
         {
             var system = new TransPCSystem();
