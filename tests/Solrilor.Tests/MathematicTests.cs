@@ -48,6 +48,15 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void ScalarFormulas_CursorAmplitudesAreTheValuesAtTheEndsOfTheTrace()
+        {
+            var ramp = Trace(Waveform.Generate(Axis, 1000, t => 1 + t));
+
+            Assert.Equal(1.0999, ScalarFormulas.CursorAmplitude(ramp).DoubleValue, 9);
+            Assert.Equal(-0.0999, ScalarFormulas.CursorDeltaAmplitude(ramp).DoubleValue, 9);
+        }
+
+        [Fact]
         public void ScalarFormulas_TooFewPeriodsGiveTheResourceText()
         {
             var result = ScalarFormulas.TotalHarmonicDistortion(Trace(Waveform.Sine(Axis, 300, 2, 50, 0)));
