@@ -57,6 +57,15 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void ScalarFormulas_EnergyIsTheTrapezoidalIntegralOfTheSquare()
+        {
+            var ramp = Trace(Waveform.Generate(new XAxis(0, 0.1), 11, t => t));
+
+            // (0.01 + 0.04 + ... + 0.81 + 1 / 2) * 0.1
+            Assert.Equal(0.335, ScalarFormulas.Energy(ramp).DoubleValue, 9);
+        }
+
+        [Fact]
         public void ScalarFormulas_TooFewPeriodsGiveTheResourceText()
         {
             var result = ScalarFormulas.TotalHarmonicDistortion(Trace(Waveform.Sine(Axis, 300, 2, 50, 0)));
