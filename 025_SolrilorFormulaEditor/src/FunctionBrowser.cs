@@ -22,28 +22,22 @@ namespace Solrilor.FormulaEditor
     private IContentHelper _helper;
     private HelpControl _helpControl;
 
-    private static readonly Dictionary<ListBoxWithGroups, List<Action>> _channelDetach = new Dictionary<ListBoxWithGroups, List<Action>>();
-
-    private static void RegisterChannelDetach(ListBoxWithGroups group, Action detach)
+    /// <summary>
+    /// Ends the data subscriptions of the channel items. Every group is a row of the list, expanded
+    /// or not, and holds its channel items in its own Items.
+    /// </summary>
+    private static void DetachChannelItems(ListBoxWithGroups list)
     {
-      List<Action> actions;
-      if (!_channelDetach.TryGetValue(group, out actions))
+      foreach (object row in list.Items)
       {
-        actions = new List<Action>();
-        _channelDetach.Add(group, actions);
-      }
-      actions.Add(detach);
-    }
-
-    private static void DetachChannelItems(ListBoxWithGroups group)
-    {
-      List<Action> actions;
-      if (_channelDetach.TryGetValue(group, out actions))
-      {
-        _channelDetach.Remove(group);
-        foreach (Action detach in actions)
+        ListBoxGroup group = row as ListBoxGroup;
+        if (group == null)
+          continue;
+        foreach (ListBoxItem item in group.Items)
         {
-          detach();
+          ChannelItem channel = item.Item as ChannelItem;
+          if (channel != null)
+            channel.Detach();
         }
       }
     }
@@ -333,8 +327,15 @@ namespace Solrilor.FormulaEditor
         if (group != null)
         {
           this.input.NewDataAvailable += input_NewDataAvailable;
-          RegisterChannelDetach(group, () => this.input.NewDataAvailable -= input_NewDataAvailable);
         }
+      }
+
+      /// <summary>
+      /// Removes the data subscription when the list is rebuilt or disposed.
+      /// </summary>
+      public void Detach()
+      {
+        this.input.NewDataAvailable -= input_NewDataAvailable;
       }
 
       private ListBoxWithGroups _group;

@@ -315,18 +315,13 @@ namespace Solrilor.FileExport.TDM {
       );
 
       /// <summary>
-      /// Returns the library's text for one of the DDCError codes.
+      /// Returns the library's text for one of the DDCError codes. The text belongs to the
+      /// library, so it comes as a pointer that the caller reads and does not free.
       /// </summary>
       [DllImport(dllName)]
-      public static extern string DDC_GetLibraryErrorDescription(
+      public static extern IntPtr DDC_GetLibraryErrorDescription(
           [param: MarshalAs(UnmanagedType.I4)] Int32 errorCode //int32 errorCode  -6201 = DDC_OutOfMemory, ...
       );
-
-      /// <summary>
-      /// Same export, returning the library-owned text pointer without taking ownership of it.
-      /// </summary>
-      [DllImport(dllName, EntryPoint = "DDC_GetLibraryErrorDescription")]
-      public static extern IntPtr DDC_GetLibraryErrorDescriptionPtr(Int32 errorCode);
 
       /// <summary>
       /// Releases memory that was allocated by the native library.
@@ -440,7 +435,7 @@ namespace Solrilor.FileExport.TDM {
     /// </summary>
     private void CheckError( DDCError err ) {
       if (err != DDCError.DDC_NoError) {
-        throw new Exception(err.ToString() + "\n" + Marshal.PtrToStringAnsi(NativeMethods.DDC_GetLibraryErrorDescriptionPtr((int)err)));
+        throw new Exception(err.ToString() + "\n" + Marshal.PtrToStringAnsi(NativeMethods.DDC_GetLibraryErrorDescription((int)err)));
       }
     }
   }

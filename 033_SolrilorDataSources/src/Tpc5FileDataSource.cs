@@ -525,30 +525,41 @@ namespace Solrilor.DataSources
             if (FixBlockNr != -1) blockNumber = FixBlockNr;
             lock (Solrilor.HdfFiles.Tpc5FileManager.LockObject)
             {
-                Solrilor.HdfFiles.FileStructure.IBlock blockPtr = Channel.Blocks[blockNumber];
-
-                if (IsSlice)
-                {
-                    long startSample;
-                    long endSample;
-                    this.GetSliceStartEndSample(blockPtr, out startSample, out endSample);
-                    start += startSample;
-                }
-
-                // Clips the read at the end of the block. A start past the end yields a zero-length
-                // read, not an exception. The start check is made after the slice offset is added.
-                if (start + length - 1 >= blockPtr.BlockLength)
-                {
-                    length = blockPtr.BlockLength - start;
-                    if (length < 0)
-                    {
-                        length = 0;
-                    }
-                }
+                Solrilor.HdfFiles.FileStructure.IBlock blockPtr = GetClippedBlock(blockNumber, ref start, ref length);
 
                 // Lengths above Int32.MaxValue do not fit this cast.
                 return blockPtr.GetRawData(start, (Int32)length);
             }
+        }
+
+        /// <summary>
+        /// Returns the block to read from and moves start and length onto it: a slice's offset is
+        /// added to start, and the read is clipped at the end of the block. Callers hold the
+        /// file-manager lock.
+        /// </summary>
+        private Solrilor.HdfFiles.FileStructure.IBlock GetClippedBlock(int blockNumber, ref long start, ref long length)
+        {
+            Solrilor.HdfFiles.FileStructure.IBlock blockPtr = Channel.Blocks[blockNumber];
+
+            if (IsSlice)
+            {
+                long startSample;
+                long endSample;
+                this.GetSliceStartEndSample(blockPtr, out startSample, out endSample);
+                start += startSample;
+            }
+
+            // Clips the read at the end of the block. A start past the end yields a zero-length
+            // read, not an exception. The start check is made after the slice offset is added.
+            if (start + length - 1 >= blockPtr.BlockLength)
+            {
+                length = blockPtr.BlockLength - start;
+                if (length < 0)
+                {
+                    length = 0;
+                }
+            }
+            return blockPtr;
         }
 
         public override double[] GetData(int blockNumber, long start, long length)
@@ -565,24 +576,7 @@ namespace Solrilor.DataSources
             // lock.
             lock (Solrilor.HdfFiles.Tpc5FileManager.LockObject)
             {
-                Solrilor.HdfFiles.FileStructure.IBlock blockPtr = Channel.Blocks[blockNumber];
-
-                if (IsSlice)
-                {
-                    long startSample;
-                    long endSample;
-                    this.GetSliceStartEndSample(blockPtr, out startSample, out endSample);
-                    start += startSample;
-                }
-
-                if (start + length - 1 >= blockPtr.BlockLength)
-                {
-                    length = blockPtr.BlockLength - start;
-                    if (length < 0)
-                    {
-                        length = 0;
-                    }
-                }
+                Solrilor.HdfFiles.FileStructure.IBlock blockPtr = GetClippedBlock(blockNumber, ref start, ref length);
 
                 return blockPtr.GetData(start, (Int32)length, Solrilor.HdfFiles.FileStructure.DataType_File.PhysicalUnit);
             }

@@ -200,24 +200,27 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
 
 
 
+        /// <summary>
+        /// Sends one command and reads its reply while holding the connection's lock, so no other
+        /// command's reply can come in between.
+        /// </summary>
+        private IpValue SendCommandAndReadStatus(IIpContext ctx, string connectionAddr, int pin, int funcId, params string[] parameters)
+        {
+            lock (GetConnectionController(ctx, connectionAddr).Mutex)
+            {
+                SendSerialCommand(ctx, connectionAddr, pin, funcId, parameters);
+                return new IpValue(ReadStatus(ctx, connectionAddr));
+            }
+        }
+
         public IpValue AnalogRead(IIpContext ctx, string AssignmentVar, IpValue[] args)
         {
             string connectionAddr = args[0].StringValue;
-            var ctrl = GetConnectionController(ctx, connectionAddr);
-            lock (ctrl.Mutex)
+            if (args.Length == 2)
             {
-                if (args.Length == 2)
-                {
-                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 3);
-                }
-                else
-                {
-                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 3, args[2].IntValue.ToString());
-                }
-
-
-                return new IpValue(ReadStatus(ctx, connectionAddr));
+                return SendCommandAndReadStatus(ctx, connectionAddr, args[1].IntValue, 3);
             }
+            return SendCommandAndReadStatus(ctx, connectionAddr, args[1].IntValue, 3, args[2].IntValue.ToString());
         }
 
         /// <summary>
@@ -226,25 +229,18 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
         public IpValue AnalogWrite(IIpContext ctx, string AssignmentVar, IpValue[] args)
         {
             string connectionAddr = args[0].StringValue;
-            var ctrl = GetConnectionController(ctx, connectionAddr);
-            lock (ctrl.Mutex)
+            switch (args.Length)
             {
-                switch (args.Length)
-                {
-                    case 3:
-                        SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 2, args[2].IntValue.ToString());
-                        break;
-                    case 4:
-                        // DoubleValue is formatted with the invariant culture, so 1.5 goes out as
-                        // "1.5".
-                        SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 2, args[2].IntValue.ToString(), args[3].DoubleValue.ToString(CultureInfo.InvariantCulture));
-                        break;
-                    case 5:
-                        SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 2, args[2].IntValue.ToString(), args[3].DoubleValue.ToString(CultureInfo.InvariantCulture), args[4].DoubleValue.ToString(CultureInfo.InvariantCulture));
-                        break;
-                }
-                return new IpValue(ReadStatus(ctx, connectionAddr));
+                case 3:
+                    return SendCommandAndReadStatus(ctx, connectionAddr, args[1].IntValue, 2, args[2].IntValue.ToString());
+                case 4:
+                    // DoubleValue is formatted with the invariant culture, so 1.5 goes out as
+                    // "1.5".
+                    return SendCommandAndReadStatus(ctx, connectionAddr, args[1].IntValue, 2, args[2].IntValue.ToString(), args[3].DoubleValue.ToString(CultureInfo.InvariantCulture));
+                case 5:
+                    return SendCommandAndReadStatus(ctx, connectionAddr, args[1].IntValue, 2, args[2].IntValue.ToString(), args[3].DoubleValue.ToString(CultureInfo.InvariantCulture), args[4].DoubleValue.ToString(CultureInfo.InvariantCulture));
             }
+            return new IpValue(ReadStatus(ctx, connectionAddr));
         }
 
         /// <summary>
@@ -253,36 +249,20 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
         public IpValue DigitalRead(IIpContext ctx, string AssignmentVar, IpValue[] args)
         {
             string connectionAddr = args[0].StringValue;
-            var ctrl = GetConnectionController(ctx, connectionAddr);
-            lock (ctrl.Mutex)
+            if (args.Length == 2)
             {
-                if (args.Length == 2)
-                {
-                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 1);
-                }
-                else
-                {
-                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 1, args[2].IntValue.ToString());
-                }
-                return new IpValue(ReadStatus(ctx, connectionAddr));
+                return SendCommandAndReadStatus(ctx, connectionAddr, args[1].IntValue, 1);
             }
+            return SendCommandAndReadStatus(ctx, connectionAddr, args[1].IntValue, 1, args[2].IntValue.ToString());
         }
         public IpValue DigitalWrite(IIpContext ctx, string AssignmentVar, IpValue[] args)
         {
             string connectionAddr = args[0].StringValue;
-            var ctrl = GetConnectionController(ctx, connectionAddr);
-            lock (ctrl.Mutex)
+            if (args.Length == 3)
             {
-                if (args.Length == 3)
-                {
-                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 0, args[2].IntValue.ToString());
-                }
-                else
-                {
-                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 0, args[2].IntValue.ToString(), args[3].DoubleValue.ToString(CultureInfo.InvariantCulture));
-                }
-                return new IpValue(ReadStatus(ctx, connectionAddr));
+                return SendCommandAndReadStatus(ctx, connectionAddr, args[1].IntValue, 0, args[2].IntValue.ToString());
             }
+            return SendCommandAndReadStatus(ctx, connectionAddr, args[1].IntValue, 0, args[2].IntValue.ToString(), args[3].DoubleValue.ToString(CultureInfo.InvariantCulture));
         }
         public IpValue Low(IIpContext ctx, string AssignmentVar, IpValue[] args)
         {
@@ -299,19 +279,11 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
         public IpValue TemperatureRead(IIpContext ctx, string AssignmentVar, IpValue[] args)
         {
             string connectionAddr = args[0].StringValue;
-            var ctrl = GetConnectionController(ctx, connectionAddr);
-            lock (ctrl.Mutex)
+            if (args.Length == 2)
             {
-                if (args.Length == 2)
-                {
-                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 4);
-                }
-                else
-                {
-                    SendSerialCommand(ctx, connectionAddr, args[1].IntValue, 4, args[2].IntValue.ToString());
-                }
-                return new IpValue(ReadStatus(ctx, connectionAddr));
+                return SendCommandAndReadStatus(ctx, connectionAddr, args[1].IntValue, 4);
             }
+            return SendCommandAndReadStatus(ctx, connectionAddr, args[1].IntValue, 4, args[2].IntValue.ToString());
         }
         /// <summary>
         /// Sends the message text unchanged. With collect, a failing Write is not caught and

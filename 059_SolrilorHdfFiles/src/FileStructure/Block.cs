@@ -277,26 +277,18 @@ namespace Solrilor.HdfFiles.FileStructure
                 lock (SyncRoot)
                 {
                     _blockDefinitions = value;
-                    HDF5.Dataset blockDefSet;
-                    // The dataset is created on each assignment, sized to the serialized length
-                    // of the current list.
-                    if (_hdfGroup.Datasets.ContainsKey("blockDefinitions"))
-                        _hdfGroup.Datasets.Remove("blockDefinitions");
-                    if (!_hdfGroup.Datasets.ContainsKey("blockDefinitions"))
+                    // The dataset is created on each assignment (CreateReplace drops an existing
+                    // one), sized to the serialized length of the current list.
+                    MemoryStream ms = new MemoryStream();
+
+                    foreach (BinaryBlock blk in _blockDefinitions)
                     {
-                        MemoryStream ms = new MemoryStream();
-
-                        foreach (BinaryBlock blk in _blockDefinitions)
-                        {
-                            // This pass only measures the length-prefixed size. The actual write
-                            // happens below, through the dataset stream.
-                            Serializer.SerializeWithLengthPrefix(ms, blk, PrefixStyle.Base128, 1);
-                        }
-                        HDF5.Dataspace space = new HDF5.Dataspace((ulong)ms.Length, (ulong)ms.Length);
-                        blockDefSet = _hdfGroup.Datasets.CreateReplace("blockDefinitions", space, typeof(Byte));
-
+                        // This pass only measures the length-prefixed size. The actual write
+                        // happens below, through the dataset stream.
+                        Serializer.SerializeWithLengthPrefix(ms, blk, PrefixStyle.Base128, 1);
                     }
-                    else blockDefSet = _hdfGroup.Datasets["blockDefinitions"];
+                    HDF5.Dataspace space = new HDF5.Dataspace((ulong)ms.Length, (ulong)ms.Length);
+                    HDF5.Dataset blockDefSet = _hdfGroup.Datasets.CreateReplace("blockDefinitions", space, typeof(Byte));
                     using (DatasetStream dataSetStream = new DatasetStream(blockDefSet))
                     {
                         foreach (BinaryBlock blk in _blockDefinitions)

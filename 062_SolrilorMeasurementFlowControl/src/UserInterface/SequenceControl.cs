@@ -432,7 +432,10 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
 
         protected override void OnKeyDown(KeyEventArgs e)
         {
-            if (!ReadOnly && !this.IsCalculating && e.KeyCode == Keys.Delete && this.CurrentSelectedSequence != null)
+            // Keys that change the steps work only while the flow is editable and not running;
+            // copying works always.
+            bool canEdit = !ReadOnly && !this.IsCalculating;
+            if (canEdit && e.KeyCode == Keys.Delete && this.CurrentSelectedSequence != null)
             {
                 this.RemoveSequences(this.CurrentSelectedSequences);
             }
@@ -447,7 +450,7 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
                 clipboard.CopyToClipboard();
             }
 
-            if (!ReadOnly && !this.IsCalculating && Control.ModifierKeys == Keys.Control && e.KeyCode == Keys.X && this.CurrentSelectedSequences.Count > 0)
+            if (canEdit && Control.ModifierKeys == Keys.Control && e.KeyCode == Keys.X && this.CurrentSelectedSequences.Count > 0)
             {
                 // The XML is taken before removal because removing changes the selection.
                 List<XmlSequence> xmlSequences = XmlHelper.GetXmlSequences(this.CurrentSelectedSequences);
@@ -457,7 +460,7 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
                 clipboard.CopyToClipboard();
             }
 
-            if (!ReadOnly && !this.IsCalculating && Control.ModifierKeys == Keys.Control && e.KeyCode == Keys.V && ClipboardHelper.Contains<XmlSequenceList>())
+            if (canEdit && Control.ModifierKeys == Keys.Control && e.KeyCode == Keys.V && ClipboardHelper.Contains<XmlSequenceList>())
             {
                 XmlSequenceList list = ClipboardHelper.Get<XmlSequenceList>();
                 List<AbstractSequence> sequences = this.SequenceTask.GetSequencesFromXml(list.XmlSequences);
@@ -486,12 +489,12 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
                 this.Repaint();
             }
 
-            if (!ReadOnly && !this.IsCalculating && Control.ModifierKeys == Keys.Control && e.KeyCode == Keys.Z)
+            if (canEdit && Control.ModifierKeys == Keys.Control && e.KeyCode == Keys.Z)
             {
                 this.Undo();
             }
 
-            if (!ReadOnly && !this.IsCalculating && Control.ModifierKeys == Keys.Control && e.KeyCode == Keys.Y)
+            if (canEdit && Control.ModifierKeys == Keys.Control && e.KeyCode == Keys.Y)
             {
                 this.Redo();
             }

@@ -48,6 +48,28 @@ namespace Solrilor.TransPC.Devices.Api2.Internal
 
         public abstract bool MakeChangesPublic();
 
+        /// <summary>
+        /// Adds the metadata of an ECR single-channel block to the input it names and to the inputs
+        /// associated with it. Inputs without a collection, or whose associations are not yet
+        /// built, are skipped.
+        /// </summary>
+        protected static void AddToInputAndAssociated(Dictionary<Input, MetaDataList> inputMetaData, Dictionary<Input, IList<Input>> associations, Input input, TMetaData md)
+        {
+            MetaDataList list;
+            if (inputMetaData.TryGetValue(input, out list))
+                list.Add(md);
+
+            IList<Input> associatedInputs;
+            if (associations.TryGetValue(input, out associatedInputs))
+            {
+                foreach (Input associated in associatedInputs)
+                {
+                    if (inputMetaData.TryGetValue(associated, out list))
+                        list.Add(md);
+                }
+            }
+        }
+
         public TransPCSystem System
         {
             get

@@ -212,26 +212,12 @@ namespace Solrilor.TransPC.Devices.Api2.Internal
                     foreach (var md in job.Result)
                     {
                         // ECR single-channel blocks go to the input given by the board address and
-                        // input number, and to the inputs associated with it. Inputs without a
-                        // collection, or whose associations are not yet built, are skipped.
+                        // input number, and to the inputs associated with it.
                         if (md.IsEcrSingleChannel)
                         {
                             Input i = System.Devices[devIdx].Boards[ServiceConnector.BoardIndexToChar(md.EcrBoardAddress)].Inputs[md.EcrInputNumber];
                         
-                            MetaDataList inputList;
-                            if (_inputMetaData.TryGetValue(i, out inputList))
-                                inputList.Add(md);
-
-                            IList<Input> associatedInputs;
-                            if (_associations.TryGetValue(i, out associatedInputs))
-                            {
-                                foreach (Input associated in associatedInputs)
-                                {
-                                    MetaDataList associatedList;
-                                    if (_inputMetaData.TryGetValue(associated, out associatedList))
-                                        associatedList.Add(md);
-                                }
-                            }
+                            AddToInputAndAssociated(_inputMetaData, _associations, i, md);
                             
                             changed = true;
                         }

@@ -330,27 +330,9 @@ namespace Solrilor.TransPC.Devices.Api2.Internal
                                 {
                                     // The block's metadata names its own board and input, so it
                                     // goes to that input and to every input associated with it,
-                                    // rather than to all inputs on the device. Inputs without a
-                                    // collection, or whose associations are not yet built, are
-                                    // skipped.
+                                    // rather than to all inputs on the device.
                                     Input inp = this.System.Devices[devIdx].Boards[Connectors.ServiceConnector.BoardIndexToChar(m.EcrBoardAddress)].Inputs[m.EcrInputNumber];
-                                    MetaDataList ownList;
-                                    if (this._inputMetaData.TryGetValue(inp, out ownList))
-                                    {
-                                        ownList.Add(m);
-                                    }
-                                    IList<Input> assocInps;
-                                    if (this._associations.TryGetValue(inp, out assocInps))
-                                    {
-                                        foreach (Input signalInp in assocInps)
-                                        {
-                                            MetaDataList signalList;
-                                            if (this._inputMetaData.TryGetValue(signalInp, out signalList))
-                                            {
-                                                signalList.Add(m);
-                                            }
-                                        }
-                                    }
+                                    AddToInputAndAssociated(this._inputMetaData, this._associations, inp, m);
 
                                     continue;
                                 }

@@ -411,18 +411,12 @@ namespace Solrilor.Graph.Scales.NumberInterpretations
 					if (delta <= 6) return 6; // 6 s
 					if (delta <= 15) return 15; // 15 s
 					if (delta <= 30) return 30; // 30 s
-					double step = p.Scale;
-					while (step < delta) step *= 2;
-					return step;
 				}
 				if (p.Symbol.Equals("h"))
 				{
 					if (delta <= 6 * 60) return 60 * 6; // 6 min
 					if (delta <= 15 * 60) return 15 * 60; // 15 min
 					if (delta <= 30 * 60) return 30 * 60; // 30 min
-					double step = p.Scale;
-					while (step < delta) step *= 2;
-					return step;
 				}
 				if (p.Symbol.Equals("day"))
 				{
@@ -430,12 +424,12 @@ namespace Solrilor.Graph.Scales.NumberInterpretations
 					if (delta <= 24 * 6 * 60) return 24 * 6 * 60; // 2.4 h
 					if (delta <= 6 * 60 * 60) return 6 * 60 * 60; // 6 h
 					if (delta <= 12 * 60 * 60) return 12 * 60 * 60; // 12 h
-					double step = p.Scale;
-					while (step < delta) step *= 2;
-					return step;
 				}
 
-				return p.Scale;
+				// From one unit of the prefix on, the step doubles until it holds delta.
+				double step = p.Scale;
+				while (step < delta) step *= 2;
+				return step;
 			}
 
 			var h = AuxMath.Round125(delta, AuxMath.RoundingMode.Up);
