@@ -183,6 +183,19 @@ namespace Solrilor.Tests
             });
         }
 
+        [Fact]
+        public void TableA_ClosedWhileItsPollIsDue_TheQueuedTickDoesNothing()
+        {
+            UiThread.Run(() =>
+            {
+                var table = new ScalarFunctionTable_A(new Host(), new DefaultExternScalarElements());
+                var tick = typeof(ScalarFunctionTable_A).GetMethod("timer1_Tick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                table.Dispose();
+                // The poll's timer callback runs on a pool thread, where an exception ends the program.
+                tick.Invoke(table, new object[] { null });
+            });
+        }
+
         /// <summary>
         /// 64 Hz with 20 % of the 3rd and 10 % of the 5th harmonic, one second at 8192 Hz (each
         /// harmonic on a bin of its own).

@@ -219,7 +219,11 @@ namespace Solrilor.ScalarTables.ScalarTableA
 				Application.Idle -= new EventHandler(Application_Idle);
 				Solrilor.DataSources.ReferenceManager.Instance.ReferenceChanged -= Instance_ReferenceChanged;
 				Solrilor.Utils.ApplicationVersion.Instance.ApplicationVersionTypeChanged -= Instance_ApplicationVersionTypeChanged;
-				_timer1.Dispose();
+				lock (_lockTimer)
+				{
+					_timer1.Dispose();
+					_timer1 = null;
+				}
 				_worker.CancelAsync();
 				_worker.DoWork -= _worker_DoWork;
 				_worker.RunWorkerCompleted -= _worker_RunWorkerCompleted;
@@ -852,12 +856,14 @@ namespace Solrilor.ScalarTables.ScalarTableA
 		/// Runs on a thread-pool thread. _timer1 is one-shot, so every path must either re-arm it
 		/// or start the worker, whose completion handler re-arms it; a path that does neither stops
 		/// all further recalculation. The lock keeps this in step with the re-arm in
-		/// _worker_RunWorkerCompleted.
+		/// _worker_RunWorkerCompleted, and with Dispose, after which a tick already queued does nothing.
 		/// </summary>
 		private void timer1_Tick(object sender)
 		{
 			lock (_lockTimer)
 			{
+				if (_timer1 == null)
+					return;
 				if (_timer1Flag)
 				{
 					if (!_worker.IsBusy)
