@@ -18,6 +18,28 @@ namespace Solrilor.Tests
     {
         static readonly int[] ServerPorts = { 10020, 10025 };
 
+        /// <summary>
+        /// Every control panel that loads starts a search on the finder's client port, which it
+        /// retries for about ten seconds, one second apart, while nothing answers; a second search
+        /// cannot bind that port. One left running by an earlier test has ended once the port has
+        /// stayed free for longer than a pause between its tries.
+        /// </summary>
+        static void WaitUntilNoSearchRuns()
+        {
+            DateTime free = DateTime.Now;
+            for (DateTime end = free.AddSeconds(60); DateTime.Now - free < TimeSpan.FromSeconds(1.5) && DateTime.Now < end; System.Threading.Thread.Sleep(50))
+            {
+                try
+                {
+                    new System.Net.Sockets.UdpClient(NetworkHelper.ClientPort).Close();
+                }
+                catch (System.Net.Sockets.SocketException)
+                {
+                    free = DateTime.Now;
+                }
+            }
+        }
+
         [Fact]
         public void Finder_HostLoadsFinderPluginsFromItsFolder_AndPrintsTheDeviceTree()
         {
@@ -27,6 +49,7 @@ namespace Solrilor.Tests
             string settings = Directory.CreateDirectory(Path.Combine(configHome, "Solrilor", "Solrilor")).FullName;
             File.WriteAllText(Path.Combine(settings, FinderEnvironment.SettingFile),
                 "<TpcFinderSetting><SearchAddress><string>127.0.0.1</string></SearchAddress></TpcFinderSetting>");
+            WaitUntilNoSearchRuns();
             Process responder = Process.Start(new ProcessStartInfo(Path.Combine(TestPaths.BinDirectory, "tpcaccess-responder"), "10111") { UseShellExecute = false });
             try
             {
@@ -82,6 +105,7 @@ namespace Solrilor.Tests
             server.Open();
             try
             {
+                WaitUntilNoSearchRuns();
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
                 File.WriteAllText(Path.Combine(Solrilor.Utils.ApplicationInfo.ApplicationDataPath, FinderEnvironment.SettingFile),
                     "<TpcFinderSetting><SearchAddress><string>127.0.0.1</string></SearchAddress></TpcFinderSetting>");
