@@ -57,10 +57,17 @@ namespace Solrilor.ScalarTables.Common
 				{
 					Result = 10d * Math.Log10(cInfo1.YValue / cInfo2.YValue);
 				}
+				else
+				{
+					return new ScalarFunctionResult(new ScalarFunctionError(ResScalarFunctions.NoData));
+				}
+			}
+			else
+			{
+				return new ScalarFunctionResult(new ScalarFunctionError(ResScalarFunctions.NoData));
 			}
 
-			// Without an FFT source, or with any other scaling, Result is returned without being
-			// assigned here.
+			// Without an FFT source, or with any other scaling, a NoData error is returned above.
 			return Result;
 		}
 	}

@@ -24,8 +24,7 @@ namespace Solrilor.ScalarTables.Common
     }
 
     /// <summary>
-    /// Returns the time of the selected cursor; with no primary trace, Result is left without a new
-    /// value.
+    /// Returns the time of the selected cursor, or a NoData error when there is no primary trace.
     /// </summary>
     public override ScalarFunctionResult Calculate()
     {
@@ -33,6 +32,8 @@ namespace Solrilor.ScalarTables.Common
 
       if (PrimaryTrace != null)
         Result = PrimaryTrace.CrsInfo[crsInd].TValue;
+      else
+        Result = new ScalarFunctionResult(new ScalarFunctionError(ResScalarFunctions.NoData));
 
       return Result;
     }

@@ -24,7 +24,7 @@ namespace Solrilor.ScalarTables.Common
     }
 
     /// <summary>
-    /// Returns the cursor frequency; with no primary trace, Result keeps its earlier value.
+    /// Returns the cursor frequency, or a NoData error when there is no primary trace.
     /// </summary>
     public override ScalarFunctionResult Calculate()
     {
@@ -32,6 +32,8 @@ namespace Solrilor.ScalarTables.Common
 
       if (PrimaryTrace != null)
         Result = PrimaryTrace.CrsInfo[crsInd].TValue;
+      else
+        Result = new ScalarFunctionResult(new ScalarFunctionError(ResScalarFunctions.NoData));
 
       return Result;
     }
