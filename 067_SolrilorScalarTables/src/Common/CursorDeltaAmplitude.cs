@@ -32,7 +32,12 @@ namespace Solrilor.ScalarTables.Common
     /// </summary>
     public override ScalarFunctionResult Calculate()
     {
-      // PrimaryTrace is dereferenced with no null check here.
+      // A missing primary trace gives NoData.
+      if (PrimaryTrace == null)
+      {
+        return new ScalarFunctionResult(new ScalarFunctionError(ResScalarFunctions.NoData));
+      }
+
       CursorInfo cInfo1 = PrimaryTrace.CrsInfo[(int)Parameters[0].Value];
       CursorInfo cInfo2 = PrimaryTrace.CrsInfo[(int)Parameters[1].Value];
       
