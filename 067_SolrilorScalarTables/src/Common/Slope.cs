@@ -22,11 +22,11 @@ namespace Solrilor.ScalarTables.Common
 			Result = ScalarFormulas.Slope(PrimaryTrace);
 
 			var sgp = new ScalarPointDescription(ClassName(1), new int[] { _cursor1, _cursor2 });
-			// Position 0 is the first sample of the trace, with no OffsetToOriginal added.
-			PrimaryTrace.Waveform.AddPointDescription(new PointDescription(PrimaryTrace.Waveform, PrimaryTrace.BlockNr, 0, 2F, Graph.Drawing.PointMarker.Diamond, sgp));
+			// OffsetToOriginal is the position of the first sample of the trace within the waveform.
+			PrimaryTrace.Waveform.AddPointDescription(new PointDescription(PrimaryTrace.Waveform, PrimaryTrace.BlockNr, PrimaryTrace.OffsetToOriginal, 2F, Graph.Drawing.PointMarker.Diamond, sgp));
 			var sgp2 = new ScalarPointDescription(ClassName(2), new int[] { _cursor1, _cursor2 });
 			// Length - 1 is the index of the last sample, which assumes the trace is not empty.
-			PrimaryTrace.Waveform.AddPointDescription(new PointDescription(PrimaryTrace.Waveform, PrimaryTrace.BlockNr, PrimaryTrace.Length - 1, 2F, Graph.Drawing.PointMarker.Diamond, sgp2));
+			PrimaryTrace.Waveform.AddPointDescription(new PointDescription(PrimaryTrace.Waveform, PrimaryTrace.BlockNr, PrimaryTrace.OffsetToOriginal + PrimaryTrace.Length - 1, 2F, Graph.Drawing.PointMarker.Diamond, sgp2));
 
 			return Result;
 		}
