@@ -55,11 +55,11 @@ namespace Solrilor.ScalarTables
             get { return cBoxCursor2.SelectedIndex; }
             set
             {
-                // Falls back to index 1, which needs at least two cursors; with one item this
-                // assignment throws.
+                // Falls back to index 1 when there are at least two cursors; with one item it
+                // falls back to index 0.
                 if (value >= cBoxCursor2.Items.Count)
                 {
-                    cBoxCursor2.SelectedIndex = 1;
+                    cBoxCursor2.SelectedIndex = cBoxCursor2.Items.Count > 1 ? 1 : 0;
                     cBoxCursor2.BackColor = Color.Red;
                 }
                 else
