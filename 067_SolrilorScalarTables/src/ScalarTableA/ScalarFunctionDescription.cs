@@ -34,7 +34,12 @@ namespace Solrilor.ScalarTables.ScalarTableA
                 SFuncID.Cursor_Readout,
                 new SFuncParam[] { new SFuncParam("Cursor","", 'A')},
                 ScalarType.FFT,
-                (a,b,c,d,e) => new ScalarTables.Common.CursorAmplitude()),
+                (baseLine,hysteresis,parameters,parametersCheckbox,colWfmData) =>
+                {
+                    var amp = new ScalarTables.Common.CursorAmplitude();
+                    amp.Parameters[0].Value = parameters[0];
+                    return amp;
+                }),
 
             new ScalarFunctionDescription("Cursor Delta Amplitude",
                 "{0}-{1}", 
@@ -42,7 +47,13 @@ namespace Solrilor.ScalarTables.ScalarTableA
                 "*",
                 SFuncID.Cursor_Difference_Value,
                 new SFuncParam[] { new SFuncParam("Cursor 1","",'B'), new SFuncParam("Cursor 2", "", 'A') },
-                (a,b,c,d,e) => new ScalarTables.Common.CursorDeltaAmplitude()),
+                (baseLine,hysteresis,parameters,parametersCheckbox,colWfmData) =>
+                {
+                    var amp = new ScalarTables.Common.CursorDeltaAmplitude();
+                    amp.Parameters[0].Value = parameters[0];
+                    amp.Parameters[1].Value = parameters[1];
+                    return amp;
+                }),
 
             new ScalarFunctionDescription("Cursor Ratio Amplitude", 
                 "{0}/{1}",
@@ -50,7 +61,13 @@ namespace Solrilor.ScalarTables.ScalarTableA
                 "dB",
                 SFuncID.Cursor_Ratio,
                 new SFuncParam[] { new SFuncParam("Cursor 1","",'B'), new SFuncParam("Cursor 2", "", 'A') },
-                (a,b,c,d,e) => new ScalarTables.Common.CursorAmplitudeRatio()),
+                (baseLine,hysteresis,parameters,parametersCheckbox,colWfmData) =>
+                {
+                    var ratio = new ScalarTables.Common.CursorAmplitudeRatio();
+                    ratio.Parameters[0].Value = parameters[0];
+                    ratio.Parameters[1].Value = parameters[1];
+                    return ratio;
+                }),
 
             new ScalarFunctionDescription("Cursor Position", 
                 "Frq({0})",
@@ -58,7 +75,12 @@ namespace Solrilor.ScalarTables.ScalarTableA
                 "Hz",
                 SFuncID.Cursor_Position_FFT,
                 new SFuncParam[] { new SFuncParam("Cursor", "",'A') },
-                (a,b,c,d,e) => new ScalarTables.Common.FFTCursorPosition()),
+                (baseLine,hysteresis,parameters,parametersCheckbox,colWfmData) =>
+                {
+                    var pos = new ScalarTables.Common.FFTCursorPosition();
+                    pos.Parameters[0].Value = parameters[0];
+                    return pos;
+                }),
 
             new ScalarFunctionDescription("Cursor Delta Position", 
                 "Frq({0})-Frq({1})",
@@ -66,7 +88,13 @@ namespace Solrilor.ScalarTables.ScalarTableA
                 "Hz",
                 SFuncID.Cursor_Difference_Position_FFT,
                 new SFuncParam[] { new SFuncParam("Cursor 1","",'B'), new SFuncParam("Cursor 2", "", 'A') },
-                (a,b,c,d,e) => new ScalarTables.Common.FFTCursorDeltaPosition()),
+                (baseLine,hysteresis,parameters,parametersCheckbox,colWfmData) =>
+                {
+                    var pos = new ScalarTables.Common.FFTCursorDeltaPosition();
+                    pos.Parameters[0].Value = parameters[0];
+                    pos.Parameters[1].Value = parameters[1];
+                    return pos;
+                }),
 
             new ScalarFunctionDescription("Frequency at Maximum", 
                 "FrqMax", 
@@ -1060,8 +1088,8 @@ namespace Solrilor.ScalarTables.ScalarTableA
         }
         else if(ScalarFunctionDescription.ScalarType.FFT == ScalarFunctionDialog.type)
         {
-            // In FFT mode the FFT entry is preferred, so Cursor_Readout resolves to the FFT entry,
-            // whose calculator ignores the cursor parameter.
+            // In FFT mode the FFT entry is preferred, so Cursor_Readout resolves to the FFT entry
+            // and its calculator.
             ScalarFunctionDescription desc = FromFFT(id);
             if (desc != null)
                 return desc;
