@@ -256,6 +256,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
             if (waveforms == null) waveforms = new List<TpcWaveformBase>();
 
             _relatedWaveforms = new List<TpcWaveformBase>(waveforms);
+            _relatedWaveforms.RemoveAll(w => !w.ShowColorBox);
             _funcForUpdate = funcDescr;
             _additionalCursors = nAddCrs;
             InitializeFunctionList();
