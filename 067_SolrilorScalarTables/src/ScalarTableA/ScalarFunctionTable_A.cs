@@ -787,7 +787,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
             var crsCChanged = false;
             // A change in whether the cursor array exists counts as a change. When both exist, the
             // arrays are compared element by element.
-            if ((prevCrsC == null) != (crsC == null)) crsCChanged = true;
+            if ((prevCrsC == null) != (crsC == null) || (crsC != null && prevCrsC.Length != crsC.Length)) crsCChanged = true;
             else if (crsC != null)
             {
                 for (var i = 0; i < crsC.Length; i++)
@@ -1453,7 +1453,6 @@ namespace Solrilor.ScalarTables.ScalarTableA
 									            	? "S"
 									            	: "s";
 								}
-								virtualArray.Dispose();
 								double baseLineParam = row.BaseLine ?? double.NaN;
 								double hysteresis = row.Hysteresis ?? double.NaN;
 								rowData = new ExtScalarTraceData(bestBlock,
@@ -2653,7 +2652,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 			{
 				e.Effect = DragDropEffects.Copy;
 			}
-			else if (e.Data.GetDataPresent(typeof(Tpc5FileDataSource)))
+			else if (e.Data.GetDataPresent(typeof(Tpc5FileDataSource)) || e.Data.GetDataPresent(typeof(Tpc5FileDescription)))
 			{
 				e.Effect = DragDropEffects.Copy;
 			}
