@@ -1041,9 +1041,9 @@ namespace Solrilor.ScalarTables.ScalarTableA
                 {
                     nDigits = 15;
                 }
-                // Rounding to nDigits decimal places happens before the exponent is taken, so a
-                // value that rounds to zero falls into the zero branch below.
-                d = Math.Round(d, nDigits);
+                // Values of magnitude 1 or more are rounded to nDigits decimal places before the
+                // exponent is taken; smaller values are kept as they are so they do not become zero.
+                if (Math.Abs(d) >= 1) d = Math.Round(d, nDigits);
                 // Default format with one digit before the point and nDigits-1 after it, e.g.
                 // nDigits 3 gives "0.00e00".
                 string format = "0." + new string('0', nDigits - 1) + "e00";
@@ -1206,9 +1206,13 @@ namespace Solrilor.ScalarTables.ScalarTableA
                 if (_dataGridView.SelectedColumns.Count == 1)
                 {
                     System.Windows.Forms.DataGridViewColumn dataGridViewColumn = _dataGridView.SelectedColumns[0];
-                    // The selected grid column index is used on Columns without the one-column
-                    // shift used by ScalarFunctionTableData.
-                    ColDescr colDescr = _data.Description.Columns[dataGridViewColumn.Index];
+                    // The selected grid column index is shifted by one against Columns, as in
+                    // ScalarFunctionTableData; grid column 0 has no scalar function.
+                    if (dataGridViewColumn.Index < 1)
+                    {
+                        return null;
+                    }
+                    ColDescr colDescr = _data.Description.Columns[dataGridViewColumn.Index - 1];
                     return colDescr.ScalarFunction;
                 }
                 return null;
@@ -1218,8 +1222,11 @@ namespace Solrilor.ScalarTables.ScalarTableA
                 if (_dataGridView.SelectedColumns.Count == 1)
                 {
                     System.Windows.Forms.DataGridViewColumn dataGridViewColumn = _dataGridView.SelectedColumns[0];
-                    ColDescr colDescr = _data.Description.Columns[dataGridViewColumn.Index];
-                    colDescr.SFuncID = value.ID;
+                    if (dataGridViewColumn.Index > 0)
+                    {
+                        ColDescr colDescr = _data.Description.Columns[dataGridViewColumn.Index - 1];
+                        colDescr.SFuncID = value.ID;
+                    }
                 }
             }
         }
