@@ -283,6 +283,9 @@ namespace Solrilor.ScalarTables.ScalarTableB
         /// </summary>
         public override string ToString()
         {
+            if (this._function == null)
+                return string.Empty;
+
             if (this._function.Result.Error == null)
                 return string.Format("{0:N2}", this._function.Result.DoubleValue);
 
