@@ -1221,6 +1221,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
                 return;
             }
             _asyncCalcDone = false;
+            List<CellData> cellDataCopy = new List<CellData>(_cellData);
 
             // Only one background job runs at a time. A call while a job is running aborts it and
             // sets _pendingJobFlag; CalcJobAborted (or CalcJobCompleted) then clears _pendingJob
@@ -1234,7 +1235,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
                     Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture;
 
                     // create and copy data
-                    foreach (CellData cd in _cellData)
+                    foreach (CellData cd in cellDataCopy)
                     {
                         if (cd.Function != null)
                         {
@@ -1245,7 +1246,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
                     // Do the calculations
                     // We have to ensure that the waveform buffers are finally closed no matter whether one function or even the whole batch job fails
                     // (either due to some severe error or just an exception from within one of the functions)
-                    foreach (CellData cd in _cellData)
+                    foreach (CellData cd in cellDataCopy)
                     {
                         if (cd.Function != null)
                         {
@@ -1300,7 +1301,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
                     // threw, so waveform buffers are not left open.
                     try
                     {
-                        foreach (CellData cd in _cellData)
+                        foreach (CellData cd in cellDataCopy)
                         {
                             if (cd.Function != null)
                             {
@@ -1611,20 +1612,20 @@ namespace Solrilor.ScalarTables.ScalarTableB
 
         private object ExtractCellTitle(CellData cellData, int row)
         {
-            string originalTitle = dataTable.Rows[row].Cells[0].Value.ToString();
+            string originalTitle = VerticalLayout ? dataTable.Rows[row].Cells[0].Value.ToString() : dataTable.Rows[0].Cells[row].Value.ToString();
             string title = cellData.ShowRenamedCell ? cellData.HeaderText : originalTitle;
             return title;
         }
 
         /// <summary>
-        /// An empty cell without a function falls through to the last branch.
+        /// An empty cell without a function gives an empty value.
         /// </summary>
         private object ExtractCellValue(CellData cellData, out CellState cellState, out string unit)
         {
             cellState = CellState.Unknown;
             unit = "";
             object value;
-            if (cellData.Function != null && cellData.Function.ID == SFuncID.None)
+            if (cellData.Function == null || cellData.Function.ID == SFuncID.None)
             {
                 value = "";
             }
@@ -2421,9 +2422,11 @@ namespace Solrilor.ScalarTables.ScalarTableB
                 foreach (String path in paths)
                 {
                     WaveformDescription result = CheckDragString(path);
-                    // Unparsable drag strings add null entries, so a single bad string still
-                    // counts as one trace.
-                    traceDescriptions.Add(result);
+                    // Unparsable drag strings are skipped.
+                    if (result != null)
+                    {
+                        traceDescriptions.Add(result);
+                    }
                 }
             }
             else if (e.Data.GetDataPresent(typeof(Tpc5FileDescription)))
