@@ -184,6 +184,51 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void TableA_OfASpectrum_CursorRatioOfTheChosenCursors()
+        {
+            UiThread.Run(() =>
+            {
+                // 5 Hz of amplitude 1 and 50 Hz of amplitude 0.1: 20 dB apart.
+                using (var page = new Page(WriteFile(1000, 1000, Channel("Ch1", "V", t => Sine(t) + 0.1 * Math.Sin(2 * Math.PI * 50 * t)))))
+                {
+                    var fft = new WaveformDisplay(WaveformDisplay.WfmSlaveMode.FFT, page.Host) { Dock = DockStyle.Top, Height = 300, Title = "FFT 1" };
+                    page.Host.Displays.Add(fft);
+                    page.Form.Controls.Add(fft);
+                    fft.DependentWindow.SetWfmDisplayInstance(page.Display);
+                    // The spectrum of the whole second.
+                    page.Display.MainDrawing.SetTwi(1, 0);
+                    Pump(300);
+                    // The trace dropped onto the FFT display becomes its spectrum.
+                    PictureBox box = fft.PictureBox;
+                    System.Drawing.Point p = box.PointToScreen(new System.Drawing.Point(box.Width / 2, box.Height / 2));
+                    typeof(Control).GetMethod("OnDragDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(box,
+                        new object[] { new DragEventArgs(new DataObject(new WaveformDisplay.DraggedTrace(page.Display.GetWaveforms()[0], page.Display)), 0, p.X, p.Y, DragDropEffects.Copy, DragDropEffects.Copy) });
+                    for (DateTime end = DateTime.Now.AddSeconds(15); fft.GetWaveforms().Any(w => w.DrawingParts == null || w.DrawingParts.Count == 0) && DateTime.Now < end; Pump(50))
+                        page.Form.Refresh();
+                    fft.MainDrawingBase.ShowCursors = true;
+                    fft.SetCursorA(5);
+                    fft.SetCursorB(50);
+
+                    var table = new ScalarFunctionTable_A(page.Host, new DefaultExternScalarElements());
+                    page.Add(table);
+                    table.SetWfmDisplayInstanceName("FFT 1", true);
+                    // Cursor 1 is A and cursor 2 is B, as the function dialog stores them.
+                    table.TableData.InsertColumn(1, new ColDescr(SFuncID.Cursor_Ratio) { Params = new object[] { 'A', 'B' } });
+                    table.UpdateRowsAndColumns();
+                    table.InvalidateAll();
+                    Calculated(() => table.IsCalculating);
+                    Assert.Equal(20.0, table.GetScalarValueDouble(1, 0), 1);
+                }
+            });
+        }
+
+        [Fact]
+        public void TableA_EngineeringFormatOfAFewMicrovolts_KeepsItsExponent()
+        {
+            Assert.Equal("5.00e-06", ScalarFunctionTableData.CellResult.ConvertToEngineering(5e-6, 3));
+        }
+
+        [Fact]
         public void TableA_ClosedWhileItsPollIsDue_TheQueuedTickDoesNothing()
         {
             UiThread.Run(() =>
