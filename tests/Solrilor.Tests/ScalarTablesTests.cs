@@ -306,6 +306,11 @@ namespace Solrilor.Tests
                     Calculated(() => restored.IsCalculating);
                     Assert.Same(page.Display, restored.WfmDisplayInstance);
                     check(restored);
+
+                    // Laid out horizontally, the titles are the first row.
+                    object title = restored.GetCellValue(0, 1).Value;
+                    restored.VerticalLayout = false;
+                    Assert.Equal(title, restored.GetCellValue(1, 0).Value);
                 }
             });
         }
