@@ -383,6 +383,14 @@ namespace Solrilor.Tests
                     Assert.Equal(1.0, readout.Result.DoubleValue, 6);
                     Assert.Equal("A(U (signals.tpc5[0,0]))", readout.Abbreviation);
                     Assert.Equal(0.8, calculate(SFuncID.Cursor_Difference_Position).Result.DoubleValue, 6);
+                    // A cursor beyond the display's gives no value, not the one calculated before.
+                    ScalarFunction position = calculate(SFuncID.Cursor_Position);
+                    position.Cursor2 = 5;
+                    position.PrepareCalculation(page.Display);
+                    Assert.True(position.Calculate().HasError);
+                    // The slope's markers sit on the first and last samples between the cursors.
+                    ScalarFunction slope = calculate(SFuncID.Slope);
+                    Assert.Equal(new[] { 50.0, 850.0 }, traces[0].PointDescriptions.Where(d => d.ScalarDesc.Name.StartsWith(slope.ClassName())).Select(d => d.SampleIdx));
                     // Two-trace functions take the reference trace parameter and mix the units.
                     ScalarFunction real = calculate(SFuncID.RealPower);
                     Assert.Equal(0.5, real.Result.DoubleValue, 4);
