@@ -38,12 +38,13 @@ namespace Solrilor.Utils
 
         private static void CopyDirectory(DirectoryInfo directory, string sourcePath, string destPath)
         {
-            Directory.CreateDirectory(Path.Combine(destPath, directory.FullName.Substring(sourcePath.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)));
+            var targetDir = Path.Combine(destPath, directory.FullName.Substring(sourcePath.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+            Directory.CreateDirectory(targetDir);
 
             foreach (var file in directory.GetFiles())
             {
                 var sourceFileName = file.FullName;
-                var destFileName = Path.Combine(destPath, sourceFileName.Substring(sourcePath.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+                var destFileName = Path.Combine(targetDir, file.Name);
 
                 File.Copy(sourceFileName, destFileName, true);
             }

@@ -442,10 +442,6 @@ namespace Solrilor.TextEditor
 					}
 				}
 			}
-			catch (Exception)
-			{
-				throw;
-			}
 			finally
 			{
 				_editor.TextArea.UpdateCharacterStyleList = false;

@@ -452,19 +452,12 @@ namespace Solrilor.Documentation
                 AbstractShape shape = (AbstractShape)element;
 
                 // GetShapeWrapper picks the subclass on first selection and when switching between
-                // two shapes. A shape that is neither a line
-                // nor a rectangle gives a null grid object.
-                if (pgElement.SelectedObject == null || !(pgElement.SelectedObject is ShapePropertyWrapper))
+                // two shapes. A shape that is neither a line nor a rectangle gives a null grid
+                // object.
+                ShapePropertyWrapper sel = pgElement.SelectedObject as ShapePropertyWrapper;
+                if (sel == null || !sel.Shape.Equals(shape))
                 {
                     pgElement.SelectedObject = GetShapeWrapper(shape);
-                }
-                else
-                {
-                    ShapePropertyWrapper sel = (ShapePropertyWrapper)pgElement.SelectedObject;
-                    if (!sel.Shape.Equals(shape))
-                    {
-                        pgElement.SelectedObject = GetShapeWrapper(shape);
-                    }
                 }
             }
 

@@ -536,7 +536,6 @@ namespace Solrilor.Scope
             }
             _timeWindowControl.Edit.Items.Clear();
             _timeWindowControl.Edit.Items.AddRange(timeWindowItems.ToArray());
-            var period = 1 / timeBaseSettings.SamplingFrequency;
             double tw = blockSize / timeBaseSettings.SamplingFrequency;
             // An exact double comparison may find no item. In that case no item is selected and
             // the editor shows the time itself.
@@ -566,7 +565,6 @@ namespace Solrilor.Scope
             }
             _timeWindowControl.Edit.Items.Clear();
             _timeWindowControl.Edit.Items.AddRange(timeWindowItems.ToArray());
-            var period = 1 / this._samplingFrequency;
             // The current block length at the current rate must equal one item exactly for the
             // selection to succeed.
             double tw = timeBaseSettings.BlkBlockLength / this._samplingFrequency;

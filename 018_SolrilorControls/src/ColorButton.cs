@@ -12,13 +12,15 @@ namespace Solrilor.Controls
     /// </summary>
     public class ColorButton : Control
     {
+        static ColorButton()
+        {
+            // All instances share the form and this one static handler, so one colour change
+            // runs the handler only once.
+            _colorForm.ColorPlate.SelectedColorChanged += new EventHandler(ColorPlate_SelectedColorChanged);
+        }
+
         public ColorButton()
         {
-            // Every instance shares the same static handler; it is removed before being added,
-            // so one colour change runs the handler only once.
-            _colorForm.ColorPlate.SelectedColorChanged -= new EventHandler(ColorPlate_SelectedColorChanged);
-            _colorForm.ColorPlate.SelectedColorChanged += new EventHandler(ColorPlate_SelectedColorChanged);
-
             this.MouseDown += new MouseEventHandler(ColorButton_MouseDown);
             this.MouseMove += new MouseEventHandler(this.ColorButton_MouseMove);
             this.MouseLeave += new EventHandler(this.ColorButton_MouseLeave);

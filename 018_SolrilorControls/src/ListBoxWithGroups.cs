@@ -214,7 +214,6 @@ namespace Solrilor.Controls
             }
             else
             {
-                ListBoxItem ListBoxItem = item as ListBoxItem;
                 SizeF size = e.Graphics.MeasureString(item.ToString(), this.Font);
                 finalWidth = (int)Math.Ceiling(size.Width);
                 int height = this.Font.FontFamily.GetCellDescent(this.Font.Style);

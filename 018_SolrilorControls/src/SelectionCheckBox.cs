@@ -21,7 +21,6 @@ namespace Solrilor.Controls
 		private SelectAll flag;
 		private UnselectAllBut flag2;
 		private ShiftSelect flag3;
-		private KeyPressEventArgs e1;
 
 		private int _selectedHeight = 40;
 
@@ -134,17 +133,13 @@ namespace Solrilor.Controls
 
 
 		/// <summary>
-		/// Enter clicks the box. Any other key press is kept in e1.
+		/// Enter clicks the box.
 		/// </summary>
 		protected override void OnKeyPress(KeyPressEventArgs e)
 		{
 			if (e.KeyChar == (char)13)
 			{
 				this.PerformClick();
-			}
-			else
-			{
-				e1 = e;
 			}
 			base.OnKeyPress(e);
 		}

@@ -103,6 +103,7 @@ namespace Solrilor.Plots
 
       private void btOK_Click(object sender, EventArgs e)
       {            
+         // A line with an error keeps the dialog open.
          foreach (FormulaLine errLine in _formulaLines)
          {
             if (errLine.Error)
@@ -120,12 +121,6 @@ namespace Solrilor.Plots
          int newActiveFormulaIndex = -1;
          foreach (FormulaLine line in _formulaLines)
          {
-            // A line with an error keeps the dialog open.
-            if (line.Error)
-            {
-               MsgBox.Show(ResUIPlot.FormulaError, "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-               return;
-            }
             // Empty lines are dropped and do not advance i, so the active index refers to the
             // saved list. Example: lines "a", "", "b" with "b" active give ["a", "b"] and index 1.
             if (!string.IsNullOrEmpty(line.Formula))

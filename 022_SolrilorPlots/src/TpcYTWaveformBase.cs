@@ -1067,35 +1067,20 @@ namespace Solrilor.Plots
                 ClearDrawingParts();
         }
         /// <summary>
-        /// Handles one completed request by rebuilding the data set from all pending requests,
-        /// under the lock.
+        /// Handles one completed request by rebuilding the data set from all pending requests;
+        /// the rightmost-sample request keeps the drawing parts.
         /// </summary>
         private void CreateDrawingData(DataRequest request)
         {
-            WaveformDataSource lastSource = WaveformDataSource.GetLastDataSource(DataSource);
-
-            lock (LockObj)
-            {
-                if (lastSource.Requests != null)
-                {
-                    _dataSet = new List<AbstractTimeData>();
-                    DigitalData = new List<AbstractTimeData>();
-                    foreach (var req in lastSource.Requests)
-                    {
-                        PrepareDataForDrawing(req, false);
-                    }
-                    RequestInfo info = request.UserData as RequestInfo;
-                    if (info == null || !info.IsRighmostSample)
-                        ClearDrawingParts();
-                }
-            }
+            RequestInfo info = request.UserData as RequestInfo;
+            CreateDrawingData(info == null || !info.IsRighmostSample);
         }
 
         /// <summary>
         /// Handles a general data-available event by rebuilding the data set from all pending
-        /// requests, then clears the drawing parts once.
+        /// requests under the lock, then clears the drawing parts once unless told not to.
         /// </summary>
-        private void CreateDrawingData()
+        private void CreateDrawingData(bool clearDrawingParts = true)
         {
             WaveformDataSource lastSource = WaveformDataSource.GetLastDataSource(DataSource);
 
@@ -1109,7 +1094,8 @@ namespace Solrilor.Plots
                     {
                         PrepareDataForDrawing(req, false);
                     }
-                    ClearDrawingParts();
+                    if (clearDrawingParts)
+                        ClearDrawingParts();
                 }
             }
         }

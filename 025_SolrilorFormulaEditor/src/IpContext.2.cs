@@ -551,9 +551,7 @@ namespace Solrilor.FormulaEditor
 
 		private bool RuntimeVersionIsEqualOrGreater(int major, int minor)
 		{
-			// Major is compared first and minor only when the majors are equal, so version 3.0
-			// passes a check for 2.1.
-			return RuntimeVersion.Major > major || (RuntimeVersion.Major == major && RuntimeVersion.Minor >= minor);
+			return IsRuntimeVersionOrGreater(major, minor);
 		}
 
 		private IpValue PrepareForExpressionOperator(TIpTreeNode node, string var)

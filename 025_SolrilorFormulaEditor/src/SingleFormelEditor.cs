@@ -3296,10 +3296,6 @@ namespace Solrilor.FormulaEditor
                     serializer.Serialize(xmlWriter, o);
                 }
             }
-            catch (UnauthorizedAccessException ex)
-            {
-                MsgBox.Show(ex.Message, "", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
-            }
             catch (Exception ex)
             {
                 MsgBox.Show(ex.Message, "", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);

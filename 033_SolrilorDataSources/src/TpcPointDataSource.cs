@@ -476,7 +476,6 @@ namespace Solrilor.DataSources
 					if (converted.Count > 0)
 					{
 						var fourMB = converted.ToArray();
-						samplesWritten = 1;
 						chanBlock.AppendData(fourMB, 0, fourMB.Length);
 					}
 					// The extra call after each chunk only reports progress and checks for

@@ -474,7 +474,6 @@ namespace Solrilor.Skeletons
                     {
                         // Relative zip paths are taken from the experiment folder.
                         string parentPath = PathHelper.RootPath(zipFullname2, ExperimentHandle.ExperimentPath);
-                        FormulaAttachement att = FormulaUtils.LoadFile(parentPath, zipFileName2, null);
                         string key = Path.GetFileName(zipFileName2);
 
                         // The nested file is walked with forceInclude false; if its name is
@@ -486,12 +485,11 @@ namespace Solrilor.Skeletons
                             key = zipFileName2;
 
                         if (!_set.Formulas.ContainsKey(key))
-                            _set.Formulas.Add(key, ObjectHelper.SerializeObject(att, Encoding.UTF8));
+                            _set.Formulas.Add(key, ObjectHelper.SerializeObject(FormulaUtils.LoadFile(parentPath, zipFileName2, null), Encoding.UTF8));
                     }
                     else
                     {
                         string parentPath = PathHelper.RootPath(usingPath, ExperimentHandle.ExperimentPath);
-                        FormulaAttachement att = FormulaUtils.LoadFile(parentPath, null, null);
                         string key = Path.GetFileName(parentPath);
 
                         Include(parentPath, false);
@@ -500,7 +498,7 @@ namespace Solrilor.Skeletons
                             key = parentPath;
 
                         if (!_set.Formulas.ContainsKey(key))
-                            _set.Formulas.Add(key, ObjectHelper.SerializeObject(att, Encoding.UTF8));
+                            _set.Formulas.Add(key, ObjectHelper.SerializeObject(FormulaUtils.LoadFile(parentPath, null, null), Encoding.UTF8));
                     }
                 });
 

@@ -197,12 +197,8 @@ namespace Solrilor.Krenz
         /// <returns>Byte array containing the converted value.</returns>
         public static Byte[] TwosComplement(Int16 value)
         {
-            if (value < 0)
-            {
-                // Negation wraps, so -32768, which is raw 0 after the shift, stays -32768.
-                value = unchecked((Int16)(-value));
-                value = unchecked((Int16)(~value + 1));
-            }
+            // An Int16 is already stored in two's complement, negative values and -32768 (raw 0
+            // after the shift) included.
             return (BitConverter.GetBytes(value));
         }
 

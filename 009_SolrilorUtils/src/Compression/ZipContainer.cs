@@ -293,7 +293,6 @@ namespace Solrilor.Utils.Compression
                 item.Dispose();
 
             _zipContentFiles.Clear();
-            _zipContentFiles.SuspendableListChanged -= _zipContentFiles_ListChanged;
         }
 
         /// <summary>
@@ -351,6 +350,7 @@ namespace Solrilor.Utils.Compression
                 if (!reopen)
                 {
                     DisposeContentFiles();
+                    _zipContentFiles.SuspendableListChanged -= _zipContentFiles_ListChanged;
                 }
 
                 ZipContainerErrorEventArgs args = null;
@@ -628,7 +628,6 @@ namespace Solrilor.Utils.Compression
                     return;
 
                 DisposeContentFiles();
-                _zipContentFiles.SuspendableListChanged += _zipContentFiles_ListChanged;
 
                 // Entries are deleted from the end so the live entry list can be walked while it
                 // shrinks.

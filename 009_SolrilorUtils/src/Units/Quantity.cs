@@ -387,6 +387,26 @@ namespace Solrilor.Utils.Units
         }
 
         /// <summary>
+        /// The base value in the unit of val; NaN when it cannot be converted back. Without a unit
+        /// the base value is kept as it is.
+        /// </summary>
+        private static Quantity InUnitOf(Quantity val, double baseValue)
+        {
+            if (string.IsNullOrEmpty(val.Unit))
+            {
+                return new Quantity(baseValue, val.QuantityName, "");
+            }
+
+            var qty = new Quantity(baseValue, val.QuantityName, val.BaseUnit);
+            if (!qty.TryConvert(val.Unit, out var result))
+            {
+                return NaN;
+            }
+
+            return result;
+        }
+
+        /// <summary>
         /// Works in base units and converts back to the left operand's unit. Different quantity
         /// names, or a failed conversion back, give NaN.
         /// </summary>
@@ -397,20 +417,7 @@ namespace Solrilor.Utils.Units
                 return NaN;
             }
 
-            var baseVal1 = val1.BaseValue;
-            var baseVal2 = val2.BaseValue;
-            if (string.IsNullOrEmpty(val1.Unit))
-            {
-                return new Quantity(baseVal1 - baseVal2, val1.QuantityName, "");
-            }
-
-            var qty = new Quantity(baseVal1 - baseVal2, val1.QuantityName, val1.BaseUnit);
-            if (!qty.TryConvert(val1.Unit, out var result))
-            {
-                return NaN;
-            }
-
-            return result;
+            return InUnitOf(val1, val1.BaseValue - val2.BaseValue);
         }
 
         public static Quantity operator +(Quantity val1, Quantity val2)
@@ -420,20 +427,7 @@ namespace Solrilor.Utils.Units
                 return NaN;
             }
 
-            var baseVal1 = val1.BaseValue;
-            var baseVal2 = val2.BaseValue;
-            if (string.IsNullOrEmpty(val1.Unit))
-            {
-                return new Quantity(baseVal1 + baseVal2, val1.QuantityName, "");
-            }
-
-            var qty = new Quantity(baseVal1 + baseVal2, val1.QuantityName, val1.BaseUnit);
-            if (!qty.TryConvert(val1.Unit, out var result))
-            {
-                return NaN;
-            }
-
-            return result;
+            return InUnitOf(val1, val1.BaseValue + val2.BaseValue);
         }
 
         /// <summary>
@@ -447,20 +441,7 @@ namespace Solrilor.Utils.Units
                 return NaN;
             }
 
-            var baseVal1 = val1.BaseValue;
-            var baseVal2 = val2.BaseValue;
-            if (string.IsNullOrEmpty(val1.Unit))
-            {
-                return new Quantity(baseVal1 * baseVal2, val1.QuantityName, "");
-            }
-
-            var qty = new Quantity(baseVal1 * baseVal2, val1.QuantityName, val1.BaseUnit);
-            if (!qty.TryConvert(val1.Unit, out var result))
-            {
-                return NaN;
-            }
-
-            return result;
+            return InUnitOf(val1, val1.BaseValue * val2.BaseValue);
         }
 
         /// <summary>

@@ -294,18 +294,8 @@ namespace Solrilor.Documentation.Design
         /// <returns> the fitted value</returns>
         public float FitUnitToUnitGrid(float value, Unit unit, float dpi)
         {
-            if (!this.EnableGrid)
-            {
-                // With the grid off, the value is only converted to the grid unit, without
-                // snapping.
-                return UnitScalar.ConvertToUnit(value, dpi, unit, this.GridWidth.Unit);
-            }
-
-            value = UnitScalar.ConvertToUnit(value, dpi, unit, this.GridWidth.Unit);
-
-            // Rounds to the nearest multiple of the grid width. Example: a 2.5 mm grid turns 6.4
-            // mm into 7.5 mm.
-            return (float)Math.Round((value / this.GridWidth.Value)) * GridWidth.Value;
+            // The value is converted to the grid unit; with the grid off it is not snapped.
+            return FitUnitToUnitGrid(UnitScalar.ConvertToUnit(value, dpi, unit, this.GridWidth.Unit));
         }
         public float FitUnitToUnitGrid(float value)
         {
@@ -314,6 +304,8 @@ namespace Solrilor.Documentation.Design
                 return value;
             }
 
+            // Rounds to the nearest multiple of the grid width. Example: a 2.5 mm grid turns 6.4
+            // mm into 7.5 mm.
             return (float)Math.Round((value / this.GridWidth.Value)) * GridWidth.Value;
         }
         public float FitPixelToUnit(Int32 pixelValue)
@@ -335,13 +327,7 @@ namespace Solrilor.Documentation.Design
         /// </summary>
         public float FitPixelToUnitGrid(float pixels)
         {
-            if (!this.EnableGrid)
-            {
-                return GridWidth.Value / GridPixels * pixels;
-            }            
-            
-            float converted = GridWidth.Value / GridPixels * pixels;
-            return converted;
+            return GridWidth.Value / GridPixels * pixels;
         }
 
         public float FitPixelToUnitGrid(float pixel, float dpi, float zoomFactor)

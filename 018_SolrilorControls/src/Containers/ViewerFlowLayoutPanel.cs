@@ -218,6 +218,9 @@ namespace Solrilor.Controls.Containers
 				g.DrawRectangle(Pens.Gray, rect);
 			}
 
+			if (!_enableSeparators)
+				return;
+
 			// Only visible children count, so a hidden child between two visible ones gets no line
 			// of its own.
 			var list = new List<Control>();
@@ -227,7 +230,7 @@ namespace Solrilor.Controls.Containers
 				if(c.Visible)
 					list.Add(c);
 			}
-			for(int i = 1; _enableSeparators && i < list.Count; i++)
+			for(int i = 1; i < list.Count; i++)
 			{
 				Rectangle r1 = list[i - 1].Bounds;
 				Rectangle r2 = list[i].Bounds;

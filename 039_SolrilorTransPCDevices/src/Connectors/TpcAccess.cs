@@ -861,9 +861,7 @@ namespace Solrilor.TransPC.Devices.Connectors
 			try
 			{
 				IntPtr ptr = handle.AddrOfPinnedObject();
-				uint aux1C = aux1;
-				uint aux2C = aux2;
-				ReadDevice(deviceIx, boardAddress, type, (uint)size, ptr, aux1C, aux2C);
+				ReadDevice(deviceIx, boardAddress, type, (uint)size, ptr, aux1, aux2);
 				data = (T)handle.Target;
 			}
 			finally

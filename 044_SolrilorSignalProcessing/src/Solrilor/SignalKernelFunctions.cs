@@ -1498,8 +1498,7 @@ namespace Solrilor.SignalProcessing.Solrilor
                     remainingLength = data.Length;
                     // The offset of the start index from LowerBound is subtracted from the length. For example, with LowerBound
                     // 0, Length 100 and a start index of 30, 70 samples remain to scan.
-                    if (data.LowerBound != _signalStartIndex)
-                        remainingLength -= signalIndex - data.LowerBound;
+                    remainingLength -= signalIndex - data.LowerBound;
                     lastCrossing = double.NegativeInfinity;
 
                     double currentValue;

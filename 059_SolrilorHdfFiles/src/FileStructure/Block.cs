@@ -821,7 +821,7 @@ namespace Solrilor.HdfFiles.FileStructure
         public void RemoveLastDataset(int nrOfBlocks)
         {
             //get all datasets with name data@
-            List<string> potentialLast = new List<string>();
+            List<ulong> potentialLast = new List<ulong>();
             foreach (string name in _data.hdfGroup.Datasets.Keys)
             {
                 // The suffix after "data@" is the absolute divisor of a level, and it must parse
@@ -830,12 +830,12 @@ namespace Solrilor.HdfFiles.FileStructure
                 {
                     string sample = name.Replace("data@", "");
                     ulong lvl = ulong.Parse(sample);
-                    potentialLast.Add(lvl.ToString());
+                    potentialLast.Add(lvl);
                 }
             }
 
             // The names are sorted by their numeric divisor, and the last one is taken as the level to check.
-            potentialLast.Sort((a, b) => ulong.Parse(a).CompareTo(ulong.Parse(b)));
+            potentialLast.Sort();
 
             string checkName = "data@" + potentialLast[potentialLast.Count - 1];
             ulong length = _data.hdfGroup.Datasets[checkName].Dataspace.Dimension[0];

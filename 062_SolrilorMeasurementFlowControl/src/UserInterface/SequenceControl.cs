@@ -755,7 +755,8 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
             {
                 // A drag starts only after the mouse has moved more than 5 px on either axis, so
                 // plain clicks are not turned into drags. DoDragDrop blocks until the drop ends.
-                if (Math.Abs(this._mouseDownPoint.X - this.PointShifted(e.Location).X) > 5 || Math.Abs(this._mouseDownPoint.Y - this.PointShifted(e.Location).Y) > 5)
+                Point shifted = this.PointShifted(e.Location);
+                if (Math.Abs(this._mouseDownPoint.X - shifted.X) > 5 || Math.Abs(this._mouseDownPoint.Y - shifted.Y) > 5)
                 {
                     List<AbstractSequence> sequences = new List<AbstractSequence>();
                     sequences.Add(_draggableSource);

@@ -778,19 +778,10 @@ namespace Solrilor.Graph.Layout
             // An element covers the sum of its spanned cells, and spans past the last row or
             // column are cut off. Margins are taken off afterwards, and a negative size becomes 0.
             float startX = Columns[pos.Column].ActualXPos;
-            float width = 0;
-            for (int i = pos.Column; i < pos.Column + pos.ColumnSpan; i++)
-            {
-                if (i < Columns.Count) width += Columns[i].ActualWidth;                
-            }
+            float width = GetWidthOfPanel(element);
 
             float startY = Rows[pos.Row].ActualYPos;
-            float height = 0;
-            for (int i = pos.Row; i < pos.Row + pos.RowSpan; i++)
-            {
-                if (i < Rows.Count) height += Rows[i].ActualHeight;
-                
-            }
+            float height = GetHeightOfPanel(element);
 
             startX += element.MarginLeft;
             startY += element.MarginTop;

@@ -256,12 +256,13 @@ namespace Solrilor.ScalarTables.ScalarTableA
             if (waveforms == null) waveforms = new List<TpcWaveformBase>();
 
             _relatedWaveforms = new List<TpcWaveformBase>(waveforms);
+            // Only waveforms with ShowColorBox are offered as a reference.
             _relatedWaveforms.RemoveAll(w => !w.ShowColorBox);
             _funcForUpdate = funcDescr;
             _additionalCursors = nAddCrs;
             InitializeFunctionList();
             UpdateFieldsVisibility();
-            UpdateControl(waveforms);
+            UpdateControl(_relatedWaveforms);
         }
 
 
@@ -329,17 +330,14 @@ namespace Solrilor.ScalarTables.ScalarTableA
         }
         
         /// <summary>
-        /// Only waveforms with ShowColorBox are offered as a reference, shown by legend text.
+        /// The waveforms are offered as a reference, shown by legend text.
         /// </summary>
         private void UpdateControl(IEnumerable<TpcWaveformBase> waveforms)
         {
             comboBoxWaveform.Items.Clear();
             foreach (var waveform in waveforms)
             {
-                if (waveform.ShowColorBox)
-                {
-                    comboBoxWaveform.Items.Add(waveform.LegendText);
-                }
+                comboBoxWaveform.Items.Add(waveform.LegendText);
             }
 
             if (_funcForUpdate != null)

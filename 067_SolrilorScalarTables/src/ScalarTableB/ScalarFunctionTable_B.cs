@@ -1629,7 +1629,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
             {
                 value = "";
             }
-            else if (cellData.Function != null && cellData.Function.Result.Error != null)
+            else if (cellData.Function.Result.Error != null)
             {
                 cellState = CellState.Error;
                 value = cellData.Function.Result.Error.ToString();

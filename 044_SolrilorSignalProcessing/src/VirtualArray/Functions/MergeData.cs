@@ -9,7 +9,6 @@ namespace Solrilor.SignalProcessing.VirtualArray.Functions
     {
         private long _cachedLength;
 
-        private bool _insertMark;
         private long _startRange;
         private long _endRange;
 
@@ -52,11 +51,10 @@ namespace Solrilor.SignalProcessing.VirtualArray.Functions
                     _cachedLength += virtualArray.Length;
                 }
             }
-            _insertMark = insertMark;
             _evaluateMinMax = evaluateMinMax;
             _generateMark = generateMark;
 
-            if (_insertMark)
+            if (insertMark)
             {
                 if (_evaluateMinMax != null)
                 {

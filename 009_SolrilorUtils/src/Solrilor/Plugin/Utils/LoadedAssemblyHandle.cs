@@ -83,13 +83,7 @@ namespace Solrilor.Plugin.Utils
 				// Bytes loaded from a zip entry give an assembly with an empty Location. A plain
 				// file goes through LoadFile, which loads that exact path without probing.
 				if (!String.IsNullOrEmpty(zipName))
-				{
-					using (ZipContainer zip = ZipContainerManager.OpenZipForRead(assemblyFileName))
-					{
-						byte[] res = zip.ReadByteArray(zipName);
-						assembly = Assembly.Load(res);
-					}
-				}
+					assembly = Assembly.Load(zipBytes);
 				else
 					assembly = Assembly.LoadFile(assemblyFileName);
 				
