@@ -218,6 +218,11 @@ namespace Solrilor.FormulaEditor
                             break;
                         }
                     }
+                    // The system sets the new number before it has worked off the rest of that
+                    // status (the recording state last), so a status is worked off here: a
+                    // following IsRecording or WaitOnEOR reads the recording that was started.
+                    if (RecordingStarted)
+                        sys.UpdateStatusManually();
                 }
                 return RecordingStarted;
             }

@@ -179,6 +179,9 @@ namespace Solrilor.Tests
         public void RecorderFunctions_SetParameterStartAndWaitForEndOfRecording()
         {
             TransPCSystem system = TransPCDevicesTests.Connect("127.0.0.1:10190");
+            // A listener of the new measurement that takes its time, as displays clearing their traces do:
+            // IsRecording reads the state of the status that brought the new measurement.
+            system.NewMeasurementStarted += (s, e) => Thread.Sleep(300);
             try
             {
                 var results = RunOk(Lines(

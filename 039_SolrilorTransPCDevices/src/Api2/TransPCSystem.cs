@@ -423,6 +423,9 @@ namespace Solrilor.TransPC.Devices.Api2
                 if (device == null)
                     return;
                 changes = device.SetStatusInfo(status);
+                // Set before the measurement number: a caller that waits for a new number reads the
+                // devices' state of that same status.
+                _status.AreAllDevicesOk = _devices.All(d => d.RawStatus.DeviceError == ErrorCode.NoError);
 
                 if (status.DeviceError == ErrorCode.NoError && status.MeasurementNumber > _status.MeasurementNumber)
                 {
@@ -451,7 +454,6 @@ namespace Solrilor.TransPC.Devices.Api2
                 bool wasActive = _status.IsRecordingActive;
                 _status.IsRecordingActive = _monitor.IsRecordingActive();
                 _status.IsRecordingStopped = _monitor.IsRecordingStopped();
-                _status.AreAllDevicesOk = _devices.All(d => d.RawStatus.DeviceError == ErrorCode.NoError);
                 _status.TotalRecordedBlocks = _monitor.GetTotalRecordedBlocks();
                 _status.TotalRecordedSamples = _monitor.GetTotalRecordedSamples();
                 _status.TotalDataLosses = _monitor.GetTotalDataLosses();
