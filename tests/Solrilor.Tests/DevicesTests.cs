@@ -105,6 +105,15 @@ namespace Solrilor.Tests
             server.Open();
             try
             {
+                // The server answers from a pool thread, which the searches of earlier tests' control
+                // panels can hold for seconds: the search starts once it has answered.
+                if (reply != null)
+                    using (var probe = new System.Net.Sockets.UdpClient(0) { Client = { ReceiveTimeout = 60000 } })
+                    {
+                        var from = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
+                        probe.Send(System.Text.Encoding.ASCII.GetBytes("get"), 3, "127.0.0.1", 10020);
+                        probe.Receive(ref from);
+                    }
                 WaitUntilNoSearchRuns();
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
                 File.WriteAllText(Path.Combine(Solrilor.Utils.ApplicationInfo.ApplicationDataPath, FinderEnvironment.SettingFile),
