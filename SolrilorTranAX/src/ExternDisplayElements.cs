@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Windows.Forms;
 using Solrilor.Plots;
 using Solrilor.Skeletons;
@@ -8,12 +9,13 @@ namespace Solrilor.TranAX
 {
     /// <summary>
     /// The displays and tables of the workspace for its pages and the formula functions: linked
-    /// displays and tables and the display functions find them by the skeleton's lookups; the other
-    /// settings are the defaults.
+    /// displays and tables and the display functions find them by the skeleton's lookups, and the data
+    /// sources hand their results on to the main window's thread; the other settings are the defaults.
     /// </summary>
     public class ExternDisplayElements : DefaultExternDisplayElements, IExternDisplayElements
     {
         private readonly TabbedSkeleton _skeleton;
+        private readonly SynchronizationContext _mainGuiSyncCtx = SynchronizationContext.Current;
 
         public ExternDisplayElements(TabbedSkeleton skeleton)
         {
@@ -28,6 +30,11 @@ namespace Solrilor.TranAX
             var page = _skeleton.GetTabPage(display);
             if (page != null)
                 display.Title = page.Title;
+        }
+
+        SynchronizationContext IExternDisplayElements.MainGuiSyncCtx
+        {
+            get { return _mainGuiSyncCtx; }
         }
 
         event EventHandler<WfmDisplayChangedEventArgs> IExternDisplayElements.WfmDisplayRenamed

@@ -57,6 +57,11 @@ namespace Solrilor.Tests
         internal sealed class Host : DefaultExternDisplayElements, IExternDisplayElements
         {
             public readonly List<WaveformDisplay> Displays = new List<WaveformDisplay>();
+            // The UI thread's context, as the program hands on its main window's: the spectra are
+            // calculated on a worker and drawn on the UI thread.
+            readonly System.Threading.SynchronizationContext _mainGuiSyncCtx = System.Threading.SynchronizationContext.Current;
+
+            System.Threading.SynchronizationContext IExternDisplayElements.MainGuiSyncCtx => _mainGuiSyncCtx;
 
             WaveformDisplay IExternDisplayElements.GetWaveformDisplayByName(string name)
             {
