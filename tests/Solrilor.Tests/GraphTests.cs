@@ -155,6 +155,25 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void Controller_ACurveChangedOnAWorker_InvalidatesThePanelOnItsThread()
+        {
+            UiThread.Run(() =>
+            {
+                YtCurve curve;
+                using (var host = new Host(PlotWithLine(out curve)))
+                {
+                    // As a file opened in the background or a spectrum calculated on a worker hands on its data;
+                    // Mono's controls are not invalidated safely from two threads at once.
+                    var threads = new List<int>();
+                    host.Panel.Invalidated += (s, e) => threads.Add(System.Threading.Thread.CurrentThread.ManagedThreadId);
+                    System.Threading.Tasks.Task.Run(() => curve.NeedsRedraw()).Wait();
+                    Application.DoEvents();
+                    Assert.Equal(new[] { System.Threading.Thread.CurrentThread.ManagedThreadId }, threads.Distinct());
+                }
+            });
+        }
+
+        [Fact]
         public void Controller_ReportsDoubleClickAndDropOnTheElementUnderThePointer()
         {
             YtCurve curve;

@@ -722,6 +722,14 @@ namespace Solrilor.Graph.Drawing
 
         protected virtual void HandleDrawingElementChanged(DrawingElement drawingElement)
         {
+            // A trace's data can come on a worker (a file opened in the background, a spectrum):
+            // the control is invalidated on its own thread, and a closed one not at all.
+            if (control.InvokeRequired)
+            {
+                if (control.IsHandleCreated)
+                    control.BeginInvoke(new Action<DrawingElement>(HandleDrawingElementChanged), drawingElement);
+                return;
+            }
             // An element that is not drawn yet has no usable bounds, so the whole control is
             // repainted.
             if (!drawingElement.IsDrawn)
