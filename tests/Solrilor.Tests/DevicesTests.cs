@@ -40,6 +40,17 @@ namespace Solrilor.Tests
             }
         }
 
+        /// <summary>
+        /// The search as the control panel's finder makes it: repeated while it finds nothing.
+        /// </summary>
+        static IList<DeviceInformation> Search()
+        {
+            IList<DeviceInformation> found = NetworkHelper.SearchAllDevices(NetworkHelper.ClientPort, ServerPorts);
+            for (int attempts = 0; found.Count == 0 && attempts < 10; attempts++)
+                found = NetworkHelper.SearchAllDevices(NetworkHelper.ClientPort, ServerPorts);
+            return found;
+        }
+
         [Fact]
         public void Finder_HostLoadsFinderPluginsFromItsFolder_AndPrintsTheDeviceTree()
         {
@@ -105,15 +116,6 @@ namespace Solrilor.Tests
             server.Open();
             try
             {
-                // The server answers from a pool thread, which the searches of earlier tests' control
-                // panels can hold for seconds: the search starts once it has answered.
-                if (reply != null)
-                    using (var probe = new System.Net.Sockets.UdpClient(0) { Client = { ReceiveTimeout = 60000 } })
-                    {
-                        var from = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
-                        probe.Send(System.Text.Encoding.ASCII.GetBytes("get"), 3, "127.0.0.1", 10020);
-                        probe.Receive(ref from);
-                    }
                 WaitUntilNoSearchRuns();
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
                 File.WriteAllText(Path.Combine(Solrilor.Utils.ApplicationInfo.ApplicationDataPath, FinderEnvironment.SettingFile),
@@ -135,7 +137,7 @@ namespace Solrilor.Tests
             string savedXml = null;
             var found = WithRecorder("TPC_MESSAGE;NAME=Rec1;DESC=Sim;PORT=10010;ID=1234567;TRANET=1;ISVHM=0", () =>
             {
-                var devices = NetworkHelper.SearchAllDevices(NetworkHelper.ClientPort, ServerPorts);
+                var devices = Search();
                 var resolved = NetworkHelper.ResolveIPConnectivity(NetworkHelper.ClientPort, ServerPorts, "127.0.0.1:10010");
                 Assert.Equal("127.0.0.1:10010", resolved.DeviceAddress);
 
@@ -162,7 +164,7 @@ namespace Solrilor.Tests
         public void NetworkFinder_VhmReplyGivesServiceAddress_SecondPortGivesSecondDevice()
         {
             var found = WithRecorder("TPC_MESSAGE;NAME=Vhm;DESC=V;PORT=10030;PORT2=10031;ID=1;TRANET=0;ISVHM=1;SERVICEPORT=9000",
-                () => NetworkHelper.SearchAllDevices(NetworkHelper.ClientPort, ServerPorts));
+                Search);
 
             Assert.Equal(new[] { "net.tcp://127.0.0.1:10030/VhmTpcAccess", "net.tcp://127.0.0.1:10031/VhmTpcAccess" },
                 found.Select(d => d.DeviceAddress));
