@@ -426,7 +426,11 @@ namespace Solrilor.Tests
                     var timer = new System.Windows.Forms.Timer { Interval = 300 };
                     timer.Tick += (s, e) =>
                     {
-                        if (++ticks == 1)
+                        // The dialog counts the samples on a timer of its own: each step waits for its count (at most 15 s).
+                        if ((!dlg.Text.EndsWith("Samples)") || dlg.Text == titleBetweenCursors) && ++ticks < 50)
+                            return;
+                        ticks = 0;
+                        if (titleBetweenCursors == null)
                         {
                             formats = ((ComboBox)dlg.Controls.Find("comboBoxFileFormat", true).Single()).Items.Cast<object>().Select(i => i.ToString()).ToArray();
                             titleBetweenCursors = dlg.Text;
