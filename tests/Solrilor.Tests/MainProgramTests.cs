@@ -53,6 +53,8 @@ namespace Solrilor.Tests
                 {
                     IntPtr handle = window.Handle;
                     system.SynchronizingObject = window;
+                    // As Program.Main: the system ends with the control panel, before the window's handle.
+                    window.ControlPanel.Disposed += (s, e) => system.Dispose();
                     try
                     {
                         window.Show();
