@@ -257,7 +257,7 @@ namespace Solrilor.Devices.Layout
                 }
                 _suspendedControls.Clear();
             }
-            ((WinFormsControl)tabCtrl).Dock = System.Windows.Forms.DockStyle.Fill;
+            tabCtrl.Dock = System.Windows.Forms.DockStyle.Fill;
 
             return tabCtrl;
         }
