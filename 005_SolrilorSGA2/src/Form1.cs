@@ -1325,7 +1325,7 @@ namespace Solrilor.SGA2
 			// 
 			// btSendCommand
 			// 
-			this.btSendCommand.Anchor = ((AnchorStyles)((AnchorStyles.Top | AnchorStyles.Right)));
+			this.btSendCommand.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
 			this.btSendCommand.Enabled = false;
 			this.btSendCommand.Location = new Point(289, 4);
 			this.btSendCommand.Name = "btSendCommand";
@@ -1337,7 +1337,7 @@ namespace Solrilor.SGA2
 			// 
 			// tbSendCommand
 			// 
-			this.tbSendCommand.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Left) | AnchorStyles.Right)));
+			this.tbSendCommand.Anchor = ((AnchorStyles.Top | AnchorStyles.Left) | AnchorStyles.Right);
 			this.tbSendCommand.Location = new Point(3, 7);
 			this.tbSendCommand.Name = "tbSendCommand";
 			this.tbSendCommand.Size = new Size(280, 20);
