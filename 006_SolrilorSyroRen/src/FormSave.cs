@@ -195,7 +195,7 @@ namespace Solrilor.SyroRen
             Program.FileViewer.CalculateSampleRangeToSave(SaveType, out min, out max, _waveformDisplay);
             // The traces checked by this click are not yet in CheckedItems, so the count follows
             // once the click is done.
-            BeginInvoke((Action)(() =>
+            BeginInvoke(() =>
             {
                 long samples = 0;
                 foreach (Tpc5FileDef def in checkedListBoxTraces.CheckedItems)
@@ -206,7 +206,7 @@ namespace Solrilor.SyroRen
                 if (ReductionFactor > 1 && DataReductionType != DataReductionType.None)
                     samples = samples / ReductionFactor * (DataReductionType == DataReductionType.MinMax ? 2 : 1);
                 Text = _title + string.Format(" ({0:N0} Samples)", samples);
-            }));
+            });
         }
 
         private void buttonBrowse_Click(object sender, EventArgs e)

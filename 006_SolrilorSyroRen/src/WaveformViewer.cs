@@ -201,7 +201,7 @@ namespace Solrilor.SyroRen
                 }
                 foreach (Solrilor.FileImport.Ifc.IFileImport f in ioimporter.Keys)
                 {
-                    using (new Solrilor.FileImport.UserInterface.ImportWrapper(f as Solrilor.FileImport.Ifc.IDataStreamImport))
+                    using (new Solrilor.FileImport.UserInterface.ImportWrapper(f))
                     {
                         List<string> lstr_files = ioimporter[f];
                         // Imported data goes into the "data" folder next to the current view file,
@@ -601,7 +601,7 @@ namespace Solrilor.SyroRen
 
                 if (dlg.ShowDialog(this) == DialogResult.OK)
                 {
-                    using (new Solrilor.FileImport.UserInterface.ImportWrapper(dlg.FileImport as Solrilor.FileImport.Ifc.IDataStreamImport))
+                    using (new Solrilor.FileImport.UserInterface.ImportWrapper(dlg.FileImport))
                     {
                         ApplicationSettings.AppzSettings.OpenImportedFilesInANewWaveform = dlg.OpenInNewWaveformDisplay;
 
@@ -710,7 +710,7 @@ namespace Solrilor.SyroRen
 
                     // The logo keeps its aspect ratio. For a 400x100 image and a 60 px content
                     // height with 10 DIP spacing, height is 40 and width is 160.
-                    float ratio = ((float)img.Width) / ((float)img.Height);
+                    float ratio = img.Width / ((float)img.Height);
                     int height = contentBounds.Height - (ToBorderSpacing.DIPValueInt * 2);
                     int width = (int)(height * ratio);
 
@@ -1105,7 +1105,7 @@ namespace Solrilor.SyroRen
                     // 20.2 becomes samples 10 to 20.
                     if (startOfCopy < 0d) startOfCopy = 0d;
                     startSample = (long)Math.Floor(startOfCopy);
-                    if (endOfCopy > timeMetaData.BlockLength - 1L) endOfCopy = (double)(timeMetaData.BlockLength - 1L);
+                    if (endOfCopy > timeMetaData.BlockLength - 1L) endOfCopy = timeMetaData.BlockLength - 1L;
                     endSample = (long)Math.Ceiling(endOfCopy);
                     return copyBlock;
                 }
@@ -1352,8 +1352,8 @@ namespace Solrilor.SyroRen
                 case FileSaveType.ZoomedOut:
                     // ZoomedOut takes the full x-domain of the scaling. This assumes xScaling is a
                     // CartesianAxisScaling, otherwise the cast throws.
-                    tStart = ((CartesianAxisScaling)display.MainDrawingBase.xScaling).Domain.First;
-                    tEnd = ((CartesianAxisScaling)display.MainDrawingBase.xScaling).Domain.Last;
+                    tStart = display.MainDrawingBase.xScaling.Domain.First;
+                    tEnd = display.MainDrawingBase.xScaling.Domain.Last;
                     break;
                 default:
                     tStart = double.NegativeInfinity;
