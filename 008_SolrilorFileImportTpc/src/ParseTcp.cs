@@ -26,7 +26,7 @@ namespace Solrilor.FileImport.Tpc
             // Skips bytes 0 to 35 and returns byte 36; then 27 more bytes are skipped, so the
             // curve header starts at offset 64.
             byte val = GetByteValue(0, 36);
-            int num = (int)val;
+            int num = val;
             DiscardBytes(27);
 
             CurveHeader header = ReadCurveHeader();
@@ -54,15 +54,15 @@ namespace Solrilor.FileImport.Tpc
 
             // Field order and widths must match the file layout byte for byte; any change shifts
             // every later field.
-            int b = (int)_reader.ReadByte();
-            int b2 = (int)_reader.ReadByte();
+            int b = _reader.ReadByte();
+            int b2 = _reader.ReadByte();
             header.version = b.ToString() + "." + b2.ToString();
             header.HeaderLength = _reader.ReadUInt16();
             header.NumberOfBlocks = _reader.ReadUInt16();
             header.ChannelNumber = _reader.ReadByte();
             header.ChannelName = ReadPascalString(_reader.ReadBytes(9));
             header.BlockNumber = _reader.ReadInt16();
-            int num = (int)_reader.ReadByte();
+            int num = _reader.ReadByte();
             // A value of 255 marks no block info; any other value means it is present.
             if (num == 255)
                 header.BlockInfo = false; 
@@ -76,14 +76,14 @@ namespace Solrilor.FileImport.Tpc
             header.MarkerNames[2] = ReadPascalString(_reader.ReadBytes(10));
             header.MarkerNames[3] = ReadPascalString(_reader.ReadBytes(10));
             header.dummy = _reader.ReadByte();
-            int day = (int)_reader.ReadByte();
-            int month = (int)_reader.ReadByte();
-            int year = (int)_reader.ReadByte();
+            int day = _reader.ReadByte();
+            int month = _reader.ReadByte();
+            int year = _reader.ReadByte();
             // Year is a single byte; a value below 100 is expanded to four digits by the
             // invariant calendar.
-            int hour = (int)_reader.ReadByte();
-            int min = (int)_reader.ReadByte();
-            int sec = (int)_reader.ReadByte();
+            int hour = _reader.ReadByte();
+            int min = _reader.ReadByte();
+            int sec = _reader.ReadByte();
             // The constructor ignores the current culture and throws on an invalid combination
             // such as month 0.
             header.EndOfRecordDateTime = new DateTime(CultureInfo.InvariantCulture.Calendar.ToFourDigitYear(year), month, day, hour, min, sec);
@@ -93,7 +93,7 @@ namespace Solrilor.FileImport.Tpc
             header.BlockLength = _reader.ReadInt32();
             header.MuxedMode = _reader.ReadByte();
 
-            num = (int)_reader.ReadByte();
+            num = _reader.ReadByte();
             // A zero byte means tbMode is set; any other value clears it.
             if (num == 0)
                 header.tbMode = true; 
@@ -137,7 +137,7 @@ namespace Solrilor.FileImport.Tpc
             string text = "";
             if (data.Length != 0)
             {
-                int num = (int)data[0];
+                int num = data[0];
                 // Each byte maps directly to a char, so values above 127 become Latin-1
                 // characters, not ASCII.
                 for (int i = 1; i <= num && i < data.Length; i++)

@@ -59,7 +59,7 @@ namespace Solrilor.FileImport.Tpc
 					// TimeSpan ticks are 100 ns, hence the division by 1E-7; e.g. 0.5 s after the
 					// trigger becomes 5,000,000 ticks.
 					var duration_after_first_trigger = new TimeSpan((long)((header.NrOfSamples - 1 - header.TriggerSample) * header.SamplePeriod / 1E-7));
-					double sampleDur = (double) (header.NrOfSamples - 1 - header.TriggerSample) * header.SamplePeriod;
+					double sampleDur = (header.NrOfSamples - 1 - header.TriggerSample) * header.SamplePeriod;
 					// EorTime marks the end of recording, so subtracting the post-trigger span
 					// gives the trigger's absolute time.
 					var start = duration.Subtract(duration_after_first_trigger);
@@ -89,7 +89,7 @@ namespace Solrilor.FileImport.Tpc
 					}
 
 					var sampleRate = 1.0 / header.SamplePeriod;
-					var tmeta = new TimeMetaData((long)header.NrOfSamples, sampleRate, (long)header.TriggerSample, 0, start);
+					var tmeta = new TimeMetaData(header.NrOfSamples, sampleRate, header.TriggerSample, 0, start);
 					channel.ChannelName = header.ChannelName;
 					var meta = new AmplitudeMetaData(header.ChannelName);
 					meta.PhysicalUnit = header.YUnit;
@@ -107,8 +107,8 @@ namespace Solrilor.FileImport.Tpc
 						var buffer = new double[blocklength];
 						tpc.ReadData(ch, (int)start_index, buffer, worker);
 						
-						((IDataStreamImport)_import).RaiseProcessDataChangeEvent(
-							new ImportPayload(((IDataStreamImport)_import).GetConvertingFilePath(), 
+						_import.RaiseProcessDataChangeEvent(
+							new ImportPayload(_import.GetConvertingFilePath(), 
 											  _ChannelDescriptionList, 
 											  ch, 
 											  0, 
