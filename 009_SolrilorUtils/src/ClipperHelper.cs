@@ -58,7 +58,7 @@ namespace Solrilor.Utils
             {
                 for (int i = 0; i < item.m_polygon.Count; i++)
                 {
-                    results.Add(new PointF((float)item.m_polygon[i].X, (float)item.m_polygon[i].Y));
+                    results.Add(new PointF(item.m_polygon[i].X, item.m_polygon[i].Y));
                 }
             }
 

@@ -31,7 +31,7 @@ namespace Solrilor.Utils
 
             foreach (PropertyInfo prop in typeof(ApplicationSettingsSection).GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
             {
-                ConfigurationPropertyAttribute attribute = prop.GetCustomAttribute<ConfigurationPropertyAttribute>() as ConfigurationPropertyAttribute;
+                ConfigurationPropertyAttribute attribute = prop.GetCustomAttribute<ConfigurationPropertyAttribute>();
 
                 if (attribute != null)
                     _dictionary.Add(prop, attribute);

@@ -101,7 +101,7 @@ namespace Solrilor.Utils
 			QueryPerformanceCounter(out curTime);
 			// Ticks divided by ticks per second gives seconds, e.g. 3,000,000 ticks at 10 MHz is
 			// 0.3 s.
-			return (double)(curTime - startTime) / (double)freq;
+			return (curTime - startTime) / (double)freq;
 		}
 
 		#endregion
@@ -268,7 +268,7 @@ namespace Solrilor.Utils
 			get
 			{
 				// Valid only after Stop; before that, stopTime is 0 and the result is negative.
-				return (double)(stopTime - startTime) / (double)freq;
+				return (stopTime - startTime) / (double)freq;
 			}
 		}
 
@@ -276,7 +276,7 @@ namespace Solrilor.Utils
 		{
 			get
 			{
-				return (double)(stopTime - startTime) / (double)freq * 1000;
+				return (stopTime - startTime) / (double)freq * 1000;
 			}
 		}
 	}

@@ -15,7 +15,7 @@ namespace Solrilor.Utils
             {
                 foreach (var item in Tablet.TabletDevices)
                 {
-                    if (((TabletDevice)item).Type == TabletDeviceType.Touch)
+                    if (item.Type == TabletDeviceType.Touch)
                         return true;
                 }
                 return false;

@@ -59,7 +59,7 @@ namespace Solrilor.Utils
             if (workItems <= cpuCount)
                 return workItems;
 
-            int divisor = (int)Math.Ceiling(((double)workItems / (double)cpuCount));
+            int divisor = (int)Math.Ceiling((workItems / (double)cpuCount));
 
             int i = 1;
             // This drops processors that would get no full chunk. For example, 9 items on 4
@@ -87,7 +87,7 @@ namespace Solrilor.Utils
                 return;
             }
 
-            double divisor = Math.Ceiling(((double)workItems / (double)cpuCount));
+            double divisor = Math.Ceiling((workItems / (double)cpuCount));
 
             // For example, 10 items on 4 processors gives chunks of 3, and processor 3 gets
             // 9..min(11, 9), so only item 9.

@@ -221,7 +221,7 @@ namespace Solrilor.Utils.VirtualArray
 				object user = weakReference.Target;
 				// Rebuilds the list, dropping both the given user and entries whose targets were
 				// collected. A user registered twice loses every entry at once.
-				if (user != null && user != (object)virtualArray)
+				if (user != null && user != virtualArray)
 					newBufferUsers.Add(weakReference);
 			}
 			this.bufferUsers = newBufferUsers;
