@@ -167,20 +167,20 @@ namespace Solrilor.FileImport.Segy
                     int months, restDays;
                     // SEG-Y trace headers hold a day of year; DateTime needs month and day. Day 60
                     // is 29 February in 2024 and 1 March in 2023.
-                    DaysToMonthAndDay((int)traceHeaderEndianness.YearDataRecorded, (int)traceHeaderEndianness.DayOfYear, out months, out restDays);
+                    DaysToMonthAndDay(traceHeaderEndianness.YearDataRecorded, traceHeaderEndianness.DayOfYear, out months, out restDays);
 
                     // A day of year of 0 yields day 0, and one beyond the year's length yields
                     // month -1; either makes this constructor throw.
-                    DateTime metaStart = new DateTime((int)traceHeaderEndianness.YearDataRecorded,
+                    DateTime metaStart = new DateTime(traceHeaderEndianness.YearDataRecorded,
                         months, restDays,
-                        (int)traceHeaderEndianness.HourOfDay,
-                        (int)traceHeaderEndianness.MinuteOfHour,
-                        (int)traceHeaderEndianness.SecondsOfMinute);
+                        traceHeaderEndianness.HourOfDay,
+                        traceHeaderEndianness.MinuteOfHour,
+                        traceHeaderEndianness.SecondsOfMinute);
 
                     double triggerTimeSeconds = 0.0;
                     long triggerSample = 0;
                     // Interval is in microseconds: 500 µs gives 1 / 0.0005 = 2000 Hz.
-                    double samplingFreq = 1.0 / ((double)traceHeaderEndianness.SampleIntervalUs / (double)1000000);
+                    double samplingFreq = 1.0 / (traceHeaderEndianness.SampleIntervalUs / (double)1000000);
                     if (textualHeader != null)
                     {
                         string keyValue;
@@ -231,7 +231,7 @@ namespace Solrilor.FileImport.Segy
                         }
                     }
 
-                    channel.TMetaData = new TimeMetaData((long)traceHeaderEndianness.NrOfSamplesInTrace, samplingFreq, triggerSample, triggerTimeSeconds, metaStart);
+                    channel.TMetaData = new TimeMetaData(traceHeaderEndianness.NrOfSamplesInTrace, samplingFreq, triggerSample, triggerTimeSeconds, metaStart);
 
                     channels.Add(channel);
 
@@ -244,11 +244,11 @@ namespace Solrilor.FileImport.Segy
                     else
                     {
                         long samplesRead = 0;
-                        long remains = (long)traceHeaderEndianness.NrOfSamplesInTrace;
+                        long remains = traceHeaderEndianness.NrOfSamplesInTrace;
 
                         // Counters advance by at most BufferSize per pass: 2,500,000 samples take
                         // three passes.
-                        while (samplesRead < (long)traceHeaderEndianness.NrOfSamplesInTrace)
+                        while (samplesRead < traceHeaderEndianness.NrOfSamplesInTrace)
                         {
                             long bufferSize = Math.Min(remains, BufferSize);
                             double[] data = segy.ReadNextTraceData(binaryHeaderEndianness, traceHeaderEndianness, out minRange, out maxRange);
