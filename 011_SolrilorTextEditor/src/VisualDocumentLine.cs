@@ -222,7 +222,7 @@ namespace Solrilor.TextEditor
 
                     // Added and Inserted both arrive as ItemEventArgs carrying the position and
                     // the element.
-                    ItemEventArgs<VisualDocumentElement> itemArgs = (ItemEventArgs<VisualDocumentElement>)e;
+                    ItemEventArgs<VisualDocumentElement> itemArgs = e;
                     VisualDocumentElement previous, next;
 
                     GetPreviousAndNextElement(itemArgs.Index, out previous, out next);
