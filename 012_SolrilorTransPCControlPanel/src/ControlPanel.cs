@@ -1497,7 +1497,7 @@ namespace Solrilor.TransPC.ControlPanel
 
             ClusterNode clusterNode2 = new ClusterNode(TpcSystem, clusterNr, tcClusterTable.NodeHeight);
             Clusters.Add(clusterNode2);
-            this.tcClusterTable.Nodes.Add((Node)clusterNode2);
+            this.tcClusterTable.Nodes.Add(clusterNode2);
 
             return clusterNode2;
         }
@@ -1506,7 +1506,7 @@ namespace Solrilor.TransPC.ControlPanel
             BoardNode boardNode = new BoardNode(board, tcClusterTable.NodeHeight);
             boardNode.ParentChanged += boardNode_ParentChanged;
             boardNode.Disposing += boardNode_Disposing;
-            clusterNode.Children.Add((Node)boardNode);
+            clusterNode.Children.Add(boardNode);
             _boards.Add(boardNode);
             foreach (Input input in board.Inputs)
             {
@@ -1829,7 +1829,7 @@ namespace Solrilor.TransPC.ControlPanel
                 #endregion end fill Table..."Block Size"
                 #region Fill Table Time Window (scope = capture length, block = block size, ECR = PreTrigger + Posttrigger samples)
                 /* Time Window */
-                double timeWindow = (double)blocklength / (double)sampleRate;
+                double timeWindow = blocklength / (double)sampleRate;
                 if (tbm != TimeBaseMode.TBM_Continous_Recording)
                 {
                     sb.AppendLine(greateModifier + Solrilor.Utils.PhysicalUnit.Seconds.NumberToString(timeWindow, "0.###"));

@@ -161,7 +161,7 @@ namespace Solrilor.TransPC.ControlPanel
         {
           // Computed in double because max minus min can overflow long, e.g. with the default full
           // range.
-          step = (long)((((double)_maxValue - (double)_minValue) / 50));
+          step = (long)(((_maxValue - (double)_minValue) / 50));
           if (step == 0)
             step = 1;
         }

@@ -189,7 +189,7 @@ namespace Solrilor.TransPC.ControlPanel
         propertyGrid1.SelectedObject = new FakePropertyGridAdapter(rows[selectedRow].GetProperties());
         if(rows[selectedRow] is DeviceRowInfo)
         {
-          DeviceRowInfo drInfo = (DeviceRowInfo)rows[selectedRow];
+          DeviceRowInfo drInfo = rows[selectedRow];
           SetSelectedDevice(drInfo.Device);
         }
         else if(rows[selectedRow] is BoardRowInfo)

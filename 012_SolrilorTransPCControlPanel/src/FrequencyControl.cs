@@ -323,7 +323,7 @@ namespace Solrilor.TransPC.ControlPanel
         {
             // The current text is matched exactly against the formatted entries, so only a value
             // formatted the same way gets selected.
-            var indx = UpDownEdit.Items.IndexOf(((Control)UpDownEdit).Text);
+            var indx = UpDownEdit.Items.IndexOf(UpDownEdit.Text);
             if (indx >= 0)
                 UpDownEdit.SelectedIndex = indx;
         }

@@ -1079,7 +1079,7 @@ namespace Solrilor.TransPC.ControlPanel
 				this._triggerDelay = this._scopeMode ? tb.ScopeTriggerDelay : tb.BlkTriggerDelay;
 
 				// data in memory
-				this._recTime = ( double )this._blockSize / this._samplingFrequency;
+				this._recTime = _blockSize / this._samplingFrequency;
 				this._actualSamplingFrequency = tb.ActualSamplingFrequency;
 				this._maxMemoryBlocklen = tb.GetMaximumBlockLength();
 				this._ecrMaxBlockLength = tb.EcrMaximumBlockLength;
@@ -2316,7 +2316,7 @@ namespace Solrilor.TransPC.ControlPanel
 		/// </summary>
 		private void CalculateRecTime()
 		{
-			double recTime = ( double )_blockSize / _samplingFrequency;
+			double recTime = _blockSize / _samplingFrequency;
 			lbTimeWindow.Text = PhysicalUnit.Seconds.NumberToString( recTime, "g5" );
 		}
 

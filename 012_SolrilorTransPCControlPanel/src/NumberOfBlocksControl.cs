@@ -192,11 +192,11 @@ namespace Solrilor.TransPC.ControlPanel
 			// _CountControlMaxNrOfBlocks
 			// 
 			resources.ApplyResources(this._CountControlMaxNrOfBlocks, "_CountControlMaxNrOfBlocks");
-			this._CountControlMaxNrOfBlocks.MaxValue = ((long)(4294967295));
+			this._CountControlMaxNrOfBlocks.MaxValue = 4294967295;
 			this._CountControlMaxNrOfBlocks.MaxValueChoose = 1000;
 			this._CountControlMaxNrOfBlocks.MinText = "10000";
-			this._CountControlMaxNrOfBlocks.MinValue = ((long)(1));
-			this._CountControlMaxNrOfBlocks.MinValueChoose = ((long)(1));
+			this._CountControlMaxNrOfBlocks.MinValue = 1;
+			this._CountControlMaxNrOfBlocks.MinValueChoose = 1;
 			this._CountControlMaxNrOfBlocks.Name = "_CountControlMaxNrOfBlocks";
 			this._CountControlMaxNrOfBlocks.Value = null;
 			this._CountControlMaxNrOfBlocks.ValueChanged += new System.EventHandler(this.countControlMaxNrOfBlocks_ValueChanged);

@@ -298,7 +298,7 @@ namespace Solrilor.TransPC.ControlPanel
             // Parses with the current culture. Empty or invalid text gives null, and that value
             // then disables OK.
             bool success = double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out value);
-            return success ? value : (double?)null;
+            return success ? value : null;
         }
         
         /// <summary>

@@ -98,9 +98,9 @@ namespace Solrilor.TransPC.ControlPanel
             }
             else if (value < 3600)
             {//Lower than 1 hour
-                double minutes2 = (double)minutes;
-                double seconds2 = (double)seconds;
-                double miliseconds2 = (double)msAndMcs;
+                double minutes2 = minutes;
+                double seconds2 = seconds;
+                double miliseconds2 = msAndMcs;
                 // The seconds result is rebuilt from its parts, so anything below one millisecond
                 // is dropped: 12.34567 s shows as 12.345.
                 double miliseconds = 0.001*miliseconds2;
@@ -112,10 +112,10 @@ namespace Solrilor.TransPC.ControlPanel
             }
             else if (value < 3600 * 24)
             {//Lower than 1 day
-                double hours2 = (double) hours;
-                double minutes2 = (double) minutes;
-                double seconds2 = (double) seconds;
-                double miliseconds2 = (double) msAndMcs;
+                double hours2 = hours;
+                double minutes2 = minutes;
+                double seconds2 = seconds;
+                double miliseconds2 = msAndMcs;
                 // Only the fraction of an hour is rounded to 3 decimals before the whole hours are
                 // added; 5400 s gives 1 + 0.5 = 1.5 h.
                 double result2 = (1.0/60)*minutes2 + (1.0/3600)*seconds2 + (1.0/(3600000))*miliseconds2;
@@ -126,11 +126,11 @@ namespace Solrilor.TransPC.ControlPanel
             }
             else
             {//1 day or more
-                double days2 = (double) days;
-                double hours2 = (double)hours;
-                double minutes2 = (double) minutes;
-                double seconds2 = (double) seconds;
-                double miliseconds2 = (double) msAndMcs;
+                double days2 = days;
+                double hours2 = hours;
+                double minutes2 = minutes;
+                double seconds2 = seconds;
+                double miliseconds2 = msAndMcs;
                 // The fraction of a day is rounded to 3 decimals before the whole days are added;
                 // 129600 s gives 1 + 0.5 = 1.5 d.
                 double result2 = (1.0/24)*hours2 + (1.0/(24*60))*minutes2 + (1.0/(24*60*60))*seconds2 +

@@ -142,7 +142,7 @@ namespace Solrilor.TransPC.ControlPanel.Nodes
                         var fs = Input.Board.TimeBaseSettings.SamplingFrequency;
                         // Samples divided by sampling frequency gives seconds, e.g. 500 samples at
                         // 1e6 Hz is 0.0005 s.
-                        var t = ((double)Input.TriggerSettings.TimerTSamples) / fs;
+                        var t = Input.TriggerSettings.TimerTSamples / fs;
                         _cachedTriggerMode =
                             string.Format("Pulse - {0}", DurationControl.TimeString(t));
                     }
