@@ -1017,7 +1017,7 @@ namespace Solrilor.Experiment
                     if (!file.IsDisposed)
                     {
                         file.BeforeSaving -= content_BeforeSaving;
-                        ((IDisposable)file).Dispose();
+                        file.Dispose();
                     }
                 }
 
