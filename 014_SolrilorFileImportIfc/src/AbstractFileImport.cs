@@ -333,7 +333,7 @@ namespace Solrilor.FileImport.Ifc
          if (_watch.ElapsedMilliseconds < 100) return;
 
          // Total must be greater than zero. E.g. total 400, written 100 gives 25.
-         int progress = (int)((100.0 / (double)total) * (double)totalWritten);
+         int progress = (int)((100.0 / total) * totalWritten);
 
          worker.ReportProgress(progress);
          // Restarting from zero makes the next report wait another 100 ms.
