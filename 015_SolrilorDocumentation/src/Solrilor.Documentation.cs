@@ -581,7 +581,7 @@ namespace Solrilor.Documentation
             {
                 // The string is cast to object so the object overload of the wrapped source is
                 // called with the raw formula.
-                return _externDisplayElements.ScaleValues((object)formula, data);
+                return _externDisplayElements.ScaleValues(formula, data);
             }
             return null;
         }

@@ -496,7 +496,7 @@ namespace Solrilor.Documentation.Design
                     // SplitInterval 10 and page index 2, the X domain becomes 20 to 30.
                     double start = displayInfo.StartTime + displayInfo.SplitInterval * PaperControl.PageNumber;
 
-                    Solrilor.Graph.DataDependency.AbstractValueHolder<Solrilor.Graph.Misc.Interval<double>> domainHolder = (Solrilor.Graph.DataDependency.AbstractValueHolder<Solrilor.Graph.Misc.Interval<double>>)display.MainDrawingBase.XAxisDomainValueHolder;
+                    Solrilor.Graph.DataDependency.AbstractValueHolder<Solrilor.Graph.Misc.Interval<double>> domainHolder = display.MainDrawingBase.XAxisDomainValueHolder;
                     Solrilor.Graph.Misc.Interval<double> oldDomain = domainHolder.Value;
                     // The domain is swapped only for this one draw and then restored. The live
                     // display keeps its own range, and every page computes its slice from the same

@@ -913,7 +913,7 @@ namespace Solrilor.Documentation.Design
 			// Layout is suspended so the inserted pages are arranged once instead of once per
 			// page.
 			SuspendLayout();
-            int maxLoop = (int)(nrOfPages);
+            int maxLoop = nrOfPages;
             for (int id = fromPageNr; id < maxLoop; ++id)
 			{
 				PaperControl control = new PaperControl(this, _serviceLocator);

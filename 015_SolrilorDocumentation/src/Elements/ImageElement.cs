@@ -216,7 +216,7 @@ namespace Solrilor.Documentation.Elements
         private void ScalePicture(RectangleF bounds, Image image, out int scaleWidth, out int scaleHeight)
         {
             // A zero-height image gives an infinite ratio here.
-            float ratio = (float)image.Width / (float)image.Height;
+            float ratio = image.Width / (float)image.Height;
 
             scaleWidth = image.Width;
             scaleHeight = image.Height;

@@ -81,7 +81,7 @@ namespace Solrilor.Documentation.Elements
 		/// </summary>
 		public void SetSplitTime(WaveformDisplay display)
 		{
-			((AbstractValueHolder<Interval<double>>)display.MainDrawingBase.XAxisDomainValueHolder).Value = new Interval<double>(StartTime, StartTime + SplitInterval);
+			display.MainDrawingBase.XAxisDomainValueHolder.Value = new Interval<double>(StartTime, StartTime + SplitInterval);
 		}
 		
 

@@ -61,10 +61,10 @@ namespace Solrilor.Documentation.GdiGraphics
         {
             // The int cast truncates toward zero after conversion, so fractional millimetres are
             // dropped rather than rounded.
-            int x = (int)GraphicsHelper.PixeltoMM(dpi, (float)rect.X);
-            int y = (int)GraphicsHelper.PixeltoMM(dpi, (float)rect.Y);
-            int width = (int)GraphicsHelper.PixeltoMM(dpi, (float)rect.Width);
-            int height = (int)GraphicsHelper.PixeltoMM(dpi, (float)rect.Height);
+            int x = (int)GraphicsHelper.PixeltoMM(dpi, rect.X);
+            int y = (int)GraphicsHelper.PixeltoMM(dpi, rect.Y);
+            int width = (int)GraphicsHelper.PixeltoMM(dpi, rect.Width);
+            int height = (int)GraphicsHelper.PixeltoMM(dpi, rect.Height);
             return new Rectangle(x, y, width, height);
         }
 
@@ -93,8 +93,8 @@ namespace Solrilor.Documentation.GdiGraphics
         public static Point PointToMillimeters(float dpi, Point point)
         {
             // Truncates each coordinate after conversion, the same as the Rectangle overload.
-            int x = (int)GraphicsHelper.PixeltoMM(dpi, (float)point.X);
-            int y = (int)GraphicsHelper.PixeltoMM(dpi, (float)point.Y);
+            int x = (int)GraphicsHelper.PixeltoMM(dpi, point.X);
+            int y = (int)GraphicsHelper.PixeltoMM(dpi, point.Y);
             return new Point(x, y);
         }
 
