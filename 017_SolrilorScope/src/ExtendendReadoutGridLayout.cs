@@ -126,12 +126,12 @@ namespace Solrilor.Scope
 
             if (AutomaticallyAppendingRows)
             {
-                int[] ArrayPosition = GridLayout.GetRowColumnIndex((Solrilor.Graph.Drawing.DrawingElement)readout);
+                int[] ArrayPosition = GridLayout.GetRowColumnIndex(readout);
                 // Filling the last row appends an empty one, so a free row always stays below the
                 // readouts.
                 if (ArrayPosition != null && (ArrayPosition[0] == GridLayout.Rows.Count - 1))
                 {
-                    RowType GridRow = (RowType)GridLayout.AppendRow();
+                    RowType GridRow = GridLayout.AppendRow();
                     // Grid and element height are recomputed from the row count, e.g. 5 rows at 30
                     // mm give 150 mm.
                     GridLayout.Height = GridLayout.Rows.Count * CellHeight;

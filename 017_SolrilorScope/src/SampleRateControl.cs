@@ -165,7 +165,7 @@ namespace Solrilor.Scope
                 // the device after the send, so they reflect what it accepted.
                 _timebaseInfo.Frequency = this.Frequency;
                 _timebaseInfo.BlockSize = this.BlockSize;
-                ((LayoutDrawing)_panel.DrawingSurface).RemoveDrawingFromTop(_panel);
+                _panel.DrawingSurface.RemoveDrawingFromTop(_panel);
                 // Raised only when the settings have been applied.
                 RaiseOkClickedEvent();
             }
@@ -176,7 +176,7 @@ namespace Solrilor.Scope
 
         private void btCancel_Click(object sender, EventArgs e)
         {
-            ((LayoutDrawing)_panel.DrawingSurface).RemoveDrawingFromTop(_panel);
+            _panel.DrawingSurface.RemoveDrawingFromTop(_panel);
             RaiseCancelClickedEvent();
         }
 
