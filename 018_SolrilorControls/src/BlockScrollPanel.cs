@@ -347,7 +347,7 @@ namespace Solrilor.Controls
 		{
 			int scrollStart = -AutoScrollPosition.Y;
 			int rowHeight = _view.RowHeight;
-			int i0 = (int)(scrollStart + offsetBetweenRows) / (offsetBetweenRows + rowHeight);
+			int i0 = (scrollStart + offsetBetweenRows) / (offsetBetweenRows + rowHeight);
             int height = (int)Math.Abs(Math.Round((double)this.Height / rowHeight)) - 1;
 			height = (int)Math.Abs(Math.Round((double)(this.Height - height * offsetBetweenRows) / rowHeight));
 			start = i0;

@@ -81,7 +81,7 @@ namespace Solrilor.Controls
         {
             if (disposing)
             {
-                ((IDisposable)_backWorker).Dispose();
+                _backWorker.Dispose();
             }
             if (disposing && components != null)
             {

@@ -678,7 +678,7 @@ namespace Solrilor.Controls.Containers
             closePanel.Controls.Add(txtBox);
 
             _beforeEditingSize = tableLayoutPanel1.RowStyles[0].Height;
-            tableLayoutPanel1.RowStyles[0].Height = (float)txtBox.Height;
+            tableLayoutPanel1.RowStyles[0].Height = txtBox.Height;
             txtBox.Focus();
         }
         private void txtBox_LostFocus(object sender, EventArgs e)

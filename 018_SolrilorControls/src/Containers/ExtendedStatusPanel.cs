@@ -72,15 +72,15 @@ namespace Solrilor.Controls.Containers
                 {
                     gfx.DrawLine(resizePen, resizeRect.Left, resizeRect.Bottom, resizeRect.Right, resizeRect.Top);
 
-                    float oneThird = (float)resizeRect.Width / 3f;
+                    float oneThird = resizeRect.Width / 3f;
                     for (int i = 1; i < 3; i++)
                     {
                         gfx.DrawLine(
                             resizePen,
-                            (float)resizeRect.Left + i * oneThird,
-                            (float)resizeRect.Bottom,
-                            (float)resizeRect.Right,
-                            (float)resizeRect.Top + i * oneThird);
+                            resizeRect.Left + i * oneThird,
+                            resizeRect.Bottom,
+                            resizeRect.Right,
+                            resizeRect.Top + i * oneThird);
                     }
                 }
             }

@@ -837,7 +837,7 @@ namespace Solrilor.Controls.Table
 
             private IList<Node> SiblingsOf(Node node)
             {
-                return node.Parent != null ? node.Parent.Children : (IList<Node>)_owner.Nodes;
+                return node.Parent != null ? node.Parent.Children : _owner.Nodes;
             }
 
             private bool CanMove(List<Node> sources, Node target)

@@ -102,17 +102,17 @@ namespace Solrilor.Controls.Table.Nodes
             switch (e.ChangeType)
             {
                 case ChangeType.ItemAdded:
-                    NodeAddedOrInserted(((ItemEventArgs<Node>)e).Item);
+                    NodeAddedOrInserted(e.Item);
                     break;
                 case ChangeType.AddItemRange:
-                    foreach (var node in ((ItemEventArgs<Node>)e).Items)
+                    foreach (var node in e.Items)
                         NodeAddedOrInserted(node);
                     break;
                 case ChangeType.ItemInserted:
-                    NodeAddedOrInserted(((ItemEventArgs<Node>)e).Item);
+                    NodeAddedOrInserted(e.Item);
                     break;
                 case ChangeType.ChangedItem:
-                    NodeAddedOrInserted(((ItemEventArgs<Node>)e).Item);
+                    NodeAddedOrInserted(e.Item);
                     break;
                 // A move keeps the same parent, so there is nothing to adopt.
                 case ChangeType.MoveLeft:
@@ -127,7 +127,7 @@ namespace Solrilor.Controls.Table.Nodes
                             List<Node> selectedNodes = new List<Node>();
                             // Matches are collected first, so the selection is not modified while
                             // it is being searched.
-                            foreach (Node node in ((ItemEventArgs<Node>)e).Items)
+                            foreach (Node node in e.Items)
                                 if (Control.SelectedNodes.Contains(node))
                                     selectedNodes.Add(node);
                             Control.SelectedNodes.SuspendEvents();
