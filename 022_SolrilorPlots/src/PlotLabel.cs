@@ -834,8 +834,8 @@ namespace Solrilor.Plots
             {
                 return;
             }
-            _PosRectX = (float)(x);
-            _PosRectY = (float)(y);
+            _PosRectX = x;
+            _PosRectY = y;
         }
 
         public double TimeFractionCursor

@@ -193,8 +193,8 @@ namespace Solrilor.Plots
 
                     // Both waveform kinds are assumed to be cartesian elements; a failed cast
                     // falls into the catch and returns null.
-                    var x = ((CartesianDrawingElement)Waveform).XAxis.ToScreen(xValue);
-                    var y = ((CartesianDrawingElement)Waveform).YAxis.ToScreen(yValue);
+                    var x = Waveform.XAxis.ToScreen(xValue);
+                    var y = Waveform.YAxis.ToScreen(yValue);
 
                     return new PointF((float)x, (float)y);
                 }
@@ -216,8 +216,8 @@ namespace Solrilor.Plots
                     var xValue = SampleIdx * (tmd.SampleRateHertz / 2) / (fft.DataSource.LastLinkedDataSource.BlockLength(0) - 1);
                     var yValue = d[0];
 
-                    var x = ((CartesianDrawingElement)Waveform).XAxis.ToScreen(xValue);
-                    var y = ((CartesianDrawingElement)Waveform).YAxis.ToScreen(yValue);
+                    var x = Waveform.XAxis.ToScreen(xValue);
+                    var y = Waveform.YAxis.ToScreen(yValue);
 
                     return new PointF((float)x, (float)y);
                 }

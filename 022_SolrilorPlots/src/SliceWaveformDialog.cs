@@ -74,7 +74,7 @@ namespace Solrilor.Plots
                     for (int i = 0; i < lbWaveformsToSlice.Items.Count; i++)
                     {
                         TpcWaveformBase wfm = (TpcWaveformBase)lbWaveformsToSlice.Items[i];
-                        if (WaveformDataSource.CheckEquality(((ItemEventArgs<TpcWaveformBase>)e).Item.DataSource, wfm.DataSource))
+                        if (WaveformDataSource.CheckEquality(e.Item.DataSource, wfm.DataSource))
                         {
                             ind = i;
                             break;

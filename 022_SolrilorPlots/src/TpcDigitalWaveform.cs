@@ -216,7 +216,7 @@ namespace Solrilor.Plots
             {
                 var dsa = (TpcInputDataSource)innerDs;
                 desc.DeviceIndex = dsa.DeviceIndex;
-                desc.Board = dsa.BoardAddress - (int)'A';
+                desc.Board = dsa.BoardAddress - 'A';
                 desc.Input = dsa.InputNumber;
             }
             else if (innerDs is Tpc5FileDataSource)

@@ -603,13 +603,13 @@ namespace Solrilor.Plots
                     // The averaged data is used only if its length matches the X data of the
                     // current spectrum; otherwise the previous DataSet stays in place.
                     if (avg.Requests.Count > 0 && avg.Requests[0].Data != null &&
-                       ((double[])((TpcFFTDataSource)((WaveformDataSource)avg).LinkedDataSource).CurrentCalculatedSpectrum.Amplitude[0].XData).Length ==
-                        ((double[])avg.Requests[0].Data).Length
+                       ((TpcFFTDataSource)avg.LinkedDataSource).CurrentCalculatedSpectrum.Amplitude[0].XData.Length ==
+                        avg.Requests[0].Data.Length
 
                     )
                     {
 
-                        fft = (TpcFFTDataSource)((WaveformDataSource)avg).LinkedDataSource;
+                        fft = (TpcFFTDataSource)avg.LinkedDataSource;
 
                         SpectrumData newDataSet = null;
 
@@ -622,7 +622,7 @@ namespace Solrilor.Plots
                         {
                             // The frequency axis comes from the FFT spectrum and the Y values from
                             // the averaged request.
-                            TimeData avgTest = new TimeData(current.Amplitude[0].XData, ((WaveformDataSource)avg).Requests[0].Data);
+                            TimeData avgTest = new TimeData(current.Amplitude[0].XData, avg.Requests[0].Data);
                             List<AbstractTimeData> newData = new List<AbstractTimeData>();
                             newData.Add(avgTest);
 

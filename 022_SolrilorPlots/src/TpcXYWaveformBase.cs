@@ -247,7 +247,7 @@ namespace Solrilor.Plots
             WaveformDataSource xSource = null;
             if (_axis != null)
             {
-                var w = _axis.XRef as TpcWaveformBase;
+                var w = _axis.XRef;
                 if (w != null && w.DataSource != null)
                 {
                     xSource = w.DataSource;
@@ -610,7 +610,7 @@ namespace Solrilor.Plots
             var y = new double[len];
             for (int i = 0; i < len; i++)
             {
-                var samp = offs + (double)i * fn;
+                var samp = offs + i * fn;
                 if (samp < 0)
                 {
                     samp = 0.0;
@@ -638,7 +638,7 @@ namespace Solrilor.Plots
             double[] y = new double[len];
             for (int i = 0; i < len; i++)
             {
-                double samp = offs + (double)i * fn;
+                double samp = offs + i * fn;
                 if (samp < 0)
                 {
                     samp = 0.0;

@@ -1343,7 +1343,7 @@ namespace Solrilor.Plots
 				// The narrower 0.1 width means fewer envelopes and more detail. It applies when
 				// printing with extra curve details enabled, or whenever the plot asks for more
 				// details.
-				if (DrawingSurface != null && ((LayoutDrawing)DrawingSurface).DrawingContext != null && ((LayoutDrawing)DrawingSurface).DrawingContext.IsPrinter && ExternDisplayElements.MoreCurveDetails
+				if (DrawingSurface != null && DrawingSurface.DrawingContext != null && DrawingSurface.DrawingContext.IsPrinter && ExternDisplayElements.MoreCurveDetails
 					|| Plot.MoreCurveDetails)
 				{
 					minSampleWidth = 0.10;

@@ -87,7 +87,7 @@ namespace Solrilor.Plots
             // No tooltip unless the pointer is over a box.
             if (_pointed == -1)
                 return null;
-            var waveform = Entries[_pointed] as TpcWaveformBase;
+            var waveform = Entries[_pointed];
             if(waveform!=null)
                 return waveform.GetToolTipText();
 

@@ -209,7 +209,7 @@ namespace Solrilor.Plots
                 return null;
             
             double xS = ScreenPos();
-            RectangleF r = (RectangleF)InnerBounds;
+            RectangleF r = InnerBounds;
             List<PointF> points = new List<PointF>();
             if (showHorizontalLine || OnlyDrawBullet)
             {

@@ -673,7 +673,7 @@ namespace Solrilor.Plots
                         curGrid = ((int)Math.Floor((double)curGrid / gridIncr)) * gridIncr;
                         // Anfangswert = 10^(kleinst möglichem curGrid)
                         double curGradVal = Math.Pow(10.0, curGrid);
-                        double increment = Math.Pow(10.0, (double)gridIncr);
+                        double increment = Math.Pow(10.0, gridIncr);
                         // Es wird bewußt hier nicht verglichen (curGradVal > Anfangswert), da die Ungenauigkeiten sonst
                         //  bei gridIncr > 1 dazu führen können, daß es nicht einen Haupt Gitternetzstrich am Anfang gibt
                         //  sondern doch einen.
@@ -737,7 +737,7 @@ namespace Solrilor.Plots
                                 // the previous value, scaled to screen, exceeds the width of
                                 // "0123"; e.g. 1 to 2 is about 0.30 of a decade, while 8 to 9 is
                                 // only about 0.05.
-                                if ((Math.Log10((double)inc) - Math.Log10((double)(inc - 1))) * deltaneu > sizef.Width)
+                                if ((Math.Log10(inc) - Math.Log10(inc - 1)) * deltaneu > sizef.Width)
                                 {
                                     AddGraduation(stickVal, true, 0, curGradVal);
                                 }

@@ -1284,7 +1284,7 @@ namespace Solrilor.Plots
             StringBuilder sb = new StringBuilder();
             foreach (var curve in curves)
             {
-                TpcWaveformBase waveform = curve as TpcWaveformBase;
+                TpcWaveformBase waveform = curve;
                 if (waveform != null && waveform.DataSource != null && !(waveform is TpcDigitalWaveform) && !(waveform is TpcBusWaveform))
                 {
                     WaveformDataSource rootWaveformDS = WaveformDataSource.GetLastDataSource(waveform.DataSource);

@@ -503,7 +503,7 @@ namespace Solrilor.Plots
         public DateTime? TryGetT0()
         {
             AbsoluteTimeInterpreter interpreter = NumberInterpreter as AbsoluteTimeInterpreter;
-            return interpreter == null ? (DateTime?)null : interpreter.T0;
+            return interpreter == null ? null : interpreter.T0;
         }
 
         public double AbsTimeToDomain(TimeMetaData metaData, double FractionTime, DateTime time)
@@ -731,13 +731,13 @@ namespace Solrilor.Plots
                 for (double x = 0; x > min; x -= distance + delta)
                 {
                     // add small tick
-                    (this.graduation as List<GraduationLine>).Add(new GraduationLine(x, "", 1.0, 0));
+                    graduation.Add(new GraduationLine(x, "", 1.0, 0));
 
-                    (this.graduation as List<GraduationLine>).Add(new GraduationLine(x - delta, "", 1.0, 0));
+                    graduation.Add(new GraduationLine(x - delta, "", 1.0, 0));
 
                     if (nameIdx < names.Count)
                     {
-                        (graduation as List<GraduationLine>).Add(new GraduationLine(x - delta / 2, names[nameIdx], 1.0, -1));
+                        graduation.Add(new GraduationLine(x - delta / 2, names[nameIdx], 1.0, -1));
                         nameIdx++;
                     }
                 }
@@ -889,7 +889,7 @@ namespace Solrilor.Plots
 
                     while (i <= scrMax)
                     {
-                        (this.graduation as List<GraduationLine>).Add(new GraduationLine(i, this.RenderLogText(i), i, 0));
+                        graduation.Add(new GraduationLine(i, this.RenderLogText(i), i, 0));
                         if (del == 1)
                         {
                             // Minor 1..9 ticks within the decade are drawn only when a decade has
@@ -901,7 +901,7 @@ namespace Solrilor.Plots
                                     double val2 = i * j;
                                     if (scrMin <= val2 && val2 <= scrMax)
                                     {
-                                        (this.graduation as List<GraduationLine>).Add(new GraduationLine(val2, "", i, 1));
+                                        graduation.Add(new GraduationLine(val2, "", i, 1));
                                     }
                                 }
                             }
@@ -909,11 +909,11 @@ namespace Solrilor.Plots
                         else if (del <= 3)
                         {
                             double val2 = i * 10;
-                            (this.graduation as List<GraduationLine>).Add(new GraduationLine(val2, "", val2, 1));
+                            graduation.Add(new GraduationLine(val2, "", val2, 1));
                             if (del > 2)
                             {
                                 val2 *= 10;
-                                (this.graduation as List<GraduationLine>).Add(new GraduationLine(val2, "", val2, 1));
+                                graduation.Add(new GraduationLine(val2, "", val2, 1));
                             }
                         } // else nothing
                         i = i * mul;
@@ -931,7 +931,7 @@ namespace Solrilor.Plots
 
                     while (i <= scrMax)
                     {
-                        (this.graduation as List<GraduationLine>).Add(new GraduationLine(i, this.RenderLogText(i), i, 0));
+                        graduation.Add(new GraduationLine(i, this.RenderLogText(i), i, 0));
                         for (int del = 2; del <= 9; del++)
                         {
                             double val2 = i * del;
@@ -941,11 +941,11 @@ namespace Solrilor.Plots
                             // 5 px) is not.
                             if ((Math.Log10(del) - Math.Log10(del - 1)) * hPixelsPerLD > size.Height)
                             {
-                                (this.graduation as List<GraduationLine>).Add(new GraduationLine(val2, this.RenderLogText(val2, i), i, 1));
+                                graduation.Add(new GraduationLine(val2, this.RenderLogText(val2, i), i, 1));
                             }
                             else
                             {
-                                (this.graduation as List<GraduationLine>).Add(new GraduationLine(val2, "", i, 1));
+                                graduation.Add(new GraduationLine(val2, "", i, 1));
                             }
                         }
                         i *= 10;

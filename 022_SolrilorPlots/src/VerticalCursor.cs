@@ -284,7 +284,7 @@ namespace Solrilor.Plots {
             }
           }
 
-          bool insideBounds = (Plot.xScaling as CartesianAxisScaling).ScreenRange.First <= realPos && realPos <= (Plot.xScaling as CartesianAxisScaling).ScreenRange.Last;
+          bool insideBounds = Plot.xScaling.ScreenRange.First <= realPos && realPos <= Plot.xScaling.ScreenRange.Last;
 
           // Messwertbox
           if (MeasureIndicatorEnabled && insideBounds)
@@ -446,7 +446,7 @@ namespace Solrilor.Plots {
                 {
                   // GroupArea is given the anchor's height as its width; it is only stored here
                   // and never read in this method.
-                  ig.GroupArea = new RectangleF(outerX, outerY, (float)outerHeight, (float)totalHeight);
+                  ig.GroupArea = new RectangleF(outerX, outerY, outerHeight, totalHeight);
                   groups.Add(ig);
                 }
                 co.IsChecked = true;

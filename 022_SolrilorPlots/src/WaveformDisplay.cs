@@ -1123,11 +1123,11 @@ namespace Solrilor.Plots
             switch (_mode)
             {
                 case WfmSlaveMode.FFT:
-                    return wd.IsFile ? (TpcWaveformBase)new TpcFftFileWaveform(wd.FilePath, wd.MeasurementIndex, wd.ChannelIndex)
+                    return wd.IsFile ? new TpcFftFileWaveform(wd.FilePath, wd.MeasurementIndex, wd.ChannelIndex)
                         : new TpcFftWaveform(wd.DeviceIndex, wd.BoardAddr, wd.Input);
                 case WfmSlaveMode.XY:
                 case WfmSlaveMode.XYLissajous:
-                    return wd.IsFile ? (TpcWaveformBase)new TpcXYFileWaveform(wd.FilePath, wd.MeasurementIndex, wd.ChannelIndex)
+                    return wd.IsFile ? new TpcXYFileWaveform(wd.FilePath, wd.MeasurementIndex, wd.ChannelIndex)
                         : new TpcXYWaveform(wd.DeviceIndex, wd.BoardAddr, wd.Input);
                 default:
                     return TpcYTWaveformBase.FromDescription(wd);

@@ -82,7 +82,7 @@ namespace Solrilor.Plots.Printing
 
                 // The ratio is only updated for a non-null image, so after removal the last one
                 // stays in use.
-                if (_logo != null) _aspectRatio = (float)_logo.Width / (float)_logo.Height;
+                if (_logo != null) _aspectRatio = _logo.Width / (float)_logo.Height;
             }
         }
 
@@ -113,12 +113,12 @@ namespace Solrilor.Plots.Printing
                     _logoDimensions = new RectangleF(10f, 10f, 10f, 10f);
 
 
-                    _aspectRatio = (float)Logo.Width / (float)Logo.Height;
+                    _aspectRatio = Logo.Width / (float)Logo.Height;
 
                     // Pixels over dots per inch gives inches, and times 25.4 gives millimetres.
                     // 600 px at 600 dpi becomes 25.4 mm. The position is reset to 10,10 mm.
-                    _logoDimensions.Width = (float)Logo.Width / (float)_printerResolution * 25.4f;
-                    _logoDimensions.Height = (float)Logo.Height / (float)_printerResolution * 25.4f;
+                    _logoDimensions.Width = Logo.Width / (float)_printerResolution * 25.4f;
+                    _logoDimensions.Height = Logo.Height / (float)_printerResolution * 25.4f;
                     UpdateTextBoxes();
 
                     image.Dispose();
