@@ -50,7 +50,7 @@ namespace Solrilor.FormulaEditor {
             get {
                 Dictionary<string, IpValue> symbols = new Dictionary<string, IpValue>();
                 if(_formulaEditorManager.FormulaCalculation.Context != null) {
-                    IIpContext ctx = _formulaEditorManager.FormulaCalculation.Context as IIpContext;
+                    IIpContext ctx = _formulaEditorManager.FormulaCalculation.Context;
                     foreach(string key in ctx.GlobalScope.Symbols.Keys)
                         symbols.Add(key, ctx.GlobalScope.Symbols[key]);
                 }

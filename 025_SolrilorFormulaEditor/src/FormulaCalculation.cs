@@ -250,7 +250,7 @@ namespace Solrilor.FormulaEditor
             _backgroundWorker.ProgressChanged -= new EventHandler<ProgressChangedEventArgs>(backgroundWorker1_ProgressChanged);
             _backgroundWorker.RunWorkerCompleted -= new EventHandler<RunWorkerCompletedEventArgs>(backgroundWorker1_RunWorkerCompleted);
             _backgroundWorker.CancelAsync();
-            ((IDisposable)_backgroundWorker).Dispose();
+            _backgroundWorker.Dispose();
 
             ClearContext();
 
@@ -451,7 +451,7 @@ namespace Solrilor.FormulaEditor
             }
 
             // start the calculation if there are no parser errors
-            if ((int)res.ErrNr == 0)
+            if (res.ErrNr == 0)
             {
                 // Create a service dictionary if the invoker didn't give one and there are addtional services
                 if (this.InjectServices != null)

@@ -30,17 +30,17 @@ namespace Solrilor.FormulaEditor
         /// <summary>
         /// Code type for Bessel
         /// </summary>
-        private const double codeBessel = (double)1.0;
+        private const double codeBessel = 1.0;
 
         /// <summary>
         /// Code type for Butterworth
         /// </summary>
-        private const double codeButter = (double)2.0;
+        private const double codeButter = 2.0;
 
         /// <summary>
         /// Code type for Chebyshev
         /// </summary>
-        private const double codeCheby = (double)3.0;
+        private const double codeCheby = 3.0;
 
         #endregion private members
 

@@ -200,7 +200,7 @@ namespace Solrilor.FormulaEditor
                         // The comma count gives the index of the parameter being typed, e.g. "f(a,
                         // b" yields index 1.
                         Identification.CurrentParameterIndex++;
-                        Identification.CurrentComma = (TToken)Token.Clone();
+                        Identification.CurrentComma = Token.Clone();
                     }
                     else if (Token.Type == TTokenType.syIdent)
                     {
@@ -292,7 +292,7 @@ namespace Solrilor.FormulaEditor
                             }
                             _parameterHeldByGroup = false;
                             Identification.CurrentParameterIndex++;
-                            Identification.CurrentComma = (TToken)Token.Clone();
+                            Identification.CurrentComma = Token.Clone();
                         }
                         else if ((TokenGroupIdentChild = ParseFunctionName(txt, lineNr)) != null)
                         {

@@ -575,7 +575,7 @@ namespace Solrilor.FormulaEditor {
 
             // Without waiting, no symbols are returned; GetCalculationResults can fetch them later
             // by id.
-            return new CalculationResults(ipError, (Dictionary<string, IpValue>)null, filepath);
+            return new CalculationResults(ipError, null, filepath);
         }
 
         /// <summary>

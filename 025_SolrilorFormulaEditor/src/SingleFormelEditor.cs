@@ -4149,7 +4149,7 @@ namespace Solrilor.FormulaEditor
                 // The main formula reports its errors under a null formula id and any other
                 // formula under its own id. Clearing and adding must both use the same key, or
                 // stale entries stay in the error list.
-                Manager.ErrorControl.ClearErrors(IsMainFormula ? null as string : _syntaxResult.FormulaId, true);
+                Manager.ErrorControl.ClearErrors(IsMainFormula ? null : _syntaxResult.FormulaId, true);
 
                 foreach (Parser.ESyntaxError error in _cachedSyntaxResults.ErrorStack)
                 {
@@ -4158,7 +4158,7 @@ namespace Solrilor.FormulaEditor
                     textSegment.Length = error.ErrLen;
                     textSegmentCollection.Add(textSegment);
 
-                    Manager.ErrorControl.AddError(IsMainFormula ? null as string : _cachedSyntaxResults.FormulaId, Path.GetFileName(FullFilepath), error.ErrDateTime, error.ErrLine, error.ErrPos, error.ErrLen, error.ErrText, error.SourcePath, "", false);
+                    Manager.ErrorControl.AddError(IsMainFormula ? null : _cachedSyntaxResults.FormulaId, Path.GetFileName(FullFilepath), error.ErrDateTime, error.ErrLine, error.ErrPos, error.ErrLen, error.ErrText, error.SourcePath, "", false);
                 }
 
                 // User-defined functions from the last parse are turned into TFuncRec entries.

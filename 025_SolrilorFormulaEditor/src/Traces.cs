@@ -337,7 +337,7 @@ namespace Solrilor.FormulaEditor
             // 
             // tabControl1
             // 
-            this.tabControl1.Appearance = (Crownwood.DotNetMagic.Controls.VisualAppearance)0;
+            this.tabControl1.Appearance = 0;
             resources.ApplyResources(this.tabControl1, "tabControl1");
             this.tabControl1.Name = "tabControl1";
             this.tabControl1.OfficeDockSides = false;

@@ -98,7 +98,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
       foreach (IpValue p in pauseVars)
         ctx.CheckForUpdate(p.Name, p.Value, p.Unit);
 
-      return new IpValue((double)action);
+      return new IpValue(action);
     }
 
     /// <summary>

@@ -55,7 +55,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
       var manager = TpcDataSourceManager.Instance;
       // The second index maps to a letter: 0 gives 'A', 2 gives 'C'. The input number is
       // one-based, so input "@3" searches index 2.
-      var ds = manager.SearchDataSource(boardIndex, (char)(neuroConId + (int)'A'), (signalId - 1), type);
+      var ds = manager.SearchDataSource(boardIndex, (char)(neuroConId + 'A'), (signalId - 1), type);
       if (ds == null)
       {
         // NaN instead of an exception when the channel has no averaging source or no data yet.

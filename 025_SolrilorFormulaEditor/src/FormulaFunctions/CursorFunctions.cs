@@ -152,7 +152,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
         else
         {
           // Cursors C and above are indexed from zero: "C" gives 0 and "E" gives 2.
-          int cursorIndex = (int)(crs) - (int)'C';
+          int cursorIndex = crs - 'C';
 
           double crsPos = wfd.GetCrsCPosition(cursorIndex);
           return new IpValue(crsPos);
@@ -162,7 +162,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
       {
         char c = crsName[0];
         // Horizontal cursor letters count from 'A', so "AH" is index 0.
-        int cursorIndex = (int)(c) - (int)'A';
+        int cursorIndex = c - 'A';
         return new IpValue(wfd.GetHCrsPosition(areaIdx, cursorIndex));
       }
       else
@@ -262,7 +262,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
           syncContext.Send((object a) =>
           {
             char crs = crsName[0];
-            int cursorIndex = (int)(crs) - (int)'C';
+            int cursorIndex = crs - 'C';
             wfd.SetCursorC(cursorIndex, TimeValue);
           }, null);
         }
@@ -270,7 +270,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
       else if (CheckHCrsName(crsName))
       {
         char c = crsName[0];
-        int cursorIndex = (int)(c) - (int)'A';
+        int cursorIndex = c - 'A';
         wfd.SetHCursorPosition(areaIdx, cursorIndex, TimeValue);
       }
       else

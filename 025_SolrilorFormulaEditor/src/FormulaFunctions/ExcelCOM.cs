@@ -273,7 +273,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
             if (excelApp == null)
                 ExcelApplicationNotFound();
             
-            Microsoft.Office.Interop.Excel.Worksheet worksheet = (Microsoft.Office.Interop.Excel.Worksheet)excelApp.Worksheets.get_Item(1);
+            Microsoft.Office.Interop.Excel.Worksheet worksheet = excelApp.Worksheets.get_Item(1);
 
             worksheet.Select(Type.Missing);
 
@@ -401,7 +401,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
             Microsoft.Office.Interop.Excel.Range range = null;
             
             {
-                range = (Microsoft.Office.Interop.Excel.Range)sheet.get_Range(CellName);
+                range = sheet.get_Range(CellName);
             }
             
             WriteExcelArray<T>(sheet, range, IsColumnSelected, array);

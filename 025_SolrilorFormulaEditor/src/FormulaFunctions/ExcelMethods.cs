@@ -330,7 +330,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
                 {
                     // Indexing Worksheets by a name that does not exist throws a COM exception. No
                     // name check is made before this line.
-                    Worksheet workSheet = (Worksheet)excelApplication.Worksheets[sheetName];
+                    Worksheet workSheet = excelApplication.Worksheets[sheetName];
                     workSheet.Select();
                     // The selected sheet is registered for this key, and later calls that use
                     // FindWorksheet act on it.
@@ -451,7 +451,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
                             template.Copy(Type.Missing, sheets[sheets.Count]);
                             // After Copy with After set to the last sheet, the copy is the new
                             // last sheet, and that is why it is read back by Count.
-                            newSheet = (Worksheet)sheets[sheets.Count];
+                            newSheet = sheets[sheets.Count];
                         }
                     }
                     else
@@ -620,7 +620,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
                         object value = e.GetCellValue(range.ToString());
                         // An empty cell comes back as NaN and not null, so the script always
                         // receives a value.
-                        return new IpValue(value != null ? value : (object)double.NaN);
+                        return new IpValue(value != null ? value : double.NaN);
                     }
                 }
                 else
@@ -811,7 +811,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
                         // The ratio is height over width. Example: a 400×300 image gives 0.75, so
                         // a width of 200 gives a height of 150, and a height of 150 gives a width
                         // of 200.
-                        var aspectRatio = (float)pixelHeight / (float)pixelWidth;
+                        var aspectRatio = pixelHeight / (float)pixelWidth;
                         var initialMargin = 2;
                         // For a block target the image is rendered to fit the block in pixels,
                         // less a 2 px margin on each side. A block 204 px wide gives an image 200
@@ -934,7 +934,7 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
                     var image = ExcelCOM.GetImage(name, (int)width, (int)height, extern_display_elements);
                     var pixelWidth = image.Width;
                     var pixelHeight = image.Height;
-                    var aspectRatio = (float)pixelHeight / (float)pixelWidth;
+                    var aspectRatio = pixelHeight / (float)pixelWidth;
 
 
                     // The XML path uses a 4 px margin, while the COM path uses 2 px.

@@ -57,7 +57,7 @@ namespace Solrilor.FormulaEditor.Parsers
             }
 
             String textToScan = Document.Text;
-            Parser parser = new Parser("", ExperimentHandle.ExperimentPath, this._traceMath, (IExternDisplayElements)null, true);
+            Parser parser = new Parser("", ExperimentHandle.ExperimentPath, this._traceMath, null, true);
             parser.IgnoreEndFormula = true;
             parser.IncludeComment = true;
             parser.IgnoreCheckingSymbolName = true;
