@@ -56,12 +56,12 @@ namespace Solrilor.FileExport.TDM
 				// Estimate uses two bytes per sample per channel, plus 64 bytes and 256 bytes of
 				// header per channel. Example: 4 channels and 300,000,000 reduced samples give
 				// 2,400,001,088 bytes, which is over the limit, so the block is split.
-				long estimatedSize = block.ReducedBlockLength * (long)count * 2L + 64L + (long)(count * 256);
+				long estimatedSize = block.ReducedBlockLength * count * 2L + 64L + count * 256;
 				if (estimatedSize > 2000000000L)
 				{
 					// Each part holds about 1,000,000,000 bytes of sample data at two bytes per
 					// channel. Example: 4 channels give 125,000,000 samples per part.
-					long maxPartLength = 1000000000L / (long)(count * 2);
+					long maxPartLength = 1000000000L / (count * 2);
 					int partNumber = 1;
 					long remaining = block.ReducedBlockLength;
 					long offset = 0L;
@@ -111,7 +111,7 @@ namespace Solrilor.FileExport.TDM
 				long remaining = length;
 				while (remaining > 0L)
 				{
-					int sampleCount = (int)Math.Min(remaining, (long)chunkSize);
+					int sampleCount = (int)Math.Min(remaining, chunkSize);
 					for (int j = 0; j < channels.Count; j++)
 					{
 						IChannel dataChannel = channels[j];
@@ -126,7 +126,7 @@ namespace Solrilor.FileExport.TDM
 								// The mask keeps only the analog bits before scaling. The
 								// raw-to-volt and volt-to-physical linear steps are folded into
 								// one factor and one constant.
-								values[k] = (double)(rawData[k] & dataChannel.AnalogMask) * factor + constant;
+								values[k] = (rawData[k] & dataChannel.AnalogMask) * factor + constant;
 							}
 							tdmFile.AppendData(j, values);
 						}
@@ -136,7 +136,7 @@ namespace Solrilor.FileExport.TDM
 							tdmFile.AppendData(j, data);
 						}
 					}
-					remaining -= (long)sampleCount;
+					remaining -= sampleCount;
 					// Progress advances by the number of values written in this chunk across all
 					// channels.
 					this.saveJob.ShowProgress(filename, sampleCount * channels.Count);
