@@ -172,7 +172,7 @@ namespace Solrilor.TpcFiles
 			w.Write((uint)nrOfTraces);
 			w.Write((uint)64); //64 as Unsigned Int32 ;)
 			w.Write((uint)256);//256 as Unsigned Int32 ;)
-			w.Write((uint)dataStart);
+			w.Write(dataStart);
 			w.Write((uint)nrOfSamples);
 
 			w.Write((uint)0);
