@@ -79,7 +79,7 @@ namespace Solrilor.NetworkTpcFinder {
 			{
 				if (service.HostEntry.AddressList.Length > 0)
 				{
-					if (service.Port != (short)80)
+					if (service.Port != 80)
 					{
 						return;
 					}
