@@ -290,7 +290,7 @@ namespace Solrilor.DataSources
             {
                 if (desn is MergeWrapper<InputDesignation>)
                 {
-                    var input = (MergeWrapper<InputDesignation>)desn;
+                    var input = desn;
                     if (!input.IsMerged)
                     {
                         List<MergeWrapper<InputDesignation>> MergingDesignations = new List<MergeWrapper<InputDesignation>>();

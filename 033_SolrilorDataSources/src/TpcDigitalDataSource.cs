@@ -66,7 +66,7 @@ namespace Solrilor.DataSources
                 {
                     // The cast truncates log2, e.g. mask 16 gives 4, so the attribute read is
                     // "MrkName4".
-                    int markerIdx = (int)Math.Log((double)MarkerMask, 2);
+                    int markerIdx = (int)Math.Log(MarkerMask, 2);
 
                     if (LinkedDataSource is TpcInputDataSource)
                     {
@@ -186,7 +186,7 @@ namespace Solrilor.DataSources
         {
             get
             {
-                return (int)Math.Log((double)MarkerMask, 2);
+                return (int)Math.Log(MarkerMask, 2);
             }
         }
         #endregion

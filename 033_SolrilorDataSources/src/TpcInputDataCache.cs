@@ -208,7 +208,7 @@ namespace Solrilor.DataSources
                 }
                 // Inputs are compared by reference, so two distinct Input objects never share
                 // cached pages.
-                if ((object)input != (object)other.input)
+                if (input != other.input)
                 {
                     return false;
                 }

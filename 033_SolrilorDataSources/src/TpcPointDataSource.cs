@@ -421,7 +421,7 @@ namespace Solrilor.DataSources
 				{
 					// Reads at most 1M points per pass; 1,048,576 is within int range, so the cast
 					// is lossless.
-					var toRead = (int)Math.Min((long)toReadCount, BUFFERSIZE);
+					var toRead = (int)Math.Min(toReadCount, BUFFERSIZE);
 
 					// Read the XY data from the data source
 					List<Point> xyData = _dataSource.GetXYData(offset, toRead);

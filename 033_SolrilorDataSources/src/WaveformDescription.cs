@@ -308,7 +308,7 @@ namespace Solrilor.DataSources
                 {
                     // Assumes a single-bit mask: 4 gives log2 = 2, so M3. A mask of 0 gives Log =
                     // -infinity, and the cast result of that is undefined.
-                    var mIndex = (Int32)Math.Log((Double)MarkerMask, (Double)2) + 1;
+                    var mIndex = (Int32)Math.Log(MarkerMask, 2) + 1;
                     return String.Format("{0}{1}{2} - M{3}", DeviceIndex, BoardAddr, Input + 1, mIndex);
                 }
                 return String.Format("{0}{1}{2}", DeviceIndex, BoardAddr, Input + 1);
