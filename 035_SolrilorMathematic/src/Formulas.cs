@@ -1801,7 +1801,7 @@ namespace Solrilor.Mathematic
             // must fit in a long.
             if (samplerate <= 0.0) throw new ArgumentException(Resource.InvalidValue);
             if (length < 0.0) throw new ArgumentException(Resource.InvalidValue);
-            if (length > (double)(long.MaxValue)) throw new ArgumentException(Resource.InvalidValue);
+            if (length > long.MaxValue) throw new ArgumentException(Resource.InvalidValue);
             return Waveform.Noise(new XAxis(0.0, 1.0 / samplerate), (long)Math.Round(length), amplitude);
         }
 
@@ -1977,7 +1977,7 @@ namespace Solrilor.Mathematic
                 throw new ArgumentException(Resource.InvalidValue);
             if (length < 0.0)
                 throw new ArgumentException(Resource.InvalidValue);
-            if (length > (double)(long.MaxValue))
+            if (length > long.MaxValue)
                 throw new ArgumentException(Resource.InvalidValue);
            
             // Here the ramp always starts at 0, and the last value is (length-1)*slope/samplerate.
@@ -2014,7 +2014,7 @@ namespace Solrilor.Mathematic
                 throw new ArgumentException(Resource.InvalidValue);
             if (length < 0.0)
                 throw new ArgumentException(Resource.InvalidValue);
-            if (length > (double)(long.MaxValue))
+            if (length > long.MaxValue)
                 throw new ArgumentException(Resource.InvalidValue);
             
             return Waveform.Ramp(new XAxis(0.0, 1.0 / samplerate), (long)Math.Round(length), y0, y1);
@@ -2371,7 +2371,7 @@ namespace Solrilor.Mathematic
         {
             if (samplerate <= 0.0) throw new ArgumentException(Resource.InvalidValue);
             if (length < 0.0) throw new ArgumentException(Resource.InvalidValue);
-            if (length > (double)(long.MaxValue)) throw new ArgumentException(Resource.InvalidValue);
+            if (length > long.MaxValue) throw new ArgumentException(Resource.InvalidValue);
             return Waveform.Sine(new XAxis(0.0, 1.0 / samplerate), (long)Math.Round(length), amplitude, freq, phase * (Math.PI / 180.0));
         }
 

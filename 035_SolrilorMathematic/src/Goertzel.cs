@@ -40,7 +40,7 @@ namespace Solrilor.Mathematic
 
 		public void Initialize(VirtualArray<double> data, long start, long end, double[] targetFreqs, double sampleRate)
 		{
-			_blockSize = (double)(end - start + 1);
+			_blockSize = end - start + 1;
 			_numFreqs = targetFreqs.Length;
 			_coeffs = new double[_numFreqs];
 			_Q1 = new double[_numFreqs];
@@ -55,7 +55,7 @@ namespace Solrilor.Mathematic
 				// Each target frequency is rounded to the nearest bin. Example: 1000 samples at
 				// 10000 Hz with a 1234 Hz target gives bin 123, i.e. 1230 Hz.
 				int bin = (int)(0.5 + _blockSize * targetFreqs[i] / sampleRate);
-				double omega = 6.2831853071795862 * (double)bin / _blockSize;
+				double omega = 6.2831853071795862 * bin / _blockSize;
 				_cosine[i] = Math.Cos(omega);
 				this._sinus[i] = Math.Sin(omega);
 				// The recurrence coefficient is 2cos(omega). The magnitude formula reuses it, so

@@ -53,24 +53,24 @@ namespace Solrilor.Mathematic
                 spectrum = global::Solrilor.FFT.FFT.CalcSpectrum(samples, TFFTWeightingWindow.Rectangle, FFTAmplitudeScaling.Peak);
                 // The one-sided spectrum has N/2+1 bins, so the bin width is fs/((len-1)*2).
                 // Example: 513 bins at 1024 Hz give 1 Hz per bin.
-                deltaFreq = sampleRate / (double)((spectrum.Amplitude.Length - 1) * 2);
+                deltaFreq = sampleRate / ((spectrum.Amplitude.Length - 1) * 2);
                 // The fundamental is taken as the highest-amplitude bin. Any dominant component,
                 // even DC at bin 0, becomes the "fundamental".
-                fundamentalFreq = (double)spectrum.IndexOfMaxAmplitude * deltaFreq;
+                fundamentalFreq = spectrum.IndexOfMaxAmplitude * deltaFreq;
             }
             double fundamentalRms = HarmonicsFormulas.GetMagnitudeFromFreq(spectrum.Amplitude, fundamentalFreq, deltaFreq) * RMS_FACTOR;
             for (int i = 1; i <= nrOfHarmonics; i++)
             {
-                double peak = HarmonicsFormulas.GetMagnitudeFromFreq(spectrum.Amplitude, fundamentalFreq * (double)i, deltaFreq);
+                double peak = HarmonicsFormulas.GetMagnitudeFromFreq(spectrum.Amplitude, fundamentalFreq * i, deltaFreq);
                 double rms = peak * RMS_FACTOR;
                 // The fundamental is the reference, so harmonic 1 is always 100% and 0 dB.
                 double percent = rms / fundamentalRms * 100.0;
                 double decibel = 20.0 * Math.Log10(rms / fundamentalRms);
                 double correctionAngle = 0.0;
-                double phase = HarmonicsFormulas.GetPhaseFromFreq(spectrum.Phase, fundamentalFreq * (double)i, deltaFreq, correctionAngle);
+                double phase = HarmonicsFormulas.GetPhaseFromFreq(spectrum.Phase, fundamentalFreq * i, deltaFreq, correctionAngle);
                 // A 90 degree offset is added to the FFT phase before it is stored.
                 phase += 90.0;
-                HarmonicLine item = new HarmonicLine(percent, peak, rms, decibel, fundamentalFreq * (double)i, phase);
+                HarmonicLine item = new HarmonicLine(percent, peak, rms, decibel, fundamentalFreq * i, phase);
                 lines.Add(item);
             }
             return true;

@@ -477,7 +477,7 @@ namespace Solrilor.Mathematic
 				return new ScalarFunctionResult(new ScalarFunctionError(Resource.NoPeriods));
 			}
 
-			return (double)prInfo.NumberOfPeriods;
+			return prInfo.NumberOfPeriods;
 		}
 
 		public static ScalarFunctionResult OverflowString( ScalarTraceData trace )
@@ -1349,7 +1349,7 @@ namespace Solrilor.Mathematic
 		{
 			VirtualArray<double> wv = trace.Samples;
 
-			double N = (double)wv.Length;
+			double N = wv.Length;
 			if (N < 2)
 				return new ScalarFunctionResult(new ScalarFunctionError(Resource.NotEnoughSamples));
 

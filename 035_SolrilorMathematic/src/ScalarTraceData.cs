@@ -298,7 +298,7 @@ namespace Solrilor.Mathematic
                 return _idxMin;
             }
         }
-        public long? MinimumIndexToOriginal { get { long? n = MinimumIndex; return n == null ? (long?)null : n.Value + Samples.DataIndexMin; } }
+        public long? MinimumIndexToOriginal { get { long? n = MinimumIndex; return n == null ? null : n.Value + Samples.DataIndexMin; } }
         public double Minimum
         {
             get
@@ -341,7 +341,7 @@ namespace Solrilor.Mathematic
                 return _idxMax;
             }
         }
-        public long? MaximumIndexToOriginal { get { long? n = MaximumIndex; return n == null ? (long?)null : n.Value + Samples.DataIndexMin; } }
+        public long? MaximumIndexToOriginal { get { long? n = MaximumIndex; return n == null ? null : n.Value + Samples.DataIndexMin; } }
         public double Maximum
         {
             get
