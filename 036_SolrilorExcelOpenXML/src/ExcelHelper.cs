@@ -836,7 +836,7 @@ namespace Solrilor.ExcelOpenXML
             // The pixel count minus 5 px of padding, divided by the digit width, gives a character
             // count, rounded to two decimals by adding 0.5 before truncating. With a digit width
             // of 7 and 64 px: 59/7 = 8.428…, which becomes 8.43.
-            Decimal NumberOfCharactersInPixels = Decimal.Truncate(((Decimal)(pixels - 5) / normalDigitWidth) * 100 + new Decimal(5, 0, 0, false, 1)) / 100;
+            Decimal NumberOfCharactersInPixels = Decimal.Truncate(((pixels - 5) / normalDigitWidth) * 100 + new Decimal(5, 0, 0, false, 1)) / 100;
             // The 5 px of padding is added back and the result is truncated to 1/256 of a
             // character. For 8.43 × 7 + 5 = 64.01, dividing by 7 gives 9.1442…, which truncates to
             // 2340/256 = 9.140625.

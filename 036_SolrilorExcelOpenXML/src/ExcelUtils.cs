@@ -34,7 +34,7 @@ namespace Solrilor.ExcelOpenXML
                 // is "AB".
                 int modulo = (dividend - 1) % 26;
                 columnName = Convert.ToChar(65 + modulo).ToString() + columnName;
-                dividend = (int)((dividend - modulo) / 26);
+                dividend = (dividend - modulo) / 26;
             }
             // Zero or a negative index gives an empty string.
             return columnName;
