@@ -321,7 +321,7 @@ namespace Solrilor.TransPC.Devices.Api2
                 if (!_cachedFreeRunParameters.ContainsKey("OperationMode"))
                 {
                     var timeBaseMode = (TimeBaseMode)(int)GetParameter(0, Parameter.OperationMode);
-                    _cachedFreeRunParameters.CreateOrUpdate("OperationMode", (double) (int) timeBaseMode);
+                    _cachedFreeRunParameters.CreateOrUpdate("OperationMode", (int)timeBaseMode);
                 }
                 var mode = (TimeBaseMode) (int) _cachedFreeRunParameters["OperationMode"];
 

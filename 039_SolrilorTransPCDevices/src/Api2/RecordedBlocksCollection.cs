@@ -180,12 +180,12 @@ namespace Solrilor.TransPC.Devices.Api2
             {
                 case ChangeType.Inserted:
                 case ChangeType.AddItem:
-                    _recordedBlocks.Add(new RecordedDataBlock(_input, ((ItemEventArgs<TMetaData>)e).Index, _MetaDataList));
+                    _recordedBlocks.Add(new RecordedDataBlock(_input, e.Index, _MetaDataList));
                     break;
 
                 case ChangeType.InsertItemRange:
                 case ChangeType.AddItemRange:
-                    ItemEventArgs<TMetaData> itemArgs = (ItemEventArgs<TMetaData>)e;
+                    ItemEventArgs<TMetaData> itemArgs = e;
                     for (int i = 0; i < itemArgs.Items.Length; i++)
                     {
                         // Indices are taken from the event, so blocks are appended in the order

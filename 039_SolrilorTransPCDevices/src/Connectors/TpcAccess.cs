@@ -1559,10 +1559,10 @@ namespace Solrilor.TransPC.Devices.Connectors
 			retVal.StartTime = ConvertDateTime(metaData.startTime);
 			// triggerTime is scaled by 1e-12 to get seconds. For example, 1,500,000 gives 1.5e-6
 			// s.
-			retVal.TriggerTimeSeconds = (long)metaData.triggerTime * 1e-12;
-			retVal.TriggerSample = (long)metaData.triggerSample;
-			retVal.BlockLength = (long)metaData.blockLength;
-			retVal.StopTriggerSample = (long)metaData.stopTriggerSample;
+			retVal.TriggerTimeSeconds = metaData.triggerTime * 1e-12;
+			retVal.TriggerSample = metaData.triggerSample;
+			retVal.BlockLength = metaData.blockLength;
+			retVal.StopTriggerSample = metaData.stopTriggerSample;
 			retVal.IsEcrSingleChannel = metaData.singleChannel;
 			retVal.EcrBoardAddress = metaData.boardAddress;
 			retVal.EcrInputNumber = metaData.inputNumber;

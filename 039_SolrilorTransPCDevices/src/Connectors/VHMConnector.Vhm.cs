@@ -67,13 +67,13 @@ namespace Solrilor.TransPC.Devices.Connectors
                     .ForMember(dest => dest.BoardAddress, opt => opt.MapFrom(src => src.BoardAddress + 65))
                     .ForMember(dest => dest.Parameter, opt => opt.MapFrom(src => (Parameter)src.Parameter));
 				cfg.CreateMap<ParameterEntry, Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmParameter>()
-                    .ForMember(dest => dest.BoardAddress, opt => opt.MapFrom(src => (int)(src.BoardAddress - 65)))
+                    .ForMember(dest => dest.BoardAddress, opt => opt.MapFrom(src => src.BoardAddress - 65))
                     .ForMember(dest => dest.Parameter, opt => opt.MapFrom(src => (int)src.Parameter));
                 //For the mapping between VhmAttribute and AttributeEntry, we need to create our own mapping, because the BoardAddress is handled differently in the VHM-Interface and in the TransPCSystem interfaces (different data types)
                 cfg.CreateMap<Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmAttribute, AttributeEntry>()
                     .ForMember(dest => dest.BoardAddress, opt => opt.MapFrom(src => src.BoardAddress + 65));
                 cfg.CreateMap<AttributeEntry, Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmAttribute>()
-                    .ForMember(dest => dest.BoardAddress, opt => opt.MapFrom(src => (int)(src.BoardAddress - 65)));
+                    .ForMember(dest => dest.BoardAddress, opt => opt.MapFrom(src => src.BoardAddress - 65));
                 cfg.CreateMap<Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmAutoseqStatus, Solrilor.TpcAccess.Enumerations.AutoseqStatus>().ReverseMap();
                 cfg.CreateMap<Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmAveragingOptions, Solrilor.TpcAccess.Enumerations.AveragingOptions>();
                 cfg.CreateMap<Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmBoardInfo, Solrilor.TpcAccess.Structs.TPC_BoardInfo>();
@@ -275,7 +275,7 @@ namespace Solrilor.TransPC.Devices.Connectors
 
             try
             {
-                count = (int)_access.GetNrOfDevices(systemId);
+                count = _access.GetNrOfDevices(systemId);
                 _lastNrOfDevices = count;
                 _devices.Clear();
                 for (int i = 0; i < _lastNrOfDevices; i++)
