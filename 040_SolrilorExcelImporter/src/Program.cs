@@ -76,7 +76,7 @@ namespace Solrilor.ExcelImporter
 							// If we already have sheets - add it after the last existing one
 							if (wb.Worksheets.Count > 0)
 							{
-								Worksheet wsLast = (Worksheet)wb.Worksheets[wb.Worksheets.Count];
+								Worksheet wsLast = wb.Worksheets[wb.Worksheets.Count];
 								afterSheet = wsLast;
 							}
 
@@ -86,11 +86,11 @@ namespace Solrilor.ExcelImporter
 							// ones at the end. Excel sheet indexes are 1-based.
 							if (chNr < wb.Worksheets.Count)
 							{
-								ws = (Worksheet)wb.Worksheets[chNr + 1];
+								ws = wb.Worksheets[chNr + 1];
 							}
 							else
 							{
-								ws = (Worksheet)wb.Worksheets.Add(Type.Missing, afterSheet, Type.Missing, Type.Missing);
+								ws = wb.Worksheets.Add(Type.Missing, afterSheet, Type.Missing, Type.Missing);
 							}
 
 							string sheetName = ch.Name;
@@ -154,7 +154,7 @@ namespace Solrilor.ExcelImporter
 								// If we already have sheets - add it after the last existing one
 								if (wb.Worksheets.Count > 0)
 								{
-									Worksheet wsLast = (Worksheet)wb.Worksheets[wb.Worksheets.Count];
+									Worksheet wsLast = wb.Worksheets[wb.Worksheets.Count];
 									afterSheet = wsLast;
 								}
 
@@ -162,11 +162,11 @@ namespace Solrilor.ExcelImporter
 								Worksheet ws = null;
 								if (blNr < wb.Worksheets.Count)
 								{
-									ws = (Worksheet)wb.Worksheets[blNr + 1];
+									ws = wb.Worksheets[blNr + 1];
 								}
 								else
 								{
-									ws = (Worksheet)wb.Worksheets.Add(Type.Missing, afterSheet, Type.Missing, Type.Missing);
+									ws = wb.Worksheets.Add(Type.Missing, afterSheet, Type.Missing, Type.Missing);
 								}
 
 
@@ -351,7 +351,7 @@ namespace Solrilor.ExcelImporter
 
 		private void WriteStringValue(Worksheet sheet, string cellName, string value)
 		{
-			Range range1 = (Range)(sheet.Range[cellName]);
+			Range range1 = sheet.Range[cellName];
 			range1.Value = value;
 		}
 

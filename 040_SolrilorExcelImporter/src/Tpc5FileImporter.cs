@@ -16,7 +16,7 @@ namespace Solrilor.ExcelImporter
 			object[,] values = isColumnSelected ? new object[array.Length, 1] : new object[1, array.Length];
 			for (int i = 0; i < array.Length; i++)
 			{
-				object value = double.IsNaN(array[i]) ? null : (object)array[i];
+				object value = double.IsNaN(array[i]) ? null : array[i];
 				if (isColumnSelected)
 					values[i, 0] = value;
 				else
