@@ -20,7 +20,7 @@ namespace Solrilor.AddIn
         /// <summary>
         /// A null default means no upper version is given unless the metadata sets one.
         /// </summary>
-        [DefaultValue((string)null)]
+        [DefaultValue(null)]
         string MaxVersion { get; }
     }
 }
