@@ -475,7 +475,7 @@ namespace Solrilor.Skeletons
                                                     ExperimentSettings expSettings = new ExperimentSettings();
                                                     expSettings.IncludeDataFolder = saveDialog.IncludeDataFolder;
                                                     expSettings.IncludeExpressionFolder = saveDialog.IncludeExpressionFolder;
-                                                    ExperimentHandle.CreateNewExperiment(unzipFilepath, zipFilepath, null, expSettings, (IWin32Window)_mainForm);
+                                                    ExperimentHandle.CreateNewExperiment(unzipFilepath, zipFilepath, null, expSettings, _mainForm);
                                                 }
                                             }
                                         }
@@ -786,7 +786,7 @@ namespace Solrilor.Skeletons
                     foreach (ICustomLayoutIdentifier identifier in _tabbedSkeleton.CustomIdentifierLayouts)
                     {
                         string customIdentifier = identifier.CustomLayoutIdentifier;
-                        String xmlContent = ((ICustomerLayout)identifier).GetXmlLayout(filepath, saveAs);
+                        String xmlContent = identifier.GetXmlLayout(filepath, saveAs);
                         CustomControlDescription desc = new CustomControlDescription(customIdentifier);
                         /*Using identifier string instead of unique name of addin and control,
                         because these custom layouts were identified to be independent from 
@@ -1732,7 +1732,7 @@ namespace Solrilor.Skeletons
                                 });
                                 foreach (ICustomLayoutIdentifier identifier in identifiers)
                                 {
-                                    ((ICustomerLayout)identifier).SetXmlLayout(filepath, desc.XmlLayout);
+                                    identifier.SetXmlLayout(filepath, desc.XmlLayout);
                                 }
                             }
                         }

@@ -2734,7 +2734,7 @@ namespace Solrilor.Skeletons
 
             HarmonicsTable harm = this.GetHarmonicTableByName(name);
             if (harm != null)
-                return (IGenericScalarTable)harm;
+                return harm;
 
             return null;
         }
