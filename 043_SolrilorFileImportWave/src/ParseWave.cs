@@ -77,7 +77,7 @@ namespace Solrilor.FileImport.Wave
                 TimeMetaData TMetaData;
                 Block referenceBlock;
 
-                TMetaData = new TimeMetaData(0, (double)description.SampleRate);
+                TMetaData = new TimeMetaData(0, description.SampleRate);
                 referenceBlock = new Block(iChannel, 0, 0, 0, TMetaData);
                 iChannel.AddBlock(referenceBlock);
 
@@ -158,7 +158,7 @@ namespace Solrilor.FileImport.Wave
                 // Channel names come from SpeakerPosition by index, so more than 18 channels would
                 // run past the enum.
                 temp.ChannelName = ((SpeakerPosition[])Enum.GetValues(typeof(SpeakerPosition)))[i].ToString();
-                temp.TMetaData = new TimeMetaData(0, (double)description.SampleRate);
+                temp.TMetaData = new TimeMetaData(0, description.SampleRate);
                 _ChannelDescriptionList.Add(temp);
             }
 

@@ -131,7 +131,7 @@ namespace Solrilor.FileImport.Wave
 
             int value = 0;            
 
-            if ((data[0] & (byte)128) == 128)
+            if ((data[0] & 128) == 128)
             {
                 for (int i = 0; i < data.Length; i++)
                 {
