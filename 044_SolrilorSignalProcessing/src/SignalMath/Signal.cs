@@ -455,7 +455,7 @@ namespace Solrilor.SignalProcessing.SignalMath
             va.BufferedForEach(buffer =>
             {
                 for (int i = 0; i < buffer.Buffer.Length; ++i)
-                    result += (double)buffer.Buffer[i];
+                    result += buffer.Buffer[i];
             });
             return result;
         }

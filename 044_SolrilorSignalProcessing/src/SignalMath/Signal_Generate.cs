@@ -50,7 +50,7 @@ namespace Solrilor.SignalProcessing.SignalMath
             var computed = new ComputedData<double>(length, (index, buffer, count) =>
             {
                 // Folds the high and low 32 bits of the index with the seed.
-                int random_seed = ((int)(index >> 32) ^ (int)(index & (long)0xffffffff) ^ seed ^ 1234567); // combine hash from index and seed value
+                int random_seed = ((int)(index >> 32) ^ (int)(index & 0xffffffff) ^ seed ^ 1234567); // combine hash from index and seed value
                 var random = new Random(random_seed);
                 int i = 0;
                 // Polar method for transforming uniform random variables into normal distribution.

@@ -207,7 +207,7 @@ namespace Solrilor.SignalProcessing.SignalMath
                     // Interpolates linearly between the current and the next crossing, clipped to
                     // this block.
                     first = (int)Math.Max(0L, current.Position - index);
-                    last = (int)Math.Min(next.Position - index, (long)(count - 1));
+                    last = (int)Math.Min(next.Position - index, count - 1);
                     double offset = index - current.Position;
                     double factor = 1.0 / (next.Position - current.Position);
                     for (int i = first; i <= last; ++i)

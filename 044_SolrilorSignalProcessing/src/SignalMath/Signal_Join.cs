@@ -34,7 +34,7 @@ namespace Solrilor.SignalProcessing.SignalMath
         {
             // Takes the last length samples; for example, upper bound 99 and length 3 start the
             // slice at 97.
-            return x.Slice(x.UpperBound + 1 - length, (int)length);
+            return x.Slice(x.UpperBound + 1 - length, length);
         }
 
         public static VirtualArray<double> Pad(VirtualArray<double> array, long padLeft, long padRight)

@@ -72,11 +72,11 @@ namespace Solrilor.SignalProcessing.Solrilor
                 // A sample exactly on the level is returned as an integer position with no
                 // interpolation.
                 if (data[s] == level)
-                    return (double)s;
+                    return s;
 
                 // Linear interpolation between the bracketing samples. For example, data[s-1] = 1,
                 // data[s] = 3 and level 2 give (s-1) + 0.5.
-                return (double)(s - 1) + (level - data[s - 1]) / (data[s] - data[s - 1]);
+                return s - 1 + (level - data[s - 1]) / (data[s] - data[s - 1]);
             }
             else
             {
@@ -103,11 +103,11 @@ namespace Solrilor.SignalProcessing.Solrilor
                     return double.NaN;
 
                 if (data[s] == level)
-                    return (double)s;
+                    return s;
 
                 // The bracketing pair here is s and s+1, so the fraction is measured from s. For
                 // example, data[s] = 4, data[s+1] = 0 and level 3 give s + 0.25.
-                return (double)s + (level - data[s]) / (data[s + 1] - data[s]);
+                return s + (level - data[s]) / (data[s + 1] - data[s]);
             }
         }
 
@@ -493,7 +493,7 @@ namespace Solrilor.SignalProcessing.Solrilor
             double birarySignalThreshold = 0.0;
             foreach( long v in histogram )
             {
-                double dv = (double) v;
+                double dv = v;
                 birarySignalThreshold += dv * dv;
             }
             if (birarySignalThreshold == 0)
@@ -501,7 +501,7 @@ namespace Solrilor.SignalProcessing.Solrilor
             // This is N² divided by the sum of squared bin counts, which is the effective number
             // of occupied bins. For example, 1000 samples split evenly over 2 bins give 1e6 / (2 ×
             // 500²) = 2.
-            birarySignalThreshold = (double) data.Length * (double) data.Length / birarySignalThreshold;
+            birarySignalThreshold = data.Length * (double) data.Length / birarySignalThreshold;
 
             //Find Min and Max bins (containing the low and high values of a digital signal)
             int ixMax = -1;
@@ -621,7 +621,7 @@ namespace Solrilor.SignalProcessing.Solrilor
             }
             // Every bin has the same width. With zero width, every in-range value maps to an index
             // that is clamped into the array.
-            double binSize = (maxValue - minValue) / (double)histogram.Length;
+            double binSize = (maxValue - minValue) / histogram.Length;
 
             data.BufferedForEach(BufferAccess.ReadOnly,
                                    (BufferedForEachArgs<double> args) =>

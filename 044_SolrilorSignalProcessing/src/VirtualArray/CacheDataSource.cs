@@ -117,7 +117,7 @@ namespace Solrilor.SignalProcessing.VirtualArray
 			// Blocks are aligned to blockSize, e.g. blockSize 1000 and index 2345 load 2000 to
 			// 2999; the last block may be shorter.
 			long sourceIndex = (index / blockSize) * blockSize;
-			long length = Math.Min(Length - sourceIndex, (long)blockSize);
+			long length = Math.Min(Length - sourceIndex, blockSize);
 			T[] buffer = new T[length];
 			// Read runs outside the lock, so two threads missing the same block may both load it
 			// and add two buffers for it.

@@ -179,7 +179,7 @@ namespace Solrilor.SignalProcessing.VirtualArray
 			var newUserList = new List<WeakReference>(bufferUsers.Count);
 			foreach (var user in bufferUsers) {
 				object currentUser = user.Target;
-				if (currentUser != null && currentUser != (object)virtualArray) {
+				if (currentUser != null && currentUser != virtualArray) {
 					newUserList.Add(user);
 				}
 			}

@@ -499,7 +499,7 @@ namespace Solrilor.SignalProcessing.Waveform
             double effDt = invDt / engine.EffectiveFactor;
 
             // 3. neue XAxis
-            return new Block(sArray, new XAxis(xAxis.T0 + ((double)engine.IgnoreSamples / invDt), 1.0 / effDt, engine.NewTrigSample, xAxis.Unit));
+            return new Block(sArray, new XAxis(xAxis.T0 + (engine.IgnoreSamples / invDt), 1.0 / effDt, engine.NewTrigSample, xAxis.Unit));
         }
 
         public Block Reverse()
