@@ -268,7 +268,7 @@ namespace Solrilor.FileExport.UserInterface
                         if (channelInfo != null)
                         {
                             var src = new TpcInputDataSource(channelInfo.DeviceIndex, channelInfo.BoardAddress, channelInfo.InputNumber);
-                            var ch = new Channel((WaveformDataSource)src);
+                            var ch = new Channel(src);
                             group.Channels.Add(ch, new List<BlockDescriptionJob>());
                             if (recLog == null)
                             {
