@@ -230,7 +230,7 @@ namespace Solrilor.FormulaInterface
             // The cast to object sends the trace through EvaluateDataType, which sets dtTrace and
             // copies the trace metadata. No unit is set here, unlike the (Waveform, string)
             // constructor.
-            return new IpValue((object)wfm);
+            return new IpValue(wfm);
         }
 
         public static implicit operator IpValue(WaveformFFT wfm)
@@ -666,7 +666,7 @@ namespace Solrilor.FormulaInterface
             {
                 // The cast to object routes the negated trace through EvaluateDataType, so it
                 // keeps dtTrace and its metadata.
-                return new IpValue((object)(-val1.WaveformValue));
+                return new IpValue(-val1.WaveformValue);
             }
 
             if (val1.IsDoubleArray)
