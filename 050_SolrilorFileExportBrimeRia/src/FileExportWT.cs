@@ -82,7 +82,7 @@ namespace Solrilor.FileExport.BrimeRia
                             // With no raw data, the bin-to-volt scaling is derived from the first
                             // block's samples. It replaces the identity defaults (constant 0,
                             // factor 1) set just above.
-                            DataHelper.GetRawDataInfos((int)awtChannel.AdcSpeed, blockLength, block.GetNextData, out factor, out constant);
+                            DataHelper.GetRawDataInfos(awtChannel.AdcSpeed, blockLength, block.GetNextData, out factor, out constant);
                             awtChannel.BinToVoltFactor = factor;
                             awtChannel.BinToVoltConstant = constant;
 
