@@ -247,8 +247,8 @@ namespace Solrilor.FileImport.Ascii
                     }
 
                     //Fire channelspecific blockdata
-                    ((IDataStreamImport)_import).RaiseProcessDataChangeEvent(
-                        new ImportPayload(((IDataStreamImport)_import).GetConvertingFilePath(), _ChannelDescriptionList, iChan, 0, ValuesChannelSpecific, worker));
+                    _import.RaiseProcessDataChangeEvent(
+                        new ImportPayload(_import.GetConvertingFilePath(), _ChannelDescriptionList, iChan, 0, ValuesChannelSpecific, worker));
                 }
 
                 index = 0;
@@ -606,7 +606,7 @@ namespace Solrilor.FileImport.Ascii
 
                     // Channels with a nonzero AnalogMask are read as integer raw values, and all
                     // others as scaled doubles.
-                    if (_ChannelDescriptionList[k - 1].YMetaData != null && _ChannelDescriptionList[k - 1].YMetaData.AnalogMask != (Int16)0)
+                    if (_ChannelDescriptionList[k - 1].YMetaData != null && _ChannelDescriptionList[k - 1].YMetaData.AnalogMask != 0)
                     {
                         tryRawVal = ParseRawValue(line.Split(separator)[k], decimalPoint);
                     }
