@@ -99,12 +99,12 @@ namespace HDF5 {
 		public Dataspace(UInt64[] dimension) {
 			// Both arrays are copied so that later changes to the caller's array cannot alter this
 			// instance; a null argument fails in Clone before Init can check it.
-			Init((UInt64[])(((UInt64[])(dimension)).Clone()), (UInt64[])(((UInt64[])(dimension)).Clone()));
+			Init((UInt64[])(dimension.Clone()), (UInt64[])(dimension.Clone()));
 			GC.KeepAlive(this);
 		} // UniDim
 
 		public Dataspace(UInt64[] dimension, UInt64[] maxDimension) {
-			Init((UInt64[])(((UInt64[])(dimension)).Clone()), (UInt64[])(((UInt64[])(maxDimension)).Clone()));
+			Init((UInt64[])(dimension.Clone()), (UInt64[])(maxDimension.Clone()));
 			GC.KeepAlive(this);
 		} // MultiDim
 

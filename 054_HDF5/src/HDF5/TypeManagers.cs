@@ -133,7 +133,7 @@ namespace HDF5
         protected Int64 memTypeId;
         protected unsafe static void FreeMemoryFromStringToNullTerminatedUTF8(SByte* str)
         {
-            FreeNativeMemory((void*)str);
+            FreeNativeMemory(str);
         }
         protected void CheckType(InternalDataObject ido, Int64 fileTypeId)
         {
