@@ -76,8 +76,8 @@ namespace FileImportBrimeRia
                 // Each channel is read in chunks of at most BufferSize samples, so a
                 // 2,500,000-sample block arrives as 1,048,576, 1,048,576 and 402,848; a
                 // zero-length block adds the channel without sending data.
-                for (long start = 0, length = (long)chHeader.BlockLength;
-                    start < (long)chHeader.BlockLength; )
+                for (long start = 0, length = chHeader.BlockLength;
+                    start < chHeader.BlockLength; )
                 {
                     long size = Math.Min(length, BufferSize);
                     // minData and maxData are passed by reference for every chunk and channel, and
