@@ -266,8 +266,8 @@ namespace Solrilor.Krenz
                             temp[1] = (byte)(~bytes[i + 1]);
                         } else
                         {
-                            temp[0] = (byte)(bytes[i]);
-                            temp[1] = (byte)(bytes[i + 1]);
+                            temp[0] = bytes[i];
+                            temp[1] = bytes[i + 1];
                         }
 
                         short rawValue = BitConverter.ToInt16(temp, 0);

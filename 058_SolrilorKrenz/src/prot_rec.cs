@@ -102,7 +102,7 @@ namespace Solrilor.Krenz
             byte[] text = asciiConverter.GetBytes(channelNumbers);
             // Length - 1 drops the trailing comma. With zero channels the count is -1 and
             // Array.Copy throws. A list longer than channel_line is cut to its size.
-            Array.Copy(asciiConverter.GetBytes(channelNumbers), channel_line, Math.Min(channelNumbers.Length - 1, (int)strSize4));
+            Array.Copy(asciiConverter.GetBytes(channelNumbers), channel_line, Math.Min(channelNumbers.Length - 1, strSize4));
 
             // Both block numbers are written as "   1", right-aligned ASCII.
             lo_block_no = new byte[] { 0x20, 0x20, 0x20, 0x31 };
