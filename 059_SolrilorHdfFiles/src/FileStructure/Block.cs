@@ -376,7 +376,7 @@ namespace Solrilor.HdfFiles.FileStructure
                 var constant = _channel.BinToVoltConstant;
                 for (int i = 0; i < count; ++i)
                 {
-                    data[offsetInDataParam + i] = (double)((dta[i] & analogMask) * factor + constant);
+                    data[offsetInDataParam + i] = (dta[i] & analogMask) * factor + constant;
                 }
             }
             else
@@ -394,7 +394,7 @@ namespace Solrilor.HdfFiles.FileStructure
                             this._data.DataSet.GetRange((ulong)offsetInBlock, _doubleTemp, 0, cnt);
                             _data.DataSet.Unload();
                             for (int i = 0; i < cnt; i++)
-                                data[offsetInDataParam + i] = (double)_doubleTemp[i];
+                                data[offsetInDataParam + i] = _doubleTemp[i];
 
                             offsetInBlock += cnt;
                             offsetInDataParam += cnt;
@@ -409,7 +409,7 @@ namespace Solrilor.HdfFiles.FileStructure
                             this._data.DataSet.GetRange((ulong)offsetInBlock, _floatTemp, 0, cnt);
                             _data.DataSet.Unload();
                             for (int i = 0; i < cnt; i++)
-                                data[offsetInDataParam + i] = (double)_floatTemp[i];
+                                data[offsetInDataParam + i] = _floatTemp[i];
 
                             offsetInBlock += cnt;
                             offsetInDataParam += cnt;
@@ -463,7 +463,7 @@ namespace Solrilor.HdfFiles.FileStructure
             // so a final partial bucket can still be requested. Example: 1000 samples, divisor
             // 128, offset 0 and minMaxCount 8 give 1024, which is below 1128, so the call is
             // accepted.
-            if ((ulong)(offsetInBlock + divisor * minMaxCount) >= (ulong)(_currentLength + (ulong)divisor))
+            if ((ulong)(offsetInBlock + divisor * minMaxCount) >= _currentLength + (ulong)divisor)
                 throw new IndexOutOfRangeException(ResTpc5File.OffsetInDataParamMinMaxCountExceedsRangeOfStoredData);
 
             //search fitting AnyData
@@ -614,7 +614,7 @@ namespace Solrilor.HdfFiles.FileStructure
                         int len = count > _doubleTemp.Length ? _doubleTemp.Length : count;
                         for (int i = 0; i < len; ++i)
                         {
-                            _doubleTemp[i] = (double)data[offset + i];
+                            _doubleTemp[i] = data[offset + i];
                             if (min > _doubleTemp[i])
                                 min = _doubleTemp[i];
                             if (max < _doubleTemp[i])
@@ -992,7 +992,7 @@ namespace Solrilor.HdfFiles.FileStructure
                     if (prev.DataSet.Dataspace.IsUnlimited)
                         maxDim = -1;
                     else
-                        maxDim = (Int64)((long)prev.DataSet.Dataspace.MaxDimension[0] + this.divisorToNext - 1) / this.divisorToNext;
+                        maxDim = ((long)prev.DataSet.Dataspace.MaxDimension[0] + this.divisorToNext - 1) / this.divisorToNext;
 
                     // Each entry holds a min and a max, so the item size is twice the storage
                     // size. The expected count shrinks with the absolute divisor.

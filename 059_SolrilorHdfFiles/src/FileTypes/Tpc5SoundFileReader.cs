@@ -175,7 +175,7 @@ namespace Solrilor.HdfFiles.FileTypes
                 {
                     // Uses only the first channel's first block and does not multiply by the
                     // channel count; unsupported bit depths give -1.
-                    long blocklength = (long)_handle.Tpc5File.Measurements[0].Channels[0].Blocks[0].BlockLength;
+                    long blocklength = _handle.Tpc5File.Measurements[0].Channels[0].Blocks[0].BlockLength;
                     switch (WaveFormat.BitsPerSample)
                     {
                         case 8:

@@ -313,7 +313,7 @@ namespace Solrilor.HdfFiles.Viewer
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(HdfViewer));
             this.splitContainer1 = new System.Windows.Forms.SplitContainer();
             this.listView = new BrightIdeasSoftware.TreeListView();
-            this.olvColumn1 = ((BrightIdeasSoftware.OLVColumn)(new BrightIdeasSoftware.OLVColumn()));
+            this.olvColumn1 = new BrightIdeasSoftware.OLVColumn();
             this.propertyGrid = new System.Windows.Forms.PropertyGrid();
             this.splitContainer1.Panel1.SuspendLayout();
             this.splitContainer1.Panel2.SuspendLayout();
@@ -348,13 +348,13 @@ namespace Solrilor.HdfFiles.Viewer
             this.listView.Cursor = System.Windows.Forms.Cursors.Default;
             this.listView.Dock = System.Windows.Forms.DockStyle.Fill;
             this.listView.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point,
-                                                         ((byte)(0)));
+                                                         0);
             this.listView.HideSelection = false;
             this.listView.Location = new System.Drawing.Point(0, 0);
             this.listView.MultiSelect = false;
             this.listView.Name = "listView";
             this.listView.SelectColumnsOnRightClickBehaviour =
-                ((BrightIdeasSoftware.ObjectListView.ColumnSelectBehaviour)(BrightIdeasSoftware.ObjectListView.ColumnSelectBehaviour.Submenu));
+                ObjectListView.ColumnSelectBehaviour.Submenu;
             this.listView.ShowGroups = false;
             this.listView.Size = new System.Drawing.Size(205, 381);
             this.listView.TabIndex = 0;
@@ -376,13 +376,13 @@ namespace Solrilor.HdfFiles.Viewer
             // propertyGrid
             // 
             // Set through reflection: Mono's PropertyGrid has no DisabledItemForeColor.
-            typeof(System.Windows.Forms.PropertyGrid).GetProperty("DisabledItemForeColor")?.SetValue(this.propertyGrid, System.Drawing.Color.FromArgb(((int)(((byte)(127)))), ((int)(((byte)(1)))), ((int)(((byte)(0)))), ((int)(((byte)(0))))));
+            typeof(System.Windows.Forms.PropertyGrid).GetProperty("DisabledItemForeColor")?.SetValue(this.propertyGrid, System.Drawing.Color.FromArgb(((byte)(127)), ((byte)(1)), ((byte)(0)), ((byte)(0))));
             this.propertyGrid.Dock = System.Windows.Forms.DockStyle.Fill;
             this.propertyGrid.Location = new System.Drawing.Point(0, 0);
             this.propertyGrid.Name = "propertyGrid";
             this.propertyGrid.Size = new System.Drawing.Size(406, 381);
             this.propertyGrid.TabIndex = 0;
-            this.propertyGrid.ViewForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(0x01)))), ((int)(((byte)(0x00)))), ((int)(((byte)(0x00)))));
+            this.propertyGrid.ViewForeColor = System.Drawing.Color.FromArgb(((byte)(0x01)), ((byte)(0x00)), ((byte)(0x00)));
             this.propertyGrid.SelectedObjectsChanged += new System.EventHandler(this.propertyGrid_SelectedObjectsChanged);
             // 
             // HdfViewer
