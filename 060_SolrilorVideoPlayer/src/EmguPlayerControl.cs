@@ -300,7 +300,7 @@ namespace Solrilor.VideoPlayer
 			// The frame is cloned before queuing it to the UI thread, so the image shown by
 			// UpdateFrame is its own Mat and does not depend on what the player does with e.Frame
 			// after this handler returns.
-			this.BeginInvoke((Action<Mat,int>)UpdateFrame, e.Frame.Clone(), e.FrameIndex);
+			this.BeginInvoke(UpdateFrame, e.Frame.Clone(), e.FrameIndex);
 		}
 
 		private void UpdateFrame(Mat image, int frameIndex)
@@ -1119,7 +1119,7 @@ namespace Solrilor.VideoPlayer
 						// This fits the frame into rect while keeping its aspect ratio. Example:
 						// 640x480 (ratio 1.333) in a 400x200 rect gives 266.7x200, which is then
 						// centred.
-						float ratio = (float)_cachedDrawingImage.Width / (float)_cachedDrawingImage.Height;
+						float ratio = _cachedDrawingImage.Width / (float)_cachedDrawingImage.Height;
 						float w, h;
 						if (rect.Width > rect.Height)
 						{
@@ -1165,7 +1165,7 @@ namespace Solrilor.VideoPlayer
 				double eventBeginSecs = 0;
 				if (_dependentWindowControl.WfmDisplayInstance != null && _dependentWindowControl.WfmDisplayInstance.MainDrawing != null)
 				{
-					eventBeginSecs = ((TimeWindowIndicator)_dependentWindowControl.WfmDisplayInstance.MainDrawing.VideoMarker).XPos1.Value;
+					eventBeginSecs = _dependentWindowControl.WfmDisplayInstance.MainDrawing.VideoMarker.XPos1.Value;
 				}
 
 				int frameIndex = this.FramePosition;
