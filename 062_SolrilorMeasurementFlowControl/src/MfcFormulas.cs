@@ -254,10 +254,10 @@ namespace Solrilor.MeasurementFlowControl
                     case "mode":
                         // The value is unboxed as int before widening, so Rule must be boxed as
                         // int or an enum with int base, otherwise the cast throws.
-                        result.Add(key, new IpValue((double)(int)value));
+                        result.Add(key, new IpValue((int)value));
                         break;
                     case "eventtype":
-                        result.Add(key, new IpValue((double)(int)value));
+                        result.Add(key, new IpValue((int)value));
                         break;
                     case "eventvalue":
                         // Unboxing needs a boxed double; IntervalValue of another numeric type
@@ -307,7 +307,7 @@ namespace Solrilor.MeasurementFlowControl
                         break;
                     case "processingmeasurementnumber":
                         // The measurement number is unboxed as int and exposed as a script number.
-                        result.Add(key, new IpValue((double)(int)value));
+                        result.Add(key, new IpValue((int)value));
                         break;
                     case "haserror":
                         result.Add(key, new IpValue((bool)value));

@@ -58,7 +58,7 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
         /// </summary>
         public static Pattern operator +(Pattern p)
         {
-            return (Pattern) new LookAhead(true, p);
+            return new LookAhead(true, p);
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
         /// </summary>
         public static Pattern operator !(Pattern p)
         {
-            return (Pattern) new LookAhead(false, p);
+            return new LookAhead(false, p);
         }
 
         /// <summary>
@@ -80,11 +80,11 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
                 switch (n)
                 {
                     case '*':
-                        return (Pattern) new Repetition(this, 0);
+                        return new Repetition(this, 0);
                     case '+':
-                        return (Pattern) new Repetition(this, 1);
+                        return new Repetition(this, 1);
                     case '?':
-                        return (Pattern) new Repetition(this, 0, 1);
+                        return new Repetition(this, 0, 1);
                     default:
                         throw new ArgumentOutOfRangeException("n", "Must be '*', '+' or '?'");
                 }
@@ -97,12 +97,12 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
         /// </summary>
         public static implicit operator Pattern(string s)
         {
-            return (Pattern) new Literal(s);
+            return new Literal(s);
         }
 
         public Pattern C()
         {
-            return (Pattern) new Capturing(this);
+            return new Capturing(this);
         }
 
         /// <summary>
@@ -110,12 +110,12 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
         /// </summary>
         public Pattern S(string subst)
         {
-            return (Pattern) new Capturing(this, (CaptureValueFunction) (a => (object) subst));
+            return new Capturing(this, a => subst);
         }
 
         public Pattern C(CaptureValueFunction func)
         {
-            return (Pattern) new Capturing(this, func);
+            return new Capturing(this, func);
         }
 
         public Capture[] Parse(string subject)
@@ -131,7 +131,7 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
         {
             Context context = new Context(subject, position, length);
             // Removing all captures hands the whole list to the caller in order.
-            return this.TryMatch(context) ? context.Captures.RemoveLastN(context.Captures.Count) : (Capture[]) null;
+            return this.TryMatch(context) ? context.Captures.RemoveLastN(context.Captures.Count) : null;
         }
     }
 
@@ -202,7 +202,7 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
             {
                 // Ordinal comparison; on a mismatch the position is left unchanged because it is
                 // only assigned after the whole literal matched.
-                if ((int) subject[index1] != (int) this.str[index2])
+                if (subject[index1] != this.str[index2])
                     return false;
                 ++index2;
                 ++index1;
@@ -437,7 +437,7 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
         private readonly CaptureValueFunction func;
         private readonly Pattern pattern;
 
-        public Capturing(Pattern pattern) : this(pattern, (CaptureValueFunction) null)
+        public Capturing(Pattern pattern) : this(pattern, null)
         {
         }
 

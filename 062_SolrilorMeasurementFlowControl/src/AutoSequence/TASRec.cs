@@ -78,7 +78,7 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
         {
             // Casts to object force reference comparison; using == here would recurse into the
             // overloaded operator.
-            if ((object)this == (object)other) return true;
+            if (this == (object)other) return true;
             if ((object)other == null) return false;
             if (command != other.command) return false;
             if (par != other.par) return false;

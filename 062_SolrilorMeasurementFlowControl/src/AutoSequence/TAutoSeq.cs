@@ -168,7 +168,7 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
 
 		public bool Equals(TAutoSeq other)
 		{
-			if ((object)this == (object)other) return true;
+			if (this == (object)other) return true;
 			if ((object)other == null) return false;
 			if (a.Count != other.a.Count) return false;
 			for (int i = 0; i < a.Count; i++)

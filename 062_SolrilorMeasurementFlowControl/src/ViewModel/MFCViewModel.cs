@@ -70,19 +70,19 @@ namespace Solrilor.MeasurementFlowControl.ViewModel
 
             if (_startCalculationCommand != null)
             {
-                ((IDisposable)_startCalculationCommand).Dispose();
+                _startCalculationCommand.Dispose();
                 _startCalculationCommand = null;
             }
 
             if (_stopCalculationCommand != null)
             {
-                ((IDisposable)_stopCalculationCommand).Dispose();
+                _stopCalculationCommand.Dispose();
                 _stopCalculationCommand = null;
             }
 
             if (_startDebuggingCommand != null)
             {
-                ((IDisposable)_startDebuggingCommand).Dispose();
+                _startDebuggingCommand.Dispose();
                 _startDebuggingCommand = null;
             }
 
