@@ -142,7 +142,7 @@ namespace Solrilor.FFT
                 {
                     // Sampling at (i + 0.5)/n keeps the window symmetric and avoids the zero
                     // values at the ends.
-                    double Y = winFunc((((double)i + 0.5)) * Dx);
+                    double Y = winFunc(((i + 0.5)) * Dx);
                     data[i] = data[i] * Y;
                     intw = intw + Y;
                     intw2 = intw2 + Y * Y;
@@ -208,7 +208,7 @@ namespace Solrilor.FFT
                 double den = 1.0;
                 for (int m = 1; m <= numCoeff - 1; m++)
                 {
-                    double fm =(double) k / (double)m;
+                    double fm = k / (double)m;
                     if (m != k) den = den * (1 - fm * fm);
                 }
                     
