@@ -319,14 +319,14 @@ namespace Solrilor.TransPC.ColorSystem.UserInterface
             }
             _linePen.EndCap = System.Drawing.Drawing2D.LineCap.Round;
             _linePen.StartCap = System.Drawing.Drawing2D.LineCap.Round;
-            _linePen.Width = (float)DIP.ToPixels(4f);
+            _linePen.Width = DIP.ToPixels(4f);
 
             // The sample box starts 15 DIP after the label area and is 40 DIP wide (line length 30
             // plus 10). It is recomputed each paint, and the mouse handlers hit-test against it.
-            _lineBackgroundRect.X = (float)(_textLength.PixelValueInt + _lineBackgroundOffset.PixelValueInt);
+            _lineBackgroundRect.X = _textLength.PixelValueInt + _lineBackgroundOffset.PixelValueInt;
             _lineBackgroundRect.Y = 0;
-            _lineBackgroundRect.Width = (float)(_lineLength.PixelValueInt + DIP.ToPixels(10));
-            _lineBackgroundRect.Height = (float)(_height.PixelValueInt - DIP.ToPixels(2));
+            _lineBackgroundRect.Width = _lineLength.PixelValueInt + DIP.ToPixels(10);
+            _lineBackgroundRect.Height = _height.PixelValueInt - DIP.ToPixels(2);
 
             if (_enabled)
             {
@@ -348,12 +348,12 @@ namespace Solrilor.TransPC.ColorSystem.UserInterface
             // The yellow hover frame uses the same geometry as the sample box.
             if(_mouseInColorArea)
             {
-                _lineBackgroundMouseMoveRect.X = (float)(_textLength.PixelValueInt + _lineBackgroundOffset.PixelValueInt);
+                _lineBackgroundMouseMoveRect.X = _textLength.PixelValueInt + _lineBackgroundOffset.PixelValueInt;
                 _lineBackgroundMouseMoveRect.Y = 0;
-                _lineBackgroundMouseMoveRect.Width = (float)(_lineLength.PixelValueInt + DIP.ToPixels(10));
-                _lineBackgroundMouseMoveRect.Height = (float)(_height.PixelValueInt - DIP.ToPixels(2));
+                _lineBackgroundMouseMoveRect.Width = _lineLength.PixelValueInt + DIP.ToPixels(10);
+                _lineBackgroundMouseMoveRect.Height = _height.PixelValueInt - DIP.ToPixels(2);
 
-                using (Pen myPen = new Pen(Brushes.Yellow, (float)DIP.ToPixels(2f)))
+                using (Pen myPen = new Pen(Brushes.Yellow, DIP.ToPixels(2f)))
                 {
                     g.DrawRectangle(myPen, _lineBackgroundMouseMoveRect.X , _lineBackgroundMouseMoveRect.Y, 
                                            _lineBackgroundMouseMoveRect.Width, _lineBackgroundMouseMoveRect.Height);
