@@ -231,7 +231,7 @@ namespace Solrilor.Graph.Drawing
 				x[i] = lineLeft + i * dx;
 				// The phase runs from 0 at the first point to 2π at the last, so the wave starts
 				// and ends on yc. n = 1 would give 0/0.
-				double ph = (double)i / (double)(n - 1) * 2 * System.Math.PI;
+				double ph = i / (double)(n - 1) * 2 * System.Math.PI;
 				// The amplitude of 0.5 keeps the sample within yc ± 0.5.
 				y[i] = yc - (float)(a * System.Math.Sin( ph ));
 			}

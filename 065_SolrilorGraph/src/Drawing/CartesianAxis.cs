@@ -1605,7 +1605,7 @@ namespace Solrilor.Graph.Drawing
         public override void MouseWheel(MouseEventArgs e, PointF point, bool IsSender, MouseState mouseState)
         {
             RectangleF dockArea = InnerBounds;
-            double amount = (double)e.Delta;
+            double amount = e.Delta;
             double coordinate = IsVertical ? point.Y : point.X;
 
             if (mouseState.Equals(MouseState.ZoomingWheel))

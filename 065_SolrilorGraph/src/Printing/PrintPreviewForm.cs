@@ -132,7 +132,7 @@ namespace Solrilor.Graph.Printing
         {
             // Delta is 120 per wheel notch, so one notch changes the zoom by 0.1, e.g. 1.0 to 1.1
             // or 0.9.
-            double d = printPreviewControl.Zoom + (double)e.Delta / 1200d;
+            double d = printPreviewControl.Zoom + e.Delta / 1200d;
             // Zoom must stay above zero. At 0.05, a notch down would give -0.05 and is ignored.
             if (d > 0)
             {
