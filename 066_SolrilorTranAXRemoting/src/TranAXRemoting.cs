@@ -247,7 +247,7 @@ namespace Solrilor.TranAX.Remoting
         {
             try
             {
-                double[] array = (double[])GetRemoteService().GetData(deviceNr, boardNr, inputNr, blockNr, startSample, nrOfSamples);
+                double[] array = GetRemoteService().GetData(deviceNr, boardNr, inputNr, blockNr, startSample, nrOfSamples);
                 return array;
             }
             catch (Exception)
@@ -275,7 +275,7 @@ namespace Solrilor.TranAX.Remoting
         /// </summary>
         public double[] GetFileDataArray(string filePath, int channelNr, int blockNr, int startSample, int nrOfSamples)
         {
-            double[] array = (double[])(GetRemoteService().GetFileData(filePath, channelNr, blockNr, startSample, nrOfSamples));
+            double[] array = GetRemoteService().GetFileData(filePath, channelNr, blockNr, startSample, nrOfSamples);
             return array;
         }
 
