@@ -40,7 +40,7 @@ namespace Solrilor.ScalarTables.Common
         /// <param name="crs"></param>
         /// <param name="data"></param>
         public CursorInfo(double crs, double t0, double dt, VirtualArray<Int32> data, int markerMask)
-            : this(crs, t0, dt, /* call analog data CursorInfo constructor with analog data null*/(VirtualArray<double>)null)
+            : this(crs, t0, dt, /* call analog data CursorInfo constructor with analog data null*/null)
         {
             // The delegated constructor leaves Data null here, so IsValid returns false for
             // digital cursors and the sample and Y accessors may not be used on them.

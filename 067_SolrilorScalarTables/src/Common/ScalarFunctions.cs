@@ -745,7 +745,7 @@ namespace Solrilor.ScalarTables.Common
 			if (index >= 0)
 			{
 				var point = new ScalarPointDescription (ClassName (), new int[] { _cursor1, _cursor2 });
-				PrimaryTrace.Waveform.AddPointDescription (new PointDescription (PrimaryTrace.Waveform, PrimaryTrace.BlockNr, (double)index, markerSize, ScalarFunction.circle, point));
+				PrimaryTrace.Waveform.AddPointDescription (new PointDescription (PrimaryTrace.Waveform, PrimaryTrace.BlockNr, index, markerSize, ScalarFunction.circle, point));
 			}
 			return Result;
 		}

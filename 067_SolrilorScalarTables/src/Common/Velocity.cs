@@ -42,7 +42,7 @@ namespace Solrilor.ScalarTables.Common
 				new int[] { _cursor1, _cursor2 });
 			this.PrimaryTrace.Waveform.AddPointDescription(
 				new PointDescription(this.PrimaryTrace.Waveform,
-				this.PrimaryTrace.BlockNr, (double)this.Cursor1,
+				this.PrimaryTrace.BlockNr, Cursor1,
 				2f,
 				PointMarker.Square,pdMin));
 
@@ -51,7 +51,7 @@ namespace Solrilor.ScalarTables.Common
 				new int[] { _cursor1, _cursor2 });
 			this.PrimaryTrace.Waveform.AddPointDescription(
 				new PointDescription(this.PrimaryTrace.Waveform,
-				this.PrimaryTrace.BlockNr, (double)this.Cursor2,
+				this.PrimaryTrace.BlockNr, Cursor2,
 				2f,
 				PointMarker.Square, pdMax));
 			

@@ -444,7 +444,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
             {
                 var ascii = new System.Text.ASCIIEncoding();
                 char[] asciiChars = ascii.GetChars(new byte[] { value });
-                readable = (char)((int)asciiChars[0] + (int)'A' - 1);
+                readable = (char)(asciiChars[0] + 'A' - 1);
                 if ('A' <= readable && readable <= 'Z')
                 {
                     return readable;

@@ -1305,7 +1305,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 					try
 					{
 						var trace = ScalarUtils.FindWaveform(WfmDisplayInstance, column.RefWaveform);
-						if (null == trace || null == trace.DataSource || !((WaveformDataSource) trace.DataSource).IsValid) continue;
+						if (null == trace || null == trace.DataSource || !trace.DataSource.IsValid) continue;
 						// The cursors may be in either order; the span is normalised so left <=
 						// right.
 						var leftCrsPos = Math.Min(crsA, crsB);
@@ -1395,7 +1395,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 					try
 					{
 						var trace = ScalarUtils.FindWaveform(WfmDisplayInstance, row.TrcSrcDescr);
-						if (null != trace && null != trace.DataSource && ((WaveformDataSource)trace.DataSource).IsValid)
+						if (null != trace && null != trace.DataSource && trace.DataSource.IsValid)
 						{
 							var unit = "";
 							var amplitudeMetaData = trace.DataSource.TryGetAmplitudeMetaData();
@@ -3225,7 +3225,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 			this.dataGridView1.ClipboardCopyMode = System.Windows.Forms.DataGridViewClipboardCopyMode.EnableWithoutHeaderText;
 			dataGridViewCellStyle1.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleCenter;
 			dataGridViewCellStyle1.BackColor = System.Drawing.SystemColors.Control;
-			dataGridViewCellStyle1.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+			dataGridViewCellStyle1.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
 			dataGridViewCellStyle1.ForeColor = System.Drawing.SystemColors.WindowText;
 			dataGridViewCellStyle1.SelectionBackColor = System.Drawing.SystemColors.Highlight;
 			dataGridViewCellStyle1.SelectionForeColor = System.Drawing.SystemColors.HighlightText;

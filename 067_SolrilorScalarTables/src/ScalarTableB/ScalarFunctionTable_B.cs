@@ -308,7 +308,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
                 {
                     if (parameters.Count == cursors.Length)
                     {
-                        if (!parameters[i].Value.Equals((int)cursors[i].ToCharArray()[0] - 65))
+                        if (!parameters[i].Value.Equals(cursors[i].ToCharArray()[0] - 65))
                         {
                             return false;
                         }
@@ -324,7 +324,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
                 for (int i = 0; i < cursors.Length; i++)
                 {
                     var stringCrs = cursors[i];
-                    var crs = (int)stringCrs.ToCharArray()[0] - 65;
+                    var crs = stringCrs.ToCharArray()[0] - 65;
                     if (i == 0)
                     {
                         if (function.Cursor1 != crs)
@@ -1072,7 +1072,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
                              && _ExternScalarTableElements.UseTraceColorForScalarFunctionBackground
                              && cellData.Function.HasPrimaryTrace)
                             {
-                                functionCell.Style.BackColor = ((AbstractCurve)wfmInst).Color;
+                                functionCell.Style.BackColor = wfmInst.Color;
                             }
                             else
                             {
@@ -1987,7 +1987,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
         /// </summary>
         private void ctxMenuItemShowCursor_Click(object sender, EventArgs e)
         {
-            bool newVal = !(bool)_cellData[_contextMenuFunctionIndex].ShowCursor;
+            bool newVal = !_cellData[_contextMenuFunctionIndex].ShowCursor;
             foreach (DataGridViewCell cell in dataTable.SelectedCells)
             {
                 int idx = VerticalLayout ? cell.RowIndex : cell.ColumnIndex;
@@ -2005,7 +2005,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
 
         private void ctxMenuItemShowSource_Click(object sender, EventArgs e)
         {
-            bool newVal = !(bool)_cellData[_contextMenuFunctionIndex].ShowBNCSource;
+            bool newVal = !_cellData[_contextMenuFunctionIndex].ShowBNCSource;
             foreach (DataGridViewCell cell in dataTable.SelectedCells)
             {
                 int idx = VerticalLayout ? cell.RowIndex : cell.ColumnIndex;
@@ -2785,7 +2785,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
 
         private void showRenamedCellToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            bool newVal = !(bool)_cellData[_contextMenuFunctionIndex].ShowRenamedCell;
+            bool newVal = !_cellData[_contextMenuFunctionIndex].ShowRenamedCell;
             foreach (DataGridViewCell cell in dataTable.SelectedCells)
             {
                 int idx = VerticalLayout ? cell.RowIndex : cell.ColumnIndex;
@@ -3081,7 +3081,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
             this.dataTable.AlternatingRowsDefaultCellStyle = dataGridViewCellStyle1;
             dataGridViewCellStyle2.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleCenter;
             dataGridViewCellStyle2.BackColor = System.Drawing.SystemColors.ControlLight;
-            dataGridViewCellStyle2.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            dataGridViewCellStyle2.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             dataGridViewCellStyle2.ForeColor = System.Drawing.SystemColors.WindowText;
             dataGridViewCellStyle2.SelectionBackColor = System.Drawing.SystemColors.HotTrack;
             dataGridViewCellStyle2.SelectionForeColor = System.Drawing.SystemColors.HighlightText;
@@ -3094,7 +3094,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
             this.tbLayout.SetColumnSpan(this.dataTable, 3);
             dataGridViewCellStyle3.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleLeft;
             dataGridViewCellStyle3.BackColor = System.Drawing.SystemColors.Window;
-            dataGridViewCellStyle3.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            dataGridViewCellStyle3.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             dataGridViewCellStyle3.ForeColor = System.Drawing.SystemColors.ControlText;
             dataGridViewCellStyle3.SelectionBackColor = System.Drawing.SystemColors.HotTrack;
             dataGridViewCellStyle3.SelectionForeColor = System.Drawing.SystemColors.HighlightText;
