@@ -102,8 +102,8 @@ namespace ICSharpCode.AvalonEdit.Highlighting.Xshd
             {
                 Foreground = ParseColor((string)element.Attribute("foreground")),
                 Background = ParseColor((string)element.Attribute("background")),
-                Bold = element.Attribute("fontWeight") == null ? (bool?)null : ((string)element.Attribute("fontWeight")).Equals("bold", StringComparison.OrdinalIgnoreCase),
-                Italic = element.Attribute("fontStyle") == null ? (bool?)null : ((string)element.Attribute("fontStyle")).Equals("italic", StringComparison.OrdinalIgnoreCase),
+                Bold = element.Attribute("fontWeight") == null ? null : ((string)element.Attribute("fontWeight")).Equals("bold", StringComparison.OrdinalIgnoreCase),
+                Italic = element.Attribute("fontStyle") == null ? null : ((string)element.Attribute("fontStyle")).Equals("italic", StringComparison.OrdinalIgnoreCase),
             };
         }
 
