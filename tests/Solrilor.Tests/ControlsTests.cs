@@ -200,7 +200,7 @@ namespace Solrilor.Tests
                     Assert.Single(table.Nodes);
                     TestDeviceNode node = Assert.IsType<TestDeviceNode>(table.Nodes[0]);
                     Assert.Same(list[0], node.BindableModelValue);
-                    ((Group)node).IsExpanded = true;
+                    node.IsExpanded = true;
                     Paint(table.Table);
                     Assert.Equal(new object[] { "tpc-a", "127.0.0.1:10010" }, GetCellValues(table, node));
                     Node child = Assert.Single(node.Children);

@@ -379,7 +379,7 @@ namespace Solrilor.Tests
             }
             using (var file = new Tpc5FileDataSource(path, 0, 0, false, false))
             {
-                Assert.Equal((long)count, file.GetTimeMetaData(0).BlockLength);
+                Assert.Equal(count, file.GetTimeMetaData(0).BlockLength);
                 double[] saved = file.GetData(0, 0, count);
                 Assert.Equal(Enumerable.Range(0, count).Select(i => (double)i), saved);
             }

@@ -313,14 +313,14 @@ namespace Solrilor.Tests
                 viewer = Application.OpenForms.OfType<HdfViewer>().FirstOrDefault(f => f.Visible);
             }
             Assert.NotNull(viewer);
-            object[] shown = (object[])viewer.Invoke((Func<object[]>)(() =>
+            object[] shown = (object[])viewer.Invoke(() =>
             {
                 var split = (SplitContainer)viewer.Controls[0];
                 var tree = (ListView)split.Panel1.Controls[0];
                 return new object[] { viewer.Text, Enumerable.Range(0, tree.VirtualListSize).Select(i => tree.Items[i].Text).ToArray(),
                     ((PropertyGrid)split.Panel2.Controls[0]).SelectedObject };
-            }));
-            viewer.Invoke((Action)viewer.Close);
+            });
+            viewer.Invoke(viewer.Close);
             Assert.True(thread.Join(10000));
             Assert.Equal("HDF Viewer - " + path, shown[0]);
             // file, its measurement and the measurement's channels are expanded

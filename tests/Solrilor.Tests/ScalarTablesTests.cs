@@ -435,7 +435,7 @@ namespace Solrilor.Tests
                         var function = (ComboBox)dialog.Controls[0].Controls.Cast<Control>().First(c => c is ComboBox);
                         function.SelectedItem = function.Items.Cast<ScalarFunction>().First(f => f.ID == SFuncID.RMS);
                         dialog.PrimaryTraceControl.TraceComboBox.SelectedIndex = 0;
-                        ((IButtonControl)dialog.AcceptButton).PerformClick();
+                        dialog.AcceptButton.PerformClick();
                         Assert.Equal(DialogResult.OK, dialog.DialogResult);
                         Assert.Equal(SFuncID.RMS, dialog.ScalarFunction.ID);
                         Assert.Equal(page.Display.GetWaveforms()[0].GetDescription(), dialog.ScalarFunction.TraceParameter.TraceDescription.TraceDesc);
@@ -446,7 +446,7 @@ namespace Solrilor.Tests
                         dialog.ScalarFunction = old;
                         dialog.Show();
                         Pump(300);
-                        ((IButtonControl)dialog.CancelButton).PerformClick();
+                        dialog.CancelButton.PerformClick();
                         Assert.Equal(DialogResult.Cancel, dialog.DialogResult);
                         Assert.Null(old.TraceParameter.TraceDescription.TraceDesc);
                     }

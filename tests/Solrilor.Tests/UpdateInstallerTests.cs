@@ -86,7 +86,7 @@ namespace Solrilor.Tests
             }
             Assert.NotNull(box);
             string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
-            box.Invoke((Action)box.Close);
+            box.Invoke(box.Close);
             Assert.True(thread.Join(10000));
             Assert.Contains("ArgumentException", text);
             Assert.Contains("weekly", text);

@@ -431,7 +431,7 @@ namespace Solrilor.Tests
             Assert.True(meta.Contains("ChannelInfo"));
             Assert.False(meta.Contains("ChannelInfo", true));
             Assert.False(meta.Contains("Missing"));
-            Assert.Throws<Microsoft.CSharp.RuntimeBinder.RuntimeBinderException>(() => (object)meta.Missing);
+            Assert.Throws<Microsoft.CSharp.RuntimeBinder.RuntimeBinderException>(() => meta.Missing);
 
             dynamic copy = new MetaDataContainer();
             copy.UseDouble = false;
