@@ -27,8 +27,8 @@ namespace Solrilor.FormulaEditor
                 waitForBlocks = args[1].BoolValue;
             if (args.Length == 3)
             {
-                nr1 = (int) args[1].IntValue;
-                nr2 = (int) args[2].IntValue;
+                nr1 = args[1].IntValue;
+                nr2 = args[2].IntValue;
             }
 
             if (ipchannel.MetaData.Contains("ChannelInfo", true))
@@ -332,15 +332,15 @@ namespace Solrilor.FormulaEditor
             if (args[0].IsString)
             {
                 var text = args[0].StringValue;
-                var bufferSize = (int)args[1].IntValue;
+                var bufferSize = args[1].IntValue;
 
                 var nr1 = 0;
                 var nr2 = text.Length;
 
                 if (args.Length >= 4)
                 {
-                    nr1 = (int)args[2].IntValue;
-                    var nr2_ = (int)args[3].IntValue;
+                    nr1 = args[2].IntValue;
+                    var nr2_ = args[3].IntValue;
                     // The fourth argument is an inclusive end index, converted here to a length,
                     // e.g. 3 to 7 gives 5 elements.
                     nr2 = nr2_ - nr1 + 1;
@@ -353,15 +353,15 @@ namespace Solrilor.FormulaEditor
             if (args[0].IsList)
             {
                 var list = args[0].ListValue;
-                var bufferSize = (int)args[1].IntValue;
+                var bufferSize = args[1].IntValue;
 
                 var nr1 = 0;
                 var nr2 = list.Count;
 
                 if (args.Length >= 4)
                 {
-                    nr1 = (int)args[2].IntValue;
-                    var nr2_ = (int)args[3].IntValue;
+                    nr1 = args[2].IntValue;
+                    var nr2_ = args[3].IntValue;
                     nr2 = nr2_ - nr1 + 1;
                 }
 
@@ -372,15 +372,15 @@ namespace Solrilor.FormulaEditor
             if (args[0].IsArray && args[0].IsMultidimensionalArray == false)
             {
                 var array = args[0];
-                var bufferSize = (int)args[1].IntValue;
+                var bufferSize = args[1].IntValue;
 
                 var nr1 = 0;
                 var nr2 = (int)array.Length;
 
                 if (args.Length >= 4)
                 {
-                    nr1 = (int)args[2].IntValue;
-                    var nr2_ = (int)args[3].IntValue;
+                    nr1 = args[2].IntValue;
+                    var nr2_ = args[3].IntValue;
                     nr2 = nr2_ - nr1 + 1;
                 }
 
@@ -397,7 +397,7 @@ namespace Solrilor.FormulaEditor
             if (args[0].IsTrace)
             {
                 var wfm = args[0].WaveformValue;
-                var bufferSize = (int)args[1].IntValue;
+                var bufferSize = args[1].IntValue;
 
                 var xFrom = 0L;
                 var xTo = wfm.Length - 1;

@@ -375,7 +375,7 @@ namespace Solrilor.FormulaEditor
                 return 1;
             }
 
-            return new IpValue((double)arrayVar.Array.Rank);
+            return new IpValue(arrayVar.Array.Rank);
         }
 
         /// <summary>
@@ -565,7 +565,7 @@ namespace Solrilor.FormulaEditor
                 {
                     // Elements without a name are named after the assigned variable and their
                     // position, such as index 0, 1 and so on.
-                    varName = GetVariableNameForList(AssingmentVar, new IpValue((double)i));
+                    varName = GetVariableNameForList(AssingmentVar, new IpValue(i));
                 }
 
                 IpValue newVal = ctx.EvaluateExpressionResultType(val, varName, val.Unit);

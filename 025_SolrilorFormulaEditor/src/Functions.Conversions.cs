@@ -74,11 +74,11 @@ namespace Solrilor.FormulaEditor
 
                 if (chInfo != null)
                 {
-                    return new IpValue((double)NrOfBlocks(chInfo));
+                    return new IpValue(NrOfBlocks(chInfo));
                 }
                 else if (chInfoFile != null)
                 {
-                    return new IpValue((double)NrOfBlocks(chInfoFile));
+                    return new IpValue(NrOfBlocks(chInfoFile));
                 }
                 throw new EvalError(FormulaEditor.SyntaxError);
             }
@@ -419,13 +419,13 @@ namespace Solrilor.FormulaEditor
             switch (display.MainDrawing.xAxis.AxisMode)
             {
                 case TransAsXAxisMode.AbsoluteTime:
-                    return (IpValue)(int)0;
+                    return (IpValue)0;
                 case TransAsXAxisMode.TimeZeroAtTrigger:
-                    return (IpValue)(int)1;
+                    return (IpValue)1;
                 case TransAsXAxisMode.SamplesZeroAtTriggerOverlay:
-                    return (IpValue)(int)2;
+                    return (IpValue)2;
                 case TransAsXAxisMode.SamplesZeroAtFirstSampleOverlay:
-                    return (IpValue)(int)3;
+                    return (IpValue)3;
                 default:
                     throw new NotSupportedException("This axis mode is not supported yet");
             }

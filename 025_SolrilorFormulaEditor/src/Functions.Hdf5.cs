@@ -294,7 +294,7 @@ namespace Solrilor.FormulaEditor
             if (handle == null)
                 throw new ArgumentException("HDF5 handle not valid");
 
-            return new IpValue((double)handle.Tpc5File.Measurements.Count);
+            return new IpValue(handle.Tpc5File.Measurements.Count);
         }
         
         public static IpValue h5GetMeasurement(IIpContext ctx, string AssingmentVar, IpValue[] args)
@@ -324,7 +324,7 @@ namespace Solrilor.FormulaEditor
             if (handle == null)
                 throw new ArgumentException("Measurement handle not valid");
 
-            return new IpValue((double)handle.Channels.Count);
+            return new IpValue(handle.Channels.Count);
         }
 
         public static IpValue h5GetChannel(IIpContext ctx, string AssingmentVar, IpValue[] args)
@@ -355,7 +355,7 @@ namespace Solrilor.FormulaEditor
             if (handle == null)
                 throw new ArgumentException("Channel handle not valid");
 
-            return new IpValue((double)handle.Blocks.Count);
+            return new IpValue(handle.Blocks.Count);
         }
         public static IpValue h5GetBlock(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
@@ -573,7 +573,7 @@ namespace Solrilor.FormulaEditor
             // indices 10 and 20, so 11 samples. When both times lie past the end, both indices
             // clamp to Length and the result is 1.
             var nrSamples = endIndex - startIndex + 1;
-            return new IpValue((double)nrSamples);
+            return new IpValue(nrSamples);
         }
 
         /// <summary>

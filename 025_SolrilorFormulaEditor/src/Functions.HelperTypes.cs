@@ -31,7 +31,7 @@ namespace Solrilor.FormulaEditor
             // Selects the time-axis mode. 0, 2 and 3 take start and end as doubles, in seconds,
             // UTC seconds and local seconds. 1 takes start and end as DateTime values. Any other
             // value throws NotSupportedException.
-            IpValue value = (IpValue)args[1];
+            IpValue value = args[1];
             switch (value.IntValue)
             {
                 case 0:

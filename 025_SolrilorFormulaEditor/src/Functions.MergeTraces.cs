@@ -372,7 +372,7 @@ namespace Solrilor.FormulaEditor
                 {
                     m = f.AppendMeasurement();
                 }
-                m = (IMeasurement)f.Measurements[0];
+                m = f.Measurements[0];
 
                 IChannel c;
                 // Channels and blocks may only be created one past the current end: with 2
@@ -399,7 +399,7 @@ namespace Solrilor.FormulaEditor
                 }
                 else
                 {
-                    c = (IChannel)m.Channels[channelIdx];
+                    c = m.Channels[channelIdx];
                 }
 
 
@@ -432,7 +432,7 @@ namespace Solrilor.FormulaEditor
 
                 // Reads the channel and block back from the file structure so the loop writes
                 // through the objects held by the measurement.
-                c = (IChannel)f.Measurements[0].Channels[channelIdx];
+                c = f.Measurements[0].Channels[channelIdx];
                 b = c.Blocks[blockIdx];
 
                 for (int traceIdx = tracesStartFrom; traceIdx < args.Length; traceIdx++)

@@ -56,8 +56,8 @@ namespace Solrilor.FormulaEditor
                     if (Arg1.Equals("writeThroughCache", StringComparison.OrdinalIgnoreCase)) return dInfo.WriteTroughCache;
                     if (Arg1.Equals("modelType", StringComparison.OrdinalIgnoreCase)) return dInfo.ModelType;
                     // Disk space values are cast to double before being returned.
-                    if (Arg1.Equals("freeDiskSpace", StringComparison.OrdinalIgnoreCase)) return (double)dInfo.FreeDiskSpace;
-                    if (Arg1.Equals("totalDiskSpace", StringComparison.OrdinalIgnoreCase)) return (double)dInfo.TotalDiskSpace;
+                    if (Arg1.Equals("freeDiskSpace", StringComparison.OrdinalIgnoreCase)) return dInfo.FreeDiskSpace;
+                    if (Arg1.Equals("totalDiskSpace", StringComparison.OrdinalIgnoreCase)) return dInfo.TotalDiskSpace;
                     // Reached when the key matches none of the device keys; the same key can mean
                     // something else at board or input level (for example "isSimulated").
                     return new IpValue(double.NaN);
@@ -360,7 +360,7 @@ namespace Solrilor.FormulaEditor
             {
                 return sys.SoftwareTrigger();
             }
-            return new IpValue((bool)false);
+            return new IpValue(false);
         }
 
         /// <summary>
@@ -479,8 +479,8 @@ namespace Solrilor.FormulaEditor
             string args2 = args[1].StringValue;
 
             int timeOut = args.Length >= 3 ? 1000 * (int)args[2].DoubleValue : -1;
-            bool date = args.Length >= 4 ? (bool)args[3].BoolValue : true; 
-            bool displayWindow = args.Length >= 5 ? (bool)args[4].BoolValue : false;
+            bool date = args.Length >= 4 ? args[3].BoolValue : true; 
+            bool displayWindow = args.Length >= 5 ? args[4].BoolValue : false;
             bool success;
             String res = Formulas.CallBatch(fileName, args2, displayWindow , timeOut, date, out success);
             if (success == false) return new IpValue(res);

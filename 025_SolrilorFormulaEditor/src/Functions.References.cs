@@ -169,7 +169,7 @@ namespace Solrilor.FormulaEditor
 
         public static IpValue GetNrOfReferences(IIpContext ctx, string AssingmentVar, IpValue[] args)
         {
-            return new IpValue((double)ReferenceManager.Instance.References.Count);
+            return new IpValue(ReferenceManager.Instance.References.Count);
         }
 
         public static IpValue GetReference(IIpContext ctx, string AssingmentVar, IpValue[] args)
@@ -363,7 +363,7 @@ namespace Solrilor.FormulaEditor
             {
                 props.Add("length", 0.0);
             }
-            props.Add("value", new IpValue((object)val.Value));
+            props.Add("value", new IpValue(val.Value));
 
             switch (val.Type)
             {

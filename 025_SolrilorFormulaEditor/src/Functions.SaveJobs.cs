@@ -46,7 +46,7 @@ namespace Solrilor.FormulaEditor
             // true when any handle is still calculating.
             if (args[0].IsList)
             {
-                foreach (var Obj in (List<object>)args[0].ListValue)
+                foreach (var Obj in args[0].ListValue)
                 {
                     if (Obj is string)
                     {

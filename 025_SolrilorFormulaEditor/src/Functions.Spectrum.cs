@@ -73,7 +73,7 @@ namespace Solrilor.FormulaEditor
             var numerator = args[1].DoubleArray;
             var denominator = args[2].DoubleArray;
             var values = Formulas.ApplyFilter(wfm.Samples, numerator, denominator);
-            return new IpValue(new Waveform(new VirtualArray<double>((IDataSource<double>)values), wfm.XAxis));
+            return new IpValue(new Waveform(new VirtualArray<double>(values), wfm.XAxis));
         }
 
         public static IpValue BilinearTransform(IIpContext ctx, String AssingmentVar, IpValue[] args)

@@ -150,7 +150,7 @@ namespace Solrilor.FormulaEditor
                     throw new Functions.EvalError(FormulaEditor.InvalidValue, 4);
                 // The duration must fit in a long, and at most long.MaxValue is accepted. A
                 // non-positive sample rate would give an unusable time step.
-                if (duration > (double)long.MaxValue)
+                if (duration > long.MaxValue)
                     throw new Functions.EvalError(FormulaEditor.InvalidValue, 4);
                 return new IpValue(Solrilor.Mathematic.Formulas.Sinus(amplitude, dcOffset, frequency, sampleRate, duration));
             }
@@ -199,7 +199,7 @@ namespace Solrilor.FormulaEditor
                     double duration = args[2].DoubleValue;
                     if (duration < 0.0)
                         throw new Functions.EvalError(FormulaEditor.InvalidValue, 4);
-                    if (duration > (double)long.MaxValue)
+                    if (duration > long.MaxValue)
                         throw new Functions.EvalError(FormulaEditor.InvalidValue, 4);
 
                     return new IpValue(Solrilor.Mathematic.Formulas.Ramp(ampl, sampleRate, duration));
@@ -226,7 +226,7 @@ namespace Solrilor.FormulaEditor
                     double duration = args[3].DoubleValue;
                     if (duration < 0.0)
                         throw new Functions.EvalError(FormulaEditor.InvalidValue, 4);
-                    if (duration > (double)long.MaxValue)
+                    if (duration > long.MaxValue)
                         throw new Functions.EvalError(FormulaEditor.InvalidValue, 4);
 
                     return new IpValue(Solrilor.Mathematic.Formulas.Ramp(amplifier, offset, sampleRate, duration));

@@ -166,7 +166,7 @@ namespace Solrilor.FormulaEditor
 			// -1 marks a level as not given, so this checks only the system as a whole before the
 			// count is read.
 			ctx.CheckChannelStatus(-1, -1, -1, true);
-			return new IpValue((double)system.Devices.Count);
+			return new IpValue(system.Devices.Count);
 		}
 
 		public static IpValue GetNrOfBoards(IIpContext ctx, String AssingmentVar, IpValue[] args)
@@ -175,7 +175,7 @@ namespace Solrilor.FormulaEditor
 			// The value is truncated toward zero, so 1.9 picks device 1.
 			int devIx = (int)args[0].DoubleValue;
 			ctx.CheckChannelStatus(devIx, -1, -1, true);
-			return new IpValue((double)system.Devices[devIx].Boards.Count);
+			return new IpValue(system.Devices[devIx].Boards.Count);
 		}
 
 		public static IpValue GetNrOfInputs(IIpContext ctx, String AssingmentVar, IpValue[] args)
@@ -184,7 +184,7 @@ namespace Solrilor.FormulaEditor
 			int devIx = (int)args[0].DoubleValue;
 			int boardIx = (int)args[1].DoubleValue;
 			ctx.CheckChannelStatus(devIx, boardIx, -1, true);
-			return new IpValue((double)system.Devices[devIx].Boards[boardIx].Inputs.Count);
+			return new IpValue(system.Devices[devIx].Boards[boardIx].Inputs.Count);
 		}
 
 		public static IpValue SetFormulaError(IIpContext ctx, String AssingmentVar, IpValue[] args)

@@ -114,7 +114,7 @@ namespace Solrilor.FormulaEditor
                   double dMag1 = Math.Sqrt(value1.Real * value1.Real + value1.Imaginary * value1.Imaginary);
                   return EvaluateDoubleValue(node, dMag0, dMag1);
                case TDataType.dtList:
-                  return EvaluateListValue(node, (List<object>)value0.ListValue, (List<object>)value1.ListValue);
+                  return EvaluateListValue(node, value0.ListValue, value1.ListValue);
                case TDataType.dtArray:
                   // The left operand decides whether both lists are read as double or string
                   // arrays, since the types already matched.
@@ -696,8 +696,8 @@ namespace Solrilor.FormulaEditor
           trace2Length = channel.BlockLength(1);
           var values2 = channel.GetData(1, 0, trace2Length);
 
-          var trace1 = new VirtualArray<double>((double[])values1);
-          var trace2 = new VirtualArray<double>((double[])values2);
+          var trace1 = new VirtualArray<double>(values1);
+          var trace2 = new VirtualArray<double>(values2);
 
           var traceResult = new WaveformFFT(trace1, -1, trace2, trace_1_xaxis.SampleRateHertz, scaling, isDbScaled);
           

@@ -518,7 +518,7 @@ namespace Solrilor.FormulaEditor
 						{
 							// The cast requires the list value to be a List<object>. Any other
 							// IList here throws InvalidCastException.
-							IList<object> newVar = CollectionHelper.Clone<object>((List<object>)result.ListValue);
+							IList<object> newVar = CollectionHelper.Clone<object>(result.ListValue);
 							result = new IpValue(0.0);
 							result.Value = newVar;
 						}

@@ -98,7 +98,7 @@ namespace Solrilor.FormulaEditor
                 // An empty array gets a default XAxis instead of the device timing. This covers
                 // the empty array used when IgnoreDataAvailability is set.
                 IpValue result = new IpValue(new Waveform(yValues, yValues.Length == 0 ? new XAxis() : metaXAxis, amplMeta?.PhysicalUnit ?? ""));
-                ((dynamic)result.MetaData).ChannelInfo = channelInfo;
+                result.MetaData.ChannelInfo = channelInfo;
 
                 return result;
             }

@@ -147,7 +147,7 @@ namespace Solrilor.FormulaEditor
 
 					// Complex arrays also accept plain numbers; in that case the number's real and
 					// imaginary parts are stored.
-					arr[(long)ipAccessValues[0].IntValue] = new System.Numerics.Complex(val.Real, val.Imaginary);
+					arr[ipAccessValues[0].IntValue] = new System.Numerics.Complex(val.Real, val.Imaginary);
 				}
 				else if (array.IsDoubleArray)
 				{
@@ -156,7 +156,7 @@ namespace Solrilor.FormulaEditor
 
 					if (!val.IsNumber) { throw new Parser.EEvalError(FormulaEditor.MixedDataTypes, tn.LineNr, tn.NodeStart, tn.NodeLength, tn.SourcePath); }
 
-					arr[(long)ipAccessValues[0].IntValue] = val.DoubleValue;
+					arr[ipAccessValues[0].IntValue] = val.DoubleValue;
 				}
 				else if (array.IsStringArray)
 				{
@@ -165,7 +165,7 @@ namespace Solrilor.FormulaEditor
 
 					if (!val.IsString) { throw new Parser.EEvalError(FormulaEditor.MixedDataTypes, tn.LineNr, tn.NodeStart, tn.NodeLength, tn.SourcePath); }
 
-					arr[(long)ipAccessValues[0].IntValue] = val.StringValue;
+					arr[ipAccessValues[0].IntValue] = val.StringValue;
 				}
 				else if (array.IsMultidimensionalArray)
 				{

@@ -208,7 +208,7 @@ namespace Solrilor.FormulaEditor
             // Every package instance must implement IDisposable, or the cast throws
             // InvalidCastException.
             for (int i = 0; i < MathFunctions.Count; i++)
-                ((IDisposable)MathFunctions[i]).Dispose();
+                MathFunctions[i].Dispose();
         }
         #endregion
 
