@@ -55,7 +55,7 @@ namespace Solrilor.Utils
         /// <param name="boundsPixels">The pixel boundaries where the image will be rendered.</param>
         public static Image RenderToBitmap(Rectangle boundsPixels, Action<Graphics> paintFunc)
         {
-            return RenderToBitmap(boundsPixels, paintFunc, 96f);
+            return RenderToBitmap(boundsPixels, paintFunc, DefaultDPI);
         }
 
         /// <summary>
