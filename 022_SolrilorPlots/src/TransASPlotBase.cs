@@ -1889,7 +1889,7 @@ namespace Solrilor.Plots
                     var band = this.horizontalBand[i];
                     band.SetNumRulersRight(numRulers);
                     // Example: going to 2 right rulers disposes indexes 14..23.
-                    for (int j = 24; j > 12 + numRulers; j--)
+                    for (int j = NumRulers; j > 12 + numRulers; j--)
                     {
                         band.DisposeAllTracesForRuler(j - 1);
                     }

@@ -230,7 +230,7 @@ namespace Solrilor.Plots
 			{
 				// Horizontal zoom strip leaves 10 on each end and the 5 tall shift strip at the
 				// top; e.g. range 0..400 gives x 10 to 390.
-				return new RectangleF(start + 10f, inner.Top + 5f, end - start - 20f, inner.Height - 5f);
+				return new RectangleF(start + 10f, inner.Top + _HShiftHeight, end - start - 20f, inner.Height - _HShiftHeight);
 			}
 		}
 
