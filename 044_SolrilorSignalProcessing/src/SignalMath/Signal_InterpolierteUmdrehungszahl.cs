@@ -246,7 +246,7 @@ namespace Solrilor.SignalProcessing.SignalMath
 
             public override long CacheSize
             {
-                get { return 1048576L; }
+                get { return blockSize; }
             }
 
             public override void Dispose()

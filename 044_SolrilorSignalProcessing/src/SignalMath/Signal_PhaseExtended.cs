@@ -231,7 +231,7 @@ namespace Solrilor.SignalProcessing.SignalMath
 
             public long CacheSize
             {
-                get { return 1048576L; }
+                get { return blockSize; }
             }
 
             public void Dispose()

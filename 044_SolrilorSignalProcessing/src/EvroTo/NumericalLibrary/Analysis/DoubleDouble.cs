@@ -2318,7 +2318,7 @@ public		struct DoubleDouble : IFormattable, IComparable<DoubleDouble>, IEquatabl
 		#endregion
 
 		#region Constants
-		private static readonly DoubleDouble k17 = (DoubleDouble)100000000000000000L;
+		private static readonly DoubleDouble k17 = (DoubleDouble)l17;
 		/// <summary>
 		/// k33 is 10^33, formed exactly as 10^17 * 10^16.
 		/// </summary>
