@@ -300,7 +300,7 @@ namespace Solrilor.HdfFiles.FileTypes
       //  the old tps5
       if (CreatorRevision < 533)
       {
-        returnValue = Conversion(format, CreatorRevision, 7, 7, path, delegate (HDF5.File file, ReadOnlyCollection<IMeasurement> measurements)
+        returnValue = Conversion(format, CreatorRevision, _FileFormatOldestVersion, _FileFormatCompatibleVersion, path, delegate (HDF5.File file, ReadOnlyCollection<IMeasurement> measurements)
          {
            // Only the single combined measurement exists after flattening, so it holds the
            // channels of every stored measurement.
@@ -322,7 +322,7 @@ namespace Solrilor.HdfFiles.FileTypes
       {
         if (format == 5 || format == 6)
         {
-          returnValue = Conversion(format, CreatorRevision, 7, 7, path, delegate (HDF5.File file, ReadOnlyCollection<IMeasurement> measurements)
+          returnValue = Conversion(format, CreatorRevision, _FileFormatOldestVersion, _FileFormatCompatibleVersion, path, delegate (HDF5.File file, ReadOnlyCollection<IMeasurement> measurements)
           {
             file.Attributes.SetScalar("filetype", _FileType);
           });
