@@ -71,13 +71,13 @@ namespace Solrilor.Graph.Scales.NumberInterpretations
 
             // Each lower bound sits slightly under its unit, so a step of 60 s or 1 s still counts
             // as minute or second precision despite floating-point error.
-            if (resolution > 365 * 24 * 60 * 60)         // year
+            if (resolution > 365 * oneDay)         // year
                 interpretationFormat = "yyyy";
-            else if (resolution > 30 * 24 * 60 * 60)   // month
+            else if (resolution > 30 * oneDay)   // month
                 interpretationFormat = "yyyy.MM";
-            else if (resolution > 24 * 60 * 60 - 0.1) // day
+            else if (resolution > oneDay - 0.1) // day
                 interpretationFormat = "yyyy.MM.dd";
-            else if (resolution > 60 - 0.1)           // min
+            else if (resolution > oneMin - 0.1)           // min
                 interpretationFormat = "yyyy.MM.dd HH:mm";
             else if (resolution > 1 - 0.01)         // sek
                 interpretationFormat = "yyyy.MM.dd HH:mm:ss";
@@ -100,7 +100,7 @@ namespace Solrilor.Graph.Scales.NumberInterpretations
 
             // Adding 5000 s before Date moves a value that falls just before midnight onto the
             // next date, so a day gridline shows the right day.
-            if (resolution > 24 * 60 * 60 - 0.1)          // day
+            if (resolution > oneDay - 0.1)          // day
             {
                 //Round ol  til nærmeste dag
                 dt = dt.AddSeconds(5000);
@@ -135,27 +135,27 @@ namespace Solrilor.Graph.Scales.NumberInterpretations
             string interpretationFormat;
             string commonPartFormat;
 
-            if (resolution > 365 * 24 * 60 * 60)         // year
+            if (resolution > 365 * oneDay)         // year
             {
                 interpretationFormat = "yyyy";
                 commonPartFormat = "";
             }
-            else if (resolution > 30 * 24 * 60 * 60)   // month
+            else if (resolution > 30 * oneDay)   // month
             {
                 interpretationFormat = "yyyy.MM";
                 commonPartFormat = "";
             }
-            else if (resolution > 24 * 60 * 60 - 0.1) // day
+            else if (resolution > oneDay - 0.1) // day
             {
                 interpretationFormat = "yyyy.MM.dd";
                 commonPartFormat = "";
             }
-            else if (resolution > 1 * 60 * 60 - 1)    // hour
+            else if (resolution > oneHour - 1)    // hour
             {
                 interpretationFormat = "yyyy.MM.dd HH:mm";
                 commonPartFormat = "";
             }
-            else if (resolution > 60 - 0.1)           // min
+            else if (resolution > oneMin - 0.1)           // min
             {
                 interpretationFormat = "HH:mm";
                 commonPartFormat = "yyyy.MM.dd";
@@ -209,7 +209,7 @@ namespace Solrilor.Graph.Scales.NumberInterpretations
             {
                 DateTime dt = NumberToInterpretation(numbers[i]);
 
-                if (resolution > 1 * 60 * 60 * 24 - 0.1)     // day
+                if (resolution > oneDay - 0.1)     // day
                 {
                     //Round ol  til nærmeste dag
                     dt = dt.AddSeconds(5000);
@@ -243,17 +243,17 @@ namespace Solrilor.Graph.Scales.NumberInterpretations
                 10.0, 
                 20.0, 
                 30.0, 
-                1*60.0,
-                2*60.0, 
-                5.0*60.0, 
-                10.0*60.0, 
-                20.0*60.0, 
-                30.0*60.0, 
-                1.0*60*60,
-                2.0*60*60,
-                4.0*60*60, 
-                6.0*60*60, 
-                12.0*60*60, 
+                1*oneMin,
+                2*oneMin, 
+                5.0*oneMin, 
+                10.0*oneMin, 
+                20.0*oneMin, 
+                30.0*oneMin, 
+                1.0*oneHour,
+                2.0*oneHour,
+                4.0*oneHour, 
+                6.0*oneHour, 
+                12.0*oneHour, 
                 1.0*oneDay, 
                 2.0*oneDay, 
                 5.0*oneDay, 
