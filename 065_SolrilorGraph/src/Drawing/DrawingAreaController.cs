@@ -298,7 +298,6 @@ namespace Solrilor.Graph.Drawing
 
         private void Control_OnMouseDown(object sender, MouseEventArgs e)
         {
-			// ***************** BEGIN FIX-68269 *******************
 			// modified February 2013 so that entire method returns without action if chart not drawn (ie isDrawn == false).
 			if (!_drawing.isDrawn)
 				return;
@@ -307,7 +306,6 @@ namespace Solrilor.Graph.Drawing
 			if (_trackingDrawingElement != null)
 				return;
 
-			// ***************** END FIX-68269 *******************
 			if (_drawing != null)
 			{
 				PointF point_mm = PixelToMm(e);
@@ -354,11 +352,9 @@ namespace Solrilor.Graph.Drawing
 
         private void Control_OnMouseMove(object sender, MouseEventArgs e)
         {
-			// ***************** BEGIN FIX-68269 *******************
 			// modified February 2013 so that entire method returns without action if chart not drawn (ie isDrawn == false).
 			if (!_drawing.isDrawn)
 				return;
-			// ***************** END FIX-68269 *******************
 			PointF point_mm = PixelToMm(e);
 
 			//if object is being pragged around, its mouse move event gets called
@@ -468,11 +464,9 @@ namespace Solrilor.Graph.Drawing
 
 		private void Control_OnMouseUp(object sender, MouseEventArgs e)
 		{
-			// ***************** BEGIN FIX-68269 *******************
 			// modified February 2013 so that entire method returns without action if chart not drawn (ie isDrawn == false).
 			if (!_drawing.isDrawn)
 				return;
-			// ***************** END FIX-68269 *******************
 
 			if (_trackingDrawingElement != null)
 			{
@@ -557,11 +551,9 @@ namespace Solrilor.Graph.Drawing
 
 		private void control_DragOver(object sender, DragEventArgs e)
 		{
-			// ***************** BEGIN FIX-68269 *******************
 			// modified February 2013 so that entire method returns without action if chart not drawn (ie isDrawn == false).
 			if (_drawing == null || !_drawing.isDrawn)
 				return;
-			// ***************** END FIX-68269 *******************
 
 			PointF p = _drawing.ConvertToClient(new Point(e.X,e.Y));
 			this.DoMousePointingDragOverCheck(p,e);
@@ -778,12 +770,10 @@ namespace Solrilor.Graph.Drawing
 
 		public void MouseWheel(MouseEventArgs e)
 		{
-			// ***************** BEGIN FIX-68269 *******************
 			// modified February 2013 so that entire method returns without action if chart not drawn (ie isDrawn == false).
 			if (!_drawing.isDrawn)
 				return;
 
-			// ***************** END FIX-68269 *******************
 			PointF point_mm = PixelToMm(e);
 
 			if (_trackingDrawingElement != null)
