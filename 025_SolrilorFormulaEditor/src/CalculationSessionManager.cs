@@ -572,7 +572,7 @@ namespace Solrilor.FormulaEditor
 
         /// <summary>
         /// Gesetzte Haltepunkte aktualisieren
-        /// F#252 zusätzlich Haltepunkte können während des Editierens von Variablen gesetzt werden.
+        /// zusätzlich Haltepunkte können während des Editierens von Variablen gesetzt werden.
         /// während der Edition können jedoch keine Änderungen an den Variablen vorgenommen werden.
         /// </summary>
         /// <param name="context">Der Context der berechneten Formel (zugleich auch das hinterlegte Objekt im Projektbaum)</param>
@@ -769,7 +769,7 @@ namespace Solrilor.FormulaEditor
             // Zug. Editor finden und zum Vordergrund machen
             SetActiveFormulaEditor(srcPath);
 
-            //F#252 zusätzlich Haltepunkte während der Variablenedition
+            //zusätzlich Haltepunkte während der Variablenedition
             if (CurrentDebuggingEditor != null)
             {
                 // Here the line is marked only while values are edited. Otherwise the step events

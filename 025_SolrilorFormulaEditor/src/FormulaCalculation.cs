@@ -439,7 +439,7 @@ namespace Solrilor.FormulaEditor
             Parser p = new Parser(FormulaId, workingDirectory, TraceMath, ExternDisplayElements);
             Parser.TExprParseResult res = p.Parse0(sourcePath, formula);
 
-            // (#34123) If it wasn't the intention of the caller to immeadiatly execute the formula but there is already 
+            // If it wasn't the intention of the caller to immeadiatly execute the formula but there is already 
             // a Thread running, give out the message that there is already able Thread currently working
             if (!calcImmediateley && this._backgroundWorker.IsBusy)
             {
