@@ -54,7 +54,7 @@ namespace Solrilor.Plots
         /// gibt an, ob der Waveform overload ausblenden (true) oder einblenden (false) soll (Default: true). Mit ResetOverload kann er zurückgesetzt werden.
         /// </summary>
         /// <remarks>
-        /// Die Property wurde im Zuge von #16291 eingeführt, da die mit dem Overload verbundenen Funktionalitäten nicht im InputModel
+        /// Die Property wurde eingeführt, da die mit dem Overload verbundenen Funktionalitäten nicht im InputModel
         /// als auch TpcInputDataSource gekapselt werden können. Ziel war es das OverloadModel und die dazugelörige Waveform ausklink- und einfügbar zu machen.
         /// 
         /// Time of Last / first ... (siehe Kommentar von ##) für die Anzeigedauer funktioniert nur korrekt, wenn der Waveform mit ShowOverloadStatus = true geplottet wird.
