@@ -166,10 +166,10 @@ namespace Solrilor.Plots
                     return new float[] { ys[0] };
 				}
 
-                var ys0xxx = base.GetYPointsFromX(waveform, xReal);
-                if (ys0xxx == null || ys0xxx.Length == 0)
+                var baseYs = base.GetYPointsFromX(waveform, xReal);
+                if (baseYs == null || baseYs.Length == 0)
                      return new float[0] { };
-                return new float[] { ys0xxx[0] };
+                return new float[] { baseYs[0] };
             }
             catch (Exception)
             {

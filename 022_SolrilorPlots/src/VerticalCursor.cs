@@ -304,10 +304,10 @@ namespace Solrilor.Plots {
                 {
                   yValue = res[0];
                 }
-                string wayt = ShowUnit ? "" : "NoUnit";
+                string unit = ShowUnit ? "" : "NoUnit";
 
                 string tmp_txt = StringUtils.NumberToString(yValue,
-                        NumberFormat, NumberOfDigits, wayt
+                        NumberFormat, NumberOfDigits, unit
                 );
 
                 SizeF tmp_txse = GraphicsHelper.MeasureDisplayString(c.graphics, tmp_txt, Font);
