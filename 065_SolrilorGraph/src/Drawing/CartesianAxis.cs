@@ -1095,13 +1095,13 @@ namespace Solrilor.Graph.Drawing
                                     }
                                     using (Brush txtBrush = new SolidBrush(c.IsPrinter ? Color.Black : this.ChannelNamesColor))
                                     {
-                                        float yyy = textBound.Bottom - textsize.Height;
+                                        float labelY = textBound.Bottom - textsize.Height;
                                         // The label's across-axis position is kept between the
                                         // start and the end of the cell as seen in the rotated
                                         // frame.
-                                        yyy = yyy < markerBound.X ? markerBound.X : yyy;
-                                        yyy = yyy + textsize.Height > markerBound.Right ? markerBound.Right - textsize.Height : yyy;
-                                        c.graphics.DrawText(CustomLabel, font, txtBrush, new PointF(transformW, yyy));
+                                        labelY = labelY < markerBound.X ? markerBound.X : labelY;
+                                        labelY = labelY + textsize.Height > markerBound.Right ? markerBound.Right - textsize.Height : labelY;
+                                        c.graphics.DrawText(CustomLabel, font, txtBrush, new PointF(transformW, labelY));
                                     }
                                 }
                                 c.graphics.ResetClip();
