@@ -1426,7 +1426,7 @@ namespace Solrilor.Skeletons
 
                 TabPage firstPage = this.GetActivePageFromLeaf(groups.ActiveLeaf);
                 TabGroupLeaf lastActiveLeaf = groups.ActiveLeaf;
-                TabPage standingHas = groups.ActiveTabPage;
+                TabPage standingHere = groups.ActiveTabPage;
                 groups.AddTabPage(table, title);
 
                 TabWindowPlacements.Placement placement = GetScalarAPlacement();
@@ -1435,14 +1435,14 @@ namespace Solrilor.Skeletons
 
                 if (groups.ActiveLeaf != null)
                 {
-                    Size daySize = table.GetDataTableSize();
-                    groups.ActiveLeaf.SetPixelLength(isHorizontal ? daySize.Width : daySize.Height);
+                    Size tableSize = table.GetDataTableSize();
+                    groups.ActiveLeaf.SetPixelLength(isHorizontal ? tableSize.Width : tableSize.Height);
                 }
 
                 if (lastActiveLeaf != null && lastActiveLeaf.TabControl != null && firstPage != null)
                     lastActiveLeaf.TabControl.SelectedTab = firstPage;
-                if (standingHas != null)
-                    standingHas.Selected = true;
+                if (standingHere != null)
+                    standingHere.Selected = true;
 
                 if (selectPage != null && selectPage.Control is WaveformDisplay)
                 {
@@ -4423,12 +4423,12 @@ namespace Solrilor.Skeletons
 
                 e.ContextMenuStrip.Items.Add("-");
 
-                ToolStripMenuItem setMainFormel = new ToolStripMenuItem(SkeletonsResources.SetMainFormula, null, (object sender, EventArgs ensiasd) =>
+                ToolStripMenuItem setMainFormel = new ToolStripMenuItem(SkeletonsResources.SetMainFormula, null, (object sender, EventArgs args) =>
                 {
                     formulaEditor.IsMainFormula = true;
                 });
 
-                ToolStripMenuItem renameFormula = new ToolStripMenuItem(SkeletonsResources.RenameFormula, null, (object sender, EventArgs ensiasd) =>
+                ToolStripMenuItem renameFormula = new ToolStripMenuItem(SkeletonsResources.RenameFormula, null, (object sender, EventArgs args) =>
                 {
                     RenameFormula(formulaEditor);
                 });
@@ -4438,7 +4438,7 @@ namespace Solrilor.Skeletons
                 
                 if (formulaEditor.IsExternalFormula)
                 {
-                    ToolStripMenuItem copyFormula = new ToolStripMenuItem(SkeletonsResources.IncludeFormula, null, (object sender, EventArgs ensiasd) =>
+                    ToolStripMenuItem copyFormula = new ToolStripMenuItem(SkeletonsResources.IncludeFormula, null, (object sender, EventArgs args) =>
                     {
                         ExperimentSet set = ExperimentHandle.ExperimentSet;
                         DialogResult res = Win32Dialogs.MsgBox.Show(string.Format(SkeletonsResources.ProceedingIncludingFormula, Path.GetFileName(set.Filepath)), "", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
@@ -4457,13 +4457,13 @@ namespace Solrilor.Skeletons
 
                 e.ContextMenuStrip.Items.Add("-");
 
-                ToolStripMenuItem calccurrent = new ToolStripMenuItem(SkeletonsResources.CalculateCurrentFormula, null, (object sender, EventArgs ensiasd) =>
+                ToolStripMenuItem calccurrent = new ToolStripMenuItem(SkeletonsResources.CalculateCurrentFormula, null, (object sender, EventArgs args) =>
                 {
                     FormulaEditorManager.StartCalculation(new FormulaContext(), formulaEditor);
                 });
                 e.ContextMenuStrip.Items.Add(calccurrent);
 
-                ToolStripMenuItem debugcurrent = new ToolStripMenuItem(SkeletonsResources.DebugCurrentFormula, null, (object sender, EventArgs ensiasd) =>
+                ToolStripMenuItem debugcurrent = new ToolStripMenuItem(SkeletonsResources.DebugCurrentFormula, null, (object sender, EventArgs args) =>
                 {
                     FormulaEditorManager.StartDebugging(new FormulaContext(), formulaEditor);
                 });
