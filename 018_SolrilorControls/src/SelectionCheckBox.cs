@@ -18,9 +18,9 @@ namespace Solrilor.Controls
         public new event EventHandler Click;
 
 		private BlockListView _view;
-		private SelectAll flag;
-		private UnselectAllBut flag2;
-		private ShiftSelect flag3;
+		private SelectAll _selectAll;
+		private UnselectAllBut _unselectAll;
+		private ShiftSelect _shiftSelect;
 
 		private int _selectedHeight = 40;
 
@@ -30,7 +30,7 @@ namespace Solrilor.Controls
 			set { _selectedHeight = value; }
 		}
 
-		private Copy copyFlag;
+		private Copy _copy;
 
 		private ButtonUp buttonUp;
 		private ButtonDown buttonDown;
@@ -43,12 +43,12 @@ namespace Solrilor.Controls
 			CheckAlign = ContentAlignment.MiddleLeft;
 			TextAlign = ContentAlignment.MiddleLeft;
 			this.Text = item.ToString();
-			flag = selectAll;
-			flag2 = unselectAll;
-			flag3 = shiftSelect;
+			_selectAll = selectAll;
+			_unselectAll = unselectAll;
+			_shiftSelect = shiftSelect;
 			buttonUp = up;
 			buttonDown = down;
-			copyFlag = copy;
+			_copy = copy;
 		}
 
 		/// <summary>
@@ -61,7 +61,7 @@ namespace Solrilor.Controls
 			base.OnClick(e);
 			if (ModifierKeys == Keys.Control)
 			{
-				copyFlag();
+				_copy();
 				return;
 			}
 			CheckedItem item = Item;
@@ -70,17 +70,17 @@ namespace Solrilor.Controls
 			{
 				if (item.IsSelected == false)
 				{
-					flag2(item);
+					_unselectAll(item);
 					item.IsSelected = true;
 				}
 				else
 				{
-					flag2(item);
+					_unselectAll(item);
 				}
 			}
 			else
 			{
-				flag3(item);
+				_shiftSelect(item);
 			}
 		}
 
@@ -103,7 +103,7 @@ namespace Solrilor.Controls
 			}
 			if (keyData == (Keys.Control | Keys.A))
 			{
-				flag();
+				_selectAll();
 				return true;
 			}
 			// Space on an unfocused box focuses it and clicks it.
@@ -151,7 +151,7 @@ namespace Solrilor.Controls
 		{
 			if (!_item.IsSelected)
 			{
-				flag2(_item);
+				_unselectAll(_item);
 				_item.IsSelected = true;
 			}
 			base.OnEnter(e);
