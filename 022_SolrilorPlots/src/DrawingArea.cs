@@ -13,7 +13,7 @@ namespace Solrilor.Plots
     /// </summary>
     public class DrawingArea : PictureBoxWithInput, IUpdateNeeded
     {
-        private XxxController _controller;
+        private IdleRepaintController _controller;
         private Drawing _drawing;
         private ToolContainerDrawing _toolContainerDrawing;
         private GridLayoutDrawing _gridLay;
@@ -23,7 +23,7 @@ namespace Solrilor.Plots
         {
             Dock = System.Windows.Forms.DockStyle.Fill;
 
-            Controller = new XxxController(this, drawing, null, this);
+            Controller = new IdleRepaintController(this, drawing, null, this);
             Controller.Name = "DrawingArea";
             Drawing = drawing;
             Drawing.DrawingControl = this;
@@ -36,7 +36,7 @@ namespace Solrilor.Plots
 
         #region properties
 
-        public XxxController Controller
+        public IdleRepaintController Controller
         {
             get { return _controller; }
             set { _controller = value; }

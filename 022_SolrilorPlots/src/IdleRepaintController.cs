@@ -9,12 +9,12 @@ namespace Solrilor.Plots
     /// marked through IUpdateNeeded, so the area repaints once when the application is idle. It
     /// also lists the waveform displays shown in the area, which are disposed with it.
     /// </summary>
-    public class XxxController : DrawingAreaController
+    public class IdleRepaintController : DrawingAreaController
     {
         private readonly IUpdateNeeded _updateNeeded;
         private readonly List<WaveformDisplay> _displays = new List<WaveformDisplay>();
 
-        public XxxController(Control control, Solrilor.Graph.MainDrawings.Drawing drawing, SelectionHelper selectionHelper, IUpdateNeeded updateNeeded)
+        public IdleRepaintController(Control control, Solrilor.Graph.MainDrawings.Drawing drawing, SelectionHelper selectionHelper, IUpdateNeeded updateNeeded)
             : base(control, drawing, selectionHelper)
         {
             _updateNeeded = updateNeeded;
