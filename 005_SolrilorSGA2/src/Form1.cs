@@ -924,8 +924,7 @@ namespace Solrilor.SGA2
 
 			try
 			{
-				String data = ObjectHelper.SerializeObjectUTF8<XmlSgaDevice>(xml);
-				return data;
+				return ObjectHelper.SerializeObjectUTF8<XmlSgaDevice>(xml);
 			}
 			catch (Exception)
 			{
