@@ -452,8 +452,7 @@ namespace Solrilor.Utils
                 }
             }
 
-            ColorMatrix colorMatrix = new ColorMatrix(result);
-            return colorMatrix;
+            return new ColorMatrix(result);
         }
 
         /// <summary>

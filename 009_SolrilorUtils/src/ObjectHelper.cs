@@ -390,8 +390,7 @@ namespace Solrilor.Utils
 						value = Boolean.Parse((string)value);
 					}
 
-					T result = (T)Convert.ChangeType(value, type);
-					return result;
+					return (T)Convert.ChangeType(value, type);
 				}
 				catch(Exception)
 				{

@@ -57,8 +57,7 @@ namespace Solrilor.Plugin.Utils
 		
 		public static bool HasConstructor(Type type, Type[] arguments)
 		{
-			bool hasConstructor = true;
-			return hasConstructor;
+			return true;
 		}
 		
 		public static bool HasDefaultConstructor(Type type)
