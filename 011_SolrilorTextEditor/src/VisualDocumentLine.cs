@@ -318,8 +318,7 @@ namespace Solrilor.TextEditor
                 }
             }
 
-            var result = new PointF(Left, Top);
-            return result;
+            return new PointF(Left, Top);
         }
 
         public int GetNextCaretPosition(int visualColumn, MovementDirection direction)

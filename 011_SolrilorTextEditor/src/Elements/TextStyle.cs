@@ -311,8 +311,7 @@ namespace Solrilor.TextEditor.Elements
             // The new style receives the same FontDescription reference, so setting FamilyName,
             // Size or a style flag on either instance changes the description the other reads. The
             // font and the measured size are not copied and are rebuilt on demand.
-            TextStyle ts = new TextStyle(_fontDescription, f, b);           
-            return ts; 
+            return new TextStyle(_fontDescription, f, b); 
         }
 
         /// <summary>

@@ -85,8 +85,7 @@ namespace Solrilor.TextEditor.Elements
         {
             get
             {
-                var h = this.TextStyle.Height;
-                return h;
+                return this.TextStyle.Height;
             }
         }
 
