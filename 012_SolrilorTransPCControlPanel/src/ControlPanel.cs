@@ -1402,8 +1402,7 @@ namespace Solrilor.TransPC.ControlPanel
         {
             get
             {
-                int preferredHeight = expanderDevices.Height + panel1.Height + tcClusterTable.PreferredHeight + 60;
-                return preferredHeight;
+                return expanderDevices.Height + panel1.Height + tcClusterTable.PreferredHeight + 60;
             }
         }
         public event EventHandler ConnectedToDevices;

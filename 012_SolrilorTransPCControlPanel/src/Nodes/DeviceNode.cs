@@ -167,8 +167,7 @@ namespace Solrilor.TransPC.ControlPanel.Nodes
                     // 2 pixels, e.g. a 70 px label gives a 107 px cell.
                     var maxSizeString = "1000.00 GB";
                     var maxFreeSize = g.MeasureString(maxSizeString, font);
-                    var sigSize = new SizeF(maxFreeSize.Width * 1.5f + 2.0f, maxFreeSize.Height + 2.0f);
-                    return sigSize;
+                    return new SizeF(maxFreeSize.Width * 1.5f + 2.0f, maxFreeSize.Height + 2.0f);
                 }
             }
 
