@@ -2557,8 +2557,7 @@ namespace Solrilor.Experiment
                 using (Stream stream = new FileStream(filepath, FileMode.Open, FileAccess.Read))
                 {
                     XmlSerializer formatter = new XmlSerializer(typeof(ExperimentFile));
-                    ExperimentFile file = (ExperimentFile)formatter.Deserialize(stream);
-                    return file;
+                    return (ExperimentFile)formatter.Deserialize(stream);
                 }
             }
             catch (Exception)
