@@ -826,8 +826,7 @@ namespace Solrilor.Documentation
         {
             get 
             {
-                string s = String.Format("Page {0}", PaperControl.PageNumber + 1);
-                return s;
+                return String.Format("Page {0}", PaperControl.PageNumber + 1);
             }
             // The setter is empty so the property looks writable to binding while ignoring edits.
             set { }

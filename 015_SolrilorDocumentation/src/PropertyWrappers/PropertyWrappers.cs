@@ -205,8 +205,7 @@ namespace Solrilor.Documentation.PropertyWrappers
 				// corner was dragged past corner 0. Example: X0 = 30, X1 = 10 gives width 20.
 				float width = Math.Abs(_rectShape.Points[1].X - _rectShape.Points[0].X);
 				float height = Math.Abs(_rectShape.Points[2].Y - _rectShape.Points[0].Y);
-				UnitSize s = new UnitSize(width, height, _rectShape.Points[0].Unit);
-				return s;
+				return new UnitSize(width, height, _rectShape.Points[0].Unit);
 			}
 
 			set

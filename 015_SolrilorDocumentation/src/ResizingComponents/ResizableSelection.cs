@@ -1079,8 +1079,7 @@ namespace Solrilor.Documentation.ResizingComponents
                     return new Rectangle(Location.X, Location.Y, Width, Height);
                 }
                 var p = childControl.Location;
-                Rectangle rect = new Rectangle(p.X - (RectSize.PixelValueInt / 2), p.Y - (RectSize.PixelValueInt / 2), childControl.Width + RectSize.PixelValueInt, childControl.Height + RectSize.PixelValueInt);
-                return rect;
+                return new Rectangle(p.X - (RectSize.PixelValueInt / 2), p.Y - (RectSize.PixelValueInt / 2), childControl.Width + RectSize.PixelValueInt, childControl.Height + RectSize.PixelValueInt);
             }
         }
 
@@ -1092,8 +1091,7 @@ namespace Solrilor.Documentation.ResizingComponents
             get
             {
                 var rect = MainRect;
-                var returnRowRect = new Rectangle(inflateSize.PixelValueInt / 2, inflateSize.PixelValueInt / 2, rect.Width - inflateSize.PixelValueInt, rect.Height - inflateSize.PixelValueInt);
-                return returnRowRect;
+                return new Rectangle(inflateSize.PixelValueInt / 2, inflateSize.PixelValueInt / 2, rect.Width - inflateSize.PixelValueInt, rect.Height - inflateSize.PixelValueInt);
             }
         }
         public Rectangle InnerRect
