@@ -214,8 +214,7 @@ namespace Solrilor.Scope
     
     private float GetOffsetFromString(string offset)
     {
-      var result = float.Parse(offset.Split(' ')[0]);
-      return result;
+      return float.Parse(offset.Split(' ')[0]);
     }
     private void udeOffset_StepUpDown(object sender, UpDownClickEventArgs e)
     {

@@ -445,8 +445,7 @@ namespace Solrilor.Scope
         public static double GetNextFrequency(int constBlkSize, double time, List<Double> frequencies)
         {
             double frequency = constBlkSize / time;
-            double best = frequencies.Aggregate((x, y) => Math.Abs(x - frequency) < Math.Abs(y - frequency) ? x : y);
-            return best;
+            return frequencies.Aggregate((x, y) => Math.Abs(x - frequency) < Math.Abs(y - frequency) ? x : y);
         }
 
         /// <summary>
@@ -456,8 +455,7 @@ namespace Solrilor.Scope
         public static int GetBlocksize(double frequency, double time, List<Int32> blocksizes)
         {
             double blkSize = time * frequency;
-            int best = blocksizes.Aggregate((x, y) => Math.Abs(x - blkSize) < Math.Abs(y - blkSize) ? x : y);
-            return best;
+            return blocksizes.Aggregate((x, y) => Math.Abs(x - blkSize) < Math.Abs(y - blkSize) ? x : y);
         }
 
         public Controls.UpDownEdit Edit
