@@ -99,8 +99,7 @@ namespace Solrilor.Plots
             var end = XAxis.ScreenToCurrentDomain(xEa);
 
             var domainWidth = end - start;
-            var domainMiddel = start + domainWidth / 2;
-            return domainMiddel;
+            return start + domainWidth / 2;
         }
 
         public TimeMetaData FindCurrentTimeMetaData()

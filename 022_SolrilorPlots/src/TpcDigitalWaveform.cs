@@ -471,8 +471,7 @@ namespace Solrilor.Plots
 
         public override float[] GetScreenYFromX(double x, bool clipIfNotVisible)
         {
-            var vals = GetScreenYFromX(x, -1, clipIfNotVisible);
-            return vals;
+            return GetScreenYFromX(x, -1, clipIfNotVisible);
         }
 
         /// <summary>

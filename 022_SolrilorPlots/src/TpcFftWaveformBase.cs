@@ -1102,8 +1102,7 @@ namespace Solrilor.Plots
             }
 
 
-            FFTAmplitudeScaling scale =   tAx.FFTAmplitudeScaling;
-            return scale;
+            return tAx.FFTAmplitudeScaling;
             
         }
 

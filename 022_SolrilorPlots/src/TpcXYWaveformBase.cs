@@ -1184,8 +1184,7 @@ namespace Solrilor.Plots
                             // Linear interpolation between the two fetched samples. Example:
                             // tSample 10.25 gives data[0] + 0.25 * (data[1] - data[0]).
                             var r = tSample - Math.Floor(tSample);
-                            var y = data[0] + (data[1] - data[0]) * r;
-                            return y;
+                            return data[0] + (data[1] - data[0]) * r;
                         }
                     }
                     return double.NaN;

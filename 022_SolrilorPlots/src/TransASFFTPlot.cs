@@ -63,8 +63,7 @@ namespace Solrilor.Plots
         {
             if (ShowCursors)
             {
-                string text = this.xAxis.NumberInterpreter.NumberToString(crsA.GetPosition());
-                return text;
+                return this.xAxis.NumberInterpreter.NumberToString(crsA.GetPosition());
             }
             return "";
         }
@@ -73,8 +72,7 @@ namespace Solrilor.Plots
         {
             if (ShowCursors)
             {
-                string text = xAxis.NumberInterpreter.NumberToString(crsB.GetPosition());
-                return text;
+                return xAxis.NumberInterpreter.NumberToString(crsB.GetPosition());
             }
             return "";
         }

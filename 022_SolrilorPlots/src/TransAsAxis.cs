@@ -556,8 +556,7 @@ namespace Solrilor.Plots
             double dt;
             GetXAxisScaling(metaData, out t0, out dt);
             double indexToDraw = (value - t0) / dt;
-            double timeSeconds = (indexToDraw - metaData.TriggerSample) / metaData.SampleRateHertz + metaData.TriggerTimeSeconds;
-            return timeSeconds;
+            return (indexToDraw - metaData.TriggerSample) / metaData.SampleRateHertz + metaData.TriggerTimeSeconds;
         }
 
         public double AbsTimeToScrn(TimeMetaData metaData, double FractionTime, DateTime time)

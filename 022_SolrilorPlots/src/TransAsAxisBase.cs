@@ -486,8 +486,7 @@ namespace Solrilor.Plots
 						OnMoving(e, point, false, CurrentMouseState, this);
 					}
 				}
-				bool result = base.MouseMove(e, point, isSender, mouseState, axis);
-				return result;
+				return base.MouseMove(e, point, isSender, mouseState, axis);
 			}
 			return false;
 		}

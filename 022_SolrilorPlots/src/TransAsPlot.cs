@@ -567,8 +567,7 @@ namespace Solrilor.Plots
             if (axisMode == TransAsXAxisMode.SamplesZeroAtTriggerOverlay)
             {
                 double dif = 1.0 / tMeta.SampleRateHertz;
-                double ret = NumberHelper.Round((pos - tMeta.TriggerTimeSeconds) / dif);
-                return ret;
+                return NumberHelper.Round((pos - tMeta.TriggerTimeSeconds) / dif);
             }
             else
             {
@@ -1720,8 +1719,7 @@ namespace Solrilor.Plots
         {
             if (IsVisibleCrsC(ix))
             {
-                string retVal = xAxis.NumberInterpreter.NumberToString(crsC[ix].GetPosition());
-                return retVal;
+                return xAxis.NumberInterpreter.NumberToString(crsC[ix].GetPosition());
             }
             return "";
         }

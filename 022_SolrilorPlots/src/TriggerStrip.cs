@@ -526,8 +526,7 @@ namespace Solrilor.Plots {
         }
         private RectangleF GetColorBoxRect() {
             RectangleF bounds = BorderBounds;
-            RectangleF colorBox = new RectangleF(bounds.X + boxDist, bounds.Y + boxDist, boxSize, boxSize);
-            return colorBox;
+            return new RectangleF(bounds.X + boxDist, bounds.Y + boxDist, boxSize, boxSize);
         }
         private void DrawColorRect(DrawingContext context) {
             // The color box is not printed, but it is drawn in snapshots.

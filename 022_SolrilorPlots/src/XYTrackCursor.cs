@@ -395,8 +395,7 @@ namespace Solrilor.Plots
             if (moveCursorToSample)
                 sample = Math.Round(sample);
 
-            double position = xyWaveform.GetTimeFromMaster(xyWaveform.XDataSource, blockNr, sample);
-            return position;
+            return xyWaveform.GetTimeFromMaster(xyWaveform.XDataSource, blockNr, sample);
         }
 
         /// <summary>
@@ -584,8 +583,7 @@ namespace Solrilor.Plots
             {
                 TpcXYWaveformBase xyWaveform = (TpcXYWaveformBase)AttachedWaveform;
                 double xPos = this.Position;
-                double yPos = xyWaveform.GetYFromX(xyWaveform.XDataSource, xPos);
-                return yPos;
+                return xyWaveform.GetYFromX(xyWaveform.XDataSource, xPos);
             }
 
             return double.NaN;
@@ -597,8 +595,7 @@ namespace Solrilor.Plots
             {
                 TpcXYWaveformBase xyWaveform = (TpcXYWaveformBase)AttachedWaveform;
                 double xPos = this.Position;
-                double yPos = xyWaveform.GetYFromX(xyWaveform.DataSource, xPos);
-                return yPos;
+                return xyWaveform.GetYFromX(xyWaveform.DataSource, xPos);
             }
 
             return double.NaN;
