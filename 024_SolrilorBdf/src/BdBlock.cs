@@ -245,8 +245,7 @@ namespace Solrilor.Bdf
         {
             var fr = _writer.Reader;
 
-            var data = fr.GetEnvelopeData<int>(Channel.Cluster.ClusterNumber, Channel.InputIndex, BlockNumber, offset, numberOfSamples, numberOfMinMaxPairs);
-            return data;
+            return fr.GetEnvelopeData<int>(Channel.Cluster.ClusterNumber, Channel.InputIndex, BlockNumber, offset, numberOfSamples, numberOfMinMaxPairs);
         }
 
         /// <summary>
