@@ -356,8 +356,7 @@ namespace Solrilor.FormulaEditor
             }
             else
             {
-                FormulaStartResult result = new FormulaStartResult(false, new FormulaInterface.CalculationError(FormulaId, "Formula is empty"));
-                return result;
+                return new FormulaStartResult(false, new FormulaInterface.CalculationError(FormulaId, "Formula is empty"));
             }
         }
 
@@ -446,8 +445,7 @@ namespace Solrilor.FormulaEditor
                 // Only non-immediate starts are refused while busy; an immediate start runs
                 // synchronously even if the worker is busy.
                 this.RaiseFormulaProgressChangedEvent(FormulaEditor.AlreadyCalculating);
-                FormulaStartResult resultCalculation = new FormulaStartResult(false, new FormulaInterface.CalculationError(FormulaId, FormulaEditor.AlreadyCalculating));
-                return resultCalculation;
+                return new FormulaStartResult(false, new FormulaInterface.CalculationError(FormulaId, FormulaEditor.AlreadyCalculating));
             }
 
             // start the calculation if there are no parser errors
@@ -524,8 +522,7 @@ namespace Solrilor.FormulaEditor
                 int len = res.ErrLen;
                 this.RaiseErrorHappenedEvent(res.ErrDateTime, res.ErrLine, pos, len, res.ErrText, res.SourcePath, false, false, null);
                 FormulaInterface.CalculationError calcError = new FormulaInterface.CalculationError(this.FormulaId, res.ErrDateTime, res.ErrLine, pos, len, res.ErrText, res.SourcePath, "", false);
-                FormulaStartResult result = new FormulaStartResult(false, calcError);
-                return result;
+                return new FormulaStartResult(false, calcError);
             }
             // True only means the run was started; for asynchronous runs the outcome arrives
             // through ErrorHappened or FormulaProgressChanged.

@@ -639,15 +639,13 @@ namespace Solrilor.FormulaEditor {
                 name = FormulaId;
             }
 
-            var destPath = Path.Combine(WorkingDirectory, "expr", String.Format("{0}_{1}", name, tabText));
-            return destPath;
+            return Path.Combine(WorkingDirectory, "expr", String.Format("{0}_{1}", name, tabText));
         }
 
         #region Parse runtime version
         public static Version GetNewestRuntimeVersion() {
             var newestRuntime = RuntimeVersions[RuntimeVersions.Length-1];
-            var newestRuntimeVersion = new Version(newestRuntime.Major, newestRuntime.Minor);
-            return newestRuntimeVersion;
+            return new Version(newestRuntime.Major, newestRuntime.Minor);
         }
         #endregion
 

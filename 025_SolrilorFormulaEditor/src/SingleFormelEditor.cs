@@ -609,8 +609,7 @@ namespace Solrilor.FormulaEditor
         public string GetFormulaXml()
         {
             FormulaAttachement attachement = GetAttachement(true);
-            string dataAsXml = attachement.SerializeObject(Encoding.UTF8);
-            return dataAsXml;
+            return attachement.SerializeObject(Encoding.UTF8);
         }
 
         /// <summary>
@@ -1963,8 +1962,7 @@ namespace Solrilor.FormulaEditor
 
         private FoldingManager GetFoldingManager(TextEditor editor)
         {
-            FoldingManager foldingManager = (FoldingManager)editor.TextArea.TextView.Services.GetService(typeof(FoldingManager));
-            return foldingManager;
+            return (FoldingManager)editor.TextArea.TextView.Services.GetService(typeof(FoldingManager));
         }
 
         /// <summary>
@@ -3781,8 +3779,7 @@ namespace Solrilor.FormulaEditor
                 return null;
 
             string workDir = ExperimentHandle.ExperimentPath;
-            string relativeFilepath = filepath.Replace(workDir + "\\", "");
-            return relativeFilepath;
+            return filepath.Replace(workDir + "\\", "");
         }
 
         private void InsertText(string text)

@@ -45,8 +45,7 @@ namespace Solrilor.FormulaEditor
                 // The result is the executable's folder plus "Help", for example "<exe
                 // folder>\Help".
                 string appPath = Path.GetDirectoryName(Application.ExecutablePath);
-                string helpPath = Path.Combine(appPath, HelpDirectoryName);
-                return helpPath;
+                return Path.Combine(appPath, HelpDirectoryName);
             }
         }
 

@@ -59,8 +59,7 @@ namespace Solrilor.FormulaEditor
             get
             {
                 // Null while no search dialog is open. The setter does nothing in that case.
-                TextEditor editor = _searchDialog?.Editor ;
-                return editor;
+                return _searchDialog?.Editor ;
             }
             set
             {
@@ -474,8 +473,7 @@ namespace Solrilor.FormulaEditor
 
             // The start offset of the topmost visible line.
             VisualLine firstLine = textView.VisualLines[0];
-            int firstViewLineOffset = firstLine.StartOffset;
-            return firstViewLineOffset;
+            return firstLine.StartOffset;
         }
 
         public static int GetLastViewLineOffset(TextEditor editor)
@@ -486,8 +484,7 @@ namespace Solrilor.FormulaEditor
             VisualLine lastLine = textView.VisualLines[textView.VisualLines.Count - 1];
             // VisualLines are invalidated as soon as you change the document, 
             // so just keep a copy of the important parts of the line.
-            int lastViewLineOffset = lastLine.StartOffset + lastLine.VisualLength;
-            return lastViewLineOffset;
+            return lastLine.StartOffset + lastLine.VisualLength;
         }
 
         // only for highlighting
