@@ -623,8 +623,7 @@ namespace Solrilor.NetworkTpcFinder {
 
 						Task<String> content = res.Result.Content.ReadAsStringAsync();
 						content.Wait();
-						LXIDevice lxiDevice = ObjectHelper.DeserializeObject<LXIDevice>(content.Result);
-						return lxiDevice;
+						return ObjectHelper.DeserializeObject<LXIDevice>(content.Result);
 					}
 				}
 			} catch (Exception) 
