@@ -397,8 +397,7 @@ namespace Solrilor.DataSources
         public WaveformDataSource SearchDataSource(WaveformDataSource DataSource)
         {
 
-            WaveformDataSource ret = _dataSourceList.Find(obj => obj.Equals(DataSource));
-            return ret;
+            return _dataSourceList.Find(obj => obj.Equals(DataSource));
         }
         /// <summary>
         /// Search Input DataSource with the given parameter
@@ -596,8 +595,7 @@ namespace Solrilor.DataSources
                         }
                         else
                         {
-                            TpcInputDataSource value = new TpcInputDataSource(DeviceIndex, BoardIndex, InputIndex);
-                            return value;
+                            return new TpcInputDataSource(DeviceIndex, BoardIndex, InputIndex);
                         }
                     }
                 default:
@@ -622,8 +620,7 @@ namespace Solrilor.DataSources
                             WaveformDataSource value = GetMemorySource(UniqueName, MathType);
                             if (value == null)
                             {
-                                TpcFFTDataSource FFT = new TpcFFTDataSource(UniqueName, null, amplitudeMeta, timeMeta);
-                                return FFT;
+                                return new TpcFFTDataSource(UniqueName, null, amplitudeMeta, timeMeta);
                             }
                             else
                             {
@@ -672,8 +669,7 @@ namespace Solrilor.DataSources
                         }
                         else
                         {
-                            TpcInputDataSource IDS = new TpcInputDataSource(DeviceIndex, BoardIndex, InputIndex);
-                            return IDS;
+                            return new TpcInputDataSource(DeviceIndex, BoardIndex, InputIndex);
                         }
                     }
                 default:

@@ -69,8 +69,7 @@ namespace Solrilor.DataSources
         public override AmplitudeMetaData GetAmplitudeMetaData()
         {
             // Amplitude metadata is built only from the placeholder text.
-            AmplitudeMetaData AmplData = new AmplitudeMetaData(_text);
-            return AmplData;
+            return new AmplitudeMetaData(_text);
         }
         public override int NrOfBlocks
         {

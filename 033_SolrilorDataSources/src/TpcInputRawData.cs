@@ -116,8 +116,7 @@ namespace Solrilor.DataSources
 				throw new TransPCException(ErrorCode.DS_CannotGetRawDataBufferBecauseTransPCMeasurementChangedAfterCreation);
 			}
 
-			var buffer = TpcInputDataCache.TheCache.GetRawDataBuffer(_input, _blockNr, index);
-			return buffer;
+			return TpcInputDataCache.TheCache.GetRawDataBuffer(_input, _blockNr, index);
 		}
 
 		private void ShouldAbort()

@@ -176,8 +176,7 @@ namespace Solrilor.DataSources
 			// The clone shares the same IPointDataSource and gets fresh placeholder metadata, so
 			// metadata set through the setters is not carried over. Disposing either copy disposes
 			// the shared source.
-			var TPCDataSource = new TpcPointDataSource(_dataSource);
-			return TPCDataSource;
+			return new TpcPointDataSource(_dataSource);
 		}
 
 		public override AmplitudeMetaData GetAmplitudeMetaData()
@@ -202,8 +201,7 @@ namespace Solrilor.DataSources
 		// this assumes the IPointDataSource is in volts / seconds
 		public override double[] GetData(int blockNumber, long start, long length)
 		{
-			var data = _dataSource.GetData(start, length);
-			return data;
+			return _dataSource.GetData(start, length);
 		}
 
 		public override TpcDataVirtualArray GetDataArray(int blockNumber, DataType dataType)
