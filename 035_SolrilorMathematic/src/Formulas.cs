@@ -568,8 +568,7 @@ namespace Solrilor.Mathematic
             // lags come first.
             ifft = FFTShift(ifft);
 
-            VirtualArray<double> fftResult = new VirtualArray<double>(ifft);
-            return fftResult;
+            return new VirtualArray<double>(ifft);
         }
 
         private static Solrilor.SignalProcessing.VirtualArray.VirtualArray<double> ZeroPadding(Solrilor.SignalProcessing.VirtualArray.VirtualArray<double> va, int nrOfZeros)
@@ -1672,8 +1671,7 @@ namespace Solrilor.Mathematic
                 ResultList.AddRange(tempWfm.Samples.ToArray());
             }
 
-            Waveform ResultWfm = new Waveform(new VirtualArray<double>(ResultList.ToArray()), wfms[0].XAxis);
-            return ResultWfm;
+            return new Waveform(new VirtualArray<double>(ResultList.ToArray()), wfms[0].XAxis);
         }
 
         /// <summary>
@@ -1684,8 +1682,7 @@ namespace Solrilor.Mathematic
         /// <returns>Resulting Waveform</returns>
         public static Waveform MergeTraces(List<Waveform> wfms, bool ShouldInsertSamples)
         {
-            Waveform ResultWfm = Waveform.ContinuousMerging(ShouldInsertSamples, wfms);
-            return ResultWfm;
+            return Waveform.ContinuousMerging(ShouldInsertSamples, wfms);
         }
 
         /// <summary>
@@ -2722,8 +2719,7 @@ namespace Solrilor.Mathematic
                 varianz += Math.Pow(values[i] - mean, 2);
             }
             // Sample standard deviation with n-1. A single value gives a division by zero.
-            double stdDev = Math.Sqrt(varianz/(values.Length-1));
-            return stdDev;
+            return Math.Sqrt(varianz/(values.Length-1));
         }
 
         /// <summary>

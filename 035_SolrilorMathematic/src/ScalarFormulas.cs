@@ -124,8 +124,7 @@ namespace Solrilor.Mathematic
 			// period end, divided by the number of periods; e.g. 1000 samples for 10 periods at Dt
 			// 0.001 gives 0.1 s, so 600 per minute.
 			double periodS = ((prInfo.EndOfLastPeriod - prInfo.StartOfFirstPeriod) / prInfo.NumberOfPeriods) * trace.Dt;
-			double res = 60.0 / periodS;
-			return res;
+			return 60.0 / periodS;
 		}
 
 		public static ScalarFunctionResult Cos_Phi(ScalarTraceData primTrace, ScalarTraceData refTrace)
@@ -283,8 +282,7 @@ namespace Solrilor.Mathematic
 
 			// Percentage of each period spent above the baseline; e.g. 3 positive and 1 negative
 			// gives 75.
-			double percent = 100.0 * prInfo.DurationPositive / (prInfo.DurationPositive + prInfo.DurationNegative);
-			return percent;
+			return 100.0 * prInfo.DurationPositive / (prInfo.DurationPositive + prInfo.DurationNegative);
 		}
 
 		public static ScalarFunctionResult Energy(ScalarTraceData trace)
@@ -305,8 +303,7 @@ namespace Solrilor.Mathematic
 			}
 
 			double periodS = ((prInfo.EndOfLastPeriod - prInfo.StartOfFirstPeriod) / prInfo.NumberOfPeriods) * trace.Dt;
-			double res = 1.0 / periodS;
-			return res;
+			return 1.0 / periodS;
 		}
 
 		public static ScalarFunctionResult FundamentalMagnitude(ScalarTraceData primTrace)
@@ -706,8 +703,7 @@ namespace Solrilor.Mathematic
 				return new ScalarFunctionResult(new ScalarFunctionError(Resource.NoPeriods));
 			}
 
-			double period = ((prInfo.EndOfLastPeriod - prInfo.StartOfFirstPeriod) / prInfo.NumberOfPeriods) * trace.Dt;
-			return period;
+			return ((prInfo.EndOfLastPeriod - prInfo.StartOfFirstPeriod) / prInfo.NumberOfPeriods) * trace.Dt;
 		}
 
 		public static ScalarFunctionResult Phase(ScalarTraceData primaryTrace, ScalarTraceData refTrace, out double primPhaseIndex, out double refPhaseIndex)
@@ -1501,8 +1497,7 @@ namespace Solrilor.Mathematic
 			}
 			// Result is the root sum square of the harmonics as a percentage of the fundamental; a
 			// zero fundamental magnitude yields infinity or NaN.
-			double res = Math.Sqrt(sum_f2) / mags[0] * 100;
-			return res;
+			return Math.Sqrt(sum_f2) / mags[0] * 100;
 		}
 
 		public static ScalarFunctionResult Velocity(ScalarTraceData trace, double distance)
@@ -1517,20 +1512,17 @@ namespace Solrilor.Mathematic
 		public static ScalarFunctionResult CursorDeltaAmplitude(ScalarTraceData trace)
 		{
 			// Computed as start minus end; CursorDeltaPosition uses the same order.
-			double deltaAmplitude = trace.YValueStart - trace.YValueEnd;
-			return deltaAmplitude;
+			return trace.YValueStart - trace.YValueEnd;
 		}
 
 		public static ScalarFunctionResult CursorAmplitude(ScalarTraceData trace)
 		{
-			double amplitude = trace.YValueEnd;
-			return amplitude;
+			return trace.YValueEnd;
 		}
 
 		public static ScalarFunctionResult CursorDeltaPosition(ScalarTraceData trace)
 		{
-			double deltaTime = trace.TStart - trace.TEnd;
-			return deltaTime;
+			return trace.TStart - trace.TEnd;
 		}
 
 
