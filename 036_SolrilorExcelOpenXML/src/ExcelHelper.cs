@@ -824,8 +824,7 @@ namespace Solrilor.ExcelOpenXML
 
         public static Double Pixel2RowHeight(Int32 pixels)
         {
-            double excelRowHeight = pixels * 0.75;
-            return excelRowHeight;
+            return pixels * 0.75;
         }
 
         public static double Pixel2ColumnWidth(ExcelWorksheet ws, Int32 pixels)

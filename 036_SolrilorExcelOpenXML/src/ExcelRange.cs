@@ -182,8 +182,7 @@ namespace Solrilor.ExcelOpenXML {
         public ExcelRange Clone() {
             // Reparsing the text form gives the copy its own ExcelReference objects, so ChangeRow
             // or ChangeColumn on one does not move the other.
-            ExcelRange newrng = new ExcelRange(this.ToString());
-            return newrng;
+            return new ExcelRange(this.ToString());
         }
     }
 }

@@ -114,8 +114,7 @@ namespace Solrilor.ExcelOpenXML
 				// With digitWidth 7: 8*7+5 = 61 pixels, raised to 64, then 64/7 = 9.1428, floored
 				// to a 1/256 step gives 9.140625 characters. A width already a multiple of 8 still
 				// moves up by 8.
-				var finalPixels = (int)(finalWidth * 256f) / 256f;
-				return finalPixels;
+				return (int)(finalWidth * 256f) / 256f;
 			}).ToList();
 
 			//return the data, adjusting pixel width as needed
