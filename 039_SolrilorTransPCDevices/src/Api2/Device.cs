@@ -497,8 +497,7 @@ namespace Solrilor.TransPC.Devices.Api2
 		/// <returns>A list containing all parameters including settings values.</returns>
 		public List<ParameterEntry> GetAllParameters()
 		{
-			List<ParameterEntry> parameters = Connector.EnumerateAllParameters(this);
-			return parameters;
+			return Connector.EnumerateAllParameters(this);
 		}
 
 		/// <summary>
@@ -508,8 +507,7 @@ namespace Solrilor.TransPC.Devices.Api2
 		/// <remarks>In compression mode only one data block exists, so only one meta data parameter set will be returned.</remarks>
 		public List<ParameterEntry> GetAllMetaDataParameters()
 		{
-			List<ParameterEntry> parameters = Connector.EnumerateAllMetaDataParameters(this, this.MeasurementNumber);
-			return parameters;
+			return Connector.EnumerateAllMetaDataParameters(this, this.MeasurementNumber);
 		}
 
 

@@ -93,8 +93,7 @@ namespace Solrilor.TransPC.Devices.Api2
 				// CompressionStopConditionChangable holds one bit per input, indexed by
 				// InputIndex. For example, input 2 uses mask 1 << 2 = 0x4.
 				int tmp = (int)GetParameter(Parameter.CompressionStopConditionChangable);
-				bool result = (tmp & (1 << input.InputIndex)) != 0;
-				return result;
+				return (tmp & (1 << input.InputIndex)) != 0;
 			}
 			set
 			{

@@ -306,8 +306,7 @@ namespace Solrilor.TransPC.Devices.Connectors
 
         public string GetLayout(int deviceIdx, string language)
         {
-            string text = _connector.GetLayout(deviceIdx, language);
-            return text;
+            return _connector.GetLayout(deviceIdx, language);
         }
 
         /// <summary>

@@ -955,8 +955,7 @@ namespace Solrilor.TransPC.Devices.Connectors
 			CheckError(err);
 			if (err == ErrorCode.NOERROR)
 			{
-				var retVal = ConvertYMetaData(metaDataNative);
-				return retVal;
+				return ConvertYMetaData(metaDataNative);
 			}
 			return null;
 		}
@@ -1571,8 +1570,7 @@ namespace Solrilor.TransPC.Devices.Connectors
 
 		private static TPC_DeviceInfo MarshalDeviceInfo(IntPtr ptr)
 		{
-            var info = (TPC_DeviceInfo)Marshal.PtrToStructure(ptr, typeof(TPC_DeviceInfo));
-                return info;
+                return (TPC_DeviceInfo)Marshal.PtrToStructure(ptr, typeof(TPC_DeviceInfo));
 		}
 
 		private static RawDeviceStatus MarshalDeviceStatus(IntPtr ptr)

@@ -913,8 +913,7 @@ namespace Solrilor.TransPC.Devices.Connectors
                         internalDevice.Boards.Add(internalBoard);
                     }
                 }
-                var raw = _map.Map<Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeviceStatus, RawDeviceStatus>(status);
-                return raw;
+                return _map.Map<Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmDeviceStatus, RawDeviceStatus>(status);
             }
             catch (Exception exc)
             {
@@ -942,8 +941,7 @@ namespace Solrilor.TransPC.Devices.Connectors
             try
             {
                 Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmYMetaData vhmYMetaData = _access.GetYMetaData(deviceIx, boardAddress, inputNumber, measurementNumber);
-                YMetaData yMetaData = _map.Map<Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmYMetaData, YMetaData>(vhmYMetaData);
-                return yMetaData;
+                return _map.Map<Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmYMetaData, YMetaData>(vhmYMetaData);
             }
             catch (Exception exc)
             {
@@ -1088,8 +1086,7 @@ namespace Solrilor.TransPC.Devices.Connectors
             }
             try
             {
-                TMetaData result = _map.Map<Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmTMetaData, TMetaData>(vhmTMetaData);
-                return result;
+                return _map.Map<Solrilor.VirtualSystem.Interfaces.VhmDataContracts.VhmTMetaData, TMetaData>(vhmTMetaData);
             }
             catch (Exception)
             {

@@ -290,8 +290,7 @@ namespace Solrilor.TransPC.Devices.Api2.Internal
 
         public bool IsDualMode()
         {
-            bool dual = ((this.OperationMode & OperationModeBits.BasicModeMask) == OperationModeBits.EventRecorder && (this.OperationMode & OperationModeBits.Dual) != 0);
-            return dual;
+            return ((this.OperationMode & OperationModeBits.BasicModeMask) == OperationModeBits.EventRecorder && (this.OperationMode & OperationModeBits.Dual) != 0);
         }
 
         /// <summary>
