@@ -2095,8 +2095,7 @@ namespace Solrilor.Skeletons
                 DisplayPageTabbedGroups activeGroups = page.Control as DisplayPageTabbedGroups;
                 if (activeGroups != null)
                 {
-                    TabPage displayPage = activeGroups.ActiveTabPage;
-                    return displayPage;
+                    return activeGroups.ActiveTabPage;
                 }
             }
 
@@ -4232,8 +4231,7 @@ namespace Solrilor.Skeletons
                     TabPage innerPage = pages.ActiveTabPage;
                     if (innerPage != null)
                     {
-                        SingleFormelEditor editor = innerPage.Control as SingleFormelEditor;
-                        return editor;
+                        return innerPage.Control as SingleFormelEditor;
                     }
                 }
             }

@@ -102,8 +102,7 @@ namespace Solrilor.Skeletons.AddIn
             {
                 // Returning null tells the runtime this handler could not resolve the assembly, so
                 // other handlers or a load failure follow.
-                Assembly assembly = Assembly.LoadFrom(fileName);
-                return assembly;
+                return Assembly.LoadFrom(fileName);
             }
 
             return null;
