@@ -83,8 +83,7 @@ namespace Solrilor.FileImport.Wave
             {
                 int x = BitConverter.ToInt16(data, 0);
                 // Scales 16-bit values to about -1..1; e.g. 16384 gives 0.5 and -32768 gives -1.0.
-                float value = (float)(1.0 / 32768.0 * x);
-                return value;
+                return (float)(1.0 / 32768.0 * x);
             }
             else
             {
