@@ -15,8 +15,7 @@ namespace Solrilor.SignalProcessing.SignalMath
         public static VirtualArray<double> InterpolierteUmdrehungszahl(VirtualArray<double> x)
         {
             // Rotation count with level and hysteresis derived from the signal's own min and max.
-            var a = new VirtualArray<double>(new IPolRotNrFrq(x), x.LowerBound);
-            return a;
+            return new VirtualArray<double>(new IPolRotNrFrq(x), x.LowerBound);
         }
 
         /// <summary>
@@ -28,8 +27,7 @@ namespace Solrilor.SignalProcessing.SignalMath
         {
             // NaN for baseLine or hysteresis means that value is derived from the signal's min and
             // max.
-            var a = new VirtualArray<double>(new IPolRotNrFrq(x, h, baseLine, hysteresis), x.LowerBound);
-            return a;
+            return new VirtualArray<double>(new IPolRotNrFrq(x, h, baseLine, hysteresis), x.LowerBound);
         }
 
         /// <summary>

@@ -143,14 +143,12 @@ namespace Solrilor.SignalProcessing.Waveform
         {
             // A scalar offset moves every bin by the same amount, so the existing peak index is
             // kept. Unit, scaling and metadata are not carried over.
-            var additionWaveform = new WaveformFFT(Signal.Add(a, b.Amplitude), b.IndexOfMaxAmplitude, b.Phase, b.Frequency);
-            return additionWaveform;
+            return new WaveformFFT(Signal.Add(a, b.Amplitude), b.IndexOfMaxAmplitude, b.Phase, b.Frequency);
         }
 
         public static WaveformFFT operator +(WaveformFFT a, double b)
         {
-            var additionWaveform = new WaveformFFT(Signal.Add(a.Amplitude, b), a.IndexOfMaxAmplitude, a.Phase, a.Frequency);
-            return additionWaveform;
+            return new WaveformFFT(Signal.Add(a.Amplitude, b), a.IndexOfMaxAmplitude, a.Phase, a.Frequency);
         }
 
         public static WaveformFFT operator +(WaveformFFT a, WaveformFFT b)
@@ -171,14 +169,12 @@ namespace Solrilor.SignalProcessing.Waveform
         {
             var resultAmplitude = Signal.Subtract(a, b.Amplitude);
             long maxIndex = Scalar.GetMinMaxAndSumInfo(resultAmplitude).IndexOfMax;
-            var subtractionWaveform = new WaveformFFT(resultAmplitude, (int)maxIndex, b.Phase, b.Frequency);
-            return subtractionWaveform;
+            return new WaveformFFT(resultAmplitude, (int)maxIndex, b.Phase, b.Frequency);
         }
 
         public static WaveformFFT operator -(WaveformFFT a, double b)
         {
-            var subtractionWaveform = new WaveformFFT(Signal.Subtract(a.Amplitude, b), a.IndexOfMaxAmplitude, a.Phase, a.Frequency);
-            return subtractionWaveform;
+            return new WaveformFFT(Signal.Subtract(a.Amplitude, b), a.IndexOfMaxAmplitude, a.Phase, a.Frequency);
         }
 
         public static WaveformFFT operator -(WaveformFFT a, WaveformFFT b)
@@ -195,14 +191,12 @@ namespace Solrilor.SignalProcessing.Waveform
         {
             // Multiplying by the same scalar keeps the peak index only when the scalar is
             // positive. A negative factor can move the maximum elsewhere.
-            var multiplicationWaveform = new WaveformFFT(Signal.Multiply(a, b.Amplitude), b.IndexOfMaxAmplitude, b.Phase, b.Frequency);
-            return multiplicationWaveform;
+            return new WaveformFFT(Signal.Multiply(a, b.Amplitude), b.IndexOfMaxAmplitude, b.Phase, b.Frequency);
         }
 
         public static WaveformFFT operator *(WaveformFFT a, double b)
         {
-            var multiplicationWaveform = new WaveformFFT(Signal.Multiply(a.Amplitude, b), a.IndexOfMaxAmplitude, a.Phase, a.Frequency);
-            return multiplicationWaveform;
+            return new WaveformFFT(Signal.Multiply(a.Amplitude, b), a.IndexOfMaxAmplitude, a.Phase, a.Frequency);
         }
 
         public static WaveformFFT operator *(WaveformFFT a, WaveformFFT b)
@@ -221,14 +215,12 @@ namespace Solrilor.SignalProcessing.Waveform
             // is recomputed from the result.
             var resultAmplitude = Signal.Divide(a, b.Amplitude);
             long maxIndex = Scalar.GetMinMaxAndSumInfo(resultAmplitude).IndexOfMax;
-            var divisionWaveform = new WaveformFFT(resultAmplitude, (int)maxIndex, b.Phase, b.Frequency);
-            return divisionWaveform;
+            return new WaveformFFT(resultAmplitude, (int)maxIndex, b.Phase, b.Frequency);
         }
 
         public static WaveformFFT operator /(WaveformFFT a, double b)
         {
-            var divisionWaveform = new WaveformFFT(Signal.Divide(a.Amplitude, b), a.IndexOfMaxAmplitude, a.Phase, a.Frequency);
-            return divisionWaveform;
+            return new WaveformFFT(Signal.Divide(a.Amplitude, b), a.IndexOfMaxAmplitude, a.Phase, a.Frequency);
         }
 
         public static WaveformFFT operator /(WaveformFFT a, WaveformFFT b)
