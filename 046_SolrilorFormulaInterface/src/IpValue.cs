@@ -368,8 +368,7 @@ namespace Solrilor.FormulaInterface
             // number trace
             if (val1.IsNumber && val2.IsTrace)
             {
-                var result = new IpValue(val1.DoubleValue + val2.WaveformValue, string.Empty);
-                return result;
+                return new IpValue(val1.DoubleValue + val2.WaveformValue, string.Empty);
             }
 
             // trace trace
@@ -1649,8 +1648,7 @@ namespace Solrilor.FormulaInterface
         {
             // Takes the hash from the payload, so changing Value changes the hash. Do not mutate a
             // value while it is used as a dictionary key.
-            int hashCode = Value.GetHashCode();
-            return hashCode;
+            return Value.GetHashCode();
         }
 
         #endregion Public Methods
