@@ -52,8 +52,7 @@ namespace Solrilor.Help
                 // The path is rebuilt on every access from the entry assembly location.
                 var asmReader = AssemblyReader.FromEntryAssembly();
                 String installationDirectory = asmReader.AssemblyPath;
-                var helpDirectory = Path.Combine(installationDirectory, "Help");
-                return helpDirectory;
+                return Path.Combine(installationDirectory, "Help");
             }
         }
 
