@@ -271,8 +271,7 @@ namespace Solrilor.HdfFiles
                                    // queuing the open and running it.
                                    if (File.Exists(filepath))
                                    {
-                                       ITpc5File newFileHandle = new BdfFile(filepath);
-                                       return newFileHandle;
+                                       return new BdfFile(filepath);
                                    }
                                    return null;
                                }                               
@@ -318,8 +317,7 @@ namespace Solrilor.HdfFiles
                             {
                                 if (File.Exists(filepath))
                                 {
-                                    ITpc5File newFileHandle = new Tpc5File(filepath, FileMode.Open, FileAccess.Read);
-                                    return newFileHandle;
+                                    return new Tpc5File(filepath, FileMode.Open, FileAccess.Read);
                                 }
                                 return null;
                             }
@@ -353,8 +351,7 @@ namespace Solrilor.HdfFiles
                             {
                                 if (File.Exists(filepath))
                                 {
-                                    ITpc5File newFileHandle = new Tps5File(filepath, FileMode.Open, FileAccess.Read);
-                                    return newFileHandle;
+                                    return new Tps5File(filepath, FileMode.Open, FileAccess.Read);
                                 }
                                 return null;
                             }
@@ -388,8 +385,7 @@ namespace Solrilor.HdfFiles
                             {
                                 if (File.Exists(filepath))
                                 {
-                                    ITpc5File newFileHandle = new Tdp5File(filepath, FileMode.Open, FileAccess.Read);
-                                    return newFileHandle;
+                                    return new Tdp5File(filepath, FileMode.Open, FileAccess.Read);
                                 }
                                 return null;
                             }

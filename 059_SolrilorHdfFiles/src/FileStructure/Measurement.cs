@@ -531,8 +531,7 @@ namespace Solrilor.HdfFiles.FileStructure
 
             if (channel != null)
             {
-                IBlock block = channel.Blocks[0];
-                return block;
+                return channel.Blocks[0];
             }
             return null;
         }
