@@ -39,8 +39,7 @@ namespace Solrilor.VideoPlayer
 				// The native library is chosen to match the process bitness, because a 32-bit
 				// process cannot load a 64-bit library and the reverse also fails. Elsewhere than on
 				// Windows it is the Emgu.CV stand-in's OpenCvSharp library beside the assemblies.
-				string dll = Path.Combine(location, Environment.OSVersion.Platform == PlatformID.Unix ? "libOpenCvSharpExtern.so" : ApplicationHelper.Is64BitProcess() ? "x64\\cvextern.dll" : "x86\\cvextern.dll");
-				return dll;
+				return Path.Combine(location, Environment.OSVersion.Platform == PlatformID.Unix ? "libOpenCvSharpExtern.so" : ApplicationHelper.Is64BitProcess() ? "x64\\cvextern.dll" : "x86\\cvextern.dll");
 			} 
         }
 
@@ -1036,8 +1035,7 @@ namespace Solrilor.VideoPlayer
 
 				File.Delete(tempFilename);
 
-				Image result = Image.FromStream(ms);
-				return result;
+				return Image.FromStream(ms);
 			}
 			catch (Exception)
 			{
