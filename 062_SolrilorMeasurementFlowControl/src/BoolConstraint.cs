@@ -37,8 +37,7 @@ namespace Solrilor.MeasurementFlowControl
         {
             // A null value throws here rather than failing validation, and isOptional is ignored,
             // so an empty optional value is rejected.
-            bool isValid = value.Equals("false", StringComparison.OrdinalIgnoreCase) || value.Equals("true", StringComparison.OrdinalIgnoreCase);
-            return isValid;
+            return value.Equals("false", StringComparison.OrdinalIgnoreCase) || value.Equals("true", StringComparison.OrdinalIgnoreCase);
         }
 
         public override bool Validate(string value, bool isOptional, out object result)

@@ -287,8 +287,7 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
             Pattern Readout = TASRec.Cmd(TAutoSeqCmd.AutoSequenceReadouts) & TASRec._Args(((((((((((string1 & TASRec.spc) & ",") & TASRec.spc) & argString0) & TASRec.spc) & ",") & TASRec.spc) & (TASRec.L("Line") | TASRec.L("Col")).C()) & TASRec.spc) & int0) & (("," & TASRec.spc) & formatFilter)['?']);
             // Alternatives are tried in order, and the trailing "not any" forces the whole line to
             // be consumed, so a partial match fails.
-            Pattern parser = ((((((((((((((((((((((((((loadSet0 | loadLayout0) | loadFormula0) | startRec0) | waitEOR) | waitEndOfCalc) | stopRec) | trigger) | pause) | delay) | enableExtStart) | disableExtStart) | Save) | print) | calculate) | comment) | quit) | beep) | callProg) | repeat) | cmdNext) | autocal) | Readout) | StorePlotWin) | SaveTps5) | StoreSnapshot) & TASRec.spc) & !TASRec.any;
-            return parser;
+            return ((((((((((((((((((((((((((loadSet0 | loadLayout0) | loadFormula0) | startRec0) | waitEOR) | waitEndOfCalc) | stopRec) | trigger) | pause) | delay) | enableExtStart) | disableExtStart) | Save) | print) | calculate) | comment) | quit) | beep) | callProg) | repeat) | cmdNext) | autocal) | Readout) | StorePlotWin) | SaveTps5) | StoreSnapshot) & TASRec.spc) & !TASRec.any;
         }
 
         private static TASRec ParseCmd(string cmdStr)

@@ -50,8 +50,7 @@ namespace Solrilor.MeasurementFlowControl.Sequences
         {
             SequenceArgument condition = GetParameter(ConditionParameter);
 
-            string text = condition.StringValue;
-            return text;
+            return condition.StringValue;
         }
 
         public override string RenderCloseElement()

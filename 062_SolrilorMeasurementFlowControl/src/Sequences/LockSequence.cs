@@ -33,8 +33,7 @@ namespace Solrilor.MeasurementFlowControl.Sequences
         {
             SequenceArgument condition = GetParameter(LockVariable);
 
-            string text = condition.StringValue;
-            return text;
+            return condition.StringValue;
         }
 
         public override string RenderCloseElement()

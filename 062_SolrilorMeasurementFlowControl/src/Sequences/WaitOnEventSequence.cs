@@ -30,8 +30,7 @@ namespace Solrilor.MeasurementFlowControl.Sequences
         {
             SequenceArgument idParameter = GetParameter(IdParameter);
 
-            string text = idParameter.StringValue;
-            return text;
+            return idParameter.StringValue;
         }
 
         /// <summary>

@@ -940,8 +940,7 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
         
         public XmlSequenceTask GetLayout()
         {
-            XmlSequenceTask layout = XmlHelper.GetXmlSequenceTask(this.SequenceTask);
-            return layout;
+            return XmlHelper.GetXmlSequenceTask(this.SequenceTask);
         }
 
         /// <summary>
@@ -1198,16 +1197,14 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
             {
                 bool hitAbove = false;            
                 PointF insertPoint = this.CalculateInsertPoint(point, sequence, false, out hitAbove);
-                HitSequenceInfo info = new HitSequenceInfo(point, insertPoint, sequence, false, hitAbove);
-                return info;
+                return new HitSequenceInfo(point, insertPoint, sequence, false, hitAbove);
             }
             
             if (closeBounds.Contains(point))
             {
                 bool hitAbove = false;            
                 PointF insertPoint = this.CalculateInsertPoint(point, sequence, true, out hitAbove);
-                HitSequenceInfo info = new HitSequenceInfo(point, insertPoint, sequence, true, hitAbove);
-                return info;
+                return new HitSequenceInfo(point, insertPoint, sequence, true, hitAbove);
             }
 
             foreach (AbstractSequence child in sequence.Children)
@@ -1221,16 +1218,14 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
                 {
                     bool hitAbove = false;            
                     PointF insertPoint = this.CalculateInsertPoint(point, child, false, out hitAbove);
-                    HitSequenceInfo info = new HitSequenceInfo(point, insertPoint, child, false, hitAbove);
-                    return info;
+                    return new HitSequenceInfo(point, insertPoint, child, false, hitAbove);
                 }
 
                 if (closeBounds.Contains(point))
                 {
                     bool hitAbove = false;            
                     PointF insertPoint = this.CalculateInsertPoint(point, child, true, out hitAbove);
-                    HitSequenceInfo info = new HitSequenceInfo(point, insertPoint, child, true, hitAbove);
-                    return info;
+                    return new HitSequenceInfo(point, insertPoint, child, true, hitAbove);
                 }
                 
                 HitSequenceInfo hitInfo = this.GetInsertPoint(point, child);

@@ -581,8 +581,7 @@ namespace Solrilor.MeasurementFlowControl.UserInterface
         #region CopyPaste
         public XmlSequenceTask GetLayout()
         {
-            XmlSequenceTask task = Task.GetLayout();
-               return task;
+               return Task.GetLayout();
         }
         #endregion CopyPaste
 

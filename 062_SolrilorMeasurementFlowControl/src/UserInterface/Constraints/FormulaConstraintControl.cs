@@ -62,8 +62,7 @@ namespace Solrilor.MeasurementFlowControl.UserInterface.Constraints
         {
             get
             {
-                FormulaAttachement attachement = _editor.GetAttachement(false);
-                return attachement;
+                return _editor.GetAttachement(false);
             }
             set
             {

@@ -15,8 +15,7 @@ namespace Solrilor.MeasurementFlowControl.UserInterface.Nodes
 
         public override List<object> GetCellValues()
         {
-            var cellValues = new List<object>() {Text};
-            return cellValues;
+            return new List<object>() {Text};
         }
     }
 }
