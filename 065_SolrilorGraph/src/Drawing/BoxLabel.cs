@@ -160,8 +160,7 @@ namespace Solrilor.Graph.Drawing
         {
             using (Font font = CreateLabelFont())
             {
-                SizeF stringMeasures = c.graphics.MeasureText(this.label, font);
-                return stringMeasures;
+                return c.graphics.MeasureText(this.label, font);
             }
 
         }

@@ -1133,8 +1133,7 @@ namespace Solrilor.Graph.Drawing
         {
             borderWidth = 0.5f;
             IList<string> channels = Labels ?? new List<string>();            
-            List<List<string>> lines = arrangeChannelLabels(channels, font, maxWidth, borderWidth, c, out txtRectSize);
-            return lines;                       
+            return arrangeChannelLabels(channels, font, maxWidth, borderWidth, c, out txtRectSize);                       
         }
 
         private void drawChannelNames(Font font, float maxWidth, ScaleSide s, DrawingContext c, List<List<string>> lines)
