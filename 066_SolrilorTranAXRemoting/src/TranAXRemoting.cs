@@ -247,8 +247,7 @@ namespace Solrilor.TranAX.Remoting
         {
             try
             {
-                double[] array = GetRemoteService().GetData(deviceNr, boardNr, inputNr, blockNr, startSample, nrOfSamples);
-                return array;
+                return GetRemoteService().GetData(deviceNr, boardNr, inputNr, blockNr, startSample, nrOfSamples);
             }
             catch (Exception)
             {
@@ -275,8 +274,7 @@ namespace Solrilor.TranAX.Remoting
         /// </summary>
         public double[] GetFileDataArray(string filePath, int channelNr, int blockNr, int startSample, int nrOfSamples)
         {
-            double[] array = GetRemoteService().GetFileData(filePath, channelNr, blockNr, startSample, nrOfSamples);
-            return array;
+            return GetRemoteService().GetFileData(filePath, channelNr, blockNr, startSample, nrOfSamples);
         }
 
         public double GetScalarTableADouble(string ScalarTable, string TraceName, int ScalarID, string Cursors)
