@@ -596,8 +596,7 @@ namespace Solrilor.ScalarTables
                 case 5: content = baseFreq * harmNr; unit = "Hz"; break;
                 case 6: content = phase; unit = "°"; break;
             }
-            CellValue result = new CellValue(CellState.Value, content, unit);
-            return result;
+            return new CellValue(CellState.Value, content, unit);
         }
 
         private void UpdateWholeTable()
@@ -1442,8 +1441,7 @@ namespace Solrilor.ScalarTables
             GenericTableDrawingElement drawElem = new GenericTableDrawingElement(this);
             drawSurface.AddDrawing(drawElem);
             string FilePath = null;
-            System.Drawing.Image retVal = drawSurface.RenderToImage(ref FilePath, dpi, Color.White, false);
-            return retVal;
+            return drawSurface.RenderToImage(ref FilePath, dpi, Color.White, false);
         }
 
         public string Snapshot(string FilePath, int dpi, bool useVector)

@@ -484,8 +484,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 			{
 				if (trcRow == -1 || funcCol == -1)
 					return "";
-				string val = (string) (dataGridView1.Rows[trcRow].Cells[funcCol].Value);
-				return val;
+				return (string) (dataGridView1.Rows[trcRow].Cells[funcCol].Value);
 			}
 			return "";
 		}
@@ -2814,8 +2813,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
 			var tableDrawing = new GenericTableDrawingElement(this);
 			drawingSurface.AddDrawing(tableDrawing);
 			string imageFileName = null;
-			var img = drawingSurface.RenderToImage(ref imageFileName, dpi, Color.White, false);
-			return img;
+			return drawingSurface.RenderToImage(ref imageFileName, dpi, Color.White, false);
 		}
 		
 		public string Snapshot(string FilePath, int dpi, bool useVector)

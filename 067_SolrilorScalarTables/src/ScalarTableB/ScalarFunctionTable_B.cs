@@ -1613,8 +1613,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
         private object ExtractCellTitle(CellData cellData, int row)
         {
             string originalTitle = VerticalLayout ? dataTable.Rows[row].Cells[0].Value.ToString() : dataTable.Rows[0].Cells[row].Value.ToString();
-            string title = cellData.ShowRenamedCell ? cellData.HeaderText : originalTitle;
-            return title;
+            return cellData.ShowRenamedCell ? cellData.HeaderText : originalTitle;
         }
 
         /// <summary>
@@ -1677,8 +1676,7 @@ namespace Solrilor.ScalarTables.ScalarTableB
                     value = ExtractCellValue(cellData, out cellState, out unit);
                 }
             }
-            CellValue result = new CellValue(cellState, value, unit);
-            return result;
+            return new CellValue(cellState, value, unit);
         }
 
         /// <summary>
