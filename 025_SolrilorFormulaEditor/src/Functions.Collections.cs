@@ -245,14 +245,12 @@ namespace Solrilor.FormulaEditor
             }
             // The index texts are joined without a separator. List "a" with indexes "1" and "2"
             // gives "listName_a_index_12".
-            string name = string.Format("listName_{0}_index_{1}", varListName, sb.ToString());
-            return name;
+            return string.Format("listName_{0}_index_{1}", varListName, sb.ToString());
         }
 
         public static string GetVariableNameForDictionary(string varListName, string index)
         {
-            string name = string.Format("dictionaryName_{0}_index_{1}", varListName, index);
-            return name;
+            return string.Format("dictionaryName_{0}_index_{1}", varListName, index);
         }
 
         public static IpValue InsertListValue(IIpContext ctx, string AssingmentVar, IpValue[] args)
@@ -837,8 +835,7 @@ namespace Solrilor.FormulaEditor
                 throw new ArgumentException(FormulaEditor.InputNotFound);
             }
 
-            Input input = board.Inputs[ioArg.Input - 1];
-            return input;
+            return board.Inputs[ioArg.Input - 1];
         }
 
         public static int NrOfBlocks(ChannelInfo info)

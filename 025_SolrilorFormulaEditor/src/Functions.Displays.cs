@@ -262,8 +262,7 @@ namespace Solrilor.FormulaEditor
                     throw new InvalidOperationException(FormulaEditor.YIndexWrong);
                 }
                 channel = area.RightYAxes[index_channel];
-                double[] dblRet = new double[2] { channel.AxisScaling.Domain.First, channel.AxisScaling.Domain.Last };
-                return dblRet;
+                return new double[2] { channel.AxisScaling.Domain.First, channel.AxisScaling.Domain.Last };
             }
         }
 

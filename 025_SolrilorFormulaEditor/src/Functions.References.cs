@@ -463,8 +463,7 @@ namespace Solrilor.FormulaEditor
             {
                 startPos = args[3].IntValue;
             }
-            IpValue result = Find(array1, array2, returnArrayIndices);
-            return result;
+            return Find(array1, array2, returnArrayIndices);
 
         }
     }

@@ -469,8 +469,7 @@ namespace Solrilor.FormulaEditor
             }
             else if (src.IsDoubleArray)
             {
-                double[] cmplxData = new double[src.Length];
-                return cmplxData;
+                return new double[src.Length];
             }
             else if (src.IsComplexArray)
             {

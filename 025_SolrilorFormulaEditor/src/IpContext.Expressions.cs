@@ -517,8 +517,7 @@ namespace Solrilor.FormulaEditor
                 }
 
                 // The waveform value keeps a link to its reference object.
-                var val = new IpValue(channelWfm, referenceobject);
-                return val;
+                return new IpValue(channelWfm, referenceobject);
             }
 
             else if (referenceobject.Data is List<AveragingChannel>)
@@ -577,8 +576,7 @@ namespace Solrilor.FormulaEditor
             {
                 // Data of unknown type is passed through unread, with Reference set so the
                 // receiving side can do the reading.
-                var val = new IpValue(referenceobject) { Reference = referenceobject };
-                return val;
+                return new IpValue(referenceobject) { Reference = referenceobject };
             }
         }
 

@@ -147,8 +147,7 @@ namespace Solrilor.FormulaEditor
 
         private IpValue ResolveArrayIndex(TIpTreeNode node)
         {
-            var val = EvaluateNode(node);
-            return val;
+            return EvaluateNode(node);
         }
 
 #pragma warning disable CS1591

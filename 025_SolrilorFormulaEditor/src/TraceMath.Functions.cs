@@ -563,8 +563,7 @@ namespace Solrilor.FormulaEditor
         {
             if (_eventFunctionsDictionary.ContainsKey(eventName))
             {
-                List<TEventRec> recList = _eventFunctionsDictionary[eventName];
-                return recList;
+                return _eventFunctionsDictionary[eventName];
             }
             return null;
         }
