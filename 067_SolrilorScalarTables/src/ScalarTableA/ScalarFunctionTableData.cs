@@ -201,8 +201,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
         {
             if(!HasValue(row,column))
                 return new CellResult("");
-            CellResult cellResult = _tableData[row][column - 1];           
-            return cellResult;
+            return _tableData[row][column - 1];
         }
 
         public string GetToolTipText(int row, int column)
@@ -614,8 +613,7 @@ namespace Solrilor.ScalarTables.ScalarTableA
             int nDigits = info.ColDescr.NDigits;
             bool engMode = info.ColDescr.EngineeringMode;
             NumberFormattingMode numberFormat = info.ColDescr.NumberFormat;
-            CellResult r = new CellResult(result.DoubleValue, resultUnit, nDigits, engMode, numberFormat);
-            return r;
+            return new CellResult(result.DoubleValue, resultUnit, nDigits, engMode, numberFormat);
         }
 
         public int[] GetDirtyColumns()
