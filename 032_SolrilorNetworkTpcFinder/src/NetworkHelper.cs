@@ -338,7 +338,7 @@ namespace Solrilor.NetworkTpcFinder {
 					catch (SocketException) {
 						receiveOperationIsRunning = false;
 					} catch (Exception) {
-						receiveOperationIsRunning = false;
+						// A reply that does not parse is skipped; the replies of other devices are still read.
 					}
 					sendCommandBytes = Encoding.ASCII.GetBytes(_commandWAIT);
 					client.Send(sendCommandBytes,sendCommandBytes.Length,ipEndPoint);

@@ -172,6 +172,40 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void NetworkFinder_MalformedReplySkipsThatReplyOnly_TheNextDeviceIsListed()
+        {
+            // Two devices answer each search on port 10025: a VHM whose reply lacks its service
+            // port, then a recorder.
+            var devices = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 10025));
+            var answering = System.Threading.Tasks.Task.Run(() =>
+            {
+                try
+                {
+                    for (var from = new System.Net.IPEndPoint(0, 0); ; )
+                        if (System.Text.Encoding.ASCII.GetString(devices.Receive(ref from)) == "GET")
+                            foreach (string reply in new[] { "TPC_MESSAGE;NAME=Vhm;DESC=V;PORT=10030;ID=1;TRANET=0;ISVHM=1",
+                                                             "TPC_MESSAGE;NAME=Rec2;DESC=Sim;PORT=10010;ID=2;TRANET=0;ISVHM=0" })
+                                devices.Send(System.Text.Encoding.ASCII.GetBytes(reply), reply.Length, from);
+                }
+                catch (Exception)
+                {
+                    // closed
+                }
+            });
+            try
+            {
+                var found = WithRecorder(null, Search);
+
+                Assert.Equal("Rec2", Assert.Single(found).DeviceName);
+            }
+            finally
+            {
+                devices.Close();
+                answering.Wait();
+            }
+        }
+
+        [Fact]
         public void NetworkFinder_NoRecorderAnswering_GivesEmptyListAndNoResolve()
         {
             var result = WithRecorder(null, () =>
