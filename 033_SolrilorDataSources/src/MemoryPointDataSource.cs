@@ -100,26 +100,30 @@ namespace Solrilor.DataSources
         }
 
         /// <summary>
-        /// A new point whose X is below the X of the point at the preceding index cancels the whole
-        /// change. Equal X is accepted and makes _dt 0.
+        /// A new point whose X is below the X of the point before it, or above the X of the point
+        /// that follows the change, cancels the whole change. Equal X is accepted and makes _dt 0.
         /// </summary>
         void MemorySource_BeforeListChanged(object sender, ListChangedEventArgs<Point> e)
         {
             switch (e.ChangeType)
             {
                 case ChangeType.Append:
+                case ChangeType.AddItemRange:
                 case ChangeType.Insert:
+                case ChangeType.InsertItemRange:
                 case ChangeType.Set:
                     {
                         var itemArgs = (ItemEventArgs<Point>)e;
+                        // The indexer passes its point as Item only.
+                        Point[] items = itemArgs.Items ?? new[] { itemArgs.Item };
                         int insertindex = itemArgs.Index;
-                        for (int i = 0; i < itemArgs.Items.Length; i++)
+                        for (int i = 0; i < items.Length; i++)
                         {
-                            Point addedpnt = itemArgs.Items[i];
+                            Point addedpnt = items[i];
                             int currentIndex = insertindex + i;
                             if (currentIndex - 1 >= 0)
                             {
-                                Point prev = MemorySource[currentIndex - 1];
+                                Point prev = i > 0 ? items[i - 1] : MemorySource[currentIndex - 1];
                                 double deltawt = addedpnt.X - prev.X;
                                 if (deltawt < 0)
                                 {
@@ -129,23 +133,30 @@ namespace Solrilor.DataSources
                             }
                         }
 
+                        // A set point replaces the one at its index; inserted points go before it.
+                        int nextIndex = e.ChangeType == ChangeType.Set ? insertindex + 1 : insertindex;
+                        if (items.Length > 0 && nextIndex < MemorySource.Count && MemorySource[nextIndex].X < items[items.Length - 1].X)
+                        {
+                            e.Cancel = true;
+                            return;
+                        }
+
                         break;
                     }
             }
         }
 
         /// <summary>
-        /// Additions only widen the Y extremes and shrink _dt incrementally. Removals and resets
-        /// rescan the whole list, because a removed point may have held an extreme or the smallest
-        /// step.
+        /// Appends only widen the Y extremes and shrink _dt incrementally. Inserts, sets, removals
+        /// and resets rescan the whole list, because a replaced or removed point may have held an
+        /// extreme or the smallest step, and an inserted point makes a new step to the next point.
         /// </summary>
         void _memorySource_ListChanged(object sender, ListChangedEventArgs<Point> e)
         {
             switch (e.ChangeType)
             {
                 case ChangeType.Append:
-                case ChangeType.Insert:
-                case ChangeType.Set:
+                case ChangeType.AddItemRange:
                     {
                         var itemArgs = (ItemEventArgs<Point>)e;
                         int insertindex = itemArgs.Index;
@@ -173,9 +184,14 @@ namespace Solrilor.DataSources
                         }
                         break;
                     }
+                case ChangeType.Insert:
+                case ChangeType.InsertItemRange:
+                case ChangeType.Set:
                 case ChangeType.Reset:
                 case ChangeType.Remove:
                 case ChangeType.RemoveRange:
+                case ChangeType.RemoveAll:
+                case ChangeType.Clear:
                     {
                         lock (_lockObject)
                         {

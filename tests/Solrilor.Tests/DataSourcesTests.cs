@@ -356,6 +356,30 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void PointsStaySortedOnX_AndTheirStepAndYRangeFollowEveryChange()
+        {
+            var points = new MemoryPointDataSource("sorted");
+            var list = points.MemorySource;
+            list.AddRange(new[] { new System.Windows.Point(0, 1), new System.Windows.Point(0.5, 2), new System.Windows.Point(1, 3) });
+            Assert.Equal(2, points.SampleRate, 9);
+
+            // A point past the one to its right, set or inserted, and a range out of order are refused.
+            list.Insert(1, new System.Windows.Point(0.8, 0));
+            list[0] = new System.Windows.Point(0.7, 0);
+            list.AddRange(new[] { new System.Windows.Point(3, 0), new System.Windows.Point(2, 0) });
+            Assert.Equal(new[] { 0, 0.5, 1 }, list.Select(p => p.X));
+
+            // A point inserted in the middle shortens the step; setting the last one drops the old maximum.
+            list.Insert(2, new System.Windows.Point(0.9, 2));
+            list[3] = new System.Windows.Point(1, 2);
+            Assert.Equal(new[] { 0, 0.5, 0.9, 1 }, list.Select(p => p.X));
+            Assert.Equal(10, points.SampleRate, 9);
+            points.GetYRange(out double yMin, out double yMax);
+            Assert.Equal((1.0, 2.0), (yMin, yMax));
+            Assert.Equal(2.5, points.ToSample(0.95), 9);
+        }
+
+        [Fact]
         public void PointSeriesLongerThanOneReadChunkSavesEverySampleOnce()
         {
             // points (x, x) at 1 s steps, a few more than the 1M points read at once
