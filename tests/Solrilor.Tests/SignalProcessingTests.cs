@@ -159,6 +159,20 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void SetValue_ChangesTheOneSampleAtTheIndex_WhicheverCachedBlockHoldsIt()
+        {
+            // 70000 samples span three cached blocks of 32768.
+            var zeros = new Waveform(new Samples(new double[70000]), Axis);
+
+            foreach (int index in new[] { 10, 40000 })
+            {
+                double[] set = Waveform.SetValue(zeros, 5, index).Samples.ToArray();
+                Assert.Equal(new[] { index }, Enumerable.Range(0, set.Length).Where(i => set[i] != 0));
+                Assert.Equal(5, set[index]);
+            }
+        }
+
+        [Fact]
         public void FindLevelCrossing_RejectsADirectionOtherThanOneWithTheResourceText()
         {
             var data = new Samples(new double[] { 0, 1, 0, 1 });

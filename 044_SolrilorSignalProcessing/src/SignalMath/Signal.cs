@@ -152,12 +152,14 @@ namespace Solrilor.SignalProcessing.SignalMath
         /// <returns></returns>
         public static VirtualArray<double> SetValue(VirtualArray<double> a, double b, int index)
         {
-            return Unary(a, (data, count) =>
+            VirtualArray<double> source = a.AsZeroBased();
+            return new VirtualArray<double>(new ComputedData<double>(a.Length, (start, data, count) =>
             {
-                // index is relative to every computed block, not to the signal.
-                for (int i = 0; i < count; ++i)
-                    data[index] = b;
-            });
+                // index counts from the first sample of the signal, so only the block holding it changes.
+                source.CopyTo(start, data, 0, count);
+                if (index >= start && index < start + count)
+                    data[index - start] = b;
+            }), a.LowerBound);
         }
 
         /// <summary>
