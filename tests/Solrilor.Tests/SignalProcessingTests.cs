@@ -173,6 +173,22 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void PhaseExtended_GivesTheSameValuesWhateverOrderItsBlocksAreRead()
+        {
+            // Two 50 Hz sines a quarter period apart over three computed blocks of 2^20 samples.
+            const int length = 2 * 1048576 + 5000;
+            var x = Waveform.Sine(Axis, length, 1, 50, 0).Samples;
+            var y = Waveform.Sine(Axis, length, 1, 50, -Math.PI / 2).Samples;
+            double[] inOrder = Signal.PhaseExtended(x, 0, 0.2, y, 0, 0.2).ToArray();
+            Assert.Equal(90, inOrder[1048576 + 100], 6);
+
+            // The second block first, then the first block again after the third.
+            var phase = Signal.PhaseExtended(x, 0, 0.2, y, 0, 0.2);
+            long[] reads = { 1048576, 1048576 + 100, 0, 2 * 1048576 + 10, 10, 100 };
+            Assert.Equal(reads.Select(i => inOrder[i]), reads.Select(i => phase[i]));
+        }
+
+        [Fact]
         public void FindLevelCrossing_RejectsADirectionOtherThanOneWithTheResourceText()
         {
             var data = new Samples(new double[] { 0, 1, 0, 1 });

@@ -42,6 +42,11 @@ namespace Solrilor.SignalProcessing.SignalMath
             List<PeriodPart> _crossings2 = new List<PeriodPart>();
             private double _lastValue;
             /// <summary>
+            /// The phase value each computed block starts from (the last value of the block before it),
+            /// by block start; the first block starts from 0.
+            /// </summary>
+            private readonly Dictionary<long, double> _startValues = new Dictionary<long, double> { { 0, 0.0 } };
+            /// <summary>
             /// Only the first block that has a valid period fills from its start up to the first
             /// crossing pair.
             /// </summary>
@@ -91,7 +96,20 @@ namespace Solrilor.SignalProcessing.SignalMath
                     // blockSize.
                     int bufferLength = Math.Min((int)(Length - bufferStart), blockSize);
                     double[] buffer = new double[bufferLength];
+                    // A block continues from the last value of the block before it, so blocks not
+                    // computed yet before this one are computed first, whatever order they are read in.
+                    long known = bufferStart;
+                    while (!_startValues.ContainsKey(known))
+                        known -= blockSize;
+                    for (; known < bufferStart; known += blockSize)
+                    {
+                        _lastValue = _startValues[known];
+                        ComputeBuffer(known, new double[blockSize], blockSize);
+                        _startValues[known + blockSize] = _lastValue;
+                    }
+                    _lastValue = _startValues[bufferStart];
                     ComputeBuffer(bufferStart, buffer, bufferLength);
+                    _startValues[bufferStart + bufferLength] = _lastValue;
                     currentBuffer = new VirtualArrayBuffer<double>(buffer, bufferStart, bufferLength);
                     return currentBuffer;
                 }
@@ -203,7 +221,7 @@ namespace Solrilor.SignalProcessing.SignalMath
                         buffer[i - index] = _lastValue + ((i - start) * valueDiff);
 
                     // The last written sample carries over as the start of the next ramp and into
-                    // later blocks.
+                    // the next block.
                     _lastValue = buffer[bufferPos - 1];
                 }
                 // Pads the tail after the last crossing pair with the final phase value.
