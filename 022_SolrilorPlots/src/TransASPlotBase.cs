@@ -250,9 +250,9 @@ namespace Solrilor.Plots
         /// <param name="containerIndex"></param>
         public virtual void AddCurves(List<TpcWaveformBase> curves, Point ruler, bool doFullScale, int containerIndex)
         {
-            // Rulers outside the band or Y-axis range are ignored without error. A full X scale
-            // runs when the first waveform arrives. A full Y scale runs when this is the first
-            // waveform on its axis and doFullScale is set.
+            // Rulers outside the band or Y-axis range are ignored without error. With doFullScale
+            // set, a full X scale runs when the first waveform arrives and a full Y scale when this
+            // is the first waveform on its axis.
             int y = ruler.Y;
             if (y >= this.horizontalBand.Count)
             {
@@ -289,12 +289,6 @@ namespace Solrilor.Plots
             if (wfms != null && wfms.Count > 0)
             {
                 TriggerStripSelected = wfms[0];
-            }
-            
-            // This runs whenever the plot holds exactly one waveform, whatever doFullScale says.
-            if (wfms.Count == 1)
-            {
-                FullScaleX();
             }
 
             List<TpcWaveformBase> yAxisWfms = this.horizontalBand[y].GetWaveforms(ruler.X);

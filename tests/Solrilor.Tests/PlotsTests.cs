@@ -186,6 +186,47 @@ namespace Solrilor.Tests
             });
         }
 
+        [Fact]
+        public void FirstCurve_KeepsTheZoomWindowBesideAnFftAndTheScaleTheCallerKeeps()
+        {
+            UiThread.Run(() =>
+            {
+                string path = WriteSineFile();
+                using (var master = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
+                using (var zoom = new Shown(WaveformDisplay.WfmSlaveMode.Zoom))
+                using (var fft = new Shown(WaveformDisplay.WfmSlaveMode.FFT))
+                {
+                    master.Display.AddFile(path);
+                    master.WaitUntilDrawn();
+                    zoom.Display.DependentWindow.SetWfmDisplayInstance(master.Display);
+                    fft.Display.DependentWindow.SetWfmDisplayInstance(master.Display);
+                    master.Display.MainDrawing.SetTwi(0.6, 0.2);
+                    // A trace dragged from the master onto the zoom display, as its first curve,
+                    // is shown in the master's window, which the FFT display computes from too.
+                    PictureBox box = zoom.Display.PictureBox;
+                    Point p = box.PointToScreen(new Point(box.Width / 2, box.Height / 2));
+                    var trace = new WaveformDisplay.DraggedTrace(master.Display.GetWaveforms()[0], master.Display);
+                    typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box,
+                        new object[] { new DragEventArgs(new DataObject(trace), 0, p.X, p.Y, DragDropEffects.Copy, DragDropEffects.Copy) });
+                    zoom.WaitUntilDrawn();
+                    Assert.Single(zoom.Display.GetWaveforms());
+                    Interval<double> zoomed = zoom.Display.MainDrawingBase.XAxisDomainValueHolder.Value;
+                    Assert.Equal(0.2, zoomed.First, 9);
+                    Assert.Equal(0.6, zoomed.Last, 9);
+                }
+                // Added without full scale (as the formula function AddWaveform does), the first
+                // curve leaves the X range that the display shows.
+                using (var shown = new Shown(WaveformDisplay.WfmSlaveMode.Normal))
+                {
+                    shown.Display.MainDrawingBase.scaleX(0.2, 0.4);
+                    shown.Display.AppendFileDescriptionWaveforms(new Solrilor.DataSources.Tpc5FileDescription(path, 0, 0), new Point(0, 0), false, false, "", -1);
+                    shown.WaitUntilDrawn();
+                    Assert.Equal(0.2, shown.Display.MainDrawingBase.XAxisDomainValueHolder.Value.First, 9);
+                    Assert.Equal(0.4, shown.Display.MainDrawingBase.XAxisDomainValueHolder.Value.Last, 9);
+                }
+            });
+        }
+
         /// <summary>
         /// The formula editor's Traces window drags its file traces as a list of file descriptions.
         /// </summary>
