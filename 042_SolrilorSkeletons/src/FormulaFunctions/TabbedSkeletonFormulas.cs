@@ -27,7 +27,7 @@ namespace Solrilor.Skeletons.FormulaFunctions
             TFuncRec frSetActiveTabPage = new TFuncRec(
                "SETACTIVETABPAGE",
                "S",
-               TDataType.dtString,
+               TDataType.dtNumber,
                new FuncDelegate(SetActiveTabPage),
                "SetActiveTabPage(name)",
                "SetActiveTabPage(|)",
@@ -39,7 +39,7 @@ namespace Solrilor.Skeletons.FormulaFunctions
             TFuncRec frGetActiveTabPage = new TFuncRec(
                "GETACTIVETABPAGE",
                "",
-               TDataType.dtNumber,
+               TDataType.dtString,
                new FuncDelegate(GetActiveTabPage),
                "GetActiveTabPage()",
                "GetActiveTabPage(|)",
