@@ -130,8 +130,7 @@ namespace Solrilor.FormulaEditor
         {
             get 
             {
-                // For registered functions this is the character length of the parameter string,
-                // not a count of parameters.
+                // A registered function's parameter string holds one type letter per parameter.
                 if (IsDLL)
                     return FuncParameters.Length;
 
