@@ -167,7 +167,7 @@ namespace Solrilor.Tests
                 // Input mode, coupling, range; trigger off with its delay and offset columns in place.
                 string[] cells = inputs[0].FetchValues().Select(v => v.ToString()).ToArray();
                 Assert.Equal(new[] { "SE", "DC 1M", "10" }, cells.Skip(2).Take(3));
-                Assert.Equal(new[] { "Off", "-", "-", "-", "0", "0" }, cells.Skip(10).Take(6));
+                Assert.Equal(new[] { "Off", "-", "-", "-", "0", "0" }, cells.Skip(9).Take(6));
 
                 // A click on the device row selects its inputs for the tabs.
                 ClickRow(panel.ChannelList, device);
@@ -184,6 +184,26 @@ namespace Solrilor.Tests
                 Assert.Equal(2.0, system.Devices[0].Boards['A'].Inputs[0].GetParameter(Parameter.RangeVolt));
                 Assert.Equal(2.0, system.Devices[0].Boards['B'].Inputs[3].AmplifierSettings.RangeVolt);
                 Pump(() => inputs[7].FetchValues()[4].ToString() == "2", "range column");
+            }));
+        }
+
+        [Fact]
+        public void InputRow_InvertedAndDescribed_MarkerInTheRangeCell_DescriptionInTheLastColumn()
+        {
+            Ui(() => WithPanel("127.0.0.1:10066", false, (panel, system) =>
+            {
+                InputNode row = DeviceRows(panel).Single().Children.Cast<InputNode>().First();
+                ClickRow(panel.ChannelList, row);
+                Call(Field<CheckBox>(Field<InputAmplifierControl>(panel, "inputAmplifierControl1"), "checkBoxInvert"), "OnClick", EventArgs.Empty);
+                TextBox description = Field<TextBox>(panel, "textBoxChannelDescription");
+                description.Text = "front axle";
+                Call(description, "OnLeave", EventArgs.Empty);
+
+                string[] cells = row.FetchValues().Select(v => v.ToString()).ToArray();
+                // Range window with the marker, then averaging, filter and trigger; the last cells
+                // are the marker names and the description.
+                Assert.Equal(new[] { "-5 .. 5 V (Inv)", "Off", "Off", "Off" }, cells.Skip(6).Take(4));
+                Assert.Equal(new[] { "M1", "M2", "front axle" }, cells.Skip(16));
             }));
         }
 

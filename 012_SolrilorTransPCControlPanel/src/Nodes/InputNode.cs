@@ -395,7 +395,7 @@ namespace Solrilor.TransPC.ControlPanel.Nodes
                 rounded_Max = Math.Round(rounded_Max, 6);
                 double rounded_min = rounded_Max - max;
 
-                values[i++] = String.Format("{0:g3} .. {1:g3} V", rounded_min, rounded_Max);
+                values[i] = String.Format("{0:g3} .. {1:g3} V", rounded_min, rounded_Max);
                 if (amp.InvertAnalog)
                 {
                     // This appends to the range cell before i advances, so the marker lands in the
