@@ -2334,9 +2334,9 @@ namespace Solrilor.TransPC.ControlPanel
 					if ( this._timeBaseMode == TimeBaseMode.MultiBlock || _timeBaseMode == TimeBaseMode.SingleBlock ||
 						_timeBaseMode == TimeBaseMode.Scope )
 					{
-						// The block count is cast to int for the block-based modes and stays a
-						// long for ECR.
-						tb.BlkNumberOfBlocks = ( int )value;
+						// The block-based modes take the block count as an int, so larger values
+						// are clipped to int.MaxValue; ECR takes a long.
+						tb.BlkNumberOfBlocks = ( int )Math.Min( value, int.MaxValue );
 						this._maxNrOfBlocks = tb.BlkNumberOfBlocks;
 					}
 					else

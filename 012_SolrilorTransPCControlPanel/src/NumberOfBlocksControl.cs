@@ -40,9 +40,9 @@ namespace Solrilor.TransPC.ControlPanel
 				{
 					if (timeBaseMode == TimeBaseMode.BLOCK_STORE || timeBaseMode == TimeBaseMode.MULTIPLE_ACQ || timeBaseMode == TimeBaseMode.FIFO)
 					{
-						// The value is narrowed to int here; the count control itself allows
-						// values up to 4294967295.
-						tb.BlkNumberOfBlocks = (int)value;
+						// The block count is an int; the count control allows values up to
+						// 4294967295, so larger values are clipped to int.MaxValue.
+						tb.BlkNumberOfBlocks = (int)Math.Min(value, int.MaxValue);
 						maxNrOfBlocks = tb.BlkNumberOfBlocks;
 					}
 					else
