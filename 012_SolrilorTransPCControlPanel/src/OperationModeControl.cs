@@ -251,23 +251,21 @@ namespace Solrilor.TransPC.ControlPanel
                     checkBox1.Enabled = false;
                     checkBox2.Visible = true;
                     checkBox2.Enabled = false;
-                    // The finally block still runs, so the counter is decremented on this early
-                    // return.
-                    return;
                 }
 
-                comboBoxMode.Enabled = true;
+                // A virtual control is filled in below but stays read-only.
+                comboBoxMode.Enabled = !IsVirtual;
                 switch (timeBaseMode)
                 {
                     case Solrilor.TpcAccess.Enumerations.TimeBaseMode.Scope:
                         comboBoxMode.SelectedIndex = 0;
                         checkBox1.Text = "Auto Trigger";
                         checkBox1.Checked = autoTrigger;
-                        checkBox1.Enabled = true;
+                        checkBox1.Enabled = !IsVirtual;
                         checkBox1.Visible = true;
                         checkBox2.Text = "Single Shot";
                         checkBox2.Checked = singleShot;
-                        checkBox2.Enabled = true;
+                        checkBox2.Enabled = !IsVirtual;
                         checkBox2.Visible = true;
                         break;
 
@@ -288,7 +286,7 @@ namespace Solrilor.TransPC.ControlPanel
                         comboBoxMode.SelectedIndex = 3;
                         checkBox1.Text = "Dual Mode";
                         checkBox1.Checked = dualMode;
-                        checkBox1.Enabled = true;
+                        checkBox1.Enabled = !IsVirtual;
                         checkBox1.Visible = true;
                         checkBox2.Visible = false;
                         break;
@@ -298,7 +296,7 @@ namespace Solrilor.TransPC.ControlPanel
                         comboBoxMode.SelectedIndex = 4;
                         checkBox1.Text = "Dual Mode";
                         checkBox1.Checked = dualMode;
-                        checkBox1.Enabled = true;
+                        checkBox1.Enabled = !IsVirtual;
                         checkBox1.Visible = true;
                         checkBox2.Visible = false;
                         break;

@@ -287,6 +287,28 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void OperationModeControl_OfflineSettingsLoaded_ShowTheirModeAndOptionsReadOnly()
+        {
+            Ui(() =>
+            {
+                using (OperationModeControl control = new OperationModeControl { IsVirtual = true })
+                {
+                    control.ReloadVirtualValues(new System.Collections.Generic.List<SettingFiles.Parameter>
+                    {
+                        new SettingFiles.Parameter("OperationMode", (int)TimeBaseMode.EcrDual),
+                        new SettingFiles.Parameter("EcrDualMode", 1),
+                    });
+                    CheckBox dual = Field<CheckBox>(control, "checkBox1");
+                    Assert.Equal("ECR Multi Ch", control.ComboBoxMode.Text);
+                    Assert.False(control.ComboBoxMode.Enabled);
+                    Assert.Equal("Dual Mode", dual.Text);
+                    Assert.True(dual.Checked);
+                    Assert.False(dual.Enabled);
+                }
+            });
+        }
+
+        [Fact]
         public void ClusterConfiguration_BoardsPutIntoClusters_RecorderHoldsTheNumbers()
         {
             Ui(() => WithPanel("127.0.0.1:10065", false, (panel, system) =>
