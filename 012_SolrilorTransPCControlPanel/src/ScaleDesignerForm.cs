@@ -409,10 +409,11 @@ namespace Solrilor.TransPC.ControlPanel
             // that refresh recomputes it.
             ControlsToValues(null);
             ValuesToControls(null); // Updates the Ok button
-            SetReferencePoints(inputs);
-            // The dialog closes only when the refreshed values allow OK.
+            // The dialog closes, and the reference points are written, only when the refreshed
+            // values allow OK.
             if (buttonOk.Enabled)
             {
+                SetReferencePoints(inputs);
                 DialogResult = DialogResult.OK;
             }
         }
