@@ -171,6 +171,7 @@ namespace Solrilor.TransPC.ControlPanel
                 markerControl1.TpcExceptionOccurred += TpcExceptionHandler;
                 triggerModeControl.TpcExceptionOccurred += TpcExceptionHandler;
                 physUnitControl1.TpcExceptionOccurred += TpcExceptionHandler;
+                mainTab1.TpcExceptionOccurred += TpcExceptionHandler;
             }
             else
             {

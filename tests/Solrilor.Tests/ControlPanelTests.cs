@@ -228,6 +228,11 @@ namespace Solrilor.Tests
                 UpDownEdit rate = (UpDownEdit)sampleRate.GetType().GetProperty("UpDownEdit", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(sampleRate);
                 Field<Button>(rate, "_btDown").PerformClick();
                 Assert.Equal(20e6 / 21, input.GetParameter(Parameter.tbSamplingFrequency));
+
+                // A block count the recorder refuses is reported to the panel, which keeps going.
+                double blocks = input.GetParameter(Parameter.tbNrOfBlocks);
+                mainTab.SetMaxNrOfBlocks(70000);
+                Assert.Equal(blocks, input.GetParameter(Parameter.tbNrOfBlocks));
             }));
         }
 
