@@ -510,15 +510,15 @@ namespace Solrilor.FormulaEditor
             {
                 if (isOctave)
                 {
-                    limits = Solrilor.Mathematic.AcousticAnalysis.TerzLimitsNormed;
+                    limits = Solrilor.Mathematic.AcousticAnalysis.OctaveLimitsNormed;
                 }
                 else
                 {
-                    limits = Solrilor.Mathematic.AcousticAnalysis.OctaveLimitsNormed;
+                    limits = Solrilor.Mathematic.AcousticAnalysis.TerzLimitsNormed;
                 }
             }
 
-            var band = Solrilor.Mathematic.AcousticAnalysis.Analysis(isOctave,
+            var band = Solrilor.Mathematic.AcousticAnalysis.Analysis(!isOctave,
                                                       wfm.FrequencyStep,
                                                       new AmplitudeAndPhase(wfm.Amplitude.ToArray(),
                                                                             wfm.IndexOfMaxAmplitude, wfm.Phase.ToArray()),

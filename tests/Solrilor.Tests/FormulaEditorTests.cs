@@ -333,5 +333,24 @@ namespace Solrilor.Tests
                 "s = RemoveListValue(t, 2)"));
             Assert.Equal("abdef", results["s"].StringValue);
         }
+
+        [Fact]
+        public void AcousticAnalysis_OctaveFlag_GivesOctaveBands_ClearedGivesThirdOctaves()
+        {
+            // 30001 bins of 60 dB at 1 Hz steps (60 kHz sample rate).
+            var results = RunOk(Lines(
+                "amp = Linspace(60, 60, 30001)",
+                "ph = Linspace(0, 0, 30001)",
+                "octave = AcousticAnalysis(ConvertArraysToSpectrumTrace(amp, ph, 60000, 0, 0), 1)",
+                "third = AcousticAnalysis(ConvertArraysToSpectrumTrace(amp, ph, 60000, 0, 0), 0)",
+                "limits = Array(22.5, 45, 90, 180, 355, 710, 1400, 2800, 5600, 11200, 22400)",
+                "own = AcousticAnalysis(ConvertArraysToSpectrumTrace(amp, ph, 60000, 0, 0), 1, limits)"));
+            Assert.Equal(10, results["octave"].DoubleArray.Length);
+            Assert.Equal(30, results["third"].DoubleArray.Length);
+            Assert.Equal(results["octave"].DoubleArray.ToArray(), results["own"].DoubleArray.ToArray());
+            // The first octave holds bins 22 to 44, the first third-octave bins 22 to 27.
+            Assert.Equal(60 + 10 * Math.Log10(23), results["octave"].DoubleArray[0], 6);
+            Assert.Equal(60 + 10 * Math.Log10(6), results["third"].DoubleArray[0], 6);
+        }
     }
 }
