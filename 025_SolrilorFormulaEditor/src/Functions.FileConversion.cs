@@ -13,24 +13,25 @@ namespace Solrilor.FormulaEditor
 {
   public static partial class Functions
   {
-    private static IpValue Find(IpValue value, IpValue pattern, bool ignoreCase)
+    private static IpValue Find(IpValue value, IpValue pattern, bool ignoreCase, int startPos = 0)
     {
       switch (value.Type)
       {
         case TDataType.dtString:
-          // For a single string the result is the character position of the first match, or -1
-          // when absent.
-          return value.StringValue.IndexOf(pattern.StringValue, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
+          // For a single string the result is the character position of the first match at or
+          // after the start position, or -1 when absent.
+          return value.StringValue.IndexOf(pattern.StringValue, startPos, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
         case TDataType.dtArray:
           {
             var Result = new List<double>();
             if (value.IsStringArray)
             {
               var Arr = value.StringArray;
-              for (Int64 i = Arr.LowerBound; i <= Arr.UpperBound; i++)
+              for (Int64 i = Math.Max(Arr.LowerBound, startPos); i <= Arr.UpperBound; i++)
               {
-                // For string arrays every element contributes its match position (or -1), so the
-                // result has one entry per element rather than a list of indices.
+                // For string arrays every element from the start position on contributes its match
+                // position (or -1), so the result has one entry per such element rather than a list
+                // of indices.
                 var Fnd = Arr[i].IndexOf(pattern.StringValue, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
                 Result.Add(Fnd);
               }
@@ -38,7 +39,7 @@ namespace Solrilor.FormulaEditor
             else if (value.IsDoubleArray)
             {
               var Arr = value.DoubleArray;
-              for (Int64 i = Arr.LowerBound; i <= Arr.UpperBound; i++)
+              for (Int64 i = Math.Max(Arr.LowerBound, startPos); i <= Arr.UpperBound; i++)
               {
                 // Numeric arrays return the indices of exact equal elements, using the array's own
                 // bounds, which need not start at 0.
@@ -49,7 +50,7 @@ namespace Solrilor.FormulaEditor
             else if (value.IsComplexArray)
             {
               var Arr = value.ComplexArray;
-              for (Int64 i = Arr.LowerBound; i <= Arr.UpperBound; i++)
+              for (Int64 i = Math.Max(Arr.LowerBound, startPos); i <= Arr.UpperBound; i++)
               {
                 if (Arr[i] == pattern.ComplexNumber)
                   Result.Add(i);
@@ -61,7 +62,7 @@ namespace Solrilor.FormulaEditor
         case TDataType.dtList:
           {
             var Result = new List<double>();
-            for (int i = 0; i < value.ListValue.Count; i++)
+            for (int i = startPos; i < value.ListValue.Count; i++)
             {
               var elem = value.ListValue[i];
               // Mixed arrays match doubles and complex numbers by equality but strings by

@@ -463,7 +463,7 @@ namespace Solrilor.FormulaEditor
             {
                 startPos = args[3].IntValue;
             }
-            return Find(array1, array2, returnArrayIndices);
+            return Find(array1, array2, returnArrayIndices, startPos);
 
         }
     }

@@ -352,5 +352,18 @@ namespace Solrilor.Tests
             Assert.Equal(60 + 10 * Math.Log10(23), results["octave"].DoubleArray[0], 6);
             Assert.Equal(60 + 10 * Math.Log10(6), results["third"].DoubleArray[0], 6);
         }
+
+        [Fact]
+        public void Find_WithAStartPosition_SkipsMatchesBeforeIt()
+        {
+            var results = RunOk(Lines(
+                "a = Array(1, 2, 1, 2)",
+                "all = Find(a, 1, 0)",
+                "later = Find(a, 1, 0, 1)",
+                "p = Find(\"abcabc\", \"b\", 0, 2)"));
+            Assert.Equal(new[] { 0.0, 2.0 }, results["all"].DoubleArray.ToArray());
+            Assert.Equal(new[] { 2.0 }, results["later"].DoubleArray.ToArray());
+            Assert.Equal(4.0, results["p"].DoubleValue);
+        }
     }
 }
