@@ -732,11 +732,11 @@ namespace Solrilor.FormulaEditor
                                 _record.Append(kar);
                                 state = 22;
                             }
-                            else if (_record.ToString().ToLower().Equals("region") && kar == ' ')
+                            else if (Convert.ToString(_record).ToLower().Equals("region") && kar == ' ')
                             {
                                 state = 23;
                             }
-                            else if (_record.ToString().ToLower().Equals("endregion"))
+                            else if (Convert.ToString(_record).ToLower().Equals("endregion"))
                             {
                                 ChangePosition();
                                 token.Type = TTokenType.syEndRegion;

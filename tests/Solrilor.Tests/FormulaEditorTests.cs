@@ -365,5 +365,13 @@ namespace Solrilor.Tests
             Assert.Equal(new[] { 2.0 }, results["later"].DoubleArray.ToArray());
             Assert.Equal(4.0, results["p"].DoubleValue);
         }
+
+        [Fact]
+        public void Scanner_HashAfterARegion_IsASyntaxErrorOfItsLine()
+        {
+            CalculationError error = Run(Lines("#region A", "x = 1", "#endregion", "# note")).Error;
+            Assert.Equal(4, error.LineNr);
+            Assert.NotEmpty(error.Text);
+        }
     }
 }
