@@ -274,8 +274,8 @@ namespace Solrilor.FormulaEditor
 					System.Threading.Tasks.Parallel.For(0L, Math.Max(count, 0L), (i) =>
 					{
 						Exception ex = null;
-						// CurrentScope is a single shared field, so each worker builds its scope
-						// and defines its own copy of the loop variable under the lock. The copy
+						// CurrentScope is kept per thread; each worker builds its scope and
+						// defines its own copy of the loop variable under the lock. The copy
 						// keeps the iterations from writing into the shared leftValue.
 						lock (_parallelLock)
 						{

@@ -38,7 +38,7 @@ namespace Solrilor.FormulaEditor {
         private readonly List<Stmt> _stmts;
         private readonly IWorker _worker;
         private FormulaEnvironment _environment;
-        private Dictionary<string, IScope<IpValue>> _currentScope = new Dictionary<string, IScope<IpValue>>();
+        private System.Collections.Concurrent.ConcurrentDictionary<string, IScope<IpValue>> _currentScope = new System.Collections.Concurrent.ConcurrentDictionary<string, IScope<IpValue>>();
         private readonly GlobalScope<IpValue> _globalSymbolTable = new GlobalScope<IpValue>("globalScope");
         private string _status;
         private SynchronizationContext _mainSyncCtx;
@@ -348,7 +348,7 @@ namespace Solrilor.FormulaEditor {
 
                 if (containsKey) {
                     if (value == null)
-                        _currentScope.Remove(key);
+                        _currentScope.TryRemove(key, out _);
                     else
                         _currentScope[key] = value;
                     return;
@@ -356,7 +356,7 @@ namespace Solrilor.FormulaEditor {
 
                 if (value == null) return;
 
-                _currentScope.Add(key, value);
+                _currentScope.TryAdd(key, value);
             }
         }
 

@@ -373,5 +373,23 @@ namespace Solrilor.Tests
             Assert.Equal(4, error.LineNr);
             Assert.NotEmpty(error.Text);
         }
+
+        [Fact]
+        public void ParFor_WorkersCallingAUserFunction_EachKeepsItsOwnScope()
+        {
+            string formula = Lines(
+                "Function twice(v)",
+                "  twice = v * 2",
+                "EndFunction",
+                "total = 0",
+                "ParFor i = 1 To 20000",
+                "  y = twice(twice(i)) - twice(twice(i)) + twice(i) - twice(i)",
+                "  Lock",
+                "    total = total + y + 1",
+                "  EndLock",
+                "Next");
+            for (int run = 0; run < 3; run++)
+                Assert.Equal(20000.0, RunOk(formula)["total"].DoubleValue);
+        }
     }
 }
