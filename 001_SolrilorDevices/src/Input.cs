@@ -73,11 +73,18 @@ namespace Solrilor.Devices
                 // Each new entry becomes a block numbered by its position at the end of the list.
                 case Utils.Collections.ChangeType.ItemAdded:
                 case Utils.Collections.ChangeType.AddItemRange:
-                case Utils.Collections.ChangeType.ItemRemoved:
-                case Utils.Collections.ChangeType.RemoveItemRange:
                     foreach (TimeMetaData metaData in e.Items)
                     {
                         _blocks.Add(new RecordedBlock(this, this.Blocks.Count, metaData));
+                    }
+                    break;
+                // The block of each removed entry goes with it.
+                case Utils.Collections.ChangeType.ItemRemoved:
+                case Utils.Collections.ChangeType.RemoveItemRange:
+                case Utils.Collections.ChangeType.RemoveAll:
+                    foreach (TimeMetaData metaData in e.Items)
+                    {
+                        _blocks.Remove(_blocks.Find(block => block.TimeMetaData == metaData));
                     }
                     break;
                 case Utils.Collections.ChangeType.ChangedItem:

@@ -104,6 +104,22 @@ namespace Solrilor.Tests
             Assert.Equal("7", new ConnectionInfo("Sim", "7").DeviceId);
         }
 
+        [Fact]
+        public void Devices_InputBlocksFollowEntriesRemovedFromTheTimeMetaDataList()
+        {
+            // A board's inputs show the entries of its time meta data list as blocks.
+            var list = new Solrilor.Devices.TimeMetaDataList(null, 0);
+            var board = new Solrilor.Devices.Board(null, new BoardInfo(0, new List<InputInfo> { new InputInfo(0) }), list);
+            var entries = Enumerable.Range(0, 5).Select(i => new Solrilor.Devices.TimeMetaData { BlockLength = i }).ToList();
+            list.MetaData.AddRange(entries);
+
+            list.MetaData.Remove(entries[1]);
+            list.MetaData.RemoveRange(1, 2);
+            list.MetaData.RemoveAll(entry => entry == entries[4]);
+
+            Assert.Equal(new[] { entries[0] }, board.Inputs[0].Blocks.Select(block => block.TimeMetaData));
+        }
+
         /// <summary>
         /// Runs the search against a recorder answering on 127.0.0.1:10020 the way 009's
         /// UdpBroadcastServer does, with the search pointed at loopback by TpcFinder.xml.
