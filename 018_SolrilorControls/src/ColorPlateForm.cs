@@ -135,14 +135,15 @@ namespace Solrilor.Controls
                     _freeze = false;
                     DialogResult = DialogResult.OK;
                 }
+                else
+                {
+                    DialogResult = DialogResult.Cancel;
+                }
             }
             finally
             {
                 _freeze = false;
             }
-            // Runs after both outcomes, so DialogResult ends as Cancel even when the dialog
-            // returned OK.
-            DialogResult = DialogResult.Cancel;
             Hide();
         }
 

@@ -511,6 +511,41 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void ColorPlateForm_ColourConfirmedInTheMoreColoursDialogEndsWithOk()
+        {
+            Ui(() =>
+            {
+                using (ColorPlateForm form = new ColorPlateForm())
+                {
+                    form.Show();
+                    ColorPlate plate = form.ColorPlate;
+                    RectangleF button = Field<RectangleF>(plate, "_buttonBounds");
+                    MouseEventArgs atButton = new MouseEventArgs(MouseButtons.Left, 1, (int)(button.X + button.Width / 2), (int)(button.Y + button.Height / 2), 0);
+                    // The colour dialog is confirmed with its OK button as it opens.
+                    System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+                    timer.Tick += (s, e) =>
+                    {
+                        Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible);
+                        if (dialog == null)
+                            return;
+                        timer.Stop();
+                        Func<Control, IEnumerable<Control>> all = null;
+                        all = c => c.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(all(child)));
+                        all(dialog).OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                    };
+                    timer.Start();
+                    Call(plate, "OnMouseMove", atButton);
+                    Call(plate, "OnMouseClick", atButton);
+                    timer.Dispose();
+
+                    Assert.Equal(Color.Black.ToArgb(), plate.SelectedColor.ToArgb());
+                    Assert.Equal(DialogResult.OK, form.DialogResult);
+                    Assert.False(form.Visible);
+                }
+            });
+        }
+
+        [Fact]
         public void NumericControl_TakesItsOwnNumberBackUnderACommaCulture()
         {
             Ui(() =>
