@@ -546,6 +546,32 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void ToolBarStrip_RestoredFloatingStateKeepsItsLocationAndSize()
+        {
+            Ui(() =>
+            {
+                using (Form form = new Form { Size = new Size(600, 400) })
+                {
+                    Solrilor.Controls.ToolBar.ToolBarDockArea area = new Solrilor.Controls.ToolBar.ToolBarDockArea();
+                    form.Controls.Add(area);
+                    Solrilor.Controls.ToolBar.ToolBarStrip strip = new Solrilor.Controls.ToolBar.ToolBarStrip { Text = "Tools" };
+                    strip.Items.Add("Zoom");
+                    strip.DockWith(area, 0, 0);
+                    form.Show();
+
+                    // A floating layout saved earlier is given back to a docked strip.
+                    strip.CurrentState = new Solrilor.Interfaces.WinForms.ToolBar.ToolBarDockState { IsFloating = true, FloatLocation = new Point(300, 200), FloatSize = new Size(250, 80) };
+
+                    Form floatForm = strip.FindForm();
+                    Assert.NotSame(form, floatForm);
+                    Assert.Equal(new Rectangle(300, 200, 250, 80), floatForm.Bounds);
+                    Assert.Equal(new Size(250, 80), strip.CurrentState.FloatSize);
+                    strip.DockWith(area, 0, 0);
+                }
+            });
+        }
+
+        [Fact]
         public void NumericControl_TakesItsOwnNumberBackUnderACommaCulture()
         {
             Ui(() =>

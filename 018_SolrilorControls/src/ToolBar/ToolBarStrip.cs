@@ -496,10 +496,10 @@ namespace Solrilor.Controls.ToolBar
 
                 if (this.currentState.IsFloating)
                 {
-                    this.Refloat();
-                    // Marked valid after Refloat so later reads keep the restored size instead of
-                    // recomputing it from PreferredSize.
+                    // Marked valid before Refloat so it floats at the restored location and size
+                    // instead of recomputing them from the current layout.
                     this._FloatSizeValid = true;
+                    this.Refloat();
                 }
 
                 else
