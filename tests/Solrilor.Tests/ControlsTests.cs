@@ -572,6 +572,29 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void ToolBarStrip_ClosingTheWindowOfAFloatingStripDisposesBoth()
+        {
+            Ui(() =>
+            {
+                Form form = new Form { Size = new Size(600, 400) };
+                Solrilor.Controls.ToolBar.ToolBarDockArea area = new Solrilor.Controls.ToolBar.ToolBarDockArea();
+                form.Controls.Add(area);
+                Solrilor.Controls.ToolBar.ToolBarStrip strip = new Solrilor.Controls.ToolBar.ToolBarStrip { Text = "Tools" };
+                strip.Items.Add("Zoom");
+                strip.DockWith(area, 0, 0);
+                form.Show();
+                // A double click on the grip floats the strip; then its own window is closed.
+                strip.ToggleFloat();
+                Form floatForm = strip.FindForm();
+                Assert.NotSame(form, floatForm);
+                floatForm.Close();
+                Assert.True(floatForm.IsDisposed);
+                Assert.True(strip.IsDisposed);
+                form.Close();
+            });
+        }
+
+        [Fact]
         public void NumericControl_TakesItsOwnNumberBackUnderACommaCulture()
         {
             Ui(() =>

@@ -304,11 +304,13 @@ namespace Solrilor.Controls.ToolBar
             this.ItemAdded -= new ToolStripItemEventHandler(this.ToolBarStrip_ItemAdded);
             base.Dispose(disposing);
 
-            // The float form is disposed after base disposal; it belongs to this strip.
+            // The float form is disposed after base disposal; it belongs to this strip. The field
+            // is cleared first, since disposing the float form disposes this strip again.
             if (_FloatForm != null)
             {
-                this._FloatForm.Dispose();
+                ToolBarFloatForm floatForm = this._FloatForm;
                 this._FloatForm = null;
+                floatForm.Dispose();
             }
         }
 
