@@ -546,7 +546,7 @@ namespace Solrilor.Tests
         }
 
         [Fact]
-        public void ToolBarStrip_RestoredFloatingStateKeepsItsLocationAndSize()
+        public void ToolBarStrip_RestoredFloatingStateKeepsItsBounds_ClosingItsWindowDisposesBoth()
         {
             Ui(() =>
             {
@@ -566,31 +566,12 @@ namespace Solrilor.Tests
                     Assert.NotSame(form, floatForm);
                     Assert.Equal(new Rectangle(300, 200, 250, 80), floatForm.Bounds);
                     Assert.Equal(new Size(250, 80), strip.CurrentState.FloatSize);
-                    strip.DockWith(area, 0, 0);
-                }
-            });
-        }
 
-        [Fact]
-        public void ToolBarStrip_ClosingTheWindowOfAFloatingStripDisposesBoth()
-        {
-            Ui(() =>
-            {
-                Form form = new Form { Size = new Size(600, 400) };
-                Solrilor.Controls.ToolBar.ToolBarDockArea area = new Solrilor.Controls.ToolBar.ToolBarDockArea();
-                form.Controls.Add(area);
-                Solrilor.Controls.ToolBar.ToolBarStrip strip = new Solrilor.Controls.ToolBar.ToolBarStrip { Text = "Tools" };
-                strip.Items.Add("Zoom");
-                strip.DockWith(area, 0, 0);
-                form.Show();
-                // A double click on the grip floats the strip; then its own window is closed.
-                strip.ToggleFloat();
-                Form floatForm = strip.FindForm();
-                Assert.NotSame(form, floatForm);
-                floatForm.Close();
-                Assert.True(floatForm.IsDisposed);
-                Assert.True(strip.IsDisposed);
-                form.Close();
+                    // Closing the floating strip's own window disposes the window and the strip.
+                    floatForm.Close();
+                    Assert.True(floatForm.IsDisposed);
+                    Assert.True(strip.IsDisposed);
+                }
             });
         }
 
