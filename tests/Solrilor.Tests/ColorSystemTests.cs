@@ -58,7 +58,7 @@ namespace Solrilor.Tests
             }
         }
 
-        static System.Collections.Generic.IEnumerable<Control> AllControls(Control parent)
+        internal static System.Collections.Generic.IEnumerable<Control> AllControls(Control parent)
         {
             foreach (Control child in parent.Controls)
             {

@@ -529,9 +529,7 @@ namespace Solrilor.Tests
                         if (dialog == null)
                             return;
                         timer.Stop();
-                        Func<Control, IEnumerable<Control>> all = null;
-                        all = c => c.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(all(child)));
-                        all(dialog).OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                        ColorSystemTests.AllControls(dialog).OfType<Button>().First(b => b.Text == "OK").PerformClick();
                     };
                     timer.Start();
                     Call(plate, "OnMouseMove", atButton);
