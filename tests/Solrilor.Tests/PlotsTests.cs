@@ -279,7 +279,9 @@ namespace Solrilor.Tests
                     {
                         shown.Display.MainDrawingBase.AddCurve(live, new Point(0, 0), true, -1);
                         system.StartMeasurement();
-                        for (DateTime end = DateTime.Now.AddSeconds(15); (live.DrawingParts == null || live.DrawingParts.Count == 0) && DateTime.Now < end; Application.DoEvents())
+                        // The status thread reports the recording a moment after it starts, and the
+                        // display may draw before that.
+                        for (DateTime end = DateTime.Now.AddSeconds(15); (live.DrawingParts == null || live.DrawingParts.Count == 0 || !system.Status.IsRecordingActive) && DateTime.Now < end; Application.DoEvents())
                             shown.Form.Refresh();
                         Assert.True(system.Status.IsRecordingActive);
                         Assert.NotEmpty(live.DrawingParts);
