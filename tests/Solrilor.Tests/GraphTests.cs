@@ -256,10 +256,14 @@ namespace Solrilor.Tests
             durations.XAxis.NumberInterpreter = new TimeSpanInterpreter { PhysUnit = PhysicalUnit.Time };
             var clock = new Plot2D("c", 0, 6 * 3600, "x", -1, 1, "y");
             clock.XAxis.NumberInterpreter = new AbsoluteTimeInterpreter(new DateTime(2024, 5, 1, 8, 0, 0));
-            foreach (Plot2D p in new[] { numbers, durations, clock })
+            // Displayed as millivolts: 0..10 V reads 0..10000.
+            var scaled = new Plot2D("s", 0, 10, "x", -1, 1, "y");
+            scaled.XAxis.NumberInterpreter = new ScaledNumberInterpreter(1000, 0);
+            foreach (Plot2D p in new[] { numbers, durations, clock, scaled })
                 p.CreateBitmap(600, 400).Dispose();
 
             Assert.Equal(Enumerable.Range(0, 11).Select(i => i.ToString()), Labels(numbers.XAxis));
+            Assert.Equal(Enumerable.Range(0, 11).Select(i => (i * 1000).ToString()), Labels(scaled.XAxis));
             // Two hours are divided into quarter hours, not into 500 s steps.
             Assert.Equal(Enumerable.Range(0, 9).Select(i => (i * 900).ToString()), Labels(durations.XAxis));
             Assert.Equal("01:02:05", TimeSpanInterpreter.RelativeTime.ConvertNumberToTime(3725).ToString());

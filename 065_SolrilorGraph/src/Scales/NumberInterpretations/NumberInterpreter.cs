@@ -98,10 +98,11 @@ namespace Solrilor.Graph.Scales.NumberInterpretations
 
 			foreach (GraduationLine g in result)
 			{
-				g.Value = InterpretationToNumber(g.Value);
-				// and update the text
+				// The text is made from the displayed value, in the units of majorGrid, before the
+				// value is mapped back.
 				if (g.Level == 0)
 					g.Text = NumberToString(g.Value, majorGrid);
+				g.Value = InterpretationToNumber(g.Value);
 			}
 
 			return result;
