@@ -393,6 +393,10 @@ namespace Solrilor.Tests
                     position.Cursor2 = 5;
                     position.PrepareCalculation(page.Display);
                     Assert.True(position.Calculate().HasError);
+                    ScalarFunction delta = calculate(SFuncID.Cursor_Difference_Position);
+                    delta.Cursor2 = 5;
+                    delta.PrepareCalculation(page.Display);
+                    Assert.True(delta.Calculate().HasError);
                     // The slope's markers sit on the first and last samples between the cursors.
                     ScalarFunction slope = calculate(SFuncID.Slope);
                     Assert.Equal(new[] { 50.0, 850.0 }, traces[0].PointDescriptions.Where(d => d.ScalarDesc.Name.StartsWith(slope.ClassName())).Select(d => d.SampleIdx));

@@ -31,9 +31,12 @@ namespace Solrilor.ScalarTables.Common
 			int cInd1 = (int)Parameters[0].Value;
 			int cInd2 = (int)Parameters[1].Value;
 			
-      // Unlike the amplitude variants, cursor existence and validity are not checked before TValue
-      // is read.
-      Result = PrimaryTrace.CrsInfo[cInd1].TValue - PrimaryTrace.CrsInfo[cInd2].TValue;
+      // No primary trace or an unset cursor gives NoData, as Cursor Position does; validity is
+      // not checked, since a cursor's time is known even where there are no samples.
+      if (PrimaryTrace == null || PrimaryTrace.CrsInfo[cInd1] == null || PrimaryTrace.CrsInfo[cInd2] == null)
+        Result = new ScalarFunctionResult(new ScalarFunctionError(ResScalarFunctions.NoData));
+      else
+        Result = PrimaryTrace.CrsInfo[cInd1].TValue - PrimaryTrace.CrsInfo[cInd2].TValue;
 
 			return Result;
 		}
