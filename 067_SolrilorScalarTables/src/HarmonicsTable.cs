@@ -215,7 +215,7 @@ namespace Solrilor.ScalarTables
             get
             {
                 int width = 0,
-                    height = 0;
+                    height = dataTable.ColumnHeadersHeight;
                 foreach (DataGridViewColumn col in dataTable.Columns)
                     if (col.Visible)
                         width += col.Width;

@@ -347,6 +347,12 @@ namespace Solrilor.Tests
                     Assert.Equal(0.0, value(1, 2), 3);
                     Assert.Equal(0.0, value(1, 4), 3);
                     Assert.StartsWith("1\t100.00\t1.000", table.GetRowText(1));
+                    // The snapshot at the on-screen size holds the header and the last row's text (more dark
+                    // pixels in a line than the column separators give).
+                    DataGridView grid = ColorSystemTests.AllControls(table).OfType<DataGridView>().First();
+                    int lastTop = grid.ColumnHeadersHeight + grid.Rows.Cast<DataGridViewRow>().Sum(r => r.Height) - grid.Rows[grid.Rows.Count - 1].Height;
+                    using (var shot = (System.Drawing.Bitmap)table.GetSnapshot(false, 96))
+                        Assert.Contains(Enumerable.Range(lastTop + 1, Math.Max(0, shot.Height - lastTop - 1)), y => Enumerable.Range(0, shot.Width).Count(x => shot.GetPixel(x, y).GetBrightness() < 0.5) > 2 * grid.Columns.Count);
                 }
             });
         }
