@@ -253,6 +253,7 @@ namespace Solrilor.Scope
                     {
                         this.Elements[0].RemoveItself();
                     }
+                    _channelBoxes.Clear();
                 }
 
                 TransPCSystem system = TpcSystemHolder.TheTpcSystem;
@@ -291,8 +292,6 @@ namespace Solrilor.Scope
                                 {
                                     channelBox.UpdateWaveforms();
                                 }
-                                // _channelBoxes is never cleared, so it keeps growing on each
-                                // rebuild.
                                 _channelBoxes.Add(channelBox);
                                 if (InputIndex == 0)//first input:
                                 {

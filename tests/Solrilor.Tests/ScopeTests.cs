@@ -145,6 +145,19 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void ChannelStrip_RecorderConnectedAgain_OneBoxPerInput()
+        {
+            UiThread.Run(() => WithScope("127.0.0.1:10244", (scope, system) =>
+            {
+                system.Urls.Remove("127.0.0.1:10244");
+                system.Urls.Add("127.0.0.1:10244");
+                Until(() => system.Devices.Count == 1, "the recorder connected again");
+                Pump(500);
+                Assert.Equal(8, scope.ChannelStrip.ChannelBoxes.Count);
+            }));
+        }
+
+        [Fact]
         public void TimeWindow_ForABlockLengthOffTheList_ShowsItsTime()
         {
             UiThread.Run(() => WithScope("127.0.0.1:10243", (scope, system) =>
