@@ -92,10 +92,11 @@ namespace Solrilor.FormulaEditor
             }
             else if (args[0].IsDoubleArray && args[1].IsDoubleArray)
             {
-                // The loop runs over the length of the first array, so every index of that array
-                // must also exist in the second.
+                // Arrays of different lengths are not equal; otherwise every index is compared.
                 double[] a = args[0].DoubleArray.ToArray();
                 double[] b = args[1].DoubleArray.ToArray();
+                if (a.Length != b.Length)
+                    throw new ArgumentException("Arrays are not equal");
                 for (int i = 0; i < a.Length; i++)
                 {
                     var aval = NumberInterpreterHelper.ParseNumber(a[i].ToString(), (int)args[2].DoubleValue);
@@ -108,6 +109,8 @@ namespace Solrilor.FormulaEditor
             {
                 double[] a = args[0].ConvertListToDoubleArray();
                 double[] b = args[1].ConvertListToDoubleArray();
+                if (a.Length != b.Length)
+                    throw new ArgumentException("Lists are not equal");
                 for (int i = 0; i < a.Length; i++)
                 {
                     var aval = NumberInterpreterHelper.ParseNumber(a[i].ToString(), (int)args[2].DoubleValue);

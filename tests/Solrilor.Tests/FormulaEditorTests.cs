@@ -391,5 +391,13 @@ namespace Solrilor.Tests
             for (int run = 0; run < 3; run++)
                 Assert.Equal(20000.0, RunOk(formula)["total"].DoubleValue);
         }
+
+        [Fact]
+        public void Assert_OnArraysOrListsOfDifferentLengths_StopsTheFormula()
+        {
+            RunOk(Lines("Assert(Array(1, 2), Array(1, 2), 3)", "Assert(List(1, 2), List(1, 2), 3)"));
+            Assert.EndsWith("Arrays are not equal", Run("Assert(Array(1, 2), Array(1, 2, 3), 3)").Error?.Text);
+            Assert.EndsWith("Lists are not equal", Run("Assert(List(1, 2), List(1, 2, 3), 3)").Error?.Text);
+        }
     }
 }
