@@ -204,10 +204,10 @@ namespace Solrilor.FormulaEditor
                return value0.Count >= value1.Count;
 
             case "=":
-               return value0.Equals(value1);
+               return value0.SequenceEqual(value1);
 
             case "<>":
-               return !value0.Equals(value1);
+               return !value0.SequenceEqual(value1);
 
             default:
                throw new Parser.EEvalError(FormulaEditor.SyntaxError, node.LineNr, node.NodeStart, node.NodeLength, node.SourcePath);
@@ -238,10 +238,10 @@ namespace Solrilor.FormulaEditor
                return value0.Length >= value1.Length;
 
             case "=":
-               return value0.Equals(value1);
+               return value0.SequenceEqual(value1);
 
             case "<>":
-               return !value0.Equals(value1);
+               return !value0.SequenceEqual(value1);
 
             default:
                throw new Parser.EEvalError(FormulaEditor.SyntaxError, node.LineNr, node.NodeStart, node.NodeLength, node.SourcePath);

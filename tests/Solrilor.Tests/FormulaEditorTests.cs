@@ -399,5 +399,29 @@ namespace Solrilor.Tests
             Assert.EndsWith("Arrays are not equal", Run("Assert(Array(1, 2), Array(1, 2, 3), 3)").Error?.Text);
             Assert.EndsWith("Lists are not equal", Run("Assert(List(1, 2), List(1, 2, 3), 3)").Error?.Text);
         }
+
+        [Fact]
+        public void Condition_TwoSeparatelyBuiltListsOrArrays_CompareByTheirElements()
+        {
+            var results = RunOk(Lines(
+                "a = List(1, \"x\")",
+                "b = List(1, \"x\")",
+                "c = List(1, \"y\")",
+                "sameList = 0",
+                "If a = b Then",
+                "  sameList = 1",
+                "EndIf",
+                "otherList = 0",
+                "If a <> c Then",
+                "  otherList = 1",
+                "EndIf",
+                "sameArray = 0",
+                "If Array(1, 2) = Array(1, 2) Then",
+                "  sameArray = 1",
+                "EndIf"));
+            Assert.Equal(1.0, results["sameList"].DoubleValue);
+            Assert.Equal(1.0, results["otherList"].DoubleValue);
+            Assert.Equal(1.0, results["sameArray"].DoubleValue);
+        }
     }
 }
