@@ -423,5 +423,22 @@ namespace Solrilor.Tests
             Assert.Equal(1.0, results["otherList"].DoubleValue);
             Assert.Equal(1.0, results["sameArray"].DoubleValue);
         }
+
+        [Fact]
+        public void CloseFile_OnAnXmlWorkbookOpenedByARelativePath_ReleasesItsEntry()
+        {
+            string dir = TestPaths.NewTempDirectory();
+            var book = new Solrilor.ExcelOpenXML.ExcelHelper();
+            book.OpenEmptyExcelWorkbook();
+            book.SaveExcelAs(Path.Combine(dir, "book.xlsx"));
+            book.CloseExcel();
+            using (var ctx = new IpContext(new List<Parser.Stmt>(), new IpContextSettings { WorkingDirectory = dir }))
+            {
+                IpValue[] args = { new IpValue("./book.xlsx") };
+                string key = Solrilor.FormulaEditor.FormulaFunctions.ExcelMethods.OpenExcelFile(ctx, "", args).StringValue;
+                new Solrilor.FormulaEditor.FormulaFunctions.ExcelMethods().FunctionCall(ctx, "CLOSEFILE", args);
+                Assert.False(Solrilor.FormulaEditor.FormulaFunctions.ExcelXML.AppList.ContainsKey(key));
+            }
+        }
     }
 }

@@ -1352,7 +1352,9 @@ namespace Solrilor.FormulaEditor.FormulaFunctions
                     if (ExcelXML.AppList.ContainsKey(filepath))
                     {
                         var excel = ExcelXML.AppList[filepath];
-                        // The helper is disposed, but its entry is not removed from AppList here.
+                        // The entry is removed under the key it was found by; the helper's
+                        // Dispose removes only its own FilePath, which can differ from that key.
+                        ExcelXML.AppList.Remove(filepath);
                         excel.Dispose();
                     }
                 }
