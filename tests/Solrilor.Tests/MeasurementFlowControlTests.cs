@@ -99,6 +99,11 @@ namespace Solrilor.Tests
                 downloaded.DownloadRemoteMFC();
                 Assert.Equal(new[] { "trigger", "delay", "repeat", "autocalibration", "stoprecording" }, downloaded.Sequences.Select(s => s.Id));
                 Assert.Equal("trigger", downloaded.Sequences[2].Children.Single().Id);
+
+                // A program the steps cannot take (a Next without its Repeat) leaves the downloaded steps as they were.
+                system.LoadAutosequence("Trigger\nNext\nDelay 0.5\n");
+                downloaded.DownloadRemoteMFC();
+                Assert.Equal(new[] { "trigger", "delay", "repeat", "autocalibration", "stoprecording" }, downloaded.Sequences.Select(s => s.Id));
             }
             finally
             {

@@ -167,7 +167,7 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
                             break;
                         case TAutoSeqCmd.AutoSequenceNext:
                             // A Next without a matching Repeat throws on the empty stack; the
-                            // catch below then ends conversion early.
+                            // catch below passes that on to the caller.
                             currentSequence = hierachy.Pop();
                             break;
                         case TAutoSeqCmd.AutoSequencePause:
@@ -271,7 +271,7 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
                             break;
                         default:
                             // Commands recognised by the enum but without a case here stop the
-                            // conversion through the catch below.
+                            // conversion through the catch below, which passes it on.
                             throw new NotImplementedException("This old autosequence command is not supported yet");
                     }
 
@@ -279,9 +279,10 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
             }
             catch (Exception)
             {
+                // Passed on, so the caller does not load a sequence list that ends at the failure.
+                throw;
             }
-            // The top-level list is returned; after an exception, everything converted after the
-            // failure is dropped.
+            // The top-level list is returned.
             return rootSequence;
         }
 
