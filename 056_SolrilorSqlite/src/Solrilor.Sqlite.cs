@@ -805,16 +805,21 @@ namespace Solrilor.Sqlite
                 var source = Read(tableName);
 
                 // Rows from Read lack the autoincrement column only when the source table's
-                // definitions are cached; otherwise the key is copied too and must be one of the
-                // search columns.
+                // definitions are cached; otherwise the key is read too and left out below.
                 writeData = source.Rows;
 
             }
 
-            // Each copied row must only have columns of the search table, since Write sets
-            // parameters by name.
+            // Only the columns of the search table are copied, since Write sets parameters by
+            // name and throws on any other column.
             foreach(var row in writeData)
-                Write(searchTableName, row.Data);
+            {
+                var data = new SqlDataDictionary();
+                foreach (var col in columns)
+                    if (row.Data.ContainsKey(col))
+                        data[col] = row.Data[col];
+                Write(searchTableName, data);
+            }
         }
 
         public IStorageRowSpan Search(string searchTableName, string text)

@@ -44,6 +44,9 @@ namespace Solrilor.Tests
             var reopened = new SqliteStorage(file);
             Assert.True(reopened.Open(false));
             Assert.Equal("Mean", reopened.Search("DocsSearch", "arithmetic").Rows.Single().Data["Name"].StringValue);
+            // A search over some of the columns takes only those, also after reopening, when Read returns the key too.
+            reopened.BuildFullTextSearch("Docs", "TextSearch", "Text");
+            Assert.Equal("arithmetic average of a trace", reopened.Search("TextSearch", "average").Rows.Single().Data["Text"].StringValue);
             reopened.Close();
         }
 
