@@ -206,15 +206,20 @@ namespace Solrilor.SignalProcessing.SignalMath
                 double index1 = 0;
                 double index2 = 0;
 
-                index2 = 2 * phasePart;
-                index1 = 2 * phasePart;
-                bool pltMax = true;
-                bool pltMin = true;
+                // A later block starts as the first sample leaves the edges, the falling one a
+                // half-period above the rising one, both moved on by the whole periods before the
+                // block (one less, the loop below adds the last); the edges are taken at the
+                // absolute index.
+                double periodsBefore = Math.Max(0, Math.Floor(index * ds * freq - phase / 360) - 1);
+                index1 = 2 * phasePart + 2 * per180 * periodsBefore;
+                index2 = index1 + (index > 0 ? per180 : 0);
+                bool pltMax = index == 0;
+                bool pltMin = index == 0;
 
                 for (long i = 0; i < count; i++)
                 {
-                    double point1 = ((steep * i) * ds) - index1;
-                    double point2 = (-steep * i) * ds + index2;
+                    double point1 = ((steep * (index + i)) * ds) - index1;
+                    double point2 = (-steep * (index + i)) * ds + index2;
 
                     if (point1 <= amplitude)
                     {
