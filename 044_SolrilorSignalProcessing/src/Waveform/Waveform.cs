@@ -42,6 +42,8 @@ namespace Solrilor.SignalProcessing.Waveform
 		
 		private string _yUnit;
 		private readonly VirtualArray<double> _samples;
+		// Set on a waveform built on another waveform's samples; Dispose leaves them to that one.
+		private bool _sharesSamples;
 		private Double _rangeMin = Double.NaN;
 		private Double _rangeMax = Double.NaN;
 		private XAxis _xAxis;
@@ -95,6 +97,7 @@ namespace Solrilor.SignalProcessing.Waveform
 		public Waveform(Waveform template, VirtualArray<double> newSamples)
 			: this(newSamples, template.XAxis.ShiftBySamples(newSamples.LowerBound), template.YUnit)
 		{
+			_sharesSamples = newSamples.DataSource == template.Samples.DataSource;
 		}
 		#endregion
 		#region Indexer Operators
@@ -225,8 +228,10 @@ namespace Solrilor.SignalProcessing.Waveform
 		/// </summary>
 		public Waveform Copy()
 		{
-			// The new waveform shares the same sample array and XAxis instance.
+			// The new waveform shares the same sample array and XAxis instance; disposing it leaves
+			// the samples to this waveform.
 			Waveform result = new Waveform(_samples, _xAxis, _yUnit);
+			result._sharesSamples = true;
 			// The meta data object is shared by reference, so changes through either waveform are
 			// seen by both.
 			result.MetaData = MetaData;
@@ -328,9 +333,9 @@ namespace Solrilor.SignalProcessing.Waveform
 
 		public void Dispose()
 		{
-			// Disposes the sample array, which copies made by Copy or by operators sharing the
-			// samples also use.
-			if (Samples != null)
+			// Disposes the sample array, unless this waveform was made by Copy, a slice or an
+			// operator on another waveform's samples, which that waveform still uses.
+			if (Samples != null && !_sharesSamples)
 				Samples.Dispose();
 		}
 

@@ -364,6 +364,7 @@ namespace Solrilor.SignalProcessing.Waveform
 				_xAxis.AbsTime),
 				_yUnit);
 			result.MetaData = MetaData;
+			result._sharesSamples = true;
 			return result;
 		}
 
@@ -385,6 +386,7 @@ namespace Solrilor.SignalProcessing.Waveform
 				xAxisSlice, _yUnit);
 
 			result.MetaData = MetaData;
+			result._sharesSamples = result._samples.DataSource == _samples.DataSource;
 			return result;
 		}
 
@@ -448,7 +450,8 @@ namespace Solrilor.SignalProcessing.Waveform
 		{
 			// Only the samples are reversed; the x-axis is reused unchanged, so times no longer
 			// match the original samples.
-			return new Waveform(Samples.Reverse(), XAxis, YUnit);
+			// The reversed view reads, and on Dispose would dispose, this waveform's samples.
+			return new Waveform(Samples.Reverse(), XAxis, YUnit) { _sharesSamples = true };
 		}
 		#endregion
 
