@@ -2745,13 +2745,13 @@ namespace Solrilor.FormulaInterface
         /// <param name="source">IpValue with data</param>
         public void CopyFrom(IpValue source)
         {
-            // Unit is set before Value and Type. While this value is still a trace, the unit is
-            // written into the old waveform's YUnit, not into _unit.
-            Unit = source.Unit;
             Name = source.Name;
             Value = source.Value;
             // Set after Value so that an explicitly stored type wins over the inferred one.
             Type = source.Type;
+            // Unit is set after Value and Type, so it goes where the copied value keeps it: the
+            // waveform's YUnit for a trace, _unit otherwise, never into the old waveform.
+            Unit = source.Unit;
             IsConstant = source.IsConstant;
             IsAuxilaryVariable = source.IsAuxilaryVariable;
             AssignmentVariable = source.AssignmentVariable;

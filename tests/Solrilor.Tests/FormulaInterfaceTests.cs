@@ -32,5 +32,18 @@ namespace Solrilor.Tests
             Assert.Equal(2.0, ((IpValue)7.0 % 5.0).DoubleValue);
             Assert.Equal(new[] { "x1", "x2" }, ((IpValue)"x" + new IpValue(new[] { "1", "2" })).StringArray.ToArray());
         }
+
+        [Fact]
+        public void IpValue_CopyFromANumberOverATraceTakesItsUnitAndLeavesTheTrace()
+        {
+            var waveform = Waveform.Ramp(new XAxis(0, 0.1), 4, 0, 3);
+            var target = new IpValue(waveform, "V");
+
+            target.CopyFrom(new IpValue(5.0, "A"));
+
+            Assert.Equal(5.0, target.DoubleValue);
+            Assert.Equal("A", target.Unit);
+            Assert.Equal("V", waveform.YUnit);
+        }
     }
 }
