@@ -191,12 +191,14 @@ namespace Solrilor.Tests
         [Theory]
         [InlineData(0)]
         [InlineData(45)]
-        public void Triangle_RepeatsEveryPeriodAcrossItsComputedBlocks(double phase)
+        public void TriangleAndRectangle_RepeatEveryPeriodAcrossTheirComputedBlocks(double phase)
         {
             // 1 Hz at 100 Hz: a period of 100 samples, over three computed blocks of 32768.
             double[] triangle = Waveform.Triangle(new XAxis(0, 0.01), 70000, 1, 1, phase).Samples.ToArray();
+            double[] rectangle = Waveform.Rectangle(new XAxis(0, 0.01), 70000, 1, 1, phase, 50).Samples.ToArray();
 
-            Assert.All(new[] { 32768L, 32800, 50000, 65536, 69999 }, i => Assert.Equal(triangle[i % 100], triangle[i], 9));
+            Assert.All(new[] { 32768L, 32790, 32800, 50000, 65536, 69999 }, i => Assert.Equal(triangle[i % 100], triangle[i], 9));
+            Assert.All(new[] { 32768L, 32790, 32800, 50000, 65536, 69999 }, i => Assert.Equal(rectangle[i % 100], rectangle[i]));
         }
 
         [Fact]

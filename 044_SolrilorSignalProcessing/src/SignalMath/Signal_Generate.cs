@@ -138,7 +138,7 @@ namespace Solrilor.SignalProcessing.SignalMath
                 long highPart = (long)(dutycycle / 100.0 * period); // number of sample values with hight level (row 1)
                 long lowPart = period - highPart; // number of sample values with low level (row 2)
                 int phasePart = (int)((period / 360.0) * phase); // number of sample values shifted
-                long period_index = index % period; // position in period
+                long period_index = (index + Math.Min(phasePart, highPart)) % period; // position in period, shifted as the first block starts
                 long idx_one = 0, idx_two = 0;
 
                 // calc startpoints in first period
@@ -150,7 +150,7 @@ namespace Solrilor.SignalProcessing.SignalMath
                 }
                 else if (period_index < highPart)
                 {
-                    idx_one = phasePart + period_index;
+                    idx_one = period_index;
                     idx_two = 0;
                 }
                 else if (period_index >= highPart)
