@@ -45,12 +45,12 @@ namespace Solrilor.Utils
                 throw new ArgumentException("Main form handle is zero.");
             }
             this.delay_ms = delay_ms;
+            // Taken on the calling thread, which is why Init must run on the UI thread.
+            this.mainThreadId = GetCurrentThreadId();
             this.monitorThread = new Thread(this.ThreadLoop);
             this.monitorThread.Name = "AutoWaitCursorThread";
             this.monitorThread.IsBackground = true;
             this.monitorThread.Start();
-            // Taken on the calling thread, which is why Init must run on the UI thread.
-            this.mainThreadId = GetCurrentThreadId();
             // stop monitorThread when app quits 
             // (probably too late to do anything with WM messages, but to be safe we can change the wait cursor back)
             Application.ApplicationExit += delegate
