@@ -473,6 +473,16 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void ListWithEvents_AddRangeDropsNullsAndDuplicatesAsAddDoes()
+        {
+            var list = new ListWithEvents<string> { "a" };
+            list.CanNotAddSameObject = true;
+            list.CanAddNullObject = false;
+            list.AddRange(new[] { "a", null, "b" });
+            Assert.Equal(new[] { "a", "b" }, list);
+        }
+
+        [Fact]
         public void CubicSpline_IsNaturalAndPassesThroughThePoints()
         {
             double[] points = { 0, 0, 1, 1, 3, 0 };

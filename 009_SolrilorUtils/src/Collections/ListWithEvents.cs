@@ -436,12 +436,11 @@ namespace Solrilor.Utils.Collections
 
 		private void AddOrInsertRange(int index, IEnumerable<T> items)
 		{
-			// Filtering runs only when the list already has items, so the first range added to an
-			// empty list is not checked for nulls, duplicates or type.
-			if (MustBeSameType == true && Count > 0)
+			// Nulls and duplicates are filtered as in Add; the type is checked only when the list
+			// already has items, so the first range added to an empty list sets no type.
+			if (MustBeSameType == true && Count > 0 || this.CanAddNullObject == false || CanNotAddSameObject == true)
 			{
-				var taste = this[0];
-				var tasteType = taste.GetType();
+				var tasteType = MustBeSameType == true && Count > 0 ? this[0].GetType() : null;
 
 				var tmpList = new List<T>();
 				foreach (var added in items)
@@ -452,22 +451,21 @@ namespace Solrilor.Utils.Collections
 					{
 						if (this.Contains(added) == true)
 						{
-							// A duplicate ends the whole call, not just that item, and nothing
-							// from the range is added.
-							return;
+							// A duplicate is dropped on its own, as Add drops it.
+							continue;
 						}
 
 						if (CheckIfSameObjectDelegate != null)
 						{
 							if (this.FindIndex(CheckIfSameObjectDelegate, added) != -1)
 							{
-								return;
+								continue;
 							}
 						}
 					}
 
-					// Items of another type are dropped one by one, unlike duplicates.
-					if (added == null || added.GetType() == tasteType)
+					// Items of another type are dropped one by one, like duplicates.
+					if (added == null || tasteType == null || added.GetType() == tasteType)
 					{
 						tmpList.Add(added);
 					}
