@@ -247,6 +247,7 @@ namespace Solrilor.Utils
                     // do antulowania zadania
                     if (result == DialogResult.No)
                     {
+                        worker.CancelAsync();
                         worker.ThrowIfCancellationRequested();
                     }
                 }

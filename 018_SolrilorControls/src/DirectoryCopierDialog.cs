@@ -11,7 +11,7 @@ namespace Solrilor.Controls
     {
         /// <summary>
         /// The worker wraps backgroundWorker1 so the copier can report progress through it; it is
-        /// disposed in Dispose.
+        /// cancelled and disposed in Dispose.
         /// </summary>
         IWorker _backWorker;
         DirectoryCopier _copier;
@@ -53,6 +53,8 @@ namespace Solrilor.Controls
 
         private void backgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            // A copy cancelled by closing the dialog ends after the form is gone; nothing is left to show.
+            if (IsDisposed || !Visible) return;
             if (e.Error != null)
             {
                 MessageBox.Show(this, e.Error.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -73,6 +75,7 @@ namespace Solrilor.Controls
         
         private void btCancel_Click(object sender, EventArgs e)
         {
+            _backWorker.CancelAsync();
             this.DialogResult = DialogResult.Cancel;
             this.Close();
         }
@@ -81,6 +84,7 @@ namespace Solrilor.Controls
         {
             if (disposing)
             {
+                _backWorker.CancelAsync();
                 _backWorker.Dispose();
             }
             if (disposing && components != null)

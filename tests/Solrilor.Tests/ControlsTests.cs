@@ -405,6 +405,76 @@ namespace Solrilor.Tests
         }
 
         [Fact]
+        public void DirectoryCopierDialog_CancelAndANoToACopyErrorStopTheCopy()
+        {
+            // Cancel pressed on the first progress report: the copy stops and its end touches no closed dialog.
+            string root = TestPaths.NewTempDirectory();
+            string source = Path.Combine(root, "data");
+            Directory.CreateDirectory(source);
+            for (int i = 0; i < 3000; i++)
+                File.WriteAllText(Path.Combine(source, i + ".txt"), "x");
+            string target = Path.Combine(root, "copy");
+            Directory.CreateDirectory(target);
+            Ui(() =>
+            {
+                BackgroundWorker worker;
+                using (DirectoryCopierDialog dialog = new DirectoryCopierDialog())
+                {
+                    CopyPathItem item = new CopyPathItem();
+                    item.DestPath = target;
+                    item.SrcPaths.Add(source);
+                    dialog.CopyItems.Add(item);
+                    worker = Field<BackgroundWorker>(dialog, "backgroundWorker1");
+                    Button cancel = Field<Button>(dialog, "btCancel");
+                    worker.ProgressChanged += (s, e) => { if (dialog.Visible) cancel.PerformClick(); };
+                    dialog.ShowDialog();
+                    Assert.Equal(DialogResult.Cancel, dialog.DialogResult);
+                }
+                DateTime start = DateTime.Now;
+                while (worker.IsBusy && DateTime.Now - start < TimeSpan.FromSeconds(30))
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(10);
+                }
+                Application.DoEvents();
+            });
+            Assert.InRange(Directory.GetFiles(Path.Combine(target, "data")).Length, 0, 2999);
+
+            // A file that cannot be written (a folder has its name) and No to the error: the next file is not copied.
+            source = Path.Combine(root, "more");
+            Directory.CreateDirectory(Path.Combine(source, "sub"));
+            File.WriteAllText(Path.Combine(source, "a.txt"), "A");
+            File.WriteAllText(Path.Combine(source, "sub", "b.txt"), "B");
+            Directory.CreateDirectory(Path.Combine(target, "more", "a.txt"));
+            List<Form> boxes = new List<Form>();
+            Ui(() =>
+            {
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && !boxes.Contains(f)).ToList())
+                    {
+                        boxes.Add(box);
+                        DialogResult answer = ColorSystemTests.AllControls(box).Any(c => c.Text.Replace("&", "") == "No") ? DialogResult.No : DialogResult.OK;
+                        box.BeginInvoke((Action)(() => box.DialogResult = answer));
+                    }
+                };
+                timer.Start();
+                using (DirectoryCopierDialog dialog = new DirectoryCopierDialog())
+                {
+                    CopyPathItem item = new CopyPathItem();
+                    item.DestPath = target;
+                    item.SrcPaths.Add(source);
+                    dialog.CopyItems.Add(item);
+                    dialog.ShowDialog();
+                    Assert.Equal(DialogResult.Abort, dialog.DialogResult);
+                }
+                timer.Dispose();
+            });
+            Assert.False(File.Exists(Path.Combine(target, "more", "sub", "b.txt")));
+        }
+
+        [Fact]
         public void NumberAndColourInputs_WorkAsTheirCallersUseThem()
         {
             Ui(() =>
