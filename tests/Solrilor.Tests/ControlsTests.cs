@@ -71,6 +71,16 @@ namespace Solrilor.Tests
             return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
         }
 
+        private static DirectoryCopierDialog NewCopierDialog(string source, string target)
+        {
+            DirectoryCopierDialog dialog = new DirectoryCopierDialog();
+            CopyPathItem item = new CopyPathItem();
+            item.DestPath = target;
+            item.SrcPaths.Add(source);
+            dialog.CopyItems.Add(item);
+            return dialog;
+        }
+
         private static void Paint(Control control)
         {
             control.Invalidate();
@@ -389,12 +399,8 @@ namespace Solrilor.Tests
             Directory.CreateDirectory(target);
             Ui(() =>
             {
-                using (DirectoryCopierDialog dialog = new DirectoryCopierDialog())
+                using (DirectoryCopierDialog dialog = NewCopierDialog(source, target))
                 {
-                    CopyPathItem item = new CopyPathItem();
-                    item.DestPath = target;
-                    item.SrcPaths.Add(source);
-                    dialog.CopyItems.Add(item);
                     DateTime start = DateTime.Now;
                     dialog.ShowDialog();
                     Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(20));
@@ -418,12 +424,8 @@ namespace Solrilor.Tests
             Ui(() =>
             {
                 BackgroundWorker worker;
-                using (DirectoryCopierDialog dialog = new DirectoryCopierDialog())
+                using (DirectoryCopierDialog dialog = NewCopierDialog(source, target))
                 {
-                    CopyPathItem item = new CopyPathItem();
-                    item.DestPath = target;
-                    item.SrcPaths.Add(source);
-                    dialog.CopyItems.Add(item);
                     worker = Field<BackgroundWorker>(dialog, "backgroundWorker1");
                     Button cancel = Field<Button>(dialog, "btCancel");
                     worker.ProgressChanged += (s, e) => { if (dialog.Visible) cancel.PerformClick(); };
@@ -460,12 +462,8 @@ namespace Solrilor.Tests
                     }
                 };
                 timer.Start();
-                using (DirectoryCopierDialog dialog = new DirectoryCopierDialog())
+                using (DirectoryCopierDialog dialog = NewCopierDialog(source, target))
                 {
-                    CopyPathItem item = new CopyPathItem();
-                    item.DestPath = target;
-                    item.SrcPaths.Add(source);
-                    dialog.CopyItems.Add(item);
                     dialog.ShowDialog();
                     Assert.Equal(DialogResult.Abort, dialog.DialogResult);
                 }
