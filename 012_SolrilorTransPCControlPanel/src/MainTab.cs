@@ -1314,6 +1314,7 @@ namespace Solrilor.TransPC.ControlPanel
 						checkBox2.Visible = true;
 						break;
 					case TimeBaseMode.MultiBlock:
+					case TimeBaseMode.SingleBlock:
 						cbOperationMode.SelectedIndex = 1;
 						checkBox1.Visible = false;
 						checkBox2.Visible = false;

@@ -276,6 +276,7 @@ namespace Solrilor.TransPC.ControlPanel
                         break;
 
                     case Solrilor.TpcAccess.Enumerations.TimeBaseMode.PCI:
+                    case Solrilor.TpcAccess.Enumerations.TimeBaseMode.SingleBlock:
                         comboBoxMode.SelectedIndex = 2;
                         checkBox1.Visible = false;
                         checkBox2.Visible = false;

@@ -298,6 +298,9 @@ namespace Solrilor.Tests
             {
                 using (OperationModeControl control = new OperationModeControl { IsVirtual = true })
                 {
+                    // Settings of a recorder in single block mode show a block mode.
+                    control.ReloadVirtualValues(new System.Collections.Generic.List<SettingFiles.Parameter> { new SettingFiles.Parameter("OperationMode", (int)TimeBaseMode.SingleBlock) });
+                    Assert.Equal("Multi Block", control.ComboBoxMode.Text);
                     control.ReloadVirtualValues(new System.Collections.Generic.List<SettingFiles.Parameter>
                     {
                         new SettingFiles.Parameter("OperationMode", (int)TimeBaseMode.EcrDual),
@@ -431,6 +434,10 @@ namespace Solrilor.Tests
                 Pump(() => mode.Items.Count == 5, "the ECR entries in the operation mode list");
                 mode.SelectedIndex = mode.Items.IndexOf("ECR Single Ch");
                 Assert.Equal(TimeBaseMode.EcrSingleChAffine, timeBase.TimeBaseMode);
+
+                // A recorder put in single block mode (as a settings file can) shows a block mode of one block, which cannot be edited.
+                system.Devices[0].Boards['A'].Inputs[0].SetParameter(Parameter.tbTimeBaseMode, (int)TimeBaseMode.SingleBlock);
+                Pump(() => mode.Text == "Multi Block" && !Field<Control>(Field<MainTab>(panel, "mainTab1"), "ccMaxNrOfBlks").Enabled, "the single block mode in the time base tab");
             }));
         }
     }
