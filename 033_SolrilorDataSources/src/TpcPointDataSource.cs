@@ -17,6 +17,7 @@ namespace Solrilor.DataSources
 	public class TpcPointDataSource : WaveformDataSource
 	{
 		private IPointDataSource _dataSource;
+		private bool _ownsDataSource = true;
 		private string _uniqueDataSourceID;
 
 		private AmplitudeMetaData _yMetaData;
@@ -142,12 +143,15 @@ namespace Solrilor.DataSources
 
 		protected override void Dispose(bool disposing)
 		{
-			// This source subscribed to DataChanged and owns the wrapped source, so it
-			// unsubscribes before disposing it.
+			// This source subscribed to DataChanged, so it unsubscribes; the wrapped source is
+			// disposed only by the source it was handed to, not by a clone.
 			if (disposing && _dataSource != null)
 			{
 				_dataSource.DataChanged -= _dataSource_DataChanged;
-				_dataSource.Dispose();
+				if (_ownsDataSource)
+				{
+					_dataSource.Dispose();
+				}
 			}
 			base.Dispose(disposing);
 		}
@@ -174,9 +178,9 @@ namespace Solrilor.DataSources
 		public override WaveformDataSource Clone()
 		{
 			// The clone shares the same IPointDataSource and gets fresh placeholder metadata, so
-			// metadata set through the setters is not carried over. Disposing either copy disposes
-			// the shared source.
-			return new TpcPointDataSource(_dataSource);
+			// metadata set through the setters is not carried over. Disposing the clone leaves the
+			// shared source to the original.
+			return new TpcPointDataSource(_dataSource) { _ownsDataSource = false };
 		}
 
 		public override AmplitudeMetaData GetAmplitudeMetaData()

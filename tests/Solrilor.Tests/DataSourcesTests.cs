@@ -201,6 +201,8 @@ namespace Solrilor.Tests
             using (var memory = new TpcPointDataSource(points))
             {
                 Assert.NotNull(TpcDataSourceManager.Instance.GetMemorySource("pts", CalculationType.None));
+                // A clone (as an XY trace takes its x source) disposed leaves the points to the source it was cloned from.
+                memory.Clone().Dispose();
                 var request = new DataRequest(0, 1, 2);
                 memory.SetRequests(new[] { request });
                 Assert.Equal(new[] { 0.5, 1.5 }, request.PointData.Select(p => p.X));
