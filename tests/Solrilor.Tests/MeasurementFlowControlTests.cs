@@ -78,6 +78,29 @@ namespace Solrilor.Tests
             });
         }
 
+        /// <summary>A host whose steps are comments naming the command each stands for.</summary>
+        private class NamingHost : IExternalAutoSequences
+        {
+            private static AbstractSequence Named(string command)
+            {
+                AbstractSequence step = Step("comment");
+                step.SetParameter("comment", command);
+                return step;
+            }
+
+            public AbstractSequence GetLoadFormula(TASRec rec) { return Named("load formula"); }
+            public AbstractSequence GetLoadLayout(TASRec rec) { return Named("load layout"); }
+            public AbstractSequence GetLoadSettings(TASRec rec) { return Named("load settings"); }
+            public AbstractSequence GetPrint(TASRec rec) { return Named("print"); }
+            public AbstractSequence GetStoreReadouts(TASRec rec) { return Named("store readouts"); }
+            public AbstractSequence GetSave(TASRec rec) { return Named("save"); }
+            public AbstractSequence GetSaveSpectrum(TASRec rec) { return Named("save spectrum"); }
+            public AbstractSequence GetStartRecording(TASRec rec) { return Named("start recording"); }
+            public AbstractSequence GetStorePage(TASRec rec) { return Named("store page"); }
+            public AbstractSequence GetStoreSnapshot(TASRec rec) { return Named("store snapshot"); }
+            public AbstractSequence GetWaitOnEOR(TASRec rec) { return Named("wait on eor"); }
+        }
+
         [Fact]
         public void LegacyAutosequence_ConvertedToSteps_UploadedToTheRecorderAndDownloaded()
         {
@@ -90,6 +113,11 @@ namespace Solrilor.Tests
                 Assert.Equal(new[] { "trigger", "delay", "repeat", "autocalibration", "stoprecording" }, task.Sequences.Select(s => s.Id));
                 Assert.Equal((0.5, 3), (task.Sequences[1].GetParameter("delay").DoubleValue, task.Sequences[2].GetParameter("repeat").IntegerValue));
                 Assert.Equal(new[] { "comment", "trigger" }, task.Sequences[2].Children.Select(s => s.Id));
+
+                // The host's commands become the host's steps: Store Readouts its store-readouts step, Print its print step.
+                var hosted = new SequenceTask("Hosted");
+                new AutosequenceConverter(hosted, new NamingHost()).Load("Store Readouts Table 1, r.txt, Line 3\r\nPrint\r\n");
+                Assert.Equal(new[] { "store readouts", "print" }, hosted.Sequences.Select(s => s.GetParameter("comment").StringValue));
 
                 // The TpcServer's text leaves out what the recorder does not run (the comment).
                 task.UploadRemoteMFC();

@@ -192,7 +192,7 @@ namespace Solrilor.MeasurementFlowControl.AutoSequence
                             break;
                         case TAutoSeqCmd.AutoSequenceReadouts:
                             {
-                                var seq = _external.GetPrint(rec);
+                                var seq = _external.GetStoreReadouts(rec);
                                 currentSequence.Add(seq);
                             }
                             break;
