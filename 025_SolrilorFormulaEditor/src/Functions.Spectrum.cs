@@ -604,9 +604,11 @@ namespace Solrilor.FormulaEditor
 	        TpcFFTDataSource.Calculate_dB(amplPhase.Amplitude, scaling,
 		        inDB ? TransAsFFTAxisMode.Amplitude_dB : TransAsFFTAxisMode.Amplitude);
 
+			// The scale is taken by its value (None, Peak, RMS, Power, SqrRms), not by its name:
+			// FFTAmplitudeScaling has several names for each value, and ToString may give any of them.
 			WaveformFFT item = new WaveformFFT(
 		        amplPhase.Amplitude, amplPhase.IndexOfMaxAmplitude, amplPhase.Phase,
-		        frequency, (AmplitudeScaling)Enum.Parse(typeof(AmplitudeScaling), scaling.ToString()), inDB);
+		        frequency, new[] { AmplitudeScaling.None, AmplitudeScaling.Peak, AmplitudeScaling.RMS, AmplitudeScaling.Power, AmplitudeScaling.SqrRms }[(int)scaling], inDB);
 	        return item;
 		}
 

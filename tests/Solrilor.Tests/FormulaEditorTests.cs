@@ -145,8 +145,11 @@ namespace Solrilor.Tests
                 "filtered = LowPass(a, 2, 4, 10)",
                 "n = SaveFile(\"out.tpc5\", filtered)",
                 "b = File(\"out.tpc5\", 0)",
-                "rb = Rms(b)"), dir);
+                "rb = Rms(b)",
+                "dcPeak = Mean(IFFT(ConvertToSpectrumTrace(FFT(a + 1))))"), dir);
             Assert.Equal(Math.Sqrt(0.5), results["r"].DoubleValue, 6);
+            // The inverse of a peak scaled spectrum keeps the offset of 1.
+            Assert.Equal(1.0, results["dcPeak"].DoubleValue, 6);
             // 50 Hz through a 4th order 10 Hz Butterworth low pass: little is left, and it is in the new file.
             Assert.InRange(results["rb"].DoubleValue, 1e-4, 0.05);
             Assert.True(File.Exists(Path.Combine(dir, "out.tpc5")));
