@@ -374,9 +374,9 @@ namespace Solrilor.FormulaEditor
 					amplitudes[0] = amplitudes[0] * 2.0;
 		            break;
 				case AmplitudeScaling.RMS:
-					amplitudes[0] = amplitudes[0] / 2.0;
+					amplitudes[0] = amplitudes[0] * 2.0;
 					// Dividing by 1/√2 multiplies by √2, so an RMS value of 0.707 becomes a peak
-					// value of 1.0. The DC bin is halved instead.
+					// value of 1.0. The DC bin is doubled, as for Peak.
 					var amplify = 1.0 / Math.Sqrt(2);
 					for (int i = 1; i <= amplitudes.Length - 1; i++)
 					{

@@ -146,10 +146,12 @@ namespace Solrilor.Tests
                 "n = SaveFile(\"out.tpc5\", filtered)",
                 "b = File(\"out.tpc5\", 0)",
                 "rb = Rms(b)",
-                "dcPeak = Mean(IFFT(ConvertToSpectrumTrace(FFT(a + 1))))"), dir);
+                "dcPeak = Mean(IFFT(ConvertToSpectrumTrace(FFT(a + 1))))",
+                "dcRms = Mean(IFFT(ConvertToSpectrumTrace(FFT(a + 1), 2, 0)))"), dir);
             Assert.Equal(Math.Sqrt(0.5), results["r"].DoubleValue, 6);
-            // The inverse of a peak scaled spectrum keeps the offset of 1.
+            // The inverse of a peak or RMS scaled spectrum keeps the offset of 1.
             Assert.Equal(1.0, results["dcPeak"].DoubleValue, 6);
+            Assert.Equal(1.0, results["dcRms"].DoubleValue, 6);
             // 50 Hz through a 4th order 10 Hz Butterworth low pass: little is left, and it is in the new file.
             Assert.InRange(results["rb"].DoubleValue, 1e-4, 0.05);
             Assert.True(File.Exists(Path.Combine(dir, "out.tpc5")));
