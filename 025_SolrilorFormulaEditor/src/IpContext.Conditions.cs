@@ -863,8 +863,10 @@ namespace Solrilor.FormulaEditor
 			// still be seen.
 			var filenameStartsWithData = filename.StartsWith("..\\data", StringComparison.OrdinalIgnoreCase);
 
+			// The extension goes on the name as well, so the data-folder fallback below looks for
+			// the same file.
 			if (String.IsNullOrEmpty(Path.GetExtension(rootedFileName)))
-				rootedFileName += ".tpc5";
+				rootedFileName = filename += ".tpc5";
 
 			if (!Path.IsPathRooted(rootedFileName))
 				rootedFileName = Path.Combine(WorkingDirectory, rootedFileName);

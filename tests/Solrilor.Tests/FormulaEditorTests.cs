@@ -138,8 +138,11 @@ namespace Solrilor.Tests
                 block.StartTime = new DateTime(2024, 1, 1);
                 block.AppendData(Enumerable.Range(0, 1000).Select(i => Math.Sin(2 * Math.PI * 50 * i / 1000.0)).ToArray(), 0, 1000);
             }
+            Directory.CreateDirectory(Path.Combine(dir, "data"));
+            File.Copy(Path.Combine(dir, "in.tpc5"), Path.Combine(dir, "data", "indata.tpc5"));
             var results = RunOk(Lines(
                 "a = File(\"in.tpc5\", 0)",
+                "rd = Rms(File(\"indata\", 0))",
                 "r = Rms(a)",
                 "spectrum = FFT(a)",
                 "filtered = LowPass(a, 2, 4, 10)",
@@ -149,6 +152,7 @@ namespace Solrilor.Tests
                 "dcPeak = Mean(IFFT(ConvertToSpectrumTrace(FFT(a + 1))))",
                 "dcRms = Mean(IFFT(ConvertToSpectrumTrace(FFT(a + 1), 2, 0)))"), dir);
             Assert.Equal(Math.Sqrt(0.5), results["r"].DoubleValue, 6);
+            Assert.Equal(Math.Sqrt(0.5), results["rd"].DoubleValue, 6);
             // The inverse of a peak or RMS scaled spectrum keeps the offset of 1.
             Assert.Equal(1.0, results["dcPeak"].DoubleValue, 6);
             Assert.Equal(1.0, results["dcRms"].DoubleValue, 6);
