@@ -578,8 +578,12 @@ namespace Solrilor.Mathematic
 				return new ScalarFunctionResult(new ScalarFunctionError(Resource.NotEnoughData));
 			}
 
-			// Mirror of the overflow threshold: 0.001 % of the span above MinRange. Unlike
-			// Overflow, ValidMinMaxRange is not checked first.
+			if (!trace.ValidMinMaxRange)
+			{
+				return new ScalarFunctionResult( new ScalarFunctionError( Resource.NoAmplitudeMetaData ) );
+			}
+
+			// Mirror of the overflow threshold: 0.001 % of the span above MinRange.
 			double minResolution = trace.MinRange + ((Math.Abs(trace.MaxRange) + Math.Abs(trace.MinRange)) * 0.00001);
 
 			underFlowIndex = -1;

@@ -72,6 +72,8 @@ namespace Solrilor.Tests
 
             Assert.True(result.HasError);
             Assert.Equal("No periods", result.Error.Message);
+            // A trace without an amplitude range has no underflow level, as it has no overflow level.
+            Assert.Equal("No amplitude meta data", ScalarFormulas.Underflow(Trace(Waveform.Sine(Axis, 300, 2, 50, 0))).Error?.Message);
         }
 
         [Fact]
