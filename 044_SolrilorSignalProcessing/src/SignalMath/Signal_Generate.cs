@@ -98,7 +98,7 @@ namespace Solrilor.SignalProcessing.SignalMath
         /// <param name="length">Length of the virtual array</param>
         /// <param name="amplitude">Amplitude</param>
         /// <param name="freq">Frequency in samples</param>
-        /// <param name="phase">Phase shift in degree</param>
+        /// <param name="phase">Phase shift in radians</param>
         /// <returns>Virtual array containing a sine wave</returns>
         public static VirtualArray<double> Sine(long length, double amplitude, double freq, double phase)
         {
