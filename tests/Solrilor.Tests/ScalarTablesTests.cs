@@ -164,6 +164,9 @@ namespace Solrilor.Tests
                     table.TableData.InsertColumn(1, new ColDescr(SFuncID.Mean));
                     table.TableData.InsertColumn(2, new ColDescr(SFuncID.RMS));
                     table.TableData.InsertColumn(3, new ColDescr(SFuncID.Maximum));
+                    // Level and check boxes as the function dialog stores them: 50 % of the maximum, and 0.5 as a physical value.
+                    table.TableData.InsertColumn(4, new ColDescr(SFuncID.TxLeft) { Params = new object[] { 50.0 }, ParamsCheckbox = new[] { false, false } });
+                    table.TableData.InsertColumn(5, new ColDescr(SFuncID.TxRight) { Params = new object[] { 0.5 }, ParamsCheckbox = new[] { true, false } });
                     table.UpdateRowsAndColumns();
                     table.InvalidateAll();
                     Calculated(() => table.IsCalculating);
@@ -176,6 +179,9 @@ namespace Solrilor.Tests
                     Assert.Equal(0.5, table.GetScalarValueDouble(1, 1), 3);
                     Assert.Equal(1.5, table.GetScalarValueDouble(2, 1), 3);
                     Assert.Equal("2.500 V", table.GetScalarValueString(3, 1));
+                    // Ch1 is at half its maximum (at 0.05 s) at 1/60 s and 1/12 s (the first samples at or below it, shown in ms).
+                    Assert.Equal(16.0, table.GetScalarValueDouble(4, 0), 6);
+                    Assert.Equal(84.0, table.GetScalarValueDouble(5, 0), 6);
 
                     // The negative half wave between the cursors: mean -2/π, maximum 0.
                     page.Display.SetCursorA(0.1);

@@ -459,7 +459,14 @@ namespace Solrilor.ScalarTables.ScalarTableA
                 new SFuncParam[] { new SFuncParam("Level","",10.0), 
                     new SFuncCheckBoxParam(ScalarTables.ResScalarFunctions.PhysicalValue),
                     new SFuncCheckBoxParam(ScalarTables.ResScalarFunctions.AbsMax)}, 
-                (a,b,c,d,e) => new ScalarTables.Common.TxLeft()),
+                (baseLine,hysteresis,parameters,parametersCheckbox,colWfmData) =>
+                {
+                    var txLeft = new ScalarTables.Common.TxLeft();
+                    txLeft.Parameters[0].Value = (double)parameters[0];
+                    txLeft.Parameters[1].Value = parametersCheckbox[0];
+                    txLeft.Parameters[2].Value = parametersCheckbox[1];
+                    return txLeft;
+                }),
             new ScalarFunctionDescription("TxRight", 
                 "TxRight", 
                 "Time Cross Right", 
@@ -468,7 +475,14 @@ namespace Solrilor.ScalarTables.ScalarTableA
                 new SFuncParam[] { new SFuncParam("Level","", 10.0),  
                     new SFuncCheckBoxParam(ScalarTables.ResScalarFunctions.PhysicalValue),
                     new SFuncCheckBoxParam(ScalarTables.ResScalarFunctions.AbsMax)}, 
-                (a,b,c,d,e) => new ScalarTables.Common.TxRight()),
+                (baseLine,hysteresis,parameters,parametersCheckbox,colWfmData) =>
+                {
+                    var txRight = new ScalarTables.Common.TxRight();
+                    txRight.Parameters[0].Value = (double)parameters[0];
+                    txRight.Parameters[1].Value = parametersCheckbox[0];
+                    txRight.Parameters[2].Value = parametersCheckbox[1];
+                    return txRight;
+                }),
             new ScalarFunctionDescription("Velocity", "Vel", 
                 ScalarTables.ResScalarFunctions.Velocity, 
                 "m/s", 
