@@ -1144,7 +1144,11 @@ namespace Solrilor.ScalarTables
             // This reads the field rather than par.SampleRate, so it relies on _timeMetaData
             // staying unchanged while the worker runs.
             double sampleRate = _timeMetaData.SampleRateHertz;
-            double[] sourceData = data;
+            // The spectrum is taken of the samples less the baseline, so an offset larger than the
+            // fundamental does not become the strongest bin (through the window's leakage).
+            double[] sourceData = new double[data.Length];
+            for (int i = 0; i < data.Length; i++)
+                sourceData[i] = data[i] - baseLine;
             // The shared FFT instance is locked because other callers may run transforms on it at
             // the same time as this worker.
             lock (EvroTo.NumericalLibrary.Signal.Fft.Default)

@@ -360,6 +360,20 @@ namespace Solrilor.Tests
                     using (var shot = (System.Drawing.Bitmap)table.GetSnapshot(false, 96))
                         Assert.Contains(Enumerable.Range(lastTop + 1, Math.Max(0, shot.Height - lastTop - 1)), y => Enumerable.Range(0, shot.Width).Count(x => shot.GetPixel(x, y).GetBrightness() < 0.5) > 2 * grid.Columns.Count);
                 }
+
+                // 1 V at 50 Hz on an offset of 2 V: the fundamental is still the 50 Hz.
+                using (var page = new Page(WriteFile(8192, 8193, Channel("U", "V", t => 2 + Math.Sin(2 * Math.PI * 50 * t)), Channel("I", "A", Sine))))
+                {
+                    var table = new HarmonicsTable(page.Host);
+                    page.Add(table);
+                    page.Display.SetCursorA(0);
+                    page.Display.SetCursorB(1);
+                    table.SetWfmDisplayInstanceName("YT 1");
+                    Calculated(() => table.IsCalculating);
+                    Assert.Equal(50.0, Convert.ToDouble(table.GetCellValue(5, 0).Value), 6);
+                    Assert.Equal(1.0, Convert.ToDouble(table.GetCellValue(2, 0).Value), 3);
+                    Assert.Equal(0.707, Convert.ToDouble(table.GetCellValue(3, 0).Value), 3);
+                }
             });
         }
 
