@@ -191,12 +191,12 @@ namespace Solrilor.ScalarTables
         {
             foreach (WaveformItem wfmItem in cBoxTrace.Items)
             {
-                if (wfmItem.Waveform.Disposed && _wfmInst != null)
+                if (wfmItem.Waveform != null && wfmItem.Waveform.Disposed && _wfmInst != null)
                 {
                     List<TpcWaveformBase> waveforms = _wfmInst.MainDrawingBase.GetWaveforms();
                     // A disposed waveform is replaced by the live waveform with the same reference
                     // and reference index. If none is found, the entry holds null.
-                    TpcWaveformBase wfm = waveforms.Find(item => item.Reference.Equals(wfmItem.Waveform.Reference) && item.ReferenceIndex == wfmItem.ReferenceIndex);
+                    TpcWaveformBase wfm = waveforms.Find(item => item.Reference != null && item.Reference.Equals(wfmItem.Waveform.Reference) && item.ReferenceIndex == wfmItem.ReferenceIndex);
                     wfmItem.Waveform = wfm;
                     continue;
                 }

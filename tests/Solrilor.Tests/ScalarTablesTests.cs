@@ -373,6 +373,13 @@ namespace Solrilor.Tests
                     Assert.Equal(50.0, Convert.ToDouble(table.GetCellValue(5, 0).Value), 6);
                     Assert.Equal(1.0, Convert.ToDouble(table.GetCellValue(2, 0).Value), 3);
                     Assert.Equal(0.707, Convert.ToDouble(table.GetCellValue(3, 0).Value), 3);
+
+                    // The table's trace deleted from the display (as its menu does), then two references made (as formulas do).
+                    TpcWaveformBase u = page.Display.GetWaveforms()[0];
+                    page.Display.MainDrawingBase.Remove(u);
+                    u.Dispose();
+                    ReferenceManager.Instance.GetOrCreateReference("HarmonicsTable 1");
+                    ReferenceManager.Instance.GetOrCreateReference("HarmonicsTable 2");
                 }
             });
         }
