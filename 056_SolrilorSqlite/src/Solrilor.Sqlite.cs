@@ -340,7 +340,7 @@ namespace Solrilor.Sqlite
                         Type type = col.DataType;
 
                         if(!col.UseAutoincrementPrimaryKey)
-                            sb_columns.AppendFormat("{0}", col.Name);
+                            sb_columns.AppendFormat(sb_columns.Length > 0 ? ", {0}" : "{0}", col.Name);
 
                         if (type == typeof(double))
                         {
@@ -377,21 +377,14 @@ namespace Solrilor.Sqlite
                         else
                             throw new NotImplementedException("This type is not supported at the moment: " + type.ToString());
 
+                        // The INSERT lists take a separator before every column but their first,
+                        // so the autoincrement column, left out of them, leaves none behind. For
+                        // columns a, b, id(autoincrement) the column list becomes "a, b".
                         if (!col.UseAutoincrementPrimaryKey)
-                            sb_vars.AppendFormat("@{0}", col.Name);
+                            sb_vars.AppendFormat(sb_vars.Length > 0 ? ", @{0}" : "@{0}", col.Name);
 
-                        // The separators follow from the column's position; when the autoincrement
-                        // column is last, the INSERT lists end with a trailing ", ". For columns
-                        // a, b, id(autoincrement) the column list becomes "a, b, ".
                         if (i < columns.Count - 1)
                             sb_creation.Append(", ");
-
-                        if(!col.UseAutoincrementPrimaryKey)
-                            if (i < columns.Count - 1)
-                            {
-                                sb_columns.Append(", ");
-                                sb_vars.Append(", ");
-                            }
                         i++;
                     }
 
@@ -486,15 +479,10 @@ namespace Solrilor.Sqlite
                         continue;
                     }
 
-                    sb_columns.AppendFormat("{0}", col.Name);
-                    sb_vars.AppendFormat("@{0}", col.Name);
-                    // Compared with the full column count, so if the last column is the skipped
-                    // autoincrement key the INSERT lists end with a separator.
-                    if (i < columns.Count - 1)
-                    {
-                        sb_columns.Append(", ");
-                        sb_vars.Append(", ");
-                    }
+                    // A separator goes before every listed column but the first, so a skipped
+                    // autoincrement key, wherever it stands, leaves none behind.
+                    sb_columns.AppendFormat(sb_columns.Length > 0 ? ", {0}" : "{0}", col.Name);
+                    sb_vars.AppendFormat(sb_vars.Length > 0 ? ", @{0}" : "@{0}", col.Name);
                     // DefaultValue throws for types other than string, long, double and byte[], so
                     // a table with any other column type makes Open fail.
                     varDict.Add(col.Name, col.DefaultValue);

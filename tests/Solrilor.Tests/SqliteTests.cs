@@ -35,6 +35,12 @@ namespace Solrilor.Tests
             storage.Write("Docs", Row("RMS", "root mean square of a trace"));
             storage.Write("Docs", Row("Mean", "arithmetic average of a trace"));
             storage.BuildFullTextSearch("Docs", "DocsSearch", "Name", "Text");
+            // A table whose autoincrement key is its last column takes rows too, also after reopening.
+            var keyLast = new SqlColumnDictionary();
+            keyLast.Add("Text", typeof(string));
+            keyLast.Add(new SqlColumn("ID", true));
+            storage.CreateTable("Log", keyLast);
+            storage.Write("Log", new SqlDataDictionary { ["Text"] = new StorageDataType("first") });
 
             var found = storage.Search("DocsSearch", "square");
             Assert.Equal("RMS", found.Rows.Single().Data["Name"].StringValue);
@@ -44,6 +50,8 @@ namespace Solrilor.Tests
             var reopened = new SqliteStorage(file);
             Assert.True(reopened.Open(false));
             Assert.Equal("Mean", reopened.Search("DocsSearch", "arithmetic").Rows.Single().Data["Name"].StringValue);
+            reopened.Write("Log", new SqlDataDictionary { ["Text"] = new StorageDataType("second") });
+            Assert.Equal(new[] { "first", "second" }, reopened.Read("Log").Rows.Select(r => r.Data["Text"].StringValue));
             // A search over some of the columns takes only those, also after reopening, when Read returns the key too.
             reopened.BuildFullTextSearch("Docs", "TextSearch", "Text");
             Assert.Equal("arithmetic average of a trace", reopened.Search("TextSearch", "average").Rows.Single().Data["Text"].StringValue);
