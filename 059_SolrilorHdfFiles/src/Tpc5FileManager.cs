@@ -164,12 +164,15 @@ namespace Solrilor.HdfFiles
                 {
                     newFileHandle = openHdf5Read.EndInvoke(result);
                     newEntry.FileHandle = newFileHandle;
-                    // The entry may already be gone if every reader released it while it was
-                    // opening; then it is not put back into _readFiles.
+                    // Every reader may have released the entry while it was opening; then its
+                    // count is zero, and the file just opened is closed instead of kept.
                     if (_isOpeningFile.ContainsKey(newEntry.FilePath))
                     {
                         _isOpeningFile.Remove(newEntry.FilePath);
-                        _readFiles.CreateOrUpdate(newEntry.FilePath, newEntry);
+                        if (newEntry.RefCount > 0)
+                            _readFiles.CreateOrUpdate(newEntry.FilePath, newEntry);
+                        else if (newFileHandle != null)
+                            newFileHandle.Close();
                     }
                     // An empty Error marks success; the delegate can still return null when the
                     // file vanished, which leaves FileHandle null.

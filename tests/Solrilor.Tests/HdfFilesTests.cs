@@ -265,6 +265,12 @@ namespace Solrilor.Tests
                 Assert.Equal("", handle.ErrorString);
                 Assert.Equal(2, handle.Tpc5File.Measurements[0].Channels.Count);
             }
+
+            // Released by its only reader before the open has finished, the file is closed and not kept as read file.
+            lock (Tpc5FileManager.LockObject)
+                Tpc5FileManager.OpenFileForRead(path, true, null, false).Dispose();
+            Assert.True(SpinWait.SpinUntil(() => !Tpc5FileManager.IsOpeningFile(path), 20000));
+            Assert.False(Tpc5FileManager.IsReadHandleValid(path));
         }
 
         [Fact]
