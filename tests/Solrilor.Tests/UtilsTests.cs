@@ -192,7 +192,7 @@ namespace Solrilor.Tests
                 RenameResult result;
                 Assert.True(container.RenameFile("docs/readme.txt", "docs/notes.txt", out result));
                 Assert.Equal(RenameResult.Success, result);
-                container.Save();
+                Assert.True(container.Save());
             }
             using (ZipContainer container = ZipContainerManager.OpenZipForRead(zip))
             {

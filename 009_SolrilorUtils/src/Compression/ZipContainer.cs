@@ -335,13 +335,14 @@ namespace Solrilor.Utils.Compression
 
         /// <summary>
         /// Closes and saves the ZipContainer.
+        /// Returns false when the file could not be written.
         /// </summary>
-        public void Save()
+        public bool Save()
         {
-            Save(true, true);
+            return Save(true, true);
         }
 
-        private void Save(bool reopen, bool save)
+        private bool Save(bool reopen, bool save)
         {
             lock (LockObj)
             {
@@ -355,6 +356,7 @@ namespace Solrilor.Utils.Compression
 
                 ZipContainerErrorEventArgs args = null;
                 byte[] backupData = null;
+                bool saved = false;
                 if (_archive != null)
                 {
                     // Disposing the archive in update mode writes its central directory into the
@@ -370,7 +372,7 @@ namespace Solrilor.Utils.Compression
                     }
 
                     if (save)
-                        TrySaving(out args, out backupData);
+                        saved = TrySaving(out args, out backupData);
 
                     _writeStream.Dispose();
                     _writeStream = null;
@@ -397,6 +399,7 @@ namespace Solrilor.Utils.Compression
                     _fileSystem = null;
                     RaiseFileStatusChangedEvent();
                 }
+                return saved;
             }
         }
 
